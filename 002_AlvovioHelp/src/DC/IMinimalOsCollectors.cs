@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Alvovio.Help.CoreIO;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Help.DC
+{
+    /// <summary>
+    /// Multi-threaded collectors exposed so callers can inspect them alongside RunCollectors.
+    /// </summary>
+    public interface IMinimalOsCollectors
+    {
+        List<MultiThreadCollector> MultiThreadCollectors { get; }
+
+        void RunCollectors();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvovio.Diag.Framework
+{
+    interface IDbView
+    {
+        string ViewSql { get; }
+    }
+}

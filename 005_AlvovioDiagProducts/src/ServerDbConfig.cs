@@ -1,0 +1,10 @@
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+
+namespace Alvovio.Diag.Products
+{
+	class ServerDbConfig:DataFormatter
+	{
+	}
+}

@@ -1,0 +1,29 @@
+namespace Alvovio.Diag.Products
+{
+// Disable "Hiding without new" warning - there's nothing to hide because this should override it from ScriptCmd
+#pragma warning disable 108
+    public class ScParseFilesForWPPLogs :
+        Diag.Os.ScFiles
+    {
+        /// <summary>
+        /// Runs the base collection first so that Groups and ItemUIDs are filled in before the WPP
+        /// log view is considered.
+        /// </summary>
+        protected override void PostCollect(Alvovio.Help.DC.IFileInfoCollector collector)
+        {
+            base.PostCollect(collector);
+
+            // If the WPP logs collection has been collected,
+            // view them up in the common "collected files" directory
+            if(this.Groups.Contains("EPClient.WppLogs") && this.ItemUIDs != null && this.ItemUIDs.Count > 0)
+            {
+                // Both binary and text WPP log collections add the same view path and group, so
+                // their files land in one shared view.
+                Diag.Os.ViewBinaryFileList viewWppLogFiles = new Diag.Os.ViewBinaryFileList();
+                viewWppLogFiles.Path = @"\\\CollectedFiles_LT\WppLogs_LT";
+                viewWppLogFiles.Groups.Add("EPClient.WppLogs");
+                this.Views.Add(viewWppLogFiles);
+            }
+        }
+    }
+}

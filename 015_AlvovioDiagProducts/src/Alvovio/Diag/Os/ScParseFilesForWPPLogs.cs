@@ -1,0 +1,31 @@
+/*============================================================================
+ScParseFilesForWPPLogs
+--------------------
+
+SPE-175: Handling WPP files in TSS : Setting viewBinary file for WppLogs location
+=============================================================================*/
+namespace Alvovio.Diag.Os
+{
+	using System;
+	using Alvovio.Diag.Framework;
+
+	public class ScParseFilesForWPPLogs : ScFiles
+	{
+		protected override void PostCollect(FileInfoCollector collector)
+		{
+			// Base collection runs first so ItemUIDs reflects the files just gathered.
+			base.PostCollect(collector);
+
+			// The WppLogs view is added only for that group and only when files were actually
+			// collected.
+			if (Groups.Contains("EPClient.WppLogs") && (ItemUIDs != null && ItemUIDs.Count > 0))
+			{
+				ViewBinaryFileList viewBinary = new ViewBinaryFileList();
+				viewBinary.Path = @"\\\CollectedFiles_LT\WppLogs_LT";
+				viewBinary.Groups.Add("EPClient.WppLogs");
+
+				Views.Add((ViewFiles)viewBinary);
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace Alvovio.Help.Database
+{
+    /// <summary>
+    /// Installed is zero, so an unset status reads as Installed.
+    /// </summary>
+    public enum ProductStatus
+    {
+        Installed,
+        NotInstalled
+    }
+}

@@ -1,0 +1,12 @@
+namespace Alvovio.Help.Database
+{
+    public enum ProductType
+    {
+        /// <summary>
+        /// AlvovioProduct is zero and is the default for an unset product type.
+        /// </summary>
+        AlvovioProduct,
+        AlvovioComponent,
+        ThirdParty
+    }
+}

@@ -1,0 +1,13 @@
+using Alvovio.Help.Database;
+
+namespace Alvovio.Help.Reporting
+{
+    /// <summary>
+    /// Product fields plus the scan id and category.
+    /// </summary>
+    public class ProductScan : ProductReporting, IProductScan
+    {
+        public string ScanId { get; set; }
+        public ProdScan.CategoryType CategoryType { get; set; }
+    }
+}

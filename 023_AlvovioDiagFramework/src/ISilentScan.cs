@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Alvovio.Help;
+using Module = Alvovio.Diag.Framework.Module;
+using Alvovio.Help.Database.ProdScan;
+using Alvovio.Help.DC;
+using Alvovio.Diag.Ebot;
+
+
+namespace Alvovio.Diag.Framework
+{
+    /// <summary>
+    /// Invokes a silent scan for one or more products.
+    /// </summary>
+    public interface ISilentScan
+    {
+        /// <summary>
+        /// Scans for the specified products.
+        /// </summary>
+        /// <param name="productList">A list of products.</param>
+        void SilentScan(List<string> productList, List<CategoryType> scan_categories);
+    }
+
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Windows.Markup;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Keywords.Collectors.Base;
+using Alvovio.Diag.Override;
+using Alvovio.Diag.Tables;
+
+using Alvovio.Diag.Tables.Definitions;
+using Alvovio.Help.DC;
+using Alvovio.Help;
+using Alvovio.Diag.Keywords.Collectors;
+
+namespace Alvovio.Diag.Os
+{
+    /// <summary>This is one of the collection [kernels] which will do the actual collection on a cookie</summary>
+    public class ScFilePermission : FileScriptItem<ViewFiles>
+    {
+        static LogCmds _LogCmds = new LogCmds(typeof(ScFilePermission), new List<string> { "SystemView", "ExpandBy", "Path" });
+        protected override LogCmds LogCmds { get { return _LogCmds; } }
+
+        /// <summary>
+        /// Permissions are always read with the local system view. Missing files are skipped but
+        /// still count as handled (true).
+        /// </summary>
+        protected override bool CollectFile(ScriptCmd scriptCmd, IFileInfoCollector collector, long uid)
+        {
+            var file = Keywords.Collectors.FileInfo.Lookup(scriptCmd.Db, uid);
+
+            if (file != null && file.Exists)
+            {
+                var spath = file.NativePath;
+                collector.CollectFilePermissions(spath, Framework.SystemView.LOCAL_SYSTEM);
+            }
+            return true;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Windows.Markup;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Handlers;
+using Alvovio.Diag.Keywords.Collectors;
+using Alvovio.Diag.Keywords.Collectors.Base;
+using Alvovio.Diag.Override;
+using Alvovio.Diag.Tables;
+using Alvovio.Diag.Tables.BlockHelp;
+using Alvovio.Diag.Tables.Definitions;
+using Alvovio.Help;
+
+namespace Alvovio.Diag.Os
+{
+    public class ScFilePermissions : FileCollectorBase<ScFilePermission, ViewFiles, ViewFiles>
+    {
+        public override SdCmdTbl.Status Run()
+        {
+            return base.Run();
+        }
+        protected override string ProgressText { get { return "CollectFilePermissions_LT"; } }
+    }
+}

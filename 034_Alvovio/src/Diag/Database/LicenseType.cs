@@ -1,0 +1,33 @@
+namespace Alvovio.Diag.Database
+{
+    /// <summary>
+    /// The type of license; determines color of icon (Validated in XSL as 'licensetype'
+    /// </summary>
+    public enum LicenseType
+    {
+        /// <summary>
+        /// lt.colorUndefinedLicense
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// lt.colorNormalLicense
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// lt.colorTrialLicense
+        /// </summary>
+        Trial,
+
+        /// <summary>
+        /// lt.colorTempLicense
+        /// </summary>
+        Temporary,
+
+        /// <summary>
+        /// lt.colorInternalLicense
+        /// </summary>
+        NFR
+    }
+}

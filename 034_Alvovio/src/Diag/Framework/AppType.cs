@@ -1,0 +1,8 @@
+namespace Alvovio.Diag.Framework
+{
+    public enum AppType
+    {
+        BrileRo,
+        BrileRoViewer
+    }
+}

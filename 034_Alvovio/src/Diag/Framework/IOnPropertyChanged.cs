@@ -1,0 +1,7 @@
+namespace Alvovio.Diag.Framework
+{
+    public interface IOnPropertyChanged
+    {
+        void OnPropertyChanged(string propertyName);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Alvovio.Diag.Framework
+{
+    [Obsolete("use ScriptSharpEx()")]
+    public interface IScriptSharp
+    {
+        object Run(params object[] list);
+
+    }
+}

@@ -1,0 +1,19 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Framework
+{
+    /// <summary>
+    /// NotChecked comes first, so it is the default value of an uninitialized field.
+    /// </summary>
+    public enum SigStatusType
+    {
+        NotChecked,
+        ErrorDuringCheck,
+        NotPresent,
+        Invalid,
+        Valid,
+        NotSupported
+    }
+}

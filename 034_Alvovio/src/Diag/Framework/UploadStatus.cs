@@ -1,0 +1,11 @@
+namespace Alvovio.Diag.Framework
+{
+    public enum UploadStatus
+    {
+        Ok,
+        Canceled,
+        FtpError,
+        Exception,
+        UnsupportedCommand
+    }
+}

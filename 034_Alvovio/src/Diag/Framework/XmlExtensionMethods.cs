@@ -1,0 +1,19 @@
+using System.Xml;
+
+namespace Alvovio.Diag.Framework
+{
+    public static class XmlExtensionMethods
+    {
+        public static string GetAttributeValue(this XmlNode node, string name, string default_value)
+        {
+            try
+            {
+                return node.Attributes[name]?.Value ?? default_value;
+            }
+            catch
+            {
+                return default_value;
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Alvovio.Diag.Database;
+
+namespace Alvovio.Diag.Reporting
+{
+    public interface IProductReporting
+    {
+        string ShortName { get; set; }
+        ProductStatus Status { get; set; }
+        ProductType ProdType { get; set; }
+        string Version { get; set; }
+        int? RVersion { get; set; }
+        int? RId { get; set; }
+    }
+}

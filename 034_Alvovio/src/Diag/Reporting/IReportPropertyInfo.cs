@@ -1,0 +1,9 @@
+using System.Reflection;
+
+namespace Alvovio.Diag.Reporting
+{
+    public interface IReportPropertyInfo
+    {
+        PropertyInfo PropertyInfo { get; set; }
+    }
+}

@@ -1,0 +1,59 @@
+namespace Alvovio.Diag.Reporting
+{
+    /// <summary>
+    /// Holds one reported error. Module and Error stay null until assigned.
+    /// </summary>
+    public class ReportOnError : IReportOnError
+    {
+        /// <summary>
+        /// Sfdc is the first member, so a Source that was never assigned reads as Sfdc. Reordering
+        /// members changes their numeric values.
+        /// </summary>
+        public enum ErrorSource
+        {
+            /// <summary>
+            ///   sfdc error - Salesforce server doesn't accept the input values
+            /// </summary>
+            Sfdc,
+
+            /// <summary>
+            ///   Unknown Locale/Product Version
+            /// </summary>
+            UnknownVersion,
+
+            ///<summary>
+            ///    Database Authentication Failed
+            ///</summary>
+            DatabaseAuthentication,
+
+            /// <summary>
+            /// No proactive service active
+            /// </summary>
+            ProactiveScore
+        }
+
+        private ErrorSource _source;
+
+        public ErrorSource Source
+        {
+            get { return _source; }
+            set { _source = value; }
+        }
+
+        private string _module;
+
+        public string Module
+        {
+            get { return _module; }
+            set { _module = value; }
+        }
+
+        private string _error;
+
+        public string Error
+        {
+            get { return _error; }
+            set { _error = value; }
+        }
+    }
+}

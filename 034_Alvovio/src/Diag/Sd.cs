@@ -1,0 +1,4 @@
+namespace Alvovio.Diag
+{
+    public delegate void SdAction();
+}

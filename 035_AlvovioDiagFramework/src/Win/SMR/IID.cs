@@ -1,0 +1,158 @@
+using System;
+
+namespace Alvovio.Diag.Framework.Win.SMR
+{
+    /// <summary>
+    /// Interface identifiers that are passed to QueryInterface and CreateInstance. Each value must
+    /// match the identifier the native engine expects byte for byte, or the request fails and Check
+    /// reports the failing result code.
+    /// </summary>
+    static class IID
+    {
+        /// <summary>
+        /// Built with the parameterless constructor, so this holds Guid.Empty.
+        /// </summary>
+        public static Guid SymBase = new Guid();
+        /// {00000001-0000-0000-0000-000000000000}
+        public static Guid SymFactory = new Guid(0x00000001, 0x0000, 0x0000, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00);
+
+        /// {699F1745-EAC2-4B4C-BE51-B335E0535A60}
+        public static Guid SMR = new Guid(0x699f1745, 0xeac2, 0x4b4c, 0xbe, 0x51, 0xb3, 0x35, 0xe0, 0x53, 0x5a, 0x60);
+
+        /// {100FC46D-0066-4EAA-B023-A2614819C4AB}
+        public static Guid ProgramList = new Guid(0x100fc46d, 0x0066, 0x4eaa, 0xb0, 0x23, 0xa2, 0x61, 0x48, 0x19, 0xc4, 0xab);
+
+        /// {014F9473-BADE-4E1C-B157-2C749D573324}
+        public static Guid Definitions = new Guid(0x014f9473, 0xbade, 0x4e1c, 0xb1, 0x57, 0x2c, 0x74, 0x9d, 0x57, 0x33, 0x24);
+
+        /// {52E5553E-480A-47BA-99E7-1FC68D9D7382}
+        public static Guid Program = new Guid(0x52e5553e, 0x480a, 0x47ba, 0x99, 0xe7, 0x1f, 0xc6, 0x8d, 0x9d, 0x73, 0x82);
+
+        /// {7B86D233-D906-43D8-A0B3-1F41F1190EAE}
+        public static Guid Program2 = new Guid(0x7b86d233, 0xd906, 0x43d8, 0xa0, 0xb3, 0x1f, 0x41, 0xf1, 0x19, 0x0e, 0xae);
+
+        /// {E2C73DA4-2C3C-4497-ABFD-C241FCF23D72}
+        public static Guid FileTarget = new Guid(0xe2c73da4, 0x2c3c, 0x4497, 0xab, 0xfd, 0xc2, 0x41, 0xfc, 0xf2, 0x3d, 0x72);
+
+        /// {8BDCBF02-1BBB-4BC2-A841-890291C389C3}
+        public static Guid FileTarget2 = new Guid(0x8bdcbf02, 0x1bbb, 0x4bc2, 0xa8, 0x41, 0x89, 0x02, 0x91, 0xc3, 0x89, 0xc3);
+
+        /// {8E1D44F9-49C6-4847-948D-32C9814F4EBC}
+        public static Guid DirectoryTarget = new Guid(0x8e1d44f9, 0x49c6, 0x4847, 0x94, 0x8d, 0x32, 0xc9, 0x81, 0x4f, 0x4e, 0xbc);
+
+        /// {C5EEFA4D-690D-4040-B587-6886578FB72F}
+        public static Guid ProcessTarget = new Guid(0xc5eefa4d, 0x690d, 0x4040, 0xb5, 0x87, 0x68, 0x86, 0x57, 0x8f, 0xb7, 0x2f);
+
+        /// {871503FE-139B-43E4-AD09-DB410FA649A2}
+        public static Guid SideEffect = new Guid(0x871503fe, 0x139b, 0x43e4, 0xad, 0x09, 0xdb, 0x41, 0x0f, 0xa6, 0x49, 0xa2);
+
+        // {C5887A61-3186-44CC-9A85-F71C4108831A}
+        public static Guid Collection = new Guid(0xc5887a61, 0x3186, 0x44cc, 0x9a, 0x85, 0xf7, 0x1c, 0x41, 0x08, 0x83, 0x1a);
+
+        // {C7FF0102-7663-4DE4-AB13-465BC4735183}
+        public static Guid String = new Guid(0xc7ff0102, 0x7663, 0x4de4, 0xab, 0x13, 0x46, 0x5b, 0xc4, 0x73, 0x51, 0x83);
+
+        /// {9FA9D20E-5490-4309-8CB6-54C16BA5F2AA}
+        public static Guid Stream = new Guid(0x9fa9d20e, 0x5490, 0x4309, 0x8c, 0xb6, 0x54, 0xc1, 0x6b, 0xa5, 0xf2, 0xaa);
+
+        /// {26A9C8BB-7A45-4A9C-B7DB-13731FFFE1AA}
+        public static Guid FileStream = new Guid(0x26a9c8bb, 0x7a45, 0x4a9c, 0xb7, 0xdb, 0x13, 0x73, 0x1f, 0xff, 0xe1, 0xaa);
+
+        /// <summary>
+        /// {9A059E58-E32C-4948-9A82-0DE3133B153A}
+        /// </summary>
+        public static Guid Digest = new Guid(0x9a059e58, 0xe32c, 0x4948, 0x9a, 0x82, 0x0d, 0xe3, 0x13, 0x3b, 0x15, 0x3a);
+
+        /// <summary>
+        /// {68902268-FC5F-4230-822D-3D84A8E17307}
+        /// </summary>
+        public static Guid User = new Guid(0x68902268, 0xfc5f, 0x4230, 0x82, 0x2d, 0x3d, 0x84, 0xa8, 0xe1, 0x73, 0x07);
+
+        /// <summary>
+        /// {5E3B485F-4D7B-476E-8F4C-403E7377658B}
+        /// </summary>
+        public static Guid ProxyConfiguration = new Guid(0x5e3b485f, 0x4d7b, 0x476e, 0x8f, 0x4c, 0x40, 0x3e, 0x73, 0x77, 0x65, 0x8b);
+
+        /// <summary>
+        /// {FC7575E3-A4C3-4D45-A208-8FDF070366D8}
+        /// </summary>
+        public static Guid HTTPDownload = new Guid(0xfc7575e3, 0xa4c3, 0x4d45, 0xa2, 0x08, 0x8f, 0xdf, 0x07, 0x03, 0x66, 0xd8);
+
+        /// <summary>
+        /// {BECB7D12-171D-4BDA-9D5D-D7CAE838D205}
+        /// </summary>
+        public static Guid ReputationQuery = new Guid(0xbecb7d12, 0x171d, 0x4bda, 0x9d, 0x5d, 0xd7, 0xca, 0xe8, 0x38, 0xd2, 0x05);
+
+        /// <summary>
+        /// {2E640AEB-E8E7-4A27-9D6F-F61E048B413D}
+        /// </summary>
+        public static Guid SubmissionControl = new Guid(0x2e640aeb, 0xe8e7, 0x4a27, 0x9d, 0x6f, 0xf6, 0x1e, 0x04, 0x8b, 0x41, 0x3d);
+
+        /// <summary>
+        /// {50A52834-BA76-4366-9D33-089B13BDA3FE}
+        /// </summary>
+        public static Guid SubmissionInfo = new Guid(0x50a52834, 0xba76, 0x4366, 0x9d, 0x33, 0x08, 0x9b, 0x13, 0xbd, 0xa3, 0xfe);
+
+        /// <summary>
+        /// {0B744ADD-5CCC-4410-9F8A-A05EAF4E1FF7}
+        /// </summary>
+        public static Guid SubmitData = new Guid(0x0b744add, 0x5ccc, 0x4410, 0x9f, 0x8a, 0xa0, 0x5e, 0xaf, 0x4e, 0x1f, 0xf7);
+    }
+
+    /// V-Table Object definitions for SMR
+    static class OBJID
+    {
+        // {4D0C650E-1D7E-4013-A2BE-B99F9D009774}
+        public static Guid SMR = new Guid(0x4d0c650e, 0x1d7e, 0x4013, 0xa2, 0xbe, 0xb9, 0x9f, 0x9d, 0x00, 0x97, 0x74);
+
+        // {07BB8059-C73C-4A0E-A644-BDBE56CEA57F}
+        public static Guid Collection = new Guid(0x07bb8059, 0xc73c, 0x4a0e, 0xa6, 0x44, 0xbd, 0xbe, 0x56, 0xce, 0xa5, 0x7f);
+        // {42E98804-265F-4917-A099-583A09F6EADE}
+        public static Guid String = new Guid(0x42e98804, 0x265f, 0x4917, 0xa0, 0x99, 0x58, 0x3a, 0x09, 0xf6, 0xea, 0xde);
+
+        /// <summary>
+        /// {A871CF59-0D27-4816-BB61-7DA9475BAC9A}
+        /// </summary>
+        public static Guid MemoryStream = new Guid(0xa871cf59, 0x0d27, 0x4816, 0xbb, 0x61, 0x7d, 0xa9, 0x47, 0x5b, 0xac, 0x9a);
+
+        /// <summary>
+        /// {7A49AFAB-65FB-4040-AE3A-74BEC4D07972}
+        /// </summary>
+        public static Guid FileStream = new Guid(0x7a49afab, 0x65fb, 0x4040, 0xae, 0x3a, 0x74, 0xbe, 0xc4, 0xd0, 0x79, 0x72);
+
+        /// <summary>
+        /// {73A2908A-95D0-429A-ACF2-C4B22657B777}
+        /// </summary>
+        public static Guid Digest = new Guid(0x73a2908a, 0x95d0, 0x429a, 0xac, 0xf2, 0xc4, 0xb2, 0x26, 0x57, 0xb7, 0x77);
+
+        /// <summary>
+        /// {D016F91E-3160-456C-B719-41DF12078A42}
+        /// </summary>
+        public static Guid User = new Guid(0xd016f91e, 0x3160, 0x456c, 0xb7, 0x19, 0x41, 0xdf, 0x12, 0x07, 0x8a, 0x42);
+
+        /// <summary>
+        /// {564F3DE1-38FE-44C6-AF76-BDF54861C24B}
+        /// </summary>
+        public static Guid ProxyConfiguration = new Guid(0x564f3de1, 0x38fe, 0x44c6, 0xaf, 0x76, 0xbd, 0xf5, 0x48, 0x61, 0xc2, 0x4b);
+
+        /// <summary>
+        /// {723B7BA5-D240-49FB-BF5E-BCADE262EF74}
+        /// </summary>
+        public static Guid HTTPDownload = new Guid(0x723b7ba5, 0xd240, 0x49fb, 0xbf, 0x5e, 0xbc, 0xad, 0xe2, 0x62, 0xef, 0x74);
+
+        /// <summary>
+        /// {631AED04-1330-4E60-BB6F-541CDB462E58}
+        /// </summary>
+        public static Guid ReputationQuery = new Guid(0x631aed04, 0x1330, 0x4e60, 0xbb, 0x6f, 0x54, 0x1c, 0xdb, 0x46, 0x2e, 0x58);
+
+        /// <summary>
+        /// {617965B8-C5F9-4148-8565-2B6E4707E5D1}
+        /// </summary>
+        public static Guid SubmissionControl = new Guid(0x617965b8, 0xc5f9, 0x4148, 0x85, 0x65, 0x2b, 0x6e, 0x47, 0x07, 0xe5, 0xd1);
+
+        /// <summary>
+        /// {8FF23FB4-63A4-4102-B4B7-A6EC0BF09306}
+        /// </summary>
+        public static Guid SubmitData = new Guid(0x8ff23fb4, 0x63a4, 0x4102, 0xb4, 0xb7, 0xa6, 0xec, 0x0b, 0xf0, 0x93, 0x06);
+    };
+}

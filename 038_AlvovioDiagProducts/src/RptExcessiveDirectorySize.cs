@@ -1,0 +1,21 @@
+using System.Collections.Concurrent;
+
+
+namespace Alvovio.Diag.Products
+{
+   using Alvovio.Diag;
+   using Alvovio.Diag.Framework;
+   using Alvovio.Diag.Tables;
+   using Alvovio.Diag.Database;
+   using Alvovio.Diag.Database.ProdScan;
+   using Alvovio.Diag.Os;
+
+
+using Alvovio.Diag.Data.LinuxOs;
+   /// <summary>
+   /// This class has no members.
+   /// </summary>
+   class RptExcessiveDirectorySize
+    {
+    }
+}

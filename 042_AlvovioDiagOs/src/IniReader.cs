@@ -1,0 +1,51 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Alvovio.Diag.Os
+{
+    public class IniReader
+    {
+        [DllImport("Kernel32.dll", EntryPoint = "GetPrivateProfileSection", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.StdCall)]
+        public static extern uint GetPrivateProfileSection([In, MarshalAs(UnmanagedType.LPStr)] string strSectionName, [In] IntPtr pReturnedString, [In] uint nSize, [In, MarshalAs(UnmanagedType.LPStr)] string strFileName);
+
+        /// <summary>
+        /// Returns each "key=value" line in the section. The API fills the buffer with
+        /// NUL-terminated strings, and x is the number of characters copied, not counting the final
+        /// NUL.
+        /// </summary>
+        public static string[] GetAllKeysInIniFileSection(string strSectionName, string strIniFileName)
+        {
+            IntPtr pReturnedString;
+
+            // 32767 bytes is the buffer limit. A larger section comes back truncated.
+            pReturnedString = Marshal.AllocHGlobal(32767);
+            string[] MySections = new string[0];
+            uint x;
+
+            x = GetPrivateProfileSection(strSectionName, pReturnedString, 32767, strIniFileName);
+
+            // The pointer is cast to a 32-bit int, so this walk assumes the address fits in 32
+            // bits.
+            int Int32ptr = pReturnedString.ToInt32();
+            int endPtr = Int32ptr + (int)x;
+
+            while (Int32ptr < endPtr)
+            {
+                int Counter = MySections.Length;
+                Array.Resize<string>(ref MySections, Counter + 1);
+                string SectionName = Marshal.PtrToStringAnsi(new IntPtr(Int32ptr));
+                MySections[Counter] = SectionName;
+                // Moves past the string and its NUL terminator. This works because ANSI characters
+                // here are one byte each.
+                Int32ptr += SectionName.Length + 1;
+            }
+
+            Marshal.FreeHGlobal(pReturnedString);
+            pReturnedString = IntPtr.Zero;
+
+            return MySections;
+        }
+
+
+    }
+}

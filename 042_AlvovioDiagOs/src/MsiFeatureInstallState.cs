@@ -1,0 +1,14 @@
+namespace Alvovio.Diag.Os
+{
+	/// <summary>
+	/// Explicit values keep stored or compared numbers stable.
+	/// </summary>
+	public enum MsiFeatureInstallState
+	{
+		NotInstalled = 0,
+		Installed = 1,
+		PartiallyInstalled = 2,
+		Indeterminate = 3,
+		Error = 4
+	}
+}

@@ -1,0 +1,28 @@
+using Db = Alvovio.Diag.Db;
+using Lang = Alvovio.Diag.Language;
+using Alvovio.Help;
+
+namespace Alvovio.Diag.Framework
+{
+    /// <summary>
+    /// Table column title and display width for a multi-column test.
+    /// </summary>
+    public class TestColHeader
+    {
+        public LtString Title { get; set; }
+        public int Width { get; set; }
+
+        public TestColHeader()
+        { }
+        public TestColHeader(string title, int width)
+        {
+            this.Title = new LtString(title);
+            this.Width = width;
+        }
+
+        public void Translate(Db.DbLang dbLang, string isoLang)
+        {
+            Title.SetTranslation(isoLang, dbLang);
+        }
+    }
+}

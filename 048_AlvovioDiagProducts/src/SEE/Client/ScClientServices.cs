@@ -1,0 +1,13 @@
+namespace Alvovio.Diag.Products.SEE.Client
+{
+    using System.Collections.Generic;
+    using Os;
+
+    internal class ScClientServices : ScProductServices
+    {
+        protected override List<ScService> Services
+        {
+            get { return ClientServices.List; }
+        }
+    }
+}

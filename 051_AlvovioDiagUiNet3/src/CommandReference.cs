@@ -1,0 +1,87 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Alvovio.Diag.Ui.Net3
+{
+	public class CommandReference : Freezable, ICommand
+	{
+		private EventHandler dg;
+		public CommandReference() { }
+		public static readonly DependencyProperty CommandProperty =
+				 DependencyProperty.Register("Command", typeof(ICommand), typeof(CommandReference),
+						 new PropertyMetadata(new PropertyChangedCallback(OnCommandChanged)));
+		public ICommand Command
+		{
+			get { return (ICommand)GetValue(CommandProperty); }
+			set { SetValue(CommandProperty, value); }
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			// Returns false rather than throwing when no target command is set; Execute has no
+			// such check.
+			return (null != Command && Command.CanExecute(parameter));
+		}
+
+		public event EventHandler CanExecuteChanged
+		{
+			// Lock-free add: retries the CompareExchange until no other thread replaced dg between
+			// read and write.
+			add
+			{
+				EventHandler handler2;
+				EventHandler comparand = this.dg;
+				do
+				{
+					handler2 = comparand;
+					EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
+					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, handler3, handler2);
+				}
+				while (comparand != handler2);
+			}
+			remove
+			{
+				EventHandler handler2;
+				EventHandler comparand = this.dg;
+				do
+				{
+					handler2 = comparand;
+					EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
+					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, handler3, handler2);
+				}
+				while (comparand != handler2);
+			}
+		}
+
+		public void Execute(object parameter)
+		{
+			Command.Execute(parameter);
+		}
+
+		private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			var commandReference = d as CommandReference;
+			var oldCommand = e.OldValue as ICommand;
+			var newCommand = e.NewValue as ICommand;
+			if (oldCommand != null)
+			{
+				// Hooks the target's CanExecuteChanged straight to dg's current delegate value, so
+				// handlers added to this reference after Command is set are not forwarded.
+				oldCommand.CanExecuteChanged -= commandReference.dg;
+			}
+			if (newCommand != null)
+			{
+				newCommand.CanExecuteChanged += commandReference.dg;
+			}
+		}
+
+		/// <summary>
+		/// Required by Freezable so clones are CommandReference instances.
+		/// </summary>
+		protected override System.Windows.Freezable CreateInstanceCore()
+		{
+			return new CommandReference();
+		}
+	}
+}

@@ -1,0 +1,13 @@
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Ui.Net3
+{
+    public interface ISMRHomeViewModel : IWindowVMResult
+    {
+        void DisplayHome();
+        /// <summary>
+        /// The result passed here is what FinalResult reports.
+        /// </summary>
+        void ExitHome(FinalResultType finalResult);
+    }
+}

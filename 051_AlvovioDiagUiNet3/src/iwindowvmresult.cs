@@ -1,0 +1,12 @@
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Ui.Net3
+{
+    public interface IWindowVMResult
+    {
+        /// <summary>
+        /// The result the window ends with, read after it closes.
+        /// </summary>
+        FinalResultType FinalResult { get; }
+    }
+}

@@ -1,0 +1,49 @@
+using System;
+
+using Alvovio.Diag.Db;
+using Alvovio.Diag.LibWin;
+using Alvovio.Diag.LibShared;
+using Alvovio.Diag.Registry;
+using Alvovio.Diag.Smr.Script;
+using Alvovio.Diag.Smr.Callback;
+using Alvovio.Diag.ScriptEngine;
+using Alvovio.Diag.Smr.Parser.Binary;
+using Alvovio.Diag.Smr.Parser.Messages;
+using Alvovio.Diag.SymInterface.Common;
+
+namespace Alvovio.Diag.Smr
+{
+    #region Enum definitions
+
+    /// <summary>
+    /// The final result of an SMR scan.
+    /// </summary>
+    public enum FinalResultType
+    {
+        /// <summary>
+        /// Zero is the default value of this enum, so an unset result reads as NoReport.
+        /// </summary>
+        NoReport = 0,           // Scan is finished; no report to send feedback.
+        ReportLp = 1,           // Scan is finished; send a simple feedback with log packet at server.
+        ReportLpSave = 2,       // Scan is finished; send a simple feedback with log packet at server and save the logpacket 
+                                // to the remediation directory.
+        ReportSpe = 3,          // Scan is finished; send packet with SPE content at server.
+        /// <summary>
+        /// The two reboot outcomes stay separate so a rootkit reboot can be told apart from an
+        /// ordinary threat-removal reboot.
+        /// </summary>
+        RebootRootKit = 4,      // Rootkit remedaiation requires reboot
+        RebootRemove = 5,       // Threat remediation requires reboot
+        Canceled = 6,           // User has canceled during scan
+        SmrException = 7,       // SMR has thrown an exception
+        /// <summary>
+        /// Each member has an explicit number, so new members must take fresh values rather than
+        /// renumber existing ones.
+        /// </summary>
+        Report = 8,             // Send a report (Will use type determined from autorun vs. no autorun)
+        ReportThreatAnalysis = 9, // Send a report as a threat analysis type (if enabled)
+    }
+
+    #endregion
+
+} // End namespace

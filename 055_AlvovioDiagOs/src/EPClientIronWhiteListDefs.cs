@@ -1,0 +1,20 @@
+namespace Alvovio.Diag.Os
+{
+    class EPClientIronWhiteListDefs : HawkingDef
+    {
+        internal override bool 
+        IsDefInstalled()
+        {
+            // Installed only when the definitions root has an IronWhiteListDefs folder under
+            // Definitions.
+            return IsDefInstalledPEM("DEFINITIONSROOT", "\\Definitions\\IronWhiteListDefs");
+        }
+
+        internal override void
+        CollectDefReg(HawkingDefReg hawkingDefReg)
+        {
+            // Each value under this key is collected as a definitions directory for this type.
+            hawkingDefReg.CollectFromRegKey(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Alvovio Endpoint Protection\CurrentVersion\SharedDefs\IronWhiteListDefs");
+        }
+    }
+}

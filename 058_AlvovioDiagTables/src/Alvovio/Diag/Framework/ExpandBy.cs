@@ -1,0 +1,24 @@
+namespace Alvovio.Diag.Framework
+{
+    /// <summary>
+    /// Values are explicit and skip 10 and 11, so stored numbers must not be renumbered.
+    /// </summary>
+    public enum ExpandBy
+    {
+        NoExpansion = 0,
+        ProductVar = 1,
+        FsRegMap = 2,
+        DbVar = 3,
+        WindowsFolderVar = 4,
+        DosUserVar = 5,
+        DosProcessVar = 6,
+        DosSystemVar = 7,
+        NativeRegValue = 8,
+        Wow64RegValue = 9,
+        /// <summary>
+        /// The Multi members are separate values from their single forms.
+        /// </summary>
+        ProductVarMulti = 12,
+        FsRegMapMulti = 13,
+    }
+}

@@ -1,0 +1,19 @@
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Tables
+{
+    /// <summary>
+    /// Licence state with explicit values 0 through 7, kept stable for stored data.
+    /// </summary>
+    public enum LicStatus
+    {
+        NotLicensed = 0x00,
+        LicenseValid = 0x01,
+        LicenseAboutToExpire = 0x02,
+        Grace = 0x03,
+        LicenseExpired = 0x04,
+        Unknown = 0x05,
+        FutureStartDate = 0x06,
+        SomeAboutToExpire = 0x07,
+    }
+}

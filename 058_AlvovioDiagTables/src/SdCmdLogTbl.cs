@@ -1,0 +1,126 @@
+using System;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Tables
+{
+    /// <summary>
+    /// Schema for the command log. EntryType is stored both as an int (EntryTypeI) and as text
+    /// (EntryType_LTH).
+    /// </summary>
+    public class SdCmdLogTbl : Table
+    {
+        /// <summary>
+        /// These indicate potential issues with executing commands
+        /// </summary>
+        public enum EntryType : int
+        {
+            DbError,
+            CmdDebug,
+            CmdStart,
+            CmdDone,
+            CmdDup,
+            CmdError,
+            /// <summary>
+            /// Marked obsolete as an error, so any use fails to compile. It still holds its slot so
+            /// later values keep their numbers.
+            /// </summary>
+            [Obsolete("Use CmdExceptionReported or CmdExceptionNotReported to indicate if the exception was reported to Alvovio using the Exception.ToAlvovio() method", true)]
+            CmdException,
+            CmdInfo,
+            CmdSetToNotRun,
+            DataNotCollected,
+            ScriptFileLoad,
+            ScriptFileDone,
+            ScriptFileNotLoaded,
+            CmdStatusDoNotSave,
+            ScriptFileDup, 
+            ScanCanceled,
+            FixStart,
+            FixException,
+            FixError,
+            FixDone,
+            CmdExceptionReported,
+            CmdExceptionNotReported,
+            /// <summary>
+            /// Stored as an int, so new entry types must be added at the end. Otherwise saved rows
+            /// would read back as different types.
+            /// </summary>
+            CmdNotRunByOs,
+
+        };
+        private const string _tableName = "SdCmdLogTbl";
+        new public static string ToString()
+        {
+            return _tableName;
+        }
+
+        public Fields Columns { get; private set; }
+
+        public static Field CmdIdFk
+        {
+            get
+            {
+                return new Field(_tableName, Fields.CmdIdFk);
+            }
+        }
+
+        public static Field Time_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.Time_LTH);
+            }
+        }
+        public static Field EntryTypeI
+        {
+            get
+            {
+                return new Field(_tableName, Fields.EntryTypeI);
+            }
+        }
+
+        public static Field EntryType_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.EntryType_LTH);
+            }
+        }
+
+        public static Field Entry_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.Entry_LTH);
+            }
+        }
+
+        public static Field Source_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.Source_LTH);
+            }
+        }
+
+        /// <summary>
+        /// Member order sets each column's integer value. Keep it in step with the SdCmdLog
+        /// property attributes.
+        /// </summary>
+        public enum Fields : int
+        {
+            [FieldEnumAttribute(FieldType.Long, FieldIndex.Indexed)]
+            CmdIdFk,
+            [FieldEnumAttribute(FieldType.DateString)]
+            Time_LTH,
+            [FieldEnumAttribute(FieldType.Int)]
+            EntryTypeI,
+            [FieldEnumAttribute(FieldType.String)]
+            EntryType_LTH,
+            [FieldEnumAttribute(FieldType.String)]
+            Entry_LTH,
+            [FieldEnumAttribute(FieldType.String)]
+            Source_LTH,
+        }
+    }
+}

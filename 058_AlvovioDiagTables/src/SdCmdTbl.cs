@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Tables
+{
+    /// <summary>
+    /// One command run. RowId is filled in by the database, since the column is a RowIdPrimaryKey.
+    /// </summary>
+    public class SdCmd : TableRow<SdCmd, SdCmdTbl>
+    {
+        [FieldPropertyAttribute(typeof(SdCmdTbl), SdCmdTbl.Fields.RowId)]
+        public long RowId { get; set; }
+
+        [FieldPropertyAttribute(typeof(SdCmdTbl), SdCmdTbl.Fields.StartTime_LTH)]
+        public DateTime StartTime { get; set; }
+
+        [FieldPropertyAttribute(typeof(SdCmdTbl), SdCmdTbl.Fields.EndTime_LTH)]
+        public DateTime EndTime { get; set; }
+        
+        [FieldPropertyAttribute(typeof(SdCmdTbl), SdCmdTbl.Fields.RunStatusI, SdCmdTbl.Fields.RunStatus_LTH)]
+        public SdCmdTbl.Status RunStatus { get; set; }
+
+        [FieldPropertyAttribute(typeof(SdCmdTbl), SdCmdTbl.Fields.Source_LTH)]
+        public ObjectName Source { get; set; }
+
+        /// <summary>
+        /// Write the fields in the table to the DB
+        /// </summary>
+        /// <param name="db">Database to write to</param>
+        public static void Write(Db db, ObjectName source, SdCmdTbl.Status runStatus, string logEntry)
+        {
+            // Writes a command row and one matching log row. The command must be written first so
+            // that RowId exists for the log's CmdIdFk.
+            SdCmd cmd = new SdCmd();
+            cmd.StartTime = DateTime.Now;
+            // A command written this way has no duration: the start and end times are the same.
+            cmd.EndTime = cmd.StartTime;
+            cmd.RunStatus = runStatus;
+            cmd.Source = source;
+            cmd.Write(db);
+
+            SdCmdLog item = new SdCmdLog() { CmdIdFk = cmd.RowId, Time = cmd.StartTime, EntryType = Convert(runStatus), Entry = logEntry, Source = source };
+            item.Write(db);
+        }
+
+        /// <summary>
+        /// Was the source script RanOk?
+        /// </summary>
+        /// <param name="source">The script being checked</param>
+        /// <returns>True if the source script ran ok</returns>
+        public static bool WasRunOk(Db db, string source)
+        {
+            // Loads every row and filters in memory, with an ordinal, case-sensitive match on the
+            // source name. A row with a null Source would throw here.
+            int count = LookupList(db).Where(cmd => cmd.Source.ToString().Equals(source) && cmd.RunStatus == SdCmdTbl.Status.RanOk).Count();
+            if (count > 0)
+            {
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Any status other than RanOk is logged as CmdError, even statuses that are not in the
+        /// error list, such as HasNotRun or Deleted.
+        /// </summary>
+        private static SdCmdLogTbl.EntryType Convert(SdCmdTbl.Status runStatus)
+        {
+           if(runStatus != SdCmdTbl.Status.RanOk)
+               return SdCmdLogTbl.EntryType.CmdError;
+           return SdCmdLogTbl.EntryType.CmdDone;
+        }
+    }
+
+    /// <summary>
+    /// Schema for command runs. Status is stored both as an int and as text.
+    /// </summary>
+    public class SdCmdTbl : Table
+    {
+        private const string _tableName = "SdCmdTbl";
+
+        new public static string ToString()
+        {
+            return _tableName;
+        }
+
+        public Fields Columns { get; private set; }
+
+        public static Field RowId
+        {
+            get
+            {
+                return new Field(_tableName, Fields.RowId);
+            }
+        }
+        public static Field StartTime_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.StartTime_LTH);
+            }
+        }
+        public static Field EndTime_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.EndTime_LTH);
+            }
+        }
+
+        public static Field RunStatusI
+        {
+            get
+            {
+                return new Field(_tableName, Fields.RunStatusI);
+            }
+        }
+        public static Field RunStatus_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.RunStatus_LTH);
+            }
+        }
+        public static Field Source_LTH
+        {
+            get
+            {
+                return new Field(_tableName, Fields.Source_LTH);
+            }
+        }
+
+
+        /// <summary>
+        /// The different states for a script
+        /// </summary>
+        public enum Status : int
+        {
+            HasNotRun,
+            CantRun,
+            Running,
+            RunningCanceled, 
+            RanOk,
+            RanError,
+            RanErrorNotPresent,
+            /// <summary>
+            /// Obsolete as an error so it cannot be used. It keeps its slot so the later numeric
+            /// values stay the same.
+            /// </summary>
+            [Obsolete("Use RanErrorExceptionReported or RanErrorExceptionNotReported to indicate if the exception was reported to Alvovio using the Exception.ToAlvovio() method", true)]
+            RanErrorException,
+            RanErrorTimeout,
+            RanErrorNotEnoughInfo,
+            DuplicateCmd,
+            CantRunNoName,
+            RanErrorExceptionReported,
+            RanErrorExceptionNotReported,
+            Deleted,
+            /// <summary>
+            /// Stored as an int, so new statuses must be added at the end.
+            /// </summary>
+            CantRunByOs
+        };
+
+        /// <summary>
+        /// An error status is never replaced by a non-error one, so the first failure sticks. For
+        /// example, old RanError with new RanOk gives RanError. Old RanOk with new RanErrorTimeout
+        /// gives RanErrorTimeout. If both are errors, the newer one wins.
+        /// </summary>
+        public static Status UpdateStatus(Status oldStatus, Status newStatus)
+        {
+            if (oldStatus == newStatus)
+                return oldStatus;
+
+            if (IsError(newStatus))
+                return newStatus;
+
+            if (!IsError(oldStatus))
+                return newStatus;
+
+            return oldStatus;
+        }
+
+        private static List<Status> _ErrorStatuses;
+
+        /// <summary>
+        /// Only statuses added to _ErrorStatuses count as errors. CantRun, RunningCanceled and
+        /// DuplicateCmd are not errors.
+        /// </summary>
+        public static bool IsError(Status status)
+        {
+            return _ErrorStatuses.Contains(status);
+        }
+
+        /// <summary>
+        /// The static constructor fills the error list before IsError or UpdateStatus can run.
+        /// </summary>
+        static SdCmdTbl()
+        {
+            _ErrorStatuses = new List<Status>();
+            _ErrorStatuses.Add(Status.RanError);
+            _ErrorStatuses.Add(Status.RanErrorNotPresent);
+            _ErrorStatuses.Add(Status.RanErrorTimeout);
+            _ErrorStatuses.Add(Status.RanErrorNotEnoughInfo);
+            _ErrorStatuses.Add(Status.CantRunNoName);
+            _ErrorStatuses.Add(Status.RanErrorExceptionReported);
+            _ErrorStatuses.Add(Status.RanErrorExceptionNotReported);
+        }
+
+        public enum Fields : int
+        {
+            [FieldEnumAttribute(FieldType.RowIdPrimaryKey)]
+            RowId,
+            [FieldEnumAttribute(FieldType.DateString)]
+            StartTime_LTH,
+            [FieldEnumAttribute(FieldType.DateString)]
+            EndTime_LTH,
+            [FieldEnumAttribute(FieldType.Int, FieldIndex.Indexed)]
+            RunStatusI,
+            [FieldEnumAttribute(FieldType.String)]
+            RunStatus_LTH,
+            [FieldEnumAttribute(FieldType.String, FieldIndex.Indexed)]
+            Source_LTH,
+        }
+    }
+}

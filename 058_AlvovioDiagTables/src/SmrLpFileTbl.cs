@@ -1,0 +1,84 @@
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Diag.Tables
+{
+    /// <summary>
+    /// Per-file scan results: status, where that status came from, reputation link and score.
+    /// </summary>
+    public class SmrLpFileTbl : Table
+    {
+        /// <summary>
+        /// The numbers are stored in StatusI and used as query filters, so existing values must not
+        /// change.
+        /// </summary>
+        public enum StatusType
+        {
+            NotTested = 0,
+            WaitingRep = 1,
+            Good = 2,
+            Investigate = 3,
+            Bad = 4,
+            Submit = 5
+        };
+
+        public enum Fields
+        {
+            [FieldEnum(FieldType.LongInt)]
+            RowId,
+            /// <summary>
+            /// Unique index, so one row per file.
+            /// </summary>
+            [FieldEnum(FieldType.Int, FieldIndex.NoDuplicate)]
+            FileIdFK,
+            [FieldEnum(FieldType.Int)]
+            SmrRepIdFK,
+            [FieldEnum(FieldType.LongTextHash)]
+            FileName_LTH,                        // Full File Name
+            [FieldEnum(FieldType.UInt)]
+            FileTypeI,
+            [FieldEnum(FieldType.LongTextHash)]
+            Source_LTHD,
+            [FieldEnum(FieldType.UInt)]
+            StatusI,
+            [FieldEnum(FieldType.LongTextHash)]
+            Status_LTHD,                        // SmrLpFileTbl.StatusType
+            [FieldEnum(FieldType.UInt)]
+            SourceStatusI,
+            [FieldEnum(FieldType.LongTextHash)]
+            SourceStatus_LTHD,			// SmrLpFileTbl.StatusSourceType
+            [FieldEnum(FieldType.UInt)]
+            Score_LTH
+        }
+
+
+        /// <summary>
+        /// None is 0, and later members count up from it, so inserting a member shifts the stored
+        /// numbers.
+        /// </summary>
+        public enum StatusSourceType
+        {
+            None = 0,
+            Signature,
+            Reputation,
+            LpaTests,
+        };
+
+        private const string _tableName = "SmrLpFileTbl";
+
+        public new static string ToString() { return _tableName; }
+
+        public Fields Columns { get; private set; }
+
+        public static Field RowId { get { return new Field(_tableName, Fields.RowId); } }
+        public static Field FileIdFK { get { return new Field(_tableName, Fields.FileIdFK); } }
+        public static Field SmrRepIdFK { get { return new Field(_tableName, Fields.SmrRepIdFK); } }
+        public static Field FileName_LTH { get { return new Field(_tableName, Fields.FileName_LTH); } }
+        public static Field FileTypeI { get { return new Field(_tableName, Fields.FileTypeI); } }
+        public static Field Source_LTHD { get { return new Field(_tableName, Fields.Source_LTHD); } }
+        public static Field StatusI { get { return new Field(_tableName, Fields.StatusI); } }
+        public static Field Status_LTHD { get { return new Field(_tableName, Fields.Status_LTHD); } }
+        public static Field SourceStatusI { get { return new Field(_tableName, Fields.SourceStatusI); } }
+        public static Field SourceStatus_LTHD { get { return new Field(_tableName, Fields.SourceStatus_LTHD); } }
+        public static Field Score_LTH { get { return new Field(_tableName, Fields.Score_LTH); } }
+    }
+}

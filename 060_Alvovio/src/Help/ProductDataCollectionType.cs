@@ -1,0 +1,17 @@
+namespace Alvovio.Help
+{
+    /// <summary>
+    /// Plain enum rather than flags, so one level is picked and the values cannot be combined.
+    /// </summary>
+    public enum ProductDataCollectionType
+    {
+        None = 0,
+
+        LogsOnly = 1,
+        Limited = 2,
+
+        AllData = 3,
+        Proactive180 = 4,
+        ProactiveFull = 5,
+    }
+}
