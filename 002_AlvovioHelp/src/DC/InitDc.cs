@@ -58,7 +58,7 @@ namespace Alvovio.Help.DC
       _ProgressReport.Overall.Enqueue(new Message("LoadingPlugins_LT"));
 
       if(isNewSdbCreated)
-        new BeforeProductPlugins().Init();
+        new BeforeProductPlugins().Load(new ObjectName());
 
       Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
       DcPluginsSection section = config.GetSection("DcPluginsSection") as DcPluginsSection;

@@ -31,8 +31,7 @@ namespace DC
         }
 
         /// <summary>
-        /// Parses "ifconfig -a" output in the older "inet addr:" form. A line that only has "inet "
-        /// without "addr" matches neither branch and adds no row.
+        /// Parses "ifconfig -a" output, both the older "inet addr:" form and the newer "inet " form.
         /// </summary>
         private void CreateIps()
         {
@@ -42,16 +41,19 @@ namespace DC
 
             foreach(string line in lines) {
                 Sql<NicIpTbl> sql = null;
-                if(line.Contains("inet addr")) {
+                string[] cols = NixCmd.SplitOnWhitespace(line, StringSplitOptions.RemoveEmptyEntries);
+                if(cols.Length > 1 && cols[0] == "inet") {
                     sql = new Sql<NicIpTbl>();
-                    sql.AddField(NicIpTbl.Address_LTH, NixCmd.SplitOnWhitespace(line, StringSplitOptions.RemoveEmptyEntries)[1].Split(':')[1]);
+                    // "addr:10.0.0.1" (older form) or "10.0.0.1" (newer form) gives "10.0.0.1".
+                    sql.AddField(NicIpTbl.Address_LTH, cols[1].Split(':').Last());
                     sql.AddField(NicIpTbl.AddressFamily_LTH, AddressFamily.InterNetwork.ToString());
                 }
-                else if (line.Contains("inet6 addr")) {
+                else if (cols.Length > 1 && cols[0] == "inet6") {
                     sql = new Sql<NicIpTbl>();
                     // For "inet6 addr: fe80::1/64 Scope:Link" the third token is "fe80::1/64", and
-                    // dropping the "/64" prefix length gives "fe80::1".
-                    sql.AddField(NicIpTbl.Address_LTH, NixCmd.SplitOnWhitespace(line, StringSplitOptions.RemoveEmptyEntries)[2].Split('/')[0]);
+                    // dropping the "/64" prefix length gives "fe80::1"; the newer form has the
+                    // address second.
+                    sql.AddField(NicIpTbl.Address_LTH, cols[cols[1] == "addr:" ? 2 : 1].Split('/')[0]);
                     sql.AddField(NicIpTbl.AddressFamily_LTH, AddressFamily.InterNetworkV6.ToString());
                 }
 

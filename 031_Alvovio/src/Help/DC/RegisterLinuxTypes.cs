@@ -36,9 +36,9 @@ namespace Alvovio.Help.DC
                 return new Dictionary<Type, Type>
                        {
                 {typeof(Alvovio.Help.Startup.IStartupForOs), typeof (Alvovio.Help.DC.Startup.StartupForLinuxOs)},   
-                {typeof(IMinimalOsCollectors), typeof (MinimalOsCollectors)},
-                {typeof(IErrorSuppressor), typeof (ErrorSuppressor)},
-                {typeof(IDriveExtended), typeof(DriveExtended)},
+                {typeof(IMinimalOsCollectors), typeof (Alvovio.Diag.Os.Linux.MinimalOsCollectors)},
+                {typeof(IErrorSuppressor), typeof (Nix.FileSystem.ErrorSuppressor)},
+                {typeof(IDriveExtended), typeof(Nix.FileSystem.DriveExtended)},
                 {typeof(IFileInfoCollector), typeof(LinuxFileInfoCollector)},
                 {typeof(IFileInfo), typeof(UnixFileInfoSd)},
                 {typeof(IDirectoryInfo), typeof(UnixDirecoryInfoSd)},

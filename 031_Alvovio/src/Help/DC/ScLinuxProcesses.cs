@@ -49,8 +49,8 @@ namespace Alvovio.Help.DC
                     // first line is the column header
                     for (int index = 1; index < output.Length; ++index)
                     {
-                        // Splitting on whitespace breaks the command into several columns, so only
-                        // the first word reaches column 12 and its arguments are dropped.
+                        // Splitting on whitespace breaks the command into several columns; they
+                        // are joined again below.
                         var columns = NixCmd.SplitOnWhitespace(output[index], StringSplitOptions.RemoveEmptyEntries);
                         // Lines with fewer than 13 columns are skipped.
                         if (columns.Length < 13)
@@ -66,10 +66,9 @@ namespace Alvovio.Help.DC
                         tbl.AddField(NixProcesses.Priority_LTH, Int32.Parse(columns[4]));
                         tbl.AddField(NixProcesses.NiceValue_LTH, columns[5]);
 
-                        // Sizes are parsed as Int32 before widening to long, so a value above
-                        // Int32.MaxValue throws.
-                        long size0 = Int32.Parse(columns[6]);
-                        long size1 = Int32.Parse(columns[7]);
+                        // ps gives VSZ and RSS in KiB; FormatSize takes bytes.
+                        long size0 = long.Parse(columns[6]) * 1024;
+                        long size1 = long.Parse(columns[7]) * 1024;
                         // Sizes are stored as formatted text, not raw numbers.
                         tbl.AddField(NixProcesses.VSZ_LTH, SdConvert.FormatSize(size0));
                         tbl.AddField(NixProcesses.RSS_LTH, SdConvert.FormatSize(size1));
@@ -78,7 +77,7 @@ namespace Alvovio.Help.DC
                         tbl.AddField(NixProcesses.Status_LTH, columns[9]);
                         tbl.AddField(NixProcesses.Tty_LTH, columns[10]);
                         tbl.AddField(NixProcesses.CpuTime_LTH, columns[11]);
-                        tbl.AddField(NixProcesses.Command_LTH, columns[12]);
+                        tbl.AddField(NixProcesses.Command_LTH, string.Join(" ", columns, 12, columns.Length - 12));
 
                         tbl.Insert(DbException.Throw);
                         // Fields are cleared after each insert so the next row starts empty.

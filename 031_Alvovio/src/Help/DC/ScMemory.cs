@@ -120,8 +120,7 @@ namespace Alvovio.Help.DC
         {
             _Memory.TotalPhysStr = SdConvert.FormatSize((long)_Memory.TotalPhys);
             _Memory.AvailPhysStr = SdConvert.FormatSize((long)_Memory.AvailPhys);
-            // MemoryLoad is a percentage but is formatted as a byte size.
-            _Memory.MemoryLoadStr = SdConvert.FormatSize((long)_Memory.MemoryLoad);
+            _Memory.MemoryLoadStr = _Memory.MemoryLoad + "%";
             _Memory.TotalPageFileStr = SdConvert.FormatSize((long)_Memory.TotalPageFile);
             _Memory.AvailPageFileStr = SdConvert.FormatSize((long)_Memory.AvailPageFile);
         }

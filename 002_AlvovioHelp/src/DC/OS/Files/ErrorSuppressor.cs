@@ -5,7 +5,7 @@ using Alvovio.Diag.Tables;
 namespace Alvovio.Help.DC.OS.Files
 {
   [MultiOsClass]
-  public class ErrorSuppressor : IDisposable
+  public class ErrorSuppressor : IErrorSuppressor
   {
     /// <summary>
     /// Both the constructor and Dispose do nothing here, so a using block around this has no effect
