@@ -234,6 +234,7 @@ namespace Alvovio.Diag.Framework {
 		#region Members
 		private System.Text.StringBuilder _Fields = new System.Text.StringBuilder();
 		private Table _Table;
+		private List<string> _PrimaryKeys = new List<string>();
 		#endregion
 
 		/// <summary>
@@ -310,6 +311,9 @@ namespace Alvovio.Diag.Framework {
 			foreach (PropertyInfo propertyInfo in _Table.GetType().GetProperties())
 				if (propertyInfo.PropertyType.IsEnum)
 					CreateField(propertyInfo);
+			// One table constraint for all key columns: SQLite takes one primary key per table.
+			if (_PrimaryKeys.Count > 0)
+				_Fields.AppendFormat(",Primary Key ({0}) ON CONFLICT IGNORE", String.Join(",", _PrimaryKeys));
 			return String.Format("Create table {0} ({1})", CreateDb.GetTableName(_Table.ToString()), _Fields.ToString());
 		}
 
@@ -344,13 +348,13 @@ namespace Alvovio.Diag.Framework {
 				_Fields.Append(",");
 			_Fields.AppendFormat("{0} {1}", fieldName, field.GetFieldTypeStr());
 
-			if (field.FieldNull != NullType.NotNull)
-				_Fields.AppendFormat(" {0}", field.GetFieldTypeStr());
+			if (field.FieldNull == FieldNull.NotNull)
+				_Fields.Append(" NOT NULL");
 
 			// With ON CONFLICT IGNORE, an insert with a duplicate key is silently dropped; plain
 			// indexes go to IndexList as separate Table_Field_IDX statements.
 			if (field.Index == FieldIndex.Primary)
-				_Fields.Append(" Primary Key ON CONFLICT IGNORE");
+				_PrimaryKeys.Add(fieldName);
 
             else if (field.Index == FieldIndex.Index)
 				IndexList.Add(string.Format("CREATE INDEX {0}_{1}_IDX ON {0}({1})", CreateDb.GetTableName(_Table.ToString()), fieldName));

@@ -12,7 +12,9 @@ namespace Alvovio.Diag.Framework
     {
         public enum Throw
         {
-            No, Yes
+            No, Yes,
+            // the names the callers use, each the same as the one it is set to
+            None = No, Always = Yes, Exception = Yes, Inner = Yes, ON = Yes, On = Yes
         };
 
         public DbException(): base() { }

@@ -14,6 +14,11 @@ namespace Alvovio.Diag.Framework
             PluginLoad = 1,
             Rebooting,
             ReturnFromReboot,
+            Error,
+            Message,
+            Success,
+            Trace,
+            Event,
         }
 
         public static void Entry(Db db, EntryType type, ObjectName source, string message)

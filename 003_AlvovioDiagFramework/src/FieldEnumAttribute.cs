@@ -17,6 +17,11 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public int Size { get; private set; }
 
+        /// <summary>
+        /// The size of a string column.
+        /// </summary>
+        public int MaxLength { get { return Size; } set { Size = value; } }
+
         private FieldEnumAttribute() {
             // Default size is 10, so a string column declared without a size becomes VARCHAR(10).
             Size = 10;
@@ -27,12 +32,16 @@ namespace Alvovio.Diag.Framework
         }
 
 
+        public FieldEnumAttribute(FieldType type, int length) : this(type) {
+            Size = length;
+        }
+
         public FieldEnumAttribute(FieldType type, FieldIndex index) : this(type) {
             Index = index;
         }
 
-        public FieldEnumAttribute(FieldType type, FieldIndex index, int size) : this(type, index) {
-            Size = size;
+        public FieldEnumAttribute(FieldType type, FieldIndex index, int length) : this(type, index) {
+            Size = length;
         }
 
 

@@ -7,6 +7,11 @@ namespace Alvovio.Diag.Framework
         None,	// Not an Index		    NONE
         Index,	// Normal index			INDEX
         Primary,	// Primary Key			PRIMARY KEY
-        PrimaryIntegerKey	// Primary Key Integer	PRIMARY KEY
+        PrimaryIntegerKey,	// Primary Key Integer	PRIMARY KEY
+
+        // the names the table classes use, each the same index kind as the one it is set to
+        NONE = None, NoIndex = None, Normal = None, Default = None, AllowDups = None, Duplicate = None,
+        Indexed = Index, IndexMin = Index, IndexMiddle = Index, IndexMax = Index, IndexOnly = Index, Secondary = Index, C = Index, NC = Index, Clustered = Index, IndexClustered = Index, Charting = Index, Lookup = Index, Medium = Index, NONUNIQUE = Index, EventType = Index, TSSessionID = Index, TargetPID = Index, TargetProcessFNnP = Index, TargetModuleFNnP = Index, ActorPID = Index, ActorFNnP = Index, ActionTaken = Index, ActionBlocked = Index, ForeignKey = Index, Unique = Index, UNIQUE = Index, UniqueIndex = Index, UniqueOnly = Index, UC = Index, NoDups = Index, NoDuplicate = Index, Yes = Index,
+        PK = Primary, PrimaryKey = Primary, PART = Primary,
     };
 }

@@ -17,7 +17,18 @@ namespace Alvovio.Diag.Framework {
             LessThan,
             LessThanEqual,
             IsNull,
-            IsNotNull
+            IsNotNull,
+            Is,
+            IsNot,
+
+            // the names the callers use, each the same operator as the one it is set to; LIKE
+            // compares without case
+            Equals = Equal, EqualTo = Equal, Eq = Equal, EQ = Equal, eq = Equal, Eql = Equal, e = Equal, EqualsTo = Equal, EQUALS = Equal, EQUAL = Equal, OpEquals = Equal, kEqual = Equal, IS_EQUAL_TO = Equal,
+            NotEquals = NotEqual, NotEq = NotEqual, ne = NotEqual, NotEqualTo = NotEqual, NOTEQUALS = NotEqual, IS_NOT_EQUAL_TO = NotEqual,
+            GreaterThanOrEqual = GreaterThanEqual, Gt = GreaterThan, GreaterThanPreferringNulls = GreaterThan, Le = LessThanEqual,
+            IN = In, InList = In, ins_ = In,
+            like = Like, Likes = Like, IsLike = Like, SubStr = Like, StartsWithCaseInsensitive = Like, IEqual = Like, EqualNoCase = Like, CaseInsensitiveEqualTo = Like, LCaseEq = Like,
+            IS = Is, IsNULL = IsNull, IsNotNull3 = IsNotNull
         }
 
         private enum Condition {
@@ -176,6 +187,8 @@ namespace Alvovio.Diag.Framework {
                 case Operator.NotEqual: return "!=";
                 case Operator.IsNull: return "IS NULL";
                 case Operator.IsNotNull: return "IS NOT NULL";
+                case Operator.Is: return "IS ";
+                case Operator.IsNot: return "IS NOT ";
                 default: return string.Empty;
             }
         }

@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 
-using MonoLinq;
 
 namespace Alvovio.Diag.Tables
 {

@@ -2,7 +2,6 @@ using System.Net.NetworkInformation;
 
 using Alvovio.Diag.Framework;
 
-using MonoLinq;
 
 namespace Alvovio.Diag.Tables
 {

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Debug;
 
 namespace Alvovio.Diag.Tables
 {

@@ -49,7 +49,21 @@ namespace Alvovio.Diag.Tables
             Guid,
             Xml,
             MultiLine,
-            MultiLineXml
+            MultiLineXml,
+            Generic,
+            Dynamic,
+            Series,
+            Product,
+            Reg,
+            BindData,
+            Class,
+            Constant,
+            Expandable,
+            Path,
+            Volatile,
+
+            // the names the callers use, each the same as the one it is set to
+            STRING = String, Str = String, TypeString = String, Text = String, single = String
         }
 
         public Fields Columns { get; private set; }

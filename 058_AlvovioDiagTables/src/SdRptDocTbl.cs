@@ -1,5 +1,4 @@
 using System;
-using MonoLinqCompat;
 
 using Alvovio.Diag.Framework;
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Debug;
 
 namespace Alvovio.Diag.Tables
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Debug;
 
 namespace Alvovio.Diag.Tables
 {

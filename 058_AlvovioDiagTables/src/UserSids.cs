@@ -3,7 +3,6 @@ using Alvovio.Diag.Framework;
 using System.Windows.Forms;
 using System.Security.AccessControl;
 using System.Security.Principal;
-using Common;
 
 namespace Alvovio.Diag.Tables
 {

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Common;
 
 namespace Alvovio.Diag.Tables
 {

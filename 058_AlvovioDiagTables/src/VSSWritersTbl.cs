@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Diag.Framework;
-using Common;
 
 namespace Alvovio.Diag.Tables
 {
