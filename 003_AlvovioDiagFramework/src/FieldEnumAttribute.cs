@@ -17,6 +17,11 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public int Size { get; private set; }
 
+        /// <summary>
+        /// The size of a string column.
+        /// </summary>
+        public int MaxLength { get { return Size; } set { Size = value; } }
+
         private FieldEnumAttribute() {
             // Default size is 10, so a string column declared without a size becomes VARCHAR(10).
             Size = 10;

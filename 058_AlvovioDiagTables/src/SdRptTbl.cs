@@ -124,6 +124,7 @@ namespace Alvovio.Diag.Tables
         [Flags]
         public enum StatusType
         {
+            None = 0,
             Error = 0x0001,
             Warning = 0x0002,
             NoData = 0x0004,
@@ -132,7 +133,60 @@ namespace Alvovio.Diag.Tables
             HasNotRun = 0x0020,
             DoNotSave = 0x0040,
             DoNotDisplay = 0x0080,
+            /// <summary>
+            /// Framework states of a whole report: not applicable (skipped), filtered or disabled
+            /// (shown as completed), completed, skipped (logged with its reason).
+            /// </summary>
+            NA = 0x0100,
+            FILTER = 0x0200,
+            DISABLE = 0x0400,
+            COMPLETED = 0x0800,
+            SKIP = 0x1000,
+            /// <summary>
+            /// A fix is available or was made; informational, like Information.
+            /// </summary>
+            Fix = 0x2000,
+            Suspect = 0x4000,
+            Fixed = 0x8000,
+            Removed = 0x10000,
+            Ignored = 0x20000,
+            Degraded = 0x40000,
+            Interrupted = 0x80000,
             All = -1,
+
+            // Other names the checks use for the same states.
+            Fail = Error, Failed = Error, Failure = Error, FAILURE = Error, ERROR = Error, error = Error, SD_ERROR = Error,
+            StError = Error, kError = Error, Critical = Error, CRITICAL = Error, Bad = Error, BadStatus = Error, BadFile = Error,
+            Fatal = Error, Red = Error, InternalError = Error, Internal = Error, InternalScriptFailure = Error, ScriptError = Error, Incorrect_LT = Error,
+            UpdateFailed_LT = Error, Abnormal = Error, Virus = Error, ExpiredRed = Error, HurtMe = Error,
+            RequiresAttention = Error, Risk = Error, High = Error, Invalid = Error, Unexpected = Error, NoDataError = Error,
+            NotLicensed = Error, NoLicense = Error, misconfigured = Error,
+            Alert = Warning, Yellow = Warning, Warn = Warning, WARNING = Warning, warning = Warning, SD_WARNING = Warning, kWarning = Warning, StWarning = Warning,
+            Warning_LT = Warning, CAUTION = Warning, Iffy = Warning, Investigate = Warning, InvestigateFile = Warning,
+            Partial = Warning, Problem = Warning, AdminNeg = Warning, ExpiringSoon = Warning, SummaryWarning = Warning,
+            WarnUser = Warning, AdditionalCheckNeeded = Warning, LowerStatus = Warning, Change = Warning, NotSupported = Warning,
+            Unsupported = Warning, Highlight = Warning,
+            NODATA = NoData, NoData_LT = NoData, NoDataFound = NoData, NOINFORMATION = NoData, NoInfo = NoData, StNoData = NoData,
+            Grey = NoData, Unknown = NoData, unknown = NoData, UNKNOWN = NoData, UNAVAILABLE = NoData, NotAvailable = NoData, NotCollected = NoData,
+            NO_RESULTS = NoData, NORESULT = NoData, NoFile = NoData, Undefined = NoData, Undefined_LT = NoData, UNDEF = NoData,
+            Indeterminate = NoData, Inconclusive = NoData, NotCompared = NoData, NotChecked = NoData, Unchecked = NoData,
+            NotTested = NoData, NotInstalled = NoData, NotPresent = NoData, NOT_PRESENT = NoData, NotAssigned = NoData,
+            MessageGood = Ok, Pass = Ok, PASS = Ok, Passed = Ok, OK = Ok, ok = Ok, Okay = Ok, SD_OK = Ok, StOk = Ok, Good = Ok, GoodStatus = Ok,
+            Healthy = Ok, NORMAL = Ok, Normal = Ok, Success = Ok, success = Ok, Correct_LT = Ok, WorkingAsExpected = Ok,
+            NoIssue = Ok, Yes = Ok, ExpiringNotSoon = Ok, NoExpirationDate = Ok,
+            Info = Information, info = Information, INFORMATION = Information, Informational = Information,
+            INFORMATIONAL = Information, FYI = Information, Noted = Information, Neutral = Information, Data = Information,
+            Discovery = Information, Verbose = Information, Context = Information, AUDIT = Information, Milestone = Information, MyCmdDontChange = Information,
+            Ping_Function = Information, No = Information,
+            NotSet = HasNotRun, SD_NOTSET = HasNotRun, NotRun = HasNotRun, NotStarted = HasNotRun, NotStartedYet = HasNotRun,
+            Pending = HasNotRun,
+            OMITTED = DoNotDisplay, Hidden = DoNotDisplay,
+            SD_NA = NA, Na = NA, NotApplicable = NA, NotApplicable_LT = NA, NOT_APPLICABLE = NA,
+            Completed = COMPLETED, Complete = COMPLETED, COMPLETE = COMPLETED, Done = COMPLETED,
+            Skip = SKIP, Skipped = SKIP, Ignore = SKIP,
+            FIX = Fix,
+            all = All,
+            Nothing = None, NONE = None, zero = None, Default = None, Title = None, Columnsonly = None, Unused = None, NoKb = None,
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Tables;
 using Ionic.Zip;
-using Alvovio.Diag.Diagnostics;
 
 namespace Alvovio.Diag.Framework
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework.PsDoc;
-using Alvovio.Diag.Diagnostics;
 
 
 namespace Alvovio.Diag.Framework

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Markup;
 using System.Xml.Serialization;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.UI;
-using Alvovio.Help.PowerShell;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Framework.PsDoc

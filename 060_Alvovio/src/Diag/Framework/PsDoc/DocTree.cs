@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Core;
 using System.Xml.Serialization;
 
 namespace Alvovio.Diag.Framework.PsDoc

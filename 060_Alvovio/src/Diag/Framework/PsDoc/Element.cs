@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Markup;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.UI;
 using Alvovio.Help;
 using System.Xml.Serialization;
 

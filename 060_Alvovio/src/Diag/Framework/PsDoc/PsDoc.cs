@@ -8,16 +8,11 @@ using System.Xml.Serialization;
 
 using Ionic.Zip;
 
-using LibShared.PsDoc;
 
-using Alvovio.Diag.Framework.Core;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.Common;
 using Alvovio.Help;
-using Alvovio.Win32.Compression;
 using Alvovio.Help.DC;
 
-using Diag.BldCom;
 
 namespace Alvovio.Diag.Framework.PsDoc
 {

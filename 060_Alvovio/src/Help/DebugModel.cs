@@ -1,0 +1,341 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+
+namespace Alvovio.Help
+{
+    /// <summary>
+    /// One product's debug settings: submodels of options. ReadFromSystem loads what the system
+    /// holds; EnableDefaultDebug or DisableDebug set the values; Commit writes them back.
+    /// </summary>
+    public abstract class DebugModel
+    {
+        public enum DebugStatus { Disabled, Off = Disabled, Default, VerboseOrHigher }
+
+        private ICollection<IDebugActionItem> _DebugActionsOn;
+        private ICollection<IDebugActionItem> _DebugActionsOff;
+
+        protected abstract IEnumerable<DebugSubmodel> Submodels { get; }
+
+        public abstract DebugModel Clone();
+
+        public virtual bool Equals(DebugModel other)
+        {
+            return other != null && GetType() == other.GetType() && ToString() == other.ToString();
+        }
+
+        public virtual DebugStatus Status
+        {
+            get
+            {
+                var status = DebugStatus.Disabled;
+                foreach (var submodel in Submodels)
+                    if (submodel.Status > status)
+                        status = submodel.Status;
+                return status;
+            }
+        }
+
+        public virtual bool RequiresReboot
+        {
+            get
+            {
+                foreach (var submodel in Submodels)
+                    if (submodel.RequiresReboot) return true;
+                return false;
+            }
+        }
+
+        public virtual bool RequiresServiceRestart(bool Restoring = false)
+        {
+            foreach (var submodel in Submodels)
+                if (submodel.RequiresServiceRestart(Restoring)) return true;
+            return false;
+        }
+
+        /// <summary>
+        /// The actions to run after switching debug on: those set here, else the submodels'.
+        /// </summary>
+        public virtual ICollection<IDebugActionItem> DebugActionsOn
+        {
+            get { return _DebugActionsOn ?? Collect(s => s.DebugActionsOn); }
+            set { _DebugActionsOn = value; }
+        }
+
+        public virtual ICollection<IDebugActionItem> DebugActionsOff
+        {
+            get { return _DebugActionsOff ?? Collect(s => s.DebugActionsOff); }
+            set { _DebugActionsOff = value; }
+        }
+
+        private ICollection<IDebugActionItem> Collect(Func<DebugSubmodel, ICollection<IDebugActionItem>> actions)
+        {
+            var list = new List<IDebugActionItem>();
+            foreach (var submodel in Submodels)
+            {
+                var a = actions(submodel);
+                if (a != null) list.AddRange(a);
+            }
+            return list;
+        }
+
+        public void ReadFromSystem()
+        {
+            foreach (var submodel in Submodels) submodel.ReadFromSystem();
+        }
+
+        public void EnableDefaultDebug()
+        {
+            foreach (var submodel in Submodels) submodel.SetDefaultEnabledValue();
+        }
+
+        public void DisableDebug()
+        {
+            foreach (var submodel in Submodels) submodel.SetDisabledValue();
+        }
+
+        /// <summary>
+        /// Writes the values to the system; with disable, the disabled values are set first.
+        /// </summary>
+        public void Commit(bool disable)
+        {
+            if (disable) DisableDebug();
+            foreach (var submodel in Submodels) submodel.Commit();
+        }
+
+        public void SaveValues(Dictionary<string, object> value_list)
+        {
+            foreach (var submodel in Submodels) submodel.SaveValues(value_list);
+        }
+
+        public void LoadValues(Dictionary<string, object> value_list)
+        {
+            foreach (var submodel in Submodels) submodel.LoadValues(value_list);
+        }
+
+        public override string ToString()
+        {
+            var values = new Dictionary<string, object>();
+            SaveValues(values);
+            var parts = new List<string>();
+            foreach (var kv in values) parts.Add(kv.Key + "=" + kv.Value);
+            return String.Join(";", parts.ToArray());
+        }
+    }
+
+    /// <summary>
+    /// A group of options of one debug model, committed together.
+    /// </summary>
+    public abstract class DebugSubmodel
+    {
+        protected DebugSubmodel()
+        {
+            Controls = new List<DebugOption>();
+        }
+
+        /// <summary>
+        /// Deep copy: each option is cloned.
+        /// </summary>
+        protected DebugSubmodel(DebugSubmodel that)
+        {
+            Controls = that.Controls.ConvertAll(c => c.Clone());
+        }
+
+        public List<DebugOption> Controls { get; protected set; }
+
+        public virtual DebugModel.DebugStatus Status
+        {
+            get
+            {
+                var status = DebugModel.DebugStatus.Disabled;
+                foreach (var c in Controls)
+                {
+                    if (c.IsDebugDisabled) continue;
+                    var s = c.IsDefaultEnabled ? DebugModel.DebugStatus.Default : DebugModel.DebugStatus.VerboseOrHigher;
+                    if (s > status) status = s;
+                }
+                return status;
+            }
+        }
+
+        public virtual bool RequiresReboot
+        {
+            get { return Controls.Exists(c => c.RequiresReboot); }
+        }
+
+        public virtual bool RequiresServiceRestart(bool Restoring = false)
+        {
+            return Controls.Exists(c => c.RequiresServiceRestart(Restoring));
+        }
+
+        public virtual ICollection<IDebugActionItem> DebugActionsOn
+        {
+            get { return Collect(c => c.DebugActionsOn); }
+        }
+
+        public virtual ICollection<IDebugActionItem> DebugActionsOff
+        {
+            get { return Collect(c => c.DebugActionsOff); }
+        }
+
+        private ICollection<IDebugActionItem> Collect(Func<DebugOption, ICollection<IDebugActionItem>> actions)
+        {
+            var list = new List<IDebugActionItem>();
+            foreach (var c in Controls)
+            {
+                var a = actions(c);
+                if (a != null) list.AddRange(a);
+            }
+            return list;
+        }
+
+        public virtual void ReadFromSystem()
+        {
+            Controls.ForEach(c => c.ReadFromSystem());
+        }
+
+        public virtual void SetDefaultEnabledValue()
+        {
+            Controls.ForEach(c => c.SetDefaultEnabledValue());
+        }
+
+        public virtual void SetDisabledValue()
+        {
+            Controls.ForEach(c => c.SetDisabledValue());
+        }
+
+        /// <summary>
+        /// Called before the options are written; an option set to DebugOption.NoChange is left as
+        /// the system holds it.
+        /// </summary>
+        public virtual void PreCommit()
+        {
+        }
+
+        public virtual void Commit()
+        {
+            PreCommit();
+            Controls.ForEach(c => { if (!ReferenceEquals(c.Value, DebugOption.NoChange)) c.Commit(); });
+        }
+
+        /// <summary>
+        /// Stores the option values under keys of this submodel (to restore them later).
+        /// </summary>
+        public virtual void SaveValues(Dictionary<string, object> value_list)
+        {
+            for (int i = 0; i < Controls.Count; i++)
+                value_list[GetType().Name + "." + i] = Controls[i].Value;
+        }
+
+        public virtual void LoadValues(Dictionary<string, object> value_list)
+        {
+            for (int i = 0; i < Controls.Count; i++)
+                Controls[i].LoadValue(value_list, GetType().Name + "." + i);
+        }
+    }
+
+    /// <summary>
+    /// One debug setting. Value is what will be written; null reads as InterpretIfMissingValue.
+    /// </summary>
+    public abstract class DebugOption : INotifyPropertyChanged
+    {
+        /// <summary>
+        /// A Value that tells Commit to leave the setting as it is.
+        /// </summary>
+        public static readonly object NoChange = new object();
+
+        private object _Value;
+
+        protected DebugOption()
+        {
+            Visible = true;
+        }
+
+        protected DebugOption(DebugOption that)
+        {
+            Title = that.Title;
+            Visible = that.Visible;
+            _Value = that._Value;
+        }
+
+        public string Title { get; set; }
+        public bool Visible { get; set; }
+        public virtual string DisplayType { get { return null; } }
+
+        public virtual object Value
+        {
+            get { return _Value; }
+            set { _Value = value; OnValueChanged(); }
+        }
+
+        public virtual object DisplayValue
+        {
+            get { return Value ?? InterpretIfMissingValue; }
+            set { Value = value; }
+        }
+
+        public virtual object InitialDisabledValue { get; set; }
+        public virtual object InterpretIfMissingValue { get; set; }
+        public virtual object DefaultDebugEnabledValue { get; set; }
+
+        public virtual bool IsDefaultEnabled
+        {
+            get { return Equals(DisplayValue, DefaultDebugEnabledValue); }
+        }
+
+        public virtual bool IsAtLeastDefaultEnabled
+        {
+            get { return IsDefaultEnabled; }
+        }
+
+        public virtual bool IsDebugDisabled
+        {
+            get { return !IsAtLeastDefaultEnabled; }
+        }
+
+        public virtual bool RequiresReboot { get { return false; } }
+
+        public virtual bool RequiresServiceRestart(bool Restoring = false)
+        {
+            return false;
+        }
+
+        public virtual ICollection<IDebugActionItem> DebugActionsOn { get { return null; } }
+        public virtual ICollection<IDebugActionItem> DebugActionsOff { get { return null; } }
+
+        public abstract void ReadFromSystem();
+        public abstract void Commit();
+        public abstract DebugOption Clone();
+
+        public virtual void SetDefaultEnabledValue()
+        {
+            Value = DefaultDebugEnabledValue;
+        }
+
+        public virtual void SetDisabledValue()
+        {
+            Value = InitialDisabledValue;
+        }
+
+        public void LoadValue(Dictionary<string, object> value_list, string key)
+        {
+            object value;
+            if (value_list.TryGetValue(key, out value))
+                Value = value;
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string name)
+        {
+            var handler = PropertyChanged;
+            if (handler != null) handler(this, new PropertyChangedEventArgs(name));
+        }
+
+        protected virtual void OnValueChanged()
+        {
+            OnPropertyChanged("Value");
+            OnPropertyChanged("DisplayValue");
+        }
+    }
+}
