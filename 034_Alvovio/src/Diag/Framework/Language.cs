@@ -1,6 +1,26 @@
 using System;
 
-namespace Alvovio.Diag.Framework
+// The attributes are a namespace of their own, so "using Alvovio.Diag.Framework.Language;" with
+// [Localize] compiles; the class below keeps "Language.Append(...)" and "[Language.Localize]".
+namespace Alvovio.Diag.Framework.Language
+{
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
+    public class Localize : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Property)]
+    public class LocalizeFromCollected : Localize
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
+    public class NonLocalize : Attribute
+    {
+    }
+}
+
+namespace Alvovio.Diag
 {
     /// <summary>
     /// Formats elements for use in translation resources.
@@ -15,21 +35,21 @@ namespace Alvovio.Diag.Framework
         {
             LT = 0,  // Language translate
             LTH = 1, // Language translate help
-            LTHD = 2
+            LTHD = 2,
+            Text = LT,   // the key text stored in a _LTHD column
+            SDDB = LTHD, // a column whose name ends in _LTHD holds a key
+            Menu = 3     // menu item names carry no suffix
         };
 
-        [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
-        public class Localize : Attribute
+        public class Localize : Framework.Language.Localize
         {
         }
 
-        [AttributeUsage(AttributeTargets.Property)]
-        public class LocalizeFromCollected : Localize
+        public class LocalizeFromCollected : Framework.Language.LocalizeFromCollected
         {
         }
 
-        [AttributeUsage(AttributeTargets.Class | AttributeTargets.Property)]
-        public class NonLocalize : Attribute
+        public class NonLocalize : Framework.Language.NonLocalize
         {
         }
 
@@ -41,7 +61,7 @@ namespace Alvovio.Diag.Framework
         [TESTED]
         static public string Append(Enum  value) { return Language.Append(value.ToString(), Type.LT); }
         [TESTED]
-        static public string Append(Enum  value, Type type) { return Language.Append(value.ToString(), type); }
+        static public string Append(this Enum  value, Type type) { return Language.Append(value.ToString(), type); }
         /// <summary>
         /// Returns a type safe key for a given string.
         /// </summary>

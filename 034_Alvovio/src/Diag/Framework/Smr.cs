@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Framework
 		/// </summary>
 		public static string Convert(SMR.ProgramType type)
 		{
-			return Language.AppendLT(type.ToString());
+			return Diag.Language.AppendLT(type.ToString());
 		}
 
 		public static string GetFilenameOrRegistryName(string target, SMR.ProgramType type)

@@ -1,0 +1,50 @@
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Help
+{
+    /// <summary>
+    /// An LtString made from a key and its arguments, and translation of a key in one call: the
+    /// language database and language default to those of UiProperties.Current.
+    /// </summary>
+    public class LtStringEx : LtString
+    {
+        public LtStringEx()
+        {
+        }
+
+        public LtStringEx(string key, params object[] args) : base(Format(key, args))
+        {
+        }
+
+        public static string Translate(string ltid)
+        {
+            return Translate(ltid, null, null);
+        }
+
+        public static string Translate(string ltid, DbLang dbLang)
+        {
+            return Translate(ltid, null, dbLang);
+        }
+
+        public static string Translate(string ltid, string iso, DbLang dbLang = null)
+        {
+            if (iso == null)
+                iso = UiProperties.Current.Iso;
+            if (dbLang != null)
+                return dbLang.Text(ltid, iso);
+            using (DbLang opened = UiProperties.Current.OpenDbLang())
+                return opened.Text(ltid, iso);
+        }
+    }
+
+    public static class LtStringExtensions
+    {
+        /// <summary>
+        /// "Key_LT".Translate() is LtStringEx.Translate("Key_LT").
+        /// </summary>
+        public static string Translate(this string ltid)
+        {
+            return LtStringEx.Translate(ltid);
+        }
+    }
+}
