@@ -1,6 +1,6 @@
 namespace Alvovio.Help.Database
 {
-    public class ProdScan
+    namespace ProdScan
     {
         #region enums
     

@@ -8,6 +8,6 @@ namespace Alvovio.Help.Reporting
     public interface IProductScan : IProductReporting
     {
         string ScanId { get; set; }
-        ProdScan.CategoryType CategoryType { get; set; }
+        Database.ProdScan.CategoryType CategoryType { get; set; }
     }
 }

@@ -8,6 +8,6 @@ namespace Alvovio.Help.Reporting
     public class ProductScan : ProductReporting, IProductScan
     {
         public string ScanId { get; set; }
-        public ProdScan.CategoryType CategoryType { get; set; }
+        public Database.ProdScan.CategoryType CategoryType { get; set; }
     }
 }

@@ -12,6 +12,14 @@ namespace Alvovio.Help
         OpenSdb,
         ExtractFiles,
         ExtractEventLogs,
-        DebugCommand
+        DebugCommand,
+        // names the start-up uses
+        None = Normal,
+        File = OpenSdb,
+        ExtractEvtLogs = ExtractEventLogs,
+        DebugLogging = DebugCommand,
+        ReloadLast,
+        Automatic,
+        Compact
     }
 }

@@ -56,12 +56,12 @@ namespace Alvovio.Help.Globals
             Register(InitalInitTypes);
             OnInitialRegister();
         }
-        public void                     BackgroundRegister(bool isStartup)
+        public void                     BackgroundRegister(bool isStartup = false)
         {
             if (isStartup)
                 Register(BackgroundInitTypes, TranslationContext.Local);
             Register(BackgroundInitTypes);
-            OnInitialRegister();
+            OnBackgroundRegister();
         }
 
         void                            Register(IEnumerable<KeyValuePair<System.Type, System.Type>> list, TranslationContext context = TranslationContext.Sdb)
@@ -76,13 +76,13 @@ namespace Alvovio.Help.Globals
         }
 
         /// <summary>
-        /// Returns the first public static SdFactory method that passes the test, and throws if
-        /// none does.
+        /// Returns SdFactory.Register&lt;TBaseType, TActualType&gt;(TranslationContext), and throws if
+        /// it is not found.
         /// </summary>
         private static MethodInfo               FindBrileRoFactoryMiInfo()
         {
             foreach (MethodInfo mi in typeof(SdFactory).GetMethods(BindingFlags.Public | BindingFlags.Static))
-                if (mi.Name == @"Register" || (mi.GetParameters().Length) == 1)
+                if (mi.Name == @"Register" && mi.GetGenericArguments().Length == 2 && mi.GetParameters().Length == 1)
                     return mi;
             throw new System.Exception("BrileRoFactory.Register<TBaseType, TActualType>(TranslationContext context = TranslationContext.Sdb) not found");
         }

@@ -1,0 +1,120 @@
+namespace Alvovio.Diag.Framework {
+	namespace SdOs {
+		public enum OsType {
+			Unknown = 0,
+			Win95 = 1,
+			Win98 = 2,
+			Win98SE = 3,
+			WinMe = 4,
+			NT351 = 5,
+			NT40 = 6,
+			NT2000 = 7,
+			WinXP = 8,
+			Win2003 = 9,
+			Win2003_SBS = 10,
+			Win2003R2 = 11,
+			Win2003R2_SBS = 12,
+			WinVista = 13,
+			Win2008 = 14,
+			Win2008_SBS = 15,
+			Win7 = 16,
+			Win2008R2 = 17,
+			Win2008R2_SBS = 18,
+			Win2008R2_SBS2011 = 19,
+			Win8Client = 20,
+			Win2012 = 21,
+			Win81 = 22,
+			Win2012R2 = 23,
+			Win10 = 24,
+			Win10Server = 25,
+			Win2016 = 26,
+
+			/// <summary>
+			/// Operating system families start at separate hundreds, so Windows values stay below
+			/// 100.
+			/// </summary>
+			OsX = 100,
+
+			/// <summary>
+			/// Members after Linux take no explicit values and number on from 200, so Rhel21 is 201
+			/// and Rhel72 is 234. Inserting a member here shifts every later value.
+			/// </summary>
+			Linux = 200,
+			Rhel21,
+			Rhel30,
+			Rhel31,
+			Rhel32,
+			Rhel33,
+			Rhel34,
+			Rhel35,
+			Rhel40,
+			Rhel41,
+			Rhel42,
+			Rhel43,
+			Rhel44,
+			Rhel45,
+			Rhel50,
+			Rhel51,
+			Rhel52,
+			Rhel53,
+			Rhel54,
+			Rhel55,
+			Rhel56,
+			Rhel57,
+			Rhel58,
+			Rhel59,
+			Rhel510,
+			Rhel60,
+			Rhel61,
+			Rhel62,
+			Rhel63,
+			Rhel64,
+			Rhel65,
+			Rhel66,
+			Rhel67,
+			Rhel70,
+			Rhel71,
+			Rhel72,
+		}
+
+		public enum OsArchitecture {
+			/// <summary>
+			/// The values are the bit widths rather than a sequence, so casting the enum to int
+			/// gives 32 or 64.
+			/// </summary>
+			Win32 = 32,
+			Win64 = 64,
+			// other names callers use for the same two values
+			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
+			x64 = Win64, X64 = Win64, _64 = Win64
+		}
+
+		public enum OsPlatformType {
+			Workstation = 0,
+			Server = 1,
+		}
+
+		/// <summary>
+		/// No explicit values are set, so members number from 0 in the order listed and reordering
+		/// changes the stored numbers.
+		/// </summary>
+		public enum EditionType {
+			Business,
+			Core,
+			DataCenter,
+			Embedded,
+			Enterprise,
+			Essentials,
+			Home,
+			HomeBasic,
+			HomePremium,
+			Professional,
+			Premium,
+			Standard,
+			Starter,
+			Storage,
+			Ultimate,
+			Web
+		}
+	}
+}

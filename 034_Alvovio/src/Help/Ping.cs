@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using System.Globalization;
+using Alvovio.Diag.Framework;
+
+namespace Alvovio.Help
+{
+    public class Parameter
+    {
+        public Parameter(string name, string value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; set; }
+        public string Value { get; set; }
+    }
+
+    /// <summary>
+    /// A telemetry ping of this run (product, version, machine and session from PingSingleton).
+    /// Send posts it in the background; a ping that fails is kept by EnttTelemetry for a retry.
+    /// </summary>
+    public class Ping : IPing
+    {
+        public Ping()
+        {
+            ParameterList = new List<Parameter>();
+            ReplaceFirstOccurrence = true;
+        }
+
+        public string Language { get { return CultureInfo.CurrentUICulture.TwoLetterISOLanguageName; } }
+        public string MachineId { get { return PingSingleton.Current.MachineId; } }
+        public string SessionId { get { return PingSingleton.Current.SessionId; } }
+        public string Version { get { return PingSingleton.Current.Version; } }
+        public string Product { get { return PingSingleton.Current.Product; } }
+
+        public string Error { get; set; }
+        public string Module { get; set; }
+        public List<Parameter> ParameterList { get; set; }
+        public bool ReplaceFirstOccurrence { get; set; }
+
+        public virtual void Send()
+        {
+            var telemetry = new EnttTelemetry(Product, Version, Error, Module, null, Language);
+            telemetry.addExtendedParameter("machine_id", MachineId);
+            telemetry.addExtendedParameter("session_id", SessionId);
+            foreach (Parameter parameter in ParameterList)
+                telemetry.addExtendedParameter(parameter.Name, parameter.Value, ReplaceFirstOccurrence);
+            telemetry.postTelemetry();
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using Alvovio.Diag.Reporting;
+using Newtonsoft.Json;
+
+namespace Alvovio.Help.Pings
+{
+    /// <summary>
+    /// A ping that carries Data as JSON in its "json" parameter; Module is the name of T.
+    /// </summary>
+    public class JsonPing<T> : Ping
+    {
+        public JsonPing(T data)
+        {
+            Data = data;
+            Module = typeof(T).Name;
+        }
+
+        public T Data { get; private set; }
+
+        public override void Send()
+        {
+            var json = new Parameter("json", JsonConvert.SerializeObject(Data));
+            ParameterList.Add(json);
+            try
+            {
+                base.Send();
+            }
+            finally
+            {
+                ParameterList.Remove(json);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A ping of a list that items are added to until it is sent.
+    /// </summary>
+    public class JsonListPing<TSource, TItem> : JsonPing<TSource> where TSource : class, IJsonList<TItem>, new()
+    {
+        public JsonListPing() : base(new TSource())
+        {
+            if (Data.List == null)
+                Data.List = new List<TItem>();
+        }
+
+        public void Add(TItem item)
+        {
+            lock (Data)
+                Data.List.Add(item);
+        }
+
+        public override void Send()
+        {
+            lock (Data)
+                base.Send();
+        }
+    }
+}
