@@ -22,6 +22,9 @@ namespace Alvovio.Diag.Framework.Win
         LocalMachine = 0x80000002, // HKEY_LOCAL_MACHINE  
         Users = 0x80000003, // HKEY_USERS  
         CurrentConfig = 0x80000005, // HKEY_CURRENT_CONFIG  
+        HKLM = LocalMachine,
+        HKLM64 = LocalMachine,
+        pHKEY_LOCAL_MACHINE = LocalMachine,
     }
 
     /// <summary>
@@ -52,8 +55,15 @@ namespace Alvovio.Diag.Framework.Win
     public enum WinError : uint
     {
         ERROR_SUCCESS = 0,
+        SUCCESS = ERROR_SUCCESS,
+        Success = ERROR_SUCCESS,
+        NoError = ERROR_SUCCESS,
+        None = ERROR_SUCCESS,
         ERROR_FILE_NOT_FOUND = 2,
+        FILE_NOT_FOUND = ERROR_FILE_NOT_FOUND,
+        FileNotFound = ERROR_FILE_NOT_FOUND,
         ERROR_PATH_NOT_FOUND = 3,
+        PathNotFound = ERROR_PATH_NOT_FOUND,
         ERROR_NO_MORE_FILES = 18,
         ERROR_NOT_SUPPORTED = 50,
         ERROR_INSUFFICIENT_BUFFER = 122,

@@ -160,6 +160,14 @@ namespace Alvovio.Diag.Framework.Win
     }
 
     /// <summary>
+    /// True for a view that names one registry view; Both names two.
+    /// </summary>
+    public static bool IsSingle (this SystemView view)
+    {
+      return view != SystemView.Both;
+    }
+
+    /// <summary>
     /// This is true only when Force64 is asked for explicitly on an x64 OS. Every other view
     /// returns false, even on x64.
     /// </summary>
