@@ -580,6 +580,22 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
+        /// The first column of the first row (null when there is none), with the values bound as
+        /// parameters.
+        /// </summary>
+        internal object ExecuteScalar(string sql, params DbParameter[] parameters)
+        {
+            using (DbCommand commandDB = _DbFactory.CreateCommand())
+            {
+                commandDB.CommandText = sql;
+                commandDB.Connection = m_ConnDB;
+                commandDB.CommandType = CommandType.Text;
+                commandDB.Parameters.AddRange(parameters);
+                return commandDB.ExecuteScalar();
+            }
+        }
+
+        /// <summary>
         /// Shares the other instance's connection object instead of opening a new one, so closing
         /// either closes it for both. Properties such as DbName are not copied.
         /// </summary>

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.Common;
 
 namespace Alvovio.Diag.Framework
 {
@@ -96,10 +98,20 @@ namespace Alvovio.Diag.Framework
             string text;
             if (_UseCache && _Cache.TryLookup(cacheKey, out text))
                 return text;
-            text = null;
+            object found = ExecuteScalar("SELECT Text FROM LangStrTbl WHERE Name = @name AND Iso = @iso",
+                Parameter("@name", name), Parameter("@iso", iso));
+            text = found as string;
             if (_UseCache)
                 _Cache[cacheKey] = text;
             return text;
+        }
+
+        private static DbParameter Parameter(string name, string value)
+        {
+            DbParameter parameter = DbFactory.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.Value = (object)value ?? DBNull.Value;
+            return parameter;
         }
     }
 }
