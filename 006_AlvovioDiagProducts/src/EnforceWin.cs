@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;

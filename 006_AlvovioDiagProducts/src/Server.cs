@@ -17,7 +17,6 @@ using Alvovio.Diag.Database.ProdDef;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Db;
 
 using OsProcess = Alvovio.Diag.Os.Process;
 using RegistryPathList = Alvovio.Diag.Framework.Globals.RegistryPathList;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Db.Model;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Db;
 
 namespace Alvovio.Diag.Products
 {

@@ -9,7 +9,6 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Reporters.Base;
-using Alvovio.Diag.Db;
 
 namespace Alvovio.Diag.Products
 {

@@ -17,7 +17,6 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Tuner;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.LibWin;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.FileSystem;
 using Alvovio.Diag.PelnoFen;
 using Alvovio.Diag.LogReader;

@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;

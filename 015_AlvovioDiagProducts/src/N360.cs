@@ -1,5 +1,5 @@
 using Alvovio.Help;
-using Alvovio.Diag.Db;
+using Alvovio.Diag.Framework;
 using SDF = Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Products

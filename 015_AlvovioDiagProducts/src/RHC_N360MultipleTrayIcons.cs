@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using DbStr = Alvovio.Diag.Ui.DbSingular;

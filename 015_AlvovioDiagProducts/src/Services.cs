@@ -3,7 +3,7 @@ using System.Security.Cryptography.X509Certificates;
 using NIS = Alvovio.Diag.Products.N360;
 using Alvovio.Diag.SdLib.Ui;
 using Alvovio.Diag.Tables;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using SDF = Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Presenter;

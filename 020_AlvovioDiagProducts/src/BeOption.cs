@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Database;
 using Alvovio.Help;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Os.Tables;

@@ -153,7 +153,7 @@ namespace Alvovio.Diag.Framework
             /// </summary>
             public static DbLang OpenDbLang()
             {
-                return App.Current != null ? App.Current.OpenDbLang(ObjectName.ParentMethod, App.TranslationContext.Local) : UiProperties.Current.OpenDbLang(ObjectName.ParentMethod);
+                return App.Current != null ? App.Current.OpenDbLang(ObjectName.ParentMethod, TranslationContext.Local) : UiProperties.Current.OpenDbLang(ObjectName.ParentMethod);
             }
             public static string Iso
             {

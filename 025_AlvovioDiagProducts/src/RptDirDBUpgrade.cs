@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Management;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Prd;
 using Alvovio.Diag.Os;

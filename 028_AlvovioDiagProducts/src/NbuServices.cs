@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Diag.Db;
+using Alvovio.Diag.Framework;
 using Alvovio.Diag.FileSystem;
 using Alvovio.Diag.Interfaces;
 using Alvovio.Diag.LibShared;

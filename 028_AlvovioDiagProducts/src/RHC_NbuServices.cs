@@ -1,4 +1,4 @@
-using Alvovio.Diag.Db;
+using Alvovio.Diag.Framework;
 using Alvovio.Diag.LibShared;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.RegistryNs;

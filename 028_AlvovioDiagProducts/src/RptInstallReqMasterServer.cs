@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Security.Principal;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.NetworkInformation;
-using Alvovio.Diag.Db;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

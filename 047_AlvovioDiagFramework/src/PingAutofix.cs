@@ -1,6 +1,6 @@
 using Alvovio.Help;
 using System;
-using Alvovio.Diag.Db;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Framework
 {

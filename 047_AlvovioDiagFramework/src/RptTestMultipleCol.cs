@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 
 using Alvovio.Help;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
 

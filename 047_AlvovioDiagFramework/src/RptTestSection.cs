@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Alvovio.Help;
 
 using Lang = Alvovio.Diag.Language;

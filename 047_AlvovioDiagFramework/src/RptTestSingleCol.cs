@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
 using Alvovio.Help;

@@ -1,5 +1,5 @@
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Alvovio.Help;
 

@@ -1,4 +1,4 @@
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Alvovio.Help;
 

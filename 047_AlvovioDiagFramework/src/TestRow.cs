@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Alvovio.Help;
 

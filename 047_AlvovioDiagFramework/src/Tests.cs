@@ -5,8 +5,8 @@ using System.Text;
 using System.Xml.Serialization;
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.Db;
-using Alvovio.Diag.Language;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Framework
 {

@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
 
-        private ButtonItem _SaveButton = new ButtonItem() { Label = LtString.Id.CreateWordDoc_LT, Default = true, Enabled = false };
+        private ButtonItem _SaveButton = new ButtonItem() { Label = "CreateWordDoc_LT", Default = true, Enabled = false };
 
         public AddCustomerNameVM(WizardStep step) : base(step)
         {
@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Ui.Net3
                 catch (Exception ex)
                 {
                     // Any save exception is shown to the user instead of closing the wizard.
-                    LtMessageBox.Show(LtString.Format(LtString.Id.CreateWordDocError_LT, ex.Message));
+                    LtMessageBox.Show(LtString.Format("CreateWordDocError_LT", ex.Message));
                 }
             });
         }

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Language;
+using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.UI;
 

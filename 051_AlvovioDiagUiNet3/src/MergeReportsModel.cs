@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Ui.Net3
             [DependsOn("File")]
             public string ErrorText
             {
-                get { return string.IsNullOrEmpty(File) ? LtString.Id.NoReportFileLoaded_LT : ""; }
+                get { return string.IsNullOrEmpty(File) ? "NoReportFileLoaded_LT" : ""; }
             }
 
             public bool IsCurrentSdbz { get; set; }

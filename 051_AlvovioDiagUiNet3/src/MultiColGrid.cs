@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Ui.Net3
               
         void Current_IsoChanged(string iso)
         {
-            using (DbLang dbl = App.Current.OpenDbLang(App.TranslationContext.Product))
+            using (DbLang dbl = App.Current.OpenDbLang(TranslationContext.Product))
             {
                 Col0Status.SetTranslation(App.Current.Iso, dbl);
                 Col0TextBlock.Text = Col0Status.Text;

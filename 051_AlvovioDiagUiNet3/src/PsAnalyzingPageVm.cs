@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Ui.Net3
         protected override void OnLoaded()
         {
             // Progress total of 3 steps, raised by the document builder through the worker.
-            Progress.Reset(ProgressModeType.Visible, LtString.Format(LtString.Id.Analyzing_LT), 3);
+            Progress.Reset(ProgressModeType.Visible, LtString.Format("Analyzing_LT"), 3);
             _Bw.WorkerReportsProgress = true;
             _Bw.WorkerSupportsCancellation = true;
             _Bw.DoWork += new DoWorkEventHandler(StartAnalyzis);

@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Ui.Net3
             var reports = _Model.Reports.ToList();
             // The total is one unit per report; the extra report after the database write goes
             // past it. Example: 3 reports give 4 increments against a total of 3.
-            Progress.Reset(ProgressModeType.Visible, LtString.Format(LtString.Id.Analyzing_LT), reports.Count);
+            Progress.Reset(ProgressModeType.Visible, LtString.Format("Analyzing_LT"), reports.Count);
             SdBackgroundWorker.Do(bw =>
             {
                 var tables = _Model.CreateDataTables();

@@ -145,7 +145,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             string strValue = GetStatusStr(ReportType, TabType);
 
-            using (DbLang translations = App.Current.OpenDbLang(App.TranslationContext.User))
+            using (DbLang translations = App.Current.OpenDbLang(TranslationContext.User))
             {
                 Header = new LtString(strValue, App.Current.Iso, translations);
             }

@@ -10,7 +10,6 @@ namespace Alvovio.Diag.Ui.Net3
     
     using Alvovio.Help;
     using Alvovio.Diag;
-    using Alvovio.Diag.Db;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Language;
     using Alvovio.Diag.Tables;

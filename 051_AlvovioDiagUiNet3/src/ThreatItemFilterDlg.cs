@@ -5,7 +5,6 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Tables;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.App;
-    using Alvovio.Diag.Db;
     using Alvovio.Diag.Smr;
     using Alvovio.Diag.Framework.Language;
     

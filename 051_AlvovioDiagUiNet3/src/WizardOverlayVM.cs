@@ -245,7 +245,7 @@ namespace Alvovio.Diag.Ui.Net3
             get
             {
                 var page = SelectedPage;
-                return (page == null ? null : page.NextButtonLabel) ?? LtString.Id.Next_LT;
+                return (page == null ? null : page.NextButtonLabel) ?? "Next_LT";
             }
         }
 

@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// Returning null here still shows the default Next label, because the wizard falls back to
         /// it.
         /// </summary>
-        public virtual string NextButtonLabel { get { return LtString.Id.Next_LT; } }
+        public virtual string NextButtonLabel { get { return "Next_LT"; } }
         /// <summary>
         /// Null means the page adds no extra buttons.
         /// </summary>

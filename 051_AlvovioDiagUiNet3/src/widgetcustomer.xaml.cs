@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 info = CustomerInfo.Lookup(dblang);
             }
-            using (var dblang = App.Current.OpenDbLang(App.TranslationContext.ProductIso))
+            using (var dblang = App.Current.OpenDbLang(TranslationContext.ProductIso))
             {
                 if (info != null)
                 {

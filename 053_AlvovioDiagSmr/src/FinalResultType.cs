@@ -1,6 +1,6 @@
 using System;
 
-using Alvovio.Diag.Db;
+using Alvovio.Diag.Framework;
 using Alvovio.Diag.LibWin;
 using Alvovio.Diag.LibShared;
 using Alvovio.Diag.Registry;

@@ -7,7 +7,6 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Upload;
     using Alvovio.Diag.Framework.Fileio;
     using Alvovio.Diag.Tables;
-    using Alvovio.Diag.Db;
     using Alvovio.Diag.Framework.Web;
 
 

@@ -244,7 +244,7 @@ namespace Alvovio.Diag.Ui.Net3 {
 			List<Product> otherProducts = new List<Product>();
 			if (App.Current != null) {
 				using (Db db = App.Current.Sdb.OpenDb()) {
-					using ( DbLang dbLang = App.Current.OpenDbLang(App.TranslationContext.LocalizedText) ) {
+					using ( DbLang dbLang = App.Current.OpenDbLang(TranslationContext.LocalizedText) ) {
 						foreach (Tables.SdProd prod in Tables.SdProd.LookupDisplayedProducts(db)) {
 							Product prodObj = new Product(prod);
                             IProductPlugin pluginCheck;

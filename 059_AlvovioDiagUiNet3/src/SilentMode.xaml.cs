@@ -2,7 +2,7 @@
 
 using System.Collections.Generic;
 
-using Alvovio.Diag.Language;
+using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
 
 #endregion

@@ -1,4 +1,4 @@
-using Alvovio.Diag.Language;
+using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Enums;
 using System.Windows;
 

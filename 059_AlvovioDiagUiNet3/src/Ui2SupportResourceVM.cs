@@ -132,7 +132,7 @@ namespace Alvovio.Diag.Ui.Net3
 						string sAllSelsarex = "AllSelsarexProducts_LT";
 						string Selsarex = "Selsarex";
 
-						using (var ldb = App.Current.OpenDbLang(App.TranslationContext.Ui))
+						using (var ldb = App.Current.OpenDbLang(TranslationContext.Ui))
 						{
 							sAll = sAll.Translate(ldb);
 							sAllSelsarex = sAllSelsarex.Translate(ldb);

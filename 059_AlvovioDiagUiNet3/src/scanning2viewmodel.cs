@@ -265,7 +265,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {               
                     msg = LtString.Format("Warn200MB_LT", "Alvovio Help");
 
-                    var mboxresult = MessageBox.Show(msg, LtString.Translate(warning), MessageBoxButton.YesNo, MessageBoxImage.Question);
+                    var mboxresult = MessageBox.Show(msg, LtStringEx.Translate(warning), MessageBoxButton.YesNo, MessageBoxImage.Question);
 
                     if(mboxresult == MessageBoxResult.No)
                     {
@@ -285,7 +285,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     string error = "Error_LT";
                     msg = LtString.Format("Error100MB_LT", "Alvovio Help");
-                    MessageBox.Show(msg, LtString.Translate(error), MessageBoxButton.OK);
+                    MessageBox.Show(msg, LtStringEx.Translate(error), MessageBoxButton.OK);
                     ScriptEngine.Current.Cancel();
 
                     using (var db = App.Current.Sdb.OpenDb())

@@ -80,7 +80,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// <param name="iso">Application's current ISO</param>
         void Current_IsoChanged(string iso)
         {
-            using (DbLang lang = App.Current.OpenDbLang(App.TranslationContext.RunTime))
+            using (DbLang lang = App.Current.OpenDbLang(TranslationContext.RunTime))
             {
                 // Each list can be null here if the Created handler has not run yet, and then
                 // foreach throws.
@@ -211,7 +211,7 @@ namespace Alvovio.Diag.Ui.Net3
             // only added after the sample finishes.
             HealthStatusModel hsm = new HealthStatusModel("CPU_LT", new HealthGaugeModel(Convert.ToInt32(_CpuPercent), 95, 90));
 
-            using (DbLang lang = App.Current.OpenDbLang(App.TranslationContext.RunTime))
+            using (DbLang lang = App.Current.OpenDbLang(TranslationContext.RunTime))
             {
                 hsm.Text.SetTranslation(App.Current.Iso, lang);
             }

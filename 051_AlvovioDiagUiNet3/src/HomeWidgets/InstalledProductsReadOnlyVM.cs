@@ -8,7 +8,6 @@ using System.Windows.Input;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Frs;
-using Alvovio.Diag.Language;
 using Alvovio.Diag.Rpt;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
