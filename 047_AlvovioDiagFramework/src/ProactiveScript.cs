@@ -1,7 +1,7 @@
 using System.Xaml;
 
 
-using Language;
+using Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
 using Alvovio.Diag.Database;
 

@@ -114,7 +114,7 @@ namespace Alvovio.Diag.Framework
             Url = url;
             DestUrl = destUrl;
         }
-        public RptKb(string title, string url, string destUrl, string isoLang, Db.DbLang dbLang)
+        public RptKb(string title, string url, string destUrl, string isoLang, DbLang dbLang)
             : this(title, url, destUrl)
         {
             SetTranslation(isoLang, dbLang);
@@ -214,7 +214,7 @@ namespace Alvovio.Diag.Framework
             clipBoardData.AppendLine(this.DestUrl);   
         }
 
-        public void SetTranslation(string isoLang, Db.DbLang dbLang)
+        public void SetTranslation(string isoLang, DbLang dbLang)
         {
             if (_Title != null)
             {

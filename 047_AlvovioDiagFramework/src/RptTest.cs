@@ -1,7 +1,7 @@
 using System.Text;
 using System.Xml.Serialization;
 using Alvovio.Diag.Tables;
-using Language;
+using Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Framework
 {

@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Framework
 
         #region IReportTest Members
 
-        public override void Translate(Db.DbLang dbLang, string isoLang)
+        public override void Translate(DbLang dbLang, string isoLang)
         {
             // Title is only set by the title constructors, so a table built without one fails here
             // with a null reference.
@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Framework
         /// Writes through the sdb database using string ids, unlike Translate, which changes the
         /// displayed text in place.
         /// </summary>
-        public string GetTestText(int indent, Db.DbLang local, Db.DbLang sdb)
+        public string GetTestText(int indent, DbLang local, DbLang sdb)
         {
             StringBuilder sb = new StringBuilder();
             string spacer = new string('\t', indent);

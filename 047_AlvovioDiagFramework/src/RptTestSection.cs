@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Framework
         }
         #endregion
         #region ICopyableToClipboard members
-        public override void Translate(Db.DbLang dbLang, string isoLang)
+        public override void Translate(DbLang dbLang, string isoLang)
         {
             if (_Title != null)
                 _Title.SetTranslation(isoLang, dbLang);
@@ -190,7 +190,7 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        public string GetTestText(int indent, Db.DbLang local, Db.DbLang sdb)
+        public string GetTestText(int indent, DbLang local, DbLang sdb)
         {
             StringBuilder sb = new StringBuilder();
             string spacer = new string('\t', indent);

@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Framework
         }
 
         #region IReportTest Members
-        public override void Translate(Db.DbLang dbLang, string isoLang)
+        public override void Translate(DbLang dbLang, string isoLang)
         {
             // Col1 is only set by the status constructor, so an instance from the empty
             // constructor fails here.
@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Framework
             clipboardData.AppendLine(outString);
         }
 
-        public string GetTestText(int indent, Db.DbLang local, Db.DbLang sdb)
+        public string GetTestText(int indent, DbLang local, DbLang sdb)
         {
             return new string('\t', indent)
                 + LtString.Format(Status).Translate(sdb)

@@ -4,7 +4,7 @@ using System.Xaml;
 using System.ComponentModel;
 
 
-using Language;
+using Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
 using Alvovio.Diag.Database;
 

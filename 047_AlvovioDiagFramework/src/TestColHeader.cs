@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Framework
             this.Width = width;
         }
 
-        public void Translate(Db.DbLang dbLang, string isoLang)
+        public void Translate(DbLang dbLang, string isoLang)
         {
             Title.SetTranslation(isoLang, dbLang);
         }

@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Framework
                 Values.Add(new LtString(value));
         }
 
-        public void Translate(Db.DbLang dbLang, string isoLang)
+        public void Translate(DbLang dbLang, string isoLang)
         {
             foreach (LtString v in Values)
                 v.SetTranslation(isoLang, dbLang);
