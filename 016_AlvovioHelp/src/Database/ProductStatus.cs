@@ -6,6 +6,10 @@ namespace Alvovio.Help.Database
     public enum ProductStatus
     {
         Installed,
-        NotInstalled
+        NotInstalled,
+        // names callers use
+        Ok = Installed,
+        installed = Installed,
+        not_installed = NotInstalled
     }
 }

@@ -7,6 +7,9 @@ namespace Alvovio.Help.Database
         /// </summary>
         AlvovioProduct,
         AlvovioComponent,
-        ThirdParty
+        ThirdParty,
+        // names callers use
+        Server = AlvovioProduct,
+        single = AlvovioProduct
     }
 }

@@ -9,7 +9,11 @@ namespace Alvovio.Help.Reporting
     public enum UiModeType
     {
         Ui,
-        Silent
+        Silent,
+        // names callers use
+        Incident,
+        None,
+        Support
     }
 
     /// <summary>
@@ -46,7 +50,22 @@ namespace Alvovio.Help.Reporting
         FindCaseByNumber,
         AddEvidenceToCase,
         CreateCase,
-        CancelUpload
+        CancelUpload,
+        // names callers use
+        CustomScan,
+        DebugDisabled,
+        DebugEnabled,
+        DisableAllDebug,
+        EnableAllDebug,
+        ExtendedDataScan,
+        LogsOnlyScan,
+        Preinstall,
+        QuickScan,
+        Standard,
+        StandardDataScan,
+        Standard_Reboot,
+        ThreatAnalysisScan,
+        WatchVideos
     }
 
     /// <summary>

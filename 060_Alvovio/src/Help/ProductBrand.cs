@@ -15,6 +15,24 @@ namespace Alvovio.Help
         /// <summary>
         /// All is ~0, so every brand bit, including any added later, is set.
         /// </summary>
-        All = ~None
+        All = ~None,
+        // names callers use for the brands above
+        Alvovio = AlvovioEnterprise,
+        ALVOVIO = AlvovioEnterprise,
+        Enterprise = AlvovioEnterprise,
+        Selsarex = SelsarexConsumer,
+        Consumer = SelsarexConsumer,
+        Both = AlvovioEnterprise | SelsarexConsumer,
+        /// <summary>A product of no particular brand shows under every brand.</summary>
+        Any = All,
+        // brands of enterprise products
+        Dlp = AlvovioEnterprise,
+        Enforce = AlvovioEnterprise,
+        Nbu = AlvovioEnterprise,
+        EnterpriseVault = AlvovioEnterprise,
+        backup_exec = AlvovioEnterprise,
+        ProdEdition = AlvovioEnterprise,
+        // VIP Access is offered with the consumer products
+        Valmebex = SelsarexConsumer
     }
 }

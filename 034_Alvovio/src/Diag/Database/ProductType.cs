@@ -16,6 +16,25 @@ namespace Alvovio.Diag.Database
         /// <summary>
         /// lt.productTypeNotAlvovio
         /// </summary>
-        ThirdParty
+        ThirdParty,
+        // names callers use
+        Enterprise = AlvovioProduct,
+        Consumer = AlvovioProduct,
+        Server = AlvovioProduct,
+        Application = AlvovioProduct,
+        Product = AlvovioProduct,
+        Solution = AlvovioProduct,
+        ENDPOINT = AlvovioProduct,
+        Gui = AlvovioProduct,
+        ThreatProtect = AlvovioProduct,
+        BackupExec = AlvovioProduct,
+        NonRtvscan = AlvovioProduct,
+        LOCAL = AlvovioProduct,
+        local = AlvovioProduct,
+        Manual = AlvovioProduct,
+        LiveUpdate = AlvovioComponent,
+        Tools = AlvovioComponent,
+        Database = ThirdParty,
+        Other = ThirdParty
     }
 }

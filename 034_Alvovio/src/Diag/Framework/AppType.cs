@@ -3,6 +3,10 @@ namespace Alvovio.Diag.Framework
     public enum AppType
     {
         BrileRo,
-        BrileRoViewer
+        BrileRoViewer,
+        // names callers use
+        Tool = BrileRo,
+        Diag = BrileRo,
+        SupportTool = BrileRo
     }
 }

@@ -92,6 +92,9 @@ namespace Alvovio.Diag.Framework {
 		public enum OsPlatformType {
 			Workstation = 0,
 			Server = 1,
+			// names callers use
+			Client = Workstation,
+			Other = 2,
 		}
 
 		/// <summary>

@@ -9,6 +9,26 @@ namespace Alvovio.Diag.Reporting
         /// <summary>
         /// running in auto executed mode
         /// </summary>
-        Silent
+        Silent,
+        // names callers use
+        Action,
+        Advanced,
+        Automatic,
+        Blue,
+        Browse,
+        Consumer,
+        FeatureUse,
+        LogFileUploadCancelled,
+        None,
+        Normal,
+        Opened,
+        Other,
+        Reproduce,
+        Tech,
+        Unknown,
+        Update,
+        kAuto,
+        GUI = Ui,
+        Ui3 = Ui
     }
 }

@@ -7,6 +7,12 @@ namespace Alvovio.Help.Globals
 	{
 		DotNet2,
 		DotNet3,
-		DotNet4
+		DotNet4,
+		/// <summary>No user interface (console, service).</summary>
+		None,
+		LIT,
+		// names callers use for the versions above
+		Dotnet20 = DotNet2,
+		v35 = DotNet3
 	}
 }
