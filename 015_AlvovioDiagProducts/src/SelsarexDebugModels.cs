@@ -163,9 +163,9 @@ namespace Alvovio.Diag.Products
         {
             get { return false; }
         }
-        public override bool RequiresServiceRestart
+        public override bool RequiresServiceRestart(bool Restoring = false)
         {
-            get { return false; }
+            return false;
         }
 
         /// <summary>

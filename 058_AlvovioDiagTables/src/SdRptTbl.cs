@@ -124,37 +124,8 @@ namespace Alvovio.Diag.Tables
         [Flags]
         public enum StatusType
         {
-            None = 0,
-            Error = 0x0001,
-            Warning = 0x0002,
-            NoData = 0x0004,
-            Ok = 0x0008,
-            Information = 0x0010,
-            HasNotRun = 0x0020,
-            DoNotSave = 0x0040,
-            DoNotDisplay = 0x0080,
-            /// <summary>
-            /// Framework states of a whole report: not applicable (skipped), filtered or disabled
-            /// (shown as completed), completed, skipped (logged with its reason).
-            /// </summary>
-            NA = 0x0100,
-            FILTER = 0x0200,
-            DISABLE = 0x0400,
-            COMPLETED = 0x0800,
-            SKIP = 0x1000,
-            /// <summary>
-            /// A fix is available or was made; informational, like Information.
-            /// </summary>
-            Fix = 0x2000,
-            Suspect = 0x4000,
-            Fixed = 0x8000,
-            Removed = 0x10000,
-            Ignored = 0x20000,
-            Degraded = 0x40000,
-            Interrupted = 0x80000,
-            All = -1,
-
-            // Other names the checks use for the same states.
+            // Other names the checks use for the states below (a status shows by any one of its
+            // names).
             Fail = Error, Failed = Error, Failure = Error, FAILURE = Error, ERROR = Error, error = Error, SD_ERROR = Error,
             StError = Error, kError = Error, Critical = Error, CRITICAL = Error, Bad = Error, BadStatus = Error, BadFile = Error,
             Fatal = Error, Red = Error, InternalError = Error, Internal = Error, InternalScriptFailure = Error, ScriptError = Error, Incorrect_LT = Error,
@@ -187,6 +158,39 @@ namespace Alvovio.Diag.Tables
             FIX = Fix,
             all = All,
             Nothing = None, NONE = None, zero = None, Default = None, Title = None, Columnsonly = None, Unused = None, NoKb = None,
+            Error = 0x0001,
+            Warning = 0x0002,
+            NoData = 0x0004,
+            Ok = 0x0008,
+            Information = 0x0010,
+            HasNotRun = 0x0020,
+            DoNotSave = 0x0040,
+            DoNotDisplay = 0x0080,
+            All = -1,
+            /// <summary>
+            /// Framework states of a whole report: not applicable (skipped), filtered or disabled
+            /// (shown as completed), completed, skipped (logged with its reason).
+            /// </summary>
+            NA = 0x0100,
+            FILTER = 0x0200,
+            DISABLE = 0x0400,
+            COMPLETED = 0x0800,
+            SKIP = 0x1000,
+            /// <summary>
+            /// A fix is available or was made; informational, like Information.
+            /// </summary>
+            Fix = 0x2000,
+            Suspect = 0x4000,
+            Fixed = 0x8000,
+            Removed = 0x10000,
+            Ignored = 0x20000,
+            Degraded = 0x40000,
+            Interrupted = 0x80000,
+            /// <summary>
+            /// No status yet, or any status (a title for every status); above all others, so
+            /// UpdateStatus replaces it.
+            /// </summary>
+            None = 0x100000,
         }
 
         /// <summary>

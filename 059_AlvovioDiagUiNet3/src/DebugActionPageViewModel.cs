@@ -134,7 +134,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // loop through all products 
                 foreach (KeyValuePair<string, DebugModel> mp in View.Host.ViewModel._WorkingDebugSettings)
                 {
-                    if (mp.Value.RequiresServiceRestart)
+                    if (mp.Value.RequiresServiceRestart())
                     {
                         addToList = true;
                     }
@@ -159,7 +159,7 @@ namespace Alvovio.Diag.Ui.Net3
             foreach (KeyValuePair<string, DebugModel> mp in View.Host.ViewModel._WorkingDebugSettings)
             {
                 // need to restart if at least one item will be performed                
-                if (mp.Value.RequiresServiceRestart)
+                if (mp.Value.RequiresServiceRestart())
                 {
                     if (IsEnablingDebug)
                     {

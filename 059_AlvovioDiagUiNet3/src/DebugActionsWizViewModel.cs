@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Ui.Net3
                         DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "found working settings for " + Setting.Key);
                         // Only products that need a service restart get actions. The others change
                         // nothing here.
-                        if (Setting.Value.RequiresServiceRestart == true)
+                        if (Setting.Value.RequiresServiceRestart() == true)
                         {
                             DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "RequiresServiceRestart");
                             if (IsEnablingDebug)
