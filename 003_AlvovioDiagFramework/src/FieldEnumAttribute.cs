@@ -32,12 +32,16 @@ namespace Alvovio.Diag.Framework
         }
 
 
+        public FieldEnumAttribute(FieldType type, int length) : this(type) {
+            Size = length;
+        }
+
         public FieldEnumAttribute(FieldType type, FieldIndex index) : this(type) {
             Index = index;
         }
 
-        public FieldEnumAttribute(FieldType type, FieldIndex index, int size) : this(type, index) {
-            Size = size;
+        public FieldEnumAttribute(FieldType type, FieldIndex index, int length) : this(type, index) {
+            Size = length;
         }
 
 
