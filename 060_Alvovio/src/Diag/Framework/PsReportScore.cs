@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Diag.POScore;
+using static Alvovio.Diag.POScore;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework

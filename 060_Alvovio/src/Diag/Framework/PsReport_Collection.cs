@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Alvovio.Diag.POScore;
+using static Alvovio.Diag.POScore;
 using Alvovio.Diag.Framework.PsDoc;
 
 

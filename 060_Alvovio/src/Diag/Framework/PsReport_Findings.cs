@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Framework
 		public Paragraph PotentialImpacts { get; set; }
 		public Paragraph Recommendation { get; set; }		
 		public List<Paragraph> Note { get { return this._Note; } }
-		public Table DetailedFindings { get; set; }
+		public PsDoc.Table DetailedFindings { get; set; }
 		
 
 		private List<Paragraph> _Note = new List<Paragraph>();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework.PsDoc;
-using Alvovio.Diag.POScore;
+using static Alvovio.Diag.POScore;
 
 namespace Alvovio.Diag.Framework
 {

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Framework
 
 		public List<TextElement> ParagraphsBefore { get { return this._ParagraphsBefore; } }
 		public List<Paragraph> ParagraphsAfter { get { return this._ParagraphsAfter; } }
-		public Table Table { get; set; }
+		public PsDoc.Table Table { get; set; }
 
 		public override IEnumerable<Element> Elements
 		{

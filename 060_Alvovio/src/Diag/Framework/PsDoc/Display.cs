@@ -21,6 +21,11 @@ namespace Alvovio.Diag.Framework.PsDoc
         All = FlowDocument | WordDoc | BCSPremierePage,
         DEFAULT = All
     }
+}
+
+namespace Alvovio.Diag.Framework
+{
+    using Alvovio.Diag.Framework.PsDoc;
 
     public static class DisplayExtensions
     {

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Framework.PsDoc
                 if (Text == null) return null;
                 if (Translate == Translate.No) return Text;
 
-                using (var lang = Globals.UserSdb.Current.Sdb.OpenDbLang())
+                using (var lang = Help.Globals.UserSdb.Current.Sdb.OpenDbLang())
                 {
                     string temp = Text.Translate(lang);
                     return (String.IsNullOrEmpty(temp) ? Text : temp);
@@ -319,7 +319,7 @@ namespace Alvovio.Diag.Framework.PsDoc
         {
             if (DataTable == null)
             {
-                using (var db = Globals.UserSdb.Current.Sdb.OpenDb())
+                using (var db = Help.Globals.UserSdb.Current.Sdb.OpenDb())
                     DataTable = Populate(db);
             }
 
