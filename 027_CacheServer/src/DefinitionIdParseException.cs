@@ -1,0 +1,12 @@
+namespace CacheServer
+{
+    /// <summary>
+    /// A definition revision is not valid.
+    /// </summary>
+    public class DefinitionIdParseException : CacheServerException
+    {
+        public DefinitionIdParseException(string message) : base(message)
+        {
+        }
+    }
+}
