@@ -6,7 +6,7 @@ namespace Alvovio.Help
     /// Raised when a library's authenticity cannot be confirmed; DllName and PublicKey are optional
     /// details for the alert.
     /// </summary>
-    class DllVerifyException : Exception
+    public class DllVerifyException : Exception
     {
         public string DllName
         {
