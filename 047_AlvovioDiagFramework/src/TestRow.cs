@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Rdts = Alvovio.Diag.Tables.SdRptTbl;
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Alvovio.Help;
 
@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Framework
                 Values.Add(new LtString(value));
         }
 
-        public void Translate(Db.DbLang dbLang, string isoLang)
+        public void Translate(DbLang dbLang, string isoLang)
         {
             foreach (LtString v in Values)
                 v.SetTranslation(isoLang, dbLang);
