@@ -1,4 +1,6 @@
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using Alvovio.Diag.Framework;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

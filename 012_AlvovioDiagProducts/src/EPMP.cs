@@ -1,6 +1,7 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win.Proc.Scalar;

@@ -5,6 +5,7 @@ using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
 using Alvovio.Help.Globals;

@@ -9,6 +9,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Help;
 using Alvovio.Help.Database;
 

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Database.ProdScan;

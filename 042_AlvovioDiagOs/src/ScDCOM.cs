@@ -13,6 +13,7 @@ namespace Alvovio.Diag.Os
     using Microsoft.Win32;
     using Alvovio.Help;
     using Alvovio.Diag.Framework.Win;
+    using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 
     /// <summary>
     /// 收集Dcom的相關資訊

@@ -7,6 +7,7 @@ using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os

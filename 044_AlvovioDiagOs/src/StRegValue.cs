@@ -4,6 +4,7 @@ using System.Data;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os

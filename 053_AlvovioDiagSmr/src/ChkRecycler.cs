@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Smr
     /// Collects recycle-bin candidate folders under a path; a folder is kept only if it shows few
     /// files and no info or info2 file.
     /// </summary>
-    public class ChkRecycler : FileSystem
+    public class ChkRecycler : Alvovio.Diag.FileSystem
     {
         private const int MaxFileInDirCount = 10;
         private Dictionary<string, int> _RecycleDirList;
@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Smr
             base.Enumerate(path, false);
             // gather files
             Dir = null;
-            File = new FileSystem.Found(FileFound);
+            File = new Found(FileFound);
             // must store in separate list, as new dirs are added to the full _RecycleDirList list
             // during the file enumerator.
             List<string> keyList = new List<string>();

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Alvovio.Diag.Framework.Win.SMR;
-using Alvovio.Diag.Framework.WinApi.Network;
-using Alvovio.Diag.Framework.WinApi.Process;
+using Alvovio.Diag.Framework.WinApi;
+using static Alvovio.Diag.Framework.WinApi.Process;
 
 namespace Alvovio.Diag.Smr
 {

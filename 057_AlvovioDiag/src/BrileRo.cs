@@ -3,6 +3,7 @@ using System.IO;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 

@@ -18,6 +18,8 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using Alvovio.Diag.Framework.WinApi;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 

@@ -11,6 +11,8 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
+using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using Alvovio.Diag;
 
 namespace Alvovio.Diag.Products
