@@ -6,12 +6,10 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Xml.OS.Info;
 
 using Alvovio.Help;
 using Alvovio.Help.DC.OS.Files;
-using Alvovio.Help.DC.OS.SystemFiles;
-using Alvovio.Help.DC.WindowsServicesStatus;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 
 namespace Alvovio.Help.DC
 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Configuration;
 using Alvovio.Diag.Framework;
+using Alvovio.Help.ProgressCmds;
 
 namespace Alvovio.Help.DC
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Alvovio.Help.CoreIO;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Help.DC

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Os
         {
             var list = new List<CpuModelInfo>();
             var sql = new Sql<CpuModel>(db);
-            sql.AddFields(CpuModel.LogicalCPUCount_LTH, CpuModel.MHz_LTH, CpuModel.Model_LTH);
+            sql.AddFields(new[] { CpuModel.LogicalCPUCount_LTH, CpuModel.MHz_LTH, CpuModel.Model_LTH });
             foreach (DataRow row in sql.ExecuteRows().Rows)
             {
                 list.Add(new CpuModelInfo(SdConvert.ChangeType(row[0], 0), SdConvert.ChangeType(row[1], 0), row[2].ToString()));
