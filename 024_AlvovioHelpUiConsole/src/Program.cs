@@ -1,4 +1,7 @@
 using System.Reflection;
+using Alvovio.Diag;
+using Alvovio.Help.Globals;
+using Alvovio.Help.Startup;
 using Alvovio.Help.UI;
 
 namespace Alvovio.Help.UiConsole
@@ -12,6 +15,16 @@ namespace Alvovio.Help.UiConsole
             UiProperties.Current.Create();
 
             UiProperties.Current.Init("SdLang.SdDb", "Alvovio Help", "supporttool", new CmdLine(args), Assembly.GetEntryAssembly());
+
+            // The types of this OS (collectors, file system) are registered as the UI's start-up
+            // does it (StartupManager.Initialize, StartupBrileRo); nothing else registers them here.
+            SdFactory.RegisterAllInterfaces(UiProperties.Current);
+            var registerTypes = OsApi.Create<RegisterTypes>(true);
+            registerTypes.InitialRegister(true);
+            registerTypes.BackgroundRegister(true);
+            IStartupForOs startupForOs;
+            if (SdFactory.TryCreate(out startupForOs))
+                startupForOs.BackgroundInit();
 
             // Program ends when this constructor returns after Enter.
             new ConsoleUi();
