@@ -185,7 +185,7 @@ namespace Alvovio.Diag.Framework
 
                         // The name column gets either the enum's plain name or its Language text,
                         // depending on whether Language treats that column as a text type.
-                        sql.AddField(fieldAttribute.FieldEnumName, !Language.IsTextType(fieldAttribute.FieldEnumName, Language.Type.SDDB) ? o.ToString() : Language.Append(o as Enum));
+                        sql.AddField(fieldAttribute.FieldEnumName, !Diag.Language.IsTextType(fieldAttribute.FieldEnumName, Diag.Language.Type.SDDB) ? o.ToString() : Diag.Language.Append(o as Enum));
                     }
 
                 } else {

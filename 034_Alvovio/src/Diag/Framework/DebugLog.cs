@@ -71,7 +71,10 @@ namespace Alvovio.Diag.Framework
          Exception,
          Info,
          Enter,
-         Exit
+         Exit,
+         // the kinds the callers write; each is logged by its own name
+         Message, Warning, SevereError, ExceptionError, Information, Normal, Heartbeat, Diag, UI,
+         Debug, debug, Dbg, Debugging, DebugLow, DbDetail, Verbose
       }
 
       public void Initialize(string fileName, bool isWriting, bool isNewFile)

@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Framework
         public void Init(string product_id, string machine_id)
         {
             Product = product_id;
-            SessionId = AlvovioHelp.Shared.SdGuid.Guid();
+            SessionId = SdGuid.Guid();
             MachineId = machine_id;
             // Reports the version of the assembly that called Init, not of this one.
             Version = Assembly.GetCallingAssembly().GetName().Version.ToString();

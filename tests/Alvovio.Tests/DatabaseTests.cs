@@ -1,0 +1,177 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Ionic.Zip;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The session database: template from the table classes, a session copied from it, rows
+    /// through the table classes, the SQL builder, the log and the saved report file.
+    /// </summary>
+    public class DatabaseTests : IDisposable
+    {
+        // the test runner loads assemblies from shadow copies; the built files are here
+        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string _TemplateDir = Path.Combine(Path.GetTempPath(), "alvovio-db-" + Guid.NewGuid().ToString("N"));
+        private static readonly Lazy<string> _Template = new Lazy<string>(() =>
+        {
+            // the code's own create path, as the build step makes bin/ValreFen.SdDb
+            Directory.CreateDirectory(_TemplateDir);
+            string template = Path.Combine(_TemplateDir, "ValreFen.SdDb");
+            SdMessageBox.IsDisplayedByConsole = true;
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
+            return template;
+        });
+
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-db-" + Guid.NewGuid().ToString("N"));
+        private readonly DbFile _Sdb;
+
+        public DatabaseTests()
+        {
+            // the provider as the program loads it: SQLite.dll by name from the program's folder
+            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
+
+            ICopyDatabase copy = new CopyDatabase { Source = _Template.Value, Destination = Path.Combine(_Dir, "Session.SdDb") };
+            copy.Copy();
+            _Sdb = new DbFile();
+            _Sdb.Write(copy.Destination);
+        }
+
+        public void Dispose()
+        {
+            _Sdb.Dispose();
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        private void AddVars(Db db)
+        {
+            new SdVar { Name = "Alpha", Value = "1", VarType = SdVarTbl.VarType.DbVar, Source = "a" }.Write(db);
+            new SdVar { Name = "alphabet", Value = "2", VarType = SdVarTbl.VarType.SystemInformation, Source = "b" }.Write(db);
+            new SdVar { Name = "Beta", Value = "3", VarType = SdVarTbl.VarType.CurrentCulture }.Write(db);
+        }
+
+        [Fact]
+        public void SessionFromTemplateKeepsRowsVarsAndSettings()
+        {
+            _Sdb.Settings.Version = "4.1";
+            _Sdb.Settings.Title = "Diag";
+            _Sdb.Settings.Write(_Sdb);
+            SdFactory.Register(new UserSdb(_Sdb));
+            using (var db = UserSdb.Current.OpenDb())
+            {
+                // a table whose columns are each marked primary was made with one table key
+                Assert.True(db.IsValidTable("BEDB_ChangerTbl"));
+                AddVars(db);
+                DbVar.Set(db, "Count.Sd", 7, new ObjectName());
+                DbVar.Set(db, "Count.Sd", 8, new ObjectName());
+            }
+
+            var reopened = new DbFile();
+            reopened.Write(_Sdb.FileNameInTemp);
+            Assert.Equal("4.1", reopened.Settings.Version);
+            Assert.Equal("Diag", reopened.Settings.Title);
+            Assert.Equal(PlatformId.Unix, reopened.Settings.PlatformId);
+            using (var db = reopened.OpenDb())
+            {
+                Assert.Equal(8, DbVar.Get<int>(db, "Count.Sd", 0));
+                var rows = SdVar.LookupList(db, new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Equal, "Beta"));
+                Assert.Equal("3", rows.Single().Value);
+                Assert.Equal(SdVarTbl.VarType.CurrentCulture, rows.Single().VarType);
+            }
+        }
+
+        [Fact]
+        public void WhereOperatorsSelectTheRightRows()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                AddVars(db);
+                Func<SqlWhere, string[]> names = where => SdVar.LookupList(db, where).Select(v => v.Name).OrderBy(n => n, StringComparer.Ordinal).ToArray();
+
+                Assert.Equal(new[] { "Alpha" }, names(new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Eq, "Alpha")));
+                Assert.Equal(new[] { "Beta", "alphabet" }, names(new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.NotEqual, "Alpha").And(SdVarTbl.Name, SqlWhere.Operator.NotEquals, "x'y")));
+                Assert.Equal(new[] { "Alpha", "alphabet" }, names(new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Like, "ALPHA%")));
+                Assert.Equal(new[] { "Alpha", "Beta" }, names(new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.In, SqlWhere.InString("Alpha", "Beta"))));
+                Assert.Equal(new[] { "Beta", "alphabet" }, names(new SqlWhere().And(SdVarTbl.VarTypeI, SqlWhere.Operator.GreaterThanOrEqual, 1)));
+                Assert.Equal(new[] { "Beta" }, names(new SqlWhere().And(SdVarTbl.Source, SqlWhere.Operator.IsNull, "")));
+                Assert.Equal(new[] { "Alpha", "Beta" }, names(new SqlWhere().And(SdVarTbl.Source, SqlWhere.Operator.Eq, "a").Or(SdVarTbl.VarTypeI, SqlWhere.Operator.Gt, 1)));
+            }
+        }
+
+        [Fact]
+        public void LogEntryIsStoredWithItsKind()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                DbLog.Entry(db, DbLog.EntryType.Success, new ObjectName(), "Collected");
+                var dt = Sql.ExecuteRows(db, "select EntryTypeI, EntryType_LTH, Entry_LTH from SdCmdLogTbl");
+                Assert.Equal(1, dt.Rows.Count);
+                Assert.Equal((long)DbLog.EntryType.Success, Convert.ToInt64(dt.Rows[0][0]));
+                Assert.Equal("Success", dt.Rows[0][1]);
+                Assert.Equal("Collected", dt.Rows[0][2]);
+            }
+        }
+
+        [Fact]
+        public void FailingStatementThrowsOnlyWhenAsked()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                Assert.Equal(0, Sql.ExecuteRows(db, "select * from NoSuchTbl", DbException.Throw.No).Rows.Count);
+                Assert.Throws<DbException>(() => Sql.ExecuteRows(db, "select * from NoSuchTbl", DbException.Throw.Always));
+                var insert = new Sql(db, "NoSuchTbl");
+                insert.AddField("Name", "x");
+                Assert.Equal(0, insert.Insert(DbException.Throw.No));
+                Assert.Throws<DbException>(() => insert.Insert(DbException.Throw.Yes));
+            }
+        }
+
+        [Fact]
+        public void NestedTransactionCommitsAtOutermostEndAndRollsBack()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                Sql.TransactionBegin(db);
+                Sql.TransactionBegin(db);
+                DbVar.Set(db, "Kept", 1, new ObjectName());
+                Sql.TransactionEnd(db);
+                Assert.True(SqlBase.TransactionActive(db));
+                Sql.TransactionEnd(db);
+                Assert.False(SqlBase.TransactionActive(db));
+
+                Sql.TransactionBegin(db);
+                DbVar.Set(db, "Dropped", 1, new ObjectName());
+                Sql.TransactionRollBack(db);
+                Assert.Equal(1, DbVar.Get<int>(db, "Kept", 0));
+                Assert.Equal(0, DbVar.Get<int>(db, "Dropped", 0));
+            }
+        }
+
+        [Fact]
+        public void SavedReportOpensAgain()
+        {
+            using (var db = _Sdb.OpenDb())
+                AddVars(db);
+            string sdbz = Path.Combine(_Dir, "Report.sdbz");
+            DbFileSave.Save(_Sdb.FileNameInTemp, sdbz);
+
+            // the layout the report opener looks for: the database at the root and a Version entry
+            string opened = Path.Combine(_Dir, "opened");
+            using (var zip = ZipFile.Read(sdbz))
+            {
+                Assert.Equal(new[] { "Session.SdDb", "Version" }, zip.EntryFileNames.OrderBy(n => n).ToArray());
+                zip.ExtractAll(opened);
+            }
+            Assert.Equal("2.1", File.ReadAllText(Path.Combine(opened, "Version")).Trim());
+            using (var db = new Db(Path.Combine(opened, "Session.SdDb"), new ObjectName(), true))
+                Assert.Equal("2", SdVar.Lookup(db, new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Equal, "alphabet")).Value);
+        }
+    }
+}
