@@ -1,4 +1,4 @@
-using Db = Alvovio.Diag.Db;
+using Db = Alvovio.Diag.Framework;
 using Lang = Alvovio.Diag.Language;
 using Alvovio.Help;
 
@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Framework
             this.Width = width;
         }
 
-        public void Translate(Db.DbLang dbLang, string isoLang)
+        public void Translate(DbLang dbLang, string isoLang)
         {
             Title.SetTranslation(isoLang, dbLang);
         }
