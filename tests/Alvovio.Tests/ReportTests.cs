@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Xunit;
@@ -37,6 +41,86 @@ namespace Alvovio.Tests
             var ping = new ReportTable("psscore") { Options = ReportTable.OptionsType.PingColumns | ReportTable.OptionsType.InheritProperties };
             Assert.Contains(ReportTableOptions.GetFor(ping), c => c.Name == "session" && c.Size == 40);
             Assert.Throws<ArgumentException>(() => ReportTableOptions.GetFor(new ReportTable("x") { Options = ReportTable.OptionsType.InheritProperties }));
+        }
+    
+        [Fact]
+        public void CheckStatusRollsUpToTheWorstOfItsTests()
+        {
+            // a check starts with no status; its tests' statuses, by any of their names, roll up
+            var status = SdRptTbl.StatusType.None;
+            status = SdRptTbl.UpdateStatus(status, SdRptTbl.StatusType.Info);
+            Assert.Equal(SdRptTbl.StatusType.Information, status);
+            foreach (var test in new[] { SdRptTbl.StatusType.Pass, SdRptTbl.StatusType.Warn, SdRptTbl.StatusType.OK })
+                status = SdRptTbl.UpdateStatus(status, test);
+            Assert.Equal(SdRptTbl.StatusType.Warning, status);
+            Assert.Equal(SdRptTbl.StatusType.Error, SdRptTbl.UpdateStatus(status, SdRptTbl.StatusType.Failed));
+        }
+
+        class StoredOption : DebugOption
+        {
+            readonly Dictionary<string, object> _Store;
+            public StoredOption(Dictionary<string, object> store) { _Store = store; InterpretIfMissingValue = 0; InitialDisabledValue = 0; DefaultDebugEnabledValue = 1; }
+            StoredOption(StoredOption that) : base(that) { _Store = that._Store; }
+            public override void ReadFromSystem() { object v; Value = _Store.TryGetValue("Level", out v) ? v : null; }
+            public override void Commit() { _Store["Level"] = Value; }
+            public override DebugOption Clone() { return new StoredOption(this); }
+        }
+
+        class StoredSubmodel : DebugSubmodel
+        {
+            public StoredSubmodel(Dictionary<string, object> store) { Controls.Add(new StoredOption(store)); }
+            public StoredSubmodel(StoredSubmodel that) : base(that) { }
+        }
+
+        class StoredModel : DebugModel
+        {
+            readonly StoredSubmodel _Sub;
+            public StoredModel(Dictionary<string, object> store) { _Sub = new StoredSubmodel(store); }
+            StoredModel(StoredModel that) { _Sub = new StoredSubmodel(that._Sub); }
+            protected override IEnumerable<DebugSubmodel> Submodels { get { return new DebugSubmodel[] { _Sub }; } }
+            public override DebugModel Clone() { return new StoredModel(this); }
+        }
+
+        [Fact]
+        public void DebugModelSwitchesOnAndOffAgainstStoredValues()
+        {
+            var store = new Dictionary<string, object>();
+            var model = new StoredModel(store);
+            model.ReadFromSystem();
+            Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
+
+            var previous = model.Clone();
+            model.EnableDefaultDebug();
+            model.Commit(false);
+            Assert.Equal(1, store["Level"]);
+            var reread = new StoredModel(store);
+            reread.ReadFromSystem();
+            Assert.Equal(DebugModel.DebugStatus.Default, reread.Status);
+            Assert.False(reread.Equals(previous));
+
+            reread.Commit(true);
+            Assert.Equal(0, store["Level"]);
+            model.ReadFromSystem();
+            Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
+        }
+
+        class FailingAction : DebugActionItem
+        {
+            public FailingAction() : base(DebugActionRebootType.None) { }
+            public override string Name { get { return "fail"; } }
+            public override string StatusText { get { return RunStatus.ToString(); } }
+            protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw) { throw new InvalidOperationException(); }
+        }
+
+        [Fact]
+        public void DebugActionThatThrowsEndsAsError()
+        {
+            var action = new FailingAction();
+            Assert.Equal(SdRptTbl.StatusType.HasNotRun, action.Status);
+            int updates = 0;
+            Assert.Equal(SdCmdTbl.Status.RanError, action.Run(() => updates++, null));
+            Assert.Equal(SdRptTbl.StatusType.Error, action.Status);
+            Assert.Equal(2, updates);
         }
     }
 }
