@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Os
         }
     }
 
-    public class DeleteFolder : DeleteContainer
+    public abstract class DeleteFolder : DeleteContainer
     {
         /// <summary>
         /// A fresh dictionary is built on every read. Adding a status here changes which texts
@@ -337,7 +337,7 @@ namespace Alvovio.Diag.Os
         }
     }
 
-    public class DeleteKey : DeleteContainer
+    public abstract class DeleteKey : DeleteContainer
     {
         /// <summary>
         /// Unlike the folder table, the Inactive entries and the UnknownStatus entries here end in

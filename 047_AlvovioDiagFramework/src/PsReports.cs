@@ -7,7 +7,6 @@ using Alvovio.Help.Globals;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help.Pings;
-using VarName = Alvovio.Diag.Tables.SdVarClass.VarName;
 using StatusType = Alvovio.Diag.POScore.StatusType;
 
 namespace Alvovio.Diag.Framework

@@ -1,8 +1,6 @@
 using System;
 using Alvovio.Help;
 using Alvovio.Diag.Tables;
-using VarName = Alvovio.Diag.Tables.SdVarClass.VarName;
-using MgName = Alvovio.Diag.Tables.SdMgK.Name;
 
 namespace Alvovio.Diag.Framework
 {
