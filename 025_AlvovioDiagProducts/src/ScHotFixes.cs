@@ -9,7 +9,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products.Collectors;
 using Alvovio.Diag.Os;
-using Alvovio.Win32;
 using System.IO;
 using FileInfo = Alvovio.Diag.Os.FileInfo;
 

@@ -18,7 +18,6 @@ using Microsoft.Win32;
 using Alvovio.Help.DataCollector.Ldvp.ClientInstall.ClientLdvp;
 using Alvovio.Help.DataCollector.Ldvp.ClientInstall.ClientLdvp.ClientLdvp;
 using Alvovio.Help.DataCollector.Ldvp.ClientInstall;
-using Alvovio.Win32.Helper.Interop;
 
 
 namespace Alvovio.Diag.Products

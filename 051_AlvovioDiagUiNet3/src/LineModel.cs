@@ -5,8 +5,6 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Support.SmrCommon.MetaSmr;
-using Alvovio.Win32;
-using Alvovio.Win32.Diag;
 using Alvovio.Diag.Ui.ToolBox;
 using Alvovio.Help;
 using System.Windows;

@@ -9,9 +9,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Win32.Diag;
 using Alvovio.Diag.Ui.ToolBox;
-using Alvovio.Win32;
 using Alvovio.Support.SmrCommon.MetaSmr;
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using Alvovio.Diag.Framework.Win;
 using Microsoft.Win32.SafeHandles;
 
@@ -49,6 +50,52 @@ namespace Alvovio.Diag.Framework.WinApi
             public string CompanyName { get; internal set; }
             public string ProductName { get; internal set; }
             public string ProductVersion { get; internal set; }
+        }
+
+        /// <summary>What IsPathValid accepts besides a plain drive path.</summary>
+        [Flags]
+        public enum PathOptions
+        {
+            None = 0,
+            AllowUncPath = 1,
+            AllowEnvironmentVariables = 2,
+            AllowWildcards = 4,
+        }
+
+        /// <summary>
+        /// True for a full Windows path below a drive root ("C:\dir"), or below a share ("\\server\share\dir")
+        /// where UNC paths are allowed, whose parts hold no character Windows refuses in a name.
+        /// </summary>
+        public static bool IsPathValid(string path, PathOptions options)
+        {
+            if (string.IsNullOrEmpty(path))
+                return false;
+            if ((options & PathOptions.AllowEnvironmentVariables) != 0)
+            {
+                // a variable at the start stands for a rooted path, any other for a name
+                path = Regex.Replace(path, @"^%[^%\\]+%", "C:");
+                path = Regex.Replace(path, @"%[^%\\]+%", "v");
+            }
+
+            string rest;
+            if (Regex.IsMatch(path, @"^[A-Za-z]:\\"))
+                rest = path.Substring(3);
+            else if ((options & PathOptions.AllowUncPath) != 0 && Regex.IsMatch(path, @"^\\\\[^\\]+\\[^\\]+"))
+                rest = Regex.Replace(path, @"^\\\\[^\\]+\\[^\\]+\\?", "x");
+            else
+                return false;
+
+            if (rest.EndsWith(@"\"))
+                rest = rest.Substring(0, rest.Length - 1);
+            if (rest.Length == 0)
+                return false; // a bare root
+            string refused = (options & PathOptions.AllowWildcards) != 0 ? "<>:\"|/" : "<>:\"|/*?";
+            foreach (string part in rest.Split('\\'))
+            {
+                if (part.Length == 0 || part.Any(c => c < ' ' || refused.IndexOf(c) >= 0))
+                    return false;
+            }
+            return true;
         }
 
         public static WinError TryFindFirstFile(string path, out WIN32_FIND_DATA data, out IntPtr hFind)

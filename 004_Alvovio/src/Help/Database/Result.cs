@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Diag.Framework.Ipc;
 using Alvovio.Diag.Framework.NativeApi.Cmd;
 
 namespace Alvovio.Help.Database
