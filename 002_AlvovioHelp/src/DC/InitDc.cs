@@ -37,6 +37,8 @@ namespace Alvovio.Help.DC
 
       bool isNewSdbCreated;
       DcProperties.Current.Sdb = new SdbFile().Create(out isNewSdbCreated);
+      // The collectors write through UserSdb.Current.
+      Alvovio.Diag.SdFactory.Register(new Globals.UserSdb(DcProperties.Current.Sdb));
       return isNewSdbCreated;
     }
 
