@@ -64,7 +64,7 @@ namespace Alvovio.Tests
         [Fact]
         public void PluginsConfig_ListsThePluginsOfThePlatform()
         {
-            string dir = Path.GetDirectoryName(typeof(StartupTests).Assembly.Location);
+            string dir = Path.GetDirectoryName(new Uri(typeof(StartupTests).Assembly.CodeBase).LocalPath);
 
             var unix = new Config(dir, PlatformId.Unix).Read();
             var windows = new Config(dir, PlatformId.Windows).Read();

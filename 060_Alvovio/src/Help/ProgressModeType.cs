@@ -9,6 +9,18 @@ namespace Alvovio.Help
         ItemCount,
         ItemProgress, 
         KilobyteProgress,
-        Spinner
+        Spinner,
+        // names callers use for the modes above
+        Counter = ItemCount, Countup = ItemCount, Items = ItemCount, NumericalCount = ItemCount,
+        Numeric = ItemCount, Files = ItemCount, LP_item = ItemCount, Incremental = ItemCount, Run = ItemCount,
+        Parse = ItemCount,
+        Determinate = ItemProgress, Percent = ItemProgress, Percentage = ItemProgress,
+        NumericProgress = ItemProgress, Value = ItemProgress, Step = ItemProgress, STEP = ItemProgress,
+        Linear = ItemProgress, Bar = ItemProgress, SpecificTotal = ItemProgress, Total = ItemProgress,
+        Load = ItemProgress,
+        Memory = KilobyteProgress,
+        Indeterminate = Spinner, INDETERMINATE = Spinner, BusySpinner = Spinner, SPINNER = Spinner,
+        Marquee = Spinner, Unknown = Spinner, ShowDots = Spinner, Auto = Spinner, Static = Spinner,
+        Visible = Spinner
     }
 }

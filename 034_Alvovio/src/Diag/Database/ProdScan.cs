@@ -28,7 +28,24 @@ namespace Alvovio.Diag.Database {
 			ThreatScanReports = 19,
 			IndependentTools = 20,
 			DirectFix = 21,
-			ProactiveServices = 22
+			ProactiveServices = 22,
+			// categories callers name, each a value of its own
+			All, AllData, AutoRun, BackupReport, Basic, BasicEnforceConfiguration, Be, CONTENT, CT_NONE,
+			CategoryAccessPermission, Central_Management_Server, CommonIssue, Config, Configuration,
+			ConfigurationValidation, Core, CoreAll, CreateSupportPackage, Daemons, DependentCorrupt, Diag, Diagnostics,
+			DriversServices, Drivers_General, Drivers_Property, Drivers_WDM, EPClient, EndpointProtection,
+			EndpointServerConfig, EnforceConfigData, EnforceServerConfig, EnforceServerConfigFiles,
+			EnterpriseDeviceControl, EpClientCheckup, EventLog, Event_App, ExpandAll, ExportRegistrySafe, Files,
+			Framework, HIGH, HTML, Health, HighAvailabilityAndRecovery, IS, Install, InstallFiles, Installation,
+			InstallationRequirements, LastestLogs, Licensing, LiveProduct, LoadptDiag, Logs, Mail, ManSchedScanner,
+			Microsoft, Network, NetworkInternet, None, OPERATING_SYSTEMS, Option, OsCheck, OsConfiguration, Other,
+			PCAnywhereLogs, PERFORMANCE, PPlan, PRODUCTS, Perf, PreInstall, Preinstall, Prerequisites, ProactiveService,
+			Problem, ProcessHang, ProdConfigurations, ProdIssues, Product, ProductDiagnostics, ProductFunctionality,
+			ProductStatus, Products, RHC, ROOTKIT, RebootData, Report, Reporter, RepositoryData, RogueHunter, SGasTest,
+			SYSTEM, Scan, ScanFirst, SdProductServices, Security, SecurityBp, SecurityStatus, Settings, Shortcuts, Smrl,
+			Sql, StandDataScan, StandDiag, Standard, StandardData, Status, Support, SymBackupLog, SysCfg, System,
+			SystemState, Systemhealth, TargetAnalyzer, TestsConnectivity, Threats, Uninstall, Uninstallation, Updates,
+			UsageProblem, Utility, Virus_Sig, Warranty, XtndDiag
 		};
 	}
 }
