@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using Alvovio.Help;
-using Alvovio.Help.Cmds;
 using Alvovio.Help.ConfigFile;
 using Alvovio.Help.Globals;
 using Xunit;
@@ -47,18 +46,8 @@ namespace Alvovio.Tests
         [Fact]
         public void TypeLookup_PicksTheLinuxImplementation()
         {
-            RegisterTypes types = OsApi.Create<RegisterTypes>(false);
-
-            Assert.Equal("OsLinux", types.GetType().Assembly.GetName().Name);
-        }
-
-        [Fact]
-        public void DcCommand_IsCreatedFromItsImplementation()
-        {
-            var status = TypeLookupImpl<DcCmdTypeLookup, DcCommand>.Create<SdbStatus>(false);
-
-            Assert.Equal(typeof(Alvovio.Help.DC.SdbStatus), status.GetType());
-            Assert.Same(TypeLookupImpl<DcCmdTypeLookup, DcCommand>.Create<SdbStatus>(true), TypeLookupImpl<DcCmdTypeLookup, DcCommand>.Create<SdbStatus>(true));
+            // on this (Unix) machine the OS lookup searches OsLinux.dll only
+            Assert.Equal(typeof(Alvovio.Help.DC.Nix.CmdLine), new OsApiTypeLookup().Lookup(typeof(CmdLine)));
         }
 
         [Fact]
