@@ -63,7 +63,7 @@ namespace Alvovio.Tests
             _Sdb.Settings.Version = "4.1";
             _Sdb.Settings.Title = "Diag";
             _Sdb.Settings.Write(_Sdb);
-            SdFactory.Register(new UserSdb(_Sdb));
+            UserSdb.Current.Sdb = _Sdb;
             using (var db = UserSdb.Current.OpenDb())
             {
                 // a table whose columns are each marked primary was made with one table key

@@ -1,21 +1,17 @@
 using System;
-using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 
 
 namespace Alvovio.Help.Globals
 {
     /// <summary>
-    /// The session database of this run, registered with SdFactory once it is created or opened.
+    /// The session database of this run; start-up sets Sdb once the file is created or opened.
     /// </summary>
     public class UserSdb : IDisposable
     {
-        public DbFile Sdb { get; private set; }
+        private static readonly UserSdb _Current = new UserSdb();
 
-        public UserSdb(DbFile sdb)
-        {
-            Sdb = sdb;
-        }
+        public DbFile Sdb { get; set; }
 
         /// <summary>
         /// True when a session database file is in use.
@@ -32,10 +28,7 @@ namespace Alvovio.Help.Globals
             if (Sdb != null) Sdb.Dispose();
         }
 
-        /// <summary>
-        /// null until a session database is registered.
-        /// </summary>
-        public static UserSdb Current { get { return SdFactory.TryReturn<UserSdb>(null); } }
+        public static UserSdb Current { get { return _Current; } }
     }
 
 }
