@@ -1,17 +1,26 @@
 using System;
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 
 
 namespace Alvovio.Help.Globals
 {
     /// <summary>
-    /// The session database of this run; start-up sets Sdb once the file is created or opened.
+    /// The session database of this run; start-up registers one or sets Sdb once the file is
+    /// created or opened.
     /// </summary>
     public class UserSdb : IDisposable
     {
         private static readonly UserSdb _Current = new UserSdb();
 
         public DbFile Sdb { get; set; }
+
+        private UserSdb() { }
+
+        public UserSdb(DbFile sdb)
+        {
+            Sdb = sdb;
+        }
 
         /// <summary>
         /// True when a session database file is in use.
@@ -28,7 +37,10 @@ namespace Alvovio.Help.Globals
             if (Sdb != null) Sdb.Dispose();
         }
 
-        public static UserSdb Current { get { return _Current; } }
+        /// <summary>
+        /// The one registered with SdFactory, else this program's own.
+        /// </summary>
+        public static UserSdb Current { get { return SdFactory.TryReturn<UserSdb>(_Current); } }
     }
 
 }
