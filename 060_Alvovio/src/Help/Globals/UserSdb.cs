@@ -6,11 +6,16 @@ using Alvovio.Diag.Framework;
 namespace Alvovio.Help.Globals
 {
     /// <summary>
-    /// The session database of this run, registered with SdFactory once it is created or opened.
+    /// The session database of this run; start-up registers one or sets Sdb once the file is
+    /// created or opened.
     /// </summary>
     public class UserSdb : IDisposable
     {
-        public DbFile Sdb { get; private set; }
+        private static readonly UserSdb _Current = new UserSdb();
+
+        public DbFile Sdb { get; set; }
+
+        private UserSdb() { }
 
         public UserSdb(DbFile sdb)
         {
@@ -33,9 +38,9 @@ namespace Alvovio.Help.Globals
         }
 
         /// <summary>
-        /// null until a session database is registered.
+        /// The one registered with SdFactory, else this program's own.
         /// </summary>
-        public static UserSdb Current { get { return SdFactory.TryReturn<UserSdb>(null); } }
+        public static UserSdb Current { get { return SdFactory.TryReturn<UserSdb>(_Current); } }
     }
 
 }
