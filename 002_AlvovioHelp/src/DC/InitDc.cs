@@ -37,6 +37,8 @@ namespace Alvovio.Help.DC
 
       bool isNewSdbCreated;
       DcProperties.Current.Sdb = new SdbFile().Create(out isNewSdbCreated);
+      // The collectors write through UserSdb.Current.
+      Alvovio.Diag.SdFactory.Register(new Globals.UserSdb(DcProperties.Current.Sdb));
       return isNewSdbCreated;
     }
 
@@ -58,7 +60,7 @@ namespace Alvovio.Help.DC
       _ProgressReport.Overall.Enqueue(new Message("LoadingPlugins_LT"));
 
       if(isNewSdbCreated)
-        new BeforeProductPlugins().Init();
+        new BeforeProductPlugins().Load(new ObjectName());
 
       Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
       DcPluginsSection section = config.GetSection("DcPluginsSection") as DcPluginsSection;
