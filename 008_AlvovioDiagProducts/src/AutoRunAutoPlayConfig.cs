@@ -7,7 +7,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Tables.AlvovioProduct;
 
 namespace Alvovio.Diag.Products

@@ -1,5 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;

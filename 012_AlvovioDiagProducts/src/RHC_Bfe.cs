@@ -17,7 +17,7 @@ using System.Security.Principal;
 using System.Windows.Forms;
 
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products

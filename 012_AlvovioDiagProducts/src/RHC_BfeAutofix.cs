@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Security.AccessControl;
 using System.Security.Principal;
 
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Microsoft.Win32;
 using Alvovio.Diag.Products.Product;
 using Alvovio.Diag.Reporting;

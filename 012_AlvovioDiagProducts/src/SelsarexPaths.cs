@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;

@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 

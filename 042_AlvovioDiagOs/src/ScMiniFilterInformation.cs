@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 

@@ -3,7 +3,7 @@ using System.Data;
 using System.Linq;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

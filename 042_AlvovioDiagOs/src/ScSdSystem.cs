@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Os
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
     using System.Text;
-    using Alvovio.Diag.Framework.SdOs;
+    using static Alvovio.Diag.Framework.SdOs;
     using System.Security.Permissions;
     using Alvovio.Diag.Framework.WinApi;
     using System.Management;

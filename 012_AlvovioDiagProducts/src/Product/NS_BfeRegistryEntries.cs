@@ -1,4 +1,4 @@
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 using System.Collections.Generic;
 
 namespace Alvovio.Diag.Products.Product {

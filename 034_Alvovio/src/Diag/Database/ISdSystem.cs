@@ -1,6 +1,6 @@
 using System;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SdOs;
+using static Alvovio.Diag.Framework.SdOs;
 namespace Alvovio.Diag.Database
 {
     public interface ISdSystem

@@ -1,5 +1,5 @@
 namespace Alvovio.Diag.Framework {
-	namespace SdOs {
+	public class SdOs {
 		public enum OsType {
 			Unknown = 0,
 			Win95 = 1,
