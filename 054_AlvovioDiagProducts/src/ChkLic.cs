@@ -6,7 +6,6 @@ using RptKb = Alvovio.Diag.Framework.RptKb;
 using LicStatus = Alvovio.Diag.Tables.LicStatus;
 using SdRptTbl = Alvovio.Diag.Tables.SdRptTbl;
 using SdCmdTbl = Alvovio.Diag.Tables.SdCmdTbl;
-using ProdScan = Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Diag.Products
 {

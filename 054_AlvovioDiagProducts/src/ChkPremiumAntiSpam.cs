@@ -14,7 +14,6 @@ using ObjectName = Alvovio.Diag.Framework.ObjectName;
 using RptKb = Alvovio.Diag.Framework.RptKb;
 using ScriptItem = Alvovio.Diag.Framework.ScriptItem;
 using SdVersion = Alvovio.Diag.Framework.SdVersion;
-using ProdScan = Alvovio.Diag.Database.ProdScan;
 using SdRptTbl = Alvovio.Diag.Tables.SdRptTbl;
 using SdCmdTbl = Alvovio.Diag.Tables.SdCmdTbl;
 using ScRegValue = Alvovio.Diag.Os.ScRegValue;
