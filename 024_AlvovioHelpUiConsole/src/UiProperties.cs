@@ -1,6 +1,6 @@
 namespace Alvovio.Help.UiConsole
 {
-    class UiProperties: UI.UiProperties
+    class UiProperties: Help.UiProperties
     {
         private static readonly UiProperties _Instance;
 
@@ -16,7 +16,7 @@ namespace Alvovio.Help.UiConsole
         internal UiProperties()
         {
             // Every new instance replaces the base Current, so only one should be created.
-            UI.UiProperties.Current = this;
+            Help.UiProperties.Current = this;
         }
 
         public static UiProperties Current

@@ -6,7 +6,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Sdb;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Help
 {

@@ -46,5 +46,21 @@ namespace Alvovio.Help
         {
             return LtStringEx.Translate(ltid);
         }
+
+        /// <summary>
+        /// "Key_LT".Translate(iso) is the key's text in the language iso.
+        /// </summary>
+        public static string Translate(this string ltid, string iso)
+        {
+            return LtStringEx.Translate(ltid, iso);
+        }
+
+        /// <summary>
+        /// "Key_LT".Translate(dbLang) is the key's text from dbLang in the language of UiProperties.Current.
+        /// </summary>
+        public static string Translate(this string ltid, DbLang dbLang)
+        {
+            return LtStringEx.Translate(ltid, dbLang);
+        }
     }
 }
