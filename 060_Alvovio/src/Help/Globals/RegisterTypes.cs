@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
@@ -46,13 +47,18 @@ namespace Alvovio.Help.Globals
         }
 
         /// <summary>
-        /// At startup the pairs go to the local factory first. They then always go to the Sdb
-        /// factory.
+        /// At startup Db.DbFactory is set and ICopyDatabase and the pairs go to the local factory
+        /// first. The pairs then always go to the Sdb factory.
         /// </summary>
         public void                     InitialRegister(bool isStartup)
         {
             if (isStartup)
+            {
+                // The database provider and the copier of the template database serve every OS.
+                Db.DbFactory = DbFactory.Init(VerifiedAssembly.ExecutionDir, Path.DirectorySeparatorChar == '/' ? PlatformId.Unix : PlatformId.Windows);
+                SdFactory.Register<ICopyDatabase, CopyDatabase>(TranslationContext.Local);
                 Register(InitalInitTypes, TranslationContext.Local);
+            }
             Register(InitalInitTypes);
             OnInitialRegister();
         }
