@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -55,7 +56,7 @@ namespace Alvovio.Help.Globals
             if (isStartup)
             {
                 // The database provider and the copier of the template database serve every OS.
-                Db.DbFactory = DbFactory.Init(VerifiedAssembly.ExecutionDir, Path.DirectorySeparatorChar == '/' ? PlatformId.Unix : PlatformId.Windows);
+                Db.DbFactory = DbFactory.Init(AppDomain.CurrentDomain.BaseDirectory, Path.DirectorySeparatorChar == '/' ? PlatformId.Unix : PlatformId.Windows);
                 SdFactory.Register<ICopyDatabase, CopyDatabase>(TranslationContext.Local);
                 Register(InitalInitTypes, TranslationContext.Local);
             }
