@@ -101,6 +101,16 @@ namespace Alvovio.Diag.Framework
             return Result.Equal;
         }
 
+        public static bool operator <=(SdVersion left, SdVersion right)
+        {
+            return left.CompareTo(right) <= Result.Equal;
+        }
+
+        public static bool operator >=(SdVersion left, SdVersion right)
+        {
+            return IsResultGreaterThanOrEqual(left.CompareTo(right));
+        }
+
         public static bool IsResultGreaterThanOrEqual(Result result)
         {
             return result >= Result.Equal;

@@ -12,7 +12,9 @@ namespace Alvovio.Diag.Framework {
         public enum OrderBy {
             defaultOrder = 0,
             asc = 1,
-            desc = 2
+            desc = 2,
+            Ascending = asc,
+            DESC = desc
         }
 
         #endregion
@@ -35,7 +37,9 @@ namespace Alvovio.Diag.Framework {
             Join = 0,
             Left,
             Right,
-            Full
+            Full,
+            Inner = Join,
+            INNER_JOIN = Join
         }
 
         #endregion
@@ -314,7 +318,7 @@ namespace Alvovio.Diag.Framework {
             }
         }
 
-        public void AddFields(Field[] fieldNames) {
+        public void AddFields(params Field[] fieldNames) {
             // This function is for DISPLAY FIELDS, we need to display displayable fields only
             foreach (Field field in fieldNames) {
                 AddField(field.TableName + "." + field.ToString());
@@ -384,6 +388,10 @@ namespace Alvovio.Diag.Framework {
         /// Runs SQL query on the table, returning all fields if none were specified.
         /// </summary>
         /// <returns>Data from table</returns>
+        public DataTable ExecuteRows(ExecuteType executeType) {
+            return ExecuteRows(StatementSelect);
+        }
+
         public DataTable ExecuteRows(int limit_rows=0) {
 return ExecuteRows(StatementSelect);
         }

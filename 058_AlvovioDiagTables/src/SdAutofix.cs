@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Tables
         {
             SqlWhere where = new SqlWhere();
             where.And(SdAutofixTbl.AutofixId, SqlWhere.Operator.Equal, AutofixId);
-            base.Update<SdAutofix>(db, new List<Field>{SdAutofixTbl.AutofixResultI}, where);
+            base.Update(db, new List<Field>{SdAutofixTbl.AutofixResultI}, where);
         }
     }
 }

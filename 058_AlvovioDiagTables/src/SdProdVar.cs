@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Tables
             }
             else
             {
-                this.Update(db, SdProdVarTbl.Value, where);
+                this.Update(db, new System.Collections.Generic.List<Field>{SdProdVarTbl.Value}, where);
             }
         }
     }

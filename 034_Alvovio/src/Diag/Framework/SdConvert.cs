@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Framework
 		/// <summary>
 		/// As ChangeType, but null, DBNull and a value that does not convert give defaultValue.
 		/// </summary>
-		public static T ChangeType<T>(object value, T defaultValue)
+		public static T ChangeType<T>(this object value, T defaultValue)
 		{
 			if (value == null || value is DBNull)
 				return defaultValue;
@@ -35,6 +35,14 @@ namespace Alvovio.Diag.Framework
 			{
 				return defaultValue;
 			}
+		}
+
+		/// <summary>
+		/// The number of an enum value, as stored in the tables' integer columns.
+		/// </summary>
+		public static int ToInt(this Enum value)
+		{
+			return Convert.ToInt32(value);
 		}
 
 		public static object ChangeType(Type type, object value)

@@ -106,7 +106,7 @@ namespace Alvovio.Diag.Framework{
         /// Groups rather than maps: each key holds every kept element with that key in input order,
         /// e.g. keys 1,2,1 give {1: [a,c], 2: [b]}.
         /// </summary>
-        public static Dictionary<T, List<U>> ToDictionary<T, U>(this IEnumerable<U> elements, Converter<U, T> key_fn, Predicate<U> keep_fn = null)
+        public static Dictionary<T, List<U>> ToDictionary<T, U>(IEnumerable<U> elements, Converter<U, T> key_fn, Predicate<U> keep_fn = null)
         {
             var dict = new Dictionary<T, List<U>>();
             foreach (var elem in elements)

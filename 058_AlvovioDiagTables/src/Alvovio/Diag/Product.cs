@@ -2,7 +2,6 @@ namespace Alvovio.Diag
 {
     using System;
     using System.Collections.Generic;
-    using Alvovio.Diag.Common;
     using Alvovio.Diag.Database;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Language;

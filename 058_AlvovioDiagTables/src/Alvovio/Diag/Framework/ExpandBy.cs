@@ -6,6 +6,7 @@ namespace Alvovio.Diag.Framework
     public enum ExpandBy
     {
         NoExpansion = 0,
+        None = NoExpansion,
         ProductVar = 1,
         FsRegMap = 2,
         DbVar = 3,
