@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Alvovio.Help;
+using Alvovio.Help.Cmds;
 using Alvovio.Help.ConfigFile;
 using Alvovio.Help.Globals;
 using Xunit;
@@ -48,6 +49,15 @@ namespace Alvovio.Tests
         {
             // on this (Unix) machine the OS lookup searches OsLinux.dll only
             Assert.Equal(typeof(Alvovio.Help.DC.Nix.CmdLine), new OsApiTypeLookup().Lookup(typeof(CmdLine)));
+        }
+
+        [Fact]
+        public void DcCommand_IsCreatedFromDataCollectorByItsAttribute()
+        {
+            // ConsoleUi asks for BrileRoShared's command type and gets DataCollector's implementation
+            var status = TypeLookupImpl<DcCmdTypeLookup, DcCommand>.Create<SdbStatus>(false);
+
+            Assert.IsType<Alvovio.Help.DC.SdbStatus>(status);
         }
 
         [Fact]
