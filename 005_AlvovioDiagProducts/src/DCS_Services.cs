@@ -4,7 +4,6 @@ using Alvovio.Db.Tables;
 using Alvovio.DalreLin.Infra;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Executables;
-using Alvovio.Diag.Common;
 using Alvovio.SymData;
 using Alvovio.Diag.Datainfo;
 using Alvovio.DalreLin.Utils;

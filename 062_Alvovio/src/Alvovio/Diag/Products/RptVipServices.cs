@@ -3,7 +3,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.System;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;
 
 
