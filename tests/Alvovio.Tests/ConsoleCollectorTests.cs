@@ -67,7 +67,7 @@ namespace Alvovio.Tests
             return Convert.ToInt64(Rows(sdb, "SELECT COUNT(*) FROM " + table)[0][0]);
         }
 
-        [Fact(Skip = "UiConsole.exe does not build yet: its path waits for the core classes named in the README")]
+        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes (OsLinux) waits for the file-system types and MultiThreadCollector")]
         public void CollectsThisMachineIntoTheSessionDatabase()
         {
             string output;
@@ -89,7 +89,7 @@ namespace Alvovio.Tests
             Process.Start("chmod", "+x " + path).WaitForExit();
         }
 
-        [Fact(Skip = "UiConsole.exe does not build yet: its path waits for the core classes named in the README")]
+        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes (OsLinux) waits for the file-system types and MultiThreadCollector")]
         public void ParsesTheOutputOfTheLinuxTools()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tools" + Guid.NewGuid().ToString("N"));
