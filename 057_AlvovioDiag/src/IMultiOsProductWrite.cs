@@ -1,5 +1,6 @@
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag
 {
