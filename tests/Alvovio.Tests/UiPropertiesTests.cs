@@ -30,6 +30,9 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
+            // the private temp folder of this process
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 

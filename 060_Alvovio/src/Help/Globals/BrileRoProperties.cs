@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Alvovio.Diag.Framework;
-using Alvovio.Help.UI;
 
 namespace Alvovio.Help.Globals
 {

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Reflection;
 using Alvovio.Diag;
 using Alvovio.Help.Globals;
-using Alvovio.Help.UI;
 
 namespace Alvovio.Help
 {
