@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Help
@@ -14,6 +16,28 @@ namespace Alvovio.Help
 
         public LtStringEx(string key, params object[] args) : base(Format(key, args))
         {
+        }
+
+        /// <summary>
+        /// Put in the text in place of {1}, {2}, ... each time Text is read.
+        /// </summary>
+        public List<object> Args { get; set; }
+
+        public new string Text
+        {
+            get
+            {
+                string text = base.Text;
+                if (Args != null)
+                    for (int i = 0; i < Args.Count; i++)
+                        text = text.Replace("{" + (i + 1) + "}", Convert.ToString(Args[i]));
+                return text;
+            }
+        }
+
+        public static implicit operator LtStringEx(string key)
+        {
+            return key == null ? null : new LtStringEx(key);
         }
 
         public static string Translate(string ltid)
