@@ -65,7 +65,7 @@ namespace AutofixUi3
             SD.SdFactory.Register<SH.IPostRebootCleanup, WindowsRebootCleanup>();
 			
 			var sh = new SH.StartupBrileRo(c);
-			sh.Initialize(new SH.UI.UiProperties("Alvovio Diagnostic Tool", c, SH.Globals.UiDotNet.v35), SH.RunMode.Compact);
+			sh.Initialize(new SH.UiProperties("Alvovio Diagnostic Tool", c, SH.Globals.UiDotNet.v35), SH.RunMode.Compact);
 
             sh.DoReOpenSdb();
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

@@ -14,6 +14,7 @@ using DiagRsrcStr = Alvovio.Diag.Framework.SdResource;
 using IfcProductWrite = Alvovio.Diag.ProductWrite;
 
 using Alvovio.Help.UI;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

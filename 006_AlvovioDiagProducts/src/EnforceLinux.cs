@@ -3,6 +3,7 @@ using System.IO;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

@@ -13,6 +13,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

@@ -11,6 +11,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

@@ -21,6 +21,7 @@ namespace Alvovio.Diag.Products
 	using Alvovio.Help;
 	using Alvovio.Help.DC;
 	using Alvovio.Help.Tables;
+	using static Alvovio.Help.UiProperties;
 
 	public class EPClient : ProductWrite, ISfdcProduct, IAutofixProductPlugin
 	{

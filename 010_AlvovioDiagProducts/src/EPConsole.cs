@@ -37,6 +37,7 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.Globals;
 using Alvovio.Help.UI;
+using static Alvovio.Help.UiProperties;
     
 namespace Alvovio.Diag.Products
 {

@@ -17,7 +17,7 @@ using SD.LanguagePack.Localization;
 
 using Alvovio.Help;
 using Alvovio.Help.Database;
-using Alvovio.Help.UiProperties;
+using static Alvovio.Help.UiProperties;
 using FileInfo = Alvovio.Diag.Os.FileInfo;
 using DirectoryInfo = Alvovio.Diag.Os.DirectoryInfo;
 using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;

@@ -11,7 +11,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Help.Database;
 using Alvovio.Help.Database.ProdScan;
-using Alvovio.Help.UiProperties;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {

@@ -91,7 +91,7 @@ namespace Alvovio.Diag.Ui.Net3 {
 					}
 				}
 			}
-			else if (Alvovio.Help.UI.UiProperties.Current.UiProductDisplayMode == Alvovio.Help.ProductBrand.RedGuide) {
+			else if (Alvovio.Help.UiProperties.Current.UiProductDisplayMode == Alvovio.Help.ProductBrand.RedGuide) {
 				// Closing is cancelled and the subscribers are notified instead. With no
 				// subscribers the window closes normally.
 				if (ApplicationShutdownRequestedEventPublisher.SubscriberCount > 0) {

@@ -100,7 +100,7 @@ namespace Alvovio.Diag.Ui.Net3
             // its whole life.
             if (App.Current != null)
             {
-                Help.UI.UiProperties.Current.IsoChanged += IsoChanged;
+                Help.UiProperties.Current.IsoChanged += IsoChanged;
             }
 
             // A 10 by 5 canvas matches the triangle points, so both triangles overlap in one place

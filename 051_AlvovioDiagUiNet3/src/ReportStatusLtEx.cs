@@ -26,10 +26,10 @@ namespace Alvovio.Diag.Ui.Net3
         static ReportStatusLtEx()
         {
             statusLt = new ReportStatusLt();
-            Help.UI.UiProperties.Current.IsoChanged += IsoChanged;
+            Help.UiProperties.Current.IsoChanged += IsoChanged;
             using (var sdb = App.Current.OpenDbLang(TranslationContext.Sdb))
             {
-                IsoChanged(Help.UI.UiProperties.Current.Iso, null, sdb);
+                IsoChanged(Help.UiProperties.Current.Iso, null, sdb);
             }
         }
 

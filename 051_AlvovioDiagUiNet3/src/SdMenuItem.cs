@@ -534,7 +534,7 @@ namespace Alvovio.Diag.Ui.Net3
                 visibleBinding.Converter = new MultiBoolAndConverter();
                 visibleBinding.Bindings.Add(new System.Windows.Data.Binding
                     {
-                        Source = Alvovio.Help.UI.UiProperties.Current,
+                        Source = Alvovio.Help.UiProperties.Current,
                         Path = new System.Windows.PropertyPath("UiProductDisplayMode"),
                         Mode = System.Windows.Data.BindingMode.OneWay,
                         Converter = new HasFlagsConverter(null),

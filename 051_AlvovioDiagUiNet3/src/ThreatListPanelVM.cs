@@ -814,7 +814,7 @@ namespace Alvovio.Diag.Ui.Net3
                 try
                 {
                     using (var lang = Globals.UiSdb.Current.OpenDbLang(Alvovio.Diag.Framework.TranslationContext.CurrentPerson))
-                        to_update.SetTranslation(Alvovio.Help.UI.UiProperties.Current.Iso, lang);
+                        to_update.SetTranslation(Alvovio.Help.UiProperties.Current.Iso, lang);
                 }
                 catch { }
 

@@ -25,8 +25,8 @@ namespace Alvovio.Diag.Ui.Net3
             InitializeComponent();
 
             // check if UiProperities available
-            if (Alvovio.Help.UI.UiProperties.Current != null)
-                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UI.UiProperties.Current).PropertyChanged += this.UiBrandChanged;
+            if (Alvovio.Help.UiProperties.Current != null)
+                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UiProperties.Current).PropertyChanged += this.UiBrandChanged;
             // get logo for partner
             UpdateBrandLogo();
         }
@@ -38,8 +38,8 @@ namespace Alvovio.Diag.Ui.Net3
         ~BrileRoStatusBar()
         {
             // check if UiProperities were available, if so remove notifier
-            if (Alvovio.Help.UI.UiProperties.Current != null)
-                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UI.UiProperties.Current).PropertyChanged -= this.UiBrandChanged;
+            if (Alvovio.Help.UiProperties.Current != null)
+                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UiProperties.Current).PropertyChanged -= this.UiBrandChanged;
         }
 
         public string StatusText
@@ -62,7 +62,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     // Only the bits under ConsumerMask are compared, so other flags in the display
                     // mode do not change the result.
-                    return (Alvovio.Help.UI.UiProperties.Current.UiProductDisplayMode & UiProductDisplayMode.ConsumerMask) == UiProductDisplayMode.Consumer;
+                    return (Alvovio.Help.UiProperties.Current.UiProductDisplayMode & UiProductDisplayMode.ConsumerMask) == UiProductDisplayMode.Consumer;
                 }
                 catch
                 {

@@ -14,6 +14,7 @@ using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Products;
 using Alvovio.Help;
 using Alvovio.Help.DC;
+using static Alvovio.Help.UiProperties;
 
 
 

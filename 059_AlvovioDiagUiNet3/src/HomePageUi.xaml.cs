@@ -122,13 +122,13 @@ namespace Alvovio.Diag.Ui.Net3
             InitializeComponent();
             // Because UiProperties.Current holds this handler, the control stays reachable, so the
             // finalizer that removes it does not run while the subscription is live.
-            Alvovio.Help.UI.UiProperties.Current.PropertyChanged += new PropertyChangedEventHandler(UiBrandChanged);
+            Alvovio.Help.UiProperties.Current.PropertyChanged += new PropertyChangedEventHandler(UiBrandChanged);
             UpdateUIDisplayMode();
         }
 
         ~HomePageUi()
         {
-            Alvovio.Help.UI.UiProperties.Current.PropertyChanged -= new PropertyChangedEventHandler(UiBrandChanged);
+            Alvovio.Help.UiProperties.Current.PropertyChanged -= new PropertyChangedEventHandler(UiBrandChanged);
         }
 
         #region HelperMethods

@@ -349,7 +349,7 @@ namespace Alvovio.Diag.Ui.Net3
         {            
             SfdcPickUrlsVM urlvm = new SfdcPickUrlsVM();
             // If no endpoint is set, the window is closed and no option is chosen.
-            if (UrlEndpoint.SetUrlEndpoint(urlvm, true, Help.UI.UiProperties.Current.UiProductDisplayMode == Help.ProductBrand.Monsoon) == null)
+            if (UrlEndpoint.SetUrlEndpoint(urlvm, true, Help.UiProperties.Current.UiProductDisplayMode == Help.ProductBrand.Monsoon) == null)
             {
                 Parent.LogoutCloseWindow();
             }

@@ -72,6 +72,12 @@ namespace Alvovio.Tests
             Assert.Equal("fr", UiProperties.Current.Iso);
             Assert.Equal("ouvrir", "Open_LT".Translate());
 
+            // the console registers its UiProperties as the IUiProperties the collectors ask for
+            SdFactory.RegisterAllInterfaces(UiProperties.Current);
+            IUiProperties ui = SdFactory.Return<IUiProperties>();
+            Assert.Equal("Alvovio Help", ui.Title);
+            Assert.Equal(UiDotNet.None, ui.UiDotNet);
+
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
             try

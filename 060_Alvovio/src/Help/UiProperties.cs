@@ -13,7 +13,7 @@ using Alvovio.Help.Factory;
 using SD = System.Diagnostics;
 namespace Alvovio.Help {
 	// ======================================
-	public abstract class UiProperties : NotifyPropertyChanged, IDisposable
+	public class UiProperties : NotifyPropertyChanged, IDisposable, Globals.IUiProperties
 	{
 		public const string  TitleName   = "Alvovio Help";
 		string              _Iso;
@@ -23,6 +23,9 @@ namespace Alvovio.Help {
 
         public static UiProperties Current { get; protected set; }
 		public bool                IsSilent   { get; set; }
+		public bool                IsClosing  { get; set; }
+		public string              LogCmds    { get; set; }
+		public Globals.UiDotNet    UiDotNet   { get; private set; }
 		// ---------------------------------------------------------------
 		public string Iso {
 			get { return _Iso; }
@@ -170,6 +173,7 @@ namespace Alvovio.Help {
 			IsSilent   = false;
 			HasRebooted = false;
 			IsDebugMode = false;
+			UiDotNet = Globals.UiDotNet.None;
 			ExecutionDir = Path.GetDirectoryName(Application.ExecutablePath);
             // The folder name includes the process id, so several running copies never share one
             // temp folder; for example pid 4321 gives <temp>\Temp4321.
@@ -178,6 +182,15 @@ namespace Alvovio.Help {
             // create private temp folder
 			CreatePrivateTempFolder();
 		}
+
+        // The UI's own properties: its title, command line and .NET version
+        public UiProperties(string title, CmdLine cmdline, Globals.UiDotNet uiDotNet) : this()
+        {
+            Title = title;
+            CmdLine = cmdline;
+            UiDotNet = uiDotNet;
+            Current = this;
+        }
 
         string BuildTempDirPath(int pid)
         {
@@ -429,9 +442,13 @@ namespace Alvovio.Help {
             return false;
         }
         // ===============================================================
-        public enum UiDotNetType { V2 = 2, V3 = 3 }
+        public enum UiDotNetType {
+            None = 0, V2 = 2, V3 = 3, Dotnet4, DotNet45, ScanUi, win_forms, Loaded, SDUX, Shell3Pane, WizardCategory, DotNetAgent, MONO_x64, NET_x64, NET_x86,
+            // names callers use for the versions above
+            Net2Ui = V2, Net3 = V3, Net3Ui = V3, Wpf = V3
+        }
         // ===============================================================
-        public void InvokeUiThread (SdAction fn, bool wait = false)
+        public bool InvokeUiThread (Alvovio.Diag.SdAction fn, bool wait = false)
         {
             var invoker = BrileRoFactory.Create<TUiThreadInvoker>();
             if (wait) {
@@ -450,8 +467,15 @@ namespace Alvovio.Help {
                 // queued call waits for that same thread.
                 done.WaitOne();
             }else{
-                invoker.Invoke(fn);
+                invoker.Invoke(new SdAction(fn));
             }
+            return true;
+        }
+        // ---------------------------------------------------------------
+        // No UI here to ask for a file name: null, as for a cancel
+        public string GetScheduledRelaunchFilename (bool ask)
+        {
+            return null;
         }
         // ===============================================================
         ~UiProperties ()

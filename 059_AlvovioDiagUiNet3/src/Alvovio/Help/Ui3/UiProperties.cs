@@ -7,7 +7,7 @@ namespace Alvovio.Help.Ui3
   /// Singleton created by the static constructor; the instance constructor registers itself as the
   /// base class Current.
   /// </summary>
-  class UiProperties : Help.UI.UiProperties
+  class UiProperties : Help.UiProperties
   {
     private static readonly UiProperties _Instance;
 
@@ -18,7 +18,7 @@ namespace Alvovio.Help.Ui3
 
     internal UiProperties()
     {
-      Help.UI.UiProperties.Current = this;
+      Help.UiProperties.Current = this;
     }
 
     public static UiProperties Current { get { return _Instance; } }

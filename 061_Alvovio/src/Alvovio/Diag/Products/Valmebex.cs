@@ -6,6 +6,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework.Grid;
+using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {
