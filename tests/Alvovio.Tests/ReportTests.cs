@@ -98,7 +98,8 @@ namespace Alvovio.Tests
             Assert.Equal(DebugModel.DebugStatus.Default, reread.Status);
             Assert.False(reread.Equals(previous));
 
-            reread.Commit(true);
+            reread.DisableDebug();
+            reread.Commit(false);
             Assert.Equal(0, store["Level"]);
             model.ReadFromSystem();
             Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);

@@ -46,6 +46,9 @@ namespace Alvovio.Diag.Framework.Win
         ResourceRequirementsList = 10,
         Qword = 11, // 64-bit number
         BinaryDate = 12,
+        // names callers use
+        REG_SZ = String, SZ = String, sz = String, KIND_SZ = String, REG_EXPAND_SZ = ExpandString, MULTI_SZ = MultiString,
+        REG_DWORD = Dword, DWord = Dword, dword = Dword, KIND_DWORD = Dword,
     }
 
     /// <summary>

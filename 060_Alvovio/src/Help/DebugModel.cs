@@ -8,9 +8,8 @@ namespace Alvovio.Help
     /// One product's debug settings: submodels of options. ReadFromSystem loads what the system
     /// holds; EnableDefaultDebug or DisableDebug set the values; Commit writes them back.
     /// </summary>
-    public abstract class DebugModel
+    public abstract class DebugModel : DebugStatusScope
     {
-        public enum DebugStatus { Disabled, Off = Disabled, Default, VerboseOrHigher }
 
         private ICollection<IDebugActionItem> _DebugActionsOn;
         private ICollection<IDebugActionItem> _DebugActionsOff;
@@ -95,12 +94,12 @@ namespace Alvovio.Help
         }
 
         /// <summary>
-        /// Writes the values to the system; with disable, the disabled values are set first.
+        /// Writes the values to the system; restoring tells the submodels that saved values are
+        /// being put back.
         /// </summary>
-        public void Commit(bool disable)
+        public virtual void Commit(bool restoring = false)
         {
-            if (disable) DisableDebug();
-            foreach (var submodel in Submodels) submodel.Commit();
+            foreach (var submodel in Submodels) submodel.Commit(restoring);
         }
 
         public void SaveValues(Dictionary<string, object> value_list)
@@ -111,6 +110,25 @@ namespace Alvovio.Help
         public void LoadValues(Dictionary<string, object> value_list)
         {
             foreach (var submodel in Submodels) submodel.LoadValues(value_list);
+        }
+
+        /// <summary>
+        /// The stored values as a list (a preset); LoadValues takes such a list back.
+        /// </summary>
+        public List<DebugValue> SaveValuesAsList()
+        {
+            var values = new Dictionary<string, object>();
+            SaveValues(values);
+            var list = new List<DebugValue>();
+            foreach (var kv in values) list.Add(new DebugValue { Name = kv.Key, Value = kv.Value });
+            return list;
+        }
+
+        public void LoadValues(List<DebugValue> values)
+        {
+            var value_list = new Dictionary<string, object>();
+            foreach (var v in values) value_list[v.Name] = v.Value;
+            LoadValues(value_list);
         }
 
         public override string ToString()
@@ -124,10 +142,37 @@ namespace Alvovio.Help
     }
 
     /// <summary>
+    /// One stored value of a debug model, named by the key its submodel saves it under.
+    /// </summary>
+    public class DebugValue
+    {
+        public string Name { get; set; }
+        public object Value { get; set; }
+    }
+
+    /// <summary>
+    /// The type of DebugOption.NoChange.
+    /// </summary>
+    public class NoChangeValue
+    {
+    }
+
+    /// <summary>
+    /// Holds DebugStatus for debug models and their submodels.
+    /// </summary>
+    public abstract class DebugStatusScope
+    {
+        public enum DebugStatus { Disabled, Off = Disabled, Default, VerboseOrHigher }
+    }
+
+    /// <summary>
     /// A group of options of one debug model, committed together.
     /// </summary>
-    public abstract class DebugSubmodel
+    public abstract class DebugSubmodel : DebugStatusScope
     {
+        private ICollection<IDebugActionItem> _DebugActionsOn;
+        private ICollection<IDebugActionItem> _DebugActionsOff;
+
         protected DebugSubmodel()
         {
             Controls = new List<DebugOption>();
@@ -170,12 +215,14 @@ namespace Alvovio.Help
 
         public virtual ICollection<IDebugActionItem> DebugActionsOn
         {
-            get { return Collect(c => c.DebugActionsOn); }
+            get { return _DebugActionsOn ?? Collect(c => c.DebugActionsOn); }
+            set { _DebugActionsOn = value; }
         }
 
         public virtual ICollection<IDebugActionItem> DebugActionsOff
         {
-            get { return Collect(c => c.DebugActionsOff); }
+            get { return _DebugActionsOff ?? Collect(c => c.DebugActionsOff); }
+            set { _DebugActionsOff = value; }
         }
 
         private ICollection<IDebugActionItem> Collect(Func<DebugOption, ICollection<IDebugActionItem>> actions)
@@ -212,7 +259,7 @@ namespace Alvovio.Help
         {
         }
 
-        public virtual void Commit()
+        public virtual void Commit(bool restoring = false)
         {
             PreCommit();
             Controls.ForEach(c => { if (!ReferenceEquals(c.Value, DebugOption.NoChange)) c.Commit(); });
@@ -242,7 +289,7 @@ namespace Alvovio.Help
         /// <summary>
         /// A Value that tells Commit to leave the setting as it is.
         /// </summary>
-        public static readonly object NoChange = new object();
+        public static readonly NoChangeValue NoChange = new NoChangeValue();
 
         private object _Value;
 
@@ -280,7 +327,18 @@ namespace Alvovio.Help
 
         public virtual bool IsDefaultEnabled
         {
-            get { return Equals(DisplayValue, DefaultDebugEnabledValue); }
+            get { return ValueEquals(DisplayValue, DefaultDebugEnabledValue); }
+        }
+
+        /// <summary>
+        /// Numbers compare by value whatever their type (a DWORD read as uint equals the int 1).
+        /// </summary>
+        protected static bool ValueEquals(object a, object b)
+        {
+            if (Equals(a, b)) return true;
+            if (a == null || b == null || a is string || b is string || !(a is IConvertible) || !(b is IConvertible)) return false;
+            try { return Convert.ToDecimal(a) == Convert.ToDecimal(b); }
+            catch (Exception) { return false; }
         }
 
         public virtual bool IsAtLeastDefaultEnabled
@@ -336,6 +394,53 @@ namespace Alvovio.Help
         {
             OnPropertyChanged("Value");
             OnPropertyChanged("DisplayValue");
+        }
+    }
+}
+
+namespace Alvovio.Help
+{
+    /// <summary>
+    /// A debug option made of other options: read, set and committed together.
+    /// </summary>
+    public abstract class DebugOptionGroup : DebugOption
+    {
+        protected DebugOptionGroup(string title)
+        {
+            Title = title;
+            Controls = new List<DebugOption>();
+        }
+
+        protected DebugOptionGroup(DebugOptionGroup that) : base(that)
+        {
+            Controls = that.Controls.ConvertAll(c => c.Clone());
+        }
+
+        public List<DebugOption> Controls { get; protected set; }
+
+        public override bool IsDefaultEnabled
+        {
+            get { return Controls.TrueForAll(c => c.IsDefaultEnabled); }
+        }
+
+        public override void ReadFromSystem()
+        {
+            Controls.ForEach(c => c.ReadFromSystem());
+        }
+
+        public override void Commit()
+        {
+            Controls.ForEach(c => { if (!ReferenceEquals(c.Value, NoChange)) c.Commit(); });
+        }
+
+        public override void SetDefaultEnabledValue()
+        {
+            Controls.ForEach(c => c.SetDefaultEnabledValue());
+        }
+
+        public override void SetDisabledValue()
+        {
+            Controls.ForEach(c => c.SetDisabledValue());
         }
     }
 }
