@@ -1,59 +1,57 @@
 using System;
 using Alvovio.Diag.Framework;
 
-namespace Alvovio.Help.ReportException
-{
-    /// <summary>
-    /// Where an exception is reported; callers combine targets with |. Nowhere drops the report.
-    /// </summary>
-    [Flags]
-    public enum To : long
-    {
-        Nowhere = 0,
-        Log = 1L << 0,
-        LOG = Log,
-        LOG_FILE = Log,
-        Info = 1L << 1,
-        Alvovio = 1L << 2,
-        StdErr = 1L << 3,
-        Internal = 1L << 4,
-        ReportErrorFile = 1L << 5,
-        Exception = 1L << 6,
-        SymDiag = 1L << 7,
-        Db = 1L << 8,
-        Database = Db,
-        SereSilent = 1L << 9,
-        LocalServer = 1L << 10,
-        Error = 1L << 11,
-        Diaglog = 1L << 12,
-        DebugLog = 1L << 13,
-        Debug = 1L << 14,
-        User = 1L << 15,
-        Trace = 1L << 16,
-        RptCrashLog = 1L << 17,
-        LogIntSlfDbg = 1L << 18,
-        Local = 1L << 19,
-        BrileRo = 1L << 20,
-        Window = 1L << 21,
-        UnExpected = 1L << 22,
-        RptTestResultLog = 1L << 23,
-        Report = 1L << 24,
-        NATIVE_ERROR = 1L << 25,
-        LiveDoc = 1L << 26,
-        Email = 1L << 27,
-        ContextString = 1L << 28,
-        Cat = 1L << 29,
-        App = 1L << 30,
-        Both = Log | Alvovio,
-        BOTH = Both,
-        BothPingAndLog = Both,
-        All = -1L,
-    }
-}
-
 namespace Alvovio.Help
 {
-    using Alvovio.Help.ReportException;
+    public static class ReportException
+    {
+        /// <summary>
+        /// Where an exception is reported; callers combine targets with |. Nowhere drops the report.
+        /// </summary>
+        [Flags]
+        public enum To : long
+        {
+            Nowhere = 0,
+            Log = 1L << 0,
+            LOG = Log,
+            LOG_FILE = Log,
+            Info = 1L << 1,
+            Alvovio = 1L << 2,
+            StdErr = 1L << 3,
+            Internal = 1L << 4,
+            ReportErrorFile = 1L << 5,
+            Exception = 1L << 6,
+            SymDiag = 1L << 7,
+            Db = 1L << 8,
+            Database = Db,
+            SereSilent = 1L << 9,
+            LocalServer = 1L << 10,
+            Error = 1L << 11,
+            Diaglog = 1L << 12,
+            DebugLog = 1L << 13,
+            Debug = 1L << 14,
+            User = 1L << 15,
+            Trace = 1L << 16,
+            RptCrashLog = 1L << 17,
+            LogIntSlfDbg = 1L << 18,
+            Local = 1L << 19,
+            BrileRo = 1L << 20,
+            Window = 1L << 21,
+            UnExpected = 1L << 22,
+            RptTestResultLog = 1L << 23,
+            Report = 1L << 24,
+            NATIVE_ERROR = 1L << 25,
+            LiveDoc = 1L << 26,
+            Email = 1L << 27,
+            ContextString = 1L << 28,
+            Cat = 1L << 29,
+            App = 1L << 30,
+            Both = Log | Alvovio,
+            BOTH = Both,
+            BothPingAndLog = Both,
+            All = -1L,
+        }
+    }
 
     public enum ExceptionReportType
     {
@@ -68,9 +66,9 @@ namespace Alvovio.Help
         /// Writes the exception (after info, if any) as an Exception entry into the session
         /// database's log; without a database it goes to the trace listeners.
         /// </summary>
-        public static void ReportTo(this Exception e, To to, Db Db = null, string info = null)
+        public static void ReportTo(this Exception e, ReportException.To to, Db Db = null, string info = null)
         {
-            if (to == To.Nowhere)
+            if (to == ReportException.To.Nowhere)
                 return;
             string message = string.IsNullOrEmpty(info) ? e.ToString() : info + "\n" + e;
             if (Db != null)
@@ -79,34 +77,34 @@ namespace Alvovio.Help
                 System.Diagnostics.Trace.TraceError(message);
         }
 
-        public static void ReportTo(this Exception e, To to, string info)
+        public static void ReportTo(this Exception e, ReportException.To to, string info)
         {
             e.ReportTo(to, null, info);
         }
 
         public static void ReportTo(this Exception e, Db Db = null)
         {
-            e.ReportTo(To.Log, Db);
+            e.ReportTo(ReportException.To.Log, Db);
         }
 
         public static void ReportToDb(this Exception e, Db db, string source)
         {
-            e.ReportTo(To.Db, db, source);
+            e.ReportTo(ReportException.To.Db, db, source);
         }
 
         public static void ReportToAlvovio(this Exception e, Db db = null, string info = null)
         {
-            e.ReportTo(To.Alvovio, db, info);
+            e.ReportTo(ReportException.To.Alvovio, db, info);
         }
 
         public static void ReportToAlvovio(this Exception e, string info, string source = null, ExceptionReportType type = ExceptionReportType.Auto, bool silent = false)
         {
-            e.ReportTo(To.Alvovio, null, string.IsNullOrEmpty(source) ? info : source + ": " + info);
+            e.ReportTo(ReportException.To.Alvovio, null, string.IsNullOrEmpty(source) ? info : source + ": " + info);
         }
 
         public static void ReportToUser(this Exception e, string message = null, bool silent = false)
         {
-            e.ReportTo(To.User, null, message);
+            e.ReportTo(ReportException.To.User, null, message);
         }
     }
 }

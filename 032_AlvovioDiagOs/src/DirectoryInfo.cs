@@ -13,7 +13,7 @@ namespace Alvovio.Diag.Os
     using Framework;
     using Framework.Win;
     using Help.DC;
-    using Help.ReportException;
+    using static Help.ReportException;
     using System;
     using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 #region Using
 
-using Alvovio.Help.ReportException;
+using static Alvovio.Help.ReportException;
 
 #endregion
 

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Alvovio.Diag.Framework.PsDoc;
+using Alvovio.Help.Globals;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
@@ -122,6 +126,65 @@ namespace Alvovio.Tests
             Assert.Equal(SdCmdTbl.Status.RanError, action.Run(() => updates++, null));
             Assert.Equal(SdRptTbl.StatusType.Error, action.Status);
             Assert.Equal(2, updates);
+        }
+            // a session database as the program makes it: template from the table classes, then a copy
+        static DbFile NewSession(string dir)
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
+            Directory.CreateDirectory(dir);
+            SdMessageBox.IsDisplayedByConsole = true;
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "ValreFen.SdDb")).New());
+            ICopyDatabase copy = new CopyDatabase { Source = Path.Combine(dir, "ValreFen.SdDb"), Destination = Path.Combine(dir, "Session.SdDb") };
+            copy.Copy();
+            var sdb = new DbFile();
+            sdb.Write(copy.Destination);
+            return sdb;
+        }
+
+        [Fact]
+        public void ReportedExceptionIsReadBackFromTheSessionLog()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
+            using (var sdb = NewSession(dir))
+            using (var db = sdb.OpenDb())
+            {
+                new InvalidOperationException("drive gone").ReportTo(ReportException.To.Nowhere, db);
+                new InvalidOperationException("drive gone").ReportToDb(db, "Collecting drives");
+                var dt = Sql.ExecuteRows(db, "select EntryTypeI, Entry_LTH from SdCmdLogTbl");
+                Assert.Equal(1, dt.Rows.Count);
+                Assert.Equal((long)DbLog.EntryType.Exception, Convert.ToInt64(dt.Rows[0][0]));
+                Assert.StartsWith("Collecting drives\nSystem.InvalidOperationException: drive gone", (string)dt.Rows[0][1]);
+            }
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void ProactiveServiceReportFillsItsDocumentFromRows()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
+            using (var sdb = NewSession(dir))
+            {
+                UserSdb.Current.Sdb = sdb;
+                using (var db = sdb.OpenDb())
+                {
+                    new SdVar { Name = "Beta", Value = "2", VarType = SdVarTbl.VarType.DbVar }.Write(db);
+                    new SdVar { Name = "Alpha", Value = "1", VarType = SdVarTbl.VarType.DbVar }.Write(db);
+                }
+                var report = new PsReport_WithTable { Title = "Variables", Table = new Diag.Framework.PsDoc.Table { DataSource = new SqlDataSource { Sql = "select Name, Value from SdVarTbl order by Name" } } };
+                var preface = new PsReport_WithTable { Title = "About", IsPreface = true };
+                var doc = new Document();
+                Assert.True(doc.CreateFrom(new PsReport[] { report, preface }, Display.DEFAULT));
+
+                Assert.Equal("About", doc.Preface.Single().Title.Text);
+                var section = doc.Sections.Single();
+                Assert.Equal("Variables", section.Title.Text);
+                var table = (Diag.Framework.PsDoc.Table)section.Elements.Single();
+                Assert.Equal(new[] { "Name", "Value" }, table.DataSource.Columns.Select(c => c.Text));
+                Assert.Equal(new[] { "Alpha=1", "Beta=2" }, table.DataSource.Rows.Select(r => string.Join("=", r.Select(Convert.ToString))));
+                UserSdb.Current.Sdb = null;
+            }
+            try { Directory.Delete(dir, true); } catch (IOException) { }
         }
     }
 }

@@ -7,7 +7,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
 using Alvovio.Help.DataCollector.Framework;
-using Alvovio.Help.ReportException;
+using static Alvovio.Help.ReportException;
 
 #endregion
 
