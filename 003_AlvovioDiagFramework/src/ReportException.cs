@@ -59,7 +59,16 @@ namespace Alvovio.Help
         All,
         BrileRo,
     }
+}
 
+namespace Alvovio
+{
+    using Alvovio.Help;
+
+    /// <summary>
+    /// In namespace Alvovio, so that callers anywhere under it see the ReportTo* methods without a
+    /// using (several call them with no using of Alvovio.Help).
+    /// </summary>
     public static class ExtensionMethods
     {
         /// <summary>

@@ -146,7 +146,7 @@ namespace Alvovio.Diag.Ui.Net3 {
             // written in addition, not in place of it.
             if (exception != null) {
                 entry = new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.AutofixException, exception.ToString());
-                Alvovio.Help.ExtensionMethods.ReportToAlvovio(exception, "Error while performing fix:", "Autofix " + AutofixId);
+                Alvovio.ExtensionMethods.ReportToAlvovio(exception, "Error while performing fix:", "Autofix " + AutofixId);
                 using (Db db = Globals.UserSdb.Current.OpenDb()) {
                     entry.Write(db);
                 }
