@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using Alvovio.Diag.Collectors;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Framework.WinApi.WindowsFirewall;
 using Alvovio.Diag.Tables;
+using WindowsFirewall = Alvovio.Diag.Framework.WinApi.WindowsFirewall;
 
 #region V2 framework
 

@@ -10,7 +10,6 @@ using Microsoft.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi.IIS7;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.Common;
 using Alvovio.Diag.Os;
 
 namespace Alvovio.Diag.Os

@@ -5,7 +5,6 @@ using System.Security.Permissions;
 using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Utility;
 
 namespace Alvovio.Diag.Os
 {

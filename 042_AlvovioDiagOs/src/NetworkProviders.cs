@@ -2,7 +2,6 @@ using System;
 using Alvovio.Diag.Framework;
 using Microsoft.Win32;
 using System.Management;
-using Alvovio.Diag.Utility;
 
 namespace Alvovio.Diag.Os
 {

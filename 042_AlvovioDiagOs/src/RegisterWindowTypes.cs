@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Tbl.Sd.CD.S;
 using Help = Alvovio.Help;
 
 

@@ -7,6 +7,7 @@ namespace Alvovio.Diag.Os {
 	using Alvovio.Diag.Tables;
 	using Alvovio.Diag.Framework.WinApi;
 	using Alvovio.Diag.Framework.WinApi.WindowsFirewall;
+	using V2 = Alvovio.Diag.Framework.WinApi.WindowsFirewall.V2;
 
 	/* This class represents the Windows Firewall with Advanced Security
 	 * policy (Firewall 2.0).

@@ -139,6 +139,56 @@ namespace Alvovio.Diag.Framework.WinApi.WindowsFirewall.V1
     }
 
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("A6207B2E-7CDD-426A-951E-5E1CBC5AFEAD")]
+    public interface INetFwIcmpSettings
+    {
+        bool AllowOutboundDestinationUnreachable { get; set; }
+
+        bool AllowRedirect { get; set; }
+
+        bool AllowInboundEchoRequest { get; set; }
+
+        bool AllowOutboundTimeExceeded { get; set; }
+
+        bool AllowOutboundParameterProblem { get; set; }
+
+        bool AllowOutboundSourceQuench { get; set; }
+
+        bool AllowInboundRouterRequest { get; set; }
+
+        bool AllowInboundTimestampRequest { get; set; }
+
+        bool AllowInboundMaskRequest { get; set; }
+
+        bool AllowOutboundPacketTooBig { get; set; }
+    }
+
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("174A0DDA-E9F9-449D-993B-21AB667CA456")]
+    public interface INetFwProfile
+    {
+        NetFwProfileType Type { get; }
+
+        bool FirewallEnabled { get; set; }
+
+        bool ExceptionsNotAllowed { get; set; }
+
+        bool NotificationsDisabled { get; set; }
+
+        bool UnicastResponsesToMulticastBroadcastDisabled { get; set; }
+
+        INetFwRemoteAdminSettings RemoteAdminSettings { get; }
+
+        INetFwIcmpSettings IcmpSettings { get; }
+
+        INetFwOpenPorts GloballyOpenPorts { get; }
+
+        INetFwServices Services { get; }
+
+        INetFwAuthorizedApplications AuthorizedApplications { get; }
+    }
+
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("D4BECDDF-6F73-4A83-B832-9C66874CD20E")]
     public interface INetFwRemoteAdminSettings
     {

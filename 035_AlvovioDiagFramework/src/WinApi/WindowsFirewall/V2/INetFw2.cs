@@ -124,6 +124,47 @@ namespace Alvovio.Diag.Framework.WinApi.WindowsFirewall.V2
         NetFwModifyState LocalPolicyModifyState { get; }
     }
 
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
+    [Guid("AF230D27-BABA-4E42-ACED-F524F22CFCE2")]
+    public interface INetFwRule
+    {
+        string Name { get; set; }
+
+        string Description { get; set; }
+
+        string ApplicationName { get; set; }
+
+        string ServiceName { get; set; }
+
+        NetFwIpProtocol Protocol { get; set; }
+
+        string LocalPorts { get; set; }
+
+        string RemotePorts { get; set; }
+
+        string LocalAddresses { get; set; }
+
+        string RemoteAddresses { get; set; }
+
+        string IcmpTypesAndCodes { get; set; }
+
+        NetFwRuleDirection Direction { get; set; }
+
+        object Interfaces { get; set; }
+
+        string InterfaceTypes { get; set; }
+
+        bool Enabled { get; set; }
+
+        string Grouping { get; set; }
+
+        NetFwProfileType2 Profiles { get; set; }
+
+        bool EdgeTraversal { get; set; }
+
+        NetFwAction Action { get; set; }
+    }
+
     /// <summary>
     /// This extends INetFwRule, so the base members must come first in the same order.
     /// </summary>
