@@ -3,6 +3,7 @@ using System.Diagnostics;
 using Alvovio.Diag.Framework;
 using System.ComponentModel;
 using Alvovio.Diag.Tables;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,5 +1,6 @@
 using System;
 using Alvovio.Diag.Tables;
+using Process = System.Diagnostics.Process;
 using System.Diagnostics;
 using Alvovio.Diag.Framework;
 using System.ComponentModel;

@@ -10,7 +10,6 @@ using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Help;
-using Alvovio.Debug;
 
 namespace Alvovio.Diag.Os
 {

@@ -3,7 +3,6 @@ using System.Linq;
 
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.HTTP;
 using Alvovio.Diag.Tables;
 
 

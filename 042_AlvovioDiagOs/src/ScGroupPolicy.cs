@@ -3,7 +3,6 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System.IO;
-using Alvovio.Diag.WinApi;
 using WinApi = Alvovio.Diag.Framework.WinApi.Process;
 using DC = Alvovio.Help.DC;
 using System.ComponentModel;

@@ -18,7 +18,6 @@ using Alvovio.Diag.Tables;
 
 
 using Alvovio.Help;
-using Alvovio.Debug;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,7 +1,5 @@
 using System;
-using Alvovio.Diag.Engine;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Depot;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os

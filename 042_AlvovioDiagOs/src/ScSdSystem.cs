@@ -3,7 +3,6 @@ using Microsoft.Win32;
 namespace Alvovio.Diag.Os
 {
     using Alvovio.Diag.Framework;
-    using Alvovio.Diag.Registry;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
     using Alvovio.Help.DC;

@@ -2,6 +2,7 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 
 namespace Alvovio.Diag.Os
 {

@@ -2,7 +2,6 @@ namespace Alvovio.Diag.Os
 {
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.NativeApi.Cmd;
-    using Alvovio.Diag.Registry;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
     using Alvovio.Help.DC;

@@ -2,7 +2,6 @@ using System;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.WinApi;
 using Alvovio.Help;
 using System.IO;
 using DC = Alvovio.Help.DC;

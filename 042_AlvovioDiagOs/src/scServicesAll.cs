@@ -7,7 +7,6 @@ using System.ServiceProcess;
 using System.Text;
 using System.Windows.Markup;
 
-using Alvovio.Diag.Os.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using WinApi = Alvovio.Diag.Framework.WinApi;

@@ -46,6 +46,7 @@ namespace Alvovio.Diag.Framework.Win
         ResourceRequirementsList = 10,
         Qword = 11, // 64-bit number
         BinaryDate = 12,
+        Invalid = 0xFFFFFFFF, // No value: it does not exist or could not be read
     }
 
     /// <summary>

@@ -38,6 +38,7 @@ namespace Alvovio.Diag.Framework.Win
     public string KeyPath { get { return Path.KeyPath; } }
     public RegHive Hive { get { return Path.Hive; } }
     public bool IsOpen { get { return m_hkey != IntPtr.Zero; } }
+    internal IntPtr Handle { get { return m_hkey; } }
 
     /// <summary>The WOW64 flag that selects the registry view, none where the view is not a single one.</summary>
     internal static Registry.RegistrySam ViewAccess (SystemView view)

@@ -29,6 +29,14 @@ namespace Alvovio.Diag.Framework.Win
             }
         }
 
+        /// <summary>Rebuild a value from stored data; an ExpandString keeps the expansion stored with it</summary>
+        public static RegValue MakeInstance( byte[] data, RegValueKind kind, string name, string expanded_value )
+        {
+            if (kind == RegValueKind.ExpandString)
+                return new RegExpandString(name, data, expanded_value);
+            return Create(name, data, kind);
+        }
+
         public string Name { get; private set; }
         public byte[] Data { get; private set; }
         public abstract RegValueKind Kind { get; }

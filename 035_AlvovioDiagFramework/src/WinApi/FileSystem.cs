@@ -488,7 +488,7 @@ namespace Alvovio.Diag.Framework.WinApi
         private static extern bool GetVolumeInformation(string root, StringBuilder name, int name_size, out uint serial, out uint max_component, out uint flags, StringBuilder fs_name, int fs_name_size);
 
         /// <summary>Run action with WOW64 file-system redirection off, where asked and where it is on.</summary>
-        private static void WithoutRedirection(bool disable_wow64, System.Action action)
+        internal static void WithoutRedirection(bool disable_wow64, System.Action action)
         {
             IntPtr old = IntPtr.Zero;
             bool off = disable_wow64 && Process.IsWow64Process(null) && Wow64DisableWow64FsRedirection(out old);
