@@ -1,15 +1,6 @@
 using System;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.LibWin;
-using Alvovio.Diag.LibShared;
-using Alvovio.Diag.Registry;
-using Alvovio.Diag.Smr.Script;
-using Alvovio.Diag.Smr.Callback;
-using Alvovio.Diag.ScriptEngine;
-using Alvovio.Diag.Smr.Parser.Binary;
-using Alvovio.Diag.Smr.Parser.Messages;
-using Alvovio.Diag.SymInterface.Common;
 
 namespace Alvovio.Diag.Smr
 {

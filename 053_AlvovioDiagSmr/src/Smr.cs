@@ -4,7 +4,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using System.ComponentModel;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.WinApi.EventTracing;
+using static Alvovio.Diag.Framework.WinApi.EventTracing;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Smr

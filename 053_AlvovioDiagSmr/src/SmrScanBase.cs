@@ -13,7 +13,7 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
-using Alvovio.Diag.Framework.WinApi.Network;
+using static Alvovio.Diag.Framework.WinApi.Network;
 
 namespace Alvovio.Diag.Smr
 {

@@ -8,10 +8,8 @@ using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.Views;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Outbreak;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Views;
 using Alvovio.Diag.Database;
 
 using Alvovio.Help;

@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
 using System.Security.Principal;
 using Alvovio.Help;
-using Alvovio.Help.Legal;
 using Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Smr

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.WinApi.EventTracing;
+using static Alvovio.Diag.Framework.WinApi.EventTracing;
 using System.IO;
 using Alvovio.Diag;
 

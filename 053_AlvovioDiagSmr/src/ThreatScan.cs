@@ -8,14 +8,11 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Factory;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.WinCmds;
 using Alvovio.Help;
 using Alvovio.Help.DC;
-using Alvovio.Help.DC.Alert;
 using Alvovio.Help.DC.OS.Files.Win;
 using Alvovio.Help.Globals;
 

@@ -5,9 +5,6 @@ using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.WinApi.Smr;
-using Alvovio.Diag.Framework.WinData;
-using Alvovio.Diag.Smr.Properties;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 
