@@ -1,5 +1,6 @@
 using System.IO;
 using Alvovio.Diag.Framework.Win;
+using SMR = Alvovio.Diag.Framework.Win.SMR;
 
 namespace Alvovio.Diag.Framework
 {
