@@ -528,7 +528,7 @@ public class Fw1Profile {
 				debugString += " Testing against rule:\n" + openport.ToString() + "\n";
 
 				// Make sure the protocol matches.
-				if( openport.Enabled == true && openport.Protocol == protocol && openport.Port == port ) {
+				if( openport.Enabled == true && openport.Protocol == (NetFwIpProtocol)protocol && openport.Port == port ) {
 					// Make sure the IP Version matches.
 			  		if( IpVersionsMatch( version, openport.IpVersion ) == true ) {
 			  			// Build a list of the resolved addresses from the open port entry.
