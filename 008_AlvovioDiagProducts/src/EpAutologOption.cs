@@ -8,7 +8,7 @@ using U = Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Help;
 using System.Collections.Generic; // list
-using Alvovio.Diag.Framework.WinApi.EventTracing;
+using static Alvovio.Diag.Framework.WinApi.EventTracing;
 
 namespace Alvovio.Diag.Products
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.WinApi.EventTracing;
+using static Alvovio.Diag.Framework.WinApi.EventTracing;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 

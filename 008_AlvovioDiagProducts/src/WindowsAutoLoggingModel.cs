@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.WinApi.EventTracing;
+using static Alvovio.Diag.Framework.WinApi.EventTracing;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
 
