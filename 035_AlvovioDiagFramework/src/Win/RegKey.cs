@@ -33,6 +33,7 @@ namespace Alvovio.Diag.Framework.Win
     /// </summary>
     public enum RegValueKind : uint
     {
+        Invalid = 0xFFFFFFFF, // No value: it does not exist or could not be read
         Unknown = 0, // Unknown type
         String = 1, // Null-terminated string
         ExpandString = 2, // Null-terminated string
@@ -46,7 +47,6 @@ namespace Alvovio.Diag.Framework.Win
         ResourceRequirementsList = 10,
         Qword = 11, // 64-bit number
         BinaryDate = 12,
-        Invalid = 0xFFFFFFFF, // No value: it does not exist or could not be read
     }
 
     /// <summary>
