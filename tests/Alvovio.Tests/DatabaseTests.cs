@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
-using Ionic.Zip;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -162,13 +161,18 @@ namespace Alvovio.Tests
             string sdbz = Path.Combine(_Dir, "Report.sdbz");
             DbFileSave.Save(_Sdb.FileNameInTemp, sdbz);
 
-            // the layout the report opener looks for: the database at the root and a Version entry
+            // opened as the report opener does: through the archive interface, the database and the
+            // Version entry at the root
+            IArchive archive = new ZipArchive(sdbz);
+            Assert.True(archive.ListPackedFiles(out var packed));
+            Assert.Equal(new[] { "Session.SdDb", "Version" }, packed.Select(f => f.filename).OrderBy(n => n).ToArray());
             string opened = Path.Combine(_Dir, "opened");
-            using (var zip = ZipFile.Read(sdbz))
-            {
-                Assert.Equal(new[] { "Session.SdDb", "Version" }, zip.EntryFileNames.OrderBy(n => n).ToArray());
-                zip.ExtractAll(opened);
-            }
+            Directory.CreateDirectory(opened);
+            ulong reached = 0;
+            Assert.True(archive.ExtractFile("Session.SdDb", Path.Combine(opened, "Session.SdDb"), (pos, range) => { reached = pos; return true; }));
+            Assert.True(reached > 0);
+            Assert.True(archive.ExtractFile("Version", Path.Combine(opened, "Version")));
+            Assert.False(archive.ExtractFile("Files.7z", Path.Combine(opened, "Files.7z")));
             Assert.Equal("2.1", File.ReadAllText(Path.Combine(opened, "Version")).Trim());
             using (var db = new Db(Path.Combine(opened, "Session.SdDb"), new ObjectName(), true))
                 Assert.Equal("2", SdVar.Lookup(db, new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Equal, "alphabet")).Value);
