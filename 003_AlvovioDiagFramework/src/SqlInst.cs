@@ -35,7 +35,8 @@ namespace Alvovio.Diag.Framework {
             Join = 0,
             Left,
             Right,
-            Full
+            Full,
+            Inner
         }
 
         #endregion
@@ -314,7 +315,7 @@ namespace Alvovio.Diag.Framework {
             }
         }
 
-        public void AddFields(Field[] fieldNames) {
+        public void AddFields(params Field[] fieldNames) {
             // This function is for DISPLAY FIELDS, we need to display displayable fields only
             foreach (Field field in fieldNames) {
                 AddField(field.TableName + "." + field.ToString());

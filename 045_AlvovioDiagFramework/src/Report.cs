@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework {

@@ -1,4 +1,3 @@
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Markup;
-using Alvovio.Help.Serializable;
 using Alvovio.Diag.Database;
 
 namespace Alvovio.Diag.Framework

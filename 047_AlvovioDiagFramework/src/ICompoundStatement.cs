@@ -2,7 +2,6 @@ using System.Windows;
 using System.Collections.Specialized;
 using LocalNotify = System.Collections.Specialized.INotifyCollectionChanged;
 
-using Alvovio.Diag.Nodes;
 
 namespace Alvovio.Diag.Framework
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Xml.Serialization;
 
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Variables;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Framework

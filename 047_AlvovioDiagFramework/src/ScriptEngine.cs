@@ -5,7 +5,6 @@ using System.Windows;
 using System.IO;
 using System.Xaml;
 using System.Xml.Serialization;
-using Alvovio.CITO.Diag.Common;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;

@@ -5,11 +5,9 @@ using System.Xml.Xsl;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Serializable;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help.Globals;
 using Alvovio.Help.Pings;
-using Alvovio.Diag.Variables;
 using Alvovio.Diag.Database;
 
 namespace Alvovio.Diag.Framework

@@ -59,7 +59,7 @@ namespace Alvovio.Diag
         /// <param name="value">An enum to be stringized and have language appended.</param>
         /// <returns>A safe key for type enum.</returns>
         [TESTED]
-        static public string Append(Enum  value) { return Language.Append(value.ToString(), Type.LT); }
+        static public string Append(this Enum  value) { return Language.Append(value.ToString(), Type.LT); }
         [TESTED]
         static public string Append(this Enum  value, Type type) { return Language.Append(value.ToString(), type); }
         /// <summary>

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework.PsDoc;
-using Alvovio.Help.PowerShell;
 
 namespace Alvovio.Help.OfficeDoc
 {

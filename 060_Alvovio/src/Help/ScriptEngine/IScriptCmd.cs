@@ -1,8 +1,6 @@
 using System.Xml.Serialization;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Logging;
-using Alvovio.Diag.ParsedUI;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Help.ScriptEngine

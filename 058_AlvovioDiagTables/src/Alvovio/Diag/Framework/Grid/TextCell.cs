@@ -27,7 +27,9 @@ namespace Alvovio.Diag.Framework.Grid
             /// <summary>
             /// Data wraps within the cell, and a cell can overflow the size of the column to show text on one line
             /// </summary>
-            WrapWithOverflow
+            WrapWithOverflow,
+
+            WrapNormal
         }
 
         public WrapType TextWrapping { get; set; }
