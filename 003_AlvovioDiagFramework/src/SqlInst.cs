@@ -12,7 +12,9 @@ namespace Alvovio.Diag.Framework {
         public enum OrderBy {
             defaultOrder = 0,
             asc = 1,
-            desc = 2
+            desc = 2,
+            Ascending = asc,
+            DESC = desc
         }
 
         #endregion
@@ -36,7 +38,8 @@ namespace Alvovio.Diag.Framework {
             Left,
             Right,
             Full,
-            Inner
+            Inner = Join,
+            INNER_JOIN = Join
         }
 
         #endregion
@@ -385,6 +388,10 @@ namespace Alvovio.Diag.Framework {
         /// Runs SQL query on the table, returning all fields if none were specified.
         /// </summary>
         /// <returns>Data from table</returns>
+        public DataTable ExecuteRows(ExecuteType executeType) {
+            return ExecuteRows(StatementSelect);
+        }
+
         public DataTable ExecuteRows(int limit_rows=0) {
 return ExecuteRows(StatementSelect);
         }
