@@ -42,7 +42,11 @@ namespace Alvovio.Diag.Framework {
             /// <summary>The data is Unicode UTF-16 little endian encoded, 2 bytes per character.</summary>
             Unicode,
             /// <summary>The data is Windows MBCS, not supported.</summary>
-            MBCS
+            MBCS,
+            None = Binary,
+            MultiByte = MBCS,
+            CodePage = MBCS,
+            UTF16 = Unicode
         }
 
         /// <summary>

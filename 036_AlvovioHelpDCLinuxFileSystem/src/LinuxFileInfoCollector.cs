@@ -16,6 +16,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DataCollector.FileSys;
 using Alvovio.Help.ScriptEngine;
+using IScriptCmd = Alvovio.Help.ScriptEngine.IScriptCmd;
 
 namespace Alvovio.Help.DC.LinuxFileSystem
 {
@@ -248,6 +249,21 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             long uid = this.CollectFileInfo(file_path, view);
             return uid;
 
+        }
+
+        public long CollectDirectoryPermissions(string dir_path, SystemView view)
+        {
+            // the unix permissions are part of the directory info
+            return CollectDirectoryInfo(dir_path, view);
+        }
+
+        /// <summary>
+        /// Linux has one view: the path is its own native path.
+        /// </summary>
+        public void GetNativePathsFromViews(string path, out string native_path_for_wow64, out string native_path)
+        {
+            native_path_for_wow64 = null;
+            native_path = path;
         }
 
         public long CollectFileContents(string file_path, SystemView view, FormatType format = 0, uint size_limit = int.MaxValue, SizeExceededAction action_if_exceeded = SizeExceededAction.StoreHead)

@@ -10,7 +10,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Mono.Unix;
-using SqlBatchInserter = Alvovio.Diag.Tables.SqlBatchInserter;
 using Alvovio.Diag;
 using Mono.Unix.Native;
 using Mono.Posix;
@@ -122,12 +121,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             // and Length reflects a fresh stat of the path.
             Size = (ulong)m_Fso.Length;
 
-            // Each test uses equality on the whole permission set, not a bit test. It matches only
-            // when exactly one execute bit is set and nothing else, so a typical mode such as 0755
-            // does not mark the file as Linux executable.
-            if ( m_Fso.FileAccessPermissions == FileAccessPermissions.GroupExecute || 
-                 m_Fso.FileAccessPermissions == FileAccessPermissions.OtherExecute ||
-                 m_Fso.FileAccessPermissions == FileAccessPermissions.UserExecute )
+            // Any execute bit marks the file as Linux executable.
+            if ( ( m_Fso.FileAccessPermissions & ( FileAccessPermissions.GroupExecute | 
+                 FileAccessPermissions.OtherExecute |
+                 FileAccessPermissions.UserExecute ) ) != 0 )
                 {
                 ExeFileType = ExecutableFileType.Linux;
                 }
@@ -224,7 +221,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         private void UpdateHtml ( Db db )
             {
             var sql = new Sql<FsFiles> ( db );
-            sql.AddField<int> ( FsFiles.FormatTypeI, (int)Format );
+            sql.AddField ( FsFiles.FormatTypeI, (int)Format );
             sql.AddField ( FsFiles.ContentsHtml, ContentsHtmlID );
             sql.Where.And ( FsFiles.UID, SqlWhere.Operator.Equal, UID );
             sql.Update ();
@@ -249,7 +246,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             if ( record == null )
                 {
                 long xform_blob_id = !encoding.HasValue ?
-                    Blob.InsertBlob ( _db, new_data:new_data ) : Blob.InsertBlob ( _db, new_data, encoding.Value );
+                    Blob.InsertBlob ( _db, new_data ) : Blob.InsertBlob ( _db, new_data, encoding.Value );
                 record = new TextFileTransform {
                     OriginalBlobId = blob_id,
                     Type = type,

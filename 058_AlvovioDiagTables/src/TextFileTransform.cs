@@ -114,7 +114,9 @@ namespace Alvovio.Diag.Tables
             None = 0,
             Decrypted = 1,
             XslTransformedHtml = 2,
-            PortableUnicode = 3
+            PortableUnicode = 3,
+            MimeText = XslTransformedHtml,
+            MBCS = PortableUnicode
         }
         #endregion
     }

@@ -4,8 +4,8 @@ using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
-using ProdScan = Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Tests
 {

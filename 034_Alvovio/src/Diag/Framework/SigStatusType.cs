@@ -10,8 +10,10 @@ namespace Alvovio.Diag.Framework
     public enum SigStatusType
     {
         NotChecked,
+        Unknown = NotChecked,
         ErrorDuringCheck,
         NotPresent,
+        NotSigned = NotPresent,
         Invalid,
         Valid,
         NotSupported

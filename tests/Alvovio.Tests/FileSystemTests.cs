@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Framework;
+using Alvovio.Help;
+using Alvovio.Help.DataCollector.FileSys;
+using Alvovio.Help.DC;
+using Alvovio.Help.DC.LinuxFileSystem;
+using Alvovio.Help.Globals;
+using Mono.Unix;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The Linux file collection (036): a file's facts read from the file system, stored in the
+    /// session and read back, and the collected files' archive.
+    /// </summary>
+    public class FileSystemTests : IDisposable
+    {
+        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-fs-" + Guid.NewGuid().ToString("N"));
+
+        public FileSystemTests()
+        {
+            Directory.CreateDirectory(_Dir);
+            SdMessageBox.IsDisplayedByConsole = true;
+            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        private string MakeFile(string name, string text, FileAccessPermissions mode)
+        {
+            string path = Path.Combine(_Dir, name);
+            File.WriteAllText(path, text);
+            new UnixFileInfo(path).FileAccessPermissions = mode;
+            return path;
+        }
+
+        [Fact]
+        public void FileInfoIsReadStoredAndLookedUp()
+        {
+            string session = Path.Combine(_Dir, "Session.SdDb");
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
+            var sdb = new DbFile();
+            sdb.Write(session);
+            sdb.Settings.Write(sdb);
+            UserSdb.Current.Sdb = sdb;
+            // the type RegisterLinuxTypes names for IFileInfo
+            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+
+            string tool = MakeFile("tool.sh", "#!/bin/sh\necho hi\n", FileAccessPermissions.UserReadWriteExecute | FileAccessPermissions.GroupRead | FileAccessPermissions.GroupExecute | FileAccessPermissions.OtherRead | FileAccessPermissions.OtherExecute);
+            string text = MakeFile("notes.txt", "x", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite | FileAccessPermissions.GroupRead | FileAccessPermissions.OtherRead);
+
+            var modified = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(tool, modified);
+            var info = new UnixFileInfoSd(tool, 7, 0);
+            Assert.Equal(18UL, info.Size);
+            Assert.Equal(ExecutableFileType.Linux, info.ExeFileType);
+            Assert.Equal(modified, info.TimeModified);
+            Assert.Equal(ExecutableFileType.NotExecutable, new UnixFileInfoSd(text, 8, 0).ExeFileType);
+
+            using (var db = sdb.OpenDb())
+            {
+                info.Store(db);
+                IFileInfo read = FileUtils.Lookup(db, 7);
+                Assert.Equal("tool.sh", read.Name);
+                Assert.True(read.Exists);
+                Assert.Equal(18UL, read.Size);
+                Assert.Equal(ExecutableFileType.Linux, read.ExeFileType);
+                Assert.Equal(modified, read.GetDate(FileDateType.LastModified));
+                Assert.Null(FileUtils.Lookup(db, 9));
+            }
+            sdb.Dispose();
+        }
+
+        [Fact]
+        public void ArchiveTakesTheReadableFilesAndListsThem()
+        {
+            string a = MakeFile("a.conf", "alpha", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            IArchive files = new ZipArchive(Path.Combine(_Dir, "Files.7z"));
+            Assert.True(files.AddFile(a, "Files/etc/a.conf"));
+            // a file that went away is left out; the others still go in
+            Assert.Equal(1UL, files.AddFiles(new[] { Path.Combine(_Dir, "gone"), a }, new[] { "Files/etc/gone", "Files/etc/a.conf(2)" }));
+            Assert.True(files.ListPackedFiles(out var packed));
+            Assert.Equal(new[] { "Files/etc/a.conf", "Files/etc/a.conf(2)" }, packed.Select(f => f.filename).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+            string back = Path.Combine(_Dir, "back");
+            Assert.True(files.ExtractFile("Files/etc/a.conf(2)", back));
+            Assert.Equal("alpha", File.ReadAllText(back));
+        }
+    }
+}
