@@ -51,15 +51,16 @@ namespace Alvovio.Tests
             sdb.Write(session);
             sdb.Settings.Write(sdb);
             UserSdb.Current.Sdb = sdb;
-            // the type RegisterLinuxTypes names for IFileInfo
+            // the types RegisterLinuxTypes names for IFileInfo and IDirectoryInfo
             SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
 
             string tool = MakeFile("tool.sh", "#!/bin/sh\necho hi\n", FileAccessPermissions.UserReadWriteExecute | FileAccessPermissions.GroupRead | FileAccessPermissions.GroupExecute | FileAccessPermissions.OtherRead | FileAccessPermissions.OtherExecute);
             string text = MakeFile("notes.txt", "x", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite | FileAccessPermissions.GroupRead | FileAccessPermissions.OtherRead);
 
             var modified = new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc);
             File.SetLastWriteTimeUtc(tool, modified);
-            var info = new UnixFileInfoSd(tool, 7, 0);
+            var info = new UnixFileInfoSd(tool, 7, 100);
             Assert.Equal(18UL, info.Size);
             Assert.Equal(ExecutableFileType.Linux, info.ExeFileType);
             Assert.Equal(modified, info.TimeModified);
@@ -68,6 +69,15 @@ namespace Alvovio.Tests
             using (var db = sdb.OpenDb())
             {
                 info.Store(db);
+                // the folder chain as the collector stores it, root first
+                var chain = new System.Collections.Generic.List<string>();
+                for (var d = new DirectoryInfo(_Dir); d != null; d = d.Parent)
+                    chain.Insert(0, d.FullName);
+                for (int i = 0; i < chain.Count; i++)
+                    new UnixDirecoryInfoSd(100 - chain.Count + 1 + i, i == 0 ? 0 : 100 - chain.Count + i, chain[i]).Store(db);
+                IDirectoryInfo dir = DirUtils.LookupByPath(db, _Dir, SystemView.Native);
+                Assert.Equal(100, dir.UID);
+                Assert.Equal(7, FileUtils.LookupByName(db, dir, "tool.sh", SystemView.Native).UID);
                 IFileInfo read = FileUtils.Lookup(db, 7);
                 Assert.Equal("tool.sh", read.Name);
                 Assert.True(read.Exists);

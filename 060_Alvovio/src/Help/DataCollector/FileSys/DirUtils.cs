@@ -171,10 +171,10 @@ namespace Alvovio.Help.DataCollector.FileSys
       else if (OsProperties.Current.CodePlatform == PlatformId.Unix || //
                UserSdb.Current.Sdb.Settings.PlatformId == PlatformId.Unix) // linux or feedback from linux
               {
-                // This takes the grandparent, and gives null when either level is missing.
+                // The root has no parent and gives null.
                 DirectoryInfo parent_info = Directory.GetParent(bare_path);
-                if (parent_info != null && parent_info.Parent != null)
-                  parent_path = parent_info.Parent.FullName;
+                if (parent_info != null)
+                  parent_path = parent_info.FullName;
               }
       return parent_path;
     }
