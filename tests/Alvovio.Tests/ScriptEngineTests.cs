@@ -1,11 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
-using ProdScan = Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Tests
 {
