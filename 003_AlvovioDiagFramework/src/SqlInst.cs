@@ -14,6 +14,7 @@ namespace Alvovio.Diag.Framework {
             asc = 1,
             desc = 2,
             Ascending = asc,
+            Descending = desc,
             DESC = desc
         }
 

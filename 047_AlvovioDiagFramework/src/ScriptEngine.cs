@@ -127,7 +127,7 @@ namespace Alvovio.Diag.Framework
                 using (var db = ScGlobal.Sdb.OpenDb())
                 {
                     count = new Sql<SdProdScriptFileTbl>(db)
-                            .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                            .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                             .RowCount();
                 }
             }
@@ -333,9 +333,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetInitialScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Ascending);
         }
@@ -343,9 +343,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetNormalScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Descending);
         }
@@ -356,9 +356,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetRebootScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.LessThan, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Descending);
         }

@@ -49,7 +49,14 @@ namespace Alvovio.Diag.Tables
             NotRun,
             Canceled,
             ToRun,
-            HasRun
+            HasRun,
+            Started,
+
+            // the names the script engine uses for the same states
+            Queued = ToRun,
+            Completed = HasRun,
+            FinishedCompleted = HasRun,
+            FinishedCanceled = Canceled
         }
 
         #endregion
