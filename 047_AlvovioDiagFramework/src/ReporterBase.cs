@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Framework
                         // Warning and Error statuses send a ping.
                         if (Status != SdRptTbl.StatusType.Info && Status != SdRptTbl.StatusType.Fix && Status != SdRptTbl.StatusType.Context)
                         {
-                            Alvovio.Diag.RptStatus.SendPing(Status, ShortName, DecoratedSource.Name);
+                            RptStatus.SendPing(Status, ShortName, DecoratedSource.Name);
                         }
 
                         // A status forced on the command line replaces the computed one after the

@@ -34,12 +34,12 @@ namespace Alvovio.Diag.Framework
         /// <summary>
         /// Unlike the other pings, this constructor does not send, so the caller has to call Send.
         /// </summary>
-        public static void SendPing(SdCmdTbl.Status status, string scanGuid, string errorId, string source, string errorStr, string product)
+        public static void SendPing(SdCmdTbl.Status status, string scanGuid, string errorId, string source, string errorStr, string product = null)
         {
             new ScanCmdError(status, scanGuid, errorId, source, errorStr, product).Send();
         }
 
-        public static void SendPing(SdCmdTbl.Status status, string scanGuid, string errorId, string source, Exception ex, string product)
+        public static void SendPing(SdCmdTbl.Status status, string scanGuid, string errorId, string source, Exception ex, string product = null)
         {
             new ScanCmdError(status, scanGuid, errorId, source, ex, product).Send();
         }
