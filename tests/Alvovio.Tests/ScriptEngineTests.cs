@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
