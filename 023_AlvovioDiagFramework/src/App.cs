@@ -13,7 +13,7 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
-using SdOs = Alvovio.Diag.Framework.Os;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Framework

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using Alvovio.Help;
-using Module = Alvovio.Diag.Framework.Module;
 using Alvovio.Help.Database.ProdScan;
 using Alvovio.Help.DC;
-using Alvovio.Diag.Ebot;
 
 
 namespace Alvovio.Diag.Framework

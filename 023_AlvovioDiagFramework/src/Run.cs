@@ -6,7 +6,7 @@ namespace Alvovio.Diag.Framework
 {
     class Run : Ping
     {
-        internal static void SendPing(App.ClrType clrType, bool isSilent, bool isAdmin)
+        internal static void SendPing(Alvovio.Help.Globals.BrileRoProperties.ClrType clrType, bool isSilent, bool isAdmin)
         {
             new Run(clrType, isSilent, isAdmin);
         }
@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
         /// Building the object sends the report straight away, so SendPing only has to create one.
         /// Admin and silent mode are sent as yes/no and silent/gui.
         /// </summary>
-        internal Run(App.ClrType clrType, bool isSilent, bool isAdmin)
+        internal Run(Alvovio.Help.Globals.BrileRoProperties.ClrType clrType, bool isSilent, bool isAdmin)
         {
             Module = "Run";
             ParameterList.Add(new Parameter("Machine_Id", MachineId));

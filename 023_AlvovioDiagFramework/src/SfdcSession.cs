@@ -7,6 +7,8 @@ using Alvovio.Diag.Framework.Sfdc;
 
 namespace Alvovio.Diag.Framework
 {
+    using Product = Alvovio.Diag.Framework.Sfdc.Product;
+
     public class SfdcCase
     {
         public Alvovio.Diag.Framework.Sfdc.Case     Case           { get; set; }

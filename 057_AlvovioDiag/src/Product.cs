@@ -372,13 +372,13 @@ namespace Alvovio.Diag
             }
             set { _Sortby = value; }
         }
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.MyRowId)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.RowId)]
         public long RowId { get; set; }
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.ProductType, SdProdTbl.Fields.ProductId)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.TypeI, SdProdTbl.Fields.Type_LTH)]
         abstract public ProductType Type { get; set; }
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.Displayed)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.IsDisplayed)]
         abstract public bool IsDisplayed { get; set; }
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.Name)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.Name_LTHD)]
         abstract public string Name { get; set; }
         [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.ShortName)]
         abstract public string ShortName { get; set; }
@@ -393,7 +393,7 @@ namespace Alvovio.Diag
         {
             get { return this._InstalledVersion; }
         }
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.ProdVersion)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.Version_LTH)]
         public string Version
         {
             get { return this._Version; }
@@ -425,7 +425,7 @@ namespace Alvovio.Diag
         [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.RId, MinDbVersion = "2.1.22")]
         public int? RId { set; get; }		   // BuildID (ID number)
 
-        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.Active, SdProdTbl.Fields.Status)]
+        [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.StatusI, SdProdTbl.Fields.Status_LTHD)]
         public ProductStatus Status { get; set; }
         
         [FieldProperty(typeof(SdProdTbl), SdProdTbl.Fields.VarClassUID)]

@@ -21,19 +21,19 @@ namespace Alvovio.Diag
         /// <summary>
         /// Scan Title that will be displayed in Scan Tool
         /// </summary>
-        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.Title)]
+        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.Title_LTHD)]
         public string Title { get; set; }
 
         /// <summary>
         /// Enabled by default or not.
         /// </summary>
-        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.Status, SdProdScanTbl.Fields.Category)]
+        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.StatusI, SdProdScanTbl.Fields.Status_LTHD)]
         public SdProdScanTbl.StatusType Status { get; set; }
 
         /// <summary>
         /// Used to declare/describes this scan.  For exmaple, is it a recommended scan.
         /// </summary>
-        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.ScanBaseCategory, SdProdScanTbl.Fields.UserCategory)]
+        [FieldProperty(typeof(SdProdScanTbl), SdProdScanTbl.Fields.CategoryI, SdProdScanTbl.Fields.Category_LTHD)]
         public ProdScan.CategoryType Category { get; set; }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using Newtonsoft.Json;
 
 namespace Alvovio.Diag.Framework.Sfdc {

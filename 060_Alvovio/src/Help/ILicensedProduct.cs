@@ -3,7 +3,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Util;
 
 namespace Alvovio.Help
 {
