@@ -5,7 +5,6 @@ using System.Windows;
 using System.IO;
 using System.Xaml;
 using System.Xml.Serialization;
-using Alvovio.CITO.Diag.Common;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
@@ -128,7 +127,7 @@ namespace Alvovio.Diag.Framework
                 using (var db = ScGlobal.Sdb.OpenDb())
                 {
                     count = new Sql<SdProdScriptFileTbl>(db)
-                            .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                            .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                             .RowCount();
                 }
             }
@@ -334,9 +333,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetInitialScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Ascending);
         }
@@ -344,9 +343,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetNormalScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Descending);
         }
@@ -357,9 +356,9 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetRebootScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScriptFile.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.LessThan, (int)SdExecute.ExecLevel.Normal)
-                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)SdProdScan.CategoryType.ScanFirst);
+                .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
             return SdProdScriptFile.LookupList(db, where, SqlInst.OrderBy.Descending);
         }
