@@ -6,8 +6,6 @@ using Microsoft.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Os.Arguments.View;
-using Alvovio.Diag.Os.Log;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os
