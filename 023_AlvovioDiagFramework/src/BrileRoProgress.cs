@@ -1,4 +1,4 @@
-namespace Alvovio.Help
+namespace Alvovio.Diag.Framework
 {
     /// <summary>
     /// The progress the interface shows for the whole run and for the item being worked on.
