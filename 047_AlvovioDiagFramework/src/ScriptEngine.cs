@@ -126,9 +126,9 @@ namespace Alvovio.Diag.Framework
             {
                 using (var db = ScGlobal.Sdb.OpenDb())
                 {
-                    count = new Sql<SdProdScriptFileTbl>(db)
-                            .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
-                            .RowCount();
+                    var sql = new Sql<SdProdScriptFileTbl>(db);
+                    sql.Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued);
+                    count = sql.RowCount();
                 }
             }
             catch(DbException) {}
@@ -373,9 +373,9 @@ namespace Alvovio.Diag.Framework
         private void UpdateProductScans(Db db, ICollection<long> row_ids)
         {
             var sql = new Sql<SdProdScanTbl>(db);
-            sql.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCompleted.Append())
-                .AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCompleted)
-                .Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.In, SqlBase.EscapeValues(row_ids));
+            sql.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCompleted.Append());
+            sql.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCompleted);
+            sql.Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.In, SqlBase.EscapeValues(row_ids));
 
             sql.Update(DbException.Throw.Always);
         }
@@ -393,17 +393,17 @@ namespace Alvovio.Diag.Framework
                 {
                     var sqlProdScan = new Sql<SdProdScanTbl>(db);
                     
-                    sqlProdScan.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCanceled.Append())
-                        .AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCanceled)
-                        .Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
+                    sqlProdScan.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCanceled.Append());
+                    sqlProdScan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCanceled);
+                    sqlProdScan.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
 
                     sqlProdScan.Update(DbException.Throw.Always);
 
                     var sqlScriptFile = new Sql<SdProdScriptFileTbl> (db);
 
-                    sqlScriptFile.AddField(SdProdScriptFileTbl.Status_LTHD, SdProdScanTbl.StatusType.Queued.Append())
-                        .AddField(SdProdScriptFileTbl.StatusI, (int)SdProdScanTbl.StatusType.Queued)
-                        .Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
+                    sqlScriptFile.AddField(SdProdScriptFileTbl.Status_LTHD, SdProdScanTbl.StatusType.Queued.Append());
+                    sqlScriptFile.AddField(SdProdScriptFileTbl.StatusI, (int)SdProdScanTbl.StatusType.Queued);
+                    sqlScriptFile.Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
 
                     sqlScriptFile.Update(DbException.Throw.Always);
 
