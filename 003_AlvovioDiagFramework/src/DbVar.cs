@@ -30,6 +30,13 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
+        /// Set with no named source.
+        /// </summary>
+        public static void Set<T>(Db db, string name, T value) {
+            Set(db, name, value, new ObjectName());
+        }
+
+        /// <summary>
         /// like static version
         /// </summary>
         /// <typeparam name="T"></typeparam>

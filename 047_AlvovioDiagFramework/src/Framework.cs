@@ -231,7 +231,7 @@ namespace Alvovio.Diag.Framework
                         // sections of another report.
                         foreach (var collector in fileScript.Collectors)
                             script.Collectors.Add(collector);
-                        foreach (var reporter in fileScript.Reporters)
+                        foreach (Reporter reporter in fileScript.Reporters)
                             script.RptTestSectionReporters.Add(reporter);
                     }
                 }

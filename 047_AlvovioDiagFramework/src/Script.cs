@@ -189,7 +189,7 @@ namespace Alvovio.Diag.Framework
                 {
                     // Cancellation is checked before each statement, so a cancelled scan stops
                     // between statements.
-                    ScriptCmdExtensions.CheckForCancel(worker);
+                    worker.CheckForCancel();
                 }
 
                 // Be rugged. Do not let a failure prevent the running of the other statements.
