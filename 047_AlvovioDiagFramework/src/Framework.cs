@@ -202,7 +202,7 @@ namespace Alvovio.Diag.Framework
 
         public override SdCmdTbl.Status Run()
         {
-            return SdCmdTbl.Status.TEST;
+            return SdCmdTbl.Status.RanOk;
         }
 
         public void AddToScriptFile(ScriptFileLoader scriptFileLoader, Script script, string scanGuid, string sourceFile)
@@ -254,7 +254,7 @@ namespace Alvovio.Diag.Framework
 
         protected CollectorWin()
         {
-            OS = Help.Globals.PlatformId.WIN;
+            OS = Help.Globals.PlatformId.Windows;
         }
 
         #endregion
@@ -329,13 +329,13 @@ namespace Alvovio.Diag.Framework
         protected override void Done(SdCmdTbl.Status status)
         {
             // a multireport can not return a positive result status but individual reports can
-            if (status == SdCmdTbl.Status.SKIPPED)
+            if (status == SdCmdTbl.Status.CantRun)
                 Status = SdRptTbl.StatusType.NA;
             else if (Status == SdRptTbl.StatusType.FILTER || Status == SdRptTbl.StatusType.DISABLE)
                 Status = SdRptTbl.StatusType.COMPLETED;
 
             if (Status == SdRptTbl.StatusType.SKIP)
-                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.REASON, DecoratedSource.ToString()));
+                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, DecoratedSource.ToString()));
 
             // don't write text sections, they will included in the final report
             else if (!_IsRptTextSection)
@@ -416,13 +416,13 @@ namespace Alvovio.Diag.Framework
                         }
                     }
                     CreateKbUrls();
-                    return SdCmdTbl.Status.SKIPPED;
+                    return SdCmdTbl.Status.CantRun;
                 }
             }
             catch (NodeNotFoundException)
             {
             }
-            return SdCmdTbl.Status.TEST;
+            return SdCmdTbl.Status.RanOk;
         }
 
         public virtual void InitReport()
@@ -656,7 +656,7 @@ namespace Alvovio.Diag.Framework
 
         protected override SdCmdTbl.Status Init()
         {
-            return SdCmdTbl.Status.TEST;
+            return SdCmdTbl.Status.RanOk;
         }
 
         /// <summary>
@@ -669,7 +669,7 @@ namespace Alvovio.Diag.Framework
             if (PsReport != null)
                 PsReport.Display = Display;
             RunSubReports();
-            return SdCmdTbl.Status.TEST;
+            return SdCmdTbl.Status.RanOk;
         }
 
         protected abstract PsReport RunReport();
@@ -688,13 +688,13 @@ namespace Alvovio.Diag.Framework
         protected override void Done(SdCmdTbl.Status status)
         {
             // a multireport can not return a positive result status but individual reports can
-            if (status == SdCmdTbl.Status.SKIPPED)
+            if (status == SdCmdTbl.Status.CantRun)
                 Status = SdRptTbl.StatusType.NA;
             else if (Status == SdRptTbl.StatusType.FILTER || Status == SdRptTbl.StatusType.DISABLE)
                 Status = SdRptTbl.StatusType.COMPLETED;
 
             if (Status == SdRptTbl.StatusType.SKIP)
-                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.REASON, DecoratedSource.ToString()));
+                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, DecoratedSource.ToString()));
 
             if (PsReport != null)
             {
@@ -970,7 +970,7 @@ namespace Alvovio.Diag.Framework
                 PsReporter.SetParent(GetParent());
                 PsReporter.DirectCmd(new ObjectName(), this);
             }
-            return SdCmdTbl.Status.TEST;
+            return SdCmdTbl.Status.RanOk;
         }
         #endregion
 

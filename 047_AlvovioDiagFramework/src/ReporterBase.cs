@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Framework
             // Ignore if object name (id) is required but not present.
             if (NameRequired && string.IsNullOrEmpty(Name))
             {
-                Done(SdCmdTbl.Status.IllegalArgument);
+                Done(SdCmdTbl.Status.CantRunNoName);
                 return null;
             }
 
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Framework
                 using (this.Db = ScGlobal.Sdb.OpenDb())
                 {
                     // If init is sucessfull, execute report.
-                    if (Init() == SdCmdTbl.Status.Success)
+                    if (Init() == SdCmdTbl.Status.RanOk)
                     {
                         // Runs the derived report only when Init succeeds; otherwise the command
                         // is marked as missing information.
@@ -146,7 +146,7 @@ namespace Alvovio.Diag.Framework
                         {
                             try
                             {
-                                Done(SdCmdTbl.Status.UndetMissingInfo);
+                                Done(SdCmdTbl.Status.RanErrorNotEnoughInfo);
                             }
                             catch (Exception)
                             {  
@@ -174,7 +174,7 @@ namespace Alvovio.Diag.Framework
             {
                 // Any collector that did not finish with Success counts as a failure, and a lookup
                 // error is treated the same way.
-                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.Success))
+                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.RanOk))
                 {
                     return false;
                 }

@@ -13,7 +13,7 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         protected ReporterWin()
         {
-            OS = PlatformId.AllWindows;
+            OS = PlatformId.Windows | PlatformId.WinConsole;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Framework
 			{
 				view.Write(this.Db);
 			}
-			return SdCmdTbl.Status.Done;
+			return SdCmdTbl.Status.RanOk;
         }
     }
 }

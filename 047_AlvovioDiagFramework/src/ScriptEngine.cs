@@ -127,7 +127,7 @@ namespace Alvovio.Diag.Framework
                 using (var db = ScGlobal.Sdb.OpenDb())
                 {
                     var sql = new Sql<SdProdScriptFileTbl>(db);
-                    sql.Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued);
+                    sql.Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.ToRun);
                     count = sql.RowCount();
                 }
             }
@@ -212,7 +212,7 @@ namespace Alvovio.Diag.Framework
                             catch( OperationCanceledException )
                             {
                                 // stop all executions
-                                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Information, "Scan canceled by user").Write(db);
+                                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, "Scan canceled by user").Write(db);
                                 // e is null when run on the caller's thread, in which case
                                 // cancellation is signalled only by the break.
                                 if(e != null) e.Cancel = true;
@@ -333,7 +333,7 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetInitialScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.ToRun)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
                 .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equals, (int)ProdScan.CategoryType.ScanFirst);
 
@@ -343,7 +343,7 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetNormalScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.ToRun)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.GreaterThanOrEqual, (int)SdExecute.ExecLevel.Normal)
                 .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
@@ -356,7 +356,7 @@ namespace Alvovio.Diag.Framework
         private ICollection<SdProdScriptFile> GetRebootScriptFilesToRun(Db db)
         {
             var where = new SqlWhere()
-                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Queued)
+                .And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.ToRun)
                 .And(SdProdScriptFileTbl.Level, SqlWhere.Operator.LessThan, (int)SdExecute.ExecLevel.Normal)
                 .And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEquals, (int)ProdScan.CategoryType.ScanFirst);
 
@@ -373,8 +373,8 @@ namespace Alvovio.Diag.Framework
         private void UpdateProductScans(Db db, ICollection<long> row_ids)
         {
             var sql = new Sql<SdProdScanTbl>(db);
-            sql.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCompleted.Append());
-            sql.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCompleted);
+            sql.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.HasRun.Append());
+            sql.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.HasRun);
             sql.Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.In, SqlBase.EscapeValues(row_ids));
 
             sql.Update(DbException.Throw.Always);
@@ -393,16 +393,16 @@ namespace Alvovio.Diag.Framework
                 {
                     var sqlProdScan = new Sql<SdProdScanTbl>(db);
                     
-                    sqlProdScan.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.FinishedCanceled.Append());
-                    sqlProdScan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.FinishedCanceled);
+                    sqlProdScan.AddField(SdProdScanTbl.Status_LTHD, SdProdScanTbl.StatusType.Canceled.Append());
+                    sqlProdScan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.Canceled);
                     sqlProdScan.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
 
                     sqlProdScan.Update(DbException.Throw.Always);
 
                     var sqlScriptFile = new Sql<SdProdScriptFileTbl> (db);
 
-                    sqlScriptFile.AddField(SdProdScriptFileTbl.Status_LTHD, SdProdScanTbl.StatusType.Queued.Append());
-                    sqlScriptFile.AddField(SdProdScriptFileTbl.StatusI, (int)SdProdScanTbl.StatusType.Queued);
+                    sqlScriptFile.AddField(SdProdScriptFileTbl.Status_LTHD, SdProdScanTbl.StatusType.ToRun.Append());
+                    sqlScriptFile.AddField(SdProdScriptFileTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
                     sqlScriptFile.Where.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equals, (int)SdProdScanTbl.StatusType.Started);
 
                     sqlScriptFile.Update(DbException.Throw.Always);

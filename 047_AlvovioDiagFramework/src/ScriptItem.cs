@@ -107,8 +107,8 @@ namespace Alvovio.Diag.Framework
             }
             catch
             {
-                new SdCmdLog(source, SdCmdLogTbl.EntryType.Err, "Duplicate StatementItem Name: " + Name).Write(scriptCmd.Db);
-                return SdCmdTbl.Status.BadScript;
+                new SdCmdLog(source, SdCmdLogTbl.EntryType.CmdError, "Duplicate StatementItem Name: " + Name).Write(scriptCmd.Db);
+                return SdCmdTbl.Status.RanError;
             }
             return inStatus;
         }

@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Framework
                 // folder still counts as a duplicate.
                 sql.Where.And<string>(SdProdScriptFileTbl.ResourceFile, SqlWhere.Operator.Equal, System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
                 sql.Where.And<string>(SdProdScriptFileTbl.ResourceName, SqlWhere.Operator.Equal, SdProdScriptFile.ResourceName);
-                sql.Where.And<int>(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.Completed);
+                sql.Where.And<int>(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.HasRun);
 
                 bool dup_file = sql.RowCount() > 0;
                 dup_within_file = false;
@@ -41,7 +41,7 @@ namespace Alvovio.Diag.Framework
                     sql.Where.And<long>(SdProdScriptFileTbl.ProdRowIdFK, SqlWhere.Operator.Equal, SdProdScriptFile.ProdRowId);
                     sql.Where.And<string>(SdProdScriptFileTbl.ResourceFile, SqlWhere.Operator.Equal, System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
                     sql.Where.And<string>(SdProdScriptFileTbl.ResourceName, SqlWhere.Operator.Equal, SdProdScriptFile.ResourceName);
-                    sql.Where.And<int>(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.Completed);
+                    sql.Where.And<int>(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.HasRun);
 
                     dup_within_file = sql.RowCount() > 0;
                 }
@@ -61,12 +61,12 @@ namespace Alvovio.Diag.Framework
             // status is still set to Completed below.
             if (dup_within_file)
             {
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeDuplicateScriptResource, "Resource Name: " + GetResourceName() + Environment.NewLine + 
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileDup, "Resource Name: " + GetResourceName() + Environment.NewLine + 
                               "Resource: " + SdProdScriptFile.ResourceName  + Environment.NewLine + "File: " + System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
             }
             else
             {
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeRunningScriptResource, "Resource Name: " + GetResourceName() + Environment.NewLine + 
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileLoad, "Resource Name: " + GetResourceName() + Environment.NewLine + 
                               "Resource: " + SdProdScriptFile.ResourceName + Environment.NewLine + "File: " +  System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
 
                 // all exceptions here are outside of any scripts and therefore any failures here should be treated severely
@@ -103,23 +103,23 @@ namespace Alvovio.Diag.Framework
                         script.Run(worker, SdProdScriptFile.ResourceName, _ProductShortName, SdProdScriptFile.ForProduct, scanGuid, dup_file);
                     }
                     else if (script != null)
-                        WriteLogEntry(SdCmdLogTbl.EntryType.ScopeScriptCanRunFalse, "CanRun=false");
+                        WriteLogEntry(SdCmdLogTbl.EntryType.CmdSetToNotRun, "CanRun=false");
                 }
                 catch (OperationCanceledException) { throw; }
                 catch (Exception e2) 
                 {
-                    WriteLogEntry(SdCmdLogTbl.EntryType.ScopeScriptException, e2.ToString());
-                    ScanCmdError.SendPing(SdCmdTbl.Status.UnhandledFailure, scanGuid, "Load_Xaml_Exception",
+                    WriteLogEntry(SdCmdLogTbl.EntryType.CmdExceptionReported, e2.ToString());
+                    ScanCmdError.SendPing(SdCmdTbl.Status.RanErrorExceptionReported, scanGuid, "Load_Xaml_Exception",
                                           System.IO.Path.GetFileName(SdProdScriptFile.ResourceName), e2);
                 }
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeRunningScriptResourceFinished, GetLoggingName());
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileDone, GetLoggingName());
             }
 
             // The status is set to Completed in every path that returns normally, including
             // duplicates and load failures, so the file is not picked up again.
             using (var db_update_status = ScGlobal.Sdb.OpenDb())
             {
-                SdProdScriptFile.UpdateStatus(db_update_status, SdProdScanTbl.StatusType.Completed);
+                SdProdScriptFile.UpdateStatus(db_update_status, SdProdScanTbl.StatusType.HasRun);
             }
         }
     }

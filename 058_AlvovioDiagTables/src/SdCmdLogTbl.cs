@@ -47,28 +47,6 @@ namespace Alvovio.Diag.Tables
             /// </summary>
             CmdNotRunByOs,
 
-            // the names the script engine and the collectors use for the same entries
-            ScopeScriptStarting = CmdStart,
-            ScopeScriptDone = CmdDone,
-            ScopeScriptDuplicateCall = CmdDup,
-            ScopeScriptNotRun = CmdSetToNotRun,
-            ScopeScriptCanRunFalse = CmdSetToNotRun,
-            ScopeScriptNotSupported = CmdNotRunByOs,
-            ScopeScriptException = CmdExceptionReported,
-            ScopeScriptUnhandledException = CmdExceptionReported,
-            ScopeScriptExceptionNotReportedToAlvovio = CmdExceptionNotReported,
-            Exception = CmdExceptionNotReported,
-            Err = CmdError,
-            Information = CmdInfo,
-            REASON = CmdInfo,
-            Collector = CmdInfo,
-            StartScriptFile = ScriptFileLoad,
-            ScopeRunningScriptResource = ScriptFileLoad,
-            EndScriptFile = ScriptFileDone,
-            ScopeRunningScriptResourceFinished = ScriptFileDone,
-            ScopeDuplicateScriptResource = ScriptFileDup,
-            WriteError = ScriptFileNotLoaded,
-            ScriptCancelled = ScanCanceled,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

@@ -161,27 +161,7 @@ namespace Alvovio.Diag.Tables
             /// <summary>
             /// Stored as an int, so new statuses must be added at the end.
             /// </summary>
-            CantRunByOs,
-
-            // the names the script engine's commands use for the same states
-            Unknown = HasNotRun,
-            ScopeScriptNotRun = CantRun,
-            ScopeScriptNotSupported = CantRunByOs,
-            ScopeScriptDuplicateCall = DuplicateCmd,
-            ScopeScriptDeleted = Deleted,
-            ScopeScriptTerminated = RunningCanceled,
-            UnhandledFailure = RanErrorExceptionReported,
-            Success = RanOk,
-            Completed = RanOk,
-            Done = RanOk,
-            OK = RanOk,
-            TEST = RanOk,
-            SuccessCompleted = RanOk,
-            SKIPPED = CantRun,
-            IllegalArgument = CantRunNoName,
-            UndetMissingInfo = RanErrorNotEnoughInfo,
-            BadScript = RanError,
-            StoppedByError = RanError
+            CantRunByOs
         };
 
         /// <summary>

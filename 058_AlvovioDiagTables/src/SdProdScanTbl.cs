@@ -51,12 +51,6 @@ namespace Alvovio.Diag.Tables
             ToRun,
             HasRun,
             Started,
-
-            // the names the script engine uses for the same states
-            Queued = ToRun,
-            Completed = HasRun,
-            FinishedCompleted = HasRun,
-            FinishedCanceled = Canceled
         }
 
         #endregion

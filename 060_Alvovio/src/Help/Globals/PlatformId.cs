@@ -16,9 +16,5 @@ namespace Alvovio.Help.Globals
         /// WinConsole has its own bit, separate from Windows.
         /// </summary>
         WinConsole = (1 << 3),
-
-        // the names Windows-only script commands use
-        WIN = Windows,
-        AllWindows = Windows | WinConsole,
     }
 }
