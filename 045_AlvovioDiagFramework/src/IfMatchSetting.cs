@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Framework {
         }
 
         public IfMatchSetting() {
-            State = SdProdSettingTbl.State.DISABLED;
+            State = SdProdSettingTbl.State.Disabled;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Framework {
             }
             // NOT_AVAILABLE suppresses telemetry but not the report entry, so a NotEquals test can
             // still add a result for a missing setting.
-            if (state != SdProdSettingTbl.State.NOT_AVAILABLE) {
+            if (state != SdProdSettingTbl.State.NoData) {
                 if (!string.IsNullOrEmpty(TelemetryName)) {
                     // The ping carries the expected State, not the state read, and is sent whether
                     // or not the expression matched.

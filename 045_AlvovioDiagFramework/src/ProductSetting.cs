@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Framework {
 
             // DISABLED is only the starting value; ExecuteScalar either replaces it or throws
             // before any expression runs.
-            SdProdSettingTbl.State value = SdProdSettingTbl.State.DISABLED;
+            SdProdSettingTbl.State value = SdProdSettingTbl.State.Disabled;
             var sql = new Sql<SdProdSettingTbl>(report.Db);
             sql.AddField(SdProdSettingTbl.StateI);
             // LookupName is expected to select a single row, and only the state column is read.
@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Framework {
                         break;
                     }
                 }
-            } catch (Database.DbException) {
+            } catch (DbException) {
                 //Database issue
             }
         }

@@ -200,7 +200,7 @@ namespace Alvovio.Diag.Framework
 
         private void CollectSdTempFile(string tempFile)
         {
-            var collector = SdFactory.CreateArgs<Alvovio.Diag.ICollectSdTempFile>(TranslationContext.Run, this);
+            var collector = SdFactory.CreateArgs<ICollectSdTempFile>(TranslationContext.Run, this);
             // Archiving is skipped when the factory returns no collector.
             if (collector == null) return;
 

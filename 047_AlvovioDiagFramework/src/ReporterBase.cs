@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Framework
 
                         // A status forced on the command line replaces the computed one after the
                         // ping, so the ping still carries the real result.
-                        if (ScGlobal.CmdLine.AllStatusType != SdRptInfo.CmdOption.StatusType.Unspecified)
+                        if (ScGlobal.CmdLine.AllStatusType != SdRptTbl.StatusType.None)
                         {
                             Status = ScGlobal.CmdLine.AllStatusType;
                         }

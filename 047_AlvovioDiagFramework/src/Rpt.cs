@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Framework
 
             // The command-line status override is applied before the status is copied into the
             // row.
-            if (ScGlobal.CmdLine.AllStatusType != SdRptInfo.CmdOption.StatusType.Unspecified)
+            if (ScGlobal.CmdLine.AllStatusType != SdRptTbl.StatusType.None)
             {
                 _ReporterBase.Status = ScGlobal.CmdLine.AllStatusType;
             }
