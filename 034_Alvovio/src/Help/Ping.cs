@@ -34,6 +34,11 @@ namespace Alvovio.Help
         public string Version { get { return PingSingleton.Current.Version; } }
         public string Product { get { return PingSingleton.Current.Product; } }
 
+        /// <summary>
+        /// Number of pings this session has sent; the session database keeps it across a reboot.
+        /// </summary>
+        public static int PingSeq { get; set; }
+
         public string Error { get; set; }
         public string Module { get; set; }
         public List<Parameter> ParameterList { get; set; }
@@ -44,6 +49,7 @@ namespace Alvovio.Help
             var telemetry = new EnttTelemetry(Product, Version, Error, Module, null, Language);
             telemetry.addExtendedParameter("machine_id", MachineId);
             telemetry.addExtendedParameter("session_id", SessionId);
+            telemetry.addExtendedParameter("ping_seq", (++PingSeq).ToString());
             foreach (Parameter parameter in ParameterList)
                 telemetry.addExtendedParameter(parameter.Name, parameter.Value, ReplaceFirstOccurrence);
             telemetry.postTelemetry();

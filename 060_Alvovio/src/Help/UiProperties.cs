@@ -181,7 +181,7 @@ namespace Alvovio.Help {
 
         string BuildTempDirPath(int pid)
         {
-            return Path.Combine(OsProperties.UserTempPath, string.Format("{0}{1}", "Temp", pid)); 
+            return Path.Combine(OsProperties.Current.UserTempPath, string.Format("{0}{1}", "Temp", pid)); 
         }
         // ---------------------------------------------------------------
         // callback for creating derived instance

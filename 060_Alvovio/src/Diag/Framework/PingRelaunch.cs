@@ -1,5 +1,5 @@
 using System;
-using Alvovio.ITA.Diag.Reporting;
+using Alvovio.Help;
 using System.Xml.Serialization;
 
 namespace Alvovio.Diag.Framework
