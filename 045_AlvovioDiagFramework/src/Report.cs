@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework {
@@ -139,7 +138,7 @@ namespace Alvovio.Diag.Framework {
 
             // OK is returned even when tests find problems; outcomes are carried by the report
             // status, not by this value.
-            return SdCmdTbl.Status.OK;
+            return SdCmdTbl.Status.RanOk;
         }
         public override void InitReport() {
             // Before Run, the title shown is the one listed for Pass.

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Framework
             // Ignore if object name (id) is required but not present.
             if (NameRequired && string.IsNullOrEmpty(Name))
             {
-                Done(SdCmdTbl.Status.IllegalArgument);
+                Done(SdCmdTbl.Status.CantRunNoName);
                 return null;
             }
 
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Framework
                 using (this.Db = ScGlobal.Sdb.OpenDb())
                 {
                     // If init is sucessfull, execute report.
-                    if (Init() == SdCmdTbl.Status.Success)
+                    if (Init() == SdCmdTbl.Status.RanOk)
                     {
                         // Runs the derived report only when Init succeeds; otherwise the command
                         // is marked as missing information.
@@ -126,12 +126,12 @@ namespace Alvovio.Diag.Framework
                         // Warning and Error statuses send a ping.
                         if (Status != SdRptTbl.StatusType.Info && Status != SdRptTbl.StatusType.Fix && Status != SdRptTbl.StatusType.Context)
                         {
-                            Alvovio.Diag.RptStatus.SendPing(Status, ShortName, DecoratedSource.Name);
+                            RptStatus.SendPing(Status, ShortName, DecoratedSource.Name);
                         }
 
                         // A status forced on the command line replaces the computed one after the
                         // ping, so the ping still carries the real result.
-                        if (ScGlobal.CmdLine.AllStatusType != SdRptInfo.CmdOption.StatusType.Unspecified)
+                        if (ScGlobal.CmdLine.AllStatusType != SdRptTbl.StatusType.None)
                         {
                             Status = ScGlobal.CmdLine.AllStatusType;
                         }
@@ -146,7 +146,7 @@ namespace Alvovio.Diag.Framework
                         {
                             try
                             {
-                                Done(SdCmdTbl.Status.UndetMissingInfo);
+                                Done(SdCmdTbl.Status.RanErrorNotEnoughInfo);
                             }
                             catch (Exception)
                             {  
@@ -174,7 +174,7 @@ namespace Alvovio.Diag.Framework
             {
                 // Any collector that did not finish with Success counts as a failure, and a lookup
                 // error is treated the same way.
-                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.Success))
+                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.RanOk))
                 {
                     return false;
                 }

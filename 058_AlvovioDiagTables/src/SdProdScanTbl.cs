@@ -49,7 +49,8 @@ namespace Alvovio.Diag.Tables
             NotRun,
             Canceled,
             ToRun,
-            HasRun
+            HasRun,
+            Started,
         }
 
         #endregion

@@ -33,6 +33,7 @@ namespace Alvovio.Diag.Framework.Win
     /// </summary>
     public enum RegValueKind : uint
     {
+        Invalid = 0xFFFFFFFF, // No value: it does not exist or could not be read
         Unknown = 0, // Unknown type
         String = 1, // Null-terminated string
         ExpandString = 2, // Null-terminated string
@@ -46,6 +47,9 @@ namespace Alvovio.Diag.Framework.Win
         ResourceRequirementsList = 10,
         Qword = 11, // 64-bit number
         BinaryDate = 12,
+        // names callers use
+        REG_SZ = String, SZ = String, sz = String, KIND_SZ = String, REG_EXPAND_SZ = ExpandString, MULTI_SZ = MultiString,
+        REG_DWORD = Dword, DWord = Dword, dword = Dword, KIND_DWORD = Dword,
     }
 
     /// <summary>
