@@ -57,25 +57,14 @@ namespace Alvovio.Help
         /// </summary>
         public virtual ICollection<IDebugActionItem> DebugActionsOn
         {
-            get { return _DebugActionsOn ?? Collect(s => s.DebugActionsOn); }
+            get { return _DebugActionsOn ?? Collect(Submodels, s => s.DebugActionsOn); }
             set { _DebugActionsOn = value; }
         }
 
         public virtual ICollection<IDebugActionItem> DebugActionsOff
         {
-            get { return _DebugActionsOff ?? Collect(s => s.DebugActionsOff); }
+            get { return _DebugActionsOff ?? Collect(Submodels, s => s.DebugActionsOff); }
             set { _DebugActionsOff = value; }
-        }
-
-        private ICollection<IDebugActionItem> Collect(Func<DebugSubmodel, ICollection<IDebugActionItem>> actions)
-        {
-            var list = new List<IDebugActionItem>();
-            foreach (var submodel in Submodels)
-            {
-                var a = actions(submodel);
-                if (a != null) list.AddRange(a);
-            }
-            return list;
         }
 
         public void ReadFromSystem()
@@ -158,11 +147,25 @@ namespace Alvovio.Help
     }
 
     /// <summary>
-    /// Holds DebugStatus for debug models and their submodels.
+    /// What debug models and their submodels share: DebugStatus, and collecting their parts' actions.
     /// </summary>
     public abstract class DebugStatusScope
     {
         public enum DebugStatus { Disabled, Off = Disabled, Default, VerboseOrHigher }
+
+        /// <summary>
+        /// The actions of the parts (submodels or options) in their order; a part with none adds none.
+        /// </summary>
+        protected static ICollection<IDebugActionItem> Collect<T>(IEnumerable<T> parts, Func<T, ICollection<IDebugActionItem>> actions)
+        {
+            var list = new List<IDebugActionItem>();
+            foreach (var part in parts)
+            {
+                var a = actions(part);
+                if (a != null) list.AddRange(a);
+            }
+            return list;
+        }
     }
 
     /// <summary>
@@ -215,25 +218,14 @@ namespace Alvovio.Help
 
         public virtual ICollection<IDebugActionItem> DebugActionsOn
         {
-            get { return _DebugActionsOn ?? Collect(c => c.DebugActionsOn); }
+            get { return _DebugActionsOn ?? Collect(Controls, c => c.DebugActionsOn); }
             set { _DebugActionsOn = value; }
         }
 
         public virtual ICollection<IDebugActionItem> DebugActionsOff
         {
-            get { return _DebugActionsOff ?? Collect(c => c.DebugActionsOff); }
+            get { return _DebugActionsOff ?? Collect(Controls, c => c.DebugActionsOff); }
             set { _DebugActionsOff = value; }
-        }
-
-        private ICollection<IDebugActionItem> Collect(Func<DebugOption, ICollection<IDebugActionItem>> actions)
-        {
-            var list = new List<IDebugActionItem>();
-            foreach (var c in Controls)
-            {
-                var a = actions(c);
-                if (a != null) list.AddRange(a);
-            }
-            return list;
         }
 
         public virtual void ReadFromSystem()
