@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Help.Globals
@@ -16,6 +17,21 @@ namespace Alvovio.Help.Globals
 		public static string NameDateTimeId
 		{
 			get { return string.Format("{0}_{1}_{2}", Environment.MachineName, SdConvert.DateTimeToFileSuffix(), Process.GetCurrentProcess().Id); }
+		}
+
+		/// <summary>
+		/// Appends the session's latest protection score as a whole percentage, e.g. "_PS85"; the
+		/// name stays as it is when the last score kept is not a valid one.
+		/// </summary>
+		public static string AddPOScore(string name)
+		{
+			using (Db db = UserSdb.Current.OpenDb())
+			{
+				var scores = Alvovio.Diag.Tables.DbVarClass<POScore>.LookupList(db, BrileRoProperties.Current.ExecutionDir);
+				if (scores.Count == 0 || scores[scores.Count - 1].Status != POScore.StatusType.Valid)
+					return name;
+				return name + "_PS" + Math.Round(scores[scores.Count - 1].Score * 100);
+			}
 		}
 	}
 }

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using Alvovio.Help;
+using SharpCompress.Archives;
+
+namespace Alvovio.Diag.Framework.Win
+{
+    /// <summary>
+    /// A copy of one St7z entry's values, taken when the archive is listed.
+    /// </summary>
+    public class St7zFileInfo : IZipFileInfo
+    {
+        public St7zFileInfo(IArchiveEntry e)
+        {
+            entrySize = (uint)e.CompressedSize;
+            attrib = (FileAttributes)(e.Attrib ?? 0);
+            fileSize = (ulong)e.Size;
+            packedSize = (ulong)e.CompressedSize;
+            cTime = e.CreatedTime ?? DateTime.MinValue;
+            aTime = e.LastAccessedTime ?? DateTime.MinValue;
+            mTime = e.LastModifiedTime ?? DateTime.MinValue;
+            filename = e.Key;
+        }
+
+        public uint         entrySize       { get; set; }
+        public FileAttributes attrib        { get; set; }
+        public ulong        fileSize        { get; set; }
+        public ulong        packedSize      { get; set; }
+        public DateTime     cTime           { get; set; }
+        public DateTime     aTime           { get; set; }
+        public DateTime     mTime           { get; set; }
+        public string       filename        { get; set; }
+    }
+}
