@@ -145,6 +145,26 @@ namespace Alvovio.Diag.Framework
             return TrimVersion(version, (int)level);
         }
 
+        /// <summary>
+        /// The parts as numbers: 12.1.6608 gives 12, 1, 6608.
+        /// </summary>
+        public List<int> SplitDottedDecimal()
+        {
+            return new List<int>(_Parts);
+        }
+
+        /// <summary>
+        /// How many leading parts this version shares with the other: 12.1.6608 and 12.1.7004 share 2.
+        /// </summary>
+        public int GetMatchLength(string version)
+        {
+            var other = Parse(version);
+            int i = 0;
+            while (i < _Parts.Length && i < other.Length && _Parts[i] == other[i])
+                i++;
+            return i;
+        }
+
         public override string ToString()
         {
             return _Version;

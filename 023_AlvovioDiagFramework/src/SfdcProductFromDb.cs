@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Framework {
 		internal SfdcProduct.Result FindUsingProductAndCurrent() {
 			var sql = CreateSql();
 			sql.Where.And(SdProdVersionTbl.ShortName, SqlWhere.Operator.Equal, this.IProduct.ShortName);
-			sql.Where.And(SdProdVersionTbl.Status, SqlWhere.Operator.Equal, (int)ProdVersionStatus.Current);
+			sql.Where.And(SdProdVersionTbl.Status, SqlWhere.Operator.Equal, (int)SdProdVersionTbl.VersionStatus.Current);
 			return ExecuteSql(sql);
 		}
 
@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Framework {
 					if (ReferenceEquals(bestVersionMatch, null)) {
 						bestVersionMatch = dbVersion;
 						bestDbMacth = prodVer;
-					} if (bestVersionMatch.CompareTo(dbVersion) == -1) {
+					} if (bestVersionMatch.CompareTo(dbVersion) == SdVersion.Result.Less) {
 						bestVersionMatch = dbVersion;
 						bestDbMacth = prodVer;
 					}
@@ -164,7 +164,7 @@ namespace Alvovio.Diag.Framework {
 
 				foreach (var item in versionList) {
 					SdVersion tmp = new SdVersion(SdVersion.Type.BinaryProduct, item.VersionString);
-					if (bestVersionMatch.CompareTo(tmp) == 1) {
+					if (bestVersionMatch.CompareTo(tmp) == SdVersion.Result.Greater) {
 						bestVersionMatch = tmp;
 						bestDbMacth = item;
 					}

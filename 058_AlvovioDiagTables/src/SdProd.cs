@@ -114,7 +114,8 @@ namespace Alvovio.Diag.Tables
             ATP,
             SeeClient,
             SeeServer,
-            SeeConsole
+            SeeConsole,
+            AlvovioForEndpointCs
         }
 
 

@@ -207,7 +207,7 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public enum SfdcVersionMatchType
         {
-            Exact,
+            Exact, Full = Exact,
             Dotted1,
             Dotted2,
             Dotted3

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Alvovio.Help;
 using SharpCompress.Archives;
+using SharpCompress.Archives.SevenZip;
 
 namespace Alvovio.Diag.Framework.Win
 {
@@ -13,7 +14,8 @@ namespace Alvovio.Diag.Framework.Win
         public St7zFileInfo(IArchiveEntry e)
         {
             entrySize = (uint)e.CompressedSize;
-            attrib = (FileAttributes)(e.Attrib ?? 0);
+            // only 7z entries carry attributes here; the library throws for the others
+            attrib = e is SevenZipArchiveEntry ? (FileAttributes)(e.Attrib ?? 0) : 0;
             fileSize = (ulong)e.Size;
             packedSize = (ulong)e.CompressedSize;
             cTime = e.CreatedTime ?? DateTime.MinValue;
