@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Framework
                     // the status, for example to NoPing.
                     status = PsReportScore.ComputeAverageScore(this, context, segmentations, db, out score);
                 }
-                sessionId = DbFileSetting.Lookup(db).SessionId;
+                sessionId = App.Current.Sdb.Settings.SessionId;
             }
 
             if (status == StatusType.NoPing)

@@ -79,7 +79,7 @@ namespace Alvovio.Diag.Framework
 
             // Tests are copied grouped by status in enum order, which sets their order in the
             // section; Question and -1 are skipped, so tests with those statuses are left out.
-            foreach (Rdts.StatusType status in Enum.GetValues(typeof(Rdts.StatusType)))
+            foreach (Rdts.StatusType status in Enum.GetValues(typeof(Rdts.StatusType)).Cast<Rdts.StatusType>().Distinct())
             {
                 if (status != Rdts.StatusType.Question && (int)status != -1)
                     AddTests(reporter, status);

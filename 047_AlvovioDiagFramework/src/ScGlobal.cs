@@ -60,7 +60,7 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public static string LogCmds { get { if(App.Current != null) return App.Current.LogCmds; return string.Empty; } }
 
-        public static CmdLine CmdLine { get {
+        public static Alvovio.Help.CmdLine CmdLine { get {
             if (App.Current != null) return App.Current.CmdLine;
             return BrileRoProperties.Current.CmdLine;
         } }

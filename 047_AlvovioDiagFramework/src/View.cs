@@ -3,7 +3,6 @@ using System.Windows;
 
 using Alvovio.Diag.Tables;
 
-using VarList = System.Collections.Generic.List <Alvovio.Diag.Variables.VarInst>;
 
 
 namespace Alvovio.Diag.Framework

@@ -187,10 +187,14 @@ namespace Alvovio.Diag.Tables
             Degraded = 0x40000,
             Interrupted = 0x80000,
             /// <summary>
-            /// No status yet, or any status (a title for every status); above all others, so
-            /// UpdateStatus replaces it.
+            /// No status yet, or any status (a title for every status); above all others but
+            /// Question, so UpdateStatus replaces it.
             /// </summary>
             None = 0x100000,
+            /// <summary>
+            /// A test that asks rather than reports; a report section leaves such tests out.
+            /// </summary>
+            Question = 0x200000,
         }
 
         /// <summary>

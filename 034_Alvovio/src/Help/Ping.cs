@@ -44,6 +44,11 @@ namespace Alvovio.Help
         public List<Parameter> ParameterList { get; set; }
         public bool ReplaceFirstOccurrence { get; set; }
 
+        /// <summary>
+        /// Posts over https instead of http.
+        /// </summary>
+        public bool UseHttps { get; set; }
+
         public virtual void Send()
         {
             var telemetry = new EnttTelemetry(Product, Version, Error, Module, null, Language);
@@ -52,7 +57,7 @@ namespace Alvovio.Help
             telemetry.addExtendedParameter("ping_seq", (++PingSeq).ToString());
             foreach (Parameter parameter in ParameterList)
                 telemetry.addExtendedParameter(parameter.Name, parameter.Value, ReplaceFirstOccurrence);
-            telemetry.postTelemetry();
+            telemetry.postTelemetry(UseHttps);
         }
     }
 }

@@ -29,7 +29,12 @@ namespace Alvovio.Diag.Reporting
             /// <summary>
             /// No proactive service active
             /// </summary>
-            ProactiveScore
+            ProactiveScore,
+
+            /// <summary>
+            /// A report could not be scored
+            /// </summary>
+            Reporting
         }
 
         private ErrorSource _source;

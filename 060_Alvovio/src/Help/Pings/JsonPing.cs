@@ -33,6 +33,22 @@ namespace Alvovio.Help.Pings
     }
 
     /// <summary>
+    /// Sends data as a JsonPing of its own type.
+    /// </summary>
+    public static class JsonPing
+    {
+        public static void Send<T>(T data)
+        {
+            new JsonPing<T>(data).Send();
+        }
+
+        public static void SendSecure<T>(T data)
+        {
+            new JsonPing<T>(data) { UseHttps = true }.Send();
+        }
+    }
+
+    /// <summary>
     /// A ping of a list that items are added to until it is sent.
     /// </summary>
     public class JsonListPing<TSource, TItem> : JsonPing<TSource> where TSource : class, IJsonList<TItem>, new()
