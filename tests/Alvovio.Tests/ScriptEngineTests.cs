@@ -35,6 +35,9 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
+            UserSdb.Current.Sdb = null;
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
             _Sdb.Dispose();
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
@@ -70,6 +73,47 @@ namespace Alvovio.Tests
                 queued.And(SdProdScriptFileTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.ToRun);
                 Assert.Equal(new[] { "Late.xaml", "Health.xaml", "Early.xaml" },
                     SdProdScriptFile.LookupList(db, queued, SqlInst.OrderBy.DESC).Select(f => f.ResourceName));
+            }
+        }
+
+        [Fact]
+        public void EngineRunsAQueuedScriptFileWhoseCollectorWritesAViewIntoTheSession()
+        {
+            // the script of a queued file: one collector that writes a grid view of the command log
+            string script = Path.Combine(_Dir, "Views.xaml");
+            File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine""><Script.Collectors>
+  <ScSqlViewsDc><ScSqlView Path=""Test_LT\Log_LT"" ViewSource=""Test"" SqlTable=""SdCmdLogTbl"" SqlSelectFields=""Time_LTH,Entry_LTH"" SqlWhere=""EntryTypeI = 1"" /></ScSqlViewsDc>
+</Script.Collectors></Script>");
+            UserSdb.Current.Sdb = _Sdb;
+            // the program's properties, as the console sets them before a scan, with an empty language database
+            string lang = Path.Combine(_Dir, "SdLang.SdDb");
+            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
+            {
+                db.Open(lang);
+                new CreateDb(db).TableCreate(new LangStrTbl());
+            }
+            var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
+            new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
+            long scan;
+            using (var db = _Sdb.OpenDb())
+            {
+                scan = AddScan(db, ProdScan.CategoryType.HealthCheck, SdProdScanTbl.StatusType.ToRun);
+                // no such assembly: the engine reads the script from the file the resource name names
+                new SdProdScriptFile("Missing.dll", script, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scan).Write(db);
+            }
+
+            ScriptEngine.Current.Start(false);
+
+            using (var db = _Sdb.OpenDb())
+            {
+                var path = SdViewPath.Lookup(db, "SymDiag", @"Test_LT\Log_LT");
+                Assert.NotNull(path);
+                Assert.Contains("SdCmdLogTbl", SdView.Lookup(db, path.ViewRowId).XmlObjectStr);
+                Assert.Equal(SdProdScanTbl.StatusType.HasRun, SdProdScriptFile.LookupByResourceName(db, "Missing.dll", script).Status);
+                var status = new Sql<SdProdScanTbl>(db);
+                status.AddField(SdProdScanTbl.StatusI);
+                status.Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.Equal, scan);
+                Assert.Equal((int)SdProdScanTbl.StatusType.HasRun, status.ExecuteScalar<int>());
             }
         }
     }
