@@ -127,6 +127,32 @@ namespace Alvovio.Tests
             Assert.Equal(SdRptTbl.StatusType.Error, action.Status);
             Assert.Equal(2, updates);
         }
+
+        class RebootAction : FailingAction, DebugActionList.IRebootAction { }
+        class WppAction : DebugActionItem
+        {
+            public WppAction() : base(DebugActionRebootType.Reboot) { }
+            public override string Name { get { return "wpp"; } }
+            public override string StatusText { get { return RunStatus.ToString(); } }
+            protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw) { return SdCmdTbl.Status.RanOk; }
+        }
+
+        [Fact]
+        public void DebugRebootRunsEachActionOnceOnItsSide()
+        {
+            var wpp = new DebugActionList.DebugActionListItem(new WppAction());
+            var service = new DebugActionList.DebugActionListItem(new FailingAction { StopOnFailure = true });
+            var reboot = new DebugActionList.DebugActionListItem(new RebootAction());
+            Assert.True(wpp.Item.IsPreReboot() && !wpp.NeedsRunPostReboot);
+            Assert.True(!service.Item.IsPreReboot() && service.NeedsRunPostReboot);
+            Assert.True(reboot.IsReboot && !reboot.NeedsRunPostReboot && !wpp.IsReboot);
+
+            wpp.Run(null);
+            service.Run(null);
+            Assert.False(wpp.HasNotRun);
+            Assert.Equal(SdRptTbl.StatusType.Success, wpp.Status);
+            Assert.True(service.Status == SdRptTbl.StatusType.Error && service.IsStopOnFailure);
+        }
             // a session database as the program makes it: template from the table classes, then a copy
         static DbFile NewSession(string dir)
         {
