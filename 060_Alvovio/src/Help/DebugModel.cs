@@ -244,11 +244,12 @@ namespace Alvovio.Help
         }
 
         /// <summary>
-        /// Called before the options are written; an option set to DebugOption.NoChange is left as
-        /// the system holds it.
+        /// Called before the options are written, then each option's own PreCommit; an option set to
+        /// DebugOption.NoChange is left as the system holds it.
         /// </summary>
         public virtual void PreCommit()
         {
+            Controls.ForEach(c => c.PreCommit());
         }
 
         public virtual void Commit(bool restoring = false)
@@ -354,6 +355,14 @@ namespace Alvovio.Help
         public virtual ICollection<IDebugActionItem> DebugActionsOff { get { return null; } }
 
         public abstract void ReadFromSystem();
+
+        /// <summary>
+        /// Called by its submodel before anything is committed, to set values that follow others.
+        /// </summary>
+        public virtual void PreCommit()
+        {
+        }
+
         public abstract void Commit();
         public abstract DebugOption Clone();
 

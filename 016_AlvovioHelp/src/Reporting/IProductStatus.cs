@@ -1,0 +1,9 @@
+namespace Alvovio.Help.Reporting
+{
+    /// <summary>
+    /// A product's status record: the product fields only.
+    /// </summary>
+    public interface IProductStatus : IProductReporting
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Alvovio.Diag.Ui {
+    /// <summary>
+    /// A product's simple debug switch on the scan page; UiViewModelType is the view model of its
+    /// advanced debug settings.
+    /// </summary>
+    public abstract class DebugUiExt {
+        public Type UiViewModelType { get; set; }
+
+        public abstract bool IsAnyDebugEnabled { get; }
+        public abstract bool IsAnyDebugEnabledWithReboot { get; }
+        public abstract void EnableDebug ();
+        public abstract void DisableDebug ();
+        public abstract void DisableDebugOnly ();
+        public abstract bool DisplayAdvanced ();
+    }
+}
