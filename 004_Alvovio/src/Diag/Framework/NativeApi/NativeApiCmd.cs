@@ -122,6 +122,10 @@ namespace Alvovio.Diag.Framework.NativeApi
 
         private static IEnumerable<Type> CommandTypes(Assembly assembly)
         {
+            // only assemblies that can hold a command: loading every type of others can overflow Mono's stack (ZstdSharp)
+            Assembly own = typeof(NativeApiCmd).Assembly;
+            if (assembly != own && !assembly.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name))
+                return new Type[0];
             Type[] types;
             try
             {
