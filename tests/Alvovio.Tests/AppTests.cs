@@ -29,6 +29,7 @@ namespace Alvovio.Tests
         {
             if (UiProperties.Current != null)
                 UiProperties.Current.Dispose();
+            typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
