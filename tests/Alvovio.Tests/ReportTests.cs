@@ -109,6 +109,29 @@ namespace Alvovio.Tests
             Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
         }
 
+        class GuardedOption : StoredOption
+        {
+            public bool Keep;
+            public GuardedOption(Dictionary<string, object> store) : base(store) { }
+            public override void PreCommit() { if (Keep) Value = NoChange; }
+        }
+
+        [Fact]
+        public void OptionSetToNoChangeBeforeCommitKeepsTheSystemValue()
+        {
+            var store = new Dictionary<string, object> { { "Level", 5 } };
+            var sub = new StoredSubmodel(store);
+            var option = new GuardedOption(store) { Keep = true };
+            sub.Controls[0] = option;
+            sub.SetDefaultEnabledValue();
+            sub.Commit();
+            Assert.Equal(5, store["Level"]);
+            option.Keep = false;
+            sub.SetDefaultEnabledValue();
+            sub.Commit();
+            Assert.Equal(1, store["Level"]);
+        }
+
         class FailingAction : DebugActionItem
         {
             public FailingAction() : base(DebugActionRebootType.None) { }

@@ -4,7 +4,8 @@ namespace Alvovio.Diag.Framework.PsDoc
 {
     /// <summary>
     /// Where an element is shown: the flow document in the program's pages, the Word document, or
-    /// the BCS Premiere Word document. A context passed to IsWordDoc names the document being made.
+    /// the BCS Premiere Word document. A context passed to IsWordDoc names the document being made;
+    /// a merge page reloads its document as Png (Detectors for the DLP detectors).
     /// </summary>
     [Flags]
     public enum Display
@@ -14,8 +15,10 @@ namespace Alvovio.Diag.Framework.PsDoc
         Page = FlowDocument,
         Console = FlowDocument,
         WordDoc = 0x2,
+        DxDiag = WordDoc,
         BCSPremierePage = 0x4,
         Png = BCSPremierePage,
+        Detectors = Png,
         Word = WordDoc | BCSPremierePage,
         Appendix = WordDoc | BCSPremierePage,
         All = FlowDocument | WordDoc | BCSPremierePage,
