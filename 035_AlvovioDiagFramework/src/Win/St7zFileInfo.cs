@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using Alvovio.Help;
+using SharpCompress.Archives;
+using SharpCompress.Archives.SevenZip;
+
+namespace Alvovio.Diag.Framework.Win
+{
+    /// <summary>
+    /// A copy of one St7z entry's values, taken when the archive is listed.
+    /// </summary>
+    public class St7zFileInfo : IZipFileInfo
+    {
+        public St7zFileInfo(IArchiveEntry e)
+        {
+            entrySize = (uint)e.CompressedSize;
+            // only 7z entries carry attributes here; the library throws for the others
+            attrib = e is SevenZipArchiveEntry ? (FileAttributes)(e.Attrib ?? 0) : 0;
+            fileSize = (ulong)e.Size;
+            packedSize = (ulong)e.CompressedSize;
+            cTime = e.CreatedTime ?? DateTime.MinValue;
+            aTime = e.LastAccessedTime ?? DateTime.MinValue;
+            mTime = e.LastModifiedTime ?? DateTime.MinValue;
+            filename = e.Key;
+        }
+
+        public uint         entrySize       { get; set; }
+        public FileAttributes attrib        { get; set; }
+        public ulong        fileSize        { get; set; }
+        public ulong        packedSize      { get; set; }
+        public DateTime     cTime           { get; set; }
+        public DateTime     aTime           { get; set; }
+        public DateTime     mTime           { get; set; }
+        public string       filename        { get; set; }
+    }
+}
