@@ -282,5 +282,13 @@ namespace Alvovio.Diag.Framework
             base.CopyFrom(db, DbFactory);
 
         }
+
+        /// <summary>
+        /// Writes the exception into this database's log.
+        /// </summary>
+        public void LogReportException(Exception e)
+        {
+            e.ReportTo(Alvovio.Help.ReportException.To.Db, this);
+        }
     }
 }

@@ -115,5 +115,14 @@ namespace Alvovio
         {
             e.ReportTo(ReportException.To.User, null, message);
         }
+
+        /// <summary>
+        /// Hands the exception to report (such as a database's LogReportException) without telling
+        /// the user.
+        /// </summary>
+        public static void ReportSereSilent(this Exception e, Action<Exception> report)
+        {
+            report(e);
+        }
     }
 }
