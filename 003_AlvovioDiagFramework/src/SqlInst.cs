@@ -40,7 +40,8 @@ namespace Alvovio.Diag.Framework {
             Right,
             Full,
             Inner = Join,
-            INNER_JOIN = Join
+            INNER_JOIN = Join,
+            SourceTable = Join
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Os
 {

@@ -29,7 +29,7 @@ namespace Alvovio.Help
         public string Message { get { return _Message; } set { _Message = value; _MessageLTID = null; Report(); } }
         public string ProgressLTID { get { return _ProgressLTID; } set { _ProgressLTID = value; Report(); } }
 
-        public void Reset(ProgressModeType mode, string operation, long range, int update_step)
+        public void Reset(ProgressModeType mode, string operation, long range, int update_step = 1)
         {
             Mode = mode;
             UpdateStep = update_step < 1 ? 1 : update_step;
@@ -48,7 +48,7 @@ namespace Alvovio.Help
                 Report();
         }
 
-        public void Increment(string message, bool translate)
+        public void Increment(string message, bool translate = true)
         {
             _Value++;
             if (translate)
