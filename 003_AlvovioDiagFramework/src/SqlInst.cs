@@ -41,6 +41,7 @@ namespace Alvovio.Diag.Framework {
             Full,
             Inner = Join,
             INNER_JOIN = Join,
+            DataOnly = Join,
             SourceTable = Join
         }
 
