@@ -161,7 +161,7 @@ namespace Alvovio.Diag.Framework {
     }
 
     public class Sql<T> : SqlInst where T:Table {
-        public Sql(CommonDb db):base(db,Table.GetTableName<T>()) {
+        public Sql(CommonDb db = null):base(db,Table.GetTableName<T>()) {
             
         }
     }

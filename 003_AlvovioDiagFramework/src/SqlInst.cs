@@ -15,7 +15,8 @@ namespace Alvovio.Diag.Framework {
             desc = 2,
             Ascending = asc,
             Descending = desc,
-            DESC = desc
+            DESC = desc,
+            Asc = asc
         }
 
         #endregion

@@ -155,6 +155,7 @@ DNS = 0,
             Gateway = 2,
             NicIP = 3,
             Wins = 4,
+            Configured = NicIP,
         }
 			
 

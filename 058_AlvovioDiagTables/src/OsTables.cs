@@ -45,7 +45,9 @@ namespace Alvovio.Diag.Tables
 
 		public enum VarType
 		{
-			Dos_Machine, Dos_User, Dos_Process, WindowFolders, UserName, UserObjectName, ComputerName
+			Dos_Machine, Dos_User, Dos_Process, WindowFolders, UserName, UserObjectName, ComputerName,
+			// the environment targets the Linux collector names
+			System = Dos_Machine, User = Dos_User, Process = Dos_Process
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)

@@ -46,6 +46,8 @@ namespace Alvovio.Diag.Tables
             /// would read back as different types.
             /// </summary>
             CmdNotRunByOs,
+            // the names the Linux collectors log their start and end with
+            Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -161,7 +161,12 @@ namespace Alvovio.Diag.Tables
             /// <summary>
             /// Stored as an int, so new statuses must be added at the end.
             /// </summary>
-            CantRunByOs
+            CantRunByOs,
+            // names the collectors give a run that went well
+            OK = RanOk,
+            Success = RanOk,
+            Done = RanOk,
+            NA = RanOk
         };
 
         /// <summary>

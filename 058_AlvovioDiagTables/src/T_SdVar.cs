@@ -101,6 +101,7 @@ namespace Alvovio.Diag.Tables
             DbVar,
             SystemInformation, //general, server version, ...
             CurrentCulture, //separators, dates etc
+            Opinion = SystemInformation, // the SystemInformation properties ScSystemInformation records
         }
 
         public enum Fields

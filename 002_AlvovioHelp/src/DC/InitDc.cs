@@ -2,7 +2,6 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.ProgressCmds;
-using System.Windows.Forms;
 using System.Configuration;
 
 namespace Alvovio.Help.DC

@@ -5,8 +5,9 @@ namespace Alvovio.Help.Reporting
     /// <summary>
     /// Typed list wrapper for status records.
     /// </summary>
-    public class ProductStatusList : IJsonList<ProductStatus>
+    public class ProductStatusList : Alvovio.Diag.Reporting.IJsonList<ProductStatus>
     {
         public List<ProductStatus> List { get; set; }
+        public System.Collections.IEnumerator GetEnumerator() { return List.GetEnumerator(); }
     }
 }

@@ -81,7 +81,7 @@ namespace Alvovio.Help.DC
 
                 // Write out CPU info
                 _NixCpuInfo.Db = Db;
-                _NixCpuInfo.Insert(DbException.Throw);
+                _NixCpuInfo.Insert(DbException.Throw.Yes);
             }
             Sql.TransactionEnd(Db);
 

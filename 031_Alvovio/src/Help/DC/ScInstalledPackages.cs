@@ -61,7 +61,7 @@ namespace Alvovio.Help.DC
                         tbl.AddField(NixInstalledPkg.PkgSize_LTH, Int32.Parse(columns[3]));
                         tbl.AddField(NixInstalledPkg.PkgInstallTime_LTH, columns[4]);
 
-                        tbl.Insert(DbException.Throw);
+                        tbl.Insert(DbException.Throw.Yes);
                         // Fields are cleared after each insert so the next row starts empty.
                         tbl.ClearFields();
                     }

@@ -81,7 +81,7 @@ namespace Alvovio.Help.DC
                 foreach (var route in _Routes)
                 {
                     route.Db = Db;
-                    route.Insert(DbException.Throw);
+                    route.Insert(DbException.Throw.Yes);
                 }
 
                 WriteKernelRouteViews();

@@ -79,7 +79,7 @@ namespace Alvovio.Help.DC
                         tbl.AddField(NixProcesses.CpuTime_LTH, columns[11]);
                         tbl.AddField(NixProcesses.Command_LTH, string.Join(" ", columns, 12, columns.Length - 12));
 
-                        tbl.Insert(DbException.Throw);
+                        tbl.Insert(DbException.Throw.Yes);
                         // Fields are cleared after each insert so the next row starts empty.
                         tbl.ClearFields();
                     }

@@ -1,5 +1,6 @@
 using Alvovio.Help.Pings;
 using Alvovio.Diag.Reporting;
+using Alvovio.Help.Reporting;
 
 namespace Alvovio.Help.DC
 {

@@ -19,6 +19,9 @@ namespace Alvovio.Help.DC
    */
   public class SdbFile : DbFile
   {
+    /// <summary>The initial-data update check of this session; none is set, and InitDc then applies nothing.</summary>
+    public InitialDataPatcher Patcher { get; set; }
+
     /// <summary>
     /// Chooses between reopening the database left by the earlier session (relaunch option present)
     /// and copying a fresh one. The out flag is true only when a new file was actually created.

@@ -21,5 +21,8 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         ProductVarMulti = 12,
         FsRegMapMulti = 13,
+        // a path taken as it is
+        File = NoExpansion,
+        Normal = NoExpansion,
     }
 }
