@@ -116,7 +116,8 @@ namespace Alvovio.Diag.Tables
             XslTransformedHtml = 2,
             PortableUnicode = 3,
             MimeText = XslTransformedHtml,
-            MBCS = PortableUnicode
+            MBCS = PortableUnicode,
+            HtmlAsText = XslTransformedHtml
         }
         #endregion
     }
