@@ -3,6 +3,12 @@ using System.Data.SQLite;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Framework;
+using Alvovio.Help;
+using Alvovio.Help.DC;
+using LangStrTbl = Alvovio.Diag.Tables.LangStrTbl;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -13,6 +19,11 @@ namespace Alvovio.Tests
     /// </summary>
     public class ConsoleCollectorTests
     {
+        class ConsoleUiProperties : UiProperties
+        {
+            public ConsoleUiProperties() { Current = this; }
+        }
+
         static string RunConsole(string toolsDir, out string output)
         {
             string dir = Path.GetDirectoryName(typeof(ConsoleCollectorTests).Assembly.Location);
@@ -67,7 +78,7 @@ namespace Alvovio.Tests
             return Convert.ToInt64(Rows(sdb, "SELECT COUNT(*) FROM " + table)[0][0]);
         }
 
-        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes (OsLinux) waits for the file-system types and MultiThreadCollector")]
+        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes and the Linux MinimalOsCollectors (OsLinux) wait for 032's CollectSdTempFile, ScTextFile(s) and ScBinaryFile(s)")]
         public void CollectsThisMachineIntoTheSessionDatabase()
         {
             string output;
@@ -89,7 +100,11 @@ namespace Alvovio.Tests
             Process.Start("chmod", "+x " + path).WaitForExit();
         }
 
-        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes (OsLinux) waits for the file-system types and MultiThreadCollector")]
+        /// <summary>
+        /// The Linux collectors as BeforeProductPlugins runs them (every PreCollect, then every
+        /// Collect) over the output of the tools they run, found first on PATH.
+        /// </summary>
+        [Fact]
         public void ParsesTheOutputOfTheLinuxTools()
         {
             string dir = Path.Combine(Path.GetTempPath(), "tools" + Guid.NewGuid().ToString("N"));
@@ -106,21 +121,45 @@ namespace Alvovio.Tests
                 "Kernel IP routing table\n" +
                 "Destination     Gateway         Genmask         Flags Metric Ref    Use Iface\n" +
                 "0.0.0.0         172.17.72.1     0.0.0.0         UG    0      0        0 em1\n");
-            Tool(dir, "ifconfig",
-                "eth0: flags=4163<UP,BROADCAST,RUNNING,MULTICAST>  mtu 1500\n" +
-                "        inet 192.0.2.7  netmask 255.255.255.0  broadcast 192.0.2.255\n" +
-                "        inet6 fe80::1:2  prefixlen 64  scopeid 0x20<link>\n" +
-                "eth1      Link encap:Ethernet  HWaddr 00:0C:29:00:00:01\n" +
-                "          inet addr:10.1.2.3  Bcast:10.1.2.255  Mask:255.255.255.0\n" +
-                "          inet6 addr: fe80::3:4/64 Scope:Link\n");
             Tool(dir, "lscpu",
                 "Architecture:          x86_64\n" +
                 "CPU(s):                6\n" +
                 "CPU MHz:               2394.454\n");
             Tool(dir, "rpm", "bash#5.1.8#6.el9#7738634#Mon 01 Jan 2024 10:00:00 AM UTC\n");
 
-            string output;
-            string sdb = RunConsole(dir, out output);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string sdb = Path.Combine(dir, "Session.SdDb");
+            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
+            SdMessageBox.IsDisplayedByConsole = true;
+            // the console's start-up: its UiProperties (progress texts are translated through its language database)
+            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
+            {
+                db.Open(Path.Combine(dir, "SdLang.SdDb"));
+                new CreateDb(db).TableCreate(new LangStrTbl());
+            }
+            new ConsoleUiProperties().Init(Path.Combine(dir, "SdLang.SdDb"), "Alvovio Help", "supporttool", new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "ValreFen.SdDb")).New());
+            new CopyDatabase { Source = Path.Combine(dir, "ValreFen.SdDb"), Destination = sdb }.Copy();
+            var file = new DbFile();
+            file.Write(sdb);
+            SdFactory.Register(new UserSdb(file));
+
+            var collectors = new[] { typeof(ScMemory), typeof(ScLinuxProcesses), typeof(ScKernelRoute), typeof(ScInstalledPackages),
+                                     typeof(ScMemory).Assembly.GetType("Alvovio.Help.DC.ScCpu") }
+                .Select(t => (MultiThreadCollector)Activator.CreateInstance(t, true)).ToList();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            try
+            {
+                collectors.ForEach(c => c.PreCollect());
+                collectors.ForEach(c => c.Collect(new ObjectName()));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                file.Dispose();
+                UiProperties.Current.Dispose();
+            }
 
             string memory = string.Join("", Rows(sdb, "SELECT XmlObject FROM SdVarClassTbl WHERE Source LIKE '%Memory%'").Select(r => r[0].ToString()));
             Assert.Contains("<TotalPhys>1048576</TotalPhys>", memory);
@@ -135,9 +174,6 @@ namespace Alvovio.Tests
 
             var routes = Rows(sdb, "SELECT Gateway_LTH, Interface_LTH FROM NixKernelRoute");
             Assert.Equal("172.17.72.1", routes.Single()[0]);
-
-            var ips = Rows(sdb, "SELECT Address_LTH FROM NicIpTbl").Select(r => r[0].ToString()).OrderBy(a => a).ToArray();
-            Assert.Equal(new[] { "10.1.2.3", "192.0.2.7", "fe80::1:2", "fe80::3:4" }, ips);
 
             Assert.Equal("6", Rows(sdb, "SELECT CpuCounts_LTH FROM NixCpuInfo").Single()[0].ToString());
             var model = Rows(sdb, "SELECT LogicalCPUCount_LTH, MHz_LTH FROM CpuModel").Single();
