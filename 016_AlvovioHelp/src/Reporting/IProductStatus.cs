@@ -1,7 +1,7 @@
 namespace Alvovio.Help.Reporting
 {
     /// <summary>
-    /// The product fields of a status record, sent in the ProductStatusList ping.
+    /// A product's status record: the product fields only.
     /// </summary>
     public interface IProductStatus : IProductReporting
     {
