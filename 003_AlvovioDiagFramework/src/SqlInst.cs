@@ -15,7 +15,8 @@ namespace Alvovio.Diag.Framework {
             desc = 2,
             Ascending = asc,
             Descending = desc,
-            DESC = desc
+            DESC = desc,
+            Asc = asc
         }
 
         #endregion
@@ -41,7 +42,8 @@ namespace Alvovio.Diag.Framework {
             Full,
             Inner = Join,
             INNER_JOIN = Join,
-            DataOnly = Join
+            DataOnly = Join,
+            SourceTable = Join
         }
 
         #endregion
