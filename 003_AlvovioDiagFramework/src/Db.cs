@@ -61,6 +61,11 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public const string InMemory = ":memory:";
 
+        /// <summary>
+        /// The session database, as [TextModule(Db.Main)] names it.
+        /// </summary>
+        public const string Main = "Main";
+
         public bool IsDisposed { get; private set; }
         private bool _IsUsingConnection = false;
         private string _Guid = null;

@@ -33,6 +33,38 @@ namespace Alvovio.Diag.Smr
         /// </summary>
         Report = 8,             // Send a report (Will use type determined from autorun vs. no autorun)
         ReportThreatAnalysis = 9, // Send a report as a threat analysis type (if enabled)
+
+        // Names the scans and the pages use. The values are managed only (no native code reads
+        // them). Where SmrScanBase's result reaches a page that knows it by another name, both
+        // names take one value: the cancel, failure and reboot results, and LP's Completed.
+        None = NoReport,        // SmrScanBase: no result set
+        FR_None = NoReport,     // SMRUiViewModel: no result yet
+        ScanCancel = Canceled,  // SmrScanBase: the scan was cancelled
+        Cancel = Canceled,
+        UserCanceled = Canceled,
+        Aborted = Canceled,
+        ScanFailure = SmrException, // SmrScanBase: the scan threw
+        Error = SmrException,
+        CompletedWithError = SmrException,
+        InternalError = SmrException,
+        ScanRebootRequired = RebootRootKit, // SmrScanBase: a rootkit scan needs a reboot
+        RebootRequired = RebootRootKit,
+        NeedsReboot = RebootRootKit,
+        Completed = 10,
+        CompleteSuceess = Completed,
+        OnDemandScanWithLocalAnalysisCompleted = 11,
+        OptOutIndicated = 12,
+        NoThreatScans = 13,
+        UserCancel = 14,
+        FindingsFound = 15,
+        Foundrisks = 16,
+        Clean = 17,
+        BootNextBoot = 18,
+        FR_Reboot = 19,
+        FR_Nothing = 20,
+        Remediation = 21,
+        Patial = 22,
+        FullScan = 23,
     }
 
     #endregion

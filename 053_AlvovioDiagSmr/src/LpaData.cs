@@ -6,7 +6,7 @@ using System.Text;
 using System.Linq;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Tables;
-using ThreatScan;
+using static Alvovio.Diag.Smr.ThreatScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Views;
 using Sql = Alvovio.Diag.Framework.Sql;

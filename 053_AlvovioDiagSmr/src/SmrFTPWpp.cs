@@ -5,6 +5,7 @@ using System.Net;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help;
+using Alvovio.Help.Factory;
 
 namespace Alvovio.Diag.Smr
 {

@@ -16,7 +16,7 @@ using Alvovio.Help.DC;
 using Alvovio.Help.DC.OS.Files.Win;
 using Alvovio.Help.Globals;
 
-using FinalResult = Alvovio.Diag.Framework.FinalResultType;
+using FinalResult = Alvovio.Diag.Smr.FinalResultType;
 using ObjectName = Alvovio.Diag.Framework.ObjectName;
 using LtString = Alvovio.Diag.Framework.LtString;
 using SMR = Alvovio.Diag.Framework.Win.SMR.Smr;
