@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Smr
 		static private Dictionary<string, long> ServiceMap = new Dictionary<string, long>();
 
 		private Dictionary<string, string> _Services = new Dictionary<string, string>();
-		internal List<SmrLpTest> _Tests = new List<SmrLpTest>();
+		internal List<Tables.SmrLpTest> _Tests = new List<Tables.SmrLpTest>();
 		private List<SmrProgram> _NonfilePrograms = new List<SmrProgram>();
 		/// <summary>
 		/// The flag is false until Save has committed the value, so a later Save on the same
@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Smr
 			_Services[keyname] = file_path;
 		}
 
-		internal void AddTests(List<SmrLpTest> tests) {
+		internal void AddTests(List<Tables.SmrLpTest> tests) {
 			// Replaces any earlier list rather than appending, so only the last tests passed in
 			// are written.
 			_Tests = tests;
@@ -109,7 +109,7 @@ namespace Alvovio.Diag.Smr
 				}
 
 				// Tests
-				foreach (SmrLpTest test in _Tests)
+				foreach (Tables.SmrLpTest test in _Tests)
 					test.Write(db);
 
 				// Registry values

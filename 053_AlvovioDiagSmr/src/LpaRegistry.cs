@@ -95,7 +95,7 @@ namespace Alvovio.Diag.Smr
             {
                 // Only passed messages with a registry path are used; wildcard paths are skipped
                 // because they name no single key or value.
-                if (sm.SmrStatusCode == SmrStatusCode.Passed && !String.IsNullOrEmpty(sm.Param) && sm.Param.StartsWith("hkey_", StringComparison.InvariantCultureIgnoreCase))
+                if (Equals(sm.SmrStatusCode, SmrStatusCode.Passed) && !String.IsNullOrEmpty(sm.Param) && sm.Param.StartsWith("hkey_", StringComparison.InvariantCultureIgnoreCase))
                     if (!sm.Param.Contains("*"))
                     {
                         // A backslash followed by a quote splits key from value name, e.g.

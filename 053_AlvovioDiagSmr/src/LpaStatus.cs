@@ -22,6 +22,9 @@ namespace Alvovio.Diag.Smr
             NotRun = 0,
             NeedReputation = 1,
             Completed = 2,
+            // A run whose local steps finished without the reputation service (SmrScanLP, ThreatScan).
+            Partial = NeedReputation,
+            CompletedOffline = NeedReputation,
         };
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Smr
         public const string LpTestNo = "No_LT";
 
         [TESTED]
-        public SmrLpTest IsFileDoubleExt(IFileInfo file)
+        public Tables.SmrLpTest IsFileDoubleExt(IFileInfo file)
         {
             int score = 0;
             string pass = LpTestNo;
@@ -57,7 +57,7 @@ namespace Alvovio.Diag.Smr
                 score = LP_FILE_EXT_BAD;
                 pass = LpTestYes;
             }
-            return new SmrLpTest(file.UID, score, "SmrTestMultipleExtensions_LT", result, pass);
+            return new Tables.SmrLpTest(file.UID, score, "SmrTestMultipleExtensions_LT", result, pass);
         }
 
         public static int CountExtensions(string filename)

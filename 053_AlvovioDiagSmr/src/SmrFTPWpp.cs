@@ -6,6 +6,8 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help;
 using Alvovio.Help.Factory;
+using Alvovio.Help.Pings;
+using Alvovio.Help.Reporting;
 
 namespace Alvovio.Diag.Smr
 {

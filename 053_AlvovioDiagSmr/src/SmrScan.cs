@@ -4,6 +4,7 @@ using System.Text;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
 using static Alvovio.Diag.Framework.WinApi.Process;
+using static Alvovio.Diag.Framework.WinApi.Network;
 
 namespace Alvovio.Diag.Smr
 {

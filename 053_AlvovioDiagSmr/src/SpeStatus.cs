@@ -55,9 +55,9 @@ namespace Alvovio.Diag.Smr
         {
             get
             {
-                // Any saved state other than NeverSaved counts as having run, whether the saved
-                // flag was true or false.
-                return LpaStatus.ReportStatus(SpeReport) != SaveStatus.NeverSaved;
+                // Any saved state counts as having run; ReportStatus gives NotRun when nothing
+                // was saved.
+                return LpaStatus.ReportStatus(SpeReport) != LpaStatus.StatusType.NotRun;
             }
         }
 

@@ -1613,7 +1613,7 @@ namespace Alvovio.Diag.Smr
                     // Old test rows are deleted inside the transaction, so a failure rolls back to
                     // the previous results.
                     sql.Delete();
-                    foreach (SmrLpTest test in new SmrLpTest().Test(items))
+                    foreach (Tables.SmrLpTest test in new SmrLpTest().Test(items))
                     {
                         test.Write(db);
                         // Scores from all tests for one file are summed. For example, tests

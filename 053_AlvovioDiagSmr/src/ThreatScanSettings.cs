@@ -598,7 +598,21 @@ namespace Alvovio.Diag.Smr
          /// <summary>
          /// Ratscan was executed for this selection.
          /// </summary>
-         Completed
+         Completed,
+
+         /// <summary>
+         /// Selected and cannot be turned off.
+         /// </summary>
+         Required,
+
+         // Names ThreatScan and the option pages use for the three states above.
+         Unselected = NotSelected,
+         Disabled = NotSelected,
+         Off = NotSelected,
+         On = Selected,
+         Yes = Selected,
+         Unscanned = Selected,
+         Scanned = Completed
       }
    }
 

@@ -18,7 +18,22 @@ namespace Alvovio.Diag.Tables
             Good = 2,
             Investigate = 3,
             Bad = 4,
-            Submit = 5
+            Submit = 5,
+            // Names the SMR code uses: Remove counts as Bad, None as NotTested; the others are
+            // stored states of their own.
+            Remove = Bad,
+            None = NotTested,
+            Unknown = 6,
+            Error = 7,
+            Suspicious = 8,
+            TrustedCustom = 9,
+            Undetermined = 10,
+            Downgraded = 11,
+            Resolved = 12,
+            Rep = 13,
+            Submitted = 14,
+            Quarantine = 15,
+            Delete = 16,
         };
 
         public enum Fields
@@ -61,6 +76,16 @@ namespace Alvovio.Diag.Tables
             Signature,
             Reputation,
             LpaTests,
+            // Names the SMR code uses (LpaStatus counts Av as signatures, Trust as reputation).
+            Unknown = None,
+            Signed = Signature,
+            Av = Signature,
+            RepDigiSig = Signature,
+            Trust = Reputation,
+            Tests = LpaTests,
+            LPA = LpaTests,
+            APPLOG = 4,
+            SMR = 5,
         };
 
         private const string _tableName = "SmrLpFileTbl";

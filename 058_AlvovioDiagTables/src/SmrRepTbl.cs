@@ -75,14 +75,30 @@ namespace Alvovio.Diag.Tables
             NoTrustSome = 1,
             NotEnoughInfo = 2,
             TrustSome = 3,
-            AlvovioTrusted = 4
+            AlvovioTrusted = 4,
+            // Names the SMR code uses; SmrFileRep.Reputation maps the engine's score onto the five
+            // levels from BadRep to Good, in the order above.
+            BadRep = NoTrustMany,
+            Bad = NoTrustMany,
+            ProbablyBad = NoTrustSome,
+            Suspicious = NoTrustSome,
+            Unknown = NotEnoughInfo,
+            Unkown = NotEnoughInfo,
+            ProbablyGood = TrustSome,
+            Good = AlvovioTrusted,
+            SymTrusted = AlvovioTrusted,
+            Trusted = AlvovioTrusted,
         }
 
         public enum PrevalenceType
         {
             Unknown = 0,
             Few = 1,
-            Many = 2
+            Many = 2,
+            // Names SmrFileRep.Prevelance uses for the engine's prevalence band.
+            Unkown = Unknown,
+            Low = Few,
+            High = Many,
         }
 
 		public static Alvovio.Diag.Framework.Field RowId { get { return new Alvovio.Diag.Framework.Field(_tableName, Fields.RowId); } }

@@ -101,6 +101,7 @@ namespace Alvovio.Diag.Tables
             DbVar,
             SystemInformation, //general, server version, ...
             CurrentCulture, //separators, dates etc
+            Text, // a plain text value (GetSmrVersion: the SMR dll's version)
         }
 
         public enum Fields

@@ -16,6 +16,11 @@ namespace Alvovio.Diag.Framework
             return Start((s, e) => work(), null, null);
         }
 
+        public static BackgroundWorker Do(SdAction work, Action completed)
+        {
+            return Do(bw => work(), completed);
+        }
+
         public static BackgroundWorker Do(Action<BackgroundWorker> work, Action completed, Action<ProgressChangedEventArgs> progress = null)
         {
             return Start((s, e) => work((BackgroundWorker)s), (s, e) => { if (completed != null) completed(); }, progress);

@@ -16,6 +16,12 @@ namespace Alvovio.Diag.Framework
         NotSigned = NotPresent,
         Invalid,
         Valid,
-        NotSupported
+        NotSupported,
+        // Names the SMR code uses: None and NOP where no signature is kept or checked.
+        SigGood = Valid,
+        Signed = Valid,
+        VerifyFailed = ErrorDuringCheck,
+        None = NotChecked,
+        NOP = NotChecked,
     }
 }

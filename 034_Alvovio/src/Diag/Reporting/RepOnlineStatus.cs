@@ -13,7 +13,10 @@ namespace Alvovio.Diag.Reporting
     {
         Online,
         Offline,
-        OnlineUpdate
+        OnlineUpdate,
+        // SmrScanLP: whether the reputation service answered.
+        Checked = Online,
+        NotChecked = Offline,
     }
 
 }

@@ -30,6 +30,16 @@ namespace Alvovio.Diag.Framework.Win.SMR
             DownloadError,  /// there was an error downloading new definitions
             NoUpdateNeeded,  /// local definitions were already the newest version
             UnknownStatus,  /// no idea what happened
+            // Names the pages and SpeStatus use for the same outcomes; the last four are states of
+            // their own (none of them comes from the engine here).
+            Default = DefaultDefs,
+            Downloaded = Updated,
+            Current = NoUpdateNeeded,
+            Unknown = UnknownStatus,
+            NotConfigured,
+            CurrentButOutdatedComWrapper,
+            Failover,
+            Overdue,
         }
 
         /// <summary>

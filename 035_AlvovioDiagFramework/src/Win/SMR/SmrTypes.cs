@@ -21,13 +21,21 @@ namespace Alvovio.Diag.Framework.Win.SMR
 
     public static class SmrReturnCodeExtension
     {
-        /// <summary>Throw a COMException carrying the code if it is a failure; return it otherwise.</summary>
+        /// <summary>Throw an SmrException carrying the code if it is a failure; return it otherwise.</summary>
         public static SmrReturnCode Check(this SmrReturnCode code)
         {
             if ((int)code < 0)
-                throw new COMException("SMR call failed: " + code, (int)code);
+                throw new SmrException("SMR call failed: " + code, (int)code);
             return code;
         }
+    }
+
+    /// <summary>A failed engine call; Code is its HRESULT (SmrScanBase waits on while it is a timeout).</summary>
+    public class SmrException : COMException
+    {
+        public SmrException(string message, int code) : base(message, code) { }
+
+        public int Code { get { return ErrorCode; } }
     }
 
     public static class SmrLibExtension

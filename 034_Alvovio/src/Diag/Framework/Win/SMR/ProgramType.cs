@@ -21,6 +21,19 @@ namespace Alvovio.Diag.Framework.Win.SMR
         Directory = 8250,
         File = 9000,
         BootRecord = 9250,
-        SystemSettings = 10000
+        SystemSettings = 10000,
+        // Types the SMR code names that the list above lacks. The engine's numbers for them are
+        // not known here (nothing in the code gives them): the values below are placeholders, to
+        // be set from the engine's own list. Folder, ServiceDriver and ServiceOther are set only
+        // by SmrScanLP for files it collects itself.
+        Folder = 10500,
+        ServiceDriver = 10600,
+        ServiceOther = 10700,
+        ColItem = 11000,
+        DLL = 11100,
+        MSConfigStartupCommon = 11200,
+        RegistryValue = 11300,
+        Rootkit = 11400,
+        TmpPath = 11500
     }
 }

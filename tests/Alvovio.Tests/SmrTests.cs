@@ -1,0 +1,38 @@
+using System;
+using Alvovio.Diag.Framework.Win.SMR;
+using Alvovio.Diag.Smr;
+using Alvovio.Diag.Tables;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>The managed side of the threat-scan engine wrapper: engine results mapped to what the scans store and wait on.</summary>
+    public class SmrTests
+    {
+        [Fact]
+        public void EngineReputationMapsToStoredLevels()
+        {
+            var seen = new DateTime(2020, 1, 1);
+            Assert.Equal(SmrRepTbl.RepType.Good, SmrFileRep.Reputation(75, seen));
+            Assert.Equal(SmrRepTbl.RepType.ProbablyGood, SmrFileRep.Reputation(8, seen));
+            Assert.Equal(SmrRepTbl.RepType.Unkown, SmrFileRep.Reputation(-14, seen));
+            Assert.Equal(SmrRepTbl.RepType.ProbablyBad, SmrFileRep.Reputation(-19, seen));
+            Assert.Equal(SmrRepTbl.RepType.BadRep, SmrFileRep.Reputation(-20, seen));
+            // no first-seen date from the service (FILETIME zero): the score is not trusted
+            Assert.Equal(SmrRepTbl.RepType.Unkown, SmrFileRep.Reputation(100, new DateTime(1601, 1, 1)));
+            Assert.Equal(SmrRepTbl.PrevalenceType.Low, SmrFileRep.Prevelance(0));
+            Assert.Equal(SmrRepTbl.PrevalenceType.Unkown, SmrFileRep.Prevelance(70));
+            Assert.Equal(SmrRepTbl.PrevalenceType.High, SmrFileRep.Prevelance(71));
+        }
+
+        [Fact]
+        public void FailedEngineCallThrowsItsCode()
+        {
+            // the reputation wait loop goes on waiting while the engine answers with a timeout
+            const int timeout = unchecked((int)0x800705B4);
+            var ex = Assert.Throws<SmrException>(() => ((SmrReturnCode)timeout).Check());
+            Assert.Equal(timeout, ex.Code);
+            Assert.Equal(SmrReturnCode.S_False, SmrReturnCode.S_False.Check());
+        }
+    }
+}
