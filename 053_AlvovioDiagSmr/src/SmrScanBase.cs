@@ -281,11 +281,11 @@ namespace Alvovio.Diag.Smr
         // we use the discrete GhostbustEx.exe in virusremovaltool, shouldn't need to send this
         // virusremovaltool doesn't have interop , and it could invalidate legacy results from real shasta
         if (ui_activity != UiActivityType.SPE)
-          new UiAction() 
+          new JsonPing<UiAction>(new UiAction() 
           {
             Activity = ui_activity,
             Mode = App.Current.IsSilentMode ? UiModeType.Silent : UiModeType.GUI
-          }.Send();
+          }).Send();
       }
       catch (Exception er)
       {
