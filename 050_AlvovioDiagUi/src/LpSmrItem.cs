@@ -7,10 +7,10 @@ using System.Linq;
 using System.Text;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
-using Alvovio.Support;
 using static Alvovio.Diag.Tables.SmrLpFileTbl;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Framework.Win;
+using SmrSideEffect = Alvovio.Diag.Framework.Win.SMR.SmrSideEffect;
 
 namespace Alvovio.Diag.Ui
 {

@@ -5,8 +5,6 @@ namespace Alvovio.Diag.Ui
     using System.Windows.Forms;
     using System.Security.Permissions;
     using Alvovio.Diag.Framework;
-    using Alvovio.Diag.Framework.Win.Reputation;
-    using Alvovio.Diag.Framework.Win.Semp;
     using Alvovio.Diag.Framework.Win.SMR;
     using Alvovio.Diag.Os;
     using Alvovio.Diag.Smr;

@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Ui
 
             using (Db db = App.Current.Sdb.OpenDb())
             {
-                List<SmrLpFile> smrLpFiles = SmrLpFile.LookupList(db);
+                ICollection<SmrLpFile> smrLpFiles = SmrLpFile.LookupList(db);
                 foreach (SmrLpFile smrLpFile in smrLpFiles)
                 {
                     this.AddFilterCounts(smrLpFile.FileType, smrLpFile.Status);

@@ -8,7 +8,6 @@ namespace Alvovio.Diag.Ui
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Language;
 
-    using Alvovio.Diag.Ui.Properties;
     using System;
 
     /// <summary>
