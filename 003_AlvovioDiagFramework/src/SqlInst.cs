@@ -15,7 +15,8 @@ namespace Alvovio.Diag.Framework {
             desc = 2,
             Ascending = asc,
             Descending = desc,
-            DESC = desc
+            DESC = desc,
+            ASC = asc
         }
 
         #endregion
@@ -41,7 +42,10 @@ namespace Alvovio.Diag.Framework {
             Full,
             Inner = Join,
             INNER_JOIN = Join,
-            DataOnly = Join
+            DataOnly = Join,
+            JOIN = Join,
+            InnerJoin = Join,
+            LeftJoin = Left
         }
 
         #endregion
@@ -54,7 +58,8 @@ namespace Alvovio.Diag.Framework {
         public enum Keyword {
             None = 0,
             Distinct,
-            Sum
+            Sum,
+            DISTINCT = Distinct
         }
 
         #endregion
@@ -343,7 +348,7 @@ namespace Alvovio.Diag.Framework {
             if (!string.IsNullOrEmpty(orderBy)) OrderByList.AddRange(SdString.ToList(orderBy));
         }
 
-        public void AddOrderBy(Field fieldName, OrderBy orderBy) {
+        public void AddOrderBy(Field fieldName, OrderBy orderBy = OrderBy.defaultOrder) {
             string op;
             string name = fieldName.TableName + "." + fieldName.ToString();
             if (orderBy == OrderBy.defaultOrder) {
@@ -544,7 +549,8 @@ return ExecuteRows(StatementSelect);
 
             string strng = "JOIN";
 
-            if (joinType != JoinType.Join) strng = joinType + " " + strng;
+            // by value, not by name: LeftJoin names the same value as Left
+            if (joinType != JoinType.Join) strng = new[] { "", "LEFT", "RIGHT", "FULL" }[(int)joinType] + " " + strng;
 
             JoinList.Add(string.Format("{0} {1} ON {1}.{2} = {3}.{4}",
                                                 strng,

@@ -1,17 +1,21 @@
+using System;
+using System.Collections.Generic;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Smr
 {
     /// <summary>
-    /// Ping sent when a threat scan starts; the constructor sends it.
+    /// Ping sent when a threat scan starts, with the scan's settings; the constructor sends it.
     /// </summary>
     public class PingStart : Ping
     {
-        public PingStart(System.Enum type, string scanGuid)
+        public PingStart(object type, string scanGuid, params KeyValuePair<string, object>[] settings)
         {
             Module = "Scan_Start";
             ParameterList.Add(new Parameter("Type", type.ToString()));
             ParameterList.Add(new Parameter("Scan_Id", scanGuid));
+            foreach (var setting in settings)
+                ParameterList.Add(new Parameter(setting.Key, Convert.ToString(setting.Value)));
             Send();
         }
     }

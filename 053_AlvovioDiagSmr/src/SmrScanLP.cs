@@ -15,6 +15,7 @@ using Alvovio.Diag.Database;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.DC.OS.Files.Win;
+using Process = Alvovio.Diag.Tables.Process;
 
 namespace Alvovio.Diag.Smr
 {
@@ -168,7 +169,7 @@ namespace Alvovio.Diag.Smr
         /// </summary>
         private void EnableScripts()
         {
-            using (Db db = Globals.UserSdb.Current.OpenDb())
+            using (Db db = Help.Globals.UserSdb.Current.OpenDb())
             {
                 if (_LpSettings.ScanProduct.IsSelected)
                 {

@@ -15,10 +15,12 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.DC.OS.Files.Win;
 using Alvovio.Help.Globals;
+using Alvovio.Help.Factory;
 
 using FinalResult = Alvovio.Diag.Smr.FinalResultType;
 using ObjectName = Alvovio.Diag.Framework.ObjectName;
 using LtString = Alvovio.Diag.Framework.LtString;
+using Process = Alvovio.Diag.Tables.Process;
 using SMR = Alvovio.Diag.Framework.Win.SMR.Smr;
 using SMRDictKey = System.Collections.Generic.KeyValuePair<Alvovio.Diag.Framework.Win.SMR.ProgramType, string>;
 

@@ -114,6 +114,7 @@ namespace Alvovio.Diag.Tables
         public enum FormatType
         {
             Unknown,
+            Unrecognized = Unknown, // ThreatScan's name for a format no other member names
             NotReady,
             FAT,
             FAT32,

@@ -47,6 +47,12 @@ namespace Alvovio.Diag.Tables
             /// </summary>
             CmdNotRunByOs,
 
+            // Names the threat scans log with, for the stored types above.
+            StartNewSection = CmdStart,
+            Information = CmdInfo,
+            Detail = CmdDebug,
+            Error = CmdError,
+            Failure = CmdError,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

@@ -115,7 +115,13 @@ namespace Alvovio.Diag.Tables
             SeeClient,
             SeeServer,
             SeeConsole,
-            AlvovioForEndpointCs
+            AlvovioForEndpointCs,
+            // short names of the load-point products SmrScanLP looks for
+            SmallSmallWindowsBusinessLP,
+            BusinessLetterPerfect,
+            WindowsSmallBusinessStarterLP,
+            WindowsSmallBusinessEPProLP,
+            WindowsSmallBusinessBLP
         }
 
 

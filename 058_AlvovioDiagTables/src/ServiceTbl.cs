@@ -149,6 +149,7 @@ namespace Alvovio.Diag.Tables {
       Service = 1,
       KernelDriver = 2,
       FileSystemDriver = 3,
+      KernelService = KernelDriver, // SmrScanLP's name
     };
 
     /// <summary>
