@@ -2,7 +2,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System.ServiceProcess;
 using WinApi = Alvovio.Diag.Framework.WinApi.Process;
-using Alvovio.Diag.WinApi;
 
 namespace Alvovio.Diag.Os
 {

@@ -17,10 +17,8 @@ namespace Alvovio.Diag.Os {
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Win;
     using Alvovio.Diag.Framework.WinApi;
-    using Alvovio.Diag.Framework.WinApi.NtDdk;
     using Alvovio.Diag.Framework.WinApi.TaskScheduler1;
     using Alvovio.Diag.Framework.WinApi.TaskScheduler2;
-    using Alvovio.Diag.ScInternal;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
     public class Action : SdCom

@@ -277,7 +277,7 @@ namespace Alvovio.Diag.Os
         /// Sums products across all user subkeys. An exception stops the scan, and the count
         /// collected so far is still returned with the failing subkey noted in the report.
         /// </summary>
-        internal static int CollectAllProducts(Db db, Help.ProgressController progress)
+        internal static int CollectAllProducts(Db db, Alvovio.Help.ProgressController progress)
         {
             //1) Get list of product GUIDs from Installer/Products
             //Subkeys: UserData\UserID\Products\ProductGUID
@@ -321,7 +321,7 @@ namespace Alvovio.Diag.Os
         /// Returns 0 unless both Components and Products exist under the user key. Any failure
         /// discards the running count and is reported to the database.
         /// </summary>
-        private static int CollectUserProducts(Db db, Win.RegKey user_key, Help.ProgressController progress)
+        private static int CollectUserProducts(Db db, Win.RegKey user_key, Alvovio.Help.ProgressController progress)
         {
             int ret = 0;
 
@@ -370,7 +370,7 @@ namespace Alvovio.Diag.Os
         /// product seen under several users is stored and counted once. Returns null when
         /// InstallProperties is missing or the key name is not a usable GUID.
         /// </summary>
-        private static MsiProductInfo CollectProduct(Db db, Win.RegKey product_key, Win.RegKey components_key, Help.ProgressController progress)
+        private static MsiProductInfo CollectProduct(Db db, Win.RegKey product_key, Win.RegKey components_key, Alvovio.Help.ProgressController progress)
         {
             try
             {

@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework.Win;
 
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Tables.RegistryInfo;
 
 
 namespace Alvovio.Diag.Os

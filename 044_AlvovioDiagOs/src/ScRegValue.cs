@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using System.IO;
-using Alvovio.Diag.Tables.RegistryInfo;
 
 
 namespace Alvovio.Diag.Os

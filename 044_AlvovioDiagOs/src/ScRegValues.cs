@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework.Win;
 
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Tables.RegistryInfo;
 using Alvovio.Help;
 
 

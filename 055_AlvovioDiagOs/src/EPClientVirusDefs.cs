@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.DataCollector.GenericMod;
 using Alvovio.Help.DataCollector.FileSys;
 using Alvovio.Help.DC;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.DataCollector.FileSys;
-using Alvovio.Help.DataCollector.GenericMod;
 using Alvovio.Help.DC;
 using System.IO;
 using System.Security.Permissions;

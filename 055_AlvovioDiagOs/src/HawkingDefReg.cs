@@ -1,5 +1,4 @@
 using System;
-using Alvovio.Help.DataCollector.GenericMod;
 using Alvovio.Help.DataCollector.FileSys;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
