@@ -41,7 +41,8 @@ namespace Alvovio.Diag.Framework {
             Full,
             Inner = Join,
             INNER_JOIN = Join,
-            DataOnly = Join
+            DataOnly = Join,
+            LeftOuter = Left, LeftJoin = Left
         }
 
         #endregion

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 
 using Alvovio.Help.DC;
-using Alvovio.Diag.Os.Log;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Os.Arguments.View;
 
 namespace Alvovio.Diag.Os
 {

@@ -9,8 +9,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 
-using Alvovio.Help.Framework;
-using LibWin = Alvovio.Diag.Framework.WinApi;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 using Alvovio.Help.DC;
 using Alvovio.Help.DataCollector.FileSys;
 

@@ -11,9 +11,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Help;
-using Alvovio.Help.Collections.Generic;
 using Alvovio.Help.DC;
-using Alvovio.Help.Diagnostics.Log;
 
 namespace Alvovio.Diag.Os
 {

@@ -5,7 +5,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Os;
 using Alvovio.Help.DataCollector.FileSys;
-using LongPath = Alvovio.Diag.Framework.Win.LongPath;
 
 #endregion
 

@@ -5,11 +5,8 @@ using System.Linq;
 using System.Security;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Keywords.Formats;
-using Alvovio.Diag.Override;
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Tables.Definitions;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

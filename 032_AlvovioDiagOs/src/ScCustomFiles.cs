@@ -5,7 +5,6 @@ using System.Windows.Markup;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Util;
 using Alvovio.Help;
 using System.Security.Permissions;
 

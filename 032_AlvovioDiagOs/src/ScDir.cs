@@ -5,16 +5,9 @@ using System.Text;
 using System.Windows.Markup;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Util;
 using Alvovio.Help;
-using Alvovio.Diag.Override;
 using Alvovio.Diag.Tables;
 using System.Diagnostics.CodeAnalysis;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Keywords.Formats;
-using Alvovio.Diag.Os.Util;
-using Alvovio.Diag.Tables.Definitions;
-using Alvovio.Diag.ObjectModel.Collectors.Os;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
 using Alvovio.Help.DC;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Tables.Definitions;
 
 namespace Alvovio.Diag.Os
 {

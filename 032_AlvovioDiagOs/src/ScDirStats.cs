@@ -1,12 +1,6 @@
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Handlers;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Override;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.BlockHelp;
-using Alvovio.Diag.Tables.Definitions;
-using Alvovio.Diag.Util;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 

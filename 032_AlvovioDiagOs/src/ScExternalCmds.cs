@@ -1,15 +1,12 @@
-using Alvovio.Diag.Override;
 using System;
 using System.Collections.Generic;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Exec;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using System.Security.Permissions;
-using Alvovio.Diag.Tables.Definitions;
 
 
 namespace Alvovio.Diag.Os

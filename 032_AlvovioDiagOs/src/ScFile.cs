@@ -1,14 +1,8 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Handlers;
-using Alvovio.Diag.Keywords.Collectors.Base;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Util;
 using Alvovio.Help;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Tables.Definitions;
 using Alvovio.Help.DC;
-using LongPath = Alvovio.Diag.Util.LongPath;
 
 namespace Alvovio.Diag.Os
 {

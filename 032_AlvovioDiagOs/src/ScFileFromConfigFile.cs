@@ -6,13 +6,7 @@ using System.Text;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Util;
-using Alvovio.Diag.Handlers;
 using Alvovio.Help;
-using RequireMethodAttribute = Alvovio.Diag.Framework.RequireMethodAttribute;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Keywords.Formats;
-using Alvovio.Diag.Tables.Definitions;
 using System.Security;
 using System.Windows.Markup;
 

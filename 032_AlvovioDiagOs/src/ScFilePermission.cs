@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Keywords.Collectors.Base;
-using Alvovio.Diag.Override;
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Tables.Definitions;
 using Alvovio.Help.DC;
 using Alvovio.Help;
-using Alvovio.Diag.Keywords.Collectors;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,13 +1,7 @@
 using System.Windows.Markup;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Handlers;
-using Alvovio.Diag.Override;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Util;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Keywords.Collectors.Base;
-using Alvovio.Diag.Tables.Definitions;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using static Alvovio.Help.Log;
 using System;
 using Alvovio.Help;
 using Alvovio.Help.DC;

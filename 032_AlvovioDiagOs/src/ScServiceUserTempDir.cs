@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Profiling;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Tables;

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using static Alvovio.Help.Log;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +9,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 using System.Net.NetworkInformation;
 using System.Windows.Forms;
-using Alvovio.Diag.Framework.Profiling;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using static Alvovio.Help.Log;
 using System.Collections.Generic;
 using System.Collections;
 using Alvovio.Help;

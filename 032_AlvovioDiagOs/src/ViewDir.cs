@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.ObjectModel.Collectors.Os;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

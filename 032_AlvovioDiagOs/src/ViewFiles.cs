@@ -1,6 +1,5 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.ObjectModel.Collectors.Os;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

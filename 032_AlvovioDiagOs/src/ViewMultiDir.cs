@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.ObjectModel.Collectors.Os;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

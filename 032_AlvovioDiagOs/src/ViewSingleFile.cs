@@ -1,7 +1,5 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Keywords.Collectors;
-using Alvovio.Diag.Keywords.Parsers;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os

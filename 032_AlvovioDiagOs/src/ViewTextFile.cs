@@ -1,5 +1,7 @@
 using System;
 
+using Alvovio.Diag.Framework;
+
 namespace Alvovio.Diag.Os
 {
   //----------------------------------------------------------------------------

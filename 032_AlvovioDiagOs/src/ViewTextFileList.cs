@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 
+using Alvovio.Diag.Framework;
+
 namespace Alvovio.Diag.Os
 {
   //----------------------------------------------------------------------------

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Results;
 
 namespace Alvovio.Diag.Os
 {

@@ -7,6 +7,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Help;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 
 
 namespace Alvovio.Diag.Os

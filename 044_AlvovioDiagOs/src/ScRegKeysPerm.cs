@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Markup;
 using Alvovio.Diag.Framework;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 
 
 namespace Alvovio.Diag.Os

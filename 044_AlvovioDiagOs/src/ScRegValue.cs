@@ -5,6 +5,7 @@ using System.Windows;
 
 
 using Alvovio.Diag.Framework;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using System.IO;

@@ -46,7 +46,8 @@ namespace Alvovio.Diag.Tables
             /// would read back as different types.
             /// </summary>
             CmdNotRunByOs,
-
+            // the names the Windows collectors use, each the same as the one it is set to
+            Info = CmdInfo, CommandError = CmdError, ERROR = CmdError,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

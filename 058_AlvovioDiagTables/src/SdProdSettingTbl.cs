@@ -45,7 +45,8 @@ namespace Alvovio.Diag.Tables
 		public enum Type
 		{
 			State,
-			DateTime
+			DateTime,
+			Key = DateTime // the name DfDateTime gives the date it stores
 		}
 		/// <summary>
 		/// Setting states; NoData is the default for settings built without an explicit state.

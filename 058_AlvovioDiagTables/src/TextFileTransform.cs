@@ -116,7 +116,13 @@ namespace Alvovio.Diag.Tables
             XslTransformedHtml = 2,
             PortableUnicode = 3,
             MimeText = XslTransformedHtml,
-            MBCS = PortableUnicode
+            MBCS = PortableUnicode,
+            // the names the Windows file collectors use, each the same as the one it is set to
+            Default = None,
+            Decrypt = Decrypted,
+            Html = XslTransformedHtml,
+            HtmlAsText = XslTransformedHtml,
+            ForceUnicode = PortableUnicode
         }
         #endregion
     }

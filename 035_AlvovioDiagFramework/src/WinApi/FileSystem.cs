@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Framework.WinApi
         /// <summary>Open Explorer with the file or folder selected.</summary>
         public static void ShowInExplorer(string path, SystemView view)
         {
-            Process.LaunchChildProcess(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "explorer.exe"),
+            Process.LaunchChildProcess(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Windows), "explorer.exe"),
                 "/select,\"" + path + "\"", Process.LaunchFlags.None, null, null, view).Dispose();
         }
 

@@ -6,7 +6,6 @@ using System.Reflection;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
-using Alvovio.Help.DataCollector.Framework;
 using static Alvovio.Help.ReportException;
 
 #endregion

@@ -21,5 +21,12 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         ProductVarMulti = 12,
         FsRegMapMulti = 13,
+        // the names the registry collectors use: the same as the one they are set to, or their own
+        NoFileExpansion = NoExpansion,
+        RegKeyLocal = Wow64RegValue,
+        RegKey64Local = NativeRegValue,
+        UserKey = 14,
+        UserKeyW = 15,
+        ProductDirectory = 16,
     }
 }
