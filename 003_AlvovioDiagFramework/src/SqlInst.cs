@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Framework {
             DataOnly = Join,
             JOIN = Join,
             InnerJoin = Join,
-            LeftJoin = Left
+            LeftOuter = Left, LeftJoin = Left
         }
 
         #endregion
