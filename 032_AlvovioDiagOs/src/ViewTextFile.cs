@@ -1,6 +1,8 @@
 using System;
 using Alvovio.Diag.Framework;
 
+using Alvovio.Diag.Framework;
+
 namespace Alvovio.Diag.Os
 {
   //----------------------------------------------------------------------------

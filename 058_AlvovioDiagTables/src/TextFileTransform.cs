@@ -117,7 +117,12 @@ namespace Alvovio.Diag.Tables
             PortableUnicode = 3,
             MimeText = XslTransformedHtml,
             MBCS = PortableUnicode,
-            HtmlAsText = XslTransformedHtml
+            // the names the Windows file collectors use, each the same as the one it is set to
+            Default = None,
+            Decrypt = Decrypted,
+            Html = XslTransformedHtml,
+            HtmlAsText = XslTransformedHtml,
+            ForceUnicode = PortableUnicode
         }
         #endregion
     }
