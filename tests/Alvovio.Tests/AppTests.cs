@@ -29,6 +29,8 @@ namespace Alvovio.Tests
         {
             if (UiProperties.Current != null)
                 UiProperties.Current.Dispose();
+            // the MinimalApp made here stays App.Current, which later tests' engines would translate through
+            typeof(App).GetProperty("Current").GetSetMethod(true).Invoke(null, new object[] { null });
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 

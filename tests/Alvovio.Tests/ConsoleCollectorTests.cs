@@ -143,8 +143,6 @@ namespace Alvovio.Tests
             var file = new DbFile();
             file.Write(sdb);
             SdFactory.Register(new UserSdb(file));
-            // the console makes no App (another test may have left one): the collectors write to the user database
-            typeof(Alvovio.Diag.Framework.App).GetProperty("Current").GetSetMethod(true).Invoke(null, new object[] { null });
 
             var collectors = new[] { typeof(ScMemory), typeof(ScLinuxProcesses), typeof(ScKernelRoute), typeof(ScInstalledPackages),
                                      typeof(ScMemory).Assembly.GetType("Alvovio.Help.DC.ScCpu") }
