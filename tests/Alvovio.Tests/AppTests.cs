@@ -29,8 +29,7 @@ namespace Alvovio.Tests
         {
             if (UiProperties.Current != null)
                 UiProperties.Current.Dispose();
-            // the MinimalApp made here stays App.Current, which later tests' engines would translate through
-            typeof(App).GetProperty("Current").GetSetMethod(true).Invoke(null, new object[] { null });
+            typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
