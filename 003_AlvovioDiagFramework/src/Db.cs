@@ -61,6 +61,11 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         public const string InMemory = ":memory:";
 
+        /// <summary>
+        /// The session database, as [TextModule(Db.Main)] names it.
+        /// </summary>
+        public const string Main = "Main";
+
         public bool IsDisposed { get; private set; }
         private bool _IsUsingConnection = false;
         private string _Guid = null;
@@ -281,6 +286,14 @@ namespace Alvovio.Diag.Framework
             IsFileCheckedOnOpen = db.IsFileCheckedOnOpen;
             base.CopyFrom(db, DbFactory);
 
+        }
+
+        /// <summary>
+        /// Writes the exception into this database's log.
+        /// </summary>
+        public void LogReportException(Exception e)
+        {
+            e.ReportTo(Alvovio.Help.ReportException.To.Db, this);
         }
     }
 }

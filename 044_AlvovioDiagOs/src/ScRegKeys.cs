@@ -6,8 +6,8 @@ using Alvovio.Diag.Framework.Win;
 
 using Alvovio.Diag.Tables;
 
-using Alvovio.Diag.Tables.RegistryInfo;
 using Alvovio.Help;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 
 
 namespace Alvovio.Diag.Os
