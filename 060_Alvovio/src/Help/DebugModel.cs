@@ -289,17 +289,24 @@ namespace Alvovio.Help
         protected DebugOption()
         {
             Visible = true;
+            IsEnabled = true;
         }
 
         protected DebugOption(DebugOption that)
         {
             Title = that.Title;
             Visible = that.Visible;
+            IsEnabled = that.IsEnabled;
             _Value = that._Value;
         }
 
         public string Title { get; set; }
         public bool Visible { get; set; }
+
+        /// <summary>
+        /// Whether the user may change the option; true unless set otherwise.
+        /// </summary>
+        public virtual bool IsEnabled { get; set; }
         public virtual string DisplayType { get { return null; } }
 
         public virtual object Value

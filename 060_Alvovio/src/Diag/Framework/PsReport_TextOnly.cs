@@ -16,6 +16,21 @@ namespace Alvovio.Diag.Framework
 
 		public List<TextElement> Paragraphs { get { return this._Paragraphs; } }
 
+		/// <summary>
+		/// When set, the report shows nothing unless one of its subreports shows something.
+		/// </summary>
+		public bool OmitIfNoSubReports { get; set; }
+
+		public override IEnumerable<Section> Sections
+		{
+			get
+			{
+				if (OmitIfNoSubReports && !SubReports.Exists(r => r.Sections.GetEnumerator().MoveNext()))
+					return new Section[0];
+				return base.Sections;
+			}
+		}
+
 		private List<TextElement> _Paragraphs = new List<TextElement>();
 
 		public override IEnumerable<Element> Elements
