@@ -209,6 +209,22 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void FindingsWrapperIsLeftOutUntilAFindingShows()
+        {
+            var category = new PsReport_TextOnly { Title = "General_LT", OmitIfNoSubReports = true };
+            var wrapper = new PsReport_TextOnly { Title = "Infrastructure_LT", OmitIfNoSubReports = true };
+            wrapper.AddParagraph("intro");
+            wrapper.SubReports.Add(category);
+            Assert.Empty(wrapper.Sections);
+
+            var finding = new PsReport_TextOnly { Title = "Finding" };
+            finding.AddParagraph("text");
+            category.SubReports.Add(finding);
+            var section = wrapper.Sections.Single();
+            Assert.Equal("General_LT", section.Subsections.Single().Title.Text);
+        }
+
+        [Fact]
         public void ProactiveServiceReportFillsItsDocumentFromRows()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
