@@ -15,7 +15,9 @@ namespace Alvovio.Diag.Framework {
             desc = 2,
             Ascending = asc,
             Descending = desc,
-            DESC = desc
+            DESC = desc,
+            Asc = asc,
+            ASC = asc
         }
 
         #endregion
@@ -41,7 +43,11 @@ namespace Alvovio.Diag.Framework {
             Full,
             Inner = Join,
             INNER_JOIN = Join,
-            DataOnly = Join
+            DataOnly = Join,
+            SourceTable = Join,
+            JOIN = Join,
+            InnerJoin = Join,
+            LeftOuter = Left, LeftJoin = Left
         }
 
         #endregion
@@ -54,7 +60,8 @@ namespace Alvovio.Diag.Framework {
         public enum Keyword {
             None = 0,
             Distinct,
-            Sum
+            Sum,
+            DISTINCT = Distinct
         }
 
         #endregion
@@ -343,7 +350,7 @@ namespace Alvovio.Diag.Framework {
             if (!string.IsNullOrEmpty(orderBy)) OrderByList.AddRange(SdString.ToList(orderBy));
         }
 
-        public void AddOrderBy(Field fieldName, OrderBy orderBy) {
+        public void AddOrderBy(Field fieldName, OrderBy orderBy = OrderBy.defaultOrder) {
             string op;
             string name = fieldName.TableName + "." + fieldName.ToString();
             if (orderBy == OrderBy.defaultOrder) {
@@ -544,7 +551,8 @@ return ExecuteRows(StatementSelect);
 
             string strng = "JOIN";
 
-            if (joinType != JoinType.Join) strng = joinType + " " + strng;
+            // by value, not by name: LeftJoin names the same value as Left
+            if (joinType != JoinType.Join) strng = new[] { "", "LEFT", "RIGHT", "FULL" }[(int)joinType] + " " + strng;
 
             JoinList.Add(string.Format("{0} {1} ON {1}.{2} = {3}.{4}",
                                                 strng,

@@ -1,4 +1,7 @@
 using System;
+using Alvovio.Diag.Framework;
+
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Os
 {

@@ -5,10 +5,10 @@ using System.Windows;
 
 
 using Alvovio.Diag.Framework;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using System.IO;
-using Alvovio.Diag.Tables.RegistryInfo;
 
 
 namespace Alvovio.Diag.Os

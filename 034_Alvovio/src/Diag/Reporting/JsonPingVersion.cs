@@ -1,7 +1,7 @@
 namespace Alvovio.Diag.Reporting
 {
     /// <summary>
-    /// Ping data that names the version of its JSON layout.
+    /// Base of a ping whose JSON layout carries a version; each ping class gives its own.
     /// </summary>
     public abstract class JsonPingVersion
     {

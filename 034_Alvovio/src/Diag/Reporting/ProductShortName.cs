@@ -1,7 +1,7 @@
 namespace Alvovio.Diag.Reporting
 {
     /// <summary>
-    /// A product of a session, by its short name.
+    /// A product named in a ping by its short name, with the session it was scanned in.
     /// </summary>
     public class ProductShortName : JsonPingVersion, IProductShortName
     {
@@ -22,11 +22,12 @@ namespace Alvovio.Diag.Reporting
     }
 
     /// <summary>
-    /// A product with the whole seconds its scan took.
+    /// A product of a timed UI activity, with the whole seconds its scan took.
     /// </summary>
     public class ProductShortNameTimed : ProductShortName
     {
-        public ProductShortNameTimed(string shortName, string sessionId) : base(shortName, sessionId)
+        public ProductShortNameTimed(string shortName, string sessionId)
+            : base(shortName, sessionId)
         {
         }
 
