@@ -16,7 +16,8 @@ namespace Alvovio.Diag.Framework {
             Ascending = asc,
             Descending = desc,
             DESC = desc,
-            ASC = asc
+            ASC = asc,
+            Asc = asc
         }
 
         #endregion
@@ -45,7 +46,8 @@ namespace Alvovio.Diag.Framework {
             DataOnly = Join,
             JOIN = Join,
             InnerJoin = Join,
-            LeftOuter = Left, LeftJoin = Left
+            LeftOuter = Left, LeftJoin = Left,
+            SourceTable = Join
         }
 
         #endregion

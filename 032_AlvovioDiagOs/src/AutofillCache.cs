@@ -4,13 +4,13 @@ using System.Collections.Generic;
 namespace Alvovio.Diag.Os
 {
     /// <summary>
-    /// A dictionary that fills itself: the first read of a key calls the fill function and keeps
-    /// its result, so each file or directory row is looked up once however many views ask for it.
+    /// A lookup table that fills a missing key from its fill function on first read, so each
+    /// record is looked up once.
     /// </summary>
     public class AutofillCache<TKey, TValue>
     {
-        private readonly Dictionary<TKey, TValue> _Values = new Dictionary<TKey, TValue>();
-        private readonly Func<TKey, TValue> _Fill;
+        readonly Func<TKey, TValue> _Fill;
+        readonly Dictionary<TKey, TValue> _Items = new Dictionary<TKey, TValue>();
 
         public AutofillCache(Func<TKey, TValue> fill)
         {
@@ -22,11 +22,8 @@ namespace Alvovio.Diag.Os
             get
             {
                 TValue value;
-                if (!_Values.TryGetValue(key, out value))
-                {
-                    value = _Fill(key);
-                    _Values[key] = value;
-                }
+                if (!_Items.TryGetValue(key, out value))
+                    _Items[key] = value = _Fill(key);
                 return value;
             }
         }

@@ -54,6 +54,9 @@ namespace Alvovio.Diag.Tables
             Detail = CmdDebug,
             Error = CmdError,
             Failure = CmdError,
+            // the names the Linux collectors log their start and end with
+            Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

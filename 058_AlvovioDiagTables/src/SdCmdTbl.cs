@@ -170,7 +170,11 @@ namespace Alvovio.Diag.Tables
             Error = RanError, CMDERROR = RanError, CMDFAIL = RanError, EXEC_NATIVECMD_ERROR = RanError,
             CompletedButRepliedTransient = RanError,
             CompletedButRepliedException = RanErrorExceptionReported,
-            NS = CantRunByOs, Finished = RanOk, Warning = DuplicateCmd, NotFound = RanErrorNotPresent
+            NS = CantRunByOs, Finished = RanOk, Warning = DuplicateCmd, NotFound = RanErrorNotPresent,
+            // names the collectors give a run that went well
+            OK = RanOk,
+            Done = RanOk,
+            NA = RanOk
         };
 
         /// <summary>

@@ -102,6 +102,7 @@ namespace Alvovio.Diag.Tables
             SystemInformation, //general, server version, ...
             CurrentCulture, //separators, dates etc
             Text, // a plain text value (GetSmrVersion: the SMR dll's version)
+            Opinion = SystemInformation, // the SystemInformation properties ScSystemInformation records
         }
 
         public enum Fields

@@ -48,7 +48,7 @@ namespace Alvovio.Help
                 Report();
         }
 
-        public void Increment(string message, bool translate)
+        public void Increment(string message, bool translate = true)
         {
             _Value++;
             if (translate)

@@ -28,5 +28,8 @@ namespace Alvovio.Diag.Framework
         UserKey = 14,
         UserKeyW = 15,
         ProductDirectory = 16,
+        // a path taken as it is
+        File = NoExpansion,
+        Normal = NoExpansion,
     }
 }
