@@ -3,6 +3,8 @@ using Alvovio.Diag.Framework;
 using static Alvovio.Diag.Framework.WinApi.EventTracing;
 using System.IO;
 using Alvovio.Diag;
+using Alvovio.Diag.Os;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Smr
 {

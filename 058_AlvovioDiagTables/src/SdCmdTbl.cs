@@ -174,7 +174,8 @@ namespace Alvovio.Diag.Tables
             // names the collectors give a run that went well
             OK = RanOk,
             Done = RanOk,
-            NA = RanOk
+            NA = RanOk,
+            SUCCESS = RanOk // WppDataCollector and ScWpp
         };
 
         /// <summary>
