@@ -16,8 +16,8 @@ namespace Alvovio.Diag.Framework {
             Ascending = asc,
             Descending = desc,
             DESC = desc,
-            Asc = asc,
-            ASC = asc
+            ASC = asc,
+            Asc = asc
         }
 
         #endregion
@@ -44,10 +44,10 @@ namespace Alvovio.Diag.Framework {
             Inner = Join,
             INNER_JOIN = Join,
             DataOnly = Join,
-            SourceTable = Join,
             JOIN = Join,
             InnerJoin = Join,
-            LeftOuter = Left, LeftJoin = Left
+            LeftOuter = Left, LeftJoin = Left,
+            SourceTable = Join
         }
 
         #endregion
