@@ -46,7 +46,10 @@ namespace Alvovio.Diag.Framework {
             None = Binary,
             MultiByte = MBCS,
             CodePage = MBCS,
-            UTF16 = Unicode
+            UTF16 = Unicode,
+            // the names the Windows file collectors use, each the same as the one it is set to
+            Raw = Binary, Ascii = ASCII, MultibyteAscii = ANSI, MultibyteUtf8 = MBCS, mbcs = MBCS,
+            Utf8 = UTF8, Utf16 = Unicode
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Framework {
             Inner = Join,
             INNER_JOIN = Join,
             DataOnly = Join,
-            LeftOuter = Left, LeftJoin = Left
+            LeftOuter = Left, LeftJoin = Left, InnerJoin = Join
         }
 
         #endregion

@@ -85,6 +85,11 @@ namespace Alvovio.Diag.Framework {
             return Where(Condition.And, fieldName, equality, fieldValue);
         }
 
+        /// <summary>And the field equals the value (the file collectors' short form).</summary>
+        public SqlWhere And<T>(Field fieldName, T fieldValue) {
+            return And(fieldName, Operator.Equal, fieldValue);
+        }
+
         public SqlWhere AndNot(string fieldName, Operator equality, string fieldValue) {
             return Where(Condition.AndNot, fieldName, equality, fieldValue);
         }

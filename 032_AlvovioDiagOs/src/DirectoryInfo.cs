@@ -83,7 +83,7 @@ namespace Alvovio.Diag.Os
                         try
                         {
                             var p = new Sql<PermissionsOwner>(db);
-                            p.Where.And(PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Eq, (int)PermissionsOwner.PermissionsOwnerTypes.directory)
+                            p.Where.And(PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Eq, (int)SecurityDescriptor.Kind.Directory)
                                    .And(PermissionsOwner.ItemUID_LTH, SqlWhere.Operator.Eq, UID);
                             _has_permissions = p.RowCount() > 0;
                         }

@@ -597,7 +597,7 @@ namespace Alvovio.Diag.Os
                         {
                             Sql<PermissionsOwner> sql = new Sql<PermissionsOwner>(db);
                             sql.Where
-                              .And(PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Equal, (int)PermissionsOwner.ItemType.File)
+                              .And(PermissionsOwner.ItemType_LTHD, SqlWhere.Operator.Equal, (int)SecurityDescriptor.Kind.File)
                               .And(PermissionsOwner.ItemUID_LTH, SqlWhere.Operator.Equal, this.UID);
                             _has_permissions = (sql.RowCount() > 0);
                         }

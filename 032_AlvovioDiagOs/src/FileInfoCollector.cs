@@ -14,6 +14,7 @@ using IFileInfo = Alvovio.Help.DC.IFileInfo;
 using IFsObject = Alvovio.Help.DC.IFsObject;
 using FileExaminerFn = Alvovio.Help.DC.FileExaminerFn;
 using ProgressCallbackFn = Alvovio.Help.DC.ProgressCallbackFn;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 
 namespace Alvovio.Diag.Os
 {

@@ -20,6 +20,7 @@ namespace Alvovio.Diag.Os {
     using Alvovio.Diag.Framework.WinApi.TaskScheduler1;
     using Alvovio.Diag.Framework.WinApi.TaskScheduler2;
     using Alvovio.Diag.Tables;
+    using SdOs = Alvovio.Diag.Framework.Win.SdOs;
     using Alvovio.Help;
     public class Action : SdCom
     {
@@ -298,7 +299,7 @@ namespace Alvovio.Diag.Os {
                 StoreTasks(t.m_root);
                 WriteViews();
                 Sql.TransactionEnd(Db);
-                return Status.Pass;
+                return SdCmdTbl.Status.RanOk;
             }
             catch (Exception e) { Sql.TransactionRollBack(Db); throw e; }
         }
@@ -334,7 +335,7 @@ namespace Alvovio.Diag.Os {
             GetUdp4();
             WriteView();
             Sql.TransactionEnd(Db);
-            return Status.Pass;
+            return SdCmdTbl.Status.RanOk;
         }
 
         private void GetTcp4()
@@ -455,7 +456,7 @@ namespace Alvovio.Diag.Os {
         {
             // Always reports Pass; the outcome of the process collection is not checked.
             new ScProcessAll() { ProcessList = Processes }.DirectCmd(new ObjectName(), this);
-            return Status.Pass;
+            return SdCmdTbl.Status.RanOk;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Os
 						// parse it back as ticks.
 						System.DateTime dt = StRegValue.Lookup(Db, reg.Uids[0].uid).FiletimeValue;
 						// write result
-						new Tables.SdProdSetting(Lookup, dt.Ticks.ToString(), ShortName, Tables.SdProdSettingTbl.Type.Key).Write(Db);
+						new Tables.SdProdSetting(Lookup, dt.Ticks.ToString(), ShortName, Tables.SdProdSettingTbl.Type.DateTime).Write(Db);
 					}
 				}
 				#endregion
@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Os
 			catch(Exception)
 			{ }
 			// Reported as finished even when no setting was written.
-			return Tables.SdCmdTbl.Status.Finished;
+			return Tables.SdCmdTbl.Status.RanOk;
 		}
 	}
 }

@@ -7,7 +7,7 @@ using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os
 {
-	class ExpandFromReg
+	public class ExpandFromReg
 	{
 		/// <summary>
 		/// expand value using delimeter of expandBy %name1%\%name.reg2%
@@ -39,6 +39,14 @@ namespace Alvovio.Diag.Os
 							break;
 						case ExpandBy.RegKey64Local:
 							sv.Value = ExpandFromReg.GetRegValue(db, sv.Var, SystemView.Sys64Bit);
+							break;
+						case ExpandBy.RegForFileWow6432Node:
+							// Wow6432Node expansion reads with SystemView.Both32, so 32-bit registry
+							// redirection applies.
+							sv.Value = GetFolderPathFromRegValue(db, sv.Var, SystemView.Both32);
+							break;
+						case ExpandBy.RegForFile:
+							sv.Value = GetFolderPathFromRegValue(db, sv.Var, SystemView.Native);
 							break;
 					}
 				}
@@ -78,6 +86,30 @@ namespace Alvovio.Diag.Os
 		}
 
 		/// <summary>
+		/// Treats reg as "key\valueName". The part after the last separator is the value name and
+		/// the rest is the key; the value is collected and read unquoted. Any failure yields "".
+		/// </summary>
+		private static string GetFolderPathFromRegValue(Db db, string reg, SystemView view)
+		{
+			string key = System.IO.Path.GetDirectoryName(reg);
+			string valueName = System.IO.Path.GetFileName(reg);
+			try
+			{
+				RegistryCollector regColl = new RegistryCollector(db);
+				long uidFk = regColl.CollectValue(key, valueName, view);
+				StRegValue regVale = StRegValue.Lookup(db, uidFk);
+				if (regVale.IsPresent())
+				{
+					return Framework.WinApi.Path.UnquoteSpaces(regVale.ExpandedValue);
+				}
+			}
+			catch
+			{
+			}
+			return "";
+		}
+
+		/// <summary>
 		/// Calls Value() and writes a log if string is expanded to String.Empty
 		/// </summary>
 		public static string Value(Db db, ExpandBy expandBy, string strValue, long cmdIdFk, ObjectName source)
@@ -86,7 +118,7 @@ namespace Alvovio.Diag.Os
 			// An empty input string also expands to empty, so it is logged as a failure too.
 			if (string.IsNullOrEmpty(strRtn))
 			{
-				new SdCmdLog(cmdIdFk, source, SdCmdLogTbl.EntryType.CommandError, "Unable to expand type " + expandBy.ToString() + " value: " + strValue).Write(db);
+				new SdCmdLog(cmdIdFk, source, SdCmdLogTbl.EntryType.CmdError, "Unable to expand type " + expandBy.ToString() + " value: " + strValue).Write(db);
 			}
 			return strRtn;
 		}

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os

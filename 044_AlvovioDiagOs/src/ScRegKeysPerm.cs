@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Os
             private set; 
         } // 1), D / required
         
-        Status _CmdStatus = Status.Prepared;
+        Status _CmdStatus = Status.HasNotRun;
 
         #region constructors
 
@@ -57,12 +57,12 @@ namespace Alvovio.Diag.Os
 
             Sql.TransactionEnd(Db);
 
-            if (_CmdStatus == Status.Prepared)
+            if (_CmdStatus == Status.HasNotRun)
             {
-                _CmdStatus = Status.Completed_OK;
+                _CmdStatus = Status.RanOk;
             }
 
-            return Status.Completed_OK;
+            return Status.RanOk;
         }
     }
     #endregion

@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Os
         public List<string> Groups { get; set; } // 4), B
 
 
-        Status _CmdStatus = Status.Prepared;
+        Status _CmdStatus = Status.HasNotRun;
 
         #endregion
 
@@ -136,11 +136,11 @@ namespace Alvovio.Diag.Os
 
             // A Warning from registration means this item was already processed, so it is not
             // collected again.
-            if (Register( scriptCmd, new ObjectName(this), _CmdStatus) == Status.Warning)
+            if (Register( scriptCmd, new ObjectName(this), _CmdStatus) == Status.RanError)
             {
                 // If we already have a status of Warning 
                 // don't do the work again, just return
-                _CmdStatus = Status.Warning;
+                _CmdStatus = Status.RanError;
                 return;
             }
             
@@ -189,10 +189,10 @@ namespace Alvovio.Diag.Os
                 if (base.AutoError == ScriptItem.ErrorHandling.Auto)
                 {
                     base.SetIsDcAutoErrorTrue(scriptCmd, statusMsg, ExpandedValue);
-                    _CmdStatus = Status.NotFound;
+                    _CmdStatus = Status.RanErrorNotPresent;
                 }
 
-                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Info, statusMsg + ExpandedValue));
+                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, statusMsg + ExpandedValue));
             }
             else if (si.Error != WinError.ERROR_SUCCESS)
             {
@@ -200,11 +200,11 @@ namespace Alvovio.Diag.Os
                 if (base.AutoError == ScriptItem.ErrorHandling.Auto)
                 {
                     base.SetIsDcAutoErrorTrue(scriptCmd, statusMsg, ExpandedValue);
-                    _CmdStatus = Status.Warning;
+                    _CmdStatus = Status.RanError;
                 }
                 
                 scriptCmd.Log(new CmdLogEntry(new ObjectName(this), 
-                                SdCmdLogTbl.EntryType.Info, statusMsg + ". Value: " + ExpandedValue));
+                                SdCmdLogTbl.EntryType.CmdInfo, statusMsg + ". Value: " + ExpandedValue));
             }
         }
 
@@ -252,7 +252,7 @@ namespace Alvovio.Diag.Os
             
             // placed this after AddValueGroups()
             // similar to CollectValue()
-            base.Register(parent, new ObjectName(this), Status.DataCollected);
+            base.Register(parent, new ObjectName(this), Status.RanOk);
         }
 
         private void AddValueGroups(Db db)

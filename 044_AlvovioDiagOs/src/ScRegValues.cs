@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public List<ViewRegKeyList> Views { get; set; } // 3), F
 
-        Status _CmdStatus = Status.Prepared;
+        Status _CmdStatus = Status.HasNotRun;
 
         #region constructors
 
@@ -79,14 +79,14 @@ namespace Alvovio.Diag.Os
 
             Sql.TransactionEnd(Db);
 
-            if (_CmdStatus == Status.Prepared)
+            if (_CmdStatus == Status.HasNotRun)
             {
-                _CmdStatus = Status.Completed_OK;
+                _CmdStatus = Status.RanOk;
             }
 
             // Always reports Completed_OK; single-value outcomes are recorded per item through
             // Register and the log.
-            return Status.Completed_OK;
+            return Status.RanOk;
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Alvovio.Diag.Os
                 }
             }
             Sql.TransactionEnd(Db);
-            return Status.Completed_OK;
+            return Status.RanOk;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
+using PermissionItemType = Alvovio.Diag.Os.SecurityDescriptor.Kind;
 
 
 namespace Alvovio.Diag.Os

@@ -46,8 +46,7 @@ namespace Alvovio.Diag.Tables
             /// would read back as different types.
             /// </summary>
             CmdNotRunByOs,
-            // the names the Windows collectors use, each the same as the one it is set to
-            Info = CmdInfo, CommandError = CmdError, ERROR = CmdError,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

@@ -161,16 +161,7 @@ namespace Alvovio.Diag.Tables
             /// <summary>
             /// Stored as an int, so new statuses must be added at the end.
             /// </summary>
-            CantRunByOs,
-            // the names the Windows collectors use, each the same as the one it is set to
-            Prepared = HasNotRun, INIT = HasNotRun, Ready = HasNotRun,
-            InProgress = Running,
-            Ok = RanOk, Success = RanOk, Pass = RanOk, Completed_OK = RanOk, DataCollected = RanOk,
-            EXECUTOR_COMPLETED_SUCCESS = RanOk, CompletedButRepliedSuccess = RanOk,
-            Error = RanError, CMDERROR = RanError, CMDFAIL = RanError, EXEC_NATIVECMD_ERROR = RanError,
-            CompletedButRepliedTransient = RanError,
-            CompletedButRepliedException = RanErrorExceptionReported,
-            NS = CantRunByOs, Finished = RanOk, Warning = DuplicateCmd, NotFound = RanErrorNotPresent
+            CantRunByOs
         };
 
         /// <summary>

@@ -45,8 +45,7 @@ namespace Alvovio.Diag.Tables
 		public enum Type
 		{
 			State,
-			DateTime,
-			Key = DateTime // the name DfDateTime gives the date it stores
+			DateTime
 		}
 		/// <summary>
 		/// Setting states; NoData is the default for settings built without an explicit state.

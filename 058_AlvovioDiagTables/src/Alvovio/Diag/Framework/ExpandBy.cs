@@ -23,10 +23,13 @@ namespace Alvovio.Diag.Framework
         FsRegMapMulti = 13,
         // the names the registry collectors use: the same as the one they are set to, or their own
         NoFileExpansion = NoExpansion,
+        Unspecified = NoExpansion,
         RegKeyLocal = Wow64RegValue,
         RegKey64Local = NativeRegValue,
         UserKey = 14,
         UserKeyW = 15,
         ProductDirectory = 16,
+        RegForFile = 17,
+        RegForFileWow6432Node = 18,
     }
 }
