@@ -195,7 +195,7 @@ namespace Alvovio.Diag.Os
                 SdMessageBox.Show(e.Message + "\n" + e.StackTrace);
             }
 
-            return Tables.SdCmdTbl.Status.Manual;
+            return Tables.SdCmdTbl.Status.CantRun;
         }
  
         private void WriteViews(Db db)

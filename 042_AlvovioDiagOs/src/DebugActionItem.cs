@@ -21,15 +21,15 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public SdCmdTbl.Status TakeAction()
         {
-            Status = SdCmdTbl.Status.success;
+            Status = SdCmdTbl.Status.RanOk;
             try
             {
                 Status = OnTakeAction();
             }
             catch (Exception ge)
             {
-                WriteCmdLogEntry.WriteEntry(ge.ToString(), SdCmdLogTbl.EntryType.stackdump);
-                Status = SdCmdTbl.Status.failure;
+                WriteCmdLogEntry.WriteEntry(ge.ToString(), SdCmdLogTbl.EntryType.CmdDebug);
+                Status = SdCmdTbl.Status.RanError;
             }
             return Status;
         }
@@ -37,7 +37,7 @@ namespace Alvovio.Diag.Os
 
         public DebugActionItem()
         {
-            Status = SdCmdTbl.Status.success;
+            Status = SdCmdTbl.Status.RanOk;
         }
     }
 }

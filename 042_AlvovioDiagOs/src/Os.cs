@@ -411,7 +411,7 @@ namespace Alvovio.Diag.Os
             catch (Exception ex)
             {
                 // The log entry is built but not written anywhere by this code.
-                var logEntry = new CmdLogEntry(new ObjectName("CollectProduct"), SdCmdLogTbl.EntryType.Exception, "CollectProduct" + ex.ToString());
+                var logEntry = new CmdLogEntry(new ObjectName("CollectProduct"), SdCmdLogTbl.EntryType.CmdExceptionNotReported, "CollectProduct" + ex.ToString());
             }
 
             return null;
@@ -855,10 +855,10 @@ namespace Alvovio.Diag.Os
             {
                 ex.ReportTo(Help.ReportException.To.Db, Db);
                 DebugLog.Current.Write(DebugLog.EntryType.ExceptionError, ex.Message);
-                return SdCmdTbl.Status.EndError;
+                return SdCmdTbl.Status.RanError;
             }
 
-            return SdCmdTbl.Status.EndOk;
+            return SdCmdTbl.Status.RanOk;
         }
 
         private void WriteView()

@@ -106,7 +106,7 @@ namespace Alvovio.Diag.Os
                 return new Dictionary<SdCmdTbl.Status, Dictionary<DeleteType, string>>
                 {
                     {
-                        SdCmdTbl.Status.Inactive, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.CantRun, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteFolderHasNotRunContainer_LT"
@@ -146,7 +146,7 @@ namespace Alvovio.Diag.Os
                         }
                     },
                     {
-                        SdCmdTbl.Status.Ok, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.RanOk, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteFolderRanOkContainer_LT"
@@ -216,7 +216,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
@@ -231,12 +231,12 @@ namespace Alvovio.Diag.Os
                     case DeleteType.ContentsAndSubItems:
                         return DeleteFilesAndFolders();
                     default:
-                        return SdCmdTbl.Status.Ok;
+                        return SdCmdTbl.Status.RanOk;
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.Warning;
+                return SdCmdTbl.Status.RanError;
             }
         }
 
@@ -246,7 +246,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFilesAndFolders()
         {
-            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.Ok, DeleteFiles());
+            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.RanOk, DeleteFiles());
             returnStatus = SdCmdTbl.UpdateStatus(returnStatus, DeleteFolders());
 
             return returnStatus;
@@ -254,11 +254,11 @@ namespace Alvovio.Diag.Os
 
         private SdCmdTbl.Status DeleteFolders()
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
-                var returnStatus = SdCmdTbl.Status.Ok;
+                var returnStatus = SdCmdTbl.Status.RanOk;
 
                 // The listing itself can throw, for example when Path does not exist; the outer
                 // catch then returns Ok or Warning depending on IsFailureOk.
@@ -274,14 +274,14 @@ namespace Alvovio.Diag.Os
                         // Failed.
                         if (!IsFailureOk && Directory.Exists(folder))
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Failed);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
                         }
                     }
                     catch (Exception)
                     {
                         if (!IsFailureOk)
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Warning);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
                         }
                     }
                 }
@@ -290,7 +290,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return IsFailureOk ? SdCmdTbl.Status.Ok : SdCmdTbl.Status.Warning;
+                return IsFailureOk ? SdCmdTbl.Status.RanOk : SdCmdTbl.Status.RanError;
             }
         }
 
@@ -300,11 +300,11 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFiles()
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
-                var returnStatus = SdCmdTbl.Status.Ok;
+                var returnStatus = SdCmdTbl.Status.RanOk;
 
                 foreach (var file in Directory.GetFiles(Path))
                 {
@@ -316,14 +316,14 @@ namespace Alvovio.Diag.Os
                         // failures are allowed.
                         if (!IsFailureOk && File.Exists(file))
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Failed);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
                         }
                     }
                     catch (Exception)
                     {
                         if (!IsFailureOk)
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Warning);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
                         }
                     }
                 }
@@ -332,7 +332,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return IsFailureOk ? SdCmdTbl.Status.Ok : SdCmdTbl.Status.Warning;
+                return IsFailureOk ? SdCmdTbl.Status.RanOk : SdCmdTbl.Status.RanError;
             }
         }
     }
@@ -350,7 +350,7 @@ namespace Alvovio.Diag.Os
                 return new Dictionary<SdCmdTbl.Status, Dictionary<DeleteType, string>>
                 {
                     {
-                        SdCmdTbl.Status.Inactive, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.CantRun, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteKeyHasNotRunContainer_LT: "
@@ -390,7 +390,7 @@ namespace Alvovio.Diag.Os
                         }
                     },
                     {
-                        SdCmdTbl.Status.Ok, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.RanOk, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteKeyRanOkContainer_LT"
@@ -454,7 +454,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
@@ -464,7 +464,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.Warning;
+                return SdCmdTbl.Status.RanError;
             }
         }
 
@@ -481,27 +481,27 @@ namespace Alvovio.Diag.Os
                 using (var key = WritableRegKey.Open(path, SystemView,
                     WritableRegKey.DesiredAccess.DeleteKey | WritableRegKey.DesiredAccess.ReadKey, false))
                 {
-                    if (key == null) { return SdCmdTbl.Status.Ok; }
+                    if (key == null) { return SdCmdTbl.Status.RanOk; }
 
                     try
                     {
                         key.DeleteSubkeyTree(keyName);
 
-                        return SdCmdTbl.Status.Ok;
+                        return SdCmdTbl.Status.RanOk;
                     }
                     catch (Win32Exception winE)
                     {
                         // This one Win32 error code counts as success; every other Win32 error
                         // gives Warning.
                         return winE.ErrorCode == -2147467259
-                            ? SdCmdTbl.Status.Ok
-                            : SdCmdTbl.Status.Warning;
+                            ? SdCmdTbl.Status.RanOk
+                            : SdCmdTbl.Status.RanError;
                     }
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.Warning;
+                return SdCmdTbl.Status.RanError;
             }
         }
     }
@@ -521,7 +521,7 @@ namespace Alvovio.Diag.Os
 
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
@@ -538,12 +538,12 @@ namespace Alvovio.Diag.Os
                     case DeleteType.ContentsAndSubItems:
                         return DeleteValuesAndSubKeys();
                     default:
-                        return SdCmdTbl.Status.Ok;
+                        return SdCmdTbl.Status.RanOk;
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.Warning;
+                return SdCmdTbl.Status.RanError;
             }
         }
 
@@ -552,7 +552,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteValuesAndSubKeys()
         {
-            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.Ok, DeleteValues());
+            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.RanOk, DeleteValues());
             returnStatus = SdCmdTbl.UpdateStatus(returnStatus, DeleteSubKeys());
 
             return returnStatus;
@@ -564,9 +564,9 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFromValuesList()
         {
-            if (Values == null || Values.Count == 0) { return SdCmdTbl.Status.Ok; }
+            if (Values == null || Values.Count == 0) { return SdCmdTbl.Status.RanOk; }
 
-            var returnStatus = SdCmdTbl.Status.Ok;
+            var returnStatus = SdCmdTbl.Status.RanOk;
 
             foreach (var value in Values)
             {
@@ -584,9 +584,9 @@ namespace Alvovio.Diag.Os
         {
             using (var key = RegKey.Open(Path, SystemView))
             {
-                if (key == null) { return SdCmdTbl.Status.Ok; }
+                if (key == null) { return SdCmdTbl.Status.RanOk; }
 
-                var returnStatus = SdCmdTbl.Status.Ok;
+                var returnStatus = SdCmdTbl.Status.RanOk;
 
                 foreach (var regValue in key.Values)
                 {
@@ -608,25 +608,25 @@ namespace Alvovio.Diag.Os
                 using (var key = WritableRegKey.Open(Path, SystemView,
                     WritableRegKey.DesiredAccess.SetValue | WritableRegKey.DesiredAccess.ReadKey, false))
                 {
-                    if (key == null) { return SdCmdTbl.Status.Ok; }
+                    if (key == null) { return SdCmdTbl.Status.RanOk; }
 
                     try
                     {
                         key.DeleteValue(valueName);
 
-                        return SdCmdTbl.Status.Ok;
+                        return SdCmdTbl.Status.RanOk;
                     }
                     catch (Win32Exception winE)
                     {
                         return winE.ErrorCode == -2147467259
-                            ? SdCmdTbl.Status.Ok
-                            : SdCmdTbl.Status.Warning;
+                            ? SdCmdTbl.Status.RanOk
+                            : SdCmdTbl.Status.RanError;
                     }
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.Warning;
+                return SdCmdTbl.Status.RanError;
             }
         }
 
@@ -638,9 +638,9 @@ namespace Alvovio.Diag.Os
         {
             using (var key = RegKey.Open(Path, SystemView))
             {
-                if (key == null) { return SdCmdTbl.Status.Ok; }
+                if (key == null) { return SdCmdTbl.Status.RanOk; }
 
-                var returnStatus = SdCmdTbl.Status.Ok;
+                var returnStatus = SdCmdTbl.Status.RanOk;
 
                 foreach (var subKey in key.Subkeys)
                 {
@@ -667,11 +667,11 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
                         return "StopAppX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "StoppingAppX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
                         return "StoppedAppX_LT";
                     default:
                         return "FailedToStopAppX_LT";
@@ -697,7 +697,7 @@ namespace Alvovio.Diag.Os
                 // Only the first process with this name is handled; other instances keep running.
                 // No match counts as success.
                 var process = GetaProcess(AppName);
-                if (process == null) { return Alvovio.Diag.Tables.SdCmdTbl.Status.Ok; }
+                if (process == null) { return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk; }
 
                 // The executable path must be read before Kill, because MainModule is not readable
                 // once the process has exited.
@@ -719,11 +719,11 @@ namespace Alvovio.Diag.Os
 
                 process.Kill();
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.Ok;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
             }
             catch (Exception)
             {
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.Warning;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError;
             }
         }
 
@@ -784,9 +784,9 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
                         return "ExecuteCommandX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
                         return "ExecutedCommandX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "ExecutingCommandX_LT";
@@ -885,7 +885,7 @@ namespace Alvovio.Diag.Os
             // Ok or Warning and Ok or Failed respectively.
             _Status = status ? Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok : Alvovio.Diag.Tables.SdRptTbl.StatusType.Warning;
 
-            return !status ? Alvovio.Diag.Tables.SdCmdTbl.Status.Failed : Alvovio.Diag.Tables.SdCmdTbl.Status.Ok;
+            return !status ? Alvovio.Diag.Tables.SdCmdTbl.Status.RanError : Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
         }
 
         /// <summary>
@@ -913,9 +913,9 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
                         return "StopServiceX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
                         return "StoppedServiceX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "StoppingServiceX_LT";

@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Os
                 if(Math.Abs(alvovioCloudOffset.TotalSeconds - webOffset.TotalSeconds) > 60)
                 {
                     // we are reporting a low priority message to report that the offset is different depending on the server
-                    (new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Warning, "Internet clocks do not agree")).Write(Db);
+                    (new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, "Internet clocks do not agree")).Write(Db);
                 }
 
                 // We only get the offset to the more exact (the lower offset) of both
@@ -86,16 +86,16 @@ namespace Alvovio.Diag.Os
 
                 // Reached only when both sources answered and parsed; otherwise nothing is stored
                 // and the catch below logs a warning.
-                return SdCmdTbl.Status.Success;
+                return SdCmdTbl.Status.RanOk;
 
             }
             catch(Exception e)
             {
 
-                (new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Warning, e.Message)).Write(Db);
+                (new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, e.Message)).Write(Db);
                 // Any failure from either source ends up here, so one unreachable source fails the
                 // whole check.
-                return SdCmdTbl.Status.Failed;
+                return SdCmdTbl.Status.RanError;
             }
         }
 

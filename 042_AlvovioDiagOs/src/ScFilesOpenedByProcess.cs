@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Os
                 }
                 catch {}
             }
-            return SdCmdTbl.Status.Completed;
+            return SdCmdTbl.Status.RanOk;
         }
 
         void WriteOpenedFileInfo(Db db, OpenedObjectInfo objInfo)

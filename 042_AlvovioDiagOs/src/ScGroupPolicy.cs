@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Os
                     // Text has no further fallback, so its failure ends the run.
                     if(string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
                     {
-                        return SdCmdTbl.Status.Failed;
+                        return SdCmdTbl.Status.RanError;
                     }
                     break;
                 case OutputOption.Xml:
@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Os
                     }
                     if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
                     {
-                        return SdCmdTbl.Status.Failed;
+                        return SdCmdTbl.Status.RanError;
                     }
                     break;
                 default:
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
                     }
                     if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath)) 
                     {
-                        return SdCmdTbl.Status.Failed;
+                        return SdCmdTbl.Status.RanError;
                     }
                     break;
             }
@@ -161,7 +161,7 @@ namespace Alvovio.Diag.Os
                 result.Write(Db);
             }
 
-            return SdCmdTbl.Status.Success;
+            return SdCmdTbl.Status.RanOk;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Os
                 if (!Alvovio.Diag.Tables.SdProd.IsInstalled(Db, "MsftIIS"))
                 {
                     DiagFramework.Sql.TransactionEnd(Db);
-                    return Alvovio.Diag.Tables.SdCmdTbl.Status.Completed;
+                    return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
                 }
 
                 IIISCollector IisCollector = null;
@@ -70,14 +70,14 @@ namespace Alvovio.Diag.Os
 
                 DiagFramework.Sql.TransactionEnd(Db);
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.WithIssues; // all done
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError; // all done
             }
             catch (Exception e)
             {
                 DiagFramework.Sql.TransactionReset(Db);
                 e.ReportToAlvovio();
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.Failed;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError;
             }
         }
         internal void WriteView(ObjectName source)

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Os
         public override SdCmdTbl.Status Run()
         {
             //SLIC-1510: For Unsupported Os Scan will Fail. Hence returning 'Warning.' at the start 
-            if (IsUnsupportedOs()) return SdCmdTbl.Status.Warning;
+            if (IsUnsupportedOs()) return SdCmdTbl.Status.RanError;
 
             // Nothing is written, not even the views, when the list of filters comes back null or
             // empty.
@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Os
             // The views get written after collection, so they only show rows that made it into the
             // table.
             WriteViews(Db);
-            return SdCmdTbl.Status.Okay;
+            return SdCmdTbl.Status.RanOk;
         }
 
         #endregion
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
 
             // Log about it.
             Log(new CmdLogEntry(new ObjectName(this),
-                SdCmdLogTbl.EntryType.Skip, string.Format("ScMiniFilterInformation is not supported on os type: {0}", osinfo.OsType)));
+                SdCmdLogTbl.EntryType.CmdSetToNotRun, string.Format("ScMiniFilterInformation is not supported on os type: {0}", osinfo.OsType)));
 
             return true;
         }

@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Os
             }
             // Views are written only after the commit, outside the transaction.
             WriteViews();
-            return SdCmdTbl.Status.Ok;
+            return SdCmdTbl.Status.RanOk;
         }//end Run
 
         private void WriteViews()

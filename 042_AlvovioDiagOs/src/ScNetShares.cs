@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Os
             WriteView();
             Sql.TransactionEnd(Db);
 
-            return SdCmdTbl.Status.Okay;
+            return SdCmdTbl.Status.RanOk;
         }
 
         #endregion

@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Os
 
             // end the transaction
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.Done;
+            return SdCmdTbl.Status.RanOk;
         }
 
         #region Private_Methods

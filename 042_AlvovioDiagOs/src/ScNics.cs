@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Os
 
                 Sql.TransactionEnd (Db);
 
-                return SdCmdTbl.Status.Completed;
+                return SdCmdTbl.Status.RanOk;
                 }
 
             catch (Exception e)
@@ -71,7 +71,7 @@ namespace Alvovio.Diag.Os
                 Sql.TransactionReset (Db);
                 e.ReportToAlvovio ();
 
-                return SdCmdTbl.Status.Error;
+                return SdCmdTbl.Status.RanError;
                 }
             }
 

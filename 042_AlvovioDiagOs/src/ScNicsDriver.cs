@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Os
             WriteNicInfo();
 			Sql.TransactionEnd (Db);
 
-			return SdCmdTbl.Status.Completed;
+			return SdCmdTbl.Status.RanOk;
 			}
 
         /// <summary>

@@ -82,7 +82,7 @@ namespace Alvovio.Diag.Os
                 }
             }
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.Complete;
+            return SdCmdTbl.Status.RanOk;
         }
 
         void Write(Db db, PageFile pagefile)

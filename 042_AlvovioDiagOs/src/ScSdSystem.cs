@@ -185,7 +185,7 @@ namespace Alvovio.Diag.Os
             DbVar.Set<long>(Db, "LocalTimeSecondsOffsetFromUtc", localTimeSecondsOffsetFromUtc, new ObjectName());
             
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.OK;
+            return SdCmdTbl.Status.RanOk;
         }
 
         private void CorrectIfSmallBusiness2011(SdSystem sdSystem1)

@@ -173,7 +173,7 @@ namespace Alvovio.Diag.Os
 			cmd.getUserGroups = GetUserGroups;
 			cmd.GetServiceList = Services;
 			cmd.DirectCmd(new ObjectName(), Name, this);
-			return SdCmdTbl.Status.Success;
+			return SdCmdTbl.Status.RanOk;
 		}
 	}
 
@@ -196,7 +196,7 @@ namespace Alvovio.Diag.Os
 				// Success is not returned.
 				service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.Success;
+			return SdCmdTbl.Status.RanOk;
 		}
 	}
 
@@ -217,7 +217,7 @@ namespace Alvovio.Diag.Os
 				// If the service is not running when the wait ends, WaitForStatus throws.
 				service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.Success;
+			return SdCmdTbl.Status.RanOk;
 		}
 	}
 
@@ -242,7 +242,7 @@ namespace Alvovio.Diag.Os
 				service.Start();
 				service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.Success;
+			return SdCmdTbl.Status.RanOk;
 		}
 	}
 
@@ -279,7 +279,7 @@ namespace Alvovio.Diag.Os
 			}
 			WriteView();
 			Sql.TransactionEnd(Db);
-			return SdCmdTbl.Status.Success;
+			return SdCmdTbl.Status.RanOk;
 		}
 
 		private void WriteView() {

@@ -78,12 +78,12 @@ namespace Alvovio.Diag.Os {
 					GroupCmd.DirectCmd(new ObjectName(this), this.Name, null);
 				}
 
-				return SdCmdTbl.Status.OK;
+				return SdCmdTbl.Status.RanOk;
 			}
 			catch (Exception ex) {
 				ex.ReportToAlvovio(Db);
 				Alvovio.Diag.Framework.Sql.TransactionRollBack(Db);
-				return SdCmdTbl.Status.Error;
+				return SdCmdTbl.Status.RanError;
 			}
 		}
 	}

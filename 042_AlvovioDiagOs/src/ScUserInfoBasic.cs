@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Os {
                 nex.ReportTo(ReportException.To.Exception, Db);
             }
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.OK;
+            return SdCmdTbl.Status.RanOk;
         }
 
         private void AddUserSid() {
@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Os {
                 DbVar.Set(Db, "IsUserLocalAdmin", bIsAdmin, Source);
             }
             else {
-                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Error, "ScUserInfoBasic: Function CheckTokenMembership failed").Write(Db);
+                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdError, "ScUserInfoBasic: Function CheckTokenMembership failed").Write(Db);
             }
         }
     }

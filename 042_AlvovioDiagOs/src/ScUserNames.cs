@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Os
             Sql.TransactionBegin(Db);
             AddUserNames();
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
+            return SdCmdTbl.Status.RanOk;
         }
 
         private void AddUserNames()

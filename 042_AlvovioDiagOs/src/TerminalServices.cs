@@ -103,14 +103,14 @@ namespace Alvovio.Diag.Os
 
                 Sql.TransactionEnd(Db);
 
-                return SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
+                return SdCmdTbl.Status.RanOk;
             }
             catch (Exception)
             {
                 Sql.TransactionRollBack(Db);
             }
 
-            return SdCmdTbl.Status.TRACE_SCRIPT_ERROR;
+            return SdCmdTbl.Status.RanError;
         }
     }
 }

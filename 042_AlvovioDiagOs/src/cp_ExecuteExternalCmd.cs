@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public SdCmdTbl.Status RunCommand(ScExternalCmd CommandInfo, bool CollectOutputFiles = false)
         {
-            SdCmdTbl.Status RetVal = SdCmdTbl.Status.Ready;
+            SdCmdTbl.Status RetVal = SdCmdTbl.Status.HasNotRun;
             
             using (Db _DB = App.Current.Sdb.OpenDb())
             {
@@ -60,11 +60,11 @@ namespace Alvovio.Diag.Os
                     if (CollectOutputFiles == true)
                         CollectFiles(CommandInfo);
 
-                    RetVal = SdCmdTbl.Status.Success;
+                    RetVal = SdCmdTbl.Status.RanOk;
                 }
                 else
                 {
-                    RetVal = SdCmdTbl.Status.Failed;
+                    RetVal = SdCmdTbl.Status.RanError;
                 }
             }
 

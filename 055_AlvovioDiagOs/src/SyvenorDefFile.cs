@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os
 {

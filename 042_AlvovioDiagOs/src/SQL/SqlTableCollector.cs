@@ -144,7 +144,7 @@ namespace Alvovio.Diag.Os.SQL
 				if (DB != null)
 				{
 					new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(),
-						SdCmdLogTbl.EntryType.Error,
+						SdCmdLogTbl.EntryType.CmdError,
 						e.Message).Write(DB);
 				}
 			}
@@ -182,7 +182,7 @@ namespace Alvovio.Diag.Os.SQL
 			catch (System.Exception e)
 			{
 				new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(this),
-					SdCmdLogTbl.EntryType.Error,
+					SdCmdLogTbl.EntryType.CmdError,
 					e.Message + " " + e.InnerException).Write(DB);
 			}
 		}
