@@ -15,7 +15,8 @@ namespace Alvovio.Diag.Framework {
             desc = 2,
             Ascending = asc,
             Descending = desc,
-            DESC = desc
+            DESC = desc,
+            Asc = asc
         }
 
         #endregion
@@ -42,7 +43,8 @@ namespace Alvovio.Diag.Framework {
             Inner = Join,
             INNER_JOIN = Join,
             DataOnly = Join,
-            LeftOuter = Left, LeftJoin = Left, InnerJoin = Join
+            LeftOuter = Left, LeftJoin = Left, InnerJoin = Join,
+            SourceTable = Join
         }
 
         #endregion

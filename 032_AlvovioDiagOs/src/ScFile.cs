@@ -3,6 +3,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
+using LongPath = Alvovio.Diag.Os.LongPath;
 
 namespace Alvovio.Diag.Os
 {

@@ -1,4 +1,5 @@
 using System;
+using Alvovio.Diag.Framework;
 
 using Alvovio.Diag.Framework;
 

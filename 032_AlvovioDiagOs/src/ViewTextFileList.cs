@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alvovio.Diag.Framework;
 
 using Alvovio.Diag.Framework;
 

@@ -21,6 +21,9 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         ProductVarMulti = 12,
         FsRegMapMulti = 13,
+        // a path taken as it is
+        File = NoExpansion,
+        Normal = NoExpansion,
         // the names the registry collectors use: the same as the one they are set to, or their own
         NoFileExpansion = NoExpansion,
         Unspecified = NoExpansion,
