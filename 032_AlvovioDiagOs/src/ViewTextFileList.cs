@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 
-using Alvovio.Diag.Framework;
-
 namespace Alvovio.Diag.Os
 {
   //----------------------------------------------------------------------------
