@@ -26,6 +26,16 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void LoadPointJoinsWriteTheirKind()
+        {
+            // SmrScanLP and the load-point grids name joins LeftJoin and JOIN; the SQL must say LEFT JOIN and JOIN
+            var sql = new Alvovio.Diag.Framework.Sql(null, SmrLpFileTbl.ToString());
+            sql.Join(Alvovio.Diag.Framework.SqlInst.JoinType.LeftJoin, SmrRepTbl.FileIdFK, SmrLpFileTbl.FileIdFK);
+            sql.Join(Alvovio.Diag.Framework.SqlInst.JoinType.JOIN, SmrLpServiceTbl.LpFileIdFK, SmrLpFileTbl.FileIdFK);
+            Assert.Contains("FROM SmrLpFileTbl LEFT JOIN SmrRepTbl ON SmrRepTbl.FileIdFK = SmrLpFileTbl.FileIdFK JOIN SmrLpServiceTbl ON", sql.StatementSelect, StringComparison.OrdinalIgnoreCase);
+        }
+
+        [Fact]
         public void FailedEngineCallThrowsItsCode()
         {
             // the reputation wait loop goes on waiting while the engine answers with a timeout
