@@ -5,6 +5,11 @@ using System.Runtime.InteropServices;
 
 namespace Alvovio.Diag.Framework.Win.SMR
 {
+    // Numbers the native engine (SMRDll.dll) gives or takes. Known: the HRESULTs S_Ok, S_False and
+    // E_NoInterface, and ProxyType's WinHTTP access types. Nothing in the code gives the others: the
+    // remaining SmrReturnCode values and SmrStatusCode, SmrAction, SmrReason, ProgramDisposition,
+    // ItemType, RecommendedAction, SideEffectType, RootkitDetectionMode and NetworkResiliencyEffort
+    // are numbered in the order the code names them, to be set from the engine's own header.
     /// <summary>
     /// Result of an engine call, an HRESULT: success codes are zero or positive, failures negative.
     /// </summary>
