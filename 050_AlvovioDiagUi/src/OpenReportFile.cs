@@ -140,7 +140,7 @@ namespace Alvovio.Diag.Ui {
       return false;
     }
 
-    void WriteDbStat(CmdLine cmdLine) {
+    void WriteDbStat(Alvovio.Help.CmdLine cmdLine) {
       using (var db = UserSdb.Current.OpenDb())
         DbStats.Create(db, cmdLine.GetCmdOption<string>(CmdLineOption.DumpSdbStats));
     }
