@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Os
             i.AddField(FsDirectories.IsComplete_LTHD, IsComplete);
             i.AddField(FsDirectories.Exists_LTHD, Exists);
             i.AddField(FsDirectories.Error_LTHD, (int)Error);
-            i.Insert(DbException.Throw);
+            i.Insert(DbException.Throw.Yes);
         }
 
         internal static bool IsPresentInRow(DataRow row, int offset) { return !string.IsNullOrEmpty(row[offset].ToString()); }
@@ -149,7 +149,7 @@ namespace Alvovio.Diag.Os
                 var i = new Sql<Tables.FsDirectories>(db);
                 i.AddFields(columns);
                 i.Where = clause;
-                foreach (DataRow row in i.ExecuteRows(ReturnNextResultSet.No).Rows)
+                foreach (DataRow row in i.ExecuteRows(0).Rows)
                     dirs.Add(new DirectoryInfo(db, row, this));
             });
             return dirs;

@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Os
                 info.Exists &&
                 info.Attributes != System.IO.FileAttributes.Directory)
             {
-                if (Alvovio.Help.Globals.UserSdb.Current.Sdb.Settings.PlatformId != Alvovio.Help.Globals.PlatformId.Sp)
+                if (Alvovio.Help.Globals.UserSdb.Current.Sdb.Settings.PlatformId != Alvovio.Help.Globals.PlatformId.Unix)
                 {
                     return Alvovio.Diag.Framework.WinApi.FileSystem.DeleteFile(path, SystemView.Os64);
                 }

@@ -38,7 +38,7 @@ public class FileVersion : Alvovio.Help.DC.IFileVersion
 	/// </summary>
 	public FileVersion( DataRow row, int offset = 0 )
 		{
-		FileUID = row[offset + 0].ChangeType<long>();
+		FileUID = SdConvert.ChangeType<long>(row[offset + 0]);
 		Version = row[offset + 1].ToString();
 		FileDescription = row[offset + 2].ToString();
 		Comments = row[offset + 3].ToString();
@@ -54,7 +54,7 @@ public class FileVersion : Alvovio.Help.DC.IFileVersion
 		{
 		var vinfo =
 		    FileSystemApi.GetVersionInfo( 
-				path, App.Current.Architecture == SdOs.OsArchitecture.OsArch64 );
+				path, App.Current.Architecture == SdOs.OsArchitecture.Win64 );
 
 		if (vinfo != null)
 			return new FileVersion( vinfo, uid );

@@ -452,7 +452,7 @@ namespace Alvovio.Diag.Os
                 {
                     long file_uid = FileInfoCollector.CollectFileInfo(db, WinApi.Path.UnquoteSpaces(val.Value), view);
                     IFileInfo ret = Lookup(db, file_uid);
-                    if (ret.IsPresent())
+                    if (FsObject.IsPresent(ret))
                     {
                         return ret;
                     }
@@ -473,7 +473,7 @@ namespace Alvovio.Diag.Os
             {
                 long file_uid = FileInfoCollector.CollectFileInfo(db, WinApi.Path.UnquoteSpaces(FilePath), view);
                 IFileInfo ret = Lookup(db, file_uid);
-                if (ret.IsPresent())
+                if (FsObject.IsPresent(ret))
                 {
                     return ret;
                 }
@@ -679,9 +679,9 @@ namespace Alvovio.Diag.Os
             return Alvovio.Help.DataCollector.FileSys.FileUtils.LookupWithConditions(db, clause);
         }
 
-        public static ICollection<IFileInfo> LookupReferenced(Db db, Field key, SqlWhere where = null)
+        public static ICollection<IFileInfo> LookupReferenced(Db db, Field fieldLink, SqlWhere extra_where = null)
         {
-            return Alvovio.Help.DataCollector.FileSys.FileUtils.LookupReferenced(db, key, where);
+            return Alvovio.Help.DataCollector.FileSys.FileUtils.LookupReferenced(db, fieldLink, extra_where);
         }
 
         public static ICollection<IFileInfo> LookupAllWithPermissions(Db db)

@@ -66,7 +66,7 @@ public abstract class FsCollectorBase<T, U, V> : Collector<T, U>
 					collector.DisplayProgress = true;
 					collector.ProgressController = ScriptProgress;
 					collector.ScriptCmd = this;
-					ResetProgress( ProgressModeType.Determinate, ProgressText, 100, false );
+					ResetProgress( ProgressModeType.Determinate, ProgressText, 100 );
 
 					// Cleared on every run, so the UID properties reflect only this run.
 					ItemUIDs.Clear();
@@ -334,7 +334,7 @@ public abstract class FsScriptItem<T> : ScriptItem
 
 		// expand the pathname to zero or more expanded pathnames
 
-		if (ExpandBy == ExpandBy.RegistryIndirect || ExpandBy == ExpandBy.RegistrySingle)
+		if (ExpandBy == ExpandBy.RegForFile || ExpandBy == ExpandBy.RegForFileWow6432Node)
 			{
 			paths = new List<PathMap>()
 				{
@@ -532,7 +532,7 @@ public abstract class DirScriptItem<T> : FsScriptItem<T>
 		get { return _RootUIDs; }
 		}
 
-	protected override Tables.SdGroupsTbl.ItemType ItemType { get { return Tables.SdGroupsTbl.ItemType.DirType; } }
+	protected override Tables.SdGroupsTbl.ItemType ItemType { get { return Tables.SdGroupsTbl.ItemType.Directory; } }
 
 	protected virtual bool CollectDir( ScriptCmd scriptCmd, IFileInfoCollector collector, long uid )
 		{
@@ -633,7 +633,7 @@ public abstract class FileScriptItem<T> : FsScriptItem<T>
 			}
 		}
 
-	protected override Tables.SdGroupsTbl.ItemType ItemType { get { return Tables.SdGroupsTbl.ItemType.FileType; } }
+	protected override Tables.SdGroupsTbl.ItemType ItemType { get { return Tables.SdGroupsTbl.ItemType.File; } }
 
 	protected string ScriptCmdInfo { get; set; }
 

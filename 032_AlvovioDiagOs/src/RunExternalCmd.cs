@@ -8,6 +8,7 @@ using Alvovio.Help.Globals;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
+using Process = Alvovio.Diag.Framework.WinApi.Process;
 
 namespace Alvovio.Diag.Os
 {

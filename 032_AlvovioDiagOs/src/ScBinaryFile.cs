@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Os
         private byte[] _InitialData;
         internal bool HasInitialData { get { return _InitialData != null; } }
 
-        protected override SdGroupsTbl.ItemType ItemType { get { return SdGroupsTbl.ItemType.FILE_BINARY; } }
+        protected override SdGroupsTbl.ItemType ItemType { get { return SdGroupsTbl.ItemType.BinaryFile; } }
 
         /// <summary>
         /// Returning false skips the file. That happens only when initial data is set and the
@@ -121,28 +121,28 @@ namespace Alvovio.Diag.Os
             if (ItemUIDs.Count == 0)
             {
                 const string error = "No matching binary files found.";
-                if (AutoError == ErrorHandling.AUTO)
+                if (AutoError == ErrorHandling.ErrorNotPresent)
                 {
                     SetIsDcAutoErrorTrue(scriptCmd, error, Path);
                     _CmdStatus = SdCmdTbl.Status.CMDERROR;
                 }
-                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + " File: " + Path));
+                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + " File: " + Path));
             }
 
             foreach (long uid in ItemUIDs)
             {
-                IFileInfo fileInfo = Keywords.Collectors.FileInfo.Lookup(scriptCmd.Db, uid);
+                IFileInfo fileInfo = FileInfo.Lookup(scriptCmd.Db, uid);
 
                 if (!FsObject.IsPresent(fileInfo))
                 {
                     const string error = "Binary file not found.";
 
-                    if (AutoError == ErrorHandling.AUTO)
+                    if (AutoError == ErrorHandling.ErrorNotPresent)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, error, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDERROR;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + " File: " + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + " File: " + fileInfo.NativePath));
                     // A missing file skips the later checks and is never deleted.
                     continue;
                 }
@@ -150,12 +150,12 @@ namespace Alvovio.Diag.Os
                 if (fileInfo.IsError)
                 {
                     String es = "Error accessing binary file. Winerror: " + fileInfo.Error;
-                    if (AutoError == ErrorHandling.AUTO_ALWAYS)
+                    if (AutoError == ErrorHandling.ErrorAccessing)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, es, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, es + ". File: " + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, es + ". File: " + fileInfo.NativePath));
                     continue;
                 }
 
@@ -163,12 +163,12 @@ namespace Alvovio.Diag.Os
                 {
                     const string error = "Error collecting binary file.";
 
-                    if (AutoError != ErrorHandling.AUTO_NEVER)
+                    if (AutoError != ErrorHandling.Code)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, error, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + fileInfo.NativePath));
                     continue;
                 }
 

@@ -87,10 +87,10 @@ namespace Alvovio.Diag.Os
         {
             if (inConfigItem.FileDestination == ScExternalCmd.CollectionDestType.SDBZ)
                 return CollectAsBinary(logFile, inConfigItem);
-            else if (inConfigItem.FileDestination == ScExternalCmd.CollectionDestType.TXT)
+            else if (inConfigItem.FileDestination == ScExternalCmd.CollectionDestType.SDB)
                 return CollectAsText(logFile, inConfigItem);
             else
-                return SdCmdTbl.Status.ERROR;
+                return SdCmdTbl.Status.RanError;
         }
 
         /// <summary>
@@ -108,12 +108,12 @@ namespace Alvovio.Diag.Os
                 ScBinaryFile collectLog = new ScBinaryFile()
                 {
                     Path = inFile,
-                    AutoError = ScriptItem.ErrorHandling.AUTO_NEVER,
+                    AutoError = ScriptItem.ErrorHandling.Code,
                     SystemView = inConfigItem.SystemView,
                     Name = inConfigItem.Name,
                     SizeLimit = inConfigItem.SizeLimit,
                     MostRecent = inConfigItem.MostRecent,
-                    ExpandBy = ExpandBy.NONE,
+                    ExpandBy = ExpandBy.None,
                     DirInArchive = inConfigItem.DirInArchive
                 };
 
@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Os
             catch (Exception e)
             {
                 e.ReportTo(Help.ReportException.To.BOTH, this.Db);
-                status = SdCmdTbl.Status.EXCEPTION;
+                status = SdCmdTbl.Status.RanErrorExceptionReported;
             }
 
             return status;
@@ -144,12 +144,12 @@ namespace Alvovio.Diag.Os
                 ScTextFile collectLog = new ScTextFile()
                 {
                     Path = inFile,
-                    AutoError = ScriptItem.ErrorHandling.AUTO_NEVER,
+                    AutoError = ScriptItem.ErrorHandling.Code,
                     SystemView = inConfigItem.SystemView,
                     Name = inConfigItem.Name,
                     SizeLimit = inConfigItem.SizeLimit,
                     MostRecent = inConfigItem.MostRecent,
-                    ExpandBy = ExpandBy.NONE
+                    ExpandBy = ExpandBy.None
                 };
 
                 new ScTextFiles
@@ -161,7 +161,7 @@ namespace Alvovio.Diag.Os
             catch (Exception e)
             {
                 e.ReportTo(Help.ReportException.To.BOTH, this.Db);
-                status = SdCmdTbl.Status.EXCEPTION;
+                status = SdCmdTbl.Status.RanErrorExceptionReported;
             }
 
             return status;
@@ -178,7 +178,7 @@ namespace Alvovio.Diag.Os
 
             try
             {
-                if (inExpandBy == ExpandBy.SD_REG_KEY_VALUE || inExpandBy == ExpandBy.SD_REG_PATH_VALUE)
+                if (inExpandBy == ExpandBy.RegForFile || inExpandBy == ExpandBy.RegForFileWow6432Node)
                     expandedPath = ExpandFromReg.Value(this.Db, inExpandBy, inConfigFile);
                 else
                     expandedPath = Expand.Value(this.Db, inExpandBy, inConfigFile);

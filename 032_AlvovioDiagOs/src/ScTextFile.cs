@@ -163,16 +163,16 @@ namespace Alvovio.Diag.Os
                     exceptionLocation = "ResultCheck 1a";
 
                     errorMsg = "No matching text files found.";
-                    if (AutoError == ErrorHandling.DependencyNotMet)
+                    if (AutoError == ErrorHandling.ErrorNotPresent)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, errorMsg, Path);
-                        _CmdStatus = SdCmdTbl.Status.NoResult;
+                        _CmdStatus = SdCmdTbl.Status.RanErrorNotPresent;
                     }
 
                     exceptionLocation = "ResultCheck 1b";
 
                     scriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                        SdCmdLogTbl.EntryType.Other,
+                        SdCmdLogTbl.EntryType.CmdInfo,
                         errorMsg + " File: " + Path));
                 }
 
@@ -189,14 +189,14 @@ namespace Alvovio.Diag.Os
                         exceptionLocation = "ResultCheck 2a";
 
                         errorMsg = "Text file not found: " + info.NativePath;
-                        if (AutoError == ErrorHandling.DependencyNotMet)
+                        if (AutoError == ErrorHandling.ErrorNotPresent)
                         {
                             SetIsDcAutoErrorTrue(scriptCmd, errorMsg, info.NativePath);
-                            _CmdStatus = SdCmdTbl.Status.NoResult;
+                            _CmdStatus = SdCmdTbl.Status.RanErrorNotPresent;
                         }
                         exceptionLocation = "ResultCheck 2aa";
 
-                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Other, errorMsg));
+                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, errorMsg));
                     }
                     else if (info.IsError)
                     {
@@ -205,7 +205,7 @@ namespace Alvovio.Diag.Os
                         errorMsg = "Error accessing text file. Winerror: " + info.Error.ToString();
                         // Access errors are auto errors only under AllMatchingItems, which is
                         // stricter than the not-found case.
-                        if (AutoError == ErrorHandling.AllMatchingItems)
+                        if (AutoError == ErrorHandling.ErrorAccessing)
                         {
                             SetIsDcAutoErrorTrue(scriptCmd, errorMsg, info.NativePath);
                             _CmdStatus = SdCmdTbl.Status.Error;
@@ -213,7 +213,7 @@ namespace Alvovio.Diag.Os
                         exceptionLocation = "ResultCheck 2ba";
 
                         scriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                            SdCmdLogTbl.EntryType.Other,
+                            SdCmdLogTbl.EntryType.CmdInfo,
                             errorMsg + ". File: " + info.NativePath));
                     }
                     else if (!info.AreContentsCollected)
@@ -223,13 +223,13 @@ namespace Alvovio.Diag.Os
                         errorMsg = "Error collecting text file.";
                         // Any mode except DependencyDepends turns a failed collection into an auto
                         // error.
-                        if (AutoError != ErrorHandling.DependencyDepends)
+                        if (AutoError != ErrorHandling.Code)
                         {
                             SetIsDcAutoErrorTrue(scriptCmd, errorMsg, info.NativePath);
                             _CmdStatus = SdCmdTbl.Status.Error;
                         }
                         exceptionLocation = "ResultCheck 2ca";
-                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Other, errorMsg + info.NativePath));
+                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, errorMsg + info.NativePath));
                     }
                     else
                     {
@@ -247,7 +247,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception ex)
             {
-                ex.ReportTo(ReportException.To.DebugLog, "exceptionLocation: {0}".FormatWith(exceptionLocation));
+                ex.ReportTo(ReportException.To.DebugLog, string.Format("exceptionLocation: {0}", exceptionLocation));
                 throw;
             }
             // Returns whatever status was last set. A later item can overwrite the status an

@@ -116,5 +116,13 @@ namespace Alvovio.Diag.Framework.Win
 
         return result;
       }
+
+      /// <summary>
+      /// Turns the backslashes of a path written for Windows into this system's separator.
+      /// </summary>
+      public static string ConvertDirectorySeparatorChar(string path, bool convert = true)
+      {
+        return convert && path != null ? path.Replace('\\', Path.DirectorySeparatorChar) : path;
+      }
     }
 }

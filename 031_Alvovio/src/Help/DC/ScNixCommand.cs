@@ -144,7 +144,7 @@ namespace Alvovio.Help.DC
             {
                 var sc = new ScTextFile
                 {
-                    AutoError = ScriptItem.ErrorHandling.Warning,
+                    AutoError = ScriptItem.ErrorHandling.Code,
                     ExpandBy = ExpandBy.None,
                     Path = sLogName,
                     Name = sLogName,

@@ -116,7 +116,7 @@ namespace Alvovio.Diag
             var splitResource = resource.Split('.');
             var fileName = (splitResource.Length < 2) ? resource : string.Format("{0}.{1}", splitResource[splitResource.Length - 2], splitResource[splitResource.Length - 1]);
 
-            return Path.Combine(Globals.BrileRoProperties.Current.PrivateTempDir.Path, fileName);
+            return Path.Combine(Alvovio.Help.Globals.BrileRoProperties.Current.PrivateTempDir.Path, fileName);
         }
     }
 }

@@ -13,9 +13,9 @@ namespace Alvovio.Diag.Framework
     /// </summary>
     public class ObjectName
     {
-        public string Name { get; private set; }
-        public string NameSpace { get; private set; }
-        public string FunctionName { get; private set; }
+        public string Name { get; set; }
+        public string NameSpace { get; set; }
+        public string FunctionName { get; set; }
 
         /// <summary>
         /// Named after the calling method's type and method.
@@ -85,9 +85,14 @@ namespace Alvovio.Diag.Framework
             return new ObjectName(this);
         }
 
+        /// <summary>
+        /// Also appended to Name, which tells one named command's rows from another's.
+        /// </summary>
         public void AppendToFunctionName(string name)
         {
             FunctionName = string.IsNullOrEmpty(FunctionName) ? name : FunctionName + "." + name;
+            if (!string.IsNullOrEmpty(name))
+                Name = Name + "." + name;
         }
 
         public override string ToString()

@@ -16,6 +16,11 @@ namespace Alvovio.Help.DataCollector.FileSys
   public class FileUtils
   {
     /// <summary>
+    /// PermissionsOwner.ItemType of a file (SecurityDescriptor.Kind.File).
+    /// </summary>
+    const int PermOwnerFileType = 1;
+
+    /// <summary>
     /// Columns in the order the IFileInfo row constructors read them.
     /// </summary>
     internal static Field[] fileColumns = {
@@ -99,6 +104,58 @@ namespace Alvovio.Help.DataCollector.FileSys
     public static ICollection<IFileInfo> LookupWithConditions(Db db, SqlWhere clause)
     {
       return Lookup(db, clause, null);
+    }
+
+    /// <summary>
+    /// Collects the file at filePath through the platform's IFileInfoCollector and reads it back.
+    /// </summary>
+    public static IFileInfo CollectValue(Db db, string filePath, SystemView view)
+    {
+      return Lookup(db, SdFactory.CreateArgs<IFileInfoCollector>(TC.Normal, db).CollectFileInfo(filePath, view));
+    }
+
+    /// <summary>
+    /// The files whose UID the field key of another table holds.
+    /// </summary>
+    public static ICollection<IFileInfo> LookupReferenced(Db db, Field key, SqlWhere where = null)
+    {
+      var clause = new SqlWhere().And(FsFiles.UID, SqlWhere.Operator.In, "SELECT " + key.DottedName + " FROM " + key.TableName);
+      if (where != null)
+        clause.And(where);
+      return Lookup(db, clause, null);
+    }
+
+    public static ICollection<IFileInfo> LookupAllWithPermissions(Db db)
+    {
+      return Lookup(db, new SqlWhere().And(FsFiles.UID, SqlWhere.Operator.In,
+        "SELECT " + PermissionsOwner.ItemUID_LTH.DottedName + " FROM " + PermissionsOwner.ItemUID_LTH.TableName + " WHERE "
+        + PermissionsOwner.ItemType_LTHD.DottedName + "=" + PermOwnerFileType), null);
+    }
+
+    public static ICollection<IFileInfo> LookupAllWithContentsInArchive(Db db)
+    {
+      var files = new List<IFileInfo>();
+      foreach (var pair in LookupAllMappingsWithContentsInArchive(db))
+        files.Add(pair.Key);
+      return files;
+    }
+
+    /// <summary>
+    /// Each file whose contents are in the archive, with its path there (FsFile7zMap).
+    /// </summary>
+    public static ICollection<KeyValuePair<IFileInfo, string>> LookupAllMappingsWithContentsInArchive(Db db)
+    {
+      var paths = new Dictionary<long, string>();
+      var sql = new Sql<FsFile7zMap>(db);
+      sql.AddField(FsFile7zMap.FileUID_LTH);
+      sql.AddField(FsFile7zMap.PathIn7z_LTH);
+      foreach (DataRow row in sql.ExecuteRows(0).Rows)
+        paths[SdConvert.ChangeType<long>(row[0])] = row[1] as string;
+      var files = new List<KeyValuePair<IFileInfo, string>>();
+      foreach (var file in Lookup(db, new SqlWhere().And(FsFiles.UID, SqlWhere.Operator.In,
+        "SELECT " + FsFile7zMap.FileUID_LTH.DottedName + " FROM " + FsFile7zMap.FileUID_LTH.TableName), null))
+        files.Add(new KeyValuePair<IFileInfo, string>(file, paths[file.UID]));
+      return files;
     }
 
     static Field ParentColumn(SystemView view)
