@@ -26,7 +26,7 @@ namespace Alvovio.Tests
 
         static string RunConsole(string toolsDir, out string output)
         {
-            string dir = Path.GetDirectoryName(typeof(ConsoleCollectorTests).Assembly.Location);
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
             var psi = new ProcessStartInfo("mono", "UiConsole.exe")
             {
                 WorkingDirectory = dir,
@@ -78,7 +78,7 @@ namespace Alvovio.Tests
             return Convert.ToInt64(Rows(sdb, "SELECT COUNT(*) FROM " + table)[0][0]);
         }
 
-        [Fact(Skip = "UiConsole.exe stops at OsApi.Create<RegisterTypes>: RegisterLinuxTypes and the Linux MinimalOsCollectors (OsLinux) wait for 032's CollectSdTempFile, ScTextFile(s) and ScBinaryFile(s)")]
+        [Fact]
         public void CollectsThisMachineIntoTheSessionDatabase()
         {
             string output;
@@ -91,6 +91,11 @@ namespace Alvovio.Tests
             Assert.True(Count(sdb, "NixCpuInfo") > 0, output);
             Assert.True(Count(sdb, "NicIpTbl") > 0, output);
             Assert.True(Count(sdb, "FsDriveTbl") > 0, output);
+            // ScNetworkInfo's text files, each its own named command: none a duplicate of another
+            var network = Rows(sdb, "SELECT Source_LTH, RunStatusI FROM SdCmdTbl WHERE Source_LTH LIKE 'Alvovio.Diag.Os.ScTextFiles.%'");
+            Assert.True(network.Length >= 5, output);
+            Assert.All(network, r => Assert.Equal((long)Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk, Convert.ToInt64(r[1])));
+            Assert.True(Count(sdb, "TextFiles WHERE Groups_LTH = 'Network'") > 0, output);
         }
 
         static void Tool(string dir, string name, string text)
