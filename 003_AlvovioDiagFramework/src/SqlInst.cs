@@ -16,6 +16,7 @@ namespace Alvovio.Diag.Framework {
             Ascending = asc,
             Descending = desc,
             DESC = desc,
+            ASC = asc,
             Asc = asc
         }
 
@@ -43,7 +44,9 @@ namespace Alvovio.Diag.Framework {
             Inner = Join,
             INNER_JOIN = Join,
             DataOnly = Join,
-            LeftOuter = Left, LeftJoin = Left, InnerJoin = Join,
+            JOIN = Join,
+            InnerJoin = Join,
+            LeftOuter = Left, LeftJoin = Left,
             SourceTable = Join
         }
 
@@ -57,7 +60,8 @@ namespace Alvovio.Diag.Framework {
         public enum Keyword {
             None = 0,
             Distinct,
-            Sum
+            Sum,
+            DISTINCT = Distinct
         }
 
         #endregion
@@ -346,7 +350,7 @@ namespace Alvovio.Diag.Framework {
             if (!string.IsNullOrEmpty(orderBy)) OrderByList.AddRange(SdString.ToList(orderBy));
         }
 
-        public void AddOrderBy(Field fieldName, OrderBy orderBy) {
+        public void AddOrderBy(Field fieldName, OrderBy orderBy = OrderBy.defaultOrder) {
             string op;
             string name = fieldName.TableName + "." + fieldName.ToString();
             if (orderBy == OrderBy.defaultOrder) {
@@ -547,7 +551,8 @@ return ExecuteRows(StatementSelect);
 
             string strng = "JOIN";
 
-            if (joinType != JoinType.Join) strng = joinType + " " + strng;
+            // by value, not by name: LeftJoin names the same value as Left
+            if (joinType != JoinType.Join) strng = new[] { "", "LEFT", "RIGHT", "FULL" }[(int)joinType] + " " + strng;
 
             JoinList.Add(string.Format("{0} {1} ON {1}.{2} = {3}.{4}",
                                                 strng,

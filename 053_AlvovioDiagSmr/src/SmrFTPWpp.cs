@@ -5,6 +5,9 @@ using System.Net;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help;
+using Alvovio.Help.Factory;
+using Alvovio.Help.Pings;
+using Alvovio.Help.Reporting;
 
 namespace Alvovio.Diag.Smr
 {
