@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Os
             sb.Append("\" (");
             sb.Append(SystemView.ToString());
             sb.Append(")");
-            if (ExpandBy != ExpandBy.NONE)
+            if (ExpandBy != ExpandBy.None)
             {
                 sb.Append(" ExpandBy=" + ExpandBy.ToString());
             }

@@ -21,32 +21,32 @@ namespace Alvovio.Diag.Os
         {
             foreach (long uid in ItemUIDs)
             {
-                var fileInfo = Keywords.Collectors.FileInfo.Lookup(scriptCmd.Db, uid);
+                var fileInfo = FileInfo.Lookup(scriptCmd.Db, uid);
                 string es;
                 string native_path = fileInfo.NativePath;
 
                 if (!FsObject.IsPresent(fileInfo))
                 {
                     const string error = "File not found.";
-                    if (AutoError == ErrorHandling.AUTO)
+                    if (AutoError == ErrorHandling.ErrorNotPresent)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, error, native_path);
                         _CmdStatus = SdCmdTbl.Status.CMDERROR;
                     }
                     // There is no separator here, so the message runs straight into the path.
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + native_path));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + native_path));
                     continue;
                 }
 
                 if (fileInfo.IsError)
                 {
                     es = "Error accessing file. Winerror: " + fileInfo.Error;
-                    if (AutoError == ErrorHandling.AUTO_ALWAYS)
+                    if (AutoError == ErrorHandling.ErrorAccessing)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, es, native_path);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, es + ". File: " + native_path));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, es + ". File: " + native_path));
                     continue;
                 }
             }

@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         protected override bool CollectFile(ScriptCmd scriptCmd, IFileInfoCollector collector, long uid)
         {
-            var file = Keywords.Collectors.FileInfo.Lookup(scriptCmd.Db, uid);
+            var file = FileInfo.Lookup(scriptCmd.Db, uid);
 
             if (file != null && file.Exists)
             {

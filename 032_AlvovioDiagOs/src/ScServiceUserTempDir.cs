@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.Other,
+                    SdCmdLogTbl.EntryType.CmdInfo,
                     "Unable to find the user account name from the service name: " + ServiceName));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Os
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.Other,
+                    SdCmdLogTbl.EntryType.CmdInfo,
                     "Unable to find the user SID from the user (domain/)name: " + userAccount));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -130,12 +130,12 @@ namespace Alvovio.Diag.Os
             try
             {
                 // The profile path comes from the machine-wide ProfileList key, indexed by SID.
-                recordID = collector.CollectValue(valueName, "ProfileImagePath");
+                recordID = collector.CollectValue(valueName, "ProfileImagePath", SystemView.Native);
             }
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.Other,
+                    SdCmdLogTbl.EntryType.CmdInfo,
                     "Unable to find the ProfileImagePath for the user SID: " + theSID));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -152,12 +152,12 @@ namespace Alvovio.Diag.Os
                 {
                     // Under HKEY_USERS, this only finds a TEMP value if that user's hive is
                     // loaded.
-                    recordID = collector.CollectValue(valueName, "TEMP");
+                    recordID = collector.CollectValue(valueName, "TEMP", SystemView.Native);
                 }
                 catch
                 {
                     ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                        SdCmdLogTbl.EntryType.Other,
+                        SdCmdLogTbl.EntryType.CmdInfo,
                         "Unable to find the TEMP directory path for the user SID: " + theSID));
                     _CmdStatus = SdCmdTbl.Status.Error;
                 }
