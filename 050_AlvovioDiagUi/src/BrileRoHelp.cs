@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Ui
             {
                 // Here the file name is relative, so it is resolved by Help.ShowHelp rather than
                 // from the assembly folder.
-                Help.ShowHelp(null, "BrileRo.chm", HelpNavigator.TableOfContents);
+                System.Windows.Forms.Help.ShowHelp(null, "BrileRo.chm", HelpNavigator.TableOfContents);
             }
         }
     }

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 using Alvovio.Diag.Framework;
-using Alvovio.BrileRo;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Database;
 using Alvovio.Help;
