@@ -46,9 +46,6 @@ namespace Alvovio.Diag.Tables
             /// would read back as different types.
             /// </summary>
             CmdNotRunByOs,
-            // the names the Linux collectors log their start and end with
-            Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
-
             // the names the Windows collectors use, each the same as the one it is set to
             Info = CmdInfo, CommandError = CmdError, ERROR = CmdError,
             // Names the threat scans log with, for the stored types above.
@@ -57,6 +54,9 @@ namespace Alvovio.Diag.Tables
             Detail = CmdDebug,
             Error = CmdError,
             Failure = CmdError,
+            // the names the Linux collectors log their start and end with
+            Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

@@ -162,10 +162,6 @@ namespace Alvovio.Diag.Tables
             /// Stored as an int, so new statuses must be added at the end.
             /// </summary>
             CantRunByOs,
-            // names the collectors give a run that went well
-            OK = RanOk,
-            Done = RanOk,
-            NA = RanOk,
             // the names the Windows collectors use, each the same as the one it is set to
             Prepared = HasNotRun, INIT = HasNotRun, Ready = HasNotRun,
             InProgress = Running,
@@ -174,7 +170,12 @@ namespace Alvovio.Diag.Tables
             Error = RanError, CMDERROR = RanError, CMDFAIL = RanError, EXEC_NATIVECMD_ERROR = RanError,
             CompletedButRepliedTransient = RanError,
             CompletedButRepliedException = RanErrorExceptionReported,
-            NS = CantRunByOs, Finished = RanOk, Warning = DuplicateCmd, NotFound = RanErrorNotPresent
+            NS = CantRunByOs, Finished = RanOk, Warning = DuplicateCmd, NotFound = RanErrorNotPresent,
+            // names the collectors give a run that went well
+            OK = RanOk,
+            Done = RanOk,
+            NA = RanOk,
+            SUCCESS = RanOk // WppDataCollector and ScWpp
         };
 
         /// <summary>
