@@ -39,7 +39,13 @@ namespace Alvovio.Diag.Framework
         {
             ErrorNotPresent,
             ErrorAccessing,
-            Code
+            Code,
+
+            // the names the collectors use: an auto error when the item is not present, also when
+            // it cannot be read, or none (the collector only logs it)
+            AUTO = ErrorNotPresent, Auto = ErrorNotPresent, DependencyNotMet = ErrorNotPresent,
+            AUTO_ALWAYS = ErrorAccessing, AllMatchingItems = ErrorAccessing,
+            AUTO_NEVER = Code, DependencyDepends = Code, Nothing = Code, Suppress = Code, Warning = Code, WriteStderr = Code
         }
 
         public ScriptItem()
