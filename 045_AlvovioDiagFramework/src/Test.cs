@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Framework {
         /// <summary>
         /// Report to have access to the data
         /// </summary>
-        internal Report Report {
+        protected internal Report Report {
             get; set;
         }
 
