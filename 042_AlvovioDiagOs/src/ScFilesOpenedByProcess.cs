@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework.WinApi;
 using System.Windows.Markup;
 using System.Security.Permissions;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os
 {
