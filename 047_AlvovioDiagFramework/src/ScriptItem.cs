@@ -41,11 +41,9 @@ namespace Alvovio.Diag.Framework
             ErrorAccessing,
             Code,
 
-            // the names the collectors use: an auto error when the item is not present, also when
-            // it cannot be read, or none (the collector only logs it)
-            AUTO = ErrorNotPresent, Auto = ErrorNotPresent, DependencyNotMet = ErrorNotPresent,
-            AUTO_ALWAYS = ErrorAccessing, AllMatchingItems = ErrorAccessing,
-            AUTO_NEVER = Code, DependencyDepends = Code, Nothing = Code, Suppress = Code, Warning = Code, WriteStderr = Code
+            // the names the registry and product collectors use: an auto error when the item is not
+            // present (Auto), or none, the collector only logs it
+            Auto = ErrorNotPresent, Nothing = Code, Suppress = Code, Warning = Code, WriteStderr = Code
         }
 
         public ScriptItem()
