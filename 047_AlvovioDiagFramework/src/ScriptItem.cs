@@ -39,7 +39,11 @@ namespace Alvovio.Diag.Framework
         {
             ErrorNotPresent,
             ErrorAccessing,
-            Code
+            Code,
+
+            // the names the registry and product collectors use: an auto error when the item is not
+            // present (Auto), or none, the collector only logs it
+            Auto = ErrorNotPresent, Nothing = Code, Suppress = Code, Warning = Code, WriteStderr = Code
         }
 
         public ScriptItem()
