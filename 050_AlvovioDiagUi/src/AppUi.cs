@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui
 {
@@ -37,6 +38,32 @@ namespace Alvovio.Diag.Ui
             ThreatsDetected,
         }
 
+        /// <summary>The buttons of the menu, named as the menu looks them up.</summary>
+        public enum Button
+        {
+            Home, MenuHome, Back, Next, GOTO, Save, Exit, BOTH,
+            Products, Information, Collection, Results, Report, ToReport, BestPractices,
+            ThreatScan, ThreatAnalysisReport, LoadPointEx, ERsScripts, OptOutTrendDetails,
+            AlvovioPreviousScans, PowerEraser,
+        }
+
+        public enum TopMenuButtons
+        {
+            Reports,
+        }
+
+        public enum UiType
+        {
+            dialog,
+            Wizard,
+            DEBUG,
+        }
+
+        public delegate void DisplayUiExtEventHandler(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan);
+
+        /// <summary>Raised when the UI asks the products to show their scan extensions.</summary>
+        public event DisplayUiExtEventHandler DisplayUiExt;
+
         public static AppUi Current { get; protected set; }
 
         public RebootType RebootState { get; protected set; }
@@ -44,6 +71,11 @@ namespace Alvovio.Diag.Ui
         public List<Product> ProductList { get; protected set; } = new List<Product>();
 
         /// <summary>True when the open report was collected on this machine.</summary>
+        public void OnDisplayUiExt(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan)
+        {
+            if (DisplayUiExt != null) DisplayUiExt(dotNet, uiProductScan);
+        }
+
         public abstract bool IsSameMachine();
         /// <summary>True when the open report was collected in this run of the program.</summary>
         public abstract bool IsSameSession();
