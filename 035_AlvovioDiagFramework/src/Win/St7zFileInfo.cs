@@ -9,7 +9,7 @@ namespace Alvovio.Diag.Framework.Win
     /// <summary>
     /// A copy of one St7z entry's values, taken when the archive is listed.
     /// </summary>
-    public class St7zFileInfo : IZipFileInfo
+    public class St7zFileInfo : ZipFileInfo
     {
         public St7zFileInfo(IArchiveEntry e)
         {
@@ -23,14 +23,5 @@ namespace Alvovio.Diag.Framework.Win
             mTime = e.LastModifiedTime ?? DateTime.MinValue;
             filename = e.Key;
         }
-
-        public uint         entrySize       { get; set; }
-        public FileAttributes attrib        { get; set; }
-        public ulong        fileSize        { get; set; }
-        public ulong        packedSize      { get; set; }
-        public DateTime     cTime           { get; set; }
-        public DateTime     aTime           { get; set; }
-        public DateTime     mTime           { get; set; }
-        public string       filename        { get; set; }
     }
 }

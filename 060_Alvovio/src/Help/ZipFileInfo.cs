@@ -24,6 +24,10 @@ namespace Alvovio.Help
             filename = z.FileName;
         }
 
+        protected ZipFileInfo()
+        {
+        }
+
         public uint         entrySize       { get; set; }
         public FileAttributes attrib        { get; set; }
         public ulong        fileSize        { get; set; }
