@@ -17,7 +17,6 @@ namespace Alvovio.Diag.Products
    using Alvovio.Diag.Tables;
    using Alvovio.Diag.Database;
 
-   using Alvovio.Diag.Data.LinuxOs;
 using System.Windows.Markup;
 
    /// <summary>
