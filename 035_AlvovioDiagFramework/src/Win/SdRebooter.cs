@@ -4,7 +4,7 @@ using Alvovio.Help.Globals;
 namespace Alvovio.Diag.Framework.Win
 {
     /// <summary>Restart of the tool across a Windows reboot.</summary>
-    public static class SdRebooter
+    public static partial class SdRebooter
     {
         /// <summary>True in the run that the reboot started again: its command line holds symreboot.</summary>
         public static bool HasRebooted
