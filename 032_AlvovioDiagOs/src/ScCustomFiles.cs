@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Os
             var errors = new System.Text.StringBuilder();
             foreach (long uid in collect_sub_cmd.ItemUIDs)
             {
-                var fi = Keywords.Collectors.FileInfo.Lookup(Db, uid);
+                var fi = FileInfo.Lookup(Db, uid);
                 // Files that did not land in the archive are added to the newline-separated error
                 // list instead of the group.
                 if (fi.AreContentsCollectedInArchive)

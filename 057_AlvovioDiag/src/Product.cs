@@ -12,6 +12,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
+using Win = Alvovio.Diag.Framework.Win;
 using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag

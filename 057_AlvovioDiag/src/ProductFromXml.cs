@@ -4,6 +4,7 @@ using System.Xml;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database;
 using Alvovio.Help;
+using Globals = Alvovio.Help.Globals;
 
 
 namespace Alvovio.Diag

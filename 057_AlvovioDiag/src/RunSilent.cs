@@ -7,6 +7,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 // RunSilent runs a data collection silently.
 namespace Alvovio.Diag {

@@ -60,6 +60,7 @@ namespace Alvovio.Diag.Tables
             /// numbering from BinaryFile.
             /// </summary>
             File = BinaryFile,
+            FILE_BINARY = BinaryFile,
             RegKey,
             RegValue,
             Directory

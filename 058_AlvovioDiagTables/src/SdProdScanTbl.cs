@@ -51,6 +51,8 @@ namespace Alvovio.Diag.Tables
             ToRun,
             HasRun,
             Started,
+            // a scan read from the product XML: offered, not yet run (set ToRun when chosen)
+            Enable,
         }
 
         #endregion

@@ -1,4 +1,4 @@
-namespace Alvovio.Help.Reporting
+namespace Alvovio.Diag.Reporting
 {
     /// <summary>
     /// A product's status record: the product fields only.

@@ -1,10 +1,10 @@
 using Alvovio.Help.Database;
 
-namespace Alvovio.Help.Reporting
+namespace Alvovio.Diag.Reporting
 {
     /// <summary>
     /// Has no members beyond the product fields; this type shares its name with the enum in
-    /// Alvovio.Help.Database.
+    /// Alvovio.Diag.Database.
     /// </summary>
     public class ProductStatus : ProductReporting, IProductStatus
     {

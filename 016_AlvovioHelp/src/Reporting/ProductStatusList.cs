@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Alvovio.Help.Reporting
+namespace Alvovio.Diag.Reporting
 {
     /// <summary>
     /// Typed list wrapper for status records.

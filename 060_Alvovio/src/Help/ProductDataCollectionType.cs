@@ -13,5 +13,7 @@ namespace Alvovio.Help
         AllData = 3,
         Proactive180 = 4,
         ProactiveFull = 5,
+        // a product's default: all its data
+        Full = AllData,
     }
 }

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.Factory;
+using Alvovio.Help.Globals;
 using SD = System.Diagnostics;
 namespace Alvovio.Help {
 	// ======================================

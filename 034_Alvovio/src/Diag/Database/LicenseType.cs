@@ -28,6 +28,16 @@ namespace Alvovio.Diag.Database
         /// <summary>
         /// lt.colorInternalLicense
         /// </summary>
-        NFR
+        NFR,
+
+        // the key classes that a licensed product's ClassifyKey gives (ProductWrite ranks them)
+        Maintenance,
+        Eval,
+        Offline,
+        DemoProd,
+        /// <summary>
+        /// a full (paid) key: counted as Maintenance
+        /// </summary>
+        Full = Maintenance
     }
 }

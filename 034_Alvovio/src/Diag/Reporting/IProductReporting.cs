@@ -5,7 +5,7 @@ namespace Alvovio.Diag.Reporting
     public interface IProductReporting
     {
         string ShortName { get; set; }
-        ProductStatus Status { get; set; }
+        Alvovio.Diag.Database.ProductStatus Status { get; set; }
         ProductType ProdType { get; set; }
         string Version { get; set; }
         int? RVersion { get; set; }

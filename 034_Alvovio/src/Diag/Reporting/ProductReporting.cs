@@ -8,7 +8,7 @@ namespace Alvovio.Diag.Reporting
     public class ProductReporting : IProductReporting
     {
         public string ShortName { get; set; }
-        public ProductStatus Status { get; set; }
+        public Alvovio.Diag.Database.ProductStatus Status { get; set; }
         public ProductType ProdType { get; set; }
         public string Version { get; set; }
         public int? RVersion { get; set; }

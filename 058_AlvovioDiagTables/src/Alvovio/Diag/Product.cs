@@ -7,6 +7,7 @@ namespace Alvovio.Diag
     using Alvovio.Diag.Framework.Language;
     using Alvovio.Diag.Reporting;
     using Alvovio.Diag.Tables;
+    using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
     /// <summary>
     /// ProdDebug wraps one debug level. Name is the enum member's name, for example "Advanced".

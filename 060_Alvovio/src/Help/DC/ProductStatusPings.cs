@@ -1,6 +1,5 @@
 using Alvovio.Help.Pings;
 using Alvovio.Diag.Reporting;
-using Alvovio.Help.Reporting;
 
 namespace Alvovio.Help.DC
 {

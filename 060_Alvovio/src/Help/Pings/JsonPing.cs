@@ -46,6 +46,23 @@ namespace Alvovio.Help.Pings
         {
             new JsonPing<T>(data) { UseHttps = true }.Send();
         }
+
+        /// <summary>
+        /// A new TTarget holding the values of the source's public properties that it has under the
+        /// same name and type.
+        /// </summary>
+        public static TTarget Copy<TTarget, TSource>(TSource source) where TTarget : new()
+        {
+            var target = new TTarget();
+            foreach (var to in typeof(TTarget).GetProperties())
+            {
+                var from = typeof(TSource).GetProperty(to.Name);
+                if (to.CanWrite && from != null && from.CanRead && from.GetIndexParameters().Length == 0
+                    && to.PropertyType.IsAssignableFrom(from.PropertyType))
+                    to.SetValue(target, from.GetValue(source, null), null);
+            }
+            return target;
+        }
     }
 
     /// <summary>

@@ -34,5 +34,11 @@ namespace Alvovio.Diag.Framework
         ProductDirectory = 16,
         RegForFile = 17,
         RegForFileWow6432Node = 18,
+        // the Windows folder names (CommonApplicationData, ...)
+        C_D_N_and_V = WindowsFolderVar,
+        // the custom file paths: the tool's own process, the user's and the machine's environment
+        SD_PATH = DosProcessVar,
+        SD_CUSTOM_FILES = DosUserVar,
+        SYSTEM_PATH_NO_SUB = DosSystemVar,
     }
 }
