@@ -1,10 +1,8 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.GUI;
 using Alvovio.Help.Globals;
 using Alvovio.Help.Startup;
-using Alvovio.Help.Utilities;
 using Alvovio.Help.DC;
 using Alvovio.Help.Factory;
 using System;
@@ -12,7 +10,6 @@ using System.IO;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Alvovio.Help.Settings;
-using Alvovio.Diag.PiSupport;
 using System.Security.Principal;
 
 namespace Alvovio.Help

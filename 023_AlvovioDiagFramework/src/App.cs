@@ -59,6 +59,8 @@ namespace Alvovio.Diag.Framework
             
         }
         public bool IsBrokenDotNet { get { return BrileRoProperties.Current.IsBrokenDotNet; } set { BrileRoProperties.Current.IsBrokenDotNet = value; } }
+        // set when the main window closes; plug-in loading stops on it
+        public bool IsClosing { get { return UiProperties.Current.IsClosing; } set { UiProperties.Current.IsClosing = value; } }
         public abstract void InitAppInBackground();
         public string MachineId { get { return PingSingleton.Current.MachineId; } }
         public string SessionId { get { return PingSingleton.Current.SessionId; } }

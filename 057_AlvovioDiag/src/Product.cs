@@ -452,6 +452,11 @@ namespace Alvovio.Diag
             get { return this.Status == ProductStatus.Installed && this._InstalledVersion != null; }
         }
 
+        virtual public bool QuickIsInstalled()
+        {
+            return this.IsInstalled;
+        }
+
         virtual public void ReadProduct() { }
 
         virtual public ProductBrand Brand { get { return ProductBrand.Any; } }

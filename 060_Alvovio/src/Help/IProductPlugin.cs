@@ -26,6 +26,10 @@ namespace Alvovio.Help
         string ShortDisplayName { get; }
         bool IsInstalled { get; }
         /// <summary>
+        /// Whether the product is installed, asked before the plug-in is started or loaded.
+        /// </summary>
+        bool QuickIsInstalled();
+        /// <summary>
         /// A product can be installed and still not be shown, so IsInstalled and IsDisplayed are
         /// kept separate.
         /// </summary>
