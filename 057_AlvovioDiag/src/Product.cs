@@ -12,6 +12,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
+using Win = Alvovio.Diag.Framework.Win;
 using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag
@@ -449,6 +450,11 @@ namespace Alvovio.Diag
         virtual public bool IsInstalled
         {
             get { return this.Status == ProductStatus.Installed && this._InstalledVersion != null; }
+        }
+
+        virtual public bool QuickIsInstalled()
+        {
+            return this.IsInstalled;
         }
 
         virtual public void ReadProduct() { }
