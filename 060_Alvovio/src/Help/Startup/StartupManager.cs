@@ -39,6 +39,8 @@ namespace Alvovio.Help
         {
             uiProperties.Init(UiDbFileName, uiProperties.Title, TelemetryProductName, _cmdline, Assembly.GetEntryAssembly() ?? GetType().Assembly);
             SdFactory.RegisterAllInterfaces(uiProperties);
+            // the product plug-ins that RegisterProductPlugins finds
+            SdFactory.Register(new PelnoFenucts());
             RegisterTypes = OsApi.Create<RegisterTypes>(true);
             RegisterTypes.InitialRegister(true);
             RunMode = runMode != RunMode.None ? runMode : RunModeFromCmdLine();
