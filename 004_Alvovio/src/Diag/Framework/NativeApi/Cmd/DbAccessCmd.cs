@@ -57,7 +57,7 @@ namespace Alvovio.Diag.Framework.NativeApi.Cmd
             public string User { get; set; }
             public string Password { get; set; }
             public string Server { get; set; }
-            public string Port { get; set; }
+            public int Port { get; set; }
         }
 
         /// <summary>One command and its argument: a ConnectionInfo for Load, the SQL text otherwise.</summary>
