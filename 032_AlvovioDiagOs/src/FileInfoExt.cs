@@ -12,6 +12,11 @@ namespace Alvovio.Diag.Os
 
     public static class FileInfoExt
     {
+        public static bool IsPresent(this IFileInfo file)
+        {
+            return FsObject.IsPresent(file);
+        }
+
         /// <summary>
         /// Check if the file is a collectable target for specified action or transform.
         /// </summary>

@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Os
         /// <returns>
         /// UID of the file collected, or 0 if no file was collected.
         /// </returns>
-        public long Collect(Db db, H.IFileInfoCollector collector)
+        public long Collect(Db db, H.IFileInfoCollector collector = null)
         {
             // With no collector given, a default one is built for this database.
             if (collector == null)

@@ -108,7 +108,9 @@ namespace Alvovio.Diag.Os
 			None,
 			Keys,
 			Values,
-			All
+			All,
+			SubItem = All,
+			SilentNoBars = None
 		}
 		public RegistryCollector.ProgressType DisplayProgress
 		{

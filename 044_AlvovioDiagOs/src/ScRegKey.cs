@@ -38,6 +38,7 @@ namespace Alvovio.Diag.Os
             /// expand all subkeys and values under this key
             /// </summary>
             SubKeys,
+            Tree = SubKeys,
         }
         #endregion
 

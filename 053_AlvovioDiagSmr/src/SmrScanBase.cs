@@ -208,7 +208,7 @@ namespace Alvovio.Diag.Smr
         using (App.Current.Sdb.OpenDb())
         {
           string md5 = "", sha256 = "";
-          FileInfoCollector.ComputeFileHashes(shasta_pathname, ref md5, ref sha256); 
+          FileInfoCollector.ComputeFileHashes(shasta_pathname, out md5, out sha256); 
           shasta_info = new SmrFileInfo(shasta_pathname, md5, sha256);
         }
         return shasta_info;

@@ -21,6 +21,7 @@ using FinalResult = Alvovio.Diag.Smr.FinalResultType;
 using ObjectName = Alvovio.Diag.Framework.ObjectName;
 using LtString = Alvovio.Diag.Framework.LtString;
 using Process = Alvovio.Diag.Tables.Process;
+using FileInfo = Alvovio.Diag.Os.FileInfo;
 using SMR = Alvovio.Diag.Framework.Win.SMR.Smr;
 using SMRDictKey = System.Collections.Generic.KeyValuePair<Alvovio.Diag.Framework.Win.SMR.ProgramType, string>;
 
@@ -1446,7 +1447,7 @@ namespace Alvovio.Diag.Smr
                                 if (sft!=null)
                                 {
                                     string name = Path.GetFileName(program.Target);
-                                    long uid = collector.CollectFileInfo(program.Target);
+                                    long uid = collector.CollectFileInfo(program.Target, out _);
                                     // A UID of 0 means the collector recorded no file, so the
                                     // program is handled as a program without a file.
                                     if (uid != 0)

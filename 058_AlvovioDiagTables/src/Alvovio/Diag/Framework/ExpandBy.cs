@@ -34,5 +34,12 @@ namespace Alvovio.Diag.Framework
         ProductDirectory = 16,
         RegForFile = 17,
         RegForFileWow6432Node = 18,
+        // the names the threat scan uses: a path as it is (its wildcards reach the subdirectories and
+        // files), through the process environment, through the Windows folders
+        Subdirs = NoExpansion,
+        Files = NoExpansion,
+        Environment = DosProcessVar,
+        WinFolders = WindowsFolderVar,
+        Drive = WindowsFolderVar,
     }
 }
