@@ -138,6 +138,10 @@ namespace Alvovio.Diag.Tables {
       Win32ShareProcess = 32,
       Win32OwnProcessInteractive = 272,
       Win32ShareProcessInteractive = 288,
+      // the driver types together, alone and with InteractiveProcess (the service control manager's SERVICE_DRIVER)
+      Driver = KernelDriver | FileSystemDriver | RecognizerDriver,
+      DriverInteractive = Driver | InteractiveProcess,
+      KernelDriverInteractive = KernelDriver | InteractiveProcess,
     };
 
     /// <summary>
@@ -150,6 +154,8 @@ namespace Alvovio.Diag.Tables {
       KernelDriver = 2,
       FileSystemDriver = 3,
       KernelService = KernelDriver, // SmrScanLP's name
+      Driver = KernelDriver, // ScServicesAll's names
+      InteractiveService = 4,
     };
 
     /// <summary>

@@ -86,7 +86,7 @@ namespace Alvovio.Diag.Framework {
 			Win64 = 64,
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
-			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64, ArchitecturX64 = Win64
+			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64, ArchitecturX64 = Win64, AMD64 = Win64
 		}
 
 		public enum OsPlatformType {
