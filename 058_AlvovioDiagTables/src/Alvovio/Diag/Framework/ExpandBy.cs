@@ -40,5 +40,12 @@ namespace Alvovio.Diag.Framework
         SD_PATH = DosProcessVar,
         SD_CUSTOM_FILES = DosUserVar,
         SYSTEM_PATH_NO_SUB = DosSystemVar,
+        // the names the threat scan uses: a path as it is (its wildcards reach the subdirectories and
+        // files), through the process environment, through the Windows folders
+        Subdirs = NoExpansion,
+        Files = NoExpansion,
+        Environment = DosProcessVar,
+        WinFolders = WindowsFolderVar,
+        Drive = WindowsFolderVar,
     }
 }
