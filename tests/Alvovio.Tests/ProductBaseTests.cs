@@ -94,6 +94,37 @@ namespace Alvovio.Tests
             }
         }
 
+        [Fact]
+        public void TheUisLoaderLoadsEachFilePluginsXmlListsAndRegistersItsProducts()
+        {
+            var registered = new Dictionary<string, IProductPlugin>(PelnoFenucts.Current.Plugins);
+            PelnoFenucts.Current.Plugins.Clear();
+            try
+            {
+                // as the UI's plug-in loader calls it
+                var loader = new Alvovio.Diag.Framework.AppPlugins(BrileRo.Current);
+                int total = 0, loaded = 0;
+                loader.NewMessage += (type, count) => { if (type == Alvovio.Diag.Framework.AppPlugins.MessageType.Total) total = count; else loaded = count; };
+                loader.Load(false);
+
+                // one step per listed file, and the last one
+                var files = System.Xml.Linq.XDocument.Load(Path.Combine(_BinDir, "plugins.xml")).Descendants("Plugin").Select(e => e.Value).ToList();
+                Assert.Equal(files.Count + 1, total);
+                Assert.Equal(total, loaded);
+                // the products of the files that are here, by their short names
+                var products = files.Where(f => File.Exists(Path.Combine(_BinDir, f)))
+                    .SelectMany(f => Assembly.LoadFrom(Path.Combine(_BinDir, f)).GetTypes())
+                    .Where(t => !t.IsAbstract && typeof(IProductPlugin).IsAssignableFrom(t)).Select(t => t.FullName);
+                Assert.Equal(products.OrderBy(n => n), BrileRo.Current.ProductPlugins.Values.Select(p => p.GetType().FullName).OrderBy(n => n));
+            }
+            finally
+            {
+                PelnoFenucts.Current.Plugins.Clear();
+                foreach (var product in registered)
+                    PelnoFenucts.Current.Plugins.Add(product.Key, product.Value);
+            }
+        }
+
         class Product : LicensedProductWrite
         {
             public override ProductType Type { get; set; }
