@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Framework {
             UTF16 = Unicode,
             // the names the Windows file collectors use, each the same as the one it is set to
             Raw = Binary, Ascii = ASCII, MultibyteAscii = ANSI, MultibyteUtf8 = MBCS, mbcs = MBCS,
-            Utf8 = UTF8, Utf16 = Unicode
+            Utf8 = UTF8, Utf16 = Unicode, WStr = Unicode
         }
 
         /// <summary>

@@ -17,7 +17,8 @@ namespace Alvovio.Diag.Framework {
             Descending = desc,
             DESC = desc,
             ASC = asc,
-            Asc = asc
+            Asc = asc,
+            Desc = desc, ASCENDING = asc
         }
 
         #endregion
@@ -47,7 +48,8 @@ namespace Alvovio.Diag.Framework {
             JOIN = Join,
             InnerJoin = Join,
             LeftOuter = Left, LeftJoin = Left,
-            SourceTable = Join
+            SourceTable = Join,
+            DEFAULT = Join
         }
 
         #endregion
@@ -292,16 +294,18 @@ namespace Alvovio.Diag.Framework {
             AddField(fieldName.ToString(), new FieldValue(fieldValue));
         }
 
-        public void AddField(Field fieldName, int fieldValue) {
+        public SqlInst AddField(Field fieldName, int fieldValue) {
             AddField(fieldName.ToString(), new FieldValue(fieldValue));
+            return this;
         }
 
         public void AddField(Field fieldName, long fieldValue) {
             AddField(fieldName.ToString(), new FieldValue(fieldValue));
         }
 
-        public void AddField(Field fieldName, string fieldValue) {
+        public SqlInst AddField(Field fieldName, string fieldValue) {
             AddField(fieldName.ToString(), new FieldValue(fieldValue));
+            return this;
         }
 
         public void AddField(Field fieldName, byte[] fieldValue) {
@@ -327,7 +331,7 @@ namespace Alvovio.Diag.Framework {
             }
         }
 
-        public void AddFields(params Field[] fieldNames) {
+        public SqlInst AddFields(params Field[] fieldNames) {
             // This function is for DISPLAY FIELDS, we need to display displayable fields only
             foreach (Field field in fieldNames) {
                 AddField(field.TableName + "." + field.ToString());
@@ -338,6 +342,7 @@ namespace Alvovio.Diag.Framework {
                     FieldDisplayTypes.Add(new FieldDisplayType(field));
                 }
             }
+            return this;
         }
 
         internal void AddFields(string[] fieldNames) {

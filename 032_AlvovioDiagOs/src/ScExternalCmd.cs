@@ -27,7 +27,9 @@ namespace Alvovio.Diag.Os
         public enum CollectionDestType
         {
             SDB,
-            SDBZ
+            SDBZ,
+            TempDir, // left in the temp folder, not collected
+            DatabaseDest = SDB, SdbzDest = SDBZ
         }
 
         public int ProcessTimeOut { get; set; }

@@ -203,7 +203,7 @@ namespace Alvovio.Diag.Os
         }
         /// <summary>
         /// Records the execution and private temp directories and links each one to its name with
-        /// an InDir mapping. Skipped when the UI is closing.
+        /// a Dir mapping. Skipped when the UI is closing.
         /// </summary>
         internal void MapExecutionDir()
         {
@@ -219,10 +219,10 @@ namespace Alvovio.Diag.Os
             {
                 var finColl = new FileInfoCollector(db);
                 long executionDirLocationId = finColl.CollectDirectoryInfo(executionDir, SystemView.NativeView);
-                new FsRegMap("App.Current.ExecutionDir", executionDirLocationId, FsRegMap.LinkType.InDir, SystemView.NativeView, "BrileRo").Write(db);
+                new FsRegMap("App.Current.ExecutionDir", executionDirLocationId, FsRegMapTbl.LinkType.Dir, SystemView.NativeView, "BrileRo").Write(db);
                 // The variable is reused for the temp directory's location id.
                 executionDirLocationId = finColl.CollectDirectoryInfo(privateTempDir, SystemView.NativeView);
-                new FsRegMap("App.Current.PrivateTempDir", executionDirLocationId, FsRegMap.LinkType.InDir, SystemView.NativeView, "BrileRo").Write(db);
+                new FsRegMap("App.Current.PrivateTempDir", executionDirLocationId, FsRegMapTbl.LinkType.Dir, SystemView.NativeView, "BrileRo").Write(db);
             }
         }
 

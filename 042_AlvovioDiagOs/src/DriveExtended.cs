@@ -8,6 +8,7 @@ using Alvovio.Help.Globals;
 using Alvovio.Help;
 namespace Alvovio.Diag.Os
 {
+    using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
     public class DriveExtended : IDriveExtended
     {
         public void Set(FsDrive fsDrive)

@@ -10,6 +10,7 @@ using Alvovio.Help.Globals;
 using System.IO;
 namespace Alvovio.Diag.Os
 {
+    using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
     public class FSExtended : IFSExtended
     {
         /// <summary>

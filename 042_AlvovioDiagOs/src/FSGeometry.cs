@@ -10,6 +10,7 @@ using Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Os
 {
+    using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
     public class FSGeometry : IFSGeometry
     {
         /// <summary>

@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Os
             sql.AddField(MsiProductTbl.ModifyPath_LTH, m_modify_path);
             sql.AddField(MsiProductTbl.Publisher_LTH, m_publisher);
             sql.AddField(MsiProductTbl.UninstallString_LTH, m_uninstall_string);
-            sql.Insert(DbException.Throw);
+            sql.Insert(DbException.Throw.Yes);
             
             return true;
         }
@@ -590,7 +590,7 @@ namespace Alvovio.Diag.Os
             // LookupProductFeatures read back only the integer column.
             sql.AddField(MsiFeatureTbl.InstallState_LTHD, m_install_state.ToString().Append());
             sql.AddField(MsiFeatureTbl.InstallStateI, (int)m_install_state);
-            sql.Insert(DbException.Throw);
+            sql.Insert(DbException.Throw.Yes);
             return true;
         }
 
@@ -795,7 +795,7 @@ namespace Alvovio.Diag.Os
             sql.AddField(MsiPatchTbl.PatchGuid_LTH, m_patch_guid.m_short_form);
             sql.AddField(MsiPatchTbl.PatchName_LTH, m_display_name);
             sql.AddField(MsiPatchTbl.Installed_LTH, m_install_date_string);
-            sql.Insert(DbException.Throw);
+            sql.Insert(DbException.Throw.Yes);
             return true;
         }
 

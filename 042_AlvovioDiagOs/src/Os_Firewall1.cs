@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Os {
 			this.Name                = row[2].ToString();
 			this.ProcessImageFileName= row[3].ToString();
 			this.FileUID             = SdConvert.ChangeType<long>(row[4], 0);
-			this.RemoteAddresses     = Os.Utilities.Split(row[5].ToString(), ';');
+			this.RemoteAddresses     = Utilities.Split(row[5].ToString(), ';');
 			this.Scope               = (WindowsFirewall.NetFwScope)SdConvert.ChangeType<int>(row[6], 0);
 			this.Enabled             = SdConvert.ChangeType<bool>(row[7], false);		
 		}
@@ -95,7 +95,7 @@ namespace Alvovio.Diag.Os {
 			sql.AddField(WinFw1AuthorizedApps.IpVersion_LTHD, (int)IpVersion);
 			sql.AddField(WinFw1AuthorizedApps.ScopeI_LTHD, (int)Scope);
 			sql.AddField(WinFw1AuthorizedApps.Scope_LTH, Scope.ToString());
-			sql.AddField(WinFw1AuthorizedApps.RemoteAddresses_LTH, Os.Utilities.BuildString(RemoteAddresses, ';'));
+			sql.AddField(WinFw1AuthorizedApps.RemoteAddresses_LTH, Utilities.BuildString(RemoteAddresses, ';'));
 			sql.AddField(WinFw1AuthorizedApps.Enabled_LTHD, Enabled);
 
 			sql.Insert();
@@ -167,7 +167,7 @@ namespace Alvovio.Diag.Os {
 			this.Enabled     = service.Enabled;
 			this.IpVersion   = service.IpVersion;
 			this.Name        = service.Name;
-			this.RemoteAddresses = Os.Utilities.Split(service.RemoteAddresses, ';');
+			this.RemoteAddresses = Utilities.Split(service.RemoteAddresses, ';');
 			this.Scope       = service.Scope;
 			this.Type        = service.Type;
 		}
@@ -185,7 +185,7 @@ namespace Alvovio.Diag.Os {
 			this.Enabled     = SdConvert.ChangeType<bool>(row[2], false);
 			this.IpVersion   = (WindowsFirewall.NetFwIpVersion)SdConvert.ChangeType<int>(row[3], 2);
 			this.Name        = row[4].ToString();
-			this.RemoteAddresses = Os.Utilities.Split(row[5].ToString(), ';');
+			this.RemoteAddresses = Utilities.Split(row[5].ToString(), ';');
 			this.Scope       = (WindowsFirewall.NetFwScope)SdConvert.ChangeType<int>(row[6], 0);
 			this.Type        = (WindowsFirewall.NetFwServiceType)SdConvert.ChangeType<int>(row[7], 3);
 			m_uid = SdConvert.ChangeType<long>(row[8], 0);
@@ -338,7 +338,7 @@ namespace Alvovio.Diag.Os {
 			sql.AddField(WinFw1Services.IpVersion_LTHD, (int)IpVersion);
 			sql.AddField(WinFw1Services.ScopeI_LTHD, (int)Scope);
 			sql.AddField(WinFw1AuthorizedApps.Scope_LTH, Scope.ToString());
-			sql.AddField(WinFw1Services.RemoteAddresses_LTH, Os.Utilities.BuildString(RemoteAddresses, ';'));
+			sql.AddField(WinFw1Services.RemoteAddresses_LTH, Utilities.BuildString(RemoteAddresses, ';'));
 			sql.AddField(WinFw1Services.Enabled_LTHD, Enabled);
 			sql.AddField(WinFw1Services.Customized_LTHD, Customized);
 			sql.AddField(WinFw1Services.Type_LTHD, (int)Type);
@@ -409,7 +409,7 @@ namespace Alvovio.Diag.Os {
 			Protocol = port.Protocol;
 			// Open-port remote addresses are split and joined on ',' while apps and services use
 			// ';', so the stored string for ports uses commas.
-			RemoteAddresses = Os.Utilities.Split(port.RemoteAddresses, ',');
+			RemoteAddresses = Utilities.Split(port.RemoteAddresses, ',');
 			Scope = port.Scope;
 		}
 
@@ -428,7 +428,7 @@ namespace Alvovio.Diag.Os {
 			this.Name          = row[5].ToString();
 			this.Port          = SdConvert.ChangeType<int>(row[6], 0);
 			this.Protocol      = (WindowsFirewall.NetFwIpProtocol)SdConvert.ChangeType<int>(row[7], 0);
-			this.RemoteAddresses = Os.Utilities.Split(row[8].ToString(), ',');
+			this.RemoteAddresses = Utilities.Split(row[8].ToString(), ',');
 			this.Scope         = (WindowsFirewall.NetFwScope)SdConvert.ChangeType<int>(row[9], 0);
 		}
 
@@ -484,7 +484,7 @@ namespace Alvovio.Diag.Os {
 			sql.AddField(WinFw1OpenPortsTbl.IpVersion_LTHD, Language.Append(IpVersion));
 			sql.AddField(WinFw1OpenPortsTbl.ScopeI, (int)Scope);
 			sql.AddField(WinFw1OpenPortsTbl.Scope_LTHD, Language.Append(Scope));
-			sql.AddField(WinFw1OpenPortsTbl.RemoteAddresses_LTH, Os.Utilities.BuildString(RemoteAddresses, ','));
+			sql.AddField(WinFw1OpenPortsTbl.RemoteAddresses_LTH, Utilities.BuildString(RemoteAddresses, ','));
 			sql.AddField(WinFw1OpenPortsTbl.ProtocolI, (int)Protocol);
 			sql.AddField(WinFw1OpenPortsTbl.Protocol_LTHD, Language.Append(Protocol));
 			sql.AddField(WinFw1OpenPortsTbl.Port, Port);
@@ -563,7 +563,7 @@ namespace Alvovio.Diag.Os {
 
 			sb.Append(" from {");
 			// RemoteAddresses are joined with '`' for display only; this text is not parsed back.
-			sb.Append(Os.Utilities.BuildString(this.RemoteAddresses, '`'));
+			sb.Append(Utilities.BuildString(this.RemoteAddresses, '`'));
 
 			sb.Append("} (Scope = ").Append(this.Scope);
 			sb.Append(")");

@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Os
             sql.Join(SqlInst.JoinType.Inner, ProcessTbl.ProcessID_LTH, ProcessModuleTbl.ProcessIDFK);
             sql.AddFields(new Field[] { ProcessModuleTbl.ModuleName_LTH });
             FsFiles.DisplayFileColumns(sql, ProcessModuleTbl.FileUidFK, false);
-            ScView scView = new ScGridView(sql, new ObjectName(), "Os_LT\\Processes_LT\\Module_LT");
+            SdvView scView = new ScGridView(sql, new ObjectName(), "Os_LT\\Processes_LT\\Module_LT");
             scView.Write(db);
         }//end WriteViewModules
     }//end class ProcessModule

@@ -152,7 +152,7 @@ namespace Alvovio.Diag.Os
                                       ProcessThreadTbl.ThreadState_LTHD, ProcessThreadTbl.WaitReason_LTHD, ProcessThreadTbl.PriorityLevel_LTHD,
                                       ProcessThreadTbl.TotalProcessorTimeSecs_LTH, ProcessThreadTbl.PrivilegedProcessorTimeSecs_LTH,
                                       ProcessThreadTbl.UserProcessorTimeSecs_LTH});
-            ScView scView = new ScGridView(sql, new ObjectName(), "Os_LT\\Processes_LT\\Threads_LT");
+            SdvView scView = new ScGridView(sql, new ObjectName(), "Os_LT\\Processes_LT\\Threads_LT");
             scView.Write(db);
         }//end WriteViewThreads
     }//end class ProcessThread

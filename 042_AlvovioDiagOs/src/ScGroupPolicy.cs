@@ -86,7 +86,7 @@ namespace Alvovio.Diag.Os
             CheckForCancel();
 
             // A file of two bytes or less is treated as an empty report.
-            if (!File.Exists(filename) || new FileInfo(filename).Length <= 2)
+            if (!File.Exists(filename) || new System.IO.FileInfo(filename).Length <= 2)
             {
                 return null;
             }

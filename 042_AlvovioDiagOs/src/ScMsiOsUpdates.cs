@@ -294,7 +294,7 @@ namespace Alvovio.Diag.Os
             sql.AddField(MSIOsUpdatesTbl.InstalledOn_LTH, m_install_date_string);
             sql.AddField(MSIOsUpdatesTbl.ReleaseType_LTH,m_release_type);
             // A failed insert throws. In CollectOsUpdates that counts as an error for the entry.
-            sql.Insert(DbException.Throw);
+            sql.Insert(DbException.Throw.Yes);
             return true;
         }
         #endregion

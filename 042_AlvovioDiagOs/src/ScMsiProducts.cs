@@ -42,17 +42,17 @@ namespace Alvovio.Diag.Os
 
         private void ProductView()
         {
-            Sql sqlView = new Sql(MsiProductTbl.ToString());
+            Sql sqlView = new Sql(null, MsiProductTbl.ToString());
             sqlView.AddFields(new Field[] {MsiProductTbl.ProductName_LTH, MsiProductTbl.Publisher_LTH, MsiProductTbl.DisplayVersion_LTH,
                                            MsiProductTbl.InstallDate_LTH, MsiProductTbl.InstallLocation_LTH, MsiProductTbl.LocalPackage_LTH, MsiProductTbl.UninstallString_LTH});
             sqlView.AddOrderBy(MsiProductTbl.ProductName_LTH, SqlInst.OrderBy.Asc);
-            ScView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Applications_LT");            
+            SdvView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Applications_LT");            
             scView.Write(Db);
         }//end ProductView
 
         private void FeatureView()
         {
-            Sql sqlView = new Sql(MsiFeatureTbl.ToString());
+            Sql sqlView = new Sql(null, MsiFeatureTbl.ToString());
             sqlView.AddFields(new Field[] { MsiFeatureTbl.InstallState_LTHD, 
                                         MsiProductTbl.ProductName_LTH, 
                                         MsiFeatureTbl.FeatureName_LTH, 
@@ -61,13 +61,13 @@ namespace Alvovio.Diag.Os
             sqlView.AddOrderBy(MsiProductTbl.ProductName_LTH, SqlInst.OrderBy.Asc);
             // Inner join drops features whose product guid has no matching product row.
             sqlView.Join(SqlInst.JoinType.Inner, MsiProductTbl.Guid_LTH, MsiFeatureTbl.ProductGuid_LTH);
-            ScView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Features_LT");
+            SdvView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Features_LT");
             scView.Write(Db);
         }//end FeatureView
 
         private void PatchView()
         {
-            Sql sqlView = new Sql(MsiPatchTbl.ToString());
+            Sql sqlView = new Sql(null, MsiPatchTbl.ToString());
             sqlView.AddFields(new Field[] { MsiPatchTbl.Installed_LTH, 
                                       MsiProductTbl.ProductName_LTH, 
                                       MsiPatchTbl.PatchName_LTH
@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Os
             sqlView.Join(SqlInst.JoinType.Inner, MsiProductTbl.Guid_LTH, MsiPatchTbl.ProductGuid_LTH);
             // Newest installs first, based on the Installed column.
             sqlView.AddOrderBy(MsiPatchTbl.Installed_LTH, SqlInst.OrderBy.Desc);
-            ScView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Patches_LT");
+            SdvView scView = new ScGridView(sqlView, _Source, "MSIInstalledApps_LT\\Patches_LT");
             scView.Write(Db);
         }//end PatchView
     }//end class ScMsiProducts        

@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Os
                             {
                                 fileSpec[0] = fileSpec[0].Replace("?:\\", systemBootFolder);
                             }
-                            FileInfo fi = new FileInfo("" + fileSpec[0]);
+                            System.IO.FileInfo fi = new System.IO.FileInfo("" + fileSpec[0]);
                             long initialSize = 0;
                             long maxSize = 0;
                             // Sizes are read only when both numbers are present. Otherwise they

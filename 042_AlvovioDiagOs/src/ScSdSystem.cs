@@ -13,6 +13,7 @@ namespace Alvovio.Diag.Os
     using static Alvovio.Diag.Framework.SdOs;
     using System.Security.Permissions;
     using Alvovio.Diag.Framework.WinApi;
+    using OsApi = Alvovio.Diag.Framework.WinApi.OsApi;
     using System.Management;
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Os {
     public class ScUserInfoBasic : Framework.Collector {

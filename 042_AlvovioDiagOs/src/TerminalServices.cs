@@ -2,6 +2,7 @@ using System;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
+using Win = Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Os

@@ -10,6 +10,7 @@ using System.Windows.Markup;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using WinApi = Alvovio.Diag.Framework.WinApi;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Help;
@@ -286,7 +287,7 @@ namespace Alvovio.Diag.Os
 
         private void SetServiceStatus(Service service, ServiceController serviceController)
         {
-            try { service.ServiceStatus = serviceController.Status; }
+            try { service.ServiceStatus = (ServiceTbl.ServiceStatus)serviceController.Status; }
             catch { service.ServiceStatus = ServiceTbl.ServiceStatus.Unknown; }
         }
 
@@ -298,10 +299,10 @@ namespace Alvovio.Diag.Os
             service.ServiceTypeBasic = ServiceTbl.ServiceTypeBasic.Unknown;
             try
             {
-                service.ServiceType = serviceController.ServiceType;
-                // Each type is folded to Driver, Service or InteractiveService. The views split on
-                // ServiceTypeBasic.Service, so the driver view also lists the shared process types
-                // and every Unknown row.
+                service.ServiceType = (ServiceTbl.ServiceType)serviceController.ServiceType;
+                // Each type is folded to Driver, Service or InteractiveService (a Service too). The
+                // views split on ServiceTypeBasic.Service, so the driver view also lists every
+                // Unknown row.
                 switch (service.ServiceType)
                 {
                     case ServiceTbl.ServiceType.Driver:

@@ -8,6 +8,7 @@ using Microsoft.Win32.SafeHandles;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
+using OsApi = Alvovio.Help.OsApi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;

@@ -1,6 +1,7 @@
 using System;
 using Alvovio.Help.DataCollector.FileSys;
 using Alvovio.Diag.Framework;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.DC;
 

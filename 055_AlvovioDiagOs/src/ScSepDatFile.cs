@@ -14,6 +14,7 @@ using System.Xml.Xsl;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
+using OsApi = Alvovio.Help.OsApi;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.DC;
 
@@ -264,7 +265,7 @@ namespace Alvovio.Diag.Os
 
       private void CopyIsolateIni(Db db)
       {
-         string iniFilePath = Path.Combine(App.Current.ExecutionDir, "isolate.ini");
+         string iniFilePath = System.IO.Path.Combine(App.Current.ExecutionDir, "isolate.ini");
          // The ini is copied only when absent, so a copy already in the execution folder is never
          // overwritten.
          if (!File.Exists(iniFilePath))

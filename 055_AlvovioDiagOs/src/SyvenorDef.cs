@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
+using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;

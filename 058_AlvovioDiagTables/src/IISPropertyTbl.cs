@@ -49,7 +49,9 @@ namespace Alvovio.Diag.Tables
       VtUnknown,
       VtInt32,
       VtBool,
-      VtString
+      VtString,
+      // the IIS collectors' names (042)
+      Unknown = VtUnknown, NONETYPE = VtUnknown, SZ = VtString
     }; 
 
     /// <summary>

@@ -56,6 +56,7 @@ namespace Alvovio.Diag.Tables {
         public enum FilterType {
             Filter,
             Instance,
+            MiniFilterDriver = Filter, MinifilterInstance = Instance,
         }
         public static Framework.Field TypeI { get { return new Framework.Field(_tableName, Fields.TypeI); } }
         public static Framework.Field Type_LTH { get { return new Framework.Field(_tableName, Fields.Type_LTH); } }

@@ -42,7 +42,8 @@ namespace Alvovio.Diag.Tables
             TCP,
             UDP,
             TCPv6,
-            UDPv6
+            UDPv6,
+            Tcp = TCP, Udp = UDP
         }
 
         public static Field ProtocolI { get { return new Field(_tableName, Fields.ProtocolI); } }

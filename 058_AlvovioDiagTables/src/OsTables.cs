@@ -47,7 +47,9 @@ namespace Alvovio.Diag.Tables
 		{
 			Dos_Machine, Dos_User, Dos_Process, WindowFolders, UserName, UserObjectName, ComputerName,
 			// the environment targets the Linux collector names
-			System = Dos_Machine, User = Dos_User, Process = Dos_Process
+			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
+			// the Windows collectors' names (042)
+			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)

@@ -57,7 +57,8 @@ namespace Alvovio.Diag.Tables {
     /// </summary>
     public enum Type {
       DependsOn,
-      UsedBy
+      UsedBy,
+      Depend = DependsOn, Used = UsedBy
     };
 
     public new Fields Columns { get; private set; }

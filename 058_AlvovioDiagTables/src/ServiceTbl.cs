@@ -138,6 +138,8 @@ namespace Alvovio.Diag.Tables {
       Win32ShareProcess = 32,
       Win32OwnProcessInteractive = 272,
       Win32ShareProcessInteractive = 288,
+      // driver types with more than one bit, as scServicesAll names them
+      Driver = KernelDriver | FileSystemDriver, KernelDriverInteractive = KernelDriver | InteractiveProcess, DriverInteractive = Driver | InteractiveProcess,
     };
 
     /// <summary>
@@ -150,6 +152,7 @@ namespace Alvovio.Diag.Tables {
       KernelDriver = 2,
       FileSystemDriver = 3,
       KernelService = KernelDriver, // SmrScanLP's name
+      Driver = KernelDriver, InteractiveService = Service, // scServicesAll's names
     };
 
     /// <summary>

@@ -58,7 +58,11 @@ namespace Alvovio.Diag.Tables
             LastDefs = 2,
             BinHub = 3,
             Usage = 4,
-            TextHub = 5
+            TextHub = 5,
+            SimDefs = 6,
+            SimLastDefs = 7,
+            // the def collectors' names (055): the folders definfo.dat names CurDefs and LastDefs, and the usage folders
+            CurrentDefs = CurDefs, InstalledDefs = CurDefs, Current = CurDefs, LastUpdatedDefs = LastDefs, InstalledLastDefs = LastDefs, RecentAlvovioDefs = Usage
         }
 		
 		public static Alvovio.Diag.Framework.Field Guid { get { return new Alvovio.Diag.Framework.Field(_tableName, Fields.Guid); } }

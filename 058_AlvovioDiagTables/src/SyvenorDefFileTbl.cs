@@ -78,7 +78,9 @@ namespace Alvovio.Diag.Tables
             Ok = 0,
             Error = 1,
             Sha1NotAvailable = 2,
-            FileNotPresent = 3
+            FileNotPresent = 3,
+            // the def collectors' names (055)
+            Matched = Ok, Mismatched = Error, CatFileMissing = Sha1NotAvailable, DirFileMissing = FileNotPresent
         }
         #endregion
     }

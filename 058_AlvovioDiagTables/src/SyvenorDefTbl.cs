@@ -89,6 +89,14 @@ namespace Alvovio.Diag.Tables
             SelsarexWebProtectionDefs,
             SelsarexEfaVTDefs,
             SelsarexSRTSPSettingsDefs,
+            // the def collectors' names (055)
+            SepDataVirusDefs32 = SyvenorDataVirusDefs32, EPClientAvengeDefs32 = EPClientAvengeDefs, EPClientVirusDefs32 = EPClientVirusDefs,
+            EPClientBASHDefs32 = EPClientBASHDefs, EPClientSCDDefs32 = EPClientSCDDefs, EPClientIPSDefs32 = EPClientIPSDefs,
+            EPClientIronRevocationDefs32 = EPClientIronRevocationDefs, EPClientIronSettingsDefs32 = EPClientIronSettingsDefs,
+            EPClientIronWhiteListDefs32 = EPClientIronWhiteListDefs, EPClientEFAVTDefs = EPClientEfaVTDefs,
+            SelsarexVirusDefs32 = SelsarexVirusDefs, SelsarexAntispamDefs32 = SelsarexAntispamDefs, SelsarexBASHDefs32 = SelsarexBASHDefs,
+            SelsarexIPSDefs32 = SelsarexIPSDefs, SelsarexIronRevoDefs32 = SelsarexIronRevoDefs, SelsarexIronWhtDefs32 = SelsarexIronWhtDefs,
+            SelsarexSCDDefs32 = SelsarexSCDDefs,
         }
         #endregion
     }

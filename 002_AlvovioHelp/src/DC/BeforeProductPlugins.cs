@@ -203,7 +203,8 @@ namespace Alvovio.Help.DC
 		{
 			Running = 0,
 			Completed,
-			Logged
+			Logged,
+			Complete = Completed, Reported = Logged
 		}
 		public StateType State { get; set; }
 

@@ -8,7 +8,7 @@ namespace Alvovio.Diag.Framework.Win
   /// <summary>
   /// An open registry key, read only. WritableRegKey adds writing. Dispose (or Close) releases the handle.
   /// </summary>
-  public class RegKey : IDisposable
+  public partial class RegKey : IDisposable
   {
     /// <summary>How a key seen in two views relates: the same key, split here, or split at an ancestor.</summary>
     public enum KeyCompareResult

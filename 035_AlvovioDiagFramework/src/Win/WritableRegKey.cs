@@ -27,6 +27,7 @@ namespace Alvovio.Diag.Framework.Win
       Write             = CreateValue | CreateSubkey,
 
       Full              = 0xF003F,
+      ReadKey           = 0x20019, SetValue = 0x0002, DeleteKey = Delete,
     }
 
     internal WritableRegKey (IntPtr hkey, RegPath path,

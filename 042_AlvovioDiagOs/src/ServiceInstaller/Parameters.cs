@@ -6,6 +6,8 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using System.Reflection;
 using System.IO;
+using Globals = Alvovio.Help.Globals;
+using Process = Alvovio.Diag.Framework.WinApi.Process;
 
 namespace Alvovio.Diag.Os.ServiceInstaller
 {

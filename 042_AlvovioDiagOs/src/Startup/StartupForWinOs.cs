@@ -1,4 +1,5 @@
 using Alvovio.Diag.Framework;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 using System.Diagnostics;
 using Alvovio.Help.Globals;
 

@@ -21,6 +21,6 @@ namespace Alvovio.Help
         Memory = KilobyteProgress,
         Indeterminate = Spinner, INDETERMINATE = Spinner, BusySpinner = Spinner, SPINNER = Spinner,
         Marquee = Spinner, Unknown = Spinner, ShowDots = Spinner, Auto = Spinner, Static = Spinner,
-        Visible = Spinner
+        Visible = Spinner, Countup1 = ItemCount
     }
 }

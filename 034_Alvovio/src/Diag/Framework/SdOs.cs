@@ -1,5 +1,5 @@
 namespace Alvovio.Diag.Framework {
-	public class SdOs {
+	public partial class SdOs {
 		public enum OsType {
 			Unknown = 0,
 			Win95 = 1,
@@ -28,6 +28,14 @@ namespace Alvovio.Diag.Framework {
 			Win10 = 24,
 			Win10Server = 25,
 			Win2016 = 26,
+			// the storage server editions ScSdSystem tells apart by the edition id
+			Storage2003EditionStandard = 27, Storage2003R2EditionStandard = 28, Storage2008EditionStandard = 29, Storage2008R2EditionStandard = 30,
+			// names the Windows collectors (042) use for the same values
+			Undefined = Unknown, Windows95 = Win95, Windows98 = Win98, Windows98SE = Win98SE, WindowsMe = WinMe,
+			NT351Workstation = NT351, NTWorkstation = NT40, ErsgNt = NT40, WS2000 = NT2000, WinXp = WinXP, ErsgXp = WinXP,
+			WS2003Standard = Win2003, WS2003R2 = Win2003R2, WindowsVista = WinVista, WS2008 = Win2008, Server2008 = Win2008,
+			Windows7 = Win7, WS2008R2 = Win2008R2, Server2008R2 = Win2008R2, WS2011SmallBusinessServer = Win2008R2_SBS2011,
+			Windows8 = Win8Client, Server2012 = Win2012, Windows81 = Win81, Server2012R2 = Win2012R2, Windows10 = Win10, Server2016 = Win2016,
 
 			/// <summary>
 			/// Operating system families start at separate hundreds, so Windows values stay below
@@ -86,7 +94,8 @@ namespace Alvovio.Diag.Framework {
 			Win64 = 64,
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
-			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64
+			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
+			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64
 		}
 
 		public enum OsPlatformType {

@@ -60,6 +60,7 @@ namespace Alvovio.Diag.Framework.WinApi.WindowsFirewall
         Private = 0x00000002,
         Public  = 0x00000004,
         All     = 0x7FFFFFFF,
+        NET_FW_PROFILE2_DOMAIN = Domain, NET_FW_PROFILE2_PRIVATE = Private, NET_FW_PROFILE2_PUBLIC = Public,
     }
     public enum NetFwRuleCategory
     {

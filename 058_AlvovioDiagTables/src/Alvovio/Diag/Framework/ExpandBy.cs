@@ -34,5 +34,8 @@ namespace Alvovio.Diag.Framework
         ProductDirectory = 16,
         RegForFile = 17,
         RegForFileWow6432Node = 18,
+        // the Windows collectors' names (042, 055): a path given whole, a product variable, a registry value
+        UseNotDefined = NoExpansion, UseApp = NoExpansion, All = NoExpansion, Item = NoExpansion, Value = ProductVar,
+        Registry = RegKeyLocal, ExpandByExpandRegValue = RegKeyLocal, ExpandByExpandRegFullValue = RegKey64Local, Guid_Registry = RegForFile,
     }
 }

@@ -1,0 +1,62 @@
+namespace Alvovio.Diag.Framework {
+	public partial class SdOs {
+		/// <summary>
+		/// The product types GetProductInfo returns (Windows' PRODUCT_* values), which
+		/// SdSystemEdition keeps as the edition id.
+		/// </summary>
+		public enum OsProductEdition : uint {
+			Unknown = 0x00,
+			Ultimate = 0x01,
+			HomeBasic = 0x02,
+			HomePremium = 0x03,
+			Enterprise = 0x04,
+			HomeBasicN = 0x05,
+			Business = 0x06,
+			ServerStandard = 0x07,
+			ServerDataCenter = 0x08,
+			SmallBusinessServer = 0x09,
+			ServerEnterprise = 0x0A,
+			Starter = 0x0B,
+			ServerDataCenterCore = 0x0C,
+			ServerStandardCore = 0x0D,
+			ServerEnterpriseCore = 0x0E,
+			BusinessN = 0x10,
+			ServerStandardBasic = 0x11,
+			HpcEdition = 0x12,
+			StorageServerEssentialsR2 = 0x13,
+			StorageServerExpress = 0x14,
+			StorageServerStandard = 0x15,
+			StorageServerWorkGroup = 0x16,
+			StorageServerEnterprise = 0x17,
+			ServerForWindowsEssentialServerSolutions = 0x18,
+			HomePremiumN = 0x1A,
+			EnterpriseN = 0x1B,
+			UltimateN = 0x1C,
+			ServerStandardBasicCore = 0x1D,
+			EssentialBusinessServerManagementServer = 0x1E,
+			EssentialBusinessServerSecurityServer = 0x1F,
+			EssentialBusinessServerMessagingServer = 0x20,
+			ServerFoundation = 0x21,
+			HomeServer2011 = 0x22,
+			ServerForWindowsEssential = 0x23,
+			ServerStandardWithoutHyperV = 0x24,
+			ServerDatacenterWithoutHyperV = 0x25,
+			ServerEnterpriseWithoutHyperV = 0x26,
+			ServerDatacenterWithoutHyperVCore = 0x27,
+			ServerStandardWithoutHyperVCore = 0x28,
+			ServerEnterpriseWithoutHyperVCore = 0x29,
+			HyperV = 0x2A,
+			StarterN = 0x2F,
+			Professional = 0x30,
+			ProfessionalN = 0x31,
+			SmallBusinessServer2011 = 0x32,
+			ConsumerPreview = 0x4A,
+			MultipointServer = 0x4C,
+			N = 0x62,
+			Chinese = 0x63,
+			SingleLanguage = 0x64,
+			ProfessionalWithMediaCenter = 0x67,
+			Unlicensed = 0xABCDABCD
+		}
+	}
+}
