@@ -13,6 +13,7 @@ namespace Alvovio.Diag.Os
     using Tables;
     using Alvovio.Help;
     using Win = Framework.Win;
+    using Help = Alvovio.Help;
 
     #endregion
 

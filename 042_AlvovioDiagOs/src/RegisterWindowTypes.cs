@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Os
             {
                 IDictionary<Type, Type> d = new Dictionary<Type, Type>();
                 
-                d.Add(typeof(Help.DC.InitialDataPatcher), typeof(Alvovio.Diag.Framework.InitialDataPatcher));
+                d.Add(typeof(Help.DC.InitialDataPatcher), typeof(Help.DC.InitialDataPatcher));
                 d.Add(typeof(Help.SdSecureStringBase), typeof(Alvovio.Diag.Framework.WinApi.SdSecureString));
 
                 return d;
@@ -59,8 +59,8 @@ namespace Alvovio.Diag.Os
 
                 // Fully qualified because System.IO, imported above, also defines FileInfo and
                 // DirectoryInfo.
-                d.Add(typeof(Help.DC.IFileInfo), typeof(global::Alvovio.Diag.Framework.FileInfo));
-                d.Add(typeof(Help.DC.IDirectoryInfo), typeof(global::Alvovio.Diag.Framework.DirectoryInfo));
+                d.Add(typeof(Help.DC.IFileInfo), typeof(global::Alvovio.Diag.Os.FileInfo));
+                d.Add(typeof(Help.DC.IDirectoryInfo), typeof(global::Alvovio.Diag.Os.DirectoryInfo));
 
                 d.Add(typeof(Help.DC.IFileVersion), typeof(FileVersion));
 

@@ -133,12 +133,12 @@ namespace Alvovio.Diag.Os
         {
             try
             {
-                ICollection<IISDir> webSites = IISDir.LookupWebSites(Db);
+                ICollection<Tables.IISDir> webSites = Tables.IISDir.LookupWebSites(Db);
                 if (webSites != null && webSites.Count > 0)
                 {
                     string logFileDirectory = string.Empty;
 
-                    foreach (IISDir iisDirectory in webSites)
+                    foreach (Tables.IISDir iisDirectory in webSites)
                     {
                         IISProperty iisserverComm = iisDirectory.LookupProperty(Db, "ServerComment", false);
                         // Contains is an ordinal, case-sensitive substring test, so "Default"
@@ -152,10 +152,10 @@ namespace Alvovio.Diag.Os
                     }
 
                     //If not find from default web site check if custom web application directory exist 
-                    ICollection<IISDir> iisVirDirs = IISDir.GetAllVirtualDirectories(Db);
+                    ICollection<Tables.IISDir> iisVirDirs = Tables.IISDir.GetAllVirtualDirectories(Db);
                     if (iisVirDirs != null && iisVirDirs.Count > 0)
                     {
-                        foreach (IISDir iisDirs in iisVirDirs)
+                        foreach (Tables.IISDir iisDirs in iisVirDirs)
                         {
                             if (iisDirs.Path.Contains(WebSiteName))
                             {
@@ -180,7 +180,7 @@ namespace Alvovio.Diag.Os
         /// the first ';' and expands environment variables, for example
         /// "%SystemDrive%\Logs;Server=A" becomes the expanded "%SystemDrive%\Logs".
         /// </summary>
-        private string GetLogFilePath(IISDir dir)
+        private string GetLogFilePath(Tables.IISDir dir)
         {
             IISProperty logFileDir = dir.LookupProperty(Db, "LogFileDirectory", true);
 
@@ -207,11 +207,11 @@ namespace Alvovio.Diag.Os
         {
             try
             {
-                ICollection<IISDir> webApplications = IISDir.GetAllWebApplications(Db);
+                ICollection<Tables.IISDir> webApplications = Tables.IISDir.GetAllWebApplications(Db);
                 if (webApplications != null && webApplications.Count > 0)
                 {
                     string logFileDirectory = string.Empty;
-                    foreach (IISDir iisDirectory in webApplications)
+                    foreach (Tables.IISDir iisDirectory in webApplications)
                     {
                         if (!string.IsNullOrEmpty(iisDirectory.Name) &&  iisDirectory.Path.Contains(WebSiteName))
                         {

@@ -2,6 +2,7 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
+using Service = Alvovio.Diag.Tables.Service;
 using System.Collections.Generic;
 using Alvovio.Help;
 using System.Runtime.InteropServices;

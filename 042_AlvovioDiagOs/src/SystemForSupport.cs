@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Os
             // same name.
             ObjectName source = new ObjectName();
 
-            (new SystemConnections()).DirectCmd(source, this);
+            (new NetConnections()).DirectCmd(source, this);
             (new ScServicesAll()).DirectCmd(source, this);
             (new ScSessions()).DirectCmd(source, this);
             (new ScNetShares()).DirectCmd(source, this);

@@ -16,6 +16,7 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.DC.OS.Files.Win;
 using Process = Alvovio.Diag.Tables.Process;
+using Service = Alvovio.Diag.Tables.Service;
 
 namespace Alvovio.Diag.Smr
 {

@@ -21,6 +21,7 @@ using FinalResult = Alvovio.Diag.Smr.FinalResultType;
 using ObjectName = Alvovio.Diag.Framework.ObjectName;
 using LtString = Alvovio.Diag.Framework.LtString;
 using Process = Alvovio.Diag.Tables.Process;
+using Service = Alvovio.Diag.Tables.Service;
 using SMR = Alvovio.Diag.Framework.Win.SMR.Smr;
 using SMRDictKey = System.Collections.Generic.KeyValuePair<Alvovio.Diag.Framework.Win.SMR.ProgramType, string>;
 

@@ -68,7 +68,7 @@ namespace Alvovio.Diag
         /// <param name="text">An string to have language appended.</param>
         /// <returns>A safe key for a string.</returns>
         [TESTED]
-        static public string Append(string text) { return Language.Append(text, Type.LT); }
+        static public string Append(this string text) { return Language.Append(text, Type.LT); }
         /// <summary>
         /// Extension form of Append(text) using the LT suffix.
         /// </summary>
