@@ -300,9 +300,9 @@ namespace Alvovio.Diag.Os
             try
             {
                 service.ServiceType = (ServiceTbl.ServiceType)serviceController.ServiceType;
-                // Each type is folded to Driver, Service or InteractiveService. The views split on
-                // ServiceTypeBasic.Service, so the driver view also lists the shared process types
-                // and every Unknown row.
+                // Each type is folded to Driver, Service or InteractiveService (a Service too). The
+                // views split on ServiceTypeBasic.Service, so the driver view also lists every
+                // Unknown row.
                 switch (service.ServiceType)
                 {
                     case ServiceTbl.ServiceType.Driver:

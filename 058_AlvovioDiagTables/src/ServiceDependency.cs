@@ -58,8 +58,7 @@ namespace Alvovio.Diag.Tables {
     public enum Type {
       DependsOn,
       UsedBy,
-      Depend = DependsOn,
-      Used = UsedBy
+      Depend = DependsOn, Used = UsedBy
     };
 
     public new Fields Columns { get; private set; }

@@ -138,10 +138,8 @@ namespace Alvovio.Diag.Tables {
       Win32ShareProcess = 32,
       Win32OwnProcessInteractive = 272,
       Win32ShareProcessInteractive = 288,
-      // the driver types together, alone and with InteractiveProcess (the service control manager's SERVICE_DRIVER)
-      Driver = KernelDriver | FileSystemDriver | RecognizerDriver,
-      DriverInteractive = Driver | InteractiveProcess,
-      KernelDriverInteractive = KernelDriver | InteractiveProcess,
+      // driver types with more than one bit, as scServicesAll names them
+      Driver = KernelDriver | FileSystemDriver, KernelDriverInteractive = KernelDriver | InteractiveProcess, DriverInteractive = Driver | InteractiveProcess,
     };
 
     /// <summary>
@@ -154,8 +152,7 @@ namespace Alvovio.Diag.Tables {
       KernelDriver = 2,
       FileSystemDriver = 3,
       KernelService = KernelDriver, // SmrScanLP's name
-      Driver = KernelDriver, // ScServicesAll's names
-      InteractiveService = 4,
+      Driver = KernelDriver, InteractiveService = Service, // scServicesAll's names
     };
 
     /// <summary>

@@ -7,13 +7,13 @@ using Alvovio.Diag.Tables;
 namespace Alvovio.Diag.Framework.WinApi
 {
     /// <summary>
-    /// A service's configuration and process status as the service control manager gives them
-    /// (QueryServiceConfig, QueryServiceStatusEx), for what ServiceController does not tell.
+    /// The service manager's configuration and process status of a service (QueryServiceConfig,
+    /// QueryServiceStatusEx), through the handle of its ServiceController.
     /// </summary>
     public static class Service
     {
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        public struct QUERY_SERVICE_CONFIG
+        public class QUERY_SERVICE_CONFIG
         {
             public int dwServiceType;
             public ServiceTbl.ServiceStartMode dwStartType;
@@ -21,7 +21,7 @@ namespace Alvovio.Diag.Framework.WinApi
             public string lpBinaryPathName;
             public string lpLoadOrderGroup;
             public int dwTagId;
-            public string lpDependencies;
+            public IntPtr lpDependencies;
             public string lpServiceStartName;
             public string lpDisplayName;
         }
@@ -40,12 +40,18 @@ namespace Alvovio.Diag.Framework.WinApi
             public uint dwServiceFlags;
         }
 
-        private const int SC_STATUS_PROCESS_INFO = 0;
-        private const int ERROR_INSUFFICIENT_BUFFER = 122;
+        const int SC_STATUS_PROCESS_INFO = 0;
+        const int ERROR_INSUFFICIENT_BUFFER = 122;
+
+        [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
+        static extern bool QueryServiceConfig(SafeHandle hService, IntPtr lpServiceConfig, int cbBufSize, out int pcbBytesNeeded);
+
+        [DllImport("advapi32.dll", SetLastError = true)]
+        static extern bool QueryServiceStatusEx(SafeHandle hService, int infoLevel, IntPtr lpBuffer, int cbBufSize, out int pcbBytesNeeded);
 
         public static QUERY_SERVICE_CONFIG GetConfig(ServiceController serviceController)
         {
-            IntPtr handle = serviceController.ServiceHandle.DangerousGetHandle();
+            SafeHandle handle = serviceController.ServiceHandle;
             int needed;
             QueryServiceConfig(handle, IntPtr.Zero, 0, out needed);
             if (Marshal.GetLastWin32Error() != ERROR_INSUFFICIENT_BUFFER)
@@ -55,7 +61,9 @@ namespace Alvovio.Diag.Framework.WinApi
             {
                 if (!QueryServiceConfig(handle, buffer, needed, out needed))
                     throw new Win32Exception();
-                return (QUERY_SERVICE_CONFIG) Marshal.PtrToStructure(buffer, typeof(QUERY_SERVICE_CONFIG));
+                var config = new QUERY_SERVICE_CONFIG();
+                Marshal.PtrToStructure(buffer, config);
+                return config;
             }
             finally
             {
@@ -70,20 +78,14 @@ namespace Alvovio.Diag.Framework.WinApi
             try
             {
                 int needed;
-                if (!QueryServiceStatusEx(serviceController.ServiceHandle.DangerousGetHandle(), SC_STATUS_PROCESS_INFO, buffer, size, out needed))
+                if (!QueryServiceStatusEx(serviceController.ServiceHandle, SC_STATUS_PROCESS_INFO, buffer, size, out needed))
                     throw new Win32Exception();
-                return (SERVICE_STATUS_PROCESS) Marshal.PtrToStructure(buffer, typeof(SERVICE_STATUS_PROCESS));
+                return (SERVICE_STATUS_PROCESS)Marshal.PtrToStructure(buffer, typeof(SERVICE_STATUS_PROCESS));
             }
             finally
             {
                 Marshal.FreeHGlobal(buffer);
             }
         }
-
-        [DllImport("advapi32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
-        private static extern bool QueryServiceConfig(IntPtr hService, IntPtr lpServiceConfig, int cbBufSize, out int pcbBytesNeeded);
-
-        [DllImport("advapi32.dll", SetLastError = true)]
-        private static extern bool QueryServiceStatusEx(IntPtr hService, int infoLevel, IntPtr lpBuffer, int cbBufSize, out int pcbBytesNeeded);
     }
 }

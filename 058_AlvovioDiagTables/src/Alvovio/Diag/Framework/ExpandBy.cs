@@ -47,5 +47,8 @@ namespace Alvovio.Diag.Framework
         Environment = DosProcessVar,
         WinFolders = WindowsFolderVar,
         Drive = WindowsFolderVar,
+        // the Windows collectors' names (042, 055): a path given whole, a product variable, a registry value
+        UseNotDefined = NoExpansion, UseApp = NoExpansion, All = NoExpansion, Item = NoExpansion, Value = ProductVar,
+        Registry = RegKeyLocal, ExpandByExpandRegValue = RegKeyLocal, ExpandByExpandRegFullValue = RegKey64Local, Guid_Registry = RegForFile,
     }
 }
