@@ -39,6 +39,8 @@ namespace Alvovio.Help
         {
             uiProperties.Init(UiDbFileName, uiProperties.Title, TelemetryProductName, _cmdline, Assembly.GetEntryAssembly() ?? GetType().Assembly);
             SdFactory.RegisterAllInterfaces(uiProperties);
+            // the proxy user and password that the threat scan's proxy settings keep
+            SdFactory.Register(new ProxyProperties());
             RegisterTypes = OsApi.Create<RegisterTypes>(true);
             RegisterTypes.InitialRegister(true);
             RunMode = runMode != RunMode.None ? runMode : RunModeFromCmdLine();
