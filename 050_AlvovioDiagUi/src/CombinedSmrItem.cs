@@ -9,6 +9,7 @@ namespace Alvovio.Diag.Ui
    using Alvovio.Diag.Tables;
    using Alvovio.Help.DC;
    using SmrSideEffect = Alvovio.Diag.Tables.SmrSideEffect;
+   using SmrLpTest = Alvovio.Diag.Tables.SmrLpTest;
  
    /// <summary>
    /// Corresponding entry to data row(s) in E_SMR_LP_FILE/E_SMR_FILE/both

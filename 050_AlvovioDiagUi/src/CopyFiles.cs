@@ -3,7 +3,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Help.Pings;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Smr.Json;
 using Alvovio.Diag.Tables;
 using System;
 using System.Collections.Generic;
