@@ -43,6 +43,21 @@ namespace Alvovio.Diag.Ui
             }
         }
 
+        private bool _IsCopied;
+
+        /// <summary>
+        /// Gets or sets a value indicating whether the item's file was copied out
+        /// </summary>
+        public bool IsCopied
+        {
+            get { return _IsCopied; }
+            set
+            {
+                _IsCopied = value;
+                OnPropertyChanged("IsCopied");
+            }
+        }
+
         public SmrLpFileTbl.StatusType Status { get; protected set; }
 
         public LtString StatusStr

@@ -1,6 +1,8 @@
 namespace Alvovio.Diag.Ui
 {
     using Alvovio.Diag.Framework.Win.SMR;
+    using Alvovio.Diag.Smr;
+    using Microsoft.Win32.SafeHandles;
 
     /// <summary>
     /// A program the SPE scan found, as a list item: the combined item built from the program
@@ -11,6 +13,18 @@ namespace Alvovio.Diag.Ui
         public SpeSmrItem(SmrProgram program)
             : base(program)
         {
+        }
+
+        /// <summary>The engine's open handle of the program's file; the engine closes it, not the caller.</summary>
+        public SafeFileHandle GetFileHandle()
+        {
+            return new SafeFileHandle(SmrProgram.AsFileTarget().GetFileHandle(), false);
+        }
+
+        /// <summary>The file's hash from the engine, as the load-point scan stores it.</summary>
+        public static string ConvertHash(HashAlgorithm hashAlgo, SmrFileTarget file)
+        {
+            return SmrScanLP.ConvertHash(hashAlgo, file);
         }
     }
 }

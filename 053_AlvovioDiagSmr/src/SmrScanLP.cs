@@ -902,7 +902,7 @@ namespace Alvovio.Diag.Smr
         /// Returns the hash as uppercase hex with no dashes, such as "D41D8CD9..." for 16 MD5
         /// bytes; any error gives an empty string.
         /// </summary>
-        private static string ConvertHash(HashAlgorithm hashAlgo, SmrFileTarget file)
+        public static string ConvertHash(HashAlgorithm hashAlgo, SmrFileTarget file)
         {
             using (Db db = App.Current.Sdb.OpenDb())
             {

@@ -34,6 +34,7 @@ namespace Alvovio.Diag.Framework.Win.SMR
         MSConfigStartupCommon = 11200,
         RegistryValue = 11300,
         Rootkit = 11400,
-        TmpPath = 11500
+        TmpPath = 11500,
+        ExeScanner = 11600
     }
 }
