@@ -189,9 +189,9 @@ namespace Alvovio.Diag.Products
 
         private bool IsIISInstalled(out string iisVer)
         {
-            if (SdProd.IsInstalled(Db, SdProd.ProductShortName.WebSvr.ToString()))
+            if (SdProd.IsInstalled(Db, SdProd.ProductShortName.MsftIIS.ToString()))
             {
-                iisVer = SdProd.GetVersion(Db, SdProd.ProductShortName.WebSvr.ToString());
+                iisVer = SdProd.GetVersion(Db, SdProd.ProductShortName.MsftIIS.ToString());
                 return true;
             }
             else

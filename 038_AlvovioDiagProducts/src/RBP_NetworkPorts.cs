@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using Alvovio.Diag.Config.Settings;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.ShrWin;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.Display;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Diag.CM;
-using Alvovio.Diag.Config.Settings;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Shared;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.Display;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
 {
     using IO = System.IO;
-    using Db = Alvovio.Diag.Database.Db;
+    using Db = Alvovio.Diag.Framework.Db;
 
     /// <summary>
     /// Reports whether a shadow-copy provider with the GUID set through SetVSSProviderGUID appears

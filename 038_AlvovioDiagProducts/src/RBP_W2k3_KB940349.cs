@@ -1,17 +1,14 @@
 using System;
-using Alvovio.Diag.Config.Settings;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Shared;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.Display;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
 {
     using IO = System.IO;
-    using Db = Alvovio.Diag.Database.Db;
+    using Db = Alvovio.Diag.Framework.Db;
 
     /// <summary>
     /// Reports whether update 940349 is installed. It applies only to Windows Server 2003, 32-bit

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Database;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

@@ -8,7 +8,7 @@ using System.Net;
 using Alvovio.Diag;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.ScriptEngine;
+using static Alvovio.Diag.Framework.ScriptEngine;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
             // Addresses belong to an adapter when their Id starts with the adapter's Id, so only
             // addresses on adapters that are up are checked.
             var nicipaddrs = LstNicIpTbl.FindAll(nicip => nicip.IpType == NicIpTbl.Type.UnicastIp &&
-                nicip.AddressFamily == inet && nics.TrueForAny(nic => nicip.Id.StartsWith(nic.Id)));
+                nicip.AddressFamily == inet && SdEnumerable.TrueForAny(nics, nic => nicip.Id.StartsWith(nic.Id)));
             var nicipmap = new List<NicMap>();
 
             foreach (NicIp ip in nicipaddrs)
@@ -305,7 +305,7 @@ namespace Alvovio.Diag.Products
         {
             var inet = AddressFamily.InterNetworkV6.ToString();
             var nicipaddrs = LstNicIpTbl.FindAll(nicip => nicip.IpType == NicIpTbl.Type.UnicastIp &&
-                nicip.AddressFamily == inet && nics.TrueForAny(nic => nicip.Id.StartsWith(nic.Id)));
+                nicip.AddressFamily == inet && SdEnumerable.TrueForAny(nics, nic => nicip.Id.StartsWith(nic.Id)));
             var nicipmap = new List<NicMap>();
 
             foreach (NicIp ip in nicipaddrs)
@@ -361,7 +361,7 @@ namespace Alvovio.Diag.Products
                 return false;
             // Link-local, loopback, site-local and unique-local IPv6 addresses are treated as not
             // routable even though they are absent from unauthorisedIpv6Ranges.
-            if (localIpv6Ranges.TrueForAny(net => net.Contains(addr.NicIp.Address))) 
+            if (SdEnumerable.TrueForAny(localIpv6Ranges, net => net.Contains(addr.NicIp.Address))) 
                 return false;
             return true;
         }
@@ -738,7 +738,7 @@ namespace Alvovio.Diag.Products
                         {
                             // Systems older than Vista read the whole ARP table, while later ones
                             // look up one neighbour entry.
-                            if (system.OsType < SdSystemTbl.OsTypeEnum.WinVistaNt6)
+                            if (system.OsType < SdOs.OsType.WinVista)
                             {
                                 var table = Network.GetIpNetTable();
                                 if (null != table.Find(a => a.IPAddress.Equals(defaultGateWayIp)))
@@ -852,7 +852,7 @@ namespace Alvovio.Diag.Products
                         {
                             if (system != null && defaultGateWayIp != null)
                             {
-                                if (system.OsType < SdSystemTbl.OsTypeEnum.WinVistaNt6)
+                                if (system.OsType < SdOs.OsType.WinVista)
                                 {
                                     var table = Network.GetIpNetTable();
                                     if (null != table.Find(a => a.IPAddress.Equals(defaultGateWayIp)))
@@ -1010,7 +1010,7 @@ namespace Alvovio.Diag.Products
         private bool TestIpv4DnsResolution(IPHostEntry hostInfo)
         {
             var status = false;
-            if (hostInfo.AddressList.Count(a => (a.AddressFamily == AddressFamily.InterNetwork)) == 0)
+            if (SdEnumerable.Count(hostInfo.AddressList, a => (a.AddressFamily == AddressFamily.InterNetwork)) == 0)
             {
                 AddTest(new RptTestSingleCol("TestIpv4DnsResolution", SdRptTbl.StatusType.Failed,
                     LtString.Format("Rpt_InternetConnection_NoIpv4_LT", "www.google.com")));
@@ -1044,7 +1044,7 @@ namespace Alvovio.Diag.Products
         private bool TestIpv6DnsResolution(IPHostEntry hostInfo)
         {
             var status = false;
-            if (hostInfo.AddressList.Count(a => (a.AddressFamily == AddressFamily.InterNetworkV6)) == 0)
+            if (SdEnumerable.Count(hostInfo.AddressList, a => (a.AddressFamily == AddressFamily.InterNetworkV6)) == 0)
             {
                 AddTest(new RptTestSingleCol("TestDnsResolution", SdRptTbl.StatusType.Info,
                     LtString.Format("Rpt_InternetConnection_NoIpv6_LT", "www.google.com")));
@@ -1056,7 +1056,7 @@ namespace Alvovio.Diag.Products
             {
                 // Any link-local, loopback, site-local or unique-local answer counts as a local
                 // mapping and blocks the IPv6 fetch.
-                if (localIpv6Ranges.TrueForAny(net => net.Contains(address.ToString())))
+                if (SdEnumerable.TrueForAny(localIpv6Ranges, net => net.Contains(address.ToString())))
                 {
                     IsLocalLink = true;
                     break;

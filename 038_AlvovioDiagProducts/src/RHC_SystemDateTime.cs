@@ -1,11 +1,13 @@
 using System;
 using System.Windows.Forms;
 using Alvovio.Diag.Database;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 
 namespace Alvovio.Diag.Products
 {
@@ -55,7 +57,7 @@ namespace Alvovio.Diag.Products
             /// case. A declined confirmation also ends in an error result, with error_msg left
             /// null.
             /// </summary>
-            public AutofixResult Fix(out string error_msg)
+            public Alvovio.Help.AutofixResult Fix(out string error_msg)
             {
                 error_msg = null;
                 double sectoffby = 0;
@@ -95,7 +97,7 @@ namespace Alvovio.Diag.Products
                                     DbVar.Set(db, "Autofix_RHC_SystemDateTime", true, new ObjectName());
                                 }
                                 LtMessageBox.Show("RHC_SystemDateTime_TimeSet_LT");
-                                return new AutofixResult().Succeeded();
+                                return Alvovio.Help.AutofixResult.Succeeded;
                             }
                             error_msg = "Can't set system time";
                             LtMessageBox.Show("RHC_SystemDateTime_TimeSetError_LT");
@@ -110,7 +112,7 @@ namespace Alvovio.Diag.Products
                     }
                 }
 
-                return new AutofixResult().Error();
+                return Alvovio.Help.AutofixResult.Error;
             }
 
             /// <summary>

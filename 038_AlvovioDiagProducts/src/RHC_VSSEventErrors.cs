@@ -4,11 +4,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System;
 using System.Collections.Generic;
-using Alvovio.Help.DataCollector.Logs.Win32.EventLogTable;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Data.LinuxOs;
-using Alvovio.Diag.Plugins;
-using Alvovio.Diag.Win.Os;
 using Alvovio.Help;
 
 

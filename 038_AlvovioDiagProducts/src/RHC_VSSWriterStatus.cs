@@ -3,21 +3,16 @@ using System.Collections.Generic;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Plugins;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 
-using Alvovio.Diag.Data.LinuxOs;
 using System.Linq;
-using Alvovio.Diag.Win.Os;
 using Alvovio.Help;
 using Microsoft.Win32;
-using Alvovio.Help.DataCollector.Ldvp.ClientInstall.ClientLdvp;
-using Alvovio.Help.DataCollector.Ldvp.ClientInstall.ClientLdvp.ClientLdvp;
-using Alvovio.Help.DataCollector.Ldvp.ClientInstall;
+using VSSWritersState = Alvovio.Diag.Framework.NativeApi.Cmd.VSSCore.VssWriterState;
 
 
 namespace Alvovio.Diag.Products

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Data.LinuxOs;
 
 using Alvovio.Diag.Database.ProdScan;
 

@@ -8,7 +8,6 @@ using System.Security.Principal;
 
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Data.LinuxOs;
 
 namespace Alvovio.Diag.Products
 {

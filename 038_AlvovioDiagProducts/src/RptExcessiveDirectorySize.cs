@@ -11,7 +11,6 @@ namespace Alvovio.Diag.Products
    using Alvovio.Diag.Os;
 
 
-using Alvovio.Diag.Data.LinuxOs;
    /// <summary>
    /// This class has no members.
    /// </summary>

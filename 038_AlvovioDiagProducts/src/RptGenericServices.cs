@@ -14,7 +14,6 @@ namespace Alvovio.Diag.Products
    using Alvovio.Diag.Os;
 
    using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Data.LinuxOs;
 
    /// <summary>
    /// Service reporter whose names and KB ids are prefixed with the product name.

@@ -9,6 +9,8 @@ namespace Alvovio.Diag.Os
 		Installed = 1,
 		PartiallyInstalled = 2,
 		Indeterminate = 3,
-		Error = 4
+		Error = 4,
+		// the names 038's MSI checks use
+		Local = Installed, Loc = Installed, LocalPartial = PartiallyInstalled
 	}
 }

@@ -18,7 +18,8 @@ namespace Alvovio.Diag.Os
         {
             NotAvailable,
             RemoteDesktop,
-            ApplicationServer
+            ApplicationServer,
+            Remote = RemoteDesktop, Application = ApplicationServer // RptSystemRequirements' names
         };
 
         public ModeType Mode { get; set; }

@@ -14,7 +14,8 @@ namespace Alvovio.Diag.Framework
             Text,
             Status_Text,
             Expander_Text,
-            Epander_Status_Text
+            Epander_Status_Text,
+            NullIfEmpty = Status_Text // RptDiskUsage: a status grid, left out when empty as every Tests grid is
         } ;
 
         #endregion
@@ -319,6 +320,9 @@ namespace Alvovio.Diag.Framework
         {
             get { return _RptTitleList; }
         }
+
+        /// <summary>The status of a title given for any status (TitleForStatus falls back to it).</summary>
+        protected const SdRptTbl.StatusType AnyStatus = SdRptTbl.StatusType.None;
         #endregion
 
         #region Member Functions

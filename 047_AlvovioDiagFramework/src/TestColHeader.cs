@@ -20,6 +20,14 @@ namespace Alvovio.Diag.Framework
             this.Width = width;
         }
 
+        /// <summary>What a column holds; a Description column takes the width its text needs.</summary>
+        public enum TestColType { Description }
+
+        public TestColHeader(string title, TestColType type)
+            : this(title, 0)
+        {
+        }
+
         public void Translate(DbLang dbLang, string isoLang)
         {
             Title.SetTranslation(isoLang, dbLang);

@@ -156,7 +156,7 @@ DNS = 0,
             NicIP = 3,
             Wins = 4,
             Configured = NicIP,
-            Dns = DNS, Dhcp = DHCP, Ip = NicIP, WinServer = Wins,
+            Dns = DNS, Dhcp = DHCP, Ip = NicIP, WinServer = Wins, GatewayAddress = Gateway, UnicastIp = NicIP,
         }
 			
 

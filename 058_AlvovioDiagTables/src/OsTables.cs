@@ -49,7 +49,8 @@ namespace Alvovio.Diag.Tables
 			// the environment targets the Linux collector names
 			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
 			// the Windows collectors' names (042)
-			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName
+			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName,
+			EnvVar = Dos_Process, Environment = Dos_Process // 038's reports
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)
@@ -72,7 +73,8 @@ namespace Alvovio.Diag.Tables
 		public enum MatchType
 		{
 			Equal,
-			Like
+			Like,
+			Exact = Equal, MatchNameOnly = Equal // 038's reports
 		}
 
 		/// <summary>

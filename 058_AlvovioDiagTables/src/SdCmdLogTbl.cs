@@ -56,6 +56,7 @@ namespace Alvovio.Diag.Tables
             Failure = CmdError,
             // the names the Linux collectors log their start and end with
             Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
+            Status = CmdInfo, // RHC_InternetConnection's progress notes
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -175,7 +175,9 @@ namespace Alvovio.Diag.Tables
             OK = RanOk,
             Done = RanOk,
             NA = RanOk,
-            SUCCESS = RanOk // WppDataCollector and ScWpp
+            SUCCESS = RanOk, // WppDataCollector and ScWpp
+            // the names 038's reports end a run with
+            Passed = RanOk, normal = RanOk, warning = Warning, Failed = RanError, FailedAboveTheLine = RanError, SystemFailure = RanError, Retry = RanError, MinFlags = RanError
         };
 
         /// <summary>

@@ -4,7 +4,7 @@ namespace Alvovio.Diag.Framework.WinApi
 {
     /// <summary>
     /// Windows version, metrics and user calls the OS collectors make (GetVersionEx,
-    /// GetSystemMetrics, IsUserAnAdmin).
+    /// GetSystemMetrics, IsUserAnAdmin, SetSystemTime).
     /// </summary>
     public static class OsApi
     {
@@ -50,5 +50,28 @@ namespace Alvovio.Diag.Framework.WinApi
 
         [DllImport("shell32.dll")]
         public static extern bool IsUserAnAdmin();
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct SYSTEMTIME
+        {
+            public ushort wYear, wMonth, wDayOfWeek, wDay, wHour, wMinute, wSecond, wMilliseconds;
+        }
+
+        [DllImport("kernel32.dll", EntryPoint = "SetSystemTime", SetLastError = true)]
+        static extern bool SetSystemTimeNative(ref SYSTEMTIME time);
+
+        /// <summary>
+        /// Sets the system clock to utcTime (a UTC time); needs the system-time privilege.
+        /// </summary>
+        public static bool SetSystemTime(System.DateTime utcTime)
+        {
+            var time = new SYSTEMTIME
+            {
+                wYear = (ushort)utcTime.Year, wMonth = (ushort)utcTime.Month, wDayOfWeek = (ushort)utcTime.DayOfWeek,
+                wDay = (ushort)utcTime.Day, wHour = (ushort)utcTime.Hour, wMinute = (ushort)utcTime.Minute,
+                wSecond = (ushort)utcTime.Second, wMilliseconds = (ushort)utcTime.Millisecond
+            };
+            return SetSystemTimeNative(ref time);
+        }
     }
 }

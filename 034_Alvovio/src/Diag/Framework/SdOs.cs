@@ -36,12 +36,17 @@ namespace Alvovio.Diag.Framework {
 			WS2003Standard = Win2003, WS2003R2 = Win2003R2, WindowsVista = WinVista, WS2008 = Win2008, Server2008 = Win2008,
 			Windows7 = Win7, WS2008R2 = Win2008R2, Server2008R2 = Win2008R2, WS2011SmallBusinessServer = Win2008R2_SBS2011,
 			Windows8 = Win8Client, Server2012 = Win2012, Windows81 = Win81, Server2012R2 = Win2012R2, Windows10 = Win10, Server2016 = Win2016,
+			// 038's reports' names
+			Wxp = WinXP, W2K3 = Win2003, W2K3x64 = Win2003, windows2000_x86 = NT2000,
 
 			/// <summary>
 			/// Operating system families start at separate hundreds, so Windows values stay below
 			/// 100.
 			/// </summary>
 			OsX = 100,
+
+			/// <summary>AIX, a family of its own (RHC_VSSWriterStatus finds no VSS there).</summary>
+			Aix = 300,
 
 			/// <summary>
 			/// Members after Linux take no explicit values and number on from 200, so Rhel21 is 201

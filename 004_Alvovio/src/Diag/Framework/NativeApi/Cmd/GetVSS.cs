@@ -110,7 +110,8 @@ namespace Alvovio.Diag.Framework.NativeApi.Cmd.VSSCore
         FailedAtBackupComplete = 12,
         FailedAtPreRestore = 13,
         FailedAtPostRestore = 14,
-        FailedAtBackupShutdown = 15
+        FailedAtBackupShutdown = 15,
+        VSS_WS_STABLE = Stable // vss.h's name (RHC_VSSWriterStatus)
     }
 
     /// <summary>The failure a writer reports (an HRESULT of vsserror.h; 0 when none).</summary>
