@@ -20,6 +20,7 @@ namespace Alvovio.Diag.Framework
             Operation = 1,
             Message = 2,
             Progress = 4,
+            Position = Progress,
             Range = 8,
             Mode = 16,
             All = -1,

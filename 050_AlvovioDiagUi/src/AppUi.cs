@@ -59,6 +59,11 @@ namespace Alvovio.Diag.Ui
             DEBUG,
         }
 
+        public delegate void ProductSelectionChangedEventHandler();
+
+        /// <summary>Raised when the user changes which products are selected.</summary>
+        public event ProductSelectionChangedEventHandler ProductSelectionChanged;
+
         public delegate void DisplayUiExtEventHandler(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan);
 
         /// <summary>Raised when the UI asks the products to show their scan extensions.</summary>
@@ -75,6 +80,15 @@ namespace Alvovio.Diag.Ui
         {
             if (DisplayUiExt != null) DisplayUiExt(dotNet, uiProductScan);
         }
+
+        public void OnProductSelectionChanged()
+        {
+            if (ProductSelectionChanged != null) ProductSelectionChanged();
+        }
+
+        /// <summary>Shows the page of that name (then hands it the sub command); false when there is none.</summary>
+        public abstract bool Navigate(string pageName);
+        public abstract bool Navigate(string pageName, string subCommand);
 
         public abstract bool IsSameMachine();
         /// <summary>True when the open report was collected in this run of the program.</summary>

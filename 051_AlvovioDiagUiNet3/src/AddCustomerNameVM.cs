@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Help;
-using Alvovio.Diag.Ui.Net3.Scripts;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Alvovio.Diag.Ui.Net3.DPanel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

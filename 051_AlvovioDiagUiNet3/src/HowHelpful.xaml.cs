@@ -1,15 +1,10 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Alvovio.Diag.Anonymity;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Licensing;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Reporting.Psa.Scan;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
-using Alvovio.Help.Syma;
-using Alvovio.Shared3.Log;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -1,4 +1,5 @@
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Smr;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Smr;
+using Table = System.Windows.Documents.Table;
 using TranslationContext = Alvovio.Diag.Framework.TranslationContext;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Support.SmrCommon.MetaSmr;
-using Alvovio.Diag.Ui.ToolBox;
 using Alvovio.Help;
 using System.Windows;
 

@@ -7,14 +7,9 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
-using Alvovio.Diag.Framework.Win.Controls;
-using Alvovio.Diag.Framework.Settings;
 using System.ComponentModel;
-using Alvovio.Diag.Framework.Ui.Controls;
 using Alvovio.Diag.Framework.Win.SMR;
-using Alvovio.Diag.Framework.Common;
 using SW = System.Windows;
-using Alvovio.Diag.Security;
 using Alvovio.Help;
 using System.Windows.Threading;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -5,7 +5,6 @@ namespace Alvovio.Diag.Ui.Net3
     using System.Windows.Media;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Language;
-    using Alvovio.Diag.Ui.ViewModel;
     using App = Alvovio.Diag.Framework.App;
 
     /// <summary>

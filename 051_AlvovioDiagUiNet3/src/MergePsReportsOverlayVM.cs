@@ -6,8 +6,6 @@ using Alvovio.Diag.Os;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.Framework;
-using Alvovio.Diag.Framework.Prop;
 using Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.Framework;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Ui.Net3

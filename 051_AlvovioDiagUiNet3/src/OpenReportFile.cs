@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows;
-using Alvovio.Shared3.Log;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;

@@ -15,9 +15,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.UI;
-using Alvovio.Help.DC.WinApi;
-using Alvovio.Help.Net4;
-using Alvovio.Smr;
+using DependsOn = Alvovio.Diag.Framework.DependsOnAttribute;
 
 namespace Alvovio.Diag.Ui.Net3
 {

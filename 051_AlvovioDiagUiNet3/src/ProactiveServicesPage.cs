@@ -1,13 +1,12 @@
 using System;
 using System.Windows.Documents;
 using System.Windows.Input;
-using Gear.Helpers;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
-using Alvovio.Sdf2;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Ui.Net3

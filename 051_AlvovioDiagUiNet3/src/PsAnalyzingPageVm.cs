@@ -2,16 +2,14 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Audit;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
-using Alvovio.Diag.Ui.Framework;
-using Alvovio.Diag.Framework.Cfg;
 using Alvovio.Diag.Framework.Win;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Ui.Net3
 {

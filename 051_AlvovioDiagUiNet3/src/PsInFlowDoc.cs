@@ -4,6 +4,8 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 using Alvovio.Diag.Framework;
+using Table = System.Windows.Documents.Table;
+using TableRow = System.Windows.Documents.TableRow;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -4,6 +4,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
+using TableRow = System.Windows.Documents.TableRow;
 using Table = Alvovio.Diag.Framework.PsDoc.Table;
 using FontStyle = Alvovio.Diag.Framework.PsDoc.FontStyle;
 using Span = Alvovio.Diag.Framework.PsDoc.Span;

@@ -4,16 +4,13 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Gear.Helpers;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Factories;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
-using Alvovio.Help.UserPings;
 
 namespace Alvovio.Diag.Ui.Net3
 {

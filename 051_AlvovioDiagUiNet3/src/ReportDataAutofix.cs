@@ -4,8 +4,8 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Factory;
 using Alvovio.Help.Pings;
-using Alvovio.Help.Processes;
 using System;
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 
 namespace Alvovio.Diag.Ui.Net3 {
     /// <summary>

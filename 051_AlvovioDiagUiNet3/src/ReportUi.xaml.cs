@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
 using System.Collections.Generic;
 using System.Data;
 using Alvovio.Diag.Tables;

@@ -8,9 +8,6 @@ using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Diag.Ui.ToolBox;
-using Alvovio.Support.SmrCommon.MetaSmr;
 namespace Alvovio.Diag.Ui.Net3
 {
     /// <summary>

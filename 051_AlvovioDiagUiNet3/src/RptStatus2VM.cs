@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.Win.SystemDirectory;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 

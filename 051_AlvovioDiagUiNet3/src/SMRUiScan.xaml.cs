@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.Log;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 

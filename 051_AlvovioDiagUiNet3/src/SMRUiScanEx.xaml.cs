@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Windows.Threading;
 
-using Software.Mon;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;

@@ -12,7 +12,6 @@ using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.LogEx;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net3

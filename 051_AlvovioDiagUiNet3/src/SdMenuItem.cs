@@ -12,18 +12,10 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.Helpers;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.Pings;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Resources;
-using Alvovio.Diag.Sdp;
-using Alvovio.Diag.Sdp.UserControls;
-using Alvovio.Diag.Smr.DataCollection;
-using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Diag.Util;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
@@ -526,9 +518,9 @@ namespace Alvovio.Diag.Ui.Net3
 			}
 
 			// With a brand, visibility needs the UI display-mode flags and the item's own
-			// IsVisible together; IsEnabled then follows the item. Without a brand neither is
+			// IsVisible together; IsEnabled then follows the item. For all brands neither is
 			// bound.
-			if (item.Brand != CustomMenuItem.CustomMenuBrand.Neither)
+			if (item.Brand != Alvovio.Help.ProductBrand.All)
 			{
                 var visibleBinding = new System.Windows.Data.MultiBinding();
                 visibleBinding.Converter = new MultiBoolAndConverter();

@@ -2,11 +2,8 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Cfg;
-using Alvovio.Diag.Framework.Prop;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Ui.Framework;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net3.Commands;
 
 namespace Alvovio.Diag.Ui.Net3 {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Ui.Net;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.Net;
 using System.Windows.Media;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.Net;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 

@@ -3,10 +3,7 @@
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.Log;
 using Alvovio.Diag.Smr;
-using Alvovio.Diag.Ui.Components.Actions;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net3

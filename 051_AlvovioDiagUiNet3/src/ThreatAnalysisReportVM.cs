@@ -4,8 +4,6 @@ using System;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
 using Alvovio.Diag.Smr;
-using Alvovio.Diag.Ui.Components.Actions;
-using Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -9,7 +9,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -14,15 +14,7 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Framework.Language;
     using Alvovio.Diag.Tables;
     using Alvovio.Diag.Framework.Win.SMR;
-    using Alvovio.Diag.Tables.SmrTbl2;
-    using Alvovio.Diag.Net3;
-    using Alvovio.Diag.DiagDb;
-    using Alvovio.Diag.Diag01;
-    using Alvovio.Diag.TaApp.Model;
     using Alvovio.Diag.Smr;
-    using Alvovio.Diag.DAF;
-    using Alvovio.Diag.SavApp.Model;
-    using Alvovio.Diag.DAF.Classifier;
     
     /// <summary>
     /// Interaction logic for ThreatItemDetailsDlg.xaml

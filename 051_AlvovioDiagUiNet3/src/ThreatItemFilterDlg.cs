@@ -4,7 +4,6 @@ namespace Alvovio.Diag.Ui.Net3
     using System.Windows.Controls;
     using Alvovio.Diag.Tables;
     using Alvovio.Diag.Framework;
-    using Alvovio.Diag.App;
     using Alvovio.Diag.Smr;
     using Alvovio.Diag.Framework.Language;
     

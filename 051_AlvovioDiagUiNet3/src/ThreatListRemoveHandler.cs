@@ -12,8 +12,6 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
 using Alvovio.Help;
 using Alvovio.Help.UI;
-using Alvovio.Help.UI.WPF;
-using Alvovio.Help.Tasks;
 using Alvovio.Help.Pings;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,11 +1,9 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.Log;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using System;
 using System.Text;

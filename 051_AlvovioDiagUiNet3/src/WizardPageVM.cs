@@ -14,6 +14,12 @@ namespace Alvovio.Diag.Ui.Net3
     {
         public abstract bool IsVisible { get; }
 
+        /// <summary>
+        /// Show and Hide change whether the page is visible; a page whose IsVisible is fixed keeps it.
+        /// </summary>
+        public virtual void Show() { }
+        public virtual void Hide() { }
+
         public WizardPageVM() { }
         public WizardPageVM(WizardStep step)
         {

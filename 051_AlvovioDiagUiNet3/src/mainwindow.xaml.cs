@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

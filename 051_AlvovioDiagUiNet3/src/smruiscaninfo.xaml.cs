@@ -7,7 +7,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.Log;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -11,7 +11,9 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.Log;
+using Table = System.Windows.Documents.Table;
+using TableRow = System.Windows.Documents.TableRow;
+using Paragraph = System.Windows.Documents.Paragraph;
 
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Tables;
 using System.Windows.Controls;
 

@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Help.Database;
 using Alvovio.Diag.Ui;
 using System.Windows.Controls;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net3

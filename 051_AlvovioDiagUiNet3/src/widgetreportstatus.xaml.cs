@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -34,6 +34,11 @@ namespace Alvovio.Diag.Tables
             Submitted = 14,
             Quarantine = 15,
             Delete = 16,
+            // Names the threat list colours use: Clean is Good and Mal is Bad; Spyware is a state of
+            // its own.
+            Clean = Good,
+            Mal = Bad,
+            Spyware = 17,
         };
 
         public enum Fields

@@ -11,5 +11,11 @@ namespace Alvovio.Diag.Framework.Win
         {
             get { return BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.symreboot); }
         }
+
+        /// <summary>Restarts Windows now.</summary>
+        public static void ExitWindows()
+        {
+            System.Diagnostics.Process.Start("shutdown.exe", "/r /t 0");
+        }
     }
 }

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.Net3.Dialogs;
 
 namespace Alvovio.Diag.Ui.Net3.HomeWidgets
 {

@@ -7,8 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Frs;
-using Alvovio.Diag.Rpt;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.UI;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using Alvovio.Diag.Ui.Net.Widgets;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.DbItems;
 using WinShared = Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Ui.Net3.ThreatReport

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.DbItems;
-using Alvovio.Diag.Framework.Win.Processes;
 using HD = Alvovio.DiagTables;
 
 namespace Alvovio.Diag.Ui.Net3.ThreatReport

@@ -1,12 +1,5 @@
 using System.Windows.Input;
-using Alvovio.Diag.Engine.Net3;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Net3;
-using Alvovio.Diag.Model;
-using Alvovio.Diag.Model.Net3;
-using Alvovio.Diag.Table;
-using Alvovio.Diag.Ui.Net3.Report;
-using Alvovio.Diag.Ui.Net3.Template;
 
 namespace Alvovio.Diag.Ui.Net3.ThreatReport
 {

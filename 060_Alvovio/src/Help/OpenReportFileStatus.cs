@@ -15,6 +15,7 @@ namespace Alvovio.Help
         /// All is -1 so every bit is set and it matches any mix of flags.
         /// </summary>
         All = -1,
+        AnyStatus = All,
 
         Collecting = 1,
         Closed = 2,

@@ -13,6 +13,11 @@ namespace Alvovio.Help
         AlvovioEnterprise = 1,
         SelsarexConsumer = 2,
         /// <summary>
+        /// The display mode in which another application hosts the tool and is asked before the
+        /// main window closes (BrileRoAppWindow).
+        /// </summary>
+        RedGuide = 4,
+        /// <summary>
         /// All is ~0, so every brand bit, including any added later, is set.
         /// </summary>
         All = ~None,

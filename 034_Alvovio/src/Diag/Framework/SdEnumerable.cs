@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Framework{
         /// <summary>
         /// Returns false for an empty sequence and stops at the first match.
         /// </summary>
-        public static bool TrueForAny<T>(this IEnumerable<T> enumerable, Predicate<T> condition)
+        public static bool TrueForAny<T>(IEnumerable<T> enumerable, Predicate<T> condition)
         {
             foreach (var elem in enumerable)
                 if (condition(elem))

@@ -7,7 +7,6 @@ using System.IO;
 using System.Threading;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net3.Report;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net4
