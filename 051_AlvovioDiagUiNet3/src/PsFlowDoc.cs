@@ -23,6 +23,13 @@ namespace Alvovio.Diag.Ui.Net3
             CreateFrom(doc);
         }
 
+        /// <summary>
+        /// The document is built from the Document in the constructor, so there is nothing to add.
+        /// </summary>
+        public override void CreateDoc()
+        {
+        }
+
         private void CreateFrom(Document doc)
         {
             SetResourceDictionary();

@@ -179,6 +179,17 @@ namespace Alvovio.Diag.Ui.Net3
 	
 	internal abstract class PsFormatter<T> : PsFormatter where T : Element
 	{
+		// The element is handed on as T to the overloads the formatters write.
+		protected override void DoFormat( FlowDocument doc, Element e, FontStyle parent_style )
+		{
+			DoFormat( doc, (T)e, parent_style );
+		}
+
+		protected override void DoFormat( System.Windows.Documents.Paragraph paragraph, Element e, FontStyle parent_style )
+		{
+			DoFormat( paragraph, (T)e, parent_style );
+		}
+
 		protected abstract void DoFormat( FlowDocument doc, T e, FontStyle parent_style );
 
 		protected virtual void DoFormat( System.Windows.Documents.Paragraph paragraph, T e, FontStyle parent_style )

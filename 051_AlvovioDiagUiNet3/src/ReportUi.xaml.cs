@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using System.Windows;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Language;
 using System.Collections.Generic;
 using System.Data;
 using Alvovio.Diag.Tables;

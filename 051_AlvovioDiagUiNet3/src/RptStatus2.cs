@@ -1,5 +1,4 @@
 using Alvovio.Diag.Tables;
-using WMS = Alvovio.Diag.Framework.Win.SystemDirectory;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -19,6 +19,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         protected override void UnHookEvents()
         {
+            Alvovio.Help.UiProperties.Current.IsoChanged -= ViewModel_IsoChanged;
             if (typeof(UserControl).IsAssignableFrom(Control.GetType()))
             {
                 (Control as UserControl).Loaded -= ViewModel_Loaded;
@@ -38,6 +39,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         protected void HookEvents()
         {
+            Alvovio.Help.UiProperties.Current.IsoChanged += ViewModel_IsoChanged;
             if (typeof(UserControl).IsAssignableFrom(Control.GetType()))
             {
                 (Control as UserControl).Loaded += ViewModel_Loaded;
@@ -50,6 +52,18 @@ namespace Alvovio.Diag.Ui.Net3
                 (Control as Window).Unloaded += ViewModel_Unloaded;
                 (Control as Window).Closing += ViewModel_Closing;
             }
+        }
+
+        /// <summary>
+        /// Runs when the UI language changes, for view models whose content depends on it.
+        /// </summary>
+        protected virtual void OnIsoChanged()
+        {
+        }
+
+        private void ViewModel_IsoChanged(string iso)
+        {
+            OnIsoChanged();
         }
 
         private void ViewModel_Initialized(object sender, EventArgs e)

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using VisibilityConverter = System.Windows.Controls.BooleanToVisibilityConverter;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -50,7 +50,8 @@ namespace Alvovio.Diag.Tables
             Error,
             Warning,
             Ok,
-            Information
+            Information,
+            Unknown
         };
 
         #endregion
