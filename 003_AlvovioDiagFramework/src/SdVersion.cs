@@ -101,6 +101,16 @@ namespace Alvovio.Diag.Framework
             return Result.Equal;
         }
 
+        public static bool operator <(SdVersion left, SdVersion right)
+        {
+            return left.CompareTo(right) == Result.Less;
+        }
+
+        public static bool operator >(SdVersion left, SdVersion right)
+        {
+            return left.CompareTo(right) == Result.Greater;
+        }
+
         public static bool operator <=(SdVersion left, SdVersion right)
         {
             return left.CompareTo(right) <= Result.Equal;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Alvovio.Help;
@@ -79,6 +80,14 @@ namespace Alvovio.Diag.Ui
         public void OnDisplayUiExt(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan)
         {
             if (DisplayUiExt != null) DisplayUiExt(dotNet, uiProductScan);
+        }
+
+        /// <summary>Raised when a page asks the product list to show its products.</summary>
+        public event EventHandler<FilterProductEventArgs> FilterProductList;
+
+        public void OnFilterProductList(FilterProductEventArgs e)
+        {
+            if (FilterProductList != null) FilterProductList(this, e);
         }
 
         public void OnProductSelectionChanged()

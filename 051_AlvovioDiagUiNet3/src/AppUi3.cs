@@ -44,6 +44,16 @@ namespace Alvovio.Diag.Ui.Net3
 
         public bool SuppressWasHelpfulDlg { get; set; }
 
+        /// <summary>
+        /// The menu bar's buttons; set by the MenuButtons control when it is made.
+        /// </summary>
+        public MenuButtonsViewModel MenuButtons { get; set; }
+
+        /// <summary>
+        /// The view model of the window that shows the selected menu button's page.
+        /// </summary>
+        public ViewModel BrileRoViewModel { get; set; }
+
         public event EventHandler OpenReportFileStatusChanged;
 
         public OpenReportFileStatus OpenReportFileStatus

@@ -6,6 +6,7 @@ using System.Windows;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
+using Alvovio.Help;
 using Alvovio.Help.UI;
 
 namespace Alvovio.Diag.Ui.Net3

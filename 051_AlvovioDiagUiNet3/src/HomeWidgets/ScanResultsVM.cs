@@ -94,14 +94,5 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
             protected set { _Item4 = value; OnPropertyChanged("Item4"); }
         }
 
-        /// <summary>
-        /// This class is simply a convenient way for us to store the information
-        /// we need, and help to make the data binding a little easier in the UI.
-        /// </summary>
-        public class ScanResult
-        {
-            public SdRptTbl.StatusType Status { get; set; }
-            public string Text { get; set; }
-        }
     }
 }
