@@ -6,6 +6,7 @@ using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help.Globals;
 using Alvovio.Help.Factory;
+using SdMessageBox = Alvovio.Diag.Ui.Net3.SdMessageBox;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -6,12 +6,19 @@ using Alvovio.Help.Globals;
 using System.Data;
 using System.Linq;
 using System.Text;
+using Table = Novacode.Table;
 
 namespace Alvovio.Diag.Ui.Net4
 {
   internal abstract class DocX<T> : IDocX where T : PsElement
   {
     protected T Element { get; set; }
+
+    public void Modify(DocX docX, PsElement psElement)
+    {
+      Element = (T)psElement;
+      OnModify(docX);
+    }
 
     protected abstract void OnModify(DocX docX);
   }

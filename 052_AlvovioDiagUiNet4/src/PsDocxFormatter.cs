@@ -100,6 +100,16 @@ namespace Alvovio.Diag.Ui.Net4
 
   internal abstract class PsDocxFormatter<T> : PsDocxFormatter where T : PsDoc.Element
   {
+    protected override void DoFormat(DocX doc, PsDoc.Element e, PsDoc.Display context, PsDoc.FontStyle parent_style)
+    {
+      DoFormat(doc, (T)e, context, parent_style);
+    }
+
+    protected override void DoFormat(DocX doc, Paragraph paragraph, PsDoc.Element e, PsDoc.Display context, PsDoc.FontStyle parent_style)
+    {
+      DoFormat(doc, paragraph, (T)e, context, parent_style);
+    }
+
     protected abstract void DoFormat(DocX doc, T e, PsDoc.Display context, PsDoc.FontStyle parent_style);
 
     protected virtual void DoFormat(DocX doc, Paragraph paragraph, T e, PsDoc.Display context, PsDoc.FontStyle parent_style)

@@ -12,6 +12,7 @@ using Alvovio.Help;
 using Table = Alvovio.Diag.Framework.PsDoc.Table;
 using Paragraph = Alvovio.Diag.Framework.PsDoc.Paragraph;
 using FontStyle = Alvovio.Diag.Framework.PsDoc.FontStyle;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -8,6 +8,11 @@ namespace Alvovio.Diag.Framework
     public interface IPsWordDoc
     {
         void Create(ProactiveService proactiveService);
+
+        /// <summary>
+        /// Writes the report's document to filename as the Word document for the context.
+        /// </summary>
+        void Create(PsDoc.Document doc, string filename, PsDoc.Display context);
     }
 
     /// <summary>
