@@ -86,7 +86,6 @@ namespace Alvovio.Diag.Ui.Net4
                 {
                     if (bw != null && bw.CancellationPending)
                     {
-                        result.Mesg = "Canceled.";
                         return result;
                     }
                     PsElementFactory.ModifyItem(docx, proactiveService.PsElements[i]);
