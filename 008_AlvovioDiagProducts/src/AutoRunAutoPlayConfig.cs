@@ -8,7 +8,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Reporting;
 using static Alvovio.Diag.Framework.SdOs;
-using Alvovio.Diag.Tables.AlvovioProduct;
 
 namespace Alvovio.Diag.Products
 {

@@ -8,7 +8,6 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Tables.AlvovioProduct;
 
 namespace Alvovio.Diag.Products
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Database.Local;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework.Win;

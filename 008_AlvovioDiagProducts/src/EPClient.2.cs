@@ -7,20 +7,15 @@ namespace Alvovio.Diag.Products
 	using System.Reflection;
 	using System.Text;
 	using Alvovio.Diag;
-	using Alvovio.Diag.Collectors;
 	using Alvovio.Diag.Database;
 	using Alvovio.Diag.Database.ProdScan;
 	using Alvovio.Diag.Framework;
 	using Alvovio.Diag.Framework.Win;
 	using Alvovio.Diag.Os;
-	using Alvovio.Diag.ProductLib;
-	using Alvovio.Diag.Products.Scripts;
 	using Alvovio.Diag.Tables;
 	using Alvovio.Diag.Ui;
-	using Alvovio.Diag.Win;
 	using Alvovio.Help;
 	using Alvovio.Help.DC;
-	using Alvovio.Help.Tables;
 	using static Alvovio.Help.UiProperties;
 
 	public class EPClient : ProductWrite, ISfdcProduct, IAutofixProductPlugin

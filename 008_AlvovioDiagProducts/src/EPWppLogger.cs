@@ -2,7 +2,7 @@ namespace Alvovio.Diag.Products
 {
 using System.Collections.Generic;
 using System.IO;
-using Framework.WinApi.EventTracing;
+using static Framework.WinApi.EventTracing;
 using Microsoft.Win32;
 using Os;
 using Tables;

@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Reports.Common;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using System.Collections.Generic; // list
@@ -11,10 +10,6 @@ using System.Linq; // IEnumerable.ToArray()
 using System.Text;
 using U = Alvovio.Diag.Ui;
 using System.Net.Sockets;
-using Alvovio.Diag.WinApi.Security;
-using Alvovio.Diag.Framework.WinApi.TaskScheduler;
-using Alvovio.Diag.WinApi.Services;
-using Alvovio.Diag.Cmd;
 
 namespace Alvovio.Diag.Products
 {

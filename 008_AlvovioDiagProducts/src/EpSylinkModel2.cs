@@ -10,12 +10,7 @@ using Alvovio.Diag.Framework.WinApi;
 using System.IO;
 using System.Linq; // IEnumerable.ToArray()
 using System.Collections.Generic; // list
-using Alvovio.Diag.Framework.Net;
 using U = Alvovio.Diag.Ui;
-using Alvovio.Diag.Framework.WinApi.GeneralSecurity;
-using Alvovio.Diag.WinApi.Security;
-using Alvovio.Diag.Framework.WinApi.Services;
-using Alvovio.Diag.Cmd;
 using System.Text;
 
 namespace Alvovio.Diag.Products

@@ -1,13 +1,10 @@
 namespace Alvovio.Diag.Products
 {
     using Alvovio.Diag.Os;
-    using Alvovio.Diag.Database.Local;
     using Alvovio.Diag.Database.ProdScan;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Grid;
-    using Alvovio.Diag.Framework.Util;
     using Alvovio.Diag.Framework.Win;
-    using Alvovio.Diag.Support.EpClient;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
 

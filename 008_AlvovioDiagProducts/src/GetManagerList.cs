@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using System.Xml.XPath;
-using Alvovio.Diag.Logging;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

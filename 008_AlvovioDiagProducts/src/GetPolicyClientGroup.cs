@@ -1,6 +1,5 @@
 using System;
 using System.Xml.XPath;
-using Alvovio.Diag.Logging;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

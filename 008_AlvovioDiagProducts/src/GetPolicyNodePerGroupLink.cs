@@ -5,7 +5,7 @@ using System.Xml.XPath; //XML navigator
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using Alvovio.Diag.Os;
 
 namespace Alvovio.Diag.Products

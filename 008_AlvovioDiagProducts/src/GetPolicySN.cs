@@ -2,7 +2,7 @@ using System;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using Alvovio.Diag.Os;
 using Alvovio.Help.DC;
 using System.IO;

@@ -2,7 +2,7 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using System.IO;
 using System.Xml.XPath;
 using Framework = Alvovio.Diag.Framework;

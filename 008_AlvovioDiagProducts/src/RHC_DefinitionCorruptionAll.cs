@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using Alvovio.Diag.Collections;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.SDLoaderLibrary.Util;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Products.EPClient.Core.Report;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

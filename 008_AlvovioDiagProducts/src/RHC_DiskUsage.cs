@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Products.EPClient.Core.Report;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -6,7 +6,6 @@ using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Products.EPClient.Core.Report;
 
 namespace Alvovio.Diag.Products
 {

@@ -1,7 +1,7 @@
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.ScriptEngine;
+using static Alvovio.Diag.Framework.ScriptEngine;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System.Collections.Generic;

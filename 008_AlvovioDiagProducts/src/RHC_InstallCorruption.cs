@@ -3,9 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Text;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.HelpShare;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.Apis;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.HelpShare;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.HelpShare;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 

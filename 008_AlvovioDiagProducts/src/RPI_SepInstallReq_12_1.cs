@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Utilities;
 using Alvovio.Help.Database;
 
 namespace Alvovio.Diag.Products

@@ -2,14 +2,10 @@ namespace Alvovio.Diag.Products
 {
     using System;
     using Alvovio.Diag.Framework;
-    using Alvovio.Diag.Database.Local;
     using Alvovio.Diag.Database.ProdScan;
     using Alvovio.Diag.Tables;
     using Alvovio.Diag.Framework.Grid;
-    using Alvovio.Diag.Framework.Util;
     using Alvovio.Diag.Framework.Win;
-    using Alvovio.Diag.Support.EpClient;
-    using Alvovio.Diag.Framework.Cmd;
 
     /// <summary>
     /// Reporter checking the size of the machine AV logs.

@@ -2,12 +2,10 @@ namespace Alvovio.Diag.Products
 {
     using System;
     using System.Collections.Generic;
-    using Alvovio.Diag.Database.Local;
     using Alvovio.Diag.Database.ProdScan;
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Framework.Grid;
     using Alvovio.Diag.Framework.Win;
-    using Alvovio.Diag.Support.EpClient;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
     using Alvovio.Diag.Os;

@@ -1,13 +1,11 @@
 using System.Collections.Generic;
 using System.Windows.Markup;
 
-using Alvovio.Diag.Database.Structs;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Diag.Reports.RptHelper;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.Services;
 
 namespace Alvovio.Diag.Products
 {

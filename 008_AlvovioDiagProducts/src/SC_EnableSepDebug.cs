@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.Structs;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.OS.Windows.ProductLog;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using Alvovio.Help;
 using Alvovio.Diag.Os;
 

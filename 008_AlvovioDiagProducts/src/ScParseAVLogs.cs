@@ -6,9 +6,8 @@ using Alvovio.Diag.Tables;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Views;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.Structs;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
 using Alvovio.Help.DC;

@@ -3,9 +3,8 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Views;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.TextFileTransform;
-using EPClientLog;
-using Alvovio.Diag.Tables.Enumerations;
+using static Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Products.EPClientLog;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Products

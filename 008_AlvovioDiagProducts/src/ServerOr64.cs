@@ -3,7 +3,7 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.TextFileTransform;
+using static Alvovio.Diag.Tables.TextFileTransform;
 using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Products

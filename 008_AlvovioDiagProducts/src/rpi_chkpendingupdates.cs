@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics.Eventing.Reader;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Db.Model;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Reporters.Base;
 
 namespace Alvovio.Diag.Products
 {

@@ -7,7 +7,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help.DC;
 
 using SqlBool = Alvovio.Diag.Framework.SqlWhere.Operator;
-using SqlCalc = Alvovio.Diag.Framework.SqlField.Operator;
 
 namespace Alvovio.Diag.Products {
     /// <summary>Debug module info</summary>

@@ -5,10 +5,8 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
-using Alvovio.Help.Os;
 using System.Data;
 using System.Text;
-using Alvovio.Diag.Products.Autofix;
 using Alvovio.Diag.Database;
 using System.Windows.Markup;
 

@@ -9,8 +9,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Logging;
-using Alvovio.Diag.Framework.HTTP;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Alvovio.Diag.Products

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Products.EPClient.Core.Report;
 
 namespace Alvovio.Diag.Products.Report
 {
