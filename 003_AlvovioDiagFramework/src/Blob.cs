@@ -43,6 +43,8 @@ namespace Alvovio.Diag.Framework {
             Unicode,
             /// <summary>The data is Windows MBCS, not supported.</summary>
             MBCS,
+            // the names the EPClient log readers use
+            Unknown = Binary, Ansi = ANSI, Oem = MBCS, Utf8BOM = UTF8,
             None = Binary,
             MultiByte = MBCS,
             CodePage = MBCS,

@@ -57,6 +57,8 @@ namespace Alvovio.Diag.Tables
         {
             Admin,
             User,
+            GlobalExceptions,
+            ExceptionDetails,
         };
 
         #endregion

@@ -58,7 +58,12 @@ namespace Alvovio.Diag.Tables
 			Yes,
 			No,
 			On,
-			Off
+			Off,
+			Is32_LT,
+			Is64_LT,
+			// ServerOr64 writes Is32_LT/Is64_LT, Error74 reads them as oper32/oper64
+			oper32 = Is32_LT, oper64 = Is64_LT,
+			Undefined = NoData, NotPresent = NoData, Unknown = NoData
 		}
 		public Fields Columns { get; private set; }
 

@@ -241,6 +241,8 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            // the names the EPClient recognized versions use
+            NeedsUpdate = Supported, OutOfService = EndOfLife,
         }
 
     } // class SdProdVersionTbl

@@ -103,6 +103,7 @@ namespace Alvovio.Diag.Tables
             CurrentCulture, //separators, dates etc
             Text, // a plain text value (GetSmrVersion: the SMR dll's version)
             Opinion = SystemInformation, // the SystemInformation properties ScSystemInformation records
+            Runtime = DbVar, Local = DbVar, File = DbVar, // EPClient reads what DbVar.Set stored under these names
         }
 
         public enum Fields

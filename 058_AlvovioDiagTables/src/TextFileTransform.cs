@@ -122,7 +122,9 @@ namespace Alvovio.Diag.Tables
             Decrypt = Decrypted,
             Html = XslTransformedHtml,
             HtmlAsText = XslTransformedHtml,
-            ForceUnicode = PortableUnicode
+            ForceUnicode = PortableUnicode,
+            // the names the EPClient policy readers use for the decrypted contents
+            Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted
         }
         #endregion
     }

@@ -25,6 +25,9 @@ namespace Alvovio.Diag.Framework.Win
       SetPermissions    = 0x60000,
       SetOwner          = 0xA0000,
       Write             = CreateValue | CreateSubkey,
+      // the names the EPClient autofix and debug switches use
+      SetValue          = CreateValue,
+      Write_and_EnumKeySubKeys = Write | ListSubkeys,
 
       Full              = 0xF003F,
     }

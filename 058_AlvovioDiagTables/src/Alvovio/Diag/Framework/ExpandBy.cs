@@ -24,6 +24,8 @@ namespace Alvovio.Diag.Framework
         // a path taken as it is
         File = NoExpansion,
         Normal = NoExpansion,
+        // EPClient: a folder map name (%EPClient.Folder.ConfigDir%) and the Windows folder names of its exceptions (%PROGRAMFILES%)
+        System = FsRegMap, Signature = WindowsFolderVar,
         // the names the registry collectors use: the same as the one they are set to, or their own
         NoFileExpansion = NoExpansion,
         Unspecified = NoExpansion,

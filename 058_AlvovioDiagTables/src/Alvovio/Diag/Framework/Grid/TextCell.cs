@@ -29,7 +29,8 @@ namespace Alvovio.Diag.Framework.Grid
             /// </summary>
             WrapWithOverflow,
 
-            WrapNormal
+            WrapNormal,
+            Normal = WrapNormal
         }
 
         public WrapType TextWrapping { get; set; }
