@@ -8,7 +8,7 @@ using System.Collections.Generic;
 
 namespace Alvovio.Diag.Products
 {
-  class RHC_GUPConfiguration : Reporter
+  public class RHC_GUPConfiguration : Reporter
   {
     public override string ShortName
     {
