@@ -180,7 +180,7 @@ namespace Alvovio.Diag.Os
             return FileSys.DirUtils.LookupByName(db, parent_dir, name, view);
         }
 
-        public static IDirectoryInfo LookupFromRegistryValue(Db db, string keyPath, string valueName, SystemView view)
+        public static IDirectoryInfo LookupFromRegistryValue(Db db, string keyPath, string valueName, SystemView view = SystemView.Default)
         {
             RegistryCollector rc = new RegistryCollector(db);
             IFileInfoCollector fc = SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Settings, db);

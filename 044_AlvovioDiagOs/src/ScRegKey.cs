@@ -38,6 +38,9 @@ namespace Alvovio.Diag.Os
             /// expand all subkeys and values under this key
             /// </summary>
             SubKeys,
+
+            // the name EPClient uses for all subkeys at every depth
+            AllDepth = SubKeys,
         }
         #endregion
 

@@ -54,6 +54,7 @@ namespace Alvovio.Diag.Ui
 
         public enum UiType
         {
+            DEBUG_WIZARD,
             dialog,
             Wizard,
             DEBUG,
@@ -65,6 +66,12 @@ namespace Alvovio.Diag.Ui
         public event DisplayUiExtEventHandler DisplayUiExt;
 
         public static AppUi Current { get; protected set; }
+
+        /// <summary>The kind of UI a product asked to be shown in.</summary>
+        public UiType Displayed { get; set; }
+
+        /// <summary>The scan page extensions the products made (ScanUiExt.CreateUi adds itself).</summary>
+        public List<ScanUiExt> ScanUiExtList { get; } = new List<ScanUiExt>();
 
         public RebootType RebootState { get; protected set; }
 

@@ -115,6 +115,13 @@ namespace Alvovio.Diag.Tables {
       /// <param name="type"></param>
       /// <param name="return_if_not_found"></param>
       /// <returns>Found or not found object.</returns>
+      /// <summary>
+      /// The map entry of that name (names are unique), or null.
+      /// </summary>
+      public static FsRegMap Lookup(Db db, string name) {
+         return TableRow<FsRegMap, FsRegMapTbl>.Lookup(db, new SqlWhere().And(FsRegMapTbl.Name, SqlWhere.Operator.IS_EQUAL_TO, name), null);
+      }
+
       public static FsRegMap Lookup(Db db, string name, FsRegMapTbl.LinkType type, FsRegMap return_if_not_found) {
          // A lookup needs both the name and the link type to match. return_if_not_found is handed
          // to the base Lookup as the result to use when no row matches.

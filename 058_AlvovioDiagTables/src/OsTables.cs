@@ -47,7 +47,9 @@ namespace Alvovio.Diag.Tables
 		{
 			Dos_Machine, Dos_User, Dos_Process, WindowFolders, UserName, UserObjectName, ComputerName,
 			// the environment targets the Linux collector names
-			System = Dos_Machine, User = Dos_User, Process = Dos_Process
+			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
+			// EPClient reads the Windows folder CommonApplicationData
+			PROGRAM_DATA_DIR = WindowFolders
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)

@@ -121,7 +121,9 @@ namespace Alvovio.Diag.Tables
             BusinessLetterPerfect,
             WindowsSmallBusinessStarterLP,
             WindowsSmallBusinessEPProLP,
-            WindowsSmallBusinessBLP
+            WindowsSmallBusinessBLP,
+            // the short display name the EPClient summary document is filed under
+            Client_LT
         }
 
 

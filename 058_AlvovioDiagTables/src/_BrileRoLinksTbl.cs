@@ -94,6 +94,8 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public enum Key
         {
+            // the EPClient product's links: product id, support case product id, application type
+            PROD_PRODID = 13, CASE_PRODID = 14, APPTYPE = 15,
             SearchKb = 0,
             BrowseForums = 1,
             MyAlvovio = 2,

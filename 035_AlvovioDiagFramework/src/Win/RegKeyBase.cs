@@ -243,6 +243,13 @@ namespace Alvovio.Diag.Framework.Win
       return value;
     }
 
+    /// <summary>Read a value as text; default_value when it cannot be read.</summary>
+    public string GetStringValue (string name, string default_value)
+    {
+      RegValue value;
+      return TryGetValue (name, out value) ? value.StringValue : default_value;
+    }
+
     public bool TryGetValue (string name, out RegValue value)
     {
       WinError error;

@@ -15,5 +15,7 @@ namespace Alvovio.Help
         ProactiveFull = 5,
         // a product's default: all its data
         Full = AllData,
+        // the EPClient product's default: all its data
+        FIRST_MGMT_GRP = AllData,
     }
 }
