@@ -46,8 +46,7 @@ namespace Alvovio.Diag.Framework
                 DeleteIfPresent();
             } 
 
-            // Pass, Fail, Warning
-            if (reporter.Status != SdRptTbl.StatusType.Error)
+            // Every status, Error included, gets its report row
             {
                 SetSdRpt(WriteRptInfo());
                 _SdRpt.Write(_Db);

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The Endpoint Protection client plug-in (EPClient.dll): its scripts run by the script engine
+    /// from the assembly's resources, and the rules its reports apply to what the collectors stored.
+    /// </summary>
+    public class EPClientTests : IDisposable
+    {
+        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-ep-" + Guid.NewGuid().ToString("N"));
+        private readonly DbFile _Sdb;
+
+        public EPClientTests()
+        {
+            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
+            Directory.CreateDirectory(_Dir);
+            string template = Path.Combine(_Dir, "ValreFen.SdDb");
+            SdMessageBox.IsDisplayedByConsole = true;
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
+            ICopyDatabase copy = new CopyDatabase { Source = template, Destination = Path.Combine(_Dir, "Session.SdDb") };
+            copy.Copy();
+            _Sdb = new DbFile();
+            _Sdb.Write(copy.Destination);
+            UserSdb.Current.Sdb = _Sdb;
+            string lang = Path.Combine(_Dir, "SdLang.SdDb");
+            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
+            {
+                db.Open(lang);
+                new CreateDb(db).TableCreate(new LangStrTbl());
+            }
+            var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
+            new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
+        }
+
+        public void Dispose()
+        {
+            UserSdb.Current.Sdb = null;
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            _Sdb.Dispose();
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// Queues one script of EPClient.dll in a scan, as a product scan stores it, and runs the engine
+        /// (the assembly by its full path: the engine looks beside the test host otherwise).
+        /// </summary>
+        private void RunScript(string resourceName)
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                var scan = new Sql<SdProdScanTbl>(db);
+                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
+                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Reporter);
+                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
+                long scanId = scan.Insert();
+                new SdProdScriptFile(Path.Combine(_BinDir, "EPClient.dll"), resourceName, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
+            }
+            ScriptEngine.Current.Start(false);
+        }
+
+        [Fact]
+        public void PtpErrorsReportIsAnErrorForAPtsErrorCodeInTheAntivirusEvents()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                // an Application event of the antivirus as the event log collector stores it
+                var row = new Sql<EventLogTbl>(db);
+                row.AddField(EventLogTbl.LogName_LTH, "Application");
+                row.AddField(EventLogTbl.Source_LTH, "Alvovio AntiVirus");
+                row.AddField(EventLogTbl.EventID_LTH, 74L);
+                row.AddField(EventLogTbl.Date_LTH, DateTime.Now);
+                row.AddField(EventLogTbl.Message_LTH, "PTS failed with error code 14: access denied");
+                row.Insert();
+            }
+
+            RunScript("Alvovio.Diag.Products.Scripts.EPClient_Reporter.xaml");
+
+            using (var db = _Sdb.OpenDb())
+            {
+                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EPClient");
+                Assert.Equal("| EPClient_RPI_PTPErrors_TitleError_LT| ", report.Title);
+                Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
+            }
+        }
+    }
+}
