@@ -48,6 +48,8 @@ namespace Alvovio.Diag.Tables
 			Dos_Machine, Dos_User, Dos_Process, WindowFolders, UserName, UserObjectName, ComputerName,
 			// the environment targets the Linux collector names
 			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
+			// the Windows collectors' names (042)
+			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName,
 			// EPClient reads the Windows folder CommonApplicationData
 			PROGRAM_DATA_DIR = WindowFolders
 		}

@@ -8,7 +8,7 @@ namespace Alvovio.Diag.Framework.Win
   /// <summary>
   /// An open registry key, read only. WritableRegKey adds writing. Dispose (or Close) releases the handle.
   /// </summary>
-  public class RegKey : IDisposable
+  public partial class RegKey : IDisposable
   {
     /// <summary>How a key seen in two views relates: the same key, split here, or split at an ancestor.</summary>
     public enum KeyCompareResult
@@ -241,13 +241,6 @@ namespace Alvovio.Diag.Framework.Win
       if (!TryGetValue (name, out value, out error))
         throw new Win32Exception ((int)error);
       return value;
-    }
-
-    /// <summary>Read a value as text; default_value when it cannot be read.</summary>
-    public string GetStringValue (string name, string default_value)
-    {
-      RegValue value;
-      return TryGetValue (name, out value) ? value.StringValue : default_value;
     }
 
     public bool TryGetValue (string name, out RegValue value)

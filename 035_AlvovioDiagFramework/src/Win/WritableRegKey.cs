@@ -25,11 +25,11 @@ namespace Alvovio.Diag.Framework.Win
       SetPermissions    = 0x60000,
       SetOwner          = 0xA0000,
       Write             = CreateValue | CreateSubkey,
-      // the names the EPClient autofix and debug switches use
-      SetValue          = CreateValue,
+      // the name the EPClient debug switch uses
       Write_and_EnumKeySubKeys = Write | ListSubkeys,
 
       Full              = 0xF003F,
+      ReadKey           = 0x20019, SetValue = 0x0002, DeleteKey = Delete,
     }
 
     internal WritableRegKey (IntPtr hkey, RegPath path,

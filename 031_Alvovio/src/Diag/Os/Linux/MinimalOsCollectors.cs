@@ -1,8 +1,10 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Os.Linux
 {
+    // inside the namespace, so the Linux collectors win over the Windows ones of Alvovio.Diag.Os
+    using Alvovio.Help.DC;
+
     /// <summary>
     /// Supplies the Linux collector set for the minimal run.
     /// </summary>
