@@ -39,6 +39,9 @@ namespace Alvovio.Diag.Os
             /// </summary>
             SubKeys,
             Tree = SubKeys,
+
+            // the name EPClient uses for all subkeys at every depth
+            AllDepth = SubKeys,
         }
         #endregion
 

@@ -50,7 +50,9 @@ namespace Alvovio.Diag.Tables
 			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
 			// the Windows collectors' names (042)
 			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName,
-			EnvVar = Dos_Process, Environment = Dos_Process // 038's reports
+			EnvVar = Dos_Process, Environment = Dos_Process, // 038's reports
+			// EPClient reads the Windows folder CommonApplicationData
+			PROGRAM_DATA_DIR = WindowFolders
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)
