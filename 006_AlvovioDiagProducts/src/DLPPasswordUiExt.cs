@@ -1,13 +1,9 @@
 using System;
-using Alvovio.Diag.Collections;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Tables;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.Database;
-using OperatingSystem = Alvovio.Diag.Tables.OperatingSystem;
-using DiagUtil = Alvovio.Diag.Framework.DiagUtil;
 
 namespace Alvovio.Diag.Products
 {

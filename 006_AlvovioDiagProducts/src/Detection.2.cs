@@ -3,7 +3,6 @@ using System.IO;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os.Linux;
-using Alvovio.Diag.Os.Windows;
 using Alvovio.Diag.Products;
 using Alvovio.Help;
 

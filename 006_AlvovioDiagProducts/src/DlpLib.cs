@@ -3,7 +3,6 @@ using System.IO;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework.SReporter;
 using Alvovio.Diag.Tables;
-using Help;
 using Alvovio.Help;
 using Alvovio.Diag.Database.ProdScan;
 

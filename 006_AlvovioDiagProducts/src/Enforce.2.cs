@@ -55,7 +55,7 @@ namespace Alvovio.Diag.Products
 			ScanCategories = new List<CategoryType>();
 
 			// Any platform other than Win32 is handled as Linux.
-			if (Globals.OsProperties.Current.CodePlatform == Globals.PlatformId.Win32)
+			if (Globals.OsProperties.Current.CodePlatform == Globals.PlatformId.Windows)
 				_EnforceProduct = new EnforceWin(this); 
 			else
 				_EnforceProduct = new EnforceLinux(this);
@@ -156,7 +156,7 @@ namespace Alvovio.Diag.Products
 			switch (dotNet)
 			{
 				case UiDotNetType.DotNet45:
-					Ui.ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLP.DLPPasswordUi3Ext", this, categories);
+					Ui.ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLPPasswordUi3Ext", this, categories);
 					break;
 			}
 		}

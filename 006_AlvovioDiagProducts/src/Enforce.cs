@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Os.Windows;
 using Alvovio.Diag.Products;
 
 namespace Alvovio.Diag.Products

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO.Compression;
-using Alvovio.Diag.DbAccess;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.SymDiag;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

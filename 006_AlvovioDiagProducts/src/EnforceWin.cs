@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Products
 				case UiDotNetType.Net2Ui:
 					break;
 				case UiDotNetType.Net3Ui:
-					ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLP.DLPPasswordUi3Ext", ProductWrite, categories);
+					ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLPPasswordUi3Ext", ProductWrite, categories);
 					break;
 			}
 		}
@@ -194,7 +194,7 @@ namespace Alvovio.Diag.Products
 					break;
 
 				case UiDotNetType.Net3Ui:
-					ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLP.DLPPasswordUi3Ext", ProductWrite, new List<CategoryType>(uiProductScan.Checked));
+					ScanUiExt.Load("DLPUiExt3.dll", "Alvovio.Diag.Products.DLPPasswordUi3Ext", ProductWrite, new List<CategoryType>(uiProductScan.Checked));
 					break;
 			}
 		}

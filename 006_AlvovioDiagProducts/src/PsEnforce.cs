@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Xml.Xsl;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.DataCollector;
 using Alvovio.Help;
-using Alvovio.Help.Controls;
 using Alvovio.Diag.Framework;
-using Help;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Database;
-using Alvovio.Diag.Framework.Tables;
-using Alvovio.Diag.Framework.PsGrid;
-using Alvovio.Diag.Framework.PsHeadline;
 using Alvovio.Diag.Framework.PsDoc;
-using Alvovio.Diag.CrashProducer;
 namespace Alvovio.Diag.Products
 {
 	/// <summary>

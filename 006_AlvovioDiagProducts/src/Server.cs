@@ -10,23 +10,16 @@ using System.Xml.Serialization;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.UiPrm;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Database.ProdDef;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 
-using OsProcess = Alvovio.Diag.Os.Process;
-using RegistryPathList = Alvovio.Diag.Framework.Globals.RegistryPathList;
-using OsLib = Alvovio.Diag.Os.OsLib;
 using Db = Alvovio.Diag.Framework.Db;
-using DiagHelp = Alvovio.Diag.Tables.DiagHelp;
 
 namespace Alvovio.Diag.Products
 {
-	using PdCollection = Database.ProdDef.Collection;
 	using FileInfo = Os.FileInfo;
 
 	/// <summary>

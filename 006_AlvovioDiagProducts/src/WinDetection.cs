@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Alvovio.Help.DC;
-using Alvovio.Help.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Database;

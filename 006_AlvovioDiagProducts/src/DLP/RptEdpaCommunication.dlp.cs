@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Data;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Reports;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Globals;
 namespace Alvovio.Diag.Products.DLP

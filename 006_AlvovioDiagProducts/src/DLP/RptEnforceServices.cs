@@ -2,7 +2,6 @@ using Alvovio.Diag.Framework.SReporter;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using System.Collections.Generic;
-using Alvovio.Diag.Framework.Collectors;
 using Alvovio.Diag.Products.Report;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

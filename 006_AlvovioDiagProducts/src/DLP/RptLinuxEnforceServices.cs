@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Alvovio.Diag.Framework.Collectors;
 using Alvovio.Diag.Products.Report;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;

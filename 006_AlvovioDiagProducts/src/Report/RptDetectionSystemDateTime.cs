@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.UI;
 
 namespace Alvovio.Diag.Products.Report {
     public class RptDetectionSystemDateTime : RHC_SystemDateTime {
