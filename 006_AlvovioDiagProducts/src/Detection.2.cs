@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Products
             if (ProductWrite.Db == null)
                 return ProductStatus.Ok;
 
-            Os.FileInfo.CollectValue(ProductWrite.Db, versionFile);
+            Os.FileInfo.CollectValue(ProductWrite.Db, versionFile, SystemView.Host);
             ProductWrite.MapDir(SystemView.Host, installPath, mapDirName);
 
             return ProductStatus.Ok;

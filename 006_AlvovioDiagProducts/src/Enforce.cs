@@ -306,7 +306,7 @@ namespace Alvovio.Diag.Products
             IEnumerable<SdVersion> detection_versions = GetDetectionVersions();
             // A finding is raised only when at least one detection server version is strictly
             // lower than the Enforce version. With no detection rows there is no finding.
-            if (detection_versions.TrueForAny(ver => ver < enforce_version) == false)
+            if (detection_versions.TrueForAny(ver => ver.CompareTo(enforce_version) < 0) == false)
                 yield break;
 
             // If one Detection version is less than one Enforce version, do the report

@@ -8,6 +8,7 @@ using Alvovio.Diag.Database;
 using Alvovio.Help;
 using Alvovio.Diag.Os;
 using Alvovio.Help.DC;
+using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag;
 
 namespace Alvovio.Diag.Products

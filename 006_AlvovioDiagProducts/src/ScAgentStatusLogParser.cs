@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Products
             {
                 var FnList = new System.Collections.Generic.List<string>();
                 var Table = new DLPAgentStatusTbl();
-                String str = CreateTable.Sql(Table, ref FnList);
+                String str = CreateTable.Sql(Table, out FnList);
                 Sql.ExecuteNonScalar(_SDBB, str);
                 foreach (string Fn in FnList)
                 {

@@ -4,6 +4,7 @@ namespace Alvovio.Diag.Products {
     using Alvovio.Diag.Framework;
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
+    using Alvovio.Diag.Framework.Win;
     
     /// <summary>
     /// Records the path of the newest update folder under the install path for a manager or a

@@ -175,7 +175,11 @@ namespace Alvovio.Diag.Tables
             OK = RanOk,
             Done = RanOk,
             NA = RanOk,
-            SUCCESS = RanOk // WppDataCollector and ScWpp
+            SUCCESS = RanOk, // WppDataCollector and ScWpp
+            // the names the DLP collectors and reports use
+            ReportSuccess = RanOk, PASSED = RanOk, Complete = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
+            ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
+            Exception = RanErrorExceptionReported, ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
         };
 
         /// <summary>

@@ -241,6 +241,7 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            ExtendedSupport,
         }
 
     } // class SdProdVersionTbl

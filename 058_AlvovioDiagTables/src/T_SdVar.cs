@@ -103,6 +103,7 @@ namespace Alvovio.Diag.Tables
             CurrentCulture, //separators, dates etc
             Text, // a plain text value (GetSmrVersion: the SMR dll's version)
             Opinion = SystemInformation, // the SystemInformation properties ScSystemInformation records
+            System = SystemInformation, // the computer name as the DLP reports read it
         }
 
         public enum Fields
