@@ -208,7 +208,7 @@ namespace Alvovio.Diag.Products
         {
             using (Sql sql = new Sql(Db, sqltable))
             {
-                sql.AddFieldKeyword("MONITORNAME");
+                sql.AddField("MONITORNAME");
                 foreach (DataRow row in sql.ExecuteRows().Rows)
                 {
                     yield return row[0].ToString();
@@ -482,7 +482,7 @@ namespace Alvovio.Diag.Products
             {
                 table_source = new object[][] { current };
             }
-            report.Table = new Table()
+            report.Table = new PsDoc.Table()
             {
                 AlternateStyle = true,
                 DataSource = new FixedDataSource(new DataSourceColumn[]

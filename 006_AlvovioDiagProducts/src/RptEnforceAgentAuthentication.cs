@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Products
             if (rows.Length <= 0)
             {
                 // no auth_failure, good
-                ResultCode = 8;
+                ResultCode = Code.Green;
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
@@ -40,12 +40,12 @@ namespace Alvovio.Diag.Products
             if (DateTime.Compare(active_time, auth_time) > 0)
             {
                 // most recent message is from auth_failure
-                ResultCode = 1;
+                ResultCode = Code.Red;
                 ResultText = (string)rows[0]["Value"];
                 return;
             }
             // most resent message is from active_time, it will be good
-            ResultCode = 8;
+            ResultCode = Code.Green;
             string baseStr = LtString.Format("AgentAuthenticatedWith_LT", agent);
             ResultText =baseStr;
             ResultText = baseStr;
@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Products
             if (rows.Length <= 0)
             {
                 // no auth_failure, good
-                ResultCode = 8;
+                ResultCode = Code.Green;
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
@@ -83,12 +83,12 @@ namespace Alvovio.Diag.Products
             if (DateTime.Compare(active_time, auth_time) > 0)
             {
                 // most recent message is from auth_failure
-                ResultCode = 1;
+                ResultCode = Code.Red;
                 ResultText = (string)rows[0]["Value"];
                 return;
             }
             // most resent message is from active_time, it will be good
-            ResultCode = 8;
+            ResultCode = Code.Green;
             ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent)
                 + " " + LtString.Format("AuthenticationFailed_LT");
         }
@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Products
             if (rows.Length <= 0)
             {
                 // no auth_failure, good
-                ResultCode = 8;
+                ResultCode = Code.Green;
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
@@ -123,12 +123,12 @@ namespace Alvovio.Diag.Products
             if (DateTime.Compare(active_time, auth_time) > 0)
             {
                 // most recent message is from auth_failure
-                ResultCode = 1;
+                ResultCode = Code.Red;
                 ResultText = (string)rows[0]["Value"];
                 return;
             }
             // most resent message is from active_time, it will be good
-            ResultCode = 8;
+            ResultCode = Code.Green;
             ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
         }
     }

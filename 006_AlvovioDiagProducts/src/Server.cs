@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Products
 					string path = key.GetStringValue("ImagePath", null);
 					if (path != null)
 					{
-						string[] Unquote = FileSystem.UnquoteCommandLine(path);
+						string[] Unquote = Framework.WinApi.FileSystem.UnquoteCommandLine(path);
 						if (Unquote != null && Unquote.Length > 0)
 						{
 							// The first token is the executable; service arguments are dropped.

@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Products
 					{
 						// ImagePath may be quoted and carry arguments, so only the first token is
 						// kept as the executable.
-						string[] cmdLineSplitted = FileSystem.UnquoteCommandLine(imagePath);
+						string[] cmdLineSplitted = Framework.WinApi.FileSystem.UnquoteCommandLine(imagePath);
 						if (cmdLineSplitted != null && cmdLineSplitted.Length > 0)
 						{
 							imagePath = cmdLineSplitted[0];

@@ -18,7 +18,10 @@ namespace Alvovio.Diag.Framework.PsDoc
         Append = Yes,
         Never = No,
         Default0 = No,
-        Generic = No
+        Generic = No,
+        // the names the DLP proactive-service reports use: a message key, and text kept as formatted
+        INTL_MESSAGE = Yes,
+        NoChange = No
     }
 
     /// <summary>
