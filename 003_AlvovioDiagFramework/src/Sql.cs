@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Framework {
             }
         }
 
-        public void AddFields(string[] fieldNames) {
+        public void AddFields(params string[] fieldNames) {
             base.AddFields(fieldNames);
         }
 

@@ -7,6 +7,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Help;
 using Alvovio.Help.Database;
 using Alvovio.Help.Globals;
+using Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Products
 {

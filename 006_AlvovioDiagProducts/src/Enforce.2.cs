@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Products
 
 			// Categories are refreshed only when a database home was mapped; otherwise the list
 			// from OnInit, or an empty one, stays in place.
-			var dir = FsRegMap.Lookup(Db, "Enforce.DBHome");
+			var dir = FsRegMap.Lookup(Db, "Enforce.DBHome", FsRegMapTbl.LinkType.Dir, null);
 			if (dir != null)
 			{
 			    SetScanCategories(IsEnforceDbPresent);
@@ -112,7 +112,7 @@ namespace Alvovio.Diag.Products
 				// Under the .NET 2.0 UI the report extension is not loaded.
 				if (SdFactory.Return<Globals.IUiProperties>().UiDotNet == Globals.UiDotNet.Dotnet20)
 					return;
-				IAction action = Factory.ObjectFactory.CreateFromFile<IAction>(System.IO.Path.Combine(App.Current.ExecutionDir, "DLPUiExt3.dll"), "Alvovio.Diag.Products.ShowDLPProactiveServiceReport");
+				IAction action = Help.Factory.ObjectFactory.CreateFromFile<IAction>(System.IO.Path.Combine(App.Current.ExecutionDir, "DLPUiExt3.dll"), "Alvovio.Diag.Products.ShowDLPProactiveServiceReport");
 				if (action != null) action.Run();
 			}
 			catch (Exception ex)

@@ -118,7 +118,7 @@ namespace Alvovio.Diag.Products
                         sql.AddField(DLPTargetTypes.WalkStartDate_LTH, rw[3].ToString());
                         sql.AddField(DLPTargetTypes.TargetType_LTH, int.Parse(rw[4].ToString()));
 
-                        sql.Insert(DbException.Throw);
+                        sql.Insert(DbException.Throw.Always);
                     }
                 }
                 // Success is reported even when the query returned no rows.

@@ -110,7 +110,7 @@ namespace Alvovio.Diag.Products
                         // count(*) comes back as a number; it is turned into an int through its
                         // string form.
                         sql.AddField(DLPAgentsInstalled.Count_LTH, int.Parse(rw[1].ToString()));
-                        sql.Insert(DbException.Throw);
+                        sql.Insert(DbException.Throw.Always);
                     }
                 }
                 result = SdCmdTbl.Status.ReportSuccess;
@@ -174,7 +174,7 @@ namespace Alvovio.Diag.Products
                     // ID is compared as an int here, while ScServerList inserts it from a string.
                     writesql.Where.And<int>(DLPServerListTbl.ID_LTH, SqlWhere.Operator.Equal, id);
 
-                    writesql.Update(DbException.Throw);
+                    writesql.Update(DbException.Throw.Always);
                 }
             }
             catch (Exception e)

@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Database;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
 {

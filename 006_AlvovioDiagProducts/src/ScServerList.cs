@@ -110,7 +110,7 @@ namespace Alvovio.Diag.Products
                         sql.AddField(DLPServerListTbl.Port_LTH, int.Parse(rw[3].ToString()));
                         sql.AddField(DLPServerListTbl.Version_LTH, rw[4].ToString());
 
-                        sql.Insert(DbException.Throw);
+                        sql.Insert(DbException.Throw.Always);
                     }
                     result = SdCmdTbl.Status.ReportSuccess;
                 }

@@ -489,7 +489,7 @@ namespace Alvovio.Diag.Framework
             ScriptProgress = new ProgressController(BackgroundWorker, "Script");
         }
 
-        protected void ResetProgress(Help.ProgressModeType mode, LtStringEx operation, long? range, int update_step = 1)
+        protected void ResetProgress(Help.ProgressModeType mode, LtStringEx operation, long? range = null, int update_step = 1)
         {
             ScGlobal.ProgressSubItem.Reset(mode, operation, range, update_step);
             if (ScriptProgress != null)
