@@ -103,7 +103,11 @@ namespace Alvovio.Diag.Tables
             OpenUpdateCase = 6,
             CollectCustomFiles = 7,
             ProductLandingPage = 8,
-            TrainingKbClicked = 9
+            TrainingKbClicked = 9,
+            // the DLP agent's resource links
+            InstallGuide = 10,
+            Manuals = 11,
+            Tshoot = 12
         }
         #endregion
     }

@@ -23,6 +23,7 @@ namespace Alvovio.Diag.Framework
         FsRegMapMulti = 13,
         // a path taken as it is
         File = NoExpansion,
+        Disk = NoExpansion,
         Normal = NoExpansion,
         // the names the registry collectors use: the same as the one they are set to, or their own
         NoFileExpansion = NoExpansion,
