@@ -8,4 +8,12 @@ namespace Alvovio.Help
     {
         void Run();
     }
+
+    /// <summary>
+    /// A step run for an item, such as the menu entry that was clicked.
+    /// </summary>
+    public interface IAction<T>
+    {
+        void Run(T item);
+    }
 }
