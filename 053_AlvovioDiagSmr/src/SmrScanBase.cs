@@ -8,6 +8,7 @@ using Microsoft.Win32.SafeHandles;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Framework.WinApi;
+using OsApi = Alvovio.Help.OsApi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
@@ -208,7 +209,7 @@ namespace Alvovio.Diag.Smr
         using (App.Current.Sdb.OpenDb())
         {
           string md5 = "", sha256 = "";
-          FileInfoCollector.ComputeFileHashes(shasta_pathname, ref md5, ref sha256); 
+          FileInfoCollector.ComputeFileHashes(shasta_pathname, out md5, out sha256); 
           shasta_info = new SmrFileInfo(shasta_pathname, md5, sha256);
         }
         return shasta_info;

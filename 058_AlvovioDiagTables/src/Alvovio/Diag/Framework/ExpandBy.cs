@@ -41,5 +41,15 @@ namespace Alvovio.Diag.Framework
         SD_PATH = DosProcessVar,
         SD_CUSTOM_FILES = DosUserVar,
         SYSTEM_PATH_NO_SUB = DosSystemVar,
+        // the names the threat scan uses: a path as it is (its wildcards reach the subdirectories and
+        // files), through the process environment, through the Windows folders
+        Subdirs = NoExpansion,
+        Files = NoExpansion,
+        Environment = DosProcessVar,
+        WinFolders = WindowsFolderVar,
+        Drive = WindowsFolderVar,
+        // the Windows collectors' names (042, 055): a path given whole, a product variable, a registry value
+        UseNotDefined = NoExpansion, UseApp = NoExpansion, All = NoExpansion, Item = NoExpansion, Value = ProductVar,
+        Registry = RegKeyLocal, ExpandByExpandRegValue = RegKeyLocal, ExpandByExpandRegFullValue = RegKey64Local, Guid_Registry = RegForFile,
     }
 }
