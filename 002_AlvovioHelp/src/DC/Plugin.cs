@@ -98,7 +98,7 @@ public class Plugin<T>
 
         foreach (Type type in types)
             {
-            if (typeof(T).IsAssignableFrom(type))
+            if (typeof(T).IsAssignableFrom(type) && !type.IsAbstract)
                 {
                 T    instance = (T)Activator.CreateInstance(type);
                 var  minfo    = instance.GetType().GetMethod(_InitFunction);
