@@ -176,6 +176,8 @@ namespace Alvovio.Diag.Tables
             Done = RanOk,
             NA = RanOk,
             SUCCESS = RanOk, // WppDataCollector and ScWpp
+            // the names 038's reports end a run with
+            Passed = RanOk, normal = RanOk, warning = Warning, Failed = RanError, FailedAboveTheLine = RanError, SystemFailure = RanError, Retry = RanError, MinFlags = RanError,
             // the names the DLP collectors and reports use
             ReportSuccess = RanOk, PASSED = RanOk, Complete = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
