@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Alvovio.Help.DC;
-using Alvovio.Help.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Database;
@@ -39,7 +38,7 @@ namespace Alvovio.Diag.Products
 					{
 						// ImagePath may be quoted and carry arguments, so only the first token is
 						// kept as the executable.
-						string[] cmdLineSplitted = FileSystem.UnquoteCommandLine(imagePath);
+						string[] cmdLineSplitted = Framework.WinApi.FileSystem.UnquoteCommandLine(imagePath);
 						if (cmdLineSplitted != null && cmdLineSplitted.Length > 0)
 						{
 							imagePath = cmdLineSplitted[0];

@@ -182,7 +182,11 @@ namespace Alvovio.Diag.Tables
             Complete = RanOk, Completed = RanOk, Excluded = RanOk, ContinueScan = RanOk,
             Failure = RanError, ExecutionError = RanError, RunWithProblems = RanError, ErrorScan = RanError,
             Exception = RanErrorExceptionNotReported, NoData = RanErrorNotPresent, NotAvailable = RanErrorNotPresent,
-            Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs
+            Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs,
+            // the names the DLP collectors and reports use
+            ReportSuccess = RanOk, PASSED = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
+            ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
+            ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
         };
 
         /// <summary>

@@ -241,6 +241,7 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            ExtendedSupport,
             // the names the EPClient recognized versions use
             NeedsUpdate = Supported, OutOfService = EndOfLife,
         }
