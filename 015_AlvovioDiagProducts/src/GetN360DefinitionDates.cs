@@ -2,6 +2,8 @@ using System;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Framework.Win;
+using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 
 namespace Alvovio.Diag.Products
 {
@@ -68,7 +70,7 @@ namespace Alvovio.Diag.Products
                 else
                 {
                     string msg = "silo id not found for product " + ForProduct + " OS Full Name" + N360.InstalledOS.Name + " OS type " + N360.InstalledOS.OsType.ToString();
-                    Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Warn, msg), true);
+                    Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Warn, msg));
                 }
             }
             catch (Exception ex)

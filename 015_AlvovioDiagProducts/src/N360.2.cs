@@ -14,11 +14,9 @@ using Alvovio.Help;
 using Text = System.Text.RegularExpressions;
 using SDF = Alvovio.Diag.Framework;
 using LtStr = Alvovio.Diag.Framework.LtString;
-using DbStr = Alvovio.Diag.Ui.DbSingular;
-using UiStr = Alvovio.Diag.Ui.UiString;
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
-using ProductType = Alvovio.Help.Database.ProductType;
-using ProductStatus = Alvovio.Help.Database.ProductStatus;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
+using ProductType = Alvovio.Diag.Database.ProductType;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 namespace Alvovio.Diag.Products
 {
@@ -154,7 +152,7 @@ namespace Alvovio.Diag.Products
         /// Summary document is written only for an installed product, but the help links are
         /// written even when detection fails or throws.
         /// </summary>
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             try
             {

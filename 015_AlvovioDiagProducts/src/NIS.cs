@@ -11,7 +11,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Help;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
 namespace Alvovio.Diag.Products
 {
@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Products
         /// <summary>
         /// Finds the product in the system
         /// </summary>
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             try
             {

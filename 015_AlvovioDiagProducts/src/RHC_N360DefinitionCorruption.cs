@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {
@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Products
         /// AddReports is a field, so calling Add twice on the same instance queues all seven
         /// scripts again and adds the earlier ones a second time.
         /// </summary>
-        public void Add(SeScriptFile seScriptFile, Script script, string scanGuid, string sourceFile)
+        public void Add(ScriptFileLoader seScriptFile, Script script, string scanGuid, string sourceFile)
         {
             AddReports.Add(new AddReport("Selsarex.dll", "Alvovio.Diag.Products.Scripts.DefinitionCorruption.RHC_NISVirusDefs.xaml"));
 

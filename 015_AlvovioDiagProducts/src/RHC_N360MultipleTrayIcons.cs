@@ -5,15 +5,15 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using DbStr = Alvovio.Diag.Ui.DbSingular;
 using DL = Alvovio.Diag.Framework.DebugLog;
+using Win = Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using LanguageString = Alvovio.Diag.Framework.LtString;
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {
-    public class RHC_N360MultipleTrayIcons : Reporter
+    public class RHC_N360MultipleTrayIcons : ReporterWithAutofix
     {
         const string KeyPath = @"HKCU\Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\TrayNotify";
         const string ValueName = "IconStreams";

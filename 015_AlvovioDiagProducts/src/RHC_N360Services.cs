@@ -2,7 +2,7 @@ using Alvovio.Diag.Tables;
 using NIS = Alvovio.Diag.Products.N360;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
-using Alvovio.Diag.OsTables;
+using Alvovio.Diag.Database;
 using System.Collections.Generic;
 
 namespace Alvovio.Diag.Products
@@ -70,7 +69,7 @@ namespace Alvovio.Diag.Products
         /// Gets the list of additional reports to run
         /// </summary>
         /// <param name="scanGuid">string containing a guid completely identifying this scan</param>
-        public void Add(SeScriptFile seScriptFile, Script script, string scanGuid, string sourceFile)
+        public void Add(ScriptFileLoader seScriptFile, Script script, string scanGuid, string sourceFile)
         {
             // Each call appends seven more entries to the shared list, so a second call adds the
             // first batch to the script file again along with the new one.

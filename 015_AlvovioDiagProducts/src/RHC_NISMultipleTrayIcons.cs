@@ -3,7 +3,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Help;
 using Alvovio.Diag.Ui;
 using System.Windows.Forms;
@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Products
     /// Flags a registry tray-icon cache that lists more than one running NIS icon, and can clear
     /// that cache.
     /// </summary>
-    public class RHC_NISMultipleTrayIcons : Reporter
+    public class RHC_NISMultipleTrayIcons : ReporterWithAutofix
     {
         private const string KeyPath = @"HKCU\Software\Classes\Local Settings\Software\Microsoft\Windows\CurrentVersion\TrayNotify";
         private const string ValueName = "IconStreams";

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.OsTables;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using System.Windows.Forms;
 
 namespace Alvovio.Diag.Products
@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Products
     /// Checks that the ProfileList "Public" value holds the default public folder path in both the
     /// 64-bit and the 32-bit registry views.
     /// </summary>
-    public class RHC_NISProfileList : Reporter
+    public class RHC_NISProfileList : ReporterWithAutofix
     {
         private const string KeyPath = @"HKLM\Software\Microsoft\Windows NT\CurrentVersion\ProfileList";
         private const string ValueName =  "Public";

@@ -1,8 +1,7 @@
-using Alvovio.Diag.OsTables;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 
 namespace Alvovio.Diag.Products

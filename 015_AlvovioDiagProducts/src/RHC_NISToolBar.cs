@@ -7,8 +7,7 @@ using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database.ProdScan;
-using Alvovio.Diag.Framework.Db;
+using Alvovio.Diag.Database.ProdScan;
 using Newtonsoft.Json.Linq;
 
 
@@ -79,7 +78,7 @@ namespace Alvovio.Diag.Products {
                 CheckToolBarInFireFox();
                 // Only the Default Chrome profile of the owning user is inspected; other profiles
                 // are never read.
-                chromeExtensionPath = Expand.Value(Db, Expand.By.Owner, @"%LocalApplicationData%\Google\Chrome\User Data\Default\Preferences");
+                chromeExtensionPath = Expand.Value(Db, ExpandBy.WindowsFolderVar, @"%LocalApplicationData%\Google\Chrome\User Data\Default\Preferences");
 
                 if (File.Exists(chromeExtensionPath)) {
                     CheckToolBarInChrome();

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
-using Alvovio.Diag.OsTables;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 
 

@@ -3,9 +3,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Os.MS.VB;
-using Alvovio.Help.Database.ProdScan;
-using Alvovio.Diag.Framework.Db;
+using Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Diag.Products {
     /// <summary>

@@ -14,9 +14,9 @@ namespace Alvovio.Diag.Products {
     public class ScLastModifiedSubDirs : ScDirs {
         public long LastModifiedDirectoryId { get; private set; }
 
-        protected override void PostCollect(FileInfoCollector collector) {
+        protected override void PostCollect(Alvovio.Help.DC.IFileInfoCollector collector) {
             base.PostCollect(collector);
-            string firefoxProfilePath = Expand.Value(this.Db, Expand.By.Owner, @"%ApplicationData%\Mozilla\Firefox\Profiles");
+            string firefoxProfilePath = Expand.Value(this.Db, ExpandBy.WindowsFolderVar, @"%ApplicationData%\Mozilla\Firefox\Profiles");
             if (string.IsNullOrEmpty(firefoxProfilePath))
                 return;
 

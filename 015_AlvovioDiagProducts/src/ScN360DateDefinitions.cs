@@ -2,7 +2,6 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Os.MS.VB;
 
 namespace Alvovio.Diag.Products {
     /// <summary>
@@ -24,22 +23,20 @@ namespace Alvovio.Diag.Products {
 
             try {
                 ScRegKeys RegKeys = new ScRegKeys();
-                // The silo ID is prefixed directly to the key name with no separator, e.g. a silo
-                // ID of "X" gives "HKLM\SOFTWARE\Selsarex\XSharedDefs".
                 string SiloID = SdProdVar.Get<string>(Db, "N360.SiloID", "N360");
 
                 ScRegKey collectDefDate = new ScRegKey();
                 // Both keys are read through the Wow64 registry view.
                 collectDefDate.SystemView = SystemView.Wow64;
                 collectDefDate.Collect = ScRegKey.CollectType.Subkeys;
-                collectDefDate.ExpandBy = Expand.By.None;
-                collectDefDate.Key = @"HKLM\SOFTWARE\Selsarex\" + SiloID + "SharedDefs";
+                collectDefDate.ExpandBy = ExpandBy.None;
+                collectDefDate.Key = @"HKLM\SOFTWARE\Selsarex\" + SiloID + @"\SharedDefs";
 
                 ScRegKey collectInstallationDate = new ScRegKey();
                 collectInstallationDate.SystemView = SystemView.Wow64;
                 collectInstallationDate.Collect = ScRegKey.CollectType.Subkeys;
-                collectInstallationDate.ExpandBy = Expand.By.None;
-                collectInstallationDate.Key = @"HKLM\SOFTWARE\Selsarex\" + SiloID + "ProductInfo";
+                collectInstallationDate.ExpandBy = ExpandBy.None;
+                collectInstallationDate.Key = @"HKLM\SOFTWARE\Selsarex\" + SiloID + @"\ProductInfo";
 
                 RegKeys.Keys.Add(collectDefDate);
                 RegKeys.Keys.Add(collectInstallationDate);

@@ -2,7 +2,6 @@ using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Os.MS.VB;
 
 namespace Alvovio.Diag.Products {
     /// <summary>

@@ -3,7 +3,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Win;
 
 namespace Alvovio.Diag.Products
 {
@@ -29,16 +28,14 @@ namespace Alvovio.Diag.Products
 				ScRegKey key1 = new ScRegKey();
 				key1.SystemView = SystemView.All;
 				key1.Collect = ScRegKey.CollectType.Recursive;
-				key1.ExpandBy = Expand.By.None;
-				// The silo string is joined straight onto the key name, e.g. silo "NIS" gives
-				// HKLM\SOFTWARE\Selsarex\NISSharedDefs.
-				key1.Key = @"HKLM\SOFTWARE\Selsarex\" + silo + "SharedDefs";
+				key1.ExpandBy = ExpandBy.None;
+				key1.Key = @"HKLM\SOFTWARE\Selsarex\" + silo + @"\SharedDefs";
 
 				ScRegKey key2 = new ScRegKey();
 				key2.SystemView = SystemView.All;
 				key2.Collect = ScRegKey.CollectType.Recursive;
-				key2.ExpandBy = Expand.By.None;
-				key2.Key = @"HKLM\SOFTWARE\Selsarex\" + silo + "ProductInfo";
+				key2.ExpandBy = ExpandBy.None;
+				key2.Key = @"HKLM\SOFTWARE\Selsarex\" + silo + @"\ProductInfo";
 
 				cmd.Keys.Add(key1);
 				cmd.Keys.Add(key2);

@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using System.Security.Cryptography.X509Certificates;
 using NIS = Alvovio.Diag.Products.N360;
-using Alvovio.Diag.SdLib.Ui;
 using Alvovio.Diag.Tables;
 using Db = Alvovio.Diag.Framework;
 using SDF = Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Presenter;
-using Alvovio.Diag.SdLib.Os;
-using Alvovio.RulesEngine;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using System.Windows.Forms;

@@ -38,6 +38,8 @@ namespace Alvovio.Diag.Os
             /// expand all subkeys and values under this key
             /// </summary>
             SubKeys,
+            // the names the Selsarex definition-date collectors use
+            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys,
         }
         #endregion
 

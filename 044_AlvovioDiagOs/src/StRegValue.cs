@@ -445,7 +445,7 @@ namespace Alvovio.Diag.Os
 		public string ExpandedValue { get; private set; }
 
 		// Whether the value exists.
-		internal bool Exists { get; private set; }
+		public bool Exists { get; private set; }
 
 		// WinError code if error occured.
 		public WinError Error { get; private set; }

@@ -56,6 +56,8 @@ namespace Alvovio.Diag.Tables
             Failure = CmdError,
             // the names the Linux collectors log their start and end with
             Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
+            // the Selsarex definition-date formatters log a value they could not read with this
+            Warn = DataNotCollected,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -175,7 +175,12 @@ namespace Alvovio.Diag.Tables
             OK = RanOk,
             Done = RanOk,
             NA = RanOk,
-            SUCCESS = RanOk // WppDataCollector and ScWpp
+            SUCCESS = RanOk, // WppDataCollector and ScWpp
+            // names the EPClient commands and reports return
+            Complete = RanOk, Completed = RanOk, Excluded = RanOk, ContinueScan = RanOk,
+            Failed = RanError, Failure = RanError, ExecutionError = RanError, RunWithProblems = RanError, ErrorScan = RanError,
+            Exception = RanErrorExceptionNotReported, NoData = RanErrorNotPresent, NotAvailable = RanErrorNotPresent,
+            Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs
         };
 
         /// <summary>

@@ -18,6 +18,8 @@ namespace Alvovio.Diag.Framework.Win
     [Flags]
     public enum DesiredAccess : int
     {
+      // the names the Selsarex autofixes open their keys with
+      AllAccess         = Full, AllPermissions = Full,
       CreateValue       = 0x0003,
       CreateSubkey      = 0x002C,
       ListSubkeys       = 0x0009,

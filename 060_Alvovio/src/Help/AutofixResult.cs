@@ -7,6 +7,8 @@ namespace Alvovio.Help {
 		Succeeded       = 0,
 		SucceededReboot = 1,
 		Error           = 2,
-		Canceled        = 3
+		Canceled        = 3,
+		// the names the Selsarex autofixes return
+		Success = Succeeded, SuccessRebootRequired = SucceededReboot, RebootRequired = SucceededReboot, Cancel = Canceled
 	}
 }

@@ -45,7 +45,9 @@ namespace Alvovio.Diag.Database {
 			SYSTEM, Scan, ScanFirst, SdProductServices, Security, SecurityBp, SecurityStatus, Settings, Shortcuts, Smrl,
 			Sql, StandDataScan, StandDiag, Standard, StandardData, Status, Support, SymBackupLog, SysCfg, System,
 			SystemState, Systemhealth, TargetAnalyzer, TestsConnectivity, Threats, Uninstall, Uninstallation, Updates,
-			UsageProblem, Utility, Virus_Sig, Warranty, XtndDiag
+			UsageProblem, Utility, Virus_Sig, Warranty, XtndDiag,
+			// the Selsarex reports' categories
+			Troubleshooting, Tools
 		};
 	}
 }
