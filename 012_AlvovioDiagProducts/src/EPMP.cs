@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Win.Proc.Scalar;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +13,6 @@ using Alvovio.Diag.Products.Report.Selsarex;
 using System.Security.AccessControl;
 using System.Security.Principal;
 using Alvovio.Diag.Products.Product;
-using Alvovio.Diag.Resources;
 using System.Reflection;
 
 namespace Alvovio.Diag.Products {

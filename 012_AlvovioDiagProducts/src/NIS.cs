@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework.Win;
 using System.Xml.XPath;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Tree;
 
 namespace Alvovio.Diag.Products {
     /// <summary>

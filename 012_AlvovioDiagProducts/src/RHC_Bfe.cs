@@ -20,6 +20,7 @@ using Alvovio.Diag.Ui;
 using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Help;
 
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -588,9 +589,7 @@ namespace Alvovio.Diag.Products
 
                     Cursor.Current = Cursors.Default;
 
-                    // This compares against a fresh result. It relies on AutofixResult equality,
-                    // not reference identity, to detect the reboot case.
-                    if (_AutoFixResult == new AutofixResult().SucceededReboot(true))    // Changed on 07/12/2016 to cover TFS #741109
+                    if (_AutoFixResult.IsRebootRequired)    // Changed on 07/12/2016 to cover TFS #741109
                     {
                         DialogResult result = LtMessageBox.Show("RHC_Bfe_Service_Continue_Reboot_LT", "RHC_Bfe_Service_Continue_RebootCaption_LT", MessageBoxButtons.YesNo);
                         // If the user declines the reboot, the result becomes plain success.

@@ -1,11 +1,9 @@
-using LibShared;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Win;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Help;
 using System;
@@ -14,6 +12,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 namespace Alvovio.Diag.Products
 {
     /// <summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Factory;
+using Alvovio.Help.Factory;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Framework.WinApi;
@@ -16,6 +16,7 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.Globals;
 
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 namespace Alvovio.Diag.Products
 {
    public class RHC_UpdateFailure : ReporterWithAutofix

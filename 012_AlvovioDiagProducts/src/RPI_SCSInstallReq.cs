@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Management;
-using Alvovio.Diag.Os.InternalData;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework.Win;
 

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using Alvovio.Diag.Factory;
+using Alvovio.Help.Factory;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Ui;

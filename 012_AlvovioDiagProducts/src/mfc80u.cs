@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Tables.Names;
-using Alvovio.Diag.SdsApplication;
 using Alvovio.Help;
 using Alvovio.Help.DC;
-using Alvovio.Win;
 using MsftOs = Microsoft.Win32;
 using Reg = Alvovio.Diag.Framework.Win.RegKey;
 

@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Framework
             IsCompleted = true;
         }
 
-        public Alvovio.Help.AutofixResult Fix(out string errorMsg)
+        public Alvovio.Diag.Reporting.AutofixResult Fix(out string errorMsg)
         {
             var dialog = SdFactory.Create<IAutofixDialog>();
             dialog.Autofix2 = this;

@@ -12,7 +12,7 @@ namespace Alvovio.Help
     /// </summary>
     public interface IAutofixHandlerBackground : IAutofixHandler
     {
-        AutofixResult AutofixResult { get; set; }
+        Diag.Reporting.AutofixResult AutofixResult { get; set; }
         string ErrorMesg { get; set; }
         /// <summary>
         /// Settable delegate rather than an event, so assigning replaces any earlier handler

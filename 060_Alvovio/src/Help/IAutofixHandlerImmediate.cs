@@ -12,6 +12,6 @@ namespace Alvovio.Help
         /// errorMsg is an out parameter, so every implementation must assign it on each path,
         /// including success.
         /// </summary>
-        AutofixResult Fix(out string errorMsg);
+        Diag.Reporting.AutofixResult Fix(out string errorMsg);
     }
 }

@@ -8,7 +8,7 @@ namespace Alvovio.Help.AutoFix
     public interface IAutofixDialog : UI.IWindowViewModel
     {
         IAutofix2 Autofix2 { get; set; }
-        AutofixResult Result { get; }
+        Diag.Reporting.AutofixResult Result { get; }
         string ErrorMessage { get; }
     }
 }
