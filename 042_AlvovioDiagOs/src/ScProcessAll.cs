@@ -1,139 +1,118 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
-using System.Linq;
-using System.ServiceProcess;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using WinApi = Alvovio.Diag.Framework.WinApi;
+using Alvovio.Help;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Os
 {
     /// <summary>
-    /// Collects the running processes: one ProcessTbl row each (its image file collected as FileId),
-    /// its modules (ProcessModule) and threads (ProcessThread), and the three grid views. With a
-    /// ProcessList, only the processes that host the listed services.
+    /// Collects the running processes (with their modules and threads) into the process tables and
+    /// writes their views. With ProcessList given, only the processes of those services.
     /// </summary>
     public class ScProcessAll : Collector
     {
-        public ScProcessAll() { }
-        public ScProcessAll(BackgroundWorker workerThread) : base(workerThread) { }
-
         public List<ScProcess> ProcessList { get; set; }
 
-        /// <summary>The process columns that lead the module and thread views.</summary>
+        /// <summary>
+        /// The columns every process view starts with.
+        /// </summary>
         public static Field[] ProcessFirstFields()
         {
-            return new Field[] { ProcessTbl.ProcessName_LTH, ProcessTbl.ProcessID_LTH };
-        }
-
-        /// <summary>
-        /// Collects the minidump files (*.dmp) a product leaves in path, with its subdirectories when
-        /// includeSubdirs is set.
-        /// </summary>
-        public static void AddMinidumpPath(Db db, string path, bool includeSubdirs)
-        {
-            if (string.IsNullOrEmpty(path) || !Directory.Exists(path))
-                return;
-            var collector = new FileInfoCollector(db);
-            foreach (string file in Directory.GetFiles(path, "*.dmp", includeSubdirs ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly))
-                collector.CollectFileInfo(file, SystemView.Default);
+            return new Field[] { ProcessTbl.ProcessID_LTH, ProcessTbl.ProcessName_LTH };
         }
 
         public override SdCmdTbl.Status Run()
         {
-            var dcFile = new FileInfoCollector(Db);
-            Sql.TransactionBegin(Db);
-            foreach (System.Diagnostics.Process process in SelectProcesses())
-            {
-                using (process)
-                {
-                    CheckForCancel();
-                    Write(dcFile, process);
-                }
-            }
-            Sql.TransactionEnd(Db);
+            HashSet<int> serviceProcessIds = ServiceProcessIds();
+            Process[] processes = Process.GetProcesses();
+            ResetProgress(ProgressModeType.Total, (LtStringEx)"GetProcesses_LT", processes.Length);
 
-            Sql sql = new Sql(Db, ProcessTbl.ToString());
-            sql.AddFields(ProcessFirstFields());
-            sql.AddFields(new Field[] { ProcessTbl.Bit_LTH, ProcessTbl.MainWindowTitle_LTH, ProcessTbl.PriorityClass_LTHD,
-                                        ProcessTbl.HandleCount_LTH, ProcessTbl.ModuleCount_LTH, ProcessTbl.ThreadCount_LTH,
-                                        ProcessTbl.WorkingSet64_LTH, ProcessTbl.PrivateMemorySize64_LTH, ProcessTbl.StartTime_LTH,
-                                        ProcessTbl.TotalProcessorTimeSecs_LTH });
-            FsFiles.DisplayFileColumns(sql, ProcessTbl.FileIdFK, false);
-            new ScGridView(sql, new ObjectName(this), "Os_LT\\Processes_LT\\Processes_LT").Write(Db);
+            Sql.TransactionBegin(Db);
+            var dcFile = new FileInfoCollector(Db);
+            foreach (Process process in processes)
+            {
+                IncrementProgress();
+                if (serviceProcessIds != null && !serviceProcessIds.Contains(process.Id))
+                    continue;
+                Write(dcFile, process, BackgroundWorker);
+            }
+
+            WriteView();
             ProcessModule.WriteViewModules(Db);
             ProcessThread.WriteViewThreads(Db);
+            Sql.TransactionEnd(Db);
             return SdCmdTbl.Status.RanOk;
         }
 
-        private IEnumerable<System.Diagnostics.Process> SelectProcesses()
+        /// <summary>
+        /// The process ids of the services in ProcessList, as the service table holds them; null
+        /// (every process) when no list is given.
+        /// </summary>
+        private HashSet<int> ServiceProcessIds()
         {
-            System.Diagnostics.Process[] all = System.Diagnostics.Process.GetProcesses();
             if (ProcessList == null || ProcessList.Count == 0)
-                return all;
+                return null;
             var ids = new HashSet<int>();
             foreach (ScProcess item in ProcessList)
             {
-                try
-                {
-                    using (var service = new ServiceController(item.ServiceName))
-                        ids.Add((int) WinApi.Service.GetProcessStatus(service).dwProcessId);
-                }
-                catch (Exception) { }
+                Service service = Service.Lookup(Db, item.ServiceName);
+                if (service != null && service.ProcessId != 0)
+                    ids.Add(service.ProcessId);
             }
-            return all.Where(p => ids.Contains(p.Id));
+            return ids;
         }
 
-        private void Write(FileInfoCollector dcFile, System.Diagnostics.Process process)
+        private void Write(FileInfoCollector dcFile, Process process, BackgroundWorker worker)
         {
-            int bit = Read(() => WinApi.Process.IsWow64Process(process) || !Environment.Is64BitOperatingSystem ? 32 : 64, 0);
-            var row = new Alvovio.Diag.Tables.Process
-            {
-                ProcessId = process.Id,
-                Name = Read(() => process.ProcessName, string.Empty),
-                WindowTitle = Read(() => process.MainWindowTitle, string.Empty),
-                Bit = bit,
-                PriorityClass = Read(() => process.PriorityClass, default(System.Diagnostics.ProcessPriorityClass)),
-                HandleCount = Read(() => process.HandleCount, 0),
-                ModuleCount = Read(() => process.Modules.Count, 0),
-                ThreadCount = Read(() => process.Threads.Count, 0),
-                MaxWorkingSet = Read(() => (int) process.MaxWorkingSet, 0),
-                MinWorkingSet = Read(() => (int) process.MinWorkingSet, 0),
-                NonpagedSystemMemorySize = Read(() => process.NonpagedSystemMemorySize64, 0L),
-                PagedMemorySize = Read(() => process.PagedMemorySize64, 0L),
-                PeakPagedMemorySize = Read(() => process.PeakPagedMemorySize64, 0L),
-                PeakVirtualMemorySize = Read(() => process.PeakVirtualMemorySize64, 0L),
-                PeakWorkingSet = Read(() => process.PeakWorkingSet64, 0L),
-                PrivateMemorySize = Read(() => process.PrivateMemorySize64, 0L),
-                VirtualMemorySize = Read(() => process.VirtualMemorySize64, 0L),
-                WorkingSet = Read(() => process.WorkingSet64, 0L),
-                ProcessorAffinityMask = Read(() => (int) process.ProcessorAffinity, 0),
-                IsUiResponding = Read(() => process.Responding, false),
-                SessionId = Read(() => process.SessionId, 0),
-                StartTime = Read(() => process.StartTime, default(DateTime)),
-                PrivilegedProcessorTimeSecs = Read(() => (long) process.PrivilegedProcessorTime.TotalSeconds, 0L),
-                TotalProcessorTimeSecs = Read(() => (long) process.TotalProcessorTime.TotalSeconds, 0L),
-                UserProcessorTimeSecs = Read(() => (long) process.UserProcessorTime.TotalSeconds, 0L),
-            };
-            // The first module is the image; its file id is the process's.
-            row.FileId = ProcessModule.Write(Db, dcFile, process, process.Id, bit, BackgroundWorker);
-            ProcessThread.Write(Db, process, process.Id, BackgroundWorker);
-            row.Write(Db);
-        }
-
-        /// <summary>A process that has ended or is not open to this one gives orElse for what cannot be read.</summary>
-        private static T Read<T>(Func<T> read, T orElse)
-        {
+            var row = new Alvovio.Diag.Tables.Process { ProcessId = process.Id, Name = process.ProcessName };
+            // a process that ends or denies access while it is read keeps what was read so far
             try
             {
-                return read();
+                row.Bit = Alvovio.Diag.Framework.WinApi.Process.IsWow64Process(process) || IntPtr.Size == 4 ? 32 : 64;
+                row.WindowTitle = process.MainWindowTitle;
+                row.HandleCount = process.HandleCount;
+                row.ThreadCount = process.Threads.Count;
+                row.SessionId = process.SessionId;
+                row.NonpagedSystemMemorySize = process.NonpagedSystemMemorySize64;
+                row.PagedMemorySize = process.PagedMemorySize64;
+                row.PeakPagedMemorySize = process.PeakPagedMemorySize64;
+                row.PeakVirtualMemorySize = process.PeakVirtualMemorySize64;
+                row.PeakWorkingSet = process.PeakWorkingSet64;
+                row.PrivateMemorySize = process.PrivateMemorySize64;
+                row.VirtualMemorySize = process.VirtualMemorySize64;
+                row.WorkingSet = process.WorkingSet64;
+                row.PriorityClass = process.PriorityClass;
+                row.MaxWorkingSet = (int)process.MaxWorkingSet;
+                row.MinWorkingSet = (int)process.MinWorkingSet;
+                row.ProcessorAffinityMask = (int)process.ProcessorAffinity;
+                row.IsUiResponding = process.Responding;
+                row.ModuleCount = process.Modules.Count;
+                row.StartTime = process.StartTime;
+                row.TotalProcessorTimeSecs = (long)process.TotalProcessorTime.TotalSeconds;
+                row.PrivilegedProcessorTimeSecs = (long)process.PrivilegedProcessorTime.TotalSeconds;
+                row.UserProcessorTimeSecs = (long)process.UserProcessorTime.TotalSeconds;
             }
             catch (Exception)
             {
-                return orElse;
             }
+            row.FileId = ProcessModule.Write(Db, dcFile, process, process.Id, row.Bit, worker);
+            ProcessThread.Write(Db, process, process.Id, worker);
+            row.Write(Db);
+        }
+
+        private void WriteView()
+        {
+            Sql sql = new Sql(Db, ProcessTbl.ToString());
+            sql.AddFields(ProcessFirstFields());
+            sql.AddFields(ProcessTbl.Bit_LTH, ProcessTbl.MainWindowTitle_LTH, ProcessTbl.PriorityClass_LTHD, ProcessTbl.HandleCount_LTH,
+                          ProcessTbl.ThreadCount_LTH, ProcessTbl.ModuleCount_LTH, ProcessTbl.WorkingSet64_LTH, ProcessTbl.PrivateMemorySize64_LTH,
+                          ProcessTbl.SessionId_LTH, ProcessTbl.StartTime_LTH, ProcessTbl.TotalProcessorTimeSecs_LTH);
+            FsFiles.DisplayFileColumns(sql, ProcessTbl.FileIdFK, false);
+            sql.AddOrderBy(ProcessTbl.ProcessName_LTH, SqlInst.OrderBy.Ascending);
+            new ScGridView(sql, new ObjectName(this), "Os_LT\\Processes_LT\\Processes_LT").Write(Db);
         }
     }
 }

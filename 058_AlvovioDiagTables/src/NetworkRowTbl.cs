@@ -43,8 +43,7 @@ namespace Alvovio.Diag.Tables
             UDP,
             TCPv6,
             UDPv6,
-            Tcp = TCP,
-            Udp = UDP
+            Tcp = TCP, Udp = UDP
         }
 
         public static Field ProtocolI { get { return new Field(_tableName, Fields.ProtocolI); } }
