@@ -74,6 +74,7 @@ namespace Alvovio.Tests
             new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
                 new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
             new MinimalApp();
+            SdFactory.ClearInstance<ProxyProperties>(null);
             SdFactory.Register(new ProxyProperties()); // as the program's start-up does
             using (var sdb = new DbFile())
             {
