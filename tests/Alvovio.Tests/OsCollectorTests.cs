@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
+using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.DC;
@@ -24,12 +25,10 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// OsDosEnvironment run as BeforeProductPlugins runs it (PreCollect, then Collect) keeps
-        /// the process environment, which Expand reads back for %name%; the CPU models stored
-        /// give CpuInfo's thread count.
+        /// A session database as the console makes it (language database, template, session copy),
+        /// the current user session while body runs.
         /// </summary>
-        [Fact]
-        public void EnvironmentCollectorFeedsExpandAndCpuModelsGiveTheThreadCount()
+        static void InSession(System.Action body)
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-os-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -37,7 +36,7 @@ namespace Alvovio.Tests
             string sdb = Path.Combine(dir, "Session.SdDb");
             Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
             SdMessageBox.IsDisplayedByConsole = true;
-            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
+            using (Db db = new Db(new ObjectName()) { IsFileCheckedOnOpen = false })
             {
                 db.Open(Path.Combine(dir, "SdLang.SdDb"));
                 new CreateDb(db).TableCreate(new LangStrTbl());
@@ -48,32 +47,82 @@ namespace Alvovio.Tests
             var file = new DbFile();
             file.Write(sdb);
             UserSdb.Current.Sdb = file;
-            Environment.SetEnvironmentVariable("ALVOVIO_OS_TEST", @"C:\Data");
             try
             {
-                var collector = new OsDosEnvironment();
-                collector.PreCollect();
-                collector.Collect(new ObjectName());
-
-                using (var db = UserSdb.Current.OpenDb())
-                {
-                    Assert.Equal(@"C:\Data\Logs", Expand.Value(db, ExpandBy.DosProcessVar, @"%ALVOVIO_OS_TEST%\Logs"));
-                    // WinFolder reads the process environment by the collectors' ENV name
-                    Assert.Equal(@"C:\Data", OsVarTbl.Get<string>(db, OsVarTbl.VarType.ENV, "ALVOVIO_OS_TEST", string.Empty));
-
-                    new CpuModelInfo(4, 2400, "Model A").Store(db);
-                    new CpuModelInfo(2, 3000, "Model B").Store(db);
-                    Assert.Equal(6, CpuInfo.CountThreads(db));
-                    Assert.Equal(0, CpuInfo.CountCores(db));
-                }
+                body();
             }
             finally
             {
-                Environment.SetEnvironmentVariable("ALVOVIO_OS_TEST", null);
                 file.Dispose();
                 UiProperties.Current.Dispose();
                 try { Directory.Delete(dir, true); } catch (IOException) { }
             }
+        }
+
+        /// <summary>
+        /// OsDosEnvironment run as BeforeProductPlugins runs it (PreCollect, then Collect) keeps
+        /// the process environment, which Expand reads back for %name%; the CPU models stored
+        /// give CpuInfo's thread count.
+        /// </summary>
+        [Fact]
+        public void EnvironmentCollectorFeedsExpandAndCpuModelsGiveTheThreadCount()
+        {
+            Environment.SetEnvironmentVariable("ALVOVIO_OS_TEST", @"C:\Data");
+            try
+            {
+                InSession(() =>
+                {
+                    var collector = new OsDosEnvironment();
+                    collector.PreCollect();
+                    collector.Collect(new ObjectName());
+
+                    using (var db = UserSdb.Current.OpenDb())
+                    {
+                        Assert.Equal(@"C:\Data\Logs", Expand.Value(db, ExpandBy.DosProcessVar, @"%ALVOVIO_OS_TEST%\Logs"));
+                        // WinFolder reads the process environment by the collectors' ENV name
+                        Assert.Equal(@"C:\Data", OsVarTbl.Get<string>(db, OsVarTbl.VarType.ENV, "ALVOVIO_OS_TEST", string.Empty));
+
+                        new CpuModelInfo(4, 2400, "Model A").Store(db);
+                        new CpuModelInfo(2, 3000, "Model B").Store(db);
+                        Assert.Equal(6, CpuInfo.CountThreads(db));
+                        Assert.Equal(0, CpuInfo.CountCores(db));
+                    }
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ALVOVIO_OS_TEST", null);
+            }
+        }
+
+        /// <summary>
+        /// RptServices' verdict on one service from the service table: a stopped service its
+        /// item needs running is an error and shows; a missing optional one shows as optional.
+        /// </summary>
+        [Fact]
+        public void ServiceReportJudgesTheCollectedService()
+        {
+            InSession(() =>
+            {
+                using (var db = UserSdb.Current.OpenDb())
+                {
+                    new Service { ServiceName = "Spooler", DisplayName = "Print Spooler", ServiceStatus = ServiceTbl.ServiceStatus.Stopped,
+                                  ServiceStartMode = ServiceTbl.ServiceStartMode.AutoStart }.Write(db);
+
+                    var needed = RptService.Create(db, new ScService("Spooler", ScService.StartMode.AutoStart, ScService.ExitCodes.Ok, errorIfNotRunning: true), false);
+                    Assert.True(needed.IsDisplayed);
+                    TestResult result = needed.Create("RptServices");
+                    Assert.Equal(SdRptTbl.StatusType.Error, result.Status);
+                    Assert.Equal(LtString.Format("RptServices_StatusBad_LT", "Print Spooler"), result.Result);
+
+                    var running = RptService.Create(db, new ScService("Spooler", ScService.StartMode.AutoStart, ScService.ExitCodes.Ok), false);
+                    Assert.False(running.IsDisplayed);
+
+                    var optional = RptService.Create(db, new ScService("Missing", ScService.StartMode.Any, ScService.ExitCodes.Ok, errorIfNotInstalled: false), false);
+                    Assert.True(optional.IsDisplayed);
+                    Assert.Equal(LtString.Format("RptServices_StatusOptional_LT", "Missing"), optional.Create("RptServices").Result);
+                }
+            });
         }
 
         /// <summary>
