@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Os;
 using Alvovio.Help;

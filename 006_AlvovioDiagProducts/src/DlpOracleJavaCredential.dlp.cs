@@ -3,6 +3,7 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using Alvovio.Help;
 using Alvovio.Help.Globals;
 
 namespace Alvovio.Diag.Products

@@ -12,7 +12,10 @@ namespace Alvovio.Help.Database
         {
             Success,
             Error,
-            Exception
+            Exception,
+            // the names the DLP plug-in reads a success by
+            Ok = Success,
+            NoError = Success
         }
         public StatusType Status{ get; private set; }
         public Exception Exception { get; private set; }
