@@ -5,6 +5,7 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.NativeApi.Cmd;
 using Alvovio.Diag.Framework.WinApi;
+using Alvovio.Diag.Products;
 using Alvovio.Diag.Smr;
 using Alvovio.Help;
 using Alvovio.Help.Database;
@@ -43,6 +44,27 @@ namespace Alvovio.Tests
             Assert.Equal(Result.StatusType.Exception, result.Status);
             var missing = Assert.IsType<FileNotFoundException>(result.Exception);
             Assert.Contains(Path.Combine(VerifiedAssembly.ExecutionDir, "Oracle.DataAccess.dll"), missing.Message + missing.FileName);
+        }
+
+        [Fact]
+        public void EnforceCredentialTestQueriesTheDatabaseThroughJdbc()
+        {
+            // on Linux the Enforce credential is the Java one: its test runs the version query through
+            // the JDBC driver in a Java process (here H2's, on an in-memory database holding v$version)
+            var credential = (DlpOracleJavaCredential)DlpOracleCredential.Create(false);
+            credential.Java.Value = "/usr/bin/java";
+            credential.Jars.Value = "/usr/share/java/h2.jar:";
+            credential.Driver.Value = "org.h2.Driver";
+            credential.Username.Value = "sa";
+            credential.Password.Value = new LinuxSecureString("");
+            credential.Url.Value = "jdbc:h2:mem:enforce;INIT=CREATE TABLE V$VERSION(BANNER VARCHAR(80))\\;INSERT INTO V$VERSION VALUES('Oracle Database 19c')";
+            credential.Test();
+            Assert.True(credential.Status == DatabaseCredential.StatusType.Ok, credential.ErrorMesg);
+
+            credential.Url.Value = "jdbc:h2:mem:empty";
+            credential.Test();
+            Assert.Equal(DatabaseCredential.StatusType.ErrorConnect, credential.Status);
+            Assert.Contains("V$VERSION", credential.ErrorMesg);
         }
 
         [Fact]

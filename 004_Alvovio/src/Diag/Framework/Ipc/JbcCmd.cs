@@ -9,7 +9,7 @@ namespace Alvovio.Diag.Framework.Ipc
 {
     /// <summary>
     /// Runs SQL through a JDBC driver in a Java process: each command starts the product's java with the
-    /// driver's jars and JbcCmd.class (built beside this assembly from JbcCmd.java) on its class path,
+    /// driver's jars and JbcCmd.class (built into the program's folder from JbcCmd.java) on its class path,
     /// writes the settings and the SQL to its input and reads the answer from its output: one line per
     /// row, values separated by tabs, the first line the column names. Timeouts are in milliseconds.
     /// </summary>
@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Framework.Ipc
 
         private string Run(string mode, string sql, int timeout)
         {
-            string here = Path.GetDirectoryName(typeof(JbcCmd).Assembly.Location);
+            string here = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string jars = (_Settings.Jars ?? string.Empty).TrimEnd(Path.PathSeparator);
             var info = new ProcessStartInfo(_Java, string.Format("-cp \"{0}{1}{2}\" {3}", jars, Path.PathSeparator, here, JavaClass))
             {
@@ -66,11 +66,19 @@ namespace Alvovio.Diag.Framework.Ipc
                 Task<string> output = process.StandardOutput.ReadToEndAsync();
                 Task<string> error = process.StandardError.ReadToEndAsync();
                 var jdbc = _Settings.JdbcSettings;
-                using (var input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false)))
+                try
                 {
-                    input.NewLine = "\n";
-                    foreach (var line in new[] { jdbc.Driver, jdbc.Url, jdbc.Username, jdbc.Password, mode, sql })
-                        input.WriteLine(line ?? string.Empty);
+                    using (var input = new StreamWriter(process.StandardInput.BaseStream, new UTF8Encoding(false)))
+                    {
+                        input.NewLine = "\n";
+                        foreach (var line in new[] { jdbc.Driver, jdbc.Url, jdbc.Username, jdbc.Password, mode, sql })
+                            input.WriteLine(line ?? string.Empty);
+                    }
+                }
+                catch (IOException)
+                {
+                    // Java ended before reading its input (it did not start the class): its error
+                    // output tells why.
                 }
                 if (!process.WaitForExit(timeout))
                 {
