@@ -24,7 +24,11 @@ namespace Alvovio.Diag.Framework
 
         public const string OsSummary = "OsSummary";
 
-        public enum LocalizeType { DoNotLocalize, Local, Sdb };
+        /// <summary>
+        /// Where a text is translated from: Resource is the program's own text (Local); LTString and
+        /// Parent texts are translated as the document's.
+        /// </summary>
+        public enum LocalizeType { DoNotLocalize, Local, Sdb, LTString, Parent, Resource = Local };
         public FlowDocument FlowDocument { get; protected set; }
 
         public abstract void CreateDoc();

@@ -8,6 +8,15 @@ namespace Alvovio.Diag.Ui.Net3
     public static class ExtensionMethods
     {
         /// <summary>
+        /// Places the element in that row and column of its Grid.
+        /// </summary>
+        public static void SetRowCol(this UIElement element, int row, int col)
+        {
+            System.Windows.Controls.Grid.SetRow(element, row);
+            System.Windows.Controls.Grid.SetColumn(element, col);
+        }
+
+        /// <summary>
         /// When the property is bound, the value goes straight to the source object's property by
         /// reflection, bypassing any converter. The path is used as a single property name, so a
         /// dotted path finds no property and nothing is written.

@@ -47,7 +47,7 @@ namespace Alvovio.Diag.Ui.Net3
             get { return _SummaryReports; }
         }
 
-        void IsoChanged(string iso, DbLang local, DbLang sdb)
+        void IsoChanged(string iso)
         {
             Reload();
         }

@@ -49,6 +49,17 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
+        /// Opens the report language database for this call, as the static constructor does.
+        /// </summary>
+        private static void IsoChanged(string iso)
+        {
+            using (var sdb = App.Current.OpenDbLang(TranslationContext.Sdb))
+            {
+                IsoChanged(iso, null, sdb);
+            }
+        }
+
+        /// <summary>
         /// The language database argument may be null; the translation is then left unchanged.
         /// </summary>
         private static void IsoChanged(string iso, DbLang local, DbLang sdb)

@@ -55,6 +55,67 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
+        /// Runs the view model without showing its control (silent mode): RunningSilent does the
+        /// work. Nothing is shown, so there is no dialog result.
+        /// </summary>
+        public Nullable<bool> Silent(object sender, object eventArgs, bool isDialog = false)
+        {
+            RunningSilent(sender, eventArgs);
+            return null;
+        }
+
+        /// <summary>
+        /// The work a view model does in silent mode.
+        /// </summary>
+        public virtual void RunningSilent(object sender, object eventArgs)
+        {
+        }
+
+        /// <summary>
+        /// Translates this view model's [Localize] properties into the UI language: an LtString
+        /// is translated (from the session database when marked LocalizeFromCollected, else from
+        /// the program's texts) and announced; the items of a collection are translated the same
+        /// way.
+        /// </summary>
+        protected void UpdateIsoText()
+        {
+            using (var local = Framework.App.Current.OpenDbLang(Framework.TranslationContext.Local))
+            using (var sdb = Framework.App.Current.OpenDbLang(Framework.TranslationContext.Sdb))
+            {
+                Translate(this, Alvovio.Help.UiProperties.Current.Iso, local, sdb, 0);
+            }
+        }
+
+        private static void Translate(object o, string iso, Framework.DbLang local, Framework.DbLang sdb, int depth)
+        {
+            if (o == null || depth > 4) return;
+            foreach (var property in o.GetType().GetProperties())
+            {
+                if (!property.IsDefined(typeof(Framework.Language.Localize), true) || property.GetIndexParameters().Length > 0) continue;
+                var dbLang = property.IsDefined(typeof(Framework.Language.LocalizeFromCollected), true) ? sdb : local;
+                var value = property.GetValue(o, null);
+                var lt = value as Framework.LtString;
+                if (lt != null)
+                {
+                    lt.SetTranslation(iso, dbLang);
+                    var notify = o as Framework.IOnPropertyChanged;
+                    if (notify != null) notify.OnPropertyChanged(property.Name);
+                }
+                else if (value is System.Collections.IEnumerable && !(value is string))
+                {
+                    foreach (var item in (System.Collections.IEnumerable)value)
+                    {
+                        Translate(item, iso, local, sdb, depth + 1);
+                    }
+                }
+                else if (value != null && !(value is string) && !value.GetType().IsValueType)
+                {
+                    Translate(value, iso, local, sdb, depth + 1);
+                }
+            }
+        }
+
+        /// <summary>
         /// Runs when the UI language changes, for view models whose content depends on it.
         /// </summary>
         protected virtual void OnIsoChanged()

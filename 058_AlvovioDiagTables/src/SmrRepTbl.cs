@@ -88,6 +88,11 @@ namespace Alvovio.Diag.Tables
             Good = AlvovioTrusted,
             SymTrusted = AlvovioTrusted,
             Trusted = AlvovioTrusted,
+            // Names the reputation icons use (ConvertRepToIcon).
+            ERROR = NoTrustMany,
+            WARNING = NoTrustSome,
+            UNAVAILABLE = NotEnoughInfo,
+            OK = AlvovioTrusted,
         }
 
         public enum PrevalenceType
