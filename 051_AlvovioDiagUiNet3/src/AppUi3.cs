@@ -54,6 +54,11 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         public ViewModel BrileRoViewModel { get; set; }
 
+        /// <summary>
+        /// The view model of the window menu (WindowMenuViewModel sets itself here).
+        /// </summary>
+        public ViewModel MenuApp { get; set; }
+
         public event EventHandler OpenReportFileStatusChanged;
 
         public OpenReportFileStatus OpenReportFileStatus
