@@ -19,7 +19,7 @@ namespace Alvovio.Tests
     public class DLPTests
     {
         [Fact]
-        public void TheProductXmlGivesTheScansAndTheirScriptsLoadTheProductsCollector()
+        public void TheProductXmlGivesScansWhoseScriptsHoldTheProductsClasses()
         {
             var product = new Detection();
             ProductFromXml.Parse(product);
@@ -27,12 +27,12 @@ namespace Alvovio.Tests
             foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
             {
                 Assert.Equal("DLP.dll", file.ResourceFile);
-                Assert.NotNull(product.Assembly.GetManifestResourceInfo(file.ResourceName));
+                // as the script engine's loader reads a script file from its assembly
+                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+                var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
+                Assert.NotEmpty(items);
+                Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
             }
-            // as the script engine's loader reads a script file from its assembly
-            var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(product.FindScan("Product_LT").ScriptFileList.Single().ResourceName));
-            var collector = Assert.IsType<ScUpgradeId>(script.Collectors.Single());
-            Assert.Equal(ScUpgradeId.SvrType.Monitor, collector.ServerType);
         }
 
         [Fact]
@@ -46,6 +46,8 @@ namespace Alvovio.Tests
             Directory.CreateDirectory(update);
             File.WriteAllText(Path.Combine(root, "Protect/monitor.ver"), "14.5.0.24034\n");
             File.WriteAllText(Path.Combine(update, "Monitor.ver"), "14.5.0.24034\n");
+            // a start-up registers the proxy settings once per process: drop an earlier start-up's
+            SdFactory.ClearInstance<ProxyProperties>(null);
             try
             {
                 // the tool started as the diagnostic UI starts it: plugins.config's Unix plug-ins detect and write their products
@@ -68,13 +70,18 @@ namespace Alvovio.Tests
                         scan.AddField(SdProdScanTbl.StatusI);
                         scan.Where.And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equal, (int)((ProductWrite)detection).FindScan("Product_LT").Category);
                         Assert.Equal((int)SdProdScanTbl.StatusType.HasRun, scan.ExecuteScalar<int>());
+                        // the report of its services ran (none of them is on this machine), the clock's wrote its result
+                        Assert.Equal((long)SdCmdTbl.Status.RanOk, Convert.ToInt64(Sql.ExecuteRows(db,
+                            "select RunStatusI from SdCmdTbl where Source_LTH like '%.RptDetectionServices.RptDetectionServices'").Rows[0][0]));
+                        var reports = new Sql<SdRptTbl>(db);
+                        reports.AddField(SdRptTbl.Source);
+                        Assert.Contains(reports.ExecuteRows().Rows.Cast<System.Data.DataRow>(), r => r[0].ToString().Contains("RptDetectionSystemDateTime"));
                     }
                 }
             }
             finally
             {
-                // the BrileRo made once per process stays the App, as a later start-up in this process expects
-                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, BrileRo.Current);
+                SdFactory.ClearInstance<ProxyProperties>(null);
                 if (made)
                     Directory.Delete(root, true);
                 if (madeLogs)

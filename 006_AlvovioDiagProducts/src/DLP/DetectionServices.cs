@@ -13,14 +13,14 @@ namespace Alvovio.Diag.Products.DLP
     {
         private static readonly List<ScService> _LinuxServices = new List<ScService>
                                                                      {
-                                                                         new ScService("Evsalor Monitor", ScService.StartMode.Running,  RptServices.StatusOk, true, true, true),
-                                                                         new ScService("Evsalor Update", ScService.StartMode.Running, RptServices.StatusOk, true, true, true)
+                                                                         new ScService("Evsalor Monitor", ScService.StartMode.AnyEnabled,  RptServices.StatusOk, true, true, true),
+                                                                         new ScService("Evsalor Update", ScService.StartMode.AnyEnabled, RptServices.StatusOk, true, true, true)
                                                                      };
 
         private static readonly List<ScService> _WinServices = new List<ScService>
                                                                    {
-                                                                       new ScService("EvsalorMonitor", ScService.StartMode.Running, RptServices.StatusOk, true, true, true),
-                                                                       new ScService("EvsalorUpdate", ScService.StartMode.Running, RptServices.StatusOk, true, true, true)
+                                                                       new ScService("EvsalorMonitor", ScService.StartMode.AnyEnabled, RptServices.StatusOk, true, true, true),
+                                                                       new ScService("EvsalorUpdate", ScService.StartMode.AnyEnabled, RptServices.StatusOk, true, true, true)
                                                                    };
 
 
