@@ -8,6 +8,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using WinApi = Alvovio.Diag.Framework.WinApi;
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 
 namespace Alvovio.Diag.Products
 {
@@ -57,7 +58,7 @@ namespace Alvovio.Diag.Products
             /// case. A declined confirmation also ends in an error result, with error_msg left
             /// null.
             /// </summary>
-            public Alvovio.Help.AutofixResult Fix(out string error_msg)
+            public AutofixResult Fix(out string error_msg)
             {
                 error_msg = null;
                 double sectoffby = 0;
@@ -97,7 +98,7 @@ namespace Alvovio.Diag.Products
                                     DbVar.Set(db, "Autofix_RHC_SystemDateTime", true, new ObjectName());
                                 }
                                 LtMessageBox.Show("RHC_SystemDateTime_TimeSet_LT");
-                                return Alvovio.Help.AutofixResult.Succeeded;
+                                return new AutofixResult().Succeeded();
                             }
                             error_msg = "Can't set system time";
                             LtMessageBox.Show("RHC_SystemDateTime_TimeSetError_LT");
@@ -112,7 +113,7 @@ namespace Alvovio.Diag.Products
                     }
                 }
 
-                return Alvovio.Help.AutofixResult.Error;
+                return new AutofixResult().Error();
             }
 
             /// <summary>

@@ -178,10 +178,15 @@ namespace Alvovio.Diag.Tables
             SUCCESS = RanOk, // WppDataCollector and ScWpp
             // the names 038's reports end a run with
             Passed = RanOk, normal = RanOk, warning = Warning, Failed = RanError, FailedAboveTheLine = RanError, SystemFailure = RanError, Retry = RanError, MinFlags = RanError,
+            // names the EPClient commands and reports return
+            Complete = RanOk, Completed = RanOk, Excluded = RanOk, ContinueScan = RanOk,
+            Failure = RanError, ExecutionError = RanError, RunWithProblems = RanError, ErrorScan = RanError,
+            Exception = RanErrorExceptionNotReported, NoData = RanErrorNotPresent, NotAvailable = RanErrorNotPresent,
+            Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs,
             // the names the DLP collectors and reports use
-            ReportSuccess = RanOk, PASSED = RanOk, Complete = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
+            ReportSuccess = RanOk, PASSED = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
-            Exception = RanErrorExceptionReported, ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
+            ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
         };
 
         /// <summary>

@@ -242,6 +242,8 @@ namespace Alvovio.Diag.Tables
             Unknown,
             EndOfLimitedSupport,
             ExtendedSupport,
+            // the names the EPClient recognized versions use
+            NeedsUpdate = Supported, OutOfService = EndOfLife,
         }
 
     } // class SdProdVersionTbl
