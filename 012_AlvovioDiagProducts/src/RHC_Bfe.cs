@@ -21,6 +21,7 @@ using static Alvovio.Diag.Framework.SdOs;
 using Alvovio.Help;
 
 using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
+using Globals = Alvovio.Help.Globals;
 namespace Alvovio.Diag.Products
 {
     /// <summary>

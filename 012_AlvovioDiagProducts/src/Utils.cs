@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Products
                 {
                     // OkOrNever is passed here, where most entries use the default; it is the only
                     // place in the shown code that uses it.
-                    listServices.Add(new ScService("SymELAM", ScService.StartMode.SERVICE_SYSTEM_START, OkOrNever, false, true, true) { IsADriver = true });
+                    listServices.Add(new ScService("SymELAM", ScService.StartMode.SystemStart, OkOrNever, false, true, true) { IsADriver = true });
                 }
 
                 /**
@@ -205,7 +205,7 @@ namespace Alvovio.Diag.Products
                 {
                     // Filled once on first access. Later calls return the same list instance, so
                     // whatever a caller adds to it is seen by every other caller.
-                    lBFEService.Add(new ScService("BFE") { IsADriver = true, StatusIfNotRunning = SdRptTbl.StatusType.NORMAL, AcceptableStartModes = ScService.StartMode.SERVICE_DEMAND_START });
+                    lBFEService.Add(new ScService("BFE") { IsADriver = true, StatusIfNotRunning = SdRptTbl.StatusType.NORMAL, AcceptableStartModes = ScService.StartMode.DemandStart });
                 }
                 return lBFEService;
             }
@@ -311,7 +311,7 @@ namespace Alvovio.Diag.Products
             sql.AddField(PupTbl.Found_LTH, this.m_sFound);
             // Save has no other exit, so it either returns true or lets the insert's failure
             // handling take over.
-            sql.Insert(DbException.Throw);
+            sql.Insert(DbException.Throw.Yes);
 
             // The return value is always true and carries no information about the insert.
             return true;

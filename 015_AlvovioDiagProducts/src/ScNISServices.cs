@@ -32,7 +32,7 @@ namespace Alvovio.Diag.Products
 			catch (Exception ex)
 			{
 				msg = ex.Message + "\n" + ex.Source + "\n" + ex.StackTrace;
-				Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "ScNISServices exception: \n" + msg), false);
+				Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "ScNISServices exception: \n" + msg));
 				return SdCmdTbl.Status.Error;
 			}
 		}

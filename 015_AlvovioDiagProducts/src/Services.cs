@@ -107,7 +107,7 @@ namespace Alvovio.Diag.Products
                 if (nisCurrentServices.Count == 0)
                 {
                     nisCurrentServices = OsSpecificServices;
-                    nisCurrentServices.Add(new ScService("NIS", ScService.StartMode.Manual, Ok, true, true, true, null));
+                    nisCurrentServices.Add(new ScService("NIS", ScService.StartMode.DemandStart, Ok, true, true, true, null));
                     nisCurrentServices.Add(new ScService("ccSet_NIS"));
                 }
                 return nisCurrentServices;
@@ -130,7 +130,7 @@ namespace Alvovio.Diag.Products
                 if (n360CurrentServices.Count == 0)
                 {
                     n360CurrentServices = OsSpecificServices;
-                    n360CurrentServices.Add(new ScService("N360", ScService.StartMode.Manual, Ok, true, true, true, null));
+                    n360CurrentServices.Add(new ScService("N360", ScService.StartMode.DemandStart, Ok, true, true, true, null));
                     n360CurrentServices.Add(new ScService("ccSet_N360"));
                 }
                 return n360CurrentServices;

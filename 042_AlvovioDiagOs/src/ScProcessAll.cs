@@ -24,6 +24,19 @@ namespace Alvovio.Diag.Os
             return new Field[] { ProcessTbl.ProcessID_LTH, ProcessTbl.ProcessName_LTH };
         }
 
+        /// <summary>
+        /// Collects the minidump files (*.dmp) a product leaves in path, with its subdirectories when
+        /// includeSubdirs is set (as the corerest branch had it; EPClient and EPMP call it).
+        /// </summary>
+        public static void AddMinidumpPath(Db db, string path, bool includeSubdirs)
+        {
+            if (string.IsNullOrEmpty(path) || !System.IO.Directory.Exists(path))
+                return;
+            var collector = new FileInfoCollector(db);
+            foreach (string file in System.IO.Directory.GetFiles(path, "*.dmp", includeSubdirs ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly))
+                collector.CollectFileInfo(file, SystemView.Default);
+        }
+
         public override SdCmdTbl.Status Run()
         {
             HashSet<int> serviceProcessIds = ServiceProcessIds();

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Os
             SubKeys,
             Tree = SubKeys,
             // the names the Selsarex definition-date collectors use
-            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys,
+            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys, All = SubKeys,
         }
         #endregion
 

@@ -14,7 +14,9 @@ namespace Alvovio.Diag.Framework
             Text,
             Status_Text,
             Expander_Text,
-            Epander_Status_Text
+            Epander_Status_Text,
+            // the EPMP reports' names: a status and text per test
+            Defect = Status_Text, AddTestDescription = Status_Text
         } ;
 
         #endregion

@@ -14,6 +14,8 @@ namespace Alvovio.Diag.Framework
 
         public TestColHeader()
         { }
+        public TestColHeader(string title) : this(title, 0)
+        { }
         public TestColHeader(string title, int width)
         {
             this.Title = new LtString(title);

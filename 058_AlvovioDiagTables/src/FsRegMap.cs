@@ -115,6 +115,13 @@ namespace Alvovio.Diag.Tables {
       /// <param name="type"></param>
       /// <param name="return_if_not_found"></param>
       /// <returns>Found or not found object.</returns>
+      /// <summary>
+      /// The directory mapped under this name (ProductWrite.MapDir), or null.
+      /// </summary>
+      public static FsRegMap Lookup(Db db, string name) {
+         return Lookup(db, name, FsRegMapTbl.LinkType.Dir, null);
+      }
+
       public static FsRegMap Lookup(Db db, string name, FsRegMapTbl.LinkType type, FsRegMap return_if_not_found) {
          // A lookup needs both the name and the link type to match. return_if_not_found is handed
          // to the base Lookup as the result to use when no row matches.
@@ -134,7 +141,7 @@ namespace Alvovio.Diag.Tables {
       /// Stored as an int in LinkTypeI, so the position of each member is part of the stored data.
       /// Dir must stay at 0 because parse failures fall back to it.
       /// </summary>
-      public enum LinkType { Dir, File, Key, Value, FileInfo = Dir };
+      public enum LinkType { Dir, File, Key, Value, FileInfo = Dir, Reg = Dir };
 
       public enum Fields {
          [FieldEnum(FieldType.STRING, FieldIndex.UNIQUE)]

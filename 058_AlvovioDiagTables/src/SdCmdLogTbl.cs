@@ -57,7 +57,7 @@ namespace Alvovio.Diag.Tables
             // the names the Linux collectors log their start and end with
             Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
             // the Selsarex definition-date formatters log a value they could not read with this
-            Warn = DataNotCollected,
+            Warn = DataNotCollected, Warning = DataNotCollected, Register = CmdExceptionNotReported,
 
         };
         private const string _tableName = "SdCmdLogTbl";

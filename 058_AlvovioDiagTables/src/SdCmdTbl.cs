@@ -165,6 +165,10 @@ namespace Alvovio.Diag.Tables
             // the names the Windows collectors use, each the same as the one it is set to
             Prepared = HasNotRun, INIT = HasNotRun, Ready = HasNotRun,
             InProgress = Running,
+            // the Selsarex and EPMP collectors' and reports' names: a run that went well, one that
+            // failed, one that could not run (no product, another OS)
+            Collected = RanOk, Succeeded = RanOk, Exists = RanOk, True = RanOk, INFO = RanOk, ERROR = RanError,
+            Skip = CantRun, Skipped = CantRun, False = CantRun,
             Ok = RanOk, Success = RanOk, Pass = RanOk, Completed_OK = RanOk, DataCollected = RanOk,
             EXECUTOR_COMPLETED_SUCCESS = RanOk, CompletedButRepliedSuccess = RanOk,
             Error = RanError, CMDERROR = RanError, CMDFAIL = RanError, EXEC_NATIVECMD_ERROR = RanError,

@@ -111,6 +111,7 @@ namespace Alvovio.Diag.Tables
             NSBU,
             DCSServer,
             SCS,
+            EPMP, // the short name the EPMP summary documents are filed under
             ATP,
             SeeClient,
             SeeServer,

@@ -241,6 +241,8 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            // the EPMP (Stale: end of support, Recent: supported) and Selsarex recognized versions
+            Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
         }
 
     } // class SdProdVersionTbl

@@ -121,6 +121,8 @@ namespace Alvovio.Diag.Tables {
       ContinuePending = 5,
       PausePending = 6,
       Paused = 7,
+      // the EPMP update report's name
+      ServiceRunning = Running,
     };
 
     /// <summary>

@@ -103,7 +103,9 @@ namespace Alvovio.Diag.Tables
             OpenUpdateCase = 6,
             CollectCustomFiles = 7,
             ProductLandingPage = 8,
-            TrainingKbClicked = 9
+            TrainingKbClicked = 9,
+            // the EPMP and Selsarex products' links
+            Menu = 16, None = 17, CorpSolutions = 18, CorpTools = 19, InstalledProductScreen = 20, ProductHelp = 21
         }
         #endregion
     }

@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Framework.Win
     public enum DesiredAccess : int
     {
       // the names the Selsarex autofixes open their keys with
-      AllAccess         = Full, AllPermissions = Full,
+      AllAccess         = Full, AllPermissions = Full, KEY_ALL_ACCESS = Full,
       CreateValue       = 0x0003,
       CreateSubkey      = 0x002C,
       ListSubkeys       = 0x0009,

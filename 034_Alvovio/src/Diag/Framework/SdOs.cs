@@ -36,6 +36,9 @@ namespace Alvovio.Diag.Framework {
 			WS2003Standard = Win2003, WS2003R2 = Win2003R2, WindowsVista = WinVista, WS2008 = Win2008, Server2008 = Win2008,
 			Windows7 = Win7, WS2008R2 = Win2008R2, Server2008R2 = Win2008R2, WS2011SmallBusinessServer = Win2008R2_SBS2011,
 			Windows8 = Win8Client, Server2012 = Win2012, Windows81 = Win81, Server2012R2 = Win2012R2, Windows10 = Win10, Server2016 = Win2016,
+			// names the Selsarex and EPMP reports use
+			WindowsXP = WinXP, WindowsXP64 = WinXP, Vista6x86 = WinVista, Vista6x64 = WinVista,
+			WXP32Bit = WinXP, WXP64Bit = WinXP, Win32O = NT2000, Windows2003 = Win2003, Windows2008 = Win2008, Windows2012 = Win2012, Windows2016 = Win2016,
 
 			/// <summary>
 			/// Operating system families start at separate hundreds, so Windows values stay below
@@ -95,7 +98,7 @@ namespace Alvovio.Diag.Framework {
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
 			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
-			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64
+			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32
 		}
 
 		public enum OsPlatformType {

@@ -50,5 +50,8 @@ namespace Alvovio.Diag.Framework
         // the Windows collectors' names (042, 055): a path given whole, a product variable, a registry value
         UseNotDefined = NoExpansion, UseApp = NoExpansion, All = NoExpansion, Item = NoExpansion, Value = ProductVar,
         Registry = RegKeyLocal, ExpandByExpandRegValue = RegKeyLocal, ExpandByExpandRegFullValue = RegKey64Local, Guid_Registry = RegForFile,
+        // the EPMP collectors' names: a Windows folder name (%ApplicationData%), a path taken as it is,
+        // the product's install directory
+        Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
     }
 }

@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Framework.Grid
             /// <summary>
             /// No row wrapping or expanding
             /// </summary>
-            NoWrap = 0,
+            NoWrap = 0, None = NoWrap, // None: the EPMP update report's name
 
             /// <summary>
             /// Inside a table cell, cell data wraps within the cell, overflowing the height of the cell if necessary.
