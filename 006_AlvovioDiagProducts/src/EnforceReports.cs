@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.IO.Compression;
-using Alvovio.Diag.DbAccess;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.SymDiag;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products
@@ -210,7 +208,7 @@ namespace Alvovio.Diag.Products
         {
             using (Sql sql = new Sql(Db, sqltable))
             {
-                sql.AddFieldKeyword("MONITORNAME");
+                sql.AddField("MONITORNAME");
                 foreach (DataRow row in sql.ExecuteRows().Rows)
                 {
                     yield return row[0].ToString();
@@ -484,7 +482,7 @@ namespace Alvovio.Diag.Products
             {
                 table_source = new object[][] { current };
             }
-            report.Table = new Table()
+            report.Table = new PsDoc.Table()
             {
                 AlternateStyle = true,
                 DataSource = new FixedDataSource(new DataSourceColumn[]

@@ -39,6 +39,9 @@ namespace Alvovio.Diag.Os
             /// </summary>
             SubKeys,
             Tree = SubKeys,
+
+            // the name EPClient uses for all subkeys at every depth
+            AllDepth = SubKeys,
             // the names the Selsarex definition-date collectors use
             Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys, All = SubKeys,
         }

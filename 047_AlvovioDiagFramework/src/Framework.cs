@@ -15,6 +15,7 @@ namespace Alvovio.Diag.Framework
             Status_Text,
             Expander_Text,
             Epander_Status_Text,
+            NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
             Defect = Status_Text, AddTestDescription = Status_Text
         } ;
@@ -321,6 +322,9 @@ namespace Alvovio.Diag.Framework
         {
             get { return _RptTitleList; }
         }
+
+        /// <summary>The status of a title given for any status (TitleForStatus falls back to it).</summary>
+        protected const SdRptTbl.StatusType AnyStatus = SdRptTbl.StatusType.None;
         #endregion
 
         #region Member Functions

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Alvovio.Help;
@@ -54,10 +55,16 @@ namespace Alvovio.Diag.Ui
 
         public enum UiType
         {
+            DEBUG_WIZARD,
             dialog,
             Wizard,
             DEBUG,
         }
+
+        public delegate void ProductSelectionChangedEventHandler();
+
+        /// <summary>Raised when the user changes which products are selected.</summary>
+        public event ProductSelectionChangedEventHandler ProductSelectionChanged;
 
         public delegate void DisplayUiExtEventHandler(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan);
 
@@ -65,6 +72,12 @@ namespace Alvovio.Diag.Ui
         public event DisplayUiExtEventHandler DisplayUiExt;
 
         public static AppUi Current { get; protected set; }
+
+        /// <summary>The kind of UI a product asked to be shown in.</summary>
+        public UiType Displayed { get; set; }
+
+        /// <summary>The scan page extensions the products made (ScanUiExt.CreateUi adds itself).</summary>
+        public List<ScanUiExt> ScanUiExtList { get; } = new List<ScanUiExt>();
 
         public RebootType RebootState { get; protected set; }
 
@@ -75,6 +88,23 @@ namespace Alvovio.Diag.Ui
         {
             if (DisplayUiExt != null) DisplayUiExt(dotNet, uiProductScan);
         }
+
+        /// <summary>Raised when a page asks the product list to show its products.</summary>
+        public event EventHandler<FilterProductEventArgs> FilterProductList;
+
+        public void OnFilterProductList(FilterProductEventArgs e)
+        {
+            if (FilterProductList != null) FilterProductList(this, e);
+        }
+
+        public void OnProductSelectionChanged()
+        {
+            if (ProductSelectionChanged != null) ProductSelectionChanged();
+        }
+
+        /// <summary>Shows the page of that name (then hands it the sub command); false when there is none.</summary>
+        public abstract bool Navigate(string pageName);
+        public abstract bool Navigate(string pageName, string subCommand);
 
         public abstract bool IsSameMachine();
         /// <summary>True when the open report was collected in this run of the program.</summary>

@@ -116,10 +116,10 @@ namespace Alvovio.Diag.Tables {
       /// <param name="return_if_not_found"></param>
       /// <returns>Found or not found object.</returns>
       /// <summary>
-      /// The directory mapped under this name (ProductWrite.MapDir), or null.
+      /// The map entry of that name (names are unique), or null.
       /// </summary>
       public static FsRegMap Lookup(Db db, string name) {
-         return Lookup(db, name, FsRegMapTbl.LinkType.Dir, null);
+         return TableRow<FsRegMap, FsRegMapTbl>.Lookup(db, new SqlWhere().And(FsRegMapTbl.Name, SqlWhere.Operator.IS_EQUAL_TO, name), null);
       }
 
       public static FsRegMap Lookup(Db db, string name, FsRegMapTbl.LinkType type, FsRegMap return_if_not_found) {

@@ -241,6 +241,9 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            ExtendedSupport,
+            // the names the EPClient recognized versions use
+            NeedsUpdate = Supported, OutOfService = EndOfLife,
             // the EPMP (Stale: end of support, Recent: supported) and Selsarex recognized versions
             Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
         }

@@ -41,6 +41,8 @@ namespace Alvovio.Help
             SdFactory.RegisterAllInterfaces(uiProperties);
             // the product plug-ins that RegisterProductPlugins finds
             SdFactory.Register(new PelnoFenucts());
+            // the proxy user and password that the threat scan's proxy settings keep
+            SdFactory.Register(new ProxyProperties());
             RegisterTypes = OsApi.Create<RegisterTypes>(true);
             RegisterTypes.InitialRegister(true);
             RunMode = runMode != RunMode.None ? runMode : RunModeFromCmdLine();
