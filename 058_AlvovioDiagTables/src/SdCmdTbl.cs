@@ -167,7 +167,7 @@ namespace Alvovio.Diag.Tables
             InProgress = Running,
             // the Selsarex and EPMP collectors' and reports' names: a run that went well, one that
             // failed, one that could not run (no product, another OS)
-            Collected = RanOk, Succeeded = RanOk, Exists = RanOk, True = RanOk, INFO = RanOk, ERROR = RanError,
+            Collected = RanOk, Succeeded = RanOk, Exists = RanOk, True = RanOk, INFO = RanOk,
             Skip = CantRun, Skipped = CantRun, False = CantRun,
             Ok = RanOk, Success = RanOk, Pass = RanOk, Completed_OK = RanOk, DataCollected = RanOk,
             EXECUTOR_COMPLETED_SUCCESS = RanOk, CompletedButRepliedSuccess = RanOk,
