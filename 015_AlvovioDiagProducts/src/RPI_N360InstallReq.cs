@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 

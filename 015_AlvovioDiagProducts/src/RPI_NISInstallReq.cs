@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database.ProdScan;
@@ -17,7 +18,7 @@ namespace Alvovio.Diag.Products {
         List<SupportedOsType> _SupportedOs = new List<SupportedOsType>() // supported OSes for NIS
         {
             // Windows XP SP2 and later; 32-bit.
-            new SupportedOsType(SdOs.OsType.WindowsXP) { MinServicePack=2, Architecture= SupportedOsType.OsArchitecture.x32},
+            new SupportedOsType(SdOs.OsType.WindowsXP) { MinServicePack=2, Architecture= SupportedOsType.OsArchitecture.x86},
             // Windows Vista SP1 and later.
             new SupportedOsType(SdOs.OsType.WindowsVista) { MinServicePack=1},
             // Windows 7.

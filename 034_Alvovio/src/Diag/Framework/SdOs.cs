@@ -41,6 +41,8 @@ namespace Alvovio.Diag.Framework {
 			// names the Selsarex and EPMP reports use
 			WindowsXP = WinXP, WindowsXP64 = WinXP, Vista6x86 = WinVista, Vista6x64 = WinVista,
 			WXP32Bit = WinXP, WXP64Bit = WinXP, Win32O = NT2000, Windows2003 = Win2003, Windows2008 = Win2008, Windows2012 = Win2012, Windows2016 = Win2016,
+			W2K8R2O = Win2008R2, W2K8R2S = Win2008R2, W2K12S = Win2012, W2K12R2O = Win2012R2, W2K12R2S = Win2012R2, W2K16O = Win2016, W2K16S = Win2016,
+			W10Server32Bit = Win10Server, W10Server64Bit = Win10Server, Win2019Server = 31, // 2019: a value of its own, after the storage editions
 
 			/// <summary>
 			/// Operating system families start at separate hundreds, so Windows values stay below
