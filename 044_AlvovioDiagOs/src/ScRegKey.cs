@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Os
             // the name EPClient uses for all subkeys at every depth
             AllDepth = SubKeys,
             // the names the Selsarex definition-date collectors use
-            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys,
+            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys, All = SubKeys,
         }
         #endregion
 

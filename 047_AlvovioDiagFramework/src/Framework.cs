@@ -15,7 +15,9 @@ namespace Alvovio.Diag.Framework
             Status_Text,
             Expander_Text,
             Epander_Status_Text,
-            NullIfEmpty = Status_Text // RptDiskUsage: a status grid, left out when empty as every Tests grid is
+            NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
+            // the EPMP reports' names: a status and text per test
+            Defect = Status_Text, AddTestDescription = Status_Text
         } ;
 
         #endregion

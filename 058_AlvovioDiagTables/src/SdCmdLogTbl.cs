@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Tables
             Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
             Status = CmdInfo, // RHC_InternetConnection's progress notes
             // the Selsarex definition-date formatters log a value they could not read with this
-            Warn = DataNotCollected,
+            Warn = DataNotCollected, Warning = DataNotCollected, Register = CmdExceptionNotReported,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -244,6 +244,8 @@ namespace Alvovio.Diag.Tables
             ExtendedSupport,
             // the names the EPClient recognized versions use
             NeedsUpdate = Supported, OutOfService = EndOfLife,
+            // the EPMP (Stale: end of support, Recent: supported) and Selsarex recognized versions
+            Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
         }
 
     } // class SdProdVersionTbl

@@ -109,7 +109,9 @@ namespace Alvovio.Diag.Tables
             // the DLP agent's resource links
             InstallGuide = 10,
             Manuals = 11,
-            Tshoot = 12
+            Tshoot = 12,
+            // the EPMP and Selsarex products' links
+            Menu = 16, None = 17, CorpSolutions = 18, CorpTools = 19, InstalledProductScreen = 20, ProductHelp = 21
         }
         #endregion
     }

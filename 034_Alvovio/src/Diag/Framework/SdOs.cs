@@ -38,6 +38,11 @@ namespace Alvovio.Diag.Framework {
 			Windows8 = Win8Client, Server2012 = Win2012, Windows81 = Win81, Server2012R2 = Win2012R2, Windows10 = Win10, Server2016 = Win2016,
 			// 038's reports' names
 			Wxp = WinXP, W2K3 = Win2003, W2K3x64 = Win2003, windows2000_x86 = NT2000,
+			// names the Selsarex and EPMP reports use
+			WindowsXP = WinXP, WindowsXP64 = WinXP, Vista6x86 = WinVista, Vista6x64 = WinVista,
+			WXP32Bit = WinXP, WXP64Bit = WinXP, Win32O = NT2000, Windows2003 = Win2003, Windows2008 = Win2008, Windows2012 = Win2012, Windows2016 = Win2016,
+			W2K8R2O = Win2008R2, W2K8R2S = Win2008R2, W2K12S = Win2012, W2K12R2O = Win2012R2, W2K12R2S = Win2012R2, W2K16O = Win2016, W2K16S = Win2016,
+			W10Server32Bit = Win10Server, W10Server64Bit = Win10Server, Win2019Server = 31, // 2019: a value of its own, after the storage editions
 
 			/// <summary>
 			/// Operating system families start at separate hundreds, so Windows values stay below
@@ -100,7 +105,7 @@ namespace Alvovio.Diag.Framework {
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
 			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
-			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64
+			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32
 		}
 
 		public enum OsPlatformType {
