@@ -13,6 +13,12 @@ namespace Alvovio.Diag.Framework
     /// </summary>
     public class RptKb
     {
+        /// <summary>The report sub guid a report passes for its own KB article (as the reports pass 0).</summary>
+        public static class RptType
+        {
+            public const int Custom = 0;
+        }
+
         #region Properties and Fields
         private LtString _Title;
         public string Title

@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
 
         public TestColHeader()
         { }
-        public TestColHeader(string title, int width)
+        public TestColHeader(string title, int width = 0)
         {
             this.Title = new LtString(title);
             this.Width = width;
