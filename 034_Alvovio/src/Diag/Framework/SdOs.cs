@@ -1,6 +1,8 @@
 namespace Alvovio.Diag.Framework {
 	public partial class SdOs {
 		public enum OsType {
+			// the ends of the EPClient UAC check's range (Vista to Windows 8)
+			Winnt_Vista_SP1 = WinVista, Winnt_8_X86_SP1 = Win8Client,
 			Unknown = 0,
 			Win95 = 1,
 			Win98 = 2,
