@@ -5,12 +5,10 @@ using System.IO;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.DB;
 using Alvovio.Help;
-using Alvovio.Help.WebService;
-using Alvovio.Diag.Database.ProductsScanLog;
 using Alvovio.Diag.Os;
 using Alvovio.Help.DC;
+using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag;
 
 namespace Alvovio.Diag.Products

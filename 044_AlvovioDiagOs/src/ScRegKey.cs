@@ -42,6 +42,8 @@ namespace Alvovio.Diag.Os
 
             // the name EPClient uses for all subkeys at every depth
             AllDepth = SubKeys,
+            // the names the Selsarex definition-date collectors use
+            Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys,
         }
         #endregion
 

@@ -50,6 +50,7 @@ namespace Alvovio.Diag.Tables
 			System = Dos_Machine, User = Dos_User, Process = Dos_Process,
 			// the Windows collectors' names (042)
 			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName,
+			EnvVar = Dos_Process, Environment = Dos_Process, // 038's reports
 			// EPClient reads the Windows folder CommonApplicationData
 			PROGRAM_DATA_DIR = WindowFolders
 		}
@@ -74,7 +75,8 @@ namespace Alvovio.Diag.Tables
 		public enum MatchType
 		{
 			Equal,
-			Like
+			Like,
+			Exact = Equal, MatchNameOnly = Equal // 038's reports
 		}
 
 		/// <summary>

@@ -105,6 +105,7 @@ namespace Alvovio.Diag.Tables
             Opinion = SystemInformation, // the SystemInformation properties ScSystemInformation records
             StringVarHistoryData = SystemInformation, // ScServerType's SV_TYPE
             Runtime = DbVar, Local = DbVar, File = DbVar, // EPClient reads what DbVar.Set stored under these names
+            System = SystemInformation, // the computer name as the DLP reports read it
         }
 
         public enum Fields

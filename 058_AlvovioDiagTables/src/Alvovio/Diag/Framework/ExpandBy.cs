@@ -23,6 +23,7 @@ namespace Alvovio.Diag.Framework
         FsRegMapMulti = 13,
         // a path taken as it is
         File = NoExpansion,
+        Disk = NoExpansion,
         Normal = NoExpansion,
         // EPClient: a folder map name (%EPClient.Folder.ConfigDir%) and the Windows folder names of its exceptions (%PROGRAMFILES%)
         System = FsRegMap, Signature = WindowsFolderVar,
