@@ -7,14 +7,11 @@ using System.Xml;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Signatures;
-using Alvovio.Diag.Product;
 using System.Diagnostics;
 using System.Text;
 using Alvovio.Diag;
 using Alvovio.Help;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Controls;
 using Alvovio.Diag.Framework.WinApi;
 using System.Data.Common;
 

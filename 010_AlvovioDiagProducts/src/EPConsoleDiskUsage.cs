@@ -1,5 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.ScriptCmd;
+using static Alvovio.Diag.Framework.ScriptCmd;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System;

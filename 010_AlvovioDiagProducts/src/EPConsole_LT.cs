@@ -4,12 +4,9 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Inspectors;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.MsftSqlServerNetConnectionStrings;
-using Alvovio.Diag.Os.Registry;
+using AccessFlags = Alvovio.Diag.Os.IISAccessFlags;
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Util;
 
 namespace Alvovio.Diag.Products
 {

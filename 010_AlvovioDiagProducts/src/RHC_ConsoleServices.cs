@@ -1,7 +1,6 @@
 using System;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Ctk;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
 using L = Alvovio.Diag.Framework.LtString;

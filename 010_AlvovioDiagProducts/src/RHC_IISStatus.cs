@@ -7,38 +7,15 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.Lib;
-using Alvovio.Diag.Prod;
-using Alvovio.Diag.Atp;
+using AccessFlags = Alvovio.Diag.Os.IISAccessFlags;
 
-using Alvovio.Diag.SDS;
-using Alvovio.Diag.Debug;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Options;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.DbLib;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Utility;
-using Alvovio.Diag.Fs;
-using Alvovio.Diag.Fs.Master;
-using Alvovio.Diag.Net;
-using Alvovio.Diag.Opt;
-using Alvovio.Diag.Opt.Sample;
-using Alvovio.Diag.Work.Section;
-using Alvovio.Diag.Work.Sections;
-using Alvovio.Diag.Work.Items;
 using Alvovio.Diag.Products;
 using Microsoft.Win32;
-using Alvovio.Diag.RHC;
-using Alvovio.Diag.Splunk;
-using Alvovio.Apps.Help.Pdf;
 using Alvovio.Diag;
-using Alvovio.Diag.Framework.SysInfo;
-using Alvovio.Diag.Framework.Com;
-using Alvovio.Diag.Tables.SDS;
-using Alvovio.Diag.Tables.SDSMGMT;
-using Alvovio.Diag.Tables.SEPM;
 
 namespace Alvovio.Diag.Products
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 
-using Alvovio.Diag.Tools;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using System.IO;
 
-using Alvovio.Diag.Tools;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.XPath;
 
-using Alvovio.Diag.Tools;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;

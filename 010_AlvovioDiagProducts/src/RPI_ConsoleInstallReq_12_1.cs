@@ -5,7 +5,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -4,7 +4,6 @@ using Alvovio.Diag.Database;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Script;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Products;
 

@@ -1,5 +1,5 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.POScore;
+using static Alvovio.Diag.POScore;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -5,7 +5,6 @@ using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PS;
 using Alvovio.Diag.Framework.PsDoc;
-using ScriptEngine;
 
 namespace Alvovio.Diag.Products
 {

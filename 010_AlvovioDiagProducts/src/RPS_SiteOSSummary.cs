@@ -5,10 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Internal;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Products.Framework;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Internal;
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Products.Framework;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

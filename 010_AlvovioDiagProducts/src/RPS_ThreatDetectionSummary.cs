@@ -1,5 +1,4 @@
 using Alvovio.Diag.Products;
-using Alvovio.Diag.Products.Framework;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 

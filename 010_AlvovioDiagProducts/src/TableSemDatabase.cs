@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Products.Support;
 using Alvovio.Diag.Products;
 
 namespace Alvovio.Diag.Products

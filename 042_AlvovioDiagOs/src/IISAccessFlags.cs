@@ -8,6 +8,7 @@ namespace Alvovio.Diag.Os
 	[Flags]
 	public enum IISAccessFlags : int
 	{
+		AccessNoAccess = 0x00000000,
 		AccessRead = 0x00000001,
 		AccessWrite = 0x00000002,
 		AccessExecute = 0x00000004,

@@ -21,6 +21,7 @@ namespace Alvovio.Diag.Os {
     using Alvovio.Diag.Framework.WinApi.TaskScheduler2;
     using Alvovio.Diag.Tables;
     using SdOs = Alvovio.Diag.Framework.Win.SdOs;
+    using IAction = Alvovio.Diag.Framework.WinApi.TaskScheduler2.IAction;
     using Alvovio.Help;
     public class Action : SdCom
     {

@@ -20,6 +20,7 @@ namespace Alvovio.Diag.Os
 			SystemStart	= 0x02,
 			AutoStart	= 0x04,
 			DemandStart	= 0x08,
+			ManualStart	= DemandStart,
 			Disabled	= 0x10,
 			/// <summary>
 			/// AnyEnabled is every mode except Disabled; Any adds Disabled.

@@ -134,7 +134,7 @@ namespace Alvovio.Diag.Tables {
       /// Stored as an int in LinkTypeI, so the position of each member is part of the stored data.
       /// Dir must stay at 0 because parse failures fall back to it.
       /// </summary>
-      public enum LinkType { Dir, File, Key, Value, FileInfo = Dir };
+      public enum LinkType { Dir, File, Key, Value, FileInfo = Dir, DIR = Dir };
 
       public enum Fields {
          [FieldEnum(FieldType.STRING, FieldIndex.UNIQUE)]

@@ -236,6 +236,8 @@ namespace Alvovio.Diag.Tables
         public enum VersionStatus
         {
             Current,
+            // a release the EPConsole recognized versions list as the latest build
+            Known = Current,
             Supported,
             EndOfLife,
             NotSupported,

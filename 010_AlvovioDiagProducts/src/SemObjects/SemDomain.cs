@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Products.EPConsole;
+using static Alvovio.Diag.Products.BasicMetadataQuery;
 
 namespace Alvovio.Diag.Products.SemObjects
 {

@@ -11,6 +11,8 @@ namespace Alvovio.Help
         Limited = 2,
 
         AllData = 3,
+        // the EPConsole product's default: all its data
+        ALL = AllData,
         Proactive180 = 4,
         ProactiveFull = 5,
         // a product's default: all its data

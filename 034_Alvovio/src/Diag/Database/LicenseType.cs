@@ -38,6 +38,13 @@ namespace Alvovio.Diag.Database
         /// <summary>
         /// a full (paid) key: counted as Maintenance
         /// </summary>
-        Full = Maintenance
+        Full = Maintenance,
+
+        // the key classes EPConsole's ClassifyKey gives: an overdeployed key, like NFR, is not ranked;
+        // a trial key ranks as Eval, a temporary (subscription) key as Offline, an active key as Maintenance
+        OVERDEPLOYED = DemoProd + 1,
+        TRIAL = Eval,
+        SUBSCRIPTION = Offline,
+        ACTIVE = Maintenance
     }
 }
