@@ -70,6 +70,9 @@ namespace Alvovio.Diag.Ui
 
         public List<Product> ProductList { get; protected set; } = new List<Product>();
 
+        /// <summary>The products' proactive-service menu blocks (the UI's ProactiveServiceMenu shows them).</summary>
+        public List<ICustomMenuItems> ProactiveServiceMenuItems { get; } = new List<ICustomMenuItems>();
+
         /// <summary>True when the open report was collected on this machine.</summary>
         public void OnDisplayUiExt(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan)
         {

@@ -7,4 +7,12 @@ namespace Alvovio.Help
     {
         void Run();
     }
+
+    /// <summary>
+    /// An action run for one item, such as the menu entry that was clicked (Ui3MenuItem).
+    /// </summary>
+    public interface IAction<T>
+    {
+        void Run(T item);
+    }
 }
