@@ -60,14 +60,16 @@ namespace Alvovio.Diag
             }
         }
         /// <summary>
-        /// "any" or "*" matches every status; any other value must equal the status name exactly,
-        /// case included.
+        /// "any" or "*" matches every status; any other value must be a name of the status, case
+        /// included.
         /// </summary>
         bool IsStatusEqual(string xmlNodeStatus)
         {
             if (xmlNodeStatus.Equals("any", System.StringComparison.OrdinalIgnoreCase)
                 || xmlNodeStatus.Equals("*", System.StringComparison.OrdinalIgnoreCase)) return true;
-            return _Product.Status.ToString().Equals(xmlNodeStatus);
+            // by value: the status enum holds other names for each value, and ToString may give any of them
+            return System.Enum.IsDefined(typeof(ProductStatus), xmlNodeStatus)
+                && _Product.Status == (ProductStatus)System.Enum.Parse(typeof(ProductStatus), xmlNodeStatus);
         }
 
         void Version(XmlNode node)
