@@ -4,15 +4,12 @@ using System.Linq;
 using System.ComponentModel;
 using System.Xml;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Xml;
-using Alvovio.Diag.Framework.LibShared;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.LibWin;
-using Alvovio.Help.UserData;
 using Alvovio.Diag.Tables;
 using System.Windows;
 using Alvovio.Diag.SEPAnalyazer.ScriptCmds;
 using Alvovio.Help;
+using Globals = Alvovio.Help.Globals;
 using System.Data.SqlClient;
 // DISABLE WARNING: C4100
 // Suppress Code Analysis warnings for "Unused method parameter". This is done often for

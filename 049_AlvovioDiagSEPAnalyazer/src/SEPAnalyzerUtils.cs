@@ -9,6 +9,7 @@ using System.Windows.Interop;
 using Alvovio.Diag.Framework.WinApi;
 using System.Runtime.InteropServices.ComTypes;
 using System.IO;
+using FileInfo = System.IO.FileInfo;
 using System.Xml;
 using Microsoft.SqlServer.Server;
 using System.Data.SqlClient;

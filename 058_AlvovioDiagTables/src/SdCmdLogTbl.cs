@@ -57,6 +57,8 @@ namespace Alvovio.Diag.Tables
             // the names the Linux collectors log their start and end with
             Started = CmdStart, Begin = CmdStart, Completed = CmdDone, End = CmdDone,
             Status = CmdInfo, // RHC_InternetConnection's progress notes
+            // the names the SEPAnalyzer scan logs with: its start and end, its failures, a row it could not load, a timeout noted
+            START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError, Warning = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -9,17 +9,14 @@ using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using DC = Alvovio.Help.DC;
 using Sql = Alvovio.Diag.Framework.Sql;
-using Perf = Alvovio.Diag.Framework.Performance;
 
 
-using Alvovio.Diag.Agent.UdaUi;
-using Alvovio.Diag.Lib.Controls;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Wmi;
 using System.Collections;
 using Alvovio.Diag.SEPAnalyazer;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
 using Alvovio.Diag.Tables;
 using System.Reflection;
 
