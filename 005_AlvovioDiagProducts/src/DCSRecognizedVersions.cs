@@ -31,49 +31,49 @@ namespace Alvovio.Diag.Products
                         // builds map to "6.6" and "6.6 MP1", and every 5.2.x build points to
                         // "6.0". Only the build string tells apart two rows that share a label.
                         VersionString	= "6.7.0.859",
-                        Status			= SdProdVersion.VersionStatus.Current,
+                        Status			= SdProdVersionTbl.VersionStatus.Current,
                         SfdcVersion		="6.7",
                         HasSfdcEntry	= true
                     },
                     new DCSServerProdVersion
                     {
                         VersionString	= "6.6.0.772",
-                        Status			= SdProdVersion.VersionStatus.OutOfSupport,
+                        Status			= SdProdVersionTbl.VersionStatus.OutOfSupport,
                         SfdcVersion     ="6.6 MP1",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
                         VersionString	= "6.6.0.605",
-                        Status			= SdProdVersion.VersionStatus.OutOfSupport,
+                        Status			= SdProdVersionTbl.VersionStatus.OutOfSupport,
                         SfdcVersion     ="6.6",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                      {
                          VersionString	= "6.5.0.470",
-                         Status			= SdProdVersion.VersionStatus.OutOfSupport,
+                         Status			= SdProdVersionTbl.VersionStatus.OutOfSupport,
                          SfdcVersion     ="6.5 MP1",
                          HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
                         VersionString   = "6.5.0.386",
-						Status          = SdProdVersion.VersionStatus.OutOfSupport,
+						Status          = SdProdVersionTbl.VersionStatus.OutOfSupport,
                         SfdcVersion     ="6.5",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
 						VersionString   = "6.0.0.604",
-						Status          = SdProdVersion.VersionStatus.OutOfSupport,
+						Status          = SdProdVersionTbl.VersionStatus.OutOfSupport,
                         SfdcVersion     ="6.0 MP1",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
 						VersionString   = "6.0.0.380",
-						Status          = SdProdVersion.VersionStatus.OutOfSupport,
+						Status          = SdProdVersionTbl.VersionStatus.OutOfSupport,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
@@ -81,203 +81,203 @@ namespace Alvovio.Diag.Products
                     new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.905",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.841",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.739",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.670",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.568",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.9.376",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.8.337",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.8.264",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.8.186",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.8.172",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.8.164",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.7.189",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.7.175",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.7.184",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.6.173",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.6.141",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.6.137",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.6.121",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.5.159",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.4.294",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.4.311",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.4.266",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
 						VersionString   = "5.2.3.109",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
 						VersionString   = "5.2.3.64",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                     new DCSServerProdVersion
                     {
 						VersionString   = "5.2.0.563",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.0.537",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.0.519",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.0.510",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     },
                      new DCSServerProdVersion
                     {
 						VersionString   = "5.2.0.493",
-						Status          = SdProdVersion.VersionStatus.Deprecated,
+						Status          = SdProdVersionTbl.VersionStatus.Deprecated,
                         SfdcVersion     ="6.0",
                         HasSfdcEntry    = true
                     }

@@ -11,6 +11,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
+using Alvovio.Help;
 using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
@@ -155,7 +156,7 @@ namespace Alvovio.Diag.Products
             {
                 // ProductCode was set in OnInit. IsInstalled is expected to be true only after
                 // that step succeeded, so the value is non-empty here.
-                new SdProdVar(ShortName, "ProductGuid", SdProdVar.ValueType.String, ProductCode).Write(Db);
+                new SdProdVar(ShortName, "ProductGuid", SdProdVarTbl.ValueType.String, ProductCode).Write(Db);
 
                 StRegValue dcsdir = StRegValue.CollectValueOf(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Intrusion Security\Manager", InstallRootValueName, SystemView.Wow64);
                 // The install folder is mapped only when the value is present, because an empty
@@ -169,7 +170,7 @@ namespace Alvovio.Diag.Products
                 // stored. If that subkey or the value is absent, no InstallDate variable is
                 // written.
                 StRegValue installDate = StRegValue.CollectValueOf(Db, @"HKLM\Software\Microsoft\Windows\CurrentVersion\Uninstall\" + ProductCode, InstallDateValueName, SystemView.Wow64);
-                if (installDate.IsPresent()) new SdProdVar(ProductShortName, "DCSServer.InstallDate", SdProdVar.ValueType.String, installDate.Value).Write(Db);
+                if (installDate.IsPresent()) new SdProdVar(ProductShortName, "DCSServer.InstallDate", SdProdVarTbl.ValueType.String, installDate.Value).Write(Db);
 
                 // Summary Info
                 new FlowDoc("DCSServerSummary", SdResource.GetString(Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_DCSServer.xaml"), new ObjectName(), SdProd.ProductShortName.DCSServer.ToString()).Write(Db);
@@ -243,7 +244,7 @@ namespace Alvovio.Diag.Products
 
                     {
                         // Only the Wpf case is handled, so any other UI type does nothing.
-                        ScanUiExt.Load("DCSUi3.dll.dll", "Alvovio.Diag.Products.RESTApiAccessVM", this, new List<CategoryType>(uiProductScan.Checked));
+                        ScanUiExt.Load("DCSUi3.dll", "Alvovio.Diag.Products.RESTApiAccessVM", this, new List<CategoryType>(uiProductScan.Checked));
                     }
                     break;
             }

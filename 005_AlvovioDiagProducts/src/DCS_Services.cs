@@ -1,13 +1,6 @@
 using System;
 using Microsoft.Win32;
-using Alvovio.Db.Tables;
-using Alvovio.DalreLin.Infra;
 using Alvovio.Diag.Database.ProdScan;
-using Alvovio.Diag.Executables;
-using Alvovio.SymData;
-using Alvovio.Diag.Datainfo;
-using Alvovio.DalreLin.Utils;
-using Alvovio.Diag.ScriptHelpers;
 
 namespace Alvovio.Diag.Products
 {

@@ -7,8 +7,6 @@ using Alvovio.Diag.Products;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Product.WinNetApi;
-using Alvovio.Diag.Database.CachedView;
 
 namespace Alvovio.Diag.Products
 {

@@ -9,8 +9,6 @@ using System.Diagnostics;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Product.WinNetApi;
-using Alvovio.Diag.Database.CachedView;
 
 namespace Alvovio.Diag.Products
 {

@@ -243,6 +243,8 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            // the names the DCS server recognized versions use: a release out of support, an older deprecated one
+            OutOfSupport = NotSupported, Deprecated = EndOfLife,
         }
 
     } // class SdProdVersionTbl

@@ -103,7 +103,11 @@ namespace Alvovio.Diag.Tables
             OpenUpdateCase = 6,
             CollectCustomFiles = 7,
             ProductLandingPage = 8,
-            TrainingKbClicked = 9
+            TrainingKbClicked = 9,
+            // the product, upgrade and installation help links the DCS server writes
+            Product,
+            ProductUpgrade,
+            Installation
         }
         #endregion
     }
