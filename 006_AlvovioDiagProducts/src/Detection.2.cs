@@ -3,7 +3,6 @@ using System.IO;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os.Linux;
-using Alvovio.Diag.Os.Windows;
 using Alvovio.Diag.Products;
 using Alvovio.Help;
 
@@ -36,7 +35,7 @@ namespace Alvovio.Diag.Products
             if (ProductWrite.Db == null)
                 return ProductStatus.Ok;
 
-            Os.FileInfo.CollectValue(ProductWrite.Db, versionFile);
+            Os.FileInfo.CollectValue(ProductWrite.Db, versionFile, SystemView.Host);
             ProductWrite.MapDir(SystemView.Host, installPath, mapDirName);
 
             return ProductStatus.Ok;

@@ -243,6 +243,9 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            ExtendedSupport,
+            // the names the EPClient recognized versions use
+            NeedsUpdate = Supported, OutOfService = EndOfLife,
             // the names the DCS server recognized versions use: a release out of support, an older deprecated one
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
         }

@@ -94,6 +94,8 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public enum Key
         {
+            // the EPClient product's links: product id, support case product id, application type
+            PROD_PRODID = 13, CASE_PRODID = 14, APPTYPE = 15,
             SearchKb = 0,
             BrowseForums = 1,
             MyAlvovio = 2,
@@ -104,6 +106,10 @@ namespace Alvovio.Diag.Tables
             CollectCustomFiles = 7,
             ProductLandingPage = 8,
             TrainingKbClicked = 9,
+            // the DLP agent's resource links
+            InstallGuide = 10,
+            Manuals = 11,
+            Tshoot = 12,
             // the product, upgrade and installation help links the DCS server writes
             Product,
             ProductUpgrade,

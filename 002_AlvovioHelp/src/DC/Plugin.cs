@@ -9,7 +9,7 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Help.ProgressCmds;
 
 /// <summary>
-/// Loads one assembly file, creates every type in it that is assignable to T, calls the named init
+/// Loads one assembly file, creates every concrete type in it that is assignable to T, calls the named init
 /// method on each instance and adds it to the shared list for T.
 /// </summary>
 public class Plugin<T>
@@ -98,7 +98,7 @@ public class Plugin<T>
 
         foreach (Type type in types)
             {
-            if (typeof(T).IsAssignableFrom(type))
+            if (typeof(T).IsAssignableFrom(type) && !type.IsAbstract)
                 {
                 T    instance = (T)Activator.CreateInstance(type);
                 var  minfo    = instance.GetType().GetMethod(_InitFunction);

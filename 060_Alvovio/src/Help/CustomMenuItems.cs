@@ -1,46 +1,68 @@
 using System.Collections.Generic;
-using Alvovio.Diag.Framework;
+using System.IO;
+using Alvovio.Help.Factory;
+using Alvovio.Help.Globals;
 
 namespace Alvovio.Help
 {
     /// <summary>
-    /// A product's block of extra menu entries (AppUi's menu item lists); the menu calls RunAction
-    /// with the LTID of the entry clicked.
+    /// One product's block of extra menu entries.
     /// </summary>
     public abstract class CustomMenuItems : ICustomMenuItems
     {
-        public string Product { get; protected set; }
+        protected CustomMenuItems(string product, params CustomMenuItem[] menuItems)
+        {
+            Product = product;
+            MenuItems = new List<CustomMenuItem>(menuItems);
+        }
+
+        public string Product { get; private set; }
         public bool SeparateFromOtherProducts { get; set; }
-        public string[] ShowAfterProducts { get; set; } = new string[0];
-        public List<CustomMenuItem> MenuItems { get; protected set; } = new List<CustomMenuItem>();
+        public string[] ShowAfterProducts { get; set; }
+        public List<CustomMenuItem> MenuItems { get; private set; }
 
         public abstract void RunAction(string id);
+
+        /// <summary>
+        /// The entry whose text key is id, looked for among the sub-entries too.
+        /// </summary>
+        protected static CustomMenuItem Find(IEnumerable<CustomMenuItem> items, string id)
+        {
+            foreach (var item in items)
+            {
+                if (item == null)
+                    continue;
+                if (item.LTID == id)
+                    return item;
+                var sub = item.SubMenuItems == null ? null : Find(item.SubMenuItems, id);
+                if (sub != null)
+                    return sub;
+            }
+            return null;
+        }
     }
 
     /// <summary>
-    /// One menu entry whose action is the class typeName of a product UI assembly beside the
-    /// program, made when the entry is clicked and run for it (IAction of CustomMenuItem).
+    /// Menu entries whose action is a class of a product's UI assembly (an IAction of the clicked
+    /// entry), created by name from that assembly beside the program when the entry is clicked.
     /// </summary>
     public class Ui3MenuItem : CustomMenuItems
     {
         private readonly string _Dll;
-        private readonly string _TypeName;
+        private readonly string _ClassName;
 
-        public Ui3MenuItem(string product, string dll, string typeName, CustomMenuItem item)
+        public Ui3MenuItem(string product, string dll, string className, params CustomMenuItem[] menuItems)
+            : base(product, menuItems)
         {
-            Product = product;
             _Dll = dll;
-            _TypeName = typeName;
-            MenuItems.Add(item);
+            _ClassName = className;
         }
 
         public override void RunAction(string id)
         {
-            CustomMenuItem item = MenuItems.Find(m => m.LTID == id);
-            if (item == null)
-                return;
-            var type = VerifiedAssembly.LoadFromExeDir(_Dll).GetType(_TypeName, true);
-            ((IAction<CustomMenuItem>)System.Activator.CreateInstance(type)).Run(item);
+            var item = Find(MenuItems, id);
+            var action = ObjectFactory.CreateFromFile<IAction<CustomMenuItem>>(Path.Combine(BrileRoProperties.Current.ExecutionDir, _Dll), _ClassName);
+            action.Run(item);
         }
     }
 }
