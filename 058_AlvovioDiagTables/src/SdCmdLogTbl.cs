@@ -59,6 +59,8 @@ namespace Alvovio.Diag.Tables
             Status = CmdInfo, // RHC_InternetConnection's progress notes
             // the Selsarex definition-date formatters log a value they could not read with this
             Warn = DataNotCollected, Warning = DataNotCollected, Register = CmdExceptionNotReported,
+            // the names the SEPAnalyzer scan logs with: its start and end, its failures, a row it could not load, a timeout noted
+            START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

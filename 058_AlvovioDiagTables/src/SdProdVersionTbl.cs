@@ -236,6 +236,8 @@ namespace Alvovio.Diag.Tables
         public enum VersionStatus
         {
             Current,
+            // a release the EPConsole recognized versions list as the latest build
+            Known = Current,
             Supported,
             EndOfLife,
             NotSupported,
@@ -246,6 +248,8 @@ namespace Alvovio.Diag.Tables
             NeedsUpdate = Supported, OutOfService = EndOfLife,
             // the EPMP (Stale: end of support, Recent: supported) and Selsarex recognized versions
             Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
+            // the names the DCS server recognized versions use: a release out of support, an older deprecated one
+            OutOfSupport = NotSupported, Deprecated = EndOfLife,
         }
 
     } // class SdProdVersionTbl

@@ -111,7 +111,11 @@ namespace Alvovio.Diag.Tables
             Manuals = 11,
             Tshoot = 12,
             // the EPMP and Selsarex products' links
-            Menu = 16, None = 17, CorpSolutions = 18, CorpTools = 19, InstalledProductScreen = 20, ProductHelp = 21
+            Menu = 16, None = 17, CorpSolutions = 18, CorpTools = 19, InstalledProductScreen = 20, ProductHelp = 21,
+            // the product, upgrade and installation help links the DCS server writes
+            Product,
+            ProductUpgrade,
+            Installation
         }
         #endregion
     }
