@@ -1,11 +1,14 @@
 using System;
 using System.Windows.Forms;
 using Alvovio.Diag.Database;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
+using WinApi = Alvovio.Diag.Framework.WinApi;
+using AutofixResult = Alvovio.Diag.Reporting.AutofixResult;
 
 namespace Alvovio.Diag.Products
 {

@@ -175,7 +175,18 @@ namespace Alvovio.Diag.Tables
             OK = RanOk,
             Done = RanOk,
             NA = RanOk,
-            SUCCESS = RanOk // WppDataCollector and ScWpp
+            SUCCESS = RanOk, // WppDataCollector and ScWpp
+            // the names 038's reports end a run with
+            Passed = RanOk, normal = RanOk, warning = Warning, Failed = RanError, FailedAboveTheLine = RanError, SystemFailure = RanError, Retry = RanError, MinFlags = RanError,
+            // names the EPClient commands and reports return
+            Complete = RanOk, Completed = RanOk, Excluded = RanOk, ContinueScan = RanOk,
+            Failure = RanError, ExecutionError = RanError, RunWithProblems = RanError, ErrorScan = RanError,
+            Exception = RanErrorExceptionNotReported, NoData = RanErrorNotPresent, NotAvailable = RanErrorNotPresent,
+            Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs,
+            // the names the DLP collectors and reports use
+            ReportSuccess = RanOk, PASSED = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
+            ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
+            ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
         };
 
         /// <summary>

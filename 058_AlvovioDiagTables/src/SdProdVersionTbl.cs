@@ -241,6 +241,9 @@ namespace Alvovio.Diag.Tables
             NotSupported,
             Unknown,
             EndOfLimitedSupport,
+            ExtendedSupport,
+            // the names the EPClient recognized versions use
+            NeedsUpdate = Supported, OutOfService = EndOfLife,
         }
 
     } // class SdProdVersionTbl

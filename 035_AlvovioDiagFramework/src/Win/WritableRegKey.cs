@@ -18,6 +18,8 @@ namespace Alvovio.Diag.Framework.Win
     [Flags]
     public enum DesiredAccess : int
     {
+      // the names the Selsarex autofixes open their keys with
+      AllAccess         = Full, AllPermissions = Full,
       CreateValue       = 0x0003,
       CreateSubkey      = 0x002C,
       ListSubkeys       = 0x0009,
@@ -25,6 +27,8 @@ namespace Alvovio.Diag.Framework.Win
       SetPermissions    = 0x60000,
       SetOwner          = 0xA0000,
       Write             = CreateValue | CreateSubkey,
+      // the name the EPClient debug switch uses
+      Write_and_EnumKeySubKeys = Write | ListSubkeys,
 
       Full              = 0xF003F,
       ReadKey           = 0x20019, SetValue = 0x0002, DeleteKey = Delete,

@@ -4,21 +4,35 @@ using Alvovio.Diag.Framework;
 namespace Alvovio.Help
 {
     /// <summary>
-    /// One entry of a product's extra menu: its text key, the brand and report states it shows
-    /// for, and its sub-entries. The menu binds to IsVisible and IsEnabled.
+    /// One entry of a product's own menu (ICustomMenuItems.MenuItems): its text key, the report
+    /// states and brands it shows for, and its sub entries. The UI binds to IsVisible and
+    /// IsEnabled.
     /// </summary>
     public class CustomMenuItem : NotifyPropertyChanged
     {
+        private bool _IsVisible = true;
+        private bool _IsEnabled = true;
+
         public string LTID { get; set; }
-        public ProductBrand Brand { get; set; }
-        // like the menu's own entries, shown in every report state unless set
+
+        /// <summary>The report file states in which the entry is shown.</summary>
         public OpenReportFileStatus Mode { get; set; } = OpenReportFileStatus.All;
+
+        /// <summary>The brands the entry is shown for; All shows it whatever the brand.</summary>
+        public ProductBrand Brand { get; set; } = ProductBrand.All;
+
         public List<CustomMenuItem> SubMenuItems { get; set; }
 
-        bool _IsVisible = true;
-        public bool IsVisible { get { return _IsVisible; } set { Set("IsVisible", ref _IsVisible, value); } }
+        public bool IsVisible
+        {
+            get { return _IsVisible; }
+            set { _IsVisible = value; OnPropertyChanged("IsVisible"); }
+        }
 
-        bool _IsEnabled = true;
-        public bool IsEnabled { get { return _IsEnabled; } set { Set("IsEnabled", ref _IsEnabled, value); } }
+        public bool IsEnabled
+        {
+            get { return _IsEnabled; }
+            set { _IsEnabled = value; OnPropertyChanged("IsEnabled"); }
+        }
     }
 }
