@@ -28,10 +28,14 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
-            UserSdb.Current.Sdb = null;
-            typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
+            // the program's state is set only in the export's own domain (Exporter)
+            if (_InExportDomain)
+            {
+                if (UiProperties.Current != null)
+                    UiProperties.Current.Dispose();
+                UserSdb.Current.Sdb = null;
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
+            }
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
@@ -50,8 +54,26 @@ namespace Alvovio.Tests
             new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool", new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
         }
 
-        [Fact]
-        public void TwoSectionReportIsWrittenAsAWordDocument()
+        /// <summary>
+        /// Runs the export in its own application domain: SharedUi4.dll holds WPF types, and a
+        /// domain that has loaded it fails the plug-in loaders' GetTypes() under Mono (GUIDE).
+        /// </summary>
+        public class Exporter : MarshalByRefObject
+        {
+            public void Export(string dir, string file)
+            {
+                var test = new WordExportTests(dir);
+                try { test.Export(file); } finally { test.Dispose(); }
+            }
+        }
+
+        public WordExportTests() { }
+
+        private WordExportTests(string dir) { _Dir = dir; _InExportDomain = true; }
+
+        private readonly bool _InExportDomain;
+
+        private void Export(string file)
         {
             NewSession();
 
@@ -69,9 +91,24 @@ namespace Alvovio.Tests
             var doc = new Document();
             Assert.True(doc.CreateFrom(new PsReport[] { overview, services }, PsDoc.Display.DEFAULT));
 
-            var file = Path.Combine(_Dir, "out.docx");
             dynamic wordDoc = ObjectFactory.CreateFromFile<object>(Path.Combine(_Bin, "SharedUi4.dll"), "Alvovio.Diag.Ui.Net4.WordDoc");
             wordDoc.Create(doc, file, PsDoc.Display.WordDoc);
+        }
+
+        [Fact]
+        public void TwoSectionReportIsWrittenAsAWordDocument()
+        {
+            Directory.CreateDirectory(_Dir);
+            var file = Path.Combine(_Dir, "out.docx");
+            var domain = AppDomain.CreateDomain("word-export", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                ((Exporter)domain.CreateInstanceAndUnwrap(typeof(Exporter).Assembly.FullName, typeof(Exporter).FullName)).Export(Path.Combine(_Dir, "session"), file);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
 
             using (var word = WordprocessingDocument.Open(file, false))
             {
