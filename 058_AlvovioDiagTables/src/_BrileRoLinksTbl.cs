@@ -109,7 +109,9 @@ namespace Alvovio.Diag.Tables
             // the DLP agent's resource links
             InstallGuide = 10,
             Manuals = 11,
-            Tshoot = 12
+            Tshoot = 12,
+            // the VIP Access product's help links
+            ProductsHelp = 16, VersionsHelp = 17
         }
         #endregion
     }

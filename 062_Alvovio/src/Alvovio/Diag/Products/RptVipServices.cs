@@ -1,7 +1,6 @@
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.System;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;

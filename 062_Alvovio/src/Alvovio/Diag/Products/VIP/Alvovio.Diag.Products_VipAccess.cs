@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Products.VIP
     internal sealed class VipEol : VipVersion
     {
         public VipEol(string version, string sfdcVersion)
-            : base(version, sfdcVersion, SdProdVersionTbl.VersionStatus.Eol)
+            : base(version, sfdcVersion, SdProdVersionTbl.VersionStatus.EndOfLife)
         {
         }
     }
@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Products
                 return ProductBrand.Valmebex;
             }
         }
-        public static string ProductShortName { get { return Tables.SdProd.ProductShortName.VipDesktop.ToString(); } }
+        public static string ProductShortName { get { return Tables.SdProd.ProductShortName.VipAccessDesktop.ToString(); } }
         public override string Name { get { return ProductName; } set { } }
         public override string ShortName { get { return ProductShortName; } set { } }
         public override ProductType Type { get { return ProductType.local; } set { } }
@@ -264,7 +264,7 @@ namespace Alvovio.Diag.Products
                 // A fresh list is built on each read, so the report and the collector never share
                 // an instance.
                 List<ScService> _services = new List<ScService>();
-                _services.Add(new ScService("VIPAppService", ScService.StartMode.Auto, ScService.ExitCodes.Ok, true, true, true, null));
+                _services.Add(new ScService("VIPAppService", ScService.StartMode.AutoStart, ScService.ExitCodes.Ok, true, true, true, null));
                 return _services;
             }
         }
