@@ -17,8 +17,6 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Database;
-using Alvovio.Diag.Tables.LnkHelp;
-using Alvovio.Help.Win;
 
 
 namespace Alvovio.Diag.Products
@@ -37,7 +35,7 @@ namespace Alvovio.Diag.Products
         public override ProductBrand Brand { get { return ProductBrand.ProdEdition; } }
         public override string Name { get { return ProductName; } set { return; } }
         public override string ShortName { get { return ProductShortName; } set { return; } }
-        public override Alvovio.Help.Database.ProductType Type { get { return Alvovio.Help.Database.ProductType.Server; } set { return; } }
+        public override Alvovio.Diag.Database.ProductType Type { get { return Alvovio.Diag.Database.ProductType.Server; } set { return; } }
         public override bool IsDisplayed { get { return true; } set { return; } }
         protected override ICollection<SdProdVersion> RecognizedVersions
         {
@@ -65,7 +63,7 @@ namespace Alvovio.Diag.Products
 
         #region FUNCTIONS
 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // Set product name mapping variable!
             new SdProdVar(SSRShortName, SSRShortName, SdProdVarTbl.ValueType.String, ProductNameLong).Write(Db);
