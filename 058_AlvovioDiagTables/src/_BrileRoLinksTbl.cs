@@ -115,7 +115,9 @@ namespace Alvovio.Diag.Tables
             // the product, upgrade and installation help links the DCS server writes
             Product,
             ProductUpgrade,
-            Installation
+            Installation,
+            // the VIP Access product's help links
+            ProductsHelp, VersionsHelp
         }
         #endregion
     }
