@@ -6,7 +6,6 @@ namespace Alvovio.Diag.Products
     using Framework.Win;
     using Help;
     using SEE;
-    using SEE.Console;
     using Tables;
 
     internal class SeeConsole : SeeProduct

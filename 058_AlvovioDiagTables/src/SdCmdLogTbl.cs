@@ -59,6 +59,8 @@ namespace Alvovio.Diag.Tables
             Status = CmdInfo, // RHC_InternetConnection's progress notes
             // the Selsarex definition-date formatters log a value they could not read with this
             Warn = DataNotCollected,
+            // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
+            Warning = DataNotCollected, Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -186,7 +186,9 @@ namespace Alvovio.Diag.Tables
             // the names the DLP collectors and reports use
             ReportSuccess = RanOk, PASSED = RanOk, Info = RanOk, ClearNotRequired = HasNotRun,
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
-            ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo
+            ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
+            // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
+            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun
         };
 
         /// <summary>

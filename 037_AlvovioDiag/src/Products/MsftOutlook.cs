@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Alvovio.Diag.Raw;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;

@@ -53,5 +53,7 @@ namespace Alvovio.Diag.Framework
         // the Windows collectors' names (042, 055): a path given whole, a product variable, a registry value
         UseNotDefined = NoExpansion, UseApp = NoExpansion, All = NoExpansion, Item = NoExpansion, Value = ProductVar,
         Registry = RegKeyLocal, ExpandByExpandRegValue = RegKeyLocal, ExpandByExpandRegFullValue = RegKey64Local, Guid_Registry = RegForFile,
+        // 037's Exchange commands: a file named by its full path
+        Name = NoExpansion,
     }
 }
