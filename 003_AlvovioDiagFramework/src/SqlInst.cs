@@ -63,7 +63,9 @@ namespace Alvovio.Diag.Framework {
             None = 0,
             Distinct,
             Sum,
-            DISTINCT = Distinct
+            DISTINCT = Distinct,
+            // 037 RBP_MountState
+            DistinctAll = Distinct
         }
 
         #endregion

@@ -44,6 +44,8 @@ namespace Alvovio.Diag.Os
             AllDepth = SubKeys,
             // the names the Selsarex definition-date collectors use
             Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys,
+            // 037 MsftExchange: the subkey names only
+            Name = KeyOnly,
         }
         #endregion
 

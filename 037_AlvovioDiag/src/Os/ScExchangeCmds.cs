@@ -8,6 +8,7 @@ namespace Alvovio.Diag.Os
 	using Alvovio.Diag.Framework;
 	using Alvovio.Diag.Products;
 	using Alvovio.Diag.Tables;
+	using Alvovio.Help;
 
 	using Int = System.Int64;
 
@@ -57,7 +58,7 @@ namespace Alvovio.Diag.Os
 			var exchType = Alvovio.Diag.Products.MsftExchange.GetExchangeType(Db);
 
 			// IF ITS NOT 2007 OR LATER, THEN LEAVE -- WE DON'T DEAL WITH NON-EXCHANGE TYPE INSTALLS
-			if (exchType < Alvovio.Diag.Products.MsftExchange.ExchangeType.Exch2007)
+			if (exchType < Alvovio.Diag.Products.MsftExchange.ExchangeVersionType.Exchange2007)
 				return SdCmdTbl.Status.NA;
 
 			// ITERATE THROUGH THE LIST OF CMDLETS **IF EXCHANGE IS INSTALLED, OTHERWISE THIS SCRIPT

@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Products
                 new RptTitle(SdRptTbl.StatusType.WarnUser, "RptMountStateFinal_FAIL_LT"),
                 new RptTitle(SdRptTbl.StatusType.Fail, "RptMountStateFinal_FAIL_LT"),
                 new RptTitle(SdRptTbl.StatusType.NoDataFound, LtString.Format("MsftExchange_NoDataError_LT", MSEReportSummary)),
-                new RptTitle(MsftExchange.Unknown, "MsftExchange_Title_LT")       
+                new RptTitle(SdRptTbl.StatusType.Unknown, "MsftExchange_Title_LT")       
             });
 
             SdRptTbl.StatusType status = SdRptTbl.StatusType.Pass; 

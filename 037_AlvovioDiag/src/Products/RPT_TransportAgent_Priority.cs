@@ -99,14 +99,14 @@ namespace Alvovio.Diag.Products
                 });
 
 			var status = StatusType.None;
-			Status finalStatus = Status.Pass;
+			Status finalStatus = SdCmdTbl.Status.Pass;
 
 			// Exchange versions older than 2010 report NA, and no agent lists are read or
 			// compared.
-			if ((MsftExchange.GetExchangeType(Db)) < Alvovio.Diag.Products.MsftExchange.ExchangeType.Exch2010)
-				finalStatus = Status.NA;
+			if ((MsftExchange.GetExchangeType(Db)) < Alvovio.Diag.Products.MsftExchange.ExchangeVersionType.Exchange2010)
+				finalStatus = SdCmdTbl.Status.NA;
 
-			if (finalStatus != Status.NA)
+			if (finalStatus != SdCmdTbl.Status.NA)
 			{
 				// Both agent lists must be non-empty for a comparison; if either one is empty, the
 				// run reports Info and adds no priority rows.
@@ -118,9 +118,9 @@ namespace Alvovio.Diag.Products
 				// go into the report's test results and do not reach the returned Status, which
 				// stays Pass.
 				if (status == StatusType.Unknown)
-					finalStatus = Status.Info;
+					finalStatus = SdCmdTbl.Status.Info;
 				else
-					finalStatus = Status.Pass;
+					finalStatus = SdCmdTbl.Status.Pass;
 			}
 			return finalStatus;
 		}
