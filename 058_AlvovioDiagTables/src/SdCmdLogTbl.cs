@@ -61,6 +61,8 @@ namespace Alvovio.Diag.Tables
             Warn = DataNotCollected, Warning = DataNotCollected, Register = CmdExceptionNotReported,
             // the names the SEPAnalyzer scan logs with: its start and end, its failures, a row it could not load, a timeout noted
             START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
+            // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
+            Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -56,5 +56,7 @@ namespace Alvovio.Diag.Framework
         // the EPMP collectors' names: a Windows folder name (%ApplicationData%), a path taken as it is,
         // the product's install directory
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
+        // 037's Exchange commands: a file named by its full path
+        Name = NoExpansion,
     }
 }
