@@ -46,6 +46,9 @@ namespace Alvovio.Tests
                 start.Initialize(uiProperties);
                 start.DetectInstalledProducts();
                 start.DoInitialDataCollection(null);
+                // BrileRo is made once per process and sets App.Current only then: an earlier start-up's Dispose cleared it
+                if (App.Current == null)
+                    typeof(App).GetProperty(nameof(App.Current)).SetValue(null, BrileRo.Current);
             }
 
             public void Dispose()
