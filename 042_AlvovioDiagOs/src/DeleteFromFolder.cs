@@ -28,33 +28,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteSpecificContents()
         {
-            try
-            {
-                var returnStatus = SdCmdTbl.Status.RanOk;
-                foreach (var file in Directory.GetFiles(System.IO.Path.GetDirectoryName(Path), System.IO.Path.GetFileName(Path)))
-                {
-                    try
-                    {
-                        File.Delete(file);
-                        if (!IsFailureOk && File.Exists(file))
-                        {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
-                        }
-                    }
-                    catch (Exception)
-                    {
-                        if (!IsFailureOk)
-                        {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
-                        }
-                    }
-                }
-                return returnStatus;
-            }
-            catch (Exception)
-            {
-                return IsFailureOk ? SdCmdTbl.Status.RanOk : SdCmdTbl.Status.RanError;
-            }
+            return DeleteFiles(true);
         }
     }
 }

@@ -298,15 +298,15 @@ namespace Alvovio.Diag.Os
         /// This uses the same pattern as DeleteFolders. Only the top-level files of Path are
         /// removed, and subfolders are left untouched.
         /// </summary>
-        private SdCmdTbl.Status DeleteFiles()
+        private SdCmdTbl.Status DeleteFiles(bool pathIsPattern = false)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (!pathIsPattern && string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
 
             try
             {
                 var returnStatus = SdCmdTbl.Status.RanOk;
 
-                foreach (var file in Directory.GetFiles(Path))
+                foreach (var file in pathIsPattern ? Directory.GetFiles(System.IO.Path.GetDirectoryName(Path), System.IO.Path.GetFileName(Path)) : Directory.GetFiles(Path))
                 {
                     try
                     {
