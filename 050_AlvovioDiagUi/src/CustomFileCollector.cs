@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Ui
                 {
                     file = new ScBinaryFile();
                     file.Path = path;
-                    file.ExpandBy = Expand.By.Explicit;
+                    file.ExpandBy = ExpandBy.Explicit;
                     file.SystemView = SystemView.Strict;
                     file.Groups.Add("CustomFileCollection");
                     files.Items.Add(file);
@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Ui
                 files.DirectCmd(new ObjectName(this), "CustomCollection" + counter.ToString());
                 foreach (long uid in files.ItemUIDs)
                 {
-                    Os.FileInfo fileInfo = Os.FileInfo.Lookup(Db, uid);
+                    Alvovio.Help.DC.IFileInfo fileInfo = Os.FileInfo.Lookup(Db, uid);
                     // Native paths are de-duplicated before being persisted.
                     if (!Fuids.Contains(fileInfo.NativePath))
                     {

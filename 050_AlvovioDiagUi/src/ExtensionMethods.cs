@@ -7,12 +7,12 @@ namespace Alvovio.Diag.Ui
         /// <summary>
         /// Only V3 maps to its own type; every other value falls back to V2.
         /// </summary>
-        public static App.UiDotNetType ToUiDotNetType(this AppUi.DotNet dotnet)
+        public static Help.UiProperties.UiDotNetType ToUiDotNetType(this Help.UiProperties.UiDotNetType dotnet)
         {
             switch (dotnet)
             {
-                case AppUi.DotNet.V3: return App.UiDotNetType.V3ForSdvUi;
-                default: return App.UiDotNetType.V2ForSdvUi;
+                case Help.UiProperties.UiDotNetType.V3: return Help.UiProperties.UiDotNetType.V3ForSdvUi;
+                default: return Help.UiProperties.UiDotNetType.V2ForSdvUi;
             }
         }
     }

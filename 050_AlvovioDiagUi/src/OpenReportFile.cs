@@ -533,7 +533,7 @@ namespace Alvovio.Diag.Ui {
 
             try {
               // The file name is quoted again because the %1 placeholder was stripped.
-              Process.Start(stry, FileSystem.QuoteForCommandLine(filename));
+              System.Diagnostics.Process.Start(stry, Framework.WinApi.FileSystem.QuoteForCommandLine(filename));
               return true;
             } catch {
             }

@@ -446,7 +446,9 @@ namespace Alvovio.Help {
         public enum UiDotNetType {
             None = 0, V2 = 2, V3 = 3, Dotnet4, DotNet45, ScanUi, win_forms, Loaded, SDUX, Shell3Pane, WizardCategory, DotNetAgent, MONO_x64, NET_x64, NET_x86,
             // names callers use for the versions above
-            Net2Ui = V2, Net3 = V3, Net3Ui = V3, Wpf = V3
+            Net2Ui = V2, Net3 = V3, Net3Ui = V3, Wpf = V3,
+            V2ForSdvUi = V2,
+            V3ForSdvUi = V3,
         }
         // ===============================================================
         public bool InvokeUiThread (Alvovio.Diag.SdAction fn, bool wait = false)

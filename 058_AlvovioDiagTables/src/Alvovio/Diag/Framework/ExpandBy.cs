@@ -58,5 +58,6 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        Explicit = NoExpansion,
     }
 }
