@@ -4,6 +4,7 @@ using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.Database;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 namespace Alvovio.Diag.Products
 {

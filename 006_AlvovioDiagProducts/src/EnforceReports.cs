@@ -556,7 +556,7 @@ namespace Alvovio.Diag.Products
         protected string GetCPUInfo(out double speed, out int count)
         {
             // The reported count is the number of cores, not physical sockets.
-            count = LogicalCpu.LookupCoreCount(Db);
+            count = CpuInfo.CountCores(Db);
             // Only the first CPU model is reported
             foreach (CpuModelInfo mi in CpuModelInfo.LookupAll(Db))
             {

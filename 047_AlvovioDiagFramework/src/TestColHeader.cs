@@ -28,6 +28,11 @@ namespace Alvovio.Diag.Framework
         {
         }
 
+        public TestColHeader(string title, Alvovio.Diag.Tables.SdRptTbl.StatusType status)
+            : this(title, 0)
+        {
+        }
+
         public void Translate(DbLang dbLang, string isoLang)
         {
             Title.SetTranslation(isoLang, dbLang);

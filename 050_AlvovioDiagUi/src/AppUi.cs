@@ -86,6 +86,12 @@ namespace Alvovio.Diag.Ui
         /// <summary>The products' proactive-service menu blocks (the UI's ProactiveServiceMenu shows them).</summary>
         public List<ICustomMenuItems> ProactiveServiceMenuItems { get; } = new List<ICustomMenuItems>();
 
+        /// <summary>The short names of the products the user selected (checked) in ProductList.</summary>
+        public List<string> SelectedProductsShortName
+        {
+            get { return ProductList.FindAll(p => p.IsChecked).ConvertAll(p => p.ShortName); }
+        }
+
         /// <summary>True when the open report was collected on this machine.</summary>
         public void OnDisplayUiExt(UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan)
         {

@@ -11,6 +11,11 @@ namespace Alvovio.Help
     {
         public abstract int Length { get; }
 
+        public bool IsEmpty
+        {
+            get { return Length == 0; }
+        }
+
         public static bool IsNullOrEmpty(SdSecureStringBase value)
         {
             return value == null || value.Length == 0;

@@ -87,5 +87,35 @@ namespace Alvovio.Diag.Framework.WinApi
                 Marshal.FreeHGlobal(buffer);
             }
         }
+
+        /// <summary>
+        /// The first service whose program file is named processName (as its binary path names it,
+        /// after the quotes and arguments), with its name and that file as the binary path names it; false when none is.
+        /// </summary>
+        public static bool GetServiceInfoFromProcessName(string processName, ref string serviceName, ref string imagePath)
+        {
+            foreach (ServiceController serviceController in ServiceController.GetServices())
+            {
+                using (serviceController)
+                {
+                    string binary, file, args;
+                    try
+                    {
+                        binary = GetConfig(serviceController).lpBinaryPathName;
+                    }
+                    catch (Win32Exception)
+                    {
+                        continue;
+                    }
+                    if (!Path.SplitFileCmdLine(binary, out file, out args)
+                        || !string.Equals(System.IO.Path.GetFileName(Path.UnquoteSpaces(file)), processName, StringComparison.OrdinalIgnoreCase))
+                        continue;
+                    serviceName = serviceController.ServiceName;
+                    imagePath = file;
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }
