@@ -17,6 +17,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Database;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 
 namespace Alvovio.Diag.Products
@@ -139,7 +140,7 @@ namespace Alvovio.Diag.Products
             ProductStatus present = ProductStatus.Absent;
             try
             {
-                FileInfo FileInfo = FileInfo.CollectFromPathInRegistry(Db, BESR_SSRVar.RegData.SERVICE_KEY + ProductNameLong, BESR_SSRVar.RegData.VAL_ImagePath, SystemView.Current);
+                FileInfo FileInfo = (FileInfo)FileInfo.CollectFromPathInRegistry(Db, BESR_SSRVar.RegData.SERVICE_KEY + ProductNameLong, BESR_SSRVar.RegData.VAL_ImagePath, SystemView.Current);
                 if (FileInfo.IsPresent())
                 {
                     // SetBESRStatus runs after this in both FindProduct and ReadProduct, so if
@@ -162,7 +163,7 @@ namespace Alvovio.Diag.Products
             ProductStatus present = ProductStatus.Absent;
             try
             {
-                FileInfo FileInfo = FileInfo.CollectFromPathInRegistry(Db, BESR_SSRVar.RegData.SERVICE_KEY + BESRProduct.ProductNameLong, BESR_SSRVar.RegData.VAL_ImagePath, SystemView.Current);
+                FileInfo FileInfo = (FileInfo)FileInfo.CollectFromPathInRegistry(Db, BESR_SSRVar.RegData.SERVICE_KEY + BESRProduct.ProductNameLong, BESR_SSRVar.RegData.VAL_ImagePath, SystemView.Current);
                 if (FileInfo.IsPresent())
                 {
                     ProductShortName = "BESR";
@@ -228,7 +229,7 @@ namespace Alvovio.Diag.Products
                 // the 32-bit view; for example 11.0 uses x64 and 10.0 uses x32.
                 if (Convert.ToDouble(shortversion, CultureInfo.InvariantCulture) >= 11) { view = SystemView.x64; }
                 else { view = SystemView.x32; }
-                DirectoryInfo InstallDirStringValue = DirectoryInfo.LookupFromRegistryValue(Db, BESR_SSRVar.RegData.SSR_KEY + shortversion, BESR_SSRVar.RegData.VAL_InstDir, view);
+                DirectoryInfo InstallDirStringValue = (DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, BESR_SSRVar.RegData.SSR_KEY + shortversion, BESR_SSRVar.RegData.VAL_InstDir, view);
                 InstallDir_HKLM = InstallDirStringValue.NativePath;
             }
             catch (Exception e)
@@ -254,7 +255,7 @@ namespace Alvovio.Diag.Products
             try
             {
                 // BESR is always looked up in the 32-bit registry view.
-                DirectoryInfo InstallDirStringValue = DirectoryInfo.LookupFromRegistryValue(Db, BESR_SSRVar.RegData.BESR_KEY + shortversion, BESR_SSRVar.RegData.VAL_InstDir, SystemView.x32);
+                DirectoryInfo InstallDirStringValue = (DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, BESR_SSRVar.RegData.BESR_KEY + shortversion, BESR_SSRVar.RegData.VAL_InstDir, SystemView.x32);
                 InstallDir_HKLM = InstallDirStringValue.NativePath;
             }
             catch (Exception)  //there could be an exception if this key doesn't exist.

@@ -10,6 +10,16 @@ namespace Alvovio.Diag.Tables
     /// </summary>
     public class Expand
     {
+        /// <summary>
+        /// The ExpandBy values under the names the callers give them (Expand.By.None).
+        /// </summary>
+        public static class By
+        {
+            public const ExpandBy None = ExpandBy.None;
+            // SSR: a path with the process's environment variables (%ProgramData%)
+            public const ExpandBy Venv = ExpandBy.DosProcessVar;
+        }
+
         // Methods
         public static string Value(Db db, ExpandBy expandBy, string strValue, long cmdIdFK, ObjectName source)
         {

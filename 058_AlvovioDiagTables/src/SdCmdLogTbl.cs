@@ -63,6 +63,8 @@ namespace Alvovio.Diag.Tables
             START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
             // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
+            // the SSR collectors log a caught exception with this
+            Stopped = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -192,7 +192,9 @@ namespace Alvovio.Diag.Tables
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
-            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun
+            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
+            // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
+            Problem = RanOk, Nothing = RanOk, Stopped = RanError,
         };
 
         /// <summary>

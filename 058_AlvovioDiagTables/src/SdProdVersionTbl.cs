@@ -250,6 +250,8 @@ namespace Alvovio.Diag.Tables
             Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
             // the names the DCS server recognized versions use: a release out of support, an older deprecated one
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
+            // the SSR recognized versions: an older release still supported
+            Prior = Supported,
         }
 
     } // class SdProdVersionTbl

@@ -117,7 +117,9 @@ namespace Alvovio.Diag.Tables
             ProductUpgrade,
             Installation,
             // the VIP Access product's help links
-            ProductsHelp, VersionsHelp
+            ProductsHelp, VersionsHelp,
+            // the SSR product's links (its editions' and its name's)
+            LaunchUrlBegin = 30, LaunchUrlEnd = 31,
         }
         #endregion
     }

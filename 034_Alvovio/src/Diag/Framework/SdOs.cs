@@ -95,6 +95,8 @@ namespace Alvovio.Diag.Framework {
 			Rhel70,
 			Rhel71,
 			Rhel72,
+			// the SSR system requirements' names
+			Win8 = Win8Client, Win8_1 = Win81, Win2008_2 = Win2008R2, Win2012_2 = Win2012R2,
 		}
 
 		public enum OsArchitecture {
