@@ -8,6 +8,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
 using System.Diagnostics;
+using Process = System.Diagnostics.Process;
 using System.Text;
 using Alvovio.Diag;
 using Alvovio.Help;
@@ -222,7 +223,7 @@ namespace Alvovio.Diag.Products
                 {
                     DBVendor = "Microsoft SQL Server";
                     string[] dburl = DBURL.Split(new Char[] { ':', '/', ';' });
-                    if (EPConsole.Local.MajorRelease <= 5)
+                    if ((int)EPConsole.Local.MajorRelease <= 5)
                     {
                         server = dburl[5];
                         port = dburl[6];

@@ -5,6 +5,7 @@ using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
+using IISDir = Alvovio.Diag.Tables.IISDir;
 
 namespace Alvovio.Diag.Products
 {

@@ -8,6 +8,8 @@ using System.Xml.XPath;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Os;
 using AccessFlags = Alvovio.Diag.Os.IISAccessFlags;
+using AuthFlags = Alvovio.Diag.Os.IISAuthFlags;
+using IISDir = Alvovio.Diag.Tables.IISDir;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;

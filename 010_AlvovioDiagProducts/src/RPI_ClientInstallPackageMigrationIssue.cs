@@ -10,7 +10,6 @@ using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Diag.Os;
-using SolFlag = Alvovio.Diag.Tables.SolFlag;
 
 namespace Alvovio.Diag.Products
 {

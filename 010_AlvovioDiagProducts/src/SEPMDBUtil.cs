@@ -19,20 +19,36 @@ namespace Alvovio.Diag.Products
         {
             try
             {
-                foreach (ServiceController service in ServiceController.GetServices())
-                {
-                    if (Array.IndexOf(EmbeddedDbServices, service.ServiceName) >= 0)
-                    {
-                        DbVar.Set<string>(db, "EPConsole.DBUsed", "SQL Anywhere");
-                        return;
-                    }
-                }
-                DbVar.Set<string>(db, "EPConsole.DBUsed", "Sql Server");
+                DbVar.Set<string>(db, "EPConsole.DBUsed", HasEmbeddedDbService() ? "SQL Anywhere" : "Sql Server");
             }
             catch (Exception x)
             {
                 x.ReportTo(Help.ReportException.To.Log, db);
             }
+        }
+
+        /// <summary>
+        /// True when one of the embedded database services is installed; false also where the
+        /// services cannot be listed.
+        /// </summary>
+        internal static bool IsEmbeddedDbInstalled()
+        {
+            try
+            {
+                return HasEmbeddedDbService();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        static bool HasEmbeddedDbService()
+        {
+            foreach (ServiceController service in ServiceController.GetServices())
+                if (Array.IndexOf(EmbeddedDbServices, service.ServiceName) >= 0)
+                    return true;
+            return false;
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Alvovio.Diag.Framework
             Epander_Status_Text,
             NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
-            Defect = Status_Text, AddTestDescription = Status_Text
+            Defect = Status_Text, AddTestDescription = Status_Text,
+            GenerateStatus = Status_Text // EPConsole's service permissions: a status per test
         } ;
 
         #endregion

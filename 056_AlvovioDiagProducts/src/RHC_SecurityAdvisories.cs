@@ -8,7 +8,8 @@ namespace Alvovio.Diag.Products
     public class RHC_SecurityAdvisories
         : ParameterizedReporter
     {
-        public enum ReportType { ProductAdvisory, ProductAlert };
+        public enum ReportType { ProductAdvisory, ProductAlert,
+            ProductVer = ProductAdvisory }; // EPConsole: the advisories of its installed version
 
         public ReportType TypeOfReport { get; set; }
         

@@ -149,7 +149,8 @@ namespace Alvovio.Diag.Tables
         /// UseTypeI stores the numeric value and UseType_LTHD the name. The order here fixes the
         /// stored integers: Optional is 0 and Required is 1.
         /// </summary>
-        public enum UseType { Optional, Required }
+        public enum UseType { Optional, Required,
+            NotUsed = Optional, Used = Required } // EPConsole's port lists
 
         public enum Fields
         {

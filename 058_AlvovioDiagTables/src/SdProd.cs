@@ -124,7 +124,9 @@ namespace Alvovio.Diag.Tables
             WindowsSmallBusinessEPProLP,
             WindowsSmallBusinessBLP,
             // the short display name the EPClient summary document is filed under
-            Client_LT
+            Client_LT,
+            // the remote console RHC_IEESC looks for
+            SEPMREM,
         }
 
 

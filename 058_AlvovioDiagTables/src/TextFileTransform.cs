@@ -124,7 +124,9 @@ namespace Alvovio.Diag.Tables
             HtmlAsText = XslTransformedHtml,
             ForceUnicode = PortableUnicode,
             // the names the EPClient policy readers use for the decrypted contents
-            Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted
+            Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted,
+            // EPConsole reads the deployment Config.xml files as they were collected
+            ToUnix = None,
         }
         #endregion
     }

@@ -95,6 +95,8 @@ namespace Alvovio.Diag.Framework {
 			Rhel70,
 			Rhel71,
 			Rhel72,
+			// names EPConsole's reports use
+			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
 		}
 
 		public enum OsArchitecture {

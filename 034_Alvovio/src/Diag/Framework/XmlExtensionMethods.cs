@@ -4,7 +4,7 @@ namespace Alvovio.Diag.Framework
 {
     public static class XmlExtensionMethods
     {
-        public static string GetAttributeValue(this XmlNode node, string name, string default_value)
+        public static string GetAttributeValue(this XmlNode node, string name, string default_value = null)
         {
             try
             {

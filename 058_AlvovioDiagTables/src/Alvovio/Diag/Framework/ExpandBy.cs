@@ -58,5 +58,7 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        // EPConsole's additional database queries: a result file named by its full path
+        Unexpanded = NoExpansion,
     }
 }
