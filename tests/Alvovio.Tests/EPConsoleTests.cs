@@ -1,10 +1,15 @@
+using System;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Xaml;
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
+using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -12,18 +17,57 @@ namespace Alvovio.Tests
     /// <summary>
     /// The server product plug-ins (EPConsole.dll, DCSServer.dll): their product XML and scan scripts.
     /// </summary>
-    public class EPConsoleTests
+    public class EPConsoleTests : IDisposable
     {
+        class ConsoleUiProperties : UiProperties
+        {
+            public ConsoleUiProperties() { Current = this; }
+        }
+
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-epconsole-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
+
+        public void Dispose()
+        {
+            if (_Sdb != null)
+                _Sdb.Dispose();
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>A new session database made from the template tables, as the program makes one.</summary>
+        private string NewSession()
+        {
+            Directory.CreateDirectory(_Dir);
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
+            string session = Path.Combine(_Dir, "Session.SdDb");
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), session).New());
+            return session;
+        }
+
         [Fact]
         public void ProductXmlGivesItsScansAndEachScriptLoadsTheProductsReports()
         {
             var product = new EPConsole { Status = ProductStatus.Installed };
             ProductFromXml.Parse(product);
 
-            Assert.Equal(new[] { ProdScan.CategoryType.Config, ProdScan.CategoryType.Health, ProdScan.CategoryType.OsConfiguration, ProdScan.CategoryType.UsageProblem },
+            Assert.Equal(new[] { ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.Config, ProdScan.CategoryType.Health, ProdScan.CategoryType.OPERATING_SYSTEMS,
+                    ProdScan.CategoryType.OsConfiguration, ProdScan.CategoryType.PPlan, ProdScan.CategoryType.ProductStatus, ProdScan.CategoryType.UsageProblem },
                 product.ScanList.Select(s => s.Category).OrderBy(c => (int)c).ToArray());
             var files = product.ScanList.SelectMany(s => s.ScriptFileList).ToList();
-            Assert.Equal(4, files.Count);
+            Assert.Equal(8, files.Count);
+
+            // the reports are made during a scan, with the App and its session open
+            SdMessageBox.IsDisplayedByConsole = true;
+            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
+                new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
+            new MinimalApp();
+            _Sdb = new DbFile();
+            _Sdb.Write(NewSession());
+            UserSdb.Current.Sdb = _Sdb;
             foreach (var file in files)
             {
                 Assert.Equal("EPConsole.dll", file.ResourceFile);
@@ -31,6 +75,74 @@ namespace Alvovio.Tests
                 Assert.NotEmpty(script.Reporters);
                 Assert.All(script.Reporters, r => Assert.Same(product.Assembly, r.GetType().Assembly));
             }
+        }
+
+        /// <summary>
+        /// The manager database as the queries see it: rows of basic_metadata (id, name, content XML).
+        /// </summary>
+        class ManagerDb : IEpSql
+        {
+            public string Sql;
+            public bool IsSqlServer { get { return true; } }
+            public bool IsCredentialsValid { get { return true; } }
+            public bool IsTrustedAuth { get { return true; } }
+            public DataTable ExecuteRows(string sql)
+            {
+                Sql = sql;
+                var rows = new DataTable();
+                rows.Columns.Add("id"); rows.Columns.Add("name"); rows.Columns.Add("xmlschema");
+                rows.Rows.Add("P1", "Default", "<AgentPolicy><Settings Enabled=\"1\" /></AgentPolicy>");
+                rows.Rows.Add("P2", "Broken", "<AgentPolicy>");
+                return rows;
+            }
+        }
+
+        /// <summary>
+        /// The site metadata collection: its embedded query list loads, and a BasicMetadataQuery run by a
+        /// DbQueryList writes one row per object whose XML parses, with the columns its paths name.
+        /// </summary>
+        [Fact]
+        public void MetadataQueriesWriteEachObjectsXmlValuesIntoTheSession()
+        {
+            Assert.Empty(DbQueryList.LoadFromXaml("EPConsole", "Alvovio.Diag.Products.Scripts.PSQueries.EPConsolePS_SEPM_XmlObjects.xaml").Queries);
+
+            var query = new BasicMetadataQuery { ObjectType = "SemAgentPolicy", DestTableName = "SEPM_AgentPolicy" };
+            query.DataColumns.Add(new XmlDataColumn { Path = "/AgentPolicy/Settings", Attribute = "Enabled" });
+            var list = new DbQueryList();
+            list.Queries.Add(query);
+            var source = new ManagerDb();
+            using (var db = new Db(NewSession(), new ObjectName()))
+            {
+                list.RunQueries(source, db);
+                list.RunQueries(source, db); // a second run replaces the rows
+                DataTable rows = Sql.ExecuteRows(db, "SELECT ID, Name, Enabled FROM SEPM_AgentPolicy");
+                DataRow row = Assert.Single(rows.Rows.Cast<DataRow>());
+                Assert.Equal(new object[] { "P1", "Default", "1" }, row.ItemArray);
+            }
+            Assert.Contains("[type] = 'SemAgentPolicy'", source.Sql);
+        }
+
+        /// <summary>
+        /// The console's database credential decides what the manager database is: SQL Server, with
+        /// Windows authentication when no user name is given.
+        /// </summary>
+        [Fact]
+        public void ManagerDatabaseFollowsTheSavedCredential()
+        {
+            var credential = EpCredential.Credential as EpCredentialMsSql; // no embedded database service here
+            Assert.NotNull(credential);
+            credential.GetItemAs<CredFieldString>("Server").Value = @"db1\SEPM";
+            credential.GetItemAs<CredFieldString>("DatabaseName").Value = "sem5";
+            credential.Save();
+            Assert.True(EpSqlFactory.Create().IsSqlServer);
+            Assert.True(EpSqlFactory.Create().IsTrustedAuth);
+            Assert.Contains("Integrated Security=True", credential.ConnectionString);
+
+            credential.GetItemAs<CredFieldString>("Username").Value = "sa";
+            credential.GetItemAs<CredFieldSecureString>("Password").Value = new SdSecureString("pw");
+            Assert.False(EpSqlFactory.Create().IsTrustedAuth);
+            Assert.Contains("User ID=sa", credential.ConnectionString);
+            Assert.False(EpSqlFactory.Create().IsCredentialsValid); // never tested
         }
 
         /// <summary>
