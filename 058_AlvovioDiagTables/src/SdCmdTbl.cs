@@ -193,6 +193,7 @@ namespace Alvovio.Diag.Tables
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
             SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
+            Na = NA,
             // EPConsole's collector and reports
             InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk
         };
