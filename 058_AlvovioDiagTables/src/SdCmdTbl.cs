@@ -196,6 +196,8 @@ namespace Alvovio.Diag.Tables
             Na = NA,
             // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
             Problem = RanOk, Nothing = RanOk, Stopped = RanError,
+            // EPConsole's collector and reports
+            InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk
         };
 
         /// <summary>
