@@ -66,6 +66,11 @@ namespace Alvovio.Diag.Framework {
             Clause = clauseString;
         }
 
+        /// <summary>The field is (or with NotIn, is not) one of the values (the EV reports' form).</summary>
+        public SqlWhere(Field fieldName, Operator equality, params object[] values) {
+            And(fieldName, equality, InString(values));
+        }
+
         public SqlWhere And(SqlWhere clause) {
             if (!string.IsNullOrEmpty(clause.Clause)) {
                 AddCondition("(" + clause.Clause + ")", "AND");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
+using Win = Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Products
 {
@@ -34,9 +35,9 @@ namespace Alvovio.Diag.Products
             get { return ProductShortName; }
             set { }
         }
-        public override  Help.Database.ProductType Type 
+        public override  Diag.Database.ProductType Type 
         { 
-            get { return Help.Database.ProductType.Server; }
+            get { return Diag.Database.ProductType.Server; }
             set { }
         }
         public override bool IsDisplayed
@@ -75,7 +76,7 @@ namespace Alvovio.Diag.Products
             {
                 // Opening the key throws when it is missing. The empty catch turns that into "not
                 // installed".
-                using (Win.RegKey regKeyInstall = Win.RegKey.Open(keyPath: @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Compliance Accelerator\Install",
+                using (Win.RegKey regKeyInstall = Win.RegKey.Open(full_path: @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Compliance Accelerator\Install",
                     view: SystemView.Orig)
                 )
                 {
@@ -91,14 +92,14 @@ namespace Alvovio.Diag.Products
             }
             return false;
         }
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             StRegValue installPathReg = StRegValue.CollectValueOf(this.Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Compliance Accelerator\Install", "InstallPath", SystemView.Orig);
             // Status is set to Ok only when InstallPath is present. The summary at the end depends
             // on that status.
             if (string.IsNullOrEmpty(installPathReg.Value) == false)
             {
-                this.Status = Help.Database.ProductStatus.Ok;
+                this.Status = Diag.Database.ProductStatus.Ok;
                 MapDir(SystemView.Orig, installPathReg.Value, "EV.InstallPath");
                 StRegValue installedVersionReg = StRegValue.CollectValueOf(this.Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Compliance Accelerator\Install", "Version", SystemView.Orig);
                 // The version is read only when an install path exists. Without the version,
@@ -122,7 +123,7 @@ namespace Alvovio.Diag.Products
                     SMPath += @"\Business Accelerator - Compliance";
                 MapDir(SystemView.Orig, SMPath, "CA.InstallPath");
             }
-            if (this.Status == Help.Database.ProductStatus.Ok)
+            if (this.Status == Diag.Database.ProductStatus.Ok)
             {
                 new Tables.FlowDoc("CASummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.Information.INFO_CA.xaml"),
                                    new Framework.ObjectName(),

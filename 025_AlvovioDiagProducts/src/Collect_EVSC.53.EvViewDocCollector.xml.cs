@@ -1,5 +1,4 @@
 using System.Reflection;
-using Alvovio.Diag.Database.Support;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Products;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
+using Win = Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Products
 {
@@ -34,9 +35,9 @@ namespace Alvovio.Diag.Products
             get { return ProductShortName; }
             set { }
         }
-        public override  Help.Database.ProductType Type 
+        public override  Diag.Database.ProductType Type 
         { 
-            get { return Help.Database.ProductType.Server; }
+            get { return Diag.Database.ProductType.Server; }
             set { }
         }
         public override bool IsDisplayed
@@ -91,14 +92,14 @@ namespace Alvovio.Diag.Products
             }
             return false;
         }
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // Only a non-empty InstallPath sets Status to Ok, and only Ok leads to the summary
             // document being written.
             StRegValue installPathReg = StRegValue.CollectValueOf(this.Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Discovery Accelerator\Install", "InstallPath", SystemView.Orig);
             if (string.IsNullOrEmpty(installPathReg.Value) == false)
             {
-                this.Status = Help.Database.ProductStatus.Ok;
+                this.Status = Diag.Database.ProductStatus.Ok;
                 MapDir(SystemView.Orig, installPathReg.Value, "EV.InstallPath");
                 StRegValue installedVersionReg = StRegValue.CollectValueOf(this.Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Discovery Accelerator\Install", "Version", SystemView.Orig);
                 if (string.IsNullOrEmpty(installedVersionReg.Value) == false)
@@ -115,7 +116,7 @@ namespace Alvovio.Diag.Products
             {
                 MapDir(SystemView.Orig, installPath.Value, "DA.InstallPath");
             }
-            if (this.Status == Help.Database.ProductStatus.Ok)
+            if (this.Status == Diag.Database.ProductStatus.Ok)
             {
                 new Tables.FlowDoc("DASummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.Information.INFO_DA.xaml"),
                                    new Framework.ObjectName(),

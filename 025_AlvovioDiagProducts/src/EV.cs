@@ -5,12 +5,11 @@ using System.Reflection;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Tasks;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Alvovio.Help.Database;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database;
+using Alvovio.Diag.Database.ProdScan;
 using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
@@ -127,7 +126,7 @@ namespace Alvovio.Diag.Products
         /// Records install state, version, install folder and the summary document in Db. Version
         /// is read only after KitType confirms a server kit.
         /// </summary>
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             StRegValue reg = StRegValue.CollectValueOf(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\KVS\Enterprise Vault\Install", "KitType", SystemView.NativePlatform);
             if (!string.IsNullOrEmpty(reg.Value) && reg.Value.Contains("Server"))
@@ -228,7 +227,7 @@ namespace Alvovio.Diag.Products
             }
         }
 
-        private void Current_DisplayUiExt(AppUi.DotNet dotNet, UiProductScans uiProductScan)
+        private void Current_DisplayUiExt(UiDotNetType dotNet, UiProductScans uiProductScan)
         {
         }
 

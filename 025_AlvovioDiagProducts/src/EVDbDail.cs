@@ -311,32 +311,32 @@ namespace Alvovio.Diag.Products
 							indexFiles.Groups.Add("EVIndexingFiles");
 							// The %EV.InstallPath% token is left for the file collector to expand,
 							// while the metadata paths below are already resolved and use
-							// Expand.By.None.
+							// ExpandBy.None.
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\collection-broker.sqlt", 
-								Expand.By.File));
+								ExpandBy.File));
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\query-service.xml", 
-								Expand.By.File));
+								ExpandBy.File));
 							var describePath = GetIndexingMetadataPath();
 							// With no repository path found, only the two fixed data files are
 							// collected.
 							if (!string.IsNullOrEmpty(describePath))
 							{
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, "*.xml"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath,"*.index"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, "*.fatal_error"),
-									Expand.By.None));
+									ExpandBy.None));
 
 
 								// Also takes the same file patterns from the parent of the
 								// metadata folder, one level above the repository's parent.
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.xml"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.index"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.fatal_error"),
-									Expand.By.None));
+									ExpandBy.None));
 							}
 
             indexFiles.DirectCmd(new ObjectName(this));
@@ -344,7 +344,7 @@ namespace Alvovio.Diag.Products
             return SdCmdTbl.Status.Ok;
         }
 
-			private ScTextFile CreateScTextFile(string Path, Expand.By Expandby)
+			private ScTextFile CreateScTextFile(string Path, ExpandBy Expandby)
 			{
 								var file = new ScTextFile();
 								file.Path = Path;

@@ -6,11 +6,9 @@ using System.DirectoryServices;
 using System.Collections.Generic;
 
 using Alvovio.Diag;
-using Alvovio.Diag.System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio;
-using Alvovio.Diag.Products.Collectors;
 #endregion
 
 namespace Alvovio.Diag.Products
@@ -65,7 +63,9 @@ namespace Alvovio.Diag.Products
             Exchange2010,
             Exchange2010SP1,
             Exchange2010SP2,
-            Exchange2013
+            Exchange2013,
+            // names the targets collector uses
+            Unknown = ExchangeUnknown, E2010 = Exchange2010, E2013 = Exchange2013,
         }
 
         /// <summary>

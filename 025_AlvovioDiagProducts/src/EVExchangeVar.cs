@@ -3,7 +3,6 @@ using System.Management;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Native;
 
 
 

@@ -4,7 +4,6 @@ using System.Management;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Native;
 
 
 namespace Alvovio.Diag.Products

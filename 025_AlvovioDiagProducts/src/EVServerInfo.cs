@@ -88,7 +88,7 @@ namespace Alvovio.Diag.Products
             string lookup = string.Format("EVServerGen{0}", index);
 
             new SdKeyValue("EV", lookup, "Computer Alt Name  ", row["ComputerNameAlternate"].ToString(),
-                            SdKeyValue.Status.Gather).Write(Db);
+                            SdKeyValueTbl.Status.Gather).Write(Db);
 
             // DefVaultStoreEntryId is stored as a string; DBNull.ToString() gives an empty string,
             // so a missing default store is reported as "NONE" with no lookup.
@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Products
             if (string.IsNullOrEmpty(vaultStoreEntryId))
             {
                 new SdKeyValue("EV", lookup, "Default Vault Store", "NONE",
-                                SdKeyValue.Status.Gather).Write(Db);
+                                SdKeyValueTbl.Status.Gather).Write(Db);
                 return;
             }
             string vs= Sql.ExecuteScalar<string>((CommonDb)Db,
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Products
                             @"Select VaultStoreName from dbo_VaultStoreEntry where VaultStoreEntryId = '{0}'",
                             EscapeSql(vaultStoreEntryId)));
             new SdKeyValue("EV", lookup, "Default Vault Store", vs,
-                                SdKeyValue.Status.Gather).Write(Db);
+                                SdKeyValueTbl.Status.Gather).Write(Db);
         }
 
         private void GetCache(int index, DataRow row, string ServerName)
@@ -132,21 +132,21 @@ namespace Alvovio.Diag.Products
             if (cacheSize == 0)
             {
                 new SdKeyValue("EV", lookup, "Cache Location", "Not Enabled",
-                                SdKeyValue.Status.Gather).Write(Db);
+                                SdKeyValueTbl.Status.Gather).Write(Db);
                 new SdKeyValue("EV", lookup, "Cache Size (in Mb)", "Not Enabled",
-                    SdKeyValue.Status.Gather).Write(Db);
+                    SdKeyValueTbl.Status.Gather).Write(Db);
                 new SdKeyValue("EV", "EVAlerts", "EVSiteCacheLoc",
                     string.Format("Cache Location for EV Server {0} not enabled", ServerName),
-                    SdKeyValue.Status.ErrorWarn).Write(Db);
+                    SdKeyValueTbl.Status.ErrorWarn).Write(Db);
             }
             else
             {
                 new SdKeyValue("EV", lookup, "Cache Location", row["CacheLocation"].ToString(),
-                                SdKeyValue.Status.Gather).Write(Db);
+                                SdKeyValueTbl.Status.Gather).Write(Db);
                 new SdKeyValue("EV", lookup, "Cache Size (in Mb)", cacheSize.ToString(),
-                    SdKeyValue.Status.Gather).Write(Db);
+                    SdKeyValueTbl.Status.Gather).Write(Db);
                 new SdKeyValue("EV", lookup, "Concurrent Connections", row["MaxVaultCacheUpdates"].ToString(),
-                    SdKeyValue.Status.Gather).Write(Db);
+                    SdKeyValueTbl.Status.Gather).Write(Db);
             }
             
         }
@@ -169,14 +169,14 @@ namespace Alvovio.Diag.Products
             if (tblAdvidx != null)
             {
                 string variable, sValue;
-                SdKeyValue.Status status = SdKeyValue.Status.Gather;
+                SdKeyValue.Status status = SdKeyValueTbl.Status.Gather;
 				string svrAdvIndexLookup = string.Format("EVServerInfoAdvIdx{0}", index);
 
 				foreach (DataRow row in tblAdvidx.Rows)
                 {
                     variable = row[0].ToString();
                     sValue = (string)row[4].ToString();
-                    status = SdKeyValue.Status.Gather;
+                    status = SdKeyValueTbl.Status.Gather;
                     lookup = svrAdvIndexLookup;
                     // settingDataType 0 takes the numeric column (index 3); any other type takes
                     // the text column (index 4). The cast to int throws if the column is null or
@@ -242,7 +242,7 @@ namespace Alvovio.Diag.Products
                 {
                     new SdKeyValue("EV", lookup,
                         "No Thread", threadcount.ToString(),
-                        SdKeyValue.Status.Warn).Write(Db);
+                        SdKeyValueTbl.Status.Warn).Write(Db);
 
                     if (threadcount > 5)
                     {
@@ -250,14 +250,14 @@ namespace Alvovio.Diag.Products
                         {
                             new SdKeyValue("EV", "EVAlerts","TaskThreadCount",
                                     string.Format(@"Task {0}: Number of Threads({1}) is greater than the default (5).", rowTasks["Name"].ToString(), threadcount),
-                                    SdKeyValue.Status.ErrorWarn).Write(Db);
+                                    SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                         }
                         else
                         {
                             new SdKeyValue("EV", "EVAlerts", "TaskThreadCount", string.Format(
                                 "Task {0}: Number of Threads({1}) is greater than the default (5).",
                                 rowTasks["Name"].ToString(), threadcount),
-                                SdKeyValue.Status.Warn).Write(Db);
+                                SdKeyValueTbl.Status.Warn).Write(Db);
                         }
                     }
                     else if (threadcount < 5)
@@ -265,7 +265,7 @@ namespace Alvovio.Diag.Products
                         new SdKeyValue("EV", "EVAlerts", "TaskThreadCount", string.Format(
                             "Task {0}: Number of Threads({1}) is less than the default (5).",
                             rowTasks["Name"].ToString(), threadcount),
-                            SdKeyValue.Status.Warn).Write(Db);
+                            SdKeyValueTbl.Status.Warn).Write(Db);
                     }
                 }
                 else if (threadcount == 5)
@@ -273,12 +273,12 @@ namespace Alvovio.Diag.Products
                     new SdKeyValue("EV", "EVAlerts", "TaskThreadCount", string.Format(
                                 "Task {0}: Number of Threads({1}) is same as the default (5).",
                                 rowTasks["Name"].ToString(), threadcount),
-                                SdKeyValue.Status.Log).Write(Db);
+                                SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 else
                 {
                     new SdKeyValue("EV", lookup, "No Thread", threadcount.ToString(),
-                        SdKeyValue.Status.Log).Write(Db);
+                        SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 // Report mode
                 int repmode = int.Parse(rowTasks["ReportingMode"].ToString());
@@ -287,15 +287,15 @@ namespace Alvovio.Diag.Products
                 if (repmode == 1)
                 {
                     new SdKeyValue("EV", lookup, " Run in Report Mode", "Enabled",
-                        SdKeyValue.Status.ErrorWarn).Write(Db);
+                        SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                     new SdKeyValue("EV", "EVAlerts", "TaskReportMode", string.Format(
                         @"Task {0}: Running in Report Mode", rowTasks["Name"].ToString()),
-                        SdKeyValue.Status.ErrorWarn).Write(Db);
+                        SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                 }
                 else
                 {
                     new SdKeyValue("EV", lookup, " Run in Report Mode", "Disabled",
-                        SdKeyValue.Status.Log).Write(Db);
+                        SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 // Startup mode
                 int startup = int.Parse(rowTasks["StartupType"].ToString());
@@ -304,32 +304,32 @@ namespace Alvovio.Diag.Products
                 if (startup == 2)
                 {
                     new SdKeyValue("EV", lookup, "Startup Type", "Disabled",
-                        SdKeyValue.Status.ErrorWarn).Write(Db);
+                        SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                     new SdKeyValue("EV", "EVAlerts", "TaskStartupType", string.Format(
                         @"Task ({0} ): Disabled from Running at Start up.",
-                        rowTasks["Name"].ToString()), SdKeyValue.Status.ErrorWarn).Write(Db);
+                        rowTasks["Name"].ToString()), SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                 }
                 else if (startup == 1)
                 {
                     new SdKeyValue("EV", lookup, " Startup Type", "Manual",
-                        SdKeyValue.Status.Warn).Write(Db);
+                        SdKeyValueTbl.Status.Warn).Write(Db);
                 }
                 else
                 {
                     new SdKeyValue("EV", lookup, " Startup Type", "Automatic",
-                        SdKeyValue.Status.Log).Write(Db);
+                        SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 // Schedule
                 int usesite = int.Parse(rowTasks["UseSiteSchedule"].ToString());
                 if( usesite == 1 )
                 {
                     new SdKeyValue("EV", lookup, "Use Site Archiving Schedule", "Yes",
-                        SdKeyValue.Status.Log).Write(Db);
+                        SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 else
                 {
                     new SdKeyValue("EV", lookup, " Site Archiving Schedule", "No",
-                        SdKeyValue.Status.Log).Write(Db);
+                        SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 
                 if (isExchange == true)
@@ -374,7 +374,7 @@ namespace Alvovio.Diag.Products
                 if (iValue == true)
                 {
                     new SdKeyValue("EV", "EVAlerts", "EVTaskBackupMode", string.Format(@"Back up status for index Location {0} on {1} is read only",
-                       rowIndex["IndexRootPath"].ToString(), CompID), SdKeyValue.Status.ErrorWarn).Write(Db);
+                       rowIndex["IndexRootPath"].ToString(), CompID), SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                 }
             }
 
@@ -399,14 +399,14 @@ namespace Alvovio.Diag.Products
 
                 string shopLookup = "EVSvrShopLoc" + index;
                 new SdKeyValue("EV", shopLookup, "Shopping Location", shopRootPath,
-                           SdKeyValue.Status.Gather).Write(Db);
+                           SdKeyValueTbl.Status.Gather).Write(Db);
 
                 // A path starting with \\ is a UNC share rather than local disk, so it is raised
                 // as an alert.
                 if (shopRootPath.StartsWith(@"\\") == true)
                 {
                     new SdKeyValue("EV", "EVAlerts", "EVShoppingRootPath", string.Format(@"Shopping location {0} on {1} is not on local disk", 
-                                            shopRootPath, CompID), SdKeyValue.Status.ErrorWarn).Write(Db);
+                                            shopRootPath, CompID), SdKeyValueTbl.Status.ErrorWarn).Write(Db);
                 }
             }
             catch (Exception e)
@@ -430,17 +430,17 @@ namespace Alvovio.Diag.Products
                 if (val != 1000)
                 {
                     new SdKeyValue("EV", lookup, "No. of Threads Per Pass",
-                           val.ToString(), SdKeyValue.Status.Log).Write(Db);
+                           val.ToString(), SdKeyValueTbl.Status.Log).Write(Db);
 
                     // Add to alerts
                     new SdKeyValue("EV", "EVAlerts", "TaskMsgPerPass", string.Format(
                                 @"Task {0}: Number of Items per Pass({1}) is NOT the default (1000)",
-                                TaskName, val), SdKeyValue.Status.Warn).Write(Db);
+                                TaskName, val), SdKeyValueTbl.Status.Warn).Write(Db);
                 }
                 else
                 {
                     new SdKeyValue("EV", lookup, "No. of Threads Per Pass",
-                           val.ToString(), SdKeyValue.Status.Log).Write(Db);
+                           val.ToString(), SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 
             }

@@ -43,7 +43,11 @@ namespace Alvovio.Diag.Products
         EV10_SP3,
         EV10_SP4,
         EV10_SP5,
-        EV11
+        EV11,
+        // releases after EV11, in release order
+        EV12, EV13,
+        // names the reports compare with (v7: the releases before EV8, which read as Unknown)
+        v7 = Unknown, ExVault80 = EV8, EV90 = EV9, Ev90 = EV9, Version10 = EV10, EV10_0 = EV10, v12 = EV12, EV12_0 = EV12,
     };
 
     /// <summary>
@@ -61,6 +65,13 @@ namespace Alvovio.Diag.Products
         Indexing = 32,
         IMAP = 64
     };
+
+    /// <summary>The product variables the EV product and its collectors share.</summary>
+    public static class EVAgent
+    {
+        /// <summary>The EVArchiveType flags of the archiving the server does.</summary>
+        public const string EVARCHIVETYPE = "EVArchiveType";
+    }
 
     internal enum TimePeriodUnits
     {

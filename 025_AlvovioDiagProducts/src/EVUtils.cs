@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System.IO;
 using System.Data;
-using Alvovio.Diag.Launch;
 using System.Management;
 using System.Reflection;
 using System.Security;

@@ -36,7 +36,7 @@ namespace Alvovio.Diag.Products
                 // Failures are thrown rather than swallowed. Any exception, including a parse
                 // failure further down, ends the whole run at the catch below, and facts already
                 // written stay written.
-                DataTable dt = Sql.ExecuteRows(Db, string.Format("Select * from dbo_StorageServiceEntry where SiteEntryId =  '{0}'", SqlEscape(SiteId)), Sql.DbException.Throw);
+                DataTable dt = Sql.ExecuteRows(Db, string.Format("Select * from dbo_StorageServiceEntry where SiteEntryId =  '{0}'", SqlEscape(SiteId)), DbException.Throw.Yes);
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dt.Rows)
@@ -47,7 +47,7 @@ namespace Alvovio.Diag.Products
                         String ComputerName = Sql.ExecuteScalar<String>(Db, string.Format("Select * from dbo_ComputerEntry where ComputerEntryId = '{0}'", SqlEscape(dr["ComputerEntryId"].ToString())));
                         // The full table is read again for each storage service and filtered in
                         // memory below.
-                        DataTable VaultStores = Sql.ExecuteRows(Db, "Select * from dbo_VaultStoreEntry", Sql.DbException.Throw);
+                        DataTable VaultStores = Sql.ExecuteRows(Db, "Select * from dbo_VaultStoreEntry", DbException.Throw.Yes);
                         if (VaultStores != null && VaultStores.Rows.Count > 0)
                         {
                             // The index advances for every vault store row, not only matching
@@ -94,7 +94,7 @@ namespace Alvovio.Diag.Products
 
             GetGeneralInfo(index, VSRow, is8Above, ComputerName);
             // The rowid is selected alongside all columns so partition keys can be made unique.
-            DataTable VSPEntries = Sql.ExecuteRows(Db, string.Format("Select rowid, * from dbo_PartitionEntry where VaultStoreEntryId = '{0}'", SqlEscape(VSRow["VaultStoreEntryId"].ToString())), Sql.DbException.Throw);
+            DataTable VSPEntries = Sql.ExecuteRows(Db, string.Format("Select rowid, * from dbo_PartitionEntry where VaultStoreEntryId = '{0}'", SqlEscape(VSRow["VaultStoreEntryId"].ToString())), DbException.Throw.Yes);
             if (VSPEntries != null && VSPEntries.Rows.Count > 0)
             {
                 foreach (DataRow PERow in VSPEntries.Rows)

@@ -2,13 +2,12 @@ using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
-using Win32;
 using Alvovio.Diag.Framework.WinApi.IIS7;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.BrileRoShared;
+using IISDir = Alvovio.Diag.Tables.IISDir;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
@@ -109,7 +108,7 @@ namespace Alvovio.Diag.Products
 				SqlWhere where = new SqlWhere();
 				where.And(SdKeyValueTbl.LookupName,	SqlWhere.Operator.Equal, "EVAlerts");
 				where.And(SdKeyValueTbl.Product,	SqlWhere.Operator.Equal, "EV");
-				List<SdKeyValue> listKeyValues = SdKeyValue.LookupList(Db, where);
+				ICollection<SdKeyValue> listKeyValues = SdKeyValue.LookupList(Db, where);
 				if (listKeyValues == null || listKeyValues.Count <= 0)
 				{
 					bNoTests = true;
@@ -235,7 +234,7 @@ namespace Alvovio.Diag.Products
 			{
 				// EV iis properties
 				SqlWhere iissqlwhere;
-				List<IISDir> iislistdir;
+				ICollection<IISDir> iislistdir;
 				iissqlwhere = new SqlWhere(IISDirTbl.Name,
 					SqlWhere.Operator.In,
 					"EnterpriseVault",
@@ -412,7 +411,7 @@ namespace Alvovio.Diag.Products
 			{
 				// EV iis properties
 				SqlWhere iissqlwhere;
-				List<IISDir> iislistdir;
+				ICollection<IISDir> iislistdir;
 				// The IN list holds only an empty string, so only directories whose stored name is
 				// empty are looked up.
 				iissqlwhere = new SqlWhere(IISDirTbl.Name,

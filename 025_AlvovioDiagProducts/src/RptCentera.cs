@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Linq;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Task_Engine;
 using Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.Tasks;
 using Alvovio.Diag.Framework.Win;
 
 namespace Alvovio.Diag.Products

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Management;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Prd;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Grid;

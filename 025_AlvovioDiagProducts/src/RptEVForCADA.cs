@@ -10,7 +10,7 @@ using Alvovio.Diag.Tables;
 using System.Management;
 using Alvovio.Diag.Os;
 
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 
 
 namespace Alvovio.Diag.Products
@@ -21,9 +21,9 @@ namespace Alvovio.Diag.Products
     /// </summary>
     public class RptEVForCADA : Diag.Framework.GenericReporter
     {
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Utility; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Utility; }
         }
 
         public override string Overview

@@ -5,7 +5,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Diag.Products
 {
@@ -19,9 +19,9 @@ namespace Alvovio.Diag.Products
         #region Members
         Dictionary<long, string> KBList;
 
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Event; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Event; }
         }
 
         public override string Overview

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.Diagnose;
 using Alvovio.Diag.Tables;
 using System.DirectoryServices;
 using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Management;
-using Alvovio.Diag.Framework.LT;
 
 namespace Alvovio.Diag.Products
 {

@@ -3,10 +3,8 @@ using System.Management;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.Diagnose;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.LT;
 
 namespace Alvovio.Diag.Products
 {

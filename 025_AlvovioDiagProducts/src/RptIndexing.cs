@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
+using Grid = Alvovio.Diag.Framework.Grid;
 using System.Text;
 
 namespace Alvovio.Diag.Products

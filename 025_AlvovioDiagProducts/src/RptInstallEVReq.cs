@@ -5,7 +5,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using System.Runtime.InteropServices;
 
 namespace Alvovio.Diag.Products

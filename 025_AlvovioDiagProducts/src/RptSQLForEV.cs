@@ -5,6 +5,7 @@ using System.IO;
 using System.Management;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework;
+using Grid = Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
@@ -191,7 +192,7 @@ namespace Alvovio.Diag.Products
                             select sl.dbcreator from syslogins sl
                             where sl.name ='{0}'", ( VSA ?? string.Empty ).Replace( "'", "''" ) ) ;
             
-            DataTable dtCreator = Sql.ExecuteRows( SqlDb, sqlQuery, DbException.Throw ) ;
+            DataTable dtCreator = Sql.ExecuteRows( SqlDb, sqlQuery, DbException.Throw.Yes ) ;
 
             // A missing login row is reported the same as a dbcreator value other than 1. Both
             // results are Info only, never Fail.
@@ -226,7 +227,7 @@ namespace Alvovio.Diag.Products
 			        @" SELECT SERVERPROPERTY('productversion')as SQLVersion,  
                                         SERVERPROPERTY ('edition') as SQLEdition" ;
 
-            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw ) ;
+            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw.Yes ) ;
             if( dtVersion == null || dtVersion.Rows.Count <= 0 )
                 return ;
 
@@ -298,7 +299,7 @@ namespace Alvovio.Diag.Products
         {
 
             const string sqlquery = "SELECT HAS_PERMS_BY_NAME(null,null,'VIEW SERVER STATE')";
-            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw ) ;
+            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw.Yes ) ;
 
             // An empty result is treated as a missing permission, the same as a value of 0.
             if( dtVersion.Rows.Count > 0 )
@@ -322,7 +323,7 @@ namespace Alvovio.Diag.Products
         {
 
             const string sqlquery = "SELECT HAS_PERMS_BY_NAME(null,null,'ALTER ANY LOGIN')";
-            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw ) ;
+            DataTable dtVersion = Sql.ExecuteRows( SqlDb, sqlquery, DbException.Throw.Yes ) ;
 
             if( dtVersion.Rows.Count > 0 )
             {
@@ -719,14 +720,14 @@ namespace Alvovio.Diag.Products
             try
             {
                 string sqlquery = "SELECT CONVERT(char(128), SERVERPROPERTY('collation'))";
-                DataTable collation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw);
+                DataTable collation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw.Yes);
                 string masterCollation = collation.Rows[0][0].ToString().Trim();
 
                 sqlquery = string.Empty;
                 sqlquery = "select NAME from sysdatabases where Name like 'EV%' or Name like 'EnterpriseVault%'";
                 // Clearing the previous table is done before it is replaced by the name list.
                 collation.Clear();
-                collation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw);
+                collation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw.Yes);
 
                 DataTable dataBasecollation;
                 if (collation != null && collation.Rows.Count > 0)
@@ -739,7 +740,7 @@ namespace Alvovio.Diag.Products
                         sqlquery = string.Format("SELECT DATABASEPROPERTYEX('{0}', 'Collation')",
                         dr["NAME"].ToString().Replace("'", "''"));
 
-                        dataBasecollation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw);
+                        dataBasecollation = Sql.ExecuteRows(SqlDb, sqlquery, DbException.Throw.Yes);
 
                         if (string.Equals(masterCollation, dataBasecollation.Rows[0][0].ToString().Trim()))
                         {
@@ -775,7 +776,7 @@ namespace Alvovio.Diag.Products
             // which is broader than the prefix match used in the collation check.
             string strSqlQuery = @"select name, compatibility_level as Result from sys.databases with (nolock) where name like '%EnterpriseVault%' or name like '%EV%'"  ;
 
-            DataTable dtCompatibility = Sql.ExecuteRows( SqlDb, strSqlQuery, DbException.Throw ) ;
+            DataTable dtCompatibility = Sql.ExecuteRows( SqlDb, strSqlQuery, DbException.Throw.Yes ) ;
             // When no matching databases are found, the compatibility section gets a Fail, unlike
             // the collation section.
             if( dtCompatibility.Rows.Count <= 0 )

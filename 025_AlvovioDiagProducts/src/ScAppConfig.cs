@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Products
         public string ExePath { get; set; }
         public List<string> Settings { get; set; }
         public bool CollectAll { get; set; }
-        public Expand.By ExpandBy { get; set; }
+        public ExpandBy ExpandBy { get; set; }
 
         public override string ProgressOperation
         {
@@ -81,7 +81,7 @@ namespace Alvovio.Diag.Products
             List<string> result;
             // Registry expansion gives exactly one path. Other modes may give several or, when
             // null, none.
-            if (ExpandBy == Expand.By.Registry || ExpandBy == Expand.By.RegistryRule)
+            if (ExpandBy == ExpandBy.Registry || ExpandBy == ExpandBy.RegistryRule)
                 result = new List<string> { ExpandFromReg.Value(scriptCmd.Db, ExpandBy, ExePath, scriptCmd.RowId, new ObjectName()) };
             else
                 result = Expand.ValueSet(scriptCmd.Db, ExpandBy, ExePath, scriptCmd.RowId, new ObjectName()) ?? new List<string>();

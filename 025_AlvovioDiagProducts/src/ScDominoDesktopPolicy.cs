@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Products
 
             // potype 13 selects the desktop policies; the Db exception mode is Throw, so query
             // failures reach the catch in Run.
-            DataTable policy = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '13' ", Sql.DbException.Throw);
+            DataTable policy = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '13' ", DbException.Throw.Yes);
             if (policy == null || (policy.Rows.Count <= 0))
             {
                 return false;
@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Products
             string query = "SELECT dbo_SettingType.settingDisplayName, dbo_SettingType.settingDataType, dbo_ExtendedSetting.settingTypeId, dbo_ExtendedSetting.settingValueNumeric, dbo_ExtendedSetting.settingValueText " +
                 "FROM dbo_ExtendedSetting, dbo_SettingType  WHERE dbo_ExtendedSetting.settingTypeId = dbo_SettingType.settingTypeId AND  dbo_ExtendedSetting.RootId = '" + (PolicyID ?? "").Replace("'", "''") + "' ";
 
-             DataTable advanceSettings = Sql.ExecuteRows(Db, query, Sql.DbException.Throw);
+             DataTable advanceSettings = Sql.ExecuteRows(Db, query, DbException.Throw.Yes);
              if (advanceSettings != null)
              {               
                  foreach (DataRow dr in advanceSettings.Rows)

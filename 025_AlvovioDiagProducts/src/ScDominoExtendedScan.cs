@@ -1,8 +1,5 @@
-using System.Windows.Documents;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Windows;  //MtsTopTable
-using Alvovio.Diag.Tables.Reports;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
 

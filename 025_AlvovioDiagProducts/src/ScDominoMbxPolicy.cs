@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Products
         {
 
             // potype 8 selects the mailbox policies; an empty result gives Error in Run.
-            DataTable policy = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '8' ", Sql.DbException.Throw);
+            DataTable policy = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '8' ", DbException.Throw.Yes);
             if (policy == null || (policy.Rows.Count <= 0))
             {
                 return false;
@@ -87,7 +87,7 @@ namespace Alvovio.Diag.Products
             string query = "SELECT dbo_SettingType.settingDisplayName, dbo_SettingType.settingDataType, dbo_ExtendedSetting.settingTypeId, dbo_ExtendedSetting.settingValueNumeric, dbo_ExtendedSetting.settingValueText " +
                "FROM dbo_ExtendedSetting, dbo_SettingType  WHERE dbo_ExtendedSetting.settingTypeId = dbo_SettingType.settingTypeId AND  dbo_ExtendedSetting.RootId = '" + (PolicyID ?? "").Replace("'", "''") + "' ";
 
-            DataTable advanceSettings = Sql.ExecuteRows(Db, query, Sql.DbException.Throw);
+            DataTable advanceSettings = Sql.ExecuteRows(Db, query, DbException.Throw.Yes);
             if (advanceSettings != null)
             {
               

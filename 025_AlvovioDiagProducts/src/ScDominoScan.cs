@@ -1,9 +1,6 @@
 using System;
-using System.Windows.Documents;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Windows;  //MtsTopTable
-using Alvovio.Diag.Tables.Reports;
 using Alvovio.Diag.Os;
 
 namespace Alvovio.Diag.Products

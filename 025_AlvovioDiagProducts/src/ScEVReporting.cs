@@ -4,7 +4,6 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Support;
 
 
 
@@ -36,19 +35,19 @@ namespace Alvovio.Diag.Products
                 ScriptItem.Groups.Add("EVReportFiles");
                 // Patterns for the top Reports folder and for "**" subfolders are both listed,
                 // each file type twice.
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.txt", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.log", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.XML", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.CSV", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.DAT", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.HTM", Expand.By.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.txt", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.log", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.XML", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.CSV", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.DAT", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\*.HTM", ExpandBy.Directory));
 
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.txt", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.log", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.XML", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.CSV", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.DAT", Expand.By.Directory));
-                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.HTM", Expand.By.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.txt", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.log", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.XML", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.CSV", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.DAT", ExpandBy.Directory));
+                ScriptItem.Items.Add(CreateScTextFile("%EV.InstallPath%\\Reports\\**\\*.HTM", ExpandBy.Directory));
 
                 ScriptItem.DirectCmd(new ObjectName(this));
                 return SdCmdTbl.Status.OK;
@@ -66,7 +65,7 @@ namespace Alvovio.Diag.Products
         /// Builds one file item with the shared settings: Windows text, executables refused,
         /// warnings on error, limited to the last Logdays days.
         /// </summary>
-        private ScTextFile CreateScTextFile(string Path, Expand.By Expandby)
+        private ScTextFile CreateScTextFile(string Path, ExpandBy Expandby)
             {
             ScTextFile TextFile = new ScTextFile();
             TextFile.Path = Path;

@@ -5,11 +5,6 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Fd; 
-using Alvovio.Diag.Framework.Xaml;
-using Alvovio.Diag.Framework.Registry;
-using Alvovio.Diag.Framework.Native;
-using Alvovio.Diag.Framework.Native.File; 
 using Alvovio.Diag.Tables; 
 
 namespace Alvovio.Diag.Products
@@ -39,7 +34,7 @@ namespace Alvovio.Diag.Products
 
                 // DbException.Throw makes query errors reach the catch below, which logs them and
                 // returns Failed.
-                DataTable sitedt = Sql.ExecuteRows(Db, Cmd, DbException.Throw);
+                DataTable sitedt = Sql.ExecuteRows(Db, Cmd, DbException.Throw.Yes);
 
                 // A missing or empty site table is a Warning, not a failure.
                 if (sitedt == null || sitedt.Rows.Count <= 0)
@@ -409,7 +404,7 @@ namespace Alvovio.Diag.Products
                 " WHERE dbo_ExtendedSetting.settingTypeId = dbo_SettingType.settingTypeId AND " +
                 " dbo_ExtendedSetting.RootId = '" + (SiteID ?? string.Empty).Replace("'", "''") + "' ";
                 
-            DataTable dt = Sql.ExecuteRows(Db, Cmd, DbException.Throw);
+            DataTable dt = Sql.ExecuteRows(Db, Cmd, DbException.Throw.Yes);
 
             if (dt != null)
             {
@@ -870,7 +865,7 @@ namespace Alvovio.Diag.Products
                     " S on T.SiteEntryId = S.SiteEntryId" +
                     " where [TaskType] not in ( '1', '8', '11', '15')";
 
-                DataTable dt = Sql.ExecuteRows(Db, Cmd, DbException.Throw);
+                DataTable dt = Sql.ExecuteRows(Db, Cmd, DbException.Throw.Yes);
 
                 if (dt == null || dt.Rows.Count <= 0)
                     return ;

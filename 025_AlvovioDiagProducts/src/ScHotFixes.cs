@@ -7,7 +7,6 @@ using System.Security.Principal;
 using Alvovio.Diag;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Products.Collectors;
 using Alvovio.Diag.Os;
 using System.IO;
 using FileInfo = Alvovio.Diag.Os.FileInfo;

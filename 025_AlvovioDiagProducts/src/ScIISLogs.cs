@@ -5,6 +5,8 @@ using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using IISDir = Alvovio.Diag.Tables.IISDir;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 
 
 

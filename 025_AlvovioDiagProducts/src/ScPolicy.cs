@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Products {
 
         #region Policy
         private bool UpdateKeyValuePairs() {
-            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '3' ", DbException.Throw); //$NON-NLS-1$
+            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '3' ", DbException.Throw.Yes); //$NON-NLS-1$
             if (lTable == null || lTable.Rows.Count <= 0) {
                 return false;
             }
@@ -67,10 +67,10 @@ namespace Alvovio.Diag.Products {
 
                 // Single quotes are doubled so the ID can sit inside the SQL string literal.
                 var lSQL = "Select * from dbo_ExchangePolicySettings where poPolicyEntryId" +"\t" + "= '" + lRow[0].ToString().Replace("'", "''") + "'"; //$NON-NLS-1$ //$NON-NLS-2$
-                var lSettingTable = Sql.ExecuteRows(Db, lSQL, DbException.Throw);
+                var lSettingTable = Sql.ExecuteRows(Db, lSQL, DbException.Throw.Yes);
                 // Only the first settings row and the first filter row of a policy are read.
                 if (lSettingTable != null && lSettingTable.Rows.Count > 0) {
-                    var lFilterTable = Sql.ExecuteRows(Db, "Select * from dbo_FilterEntry where FilterEntryId = '" + lSettingTable.Rows[0][1].ToString().Replace("'", "''") + "'", DbException.Throw); //$NON-NLS-1$//$NON-NLS-2$
+                    var lFilterTable = Sql.ExecuteRows(Db, "Select * from dbo_FilterEntry where FilterEntryId = '" + lSettingTable.Rows[0][1].ToString().Replace("'", "''") + "'", DbException.Throw.Yes); //$NON-NLS-1$//$NON-NLS-2$
                     if (lFilterTable != null && lFilterTable.Rows.Count > 0) {
                         // int.Parse throws on an empty or non-numeric value; that exception aborts
                         // the whole run and Run logs it as an error.
@@ -335,7 +335,7 @@ namespace Alvovio.Diag.Products {
             var lSQL = "SELECT dbo_SettingType.settingDisplayName, dbo_SettingType.settingDataType, dbo_ExtendedSetting.settingTypeId, dbo_ExtendedSetting.settingValueNumeric, dbo_ExtendedSetting.settingValueText FROM dbo_ExtendedSetting, dbo_SettingType "//$NON-NLS-1$
             + " WHERE dbo_ExtendedSetting.settingTypeId = dbo_SettingType.settingTypeId AND "//$NON-NLS-1$
             + " dbo_ExtendedSetting.RootId = '" + (PolicyID ?? "").Replace("'", "''") + "' "; //$NON-NLS-1$ //$NON-NLS-2$
-            var dataTable = Sql.ExecuteRows(Db, lSQL, DbException.Throw);
+            var dataTable = Sql.ExecuteRows(Db, lSQL, DbException.Throw.Yes);
             if (dataTable != null) {
                 string lkeyLabel;
                 string lvalueString;
@@ -510,7 +510,7 @@ namespace Alvovio.Diag.Products {
         private bool UpdateKeyValuePairs() {
             // Volume policies are stored with type 0, folder policies with type 1 and mailbox
             // policies with type 3.
-            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw); //$NON-NLS-1$
+            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Yes); //$NON-NLS-1$
             if (lTable == null || lTable.Rows.Count <= 0) {
                 return false;
             }
@@ -577,7 +577,7 @@ namespace Alvovio.Diag.Products {
 
         #region Policy
         private bool UpdateKeyValuePairs() {
-            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '1' ", DbException.Throw); //$NON-NLS-1$
+            var lTable = Sql.ExecuteRows(Db, "Select * from dbo_PolicyEntry where potype = '1' ", DbException.Throw.Yes); //$NON-NLS-1$
             if (lTable == null || lTable.Rows.Count <= 0) {
                 return false;
             }

@@ -5,7 +5,6 @@ using System.Management;
 using Microsoft.Win32;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Views;
-using Alvovio.Diag.Native;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 

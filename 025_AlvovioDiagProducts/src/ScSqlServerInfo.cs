@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Products
                               @rootkey = 'HKEY_LOCAL_MACHINE',
                               @key = 'SOFTWARE\Microsoft\Microsoft SQL Server',
                               @value_name = 'InstalledInstances'
-                            SELECT InstanceNames FROM @GetInstances", DbException.Throw);
+                            SELECT InstanceNames FROM @GetInstances", DbException.Throw.Yes);
                     foreach (DataTable dt in instanceData.Tables)
                     {
                         SqlCollector.AppendTable(dt);
@@ -186,7 +186,7 @@ namespace Alvovio.Diag.Products
         private void GetServerConfig()
         {
             SqlCollector.AppendToFile("SQL Server Configuration:");
-            DataSet serverConfig = Sql.ExecuteDataSet(SqlDb, "EXEC xp_msver", DbException.Throw);
+            DataSet serverConfig = Sql.ExecuteDataSet(SqlDb, "EXEC xp_msver", DbException.Throw.Yes);
             foreach (DataTable dt in serverConfig.Tables)
             {
                 SqlCollector.AppendTable(dt);
@@ -212,7 +212,7 @@ namespace Alvovio.Diag.Products
                                                         EXEC sp_configure 'min server memory (MB)'
                                                         EXEC sp_configure 'max server memory (MB)'
                                                         EXEC sp_configure 'show advanced options', 0
-                                                        RECONFIGURE", DbException.Throw);
+                                                        RECONFIGURE", DbException.Throw.Yes);
                     // At least three result sets are expected. With fewer, the section is left out
                     // entirely, without a heading. The first table is printed as properties and
                     // the next two under the memory heading.
@@ -295,7 +295,7 @@ namespace Alvovio.Diag.Products
             // DBCC SQLPERF(LOGSPACE) cannot be selected from directly, so it is captured into a
             // temp table to sort by percent used. The temp table is dropped in the same batch.
             // This section has no local catch, so a failure ends the run as Fatal.
-            DataSet logSpace = Sql.ExecuteDataSet(SqlDb, "CREATE TABLE #TLTEMP (\"Database Name\" sysname, \"Log Size (MB)\" decimal(10,4), \"Log Space Used (%)\" decimal(6,4), Status int) INSERT INTO #TLTEMP\nEXEC ('DBCC SQLPERF(LOGSPACE) WITH NO_INFOMSGS ')\nSELECT * FROM #TLTEMP ORDER BY \"Log Space Used (%)\" DESC \nDROP TABLE #TLTEMP", DbException.Throw);
+            DataSet logSpace = Sql.ExecuteDataSet(SqlDb, "CREATE TABLE #TLTEMP (\"Database Name\" sysname, \"Log Size (MB)\" decimal(10,4), \"Log Space Used (%)\" decimal(6,4), Status int) INSERT INTO #TLTEMP\nEXEC ('DBCC SQLPERF(LOGSPACE) WITH NO_INFOMSGS ')\nSELECT * FROM #TLTEMP ORDER BY \"Log Space Used (%)\" DESC \nDROP TABLE #TLTEMP", DbException.Throw.Yes);
             foreach (DataTable dt in logSpace.Tables)
             {
                 SqlCollector.AppendTable(dt);
@@ -310,7 +310,7 @@ namespace Alvovio.Diag.Products
                 SqlCollector.AppendToFile("HelpDB information:");
                 // The database name is bracket-quoted because it is placed straight into the EXEC
                 // text.
-                DataSet helpDb = Sql.ExecuteDataSet(SqlDb, "EXEC sp_helpdb " + QuoteSqlName(SqlDb.DbName), DbException.Throw);
+                DataSet helpDb = Sql.ExecuteDataSet(SqlDb, "EXEC sp_helpdb " + QuoteSqlName(SqlDb.DbName), DbException.Throw.Yes);
                 foreach (DataTable dt in helpDb.Tables)
                 {
                     SqlCollector.AppendTable(dt);
@@ -359,7 +359,7 @@ namespace Alvovio.Diag.Products
                                                 JOIN information_schema.columns isc WITH (NOLOCK) ON ts.table_name = isc.table_name
                                                 GROUP BY ts.table_name, ts.row_count, ts.data_size
                                                 ORDER BY CAST(REPLACE(ts.data_size, ' KB', '') AS integer) DESC
-                                                DROP TABLE #TblSize", DbException.Throw);
+                                                DROP TABLE #TblSize", DbException.Throw.Yes);
             foreach (DataTable dt in tableSpace.Tables)
             {
                 SqlCollector.AppendTable(dt);
@@ -545,7 +545,7 @@ ORDER BY msdb.dbo.backupset.backup_start_date", QuoteSqlLiteral(SqlDb.DbName)));
 (no output indicates all is well with the Database):");
                 // CHECKDB reads the whole database and can run for a long time. With NO_INFOMSGS,
                 // only errors produce output, which the heading relies on.
-                DataSet checkDB = Sql.ExecuteDataSet(SqlDb, "DBCC CHECKDB (" + QuoteSqlName(SqlDb.DbName) + ") WITH NO_INFOMSGS", DbException.Throw);                
+                DataSet checkDB = Sql.ExecuteDataSet(SqlDb, "DBCC CHECKDB (" + QuoteSqlName(SqlDb.DbName) + ") WITH NO_INFOMSGS", DbException.Throw.Yes);                
                 foreach (DataTable dt in checkDB.Tables)
                 {
                     SqlCollector.AppendTable(dt);                    
@@ -564,7 +564,7 @@ ORDER BY msdb.dbo.backupset.backup_start_date", QuoteSqlLiteral(SqlDb.DbName)));
                 SqlCollector.AppendToFile("Point-in-time snapshot of SQL activity (sp_who2 active):");
                 // The "active" argument leaves out idle sessions. The snapshot is taken at this
                 // moment, after all the earlier queries have run.
-                DataSet sp_who2 = Sql.ExecuteDataSet(SqlDb, "exec sp_who2 active", DbException.Throw);
+                DataSet sp_who2 = Sql.ExecuteDataSet(SqlDb, "exec sp_who2 active", DbException.Throw.Yes);
                 foreach (DataTable dt in sp_who2.Tables)
                 {
                     SqlCollector.AppendTable(dt);
@@ -610,7 +610,7 @@ ORDER BY msdb.dbo.backupset.backup_start_date", QuoteSqlLiteral(SqlDb.DbName)));
     WHERE USER_NAME(memberuid) NOT LIKE '%SQL%'
     AND (USER_NAME(memberuid) IN ('EVAdminRole', 'EVRuntimeRole', 'EVUpgradeRole', 'EVReportingRole', 'EVAnalyticsOperator', 'EVScheduledSearchOperator', 'SQLAgentUserRole')
     OR USER_NAME(groupuid) IN ('EVAdminRole', 'EVRuntimeRole', 'EVUpgradeRole', 'EVReportingRole', 'EVAnalyticsOperator', 'EVScheduledSearchOperator', 'SQLAgentUserRole'))
-    ORDER BY USER_NAME(memberuid), USER_NAME(groupuid)", DbException.Throw);
+    ORDER BY USER_NAME(memberuid), USER_NAME(groupuid)", DbException.Throw.Yes);
                 foreach (DataTable dt in msdbRoles.Tables)
                 {
                     SqlCollector.AppendTable(dt);
@@ -628,7 +628,7 @@ ORDER BY msdb.dbo.backupset.backup_start_date", QuoteSqlLiteral(SqlDb.DbName)));
     WHERE (class IN (0, 1, 3) AND minor_id = 0)
     AND (USER_NAME(grantee_principal_id) IN ('EVAdminRole', 'EVRuntimeRole', 'EVUpgradeRole', 'EVReportingRole', 'EVAnalyticsOperator', 'EVScheduledSearchOperator')
     OR OBJECT_NAME(major_id) IN ('sysjobhistory', 'sysjobs', 'sysjobschedules', 'sysjobsteps', 'sysjobservers', 'sysjobactivity', 'sysschedules', 'sp_add_category', 'sp_add_job', 'sp_add_jobschedule', 'sp_add_jobserver', 'sp_add_jobstep'))
-    ORDER BY 'Role or User', 'Securable', 'Permission', 'Action'", DbException.Throw);
+    ORDER BY 'Role or User', 'Securable', 'Permission', 'Action'", DbException.Throw.Yes);
                 foreach (DataTable dt in msdbPermRoles.Tables)
                 {
                     SqlCollector.AppendTable(dt);

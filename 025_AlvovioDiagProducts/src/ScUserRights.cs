@@ -5,7 +5,6 @@ using System.Data;
 using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Support;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.WinApi;
 

@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Products
          * @param Columns - The list of columns to select
          * @param WhereClause - Any additional query clause to restrict results
          */
-        public void CollectTable(string Tablename, List<string> Columns, string WhereClause,bool SaveAsSDBZTable=true)
+        public void CollectTable(string Tablename, List<string> Columns = null, string WhereClause = null, bool SaveAsSDBZTable=true)
         {
             // An empty table name, a missing connection or a closed connection makes the call do
             // nothing and log nothing.

@@ -1,7 +1,6 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.Registry;
-using Alvovio.Diag.Tables.FsFiles;
+using Alvovio.Diag.Framework;
 
 namespace Alvovio.Diag.Products
 {

@@ -10,6 +10,8 @@ namespace Alvovio.Diag.Os
 		/// </summary>
 		Closed = 0,
 		Open = 1,
-		Restricted = 2
+		Restricted = 2,
+		// the EV install requirements' name for a listening port
+		LISTENING = Open,
 	}
 }

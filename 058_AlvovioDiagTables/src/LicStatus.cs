@@ -15,5 +15,7 @@ namespace Alvovio.Diag.Tables
         Unknown = 0x05,
         FutureStartDate = 0x06,
         SomeAboutToExpire = 0x07,
+        // the names the EV install requirements use
+        Valid = LicenseValid, GracePeriod = Grace, Expired = LicenseExpired,
     }
 }

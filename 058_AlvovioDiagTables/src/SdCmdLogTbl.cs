@@ -63,7 +63,8 @@ namespace Alvovio.Diag.Tables
             START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
             // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
-
+            // the EV collectors' names
+            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

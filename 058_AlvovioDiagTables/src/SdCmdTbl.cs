@@ -192,7 +192,9 @@ namespace Alvovio.Diag.Tables
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
-            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun
+            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
+            // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped
+            Successful = RanOk, STATUS_EXECUTED = RanOk, DbNotFound = RanErrorNotPresent, NotApplicable = CantRun, NoTarget = CantRun, STATUS_NOT_EXECUTED = HasNotRun, AccessDenied = RanError, Corrupt = RanError, FailedOther = RanError, Fatal = RanError, FatalError = RanError, CollectionFailed = RanError, STATUS_INTERNAL_ERROR = RanError, UnexpectedError = RanErrorExceptionNotReported, STATUS_TIMEOUT = RanErrorTimeout, Aborted = RunningCanceled,
         };
 
         /// <summary>

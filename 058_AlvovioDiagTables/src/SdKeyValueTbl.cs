@@ -51,7 +51,9 @@ namespace Alvovio.Diag.Tables
             Warning,
             Ok,
             Information,
-            Unknown
+            Unknown,
+            // the names the EV collectors give a gathered value, an alert, a note
+            Gather = Information, Info = Information, Informational = Information, Log = Information, None = Information, Off = Information, ErrorWarn = Warning, Warn = Warning, Alert = Warning, OkWithOptions = Ok, Success = Ok, Good = Ok,
         };
 
         #endregion

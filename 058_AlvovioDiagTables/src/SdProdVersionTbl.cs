@@ -250,6 +250,8 @@ namespace Alvovio.Diag.Tables
             Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
             // the names the DCS server recognized versions use: a release out of support, an older deprecated one
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
+            // the names the EV, CA and DA recognized versions use: a release out of support, one before the listed ones
+            Valid = Supported, Discontinued = EndOfLife, Legacy = EndOfLife, Unrecognized = Unknown, DocOnly = Unknown,
         }
 
     } // class SdProdVersionTbl

@@ -123,6 +123,8 @@ namespace Alvovio.Diag.Tables {
       Paused = 7,
       // the EPMP update report's name
       ServiceRunning = Running,
+      // the EV reports' names (the Win32 SERVICE_* state names)
+      UNKNOWN = Unknown, RUNNING = Running, STATE_STOPPED = Stopped, STATE_STARTING = StartPending, STATE_STOPPING = StopPending, STATE_RUNNING = Running, STATE_CONTINUEING = ContinuePending, STATE_PAUSING = PausePending, STATE_PAUSED = Paused,
     };
 
     /// <summary>

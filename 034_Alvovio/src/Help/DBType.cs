@@ -8,6 +8,8 @@ namespace Alvovio.Help
         Access,
         SQLite,
         SQLServer,
-        Db2
+        Db2,
+        // the names the EV code gives SQL Server
+        MSSQL = SQLServer, eMSSQL = SQLServer, Microsoft = SQLServer,
     }
 }

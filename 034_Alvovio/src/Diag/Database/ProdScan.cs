@@ -47,7 +47,11 @@ namespace Alvovio.Diag.Database {
 			SystemState, Systemhealth, TargetAnalyzer, TestsConnectivity, Threats, Uninstall, Uninstallation, Updates,
 			UsageProblem, Utility, Virus_Sig, Warranty, XtndDiag,
 			// the Selsarex reports' categories
-			Troubleshooting, Tools
+			Troubleshooting, Tools,
+			// the EV scans' categories
+			ConfigurationProblemDetector, VaultStorageOffline, ConfigurationManagement,
+			// names the EV reports give the categories above
+			Pre_Install = PreInstallation, Event = EventLog,
 		};
 	}
 }

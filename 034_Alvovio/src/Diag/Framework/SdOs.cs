@@ -95,6 +95,8 @@ namespace Alvovio.Diag.Framework {
 			Rhel70,
 			Rhel71,
 			Rhel72,
+			// names the EV install requirements use
+			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012,
 		}
 
 		public enum OsArchitecture {

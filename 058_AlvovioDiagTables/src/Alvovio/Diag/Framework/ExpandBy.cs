@@ -58,5 +58,8 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        // EV: a path under a folder map name (%EV.InstallPath%), an application's configuration path read from the registry
+        Directory = FsRegMap,
+        RegistryRule = RegKey64Local,
     }
 }

@@ -30,7 +30,9 @@ namespace Alvovio.Diag.Framework.Grid
             WrapWithOverflow,
 
             WrapNormal,
-            Normal = WrapNormal
+            Normal = WrapNormal,
+            // the EV reports' names
+            NoWrapping = NoWrap, NoWrappingAndPadding = NoWrap, ForceNoWrap = NoWrap, Never = NoWrap, nowrap = NoWrap, wrap = Wrap, Add = Wrap, AfterPeriod = Wrap,
         }
 
         public WrapType TextWrapping { get; set; }
