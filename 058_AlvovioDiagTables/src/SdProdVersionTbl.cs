@@ -252,6 +252,8 @@ namespace Alvovio.Diag.Tables
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
             // the SSR recognized versions: an older release still supported
             Prior = Supported,
+            // the names the EV, CA and DA recognized versions use: a release out of support, one before the listed ones
+            Valid = Supported, Discontinued = EndOfLife, Legacy = EndOfLife, Unrecognized = Unknown, DocOnly = Unknown,
         }
 
     } // class SdProdVersionTbl

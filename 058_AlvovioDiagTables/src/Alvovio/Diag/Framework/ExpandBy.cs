@@ -61,5 +61,8 @@ namespace Alvovio.Diag.Framework
         Explicit = NoExpansion,
         // EPConsole's additional database queries: a result file named by its full path
         Unexpanded = NoExpansion,
+        // EV: a path under a folder map name (%EV.InstallPath%), an application's configuration path read from the registry
+        Directory = FsRegMap,
+        RegistryRule = RegKey64Local,
     }
 }
