@@ -29,7 +29,9 @@ namespace Alvovio.Diag.Os
             SDB,
             SDBZ,
             TempDir, // left in the temp folder, not collected
-            DatabaseDest = SDB, SdbzDest = SDBZ
+            DatabaseDest = SDB, SdbzDest = SDBZ,
+            // PELVEZO's performance monitor: the query's report goes into the database, a trace file stays where it is written
+            ReportOnly = SDB, COLLECTION_FILENAME_DIRECT = TempDir,
         }
 
         public int ProcessTimeOut { get; set; }

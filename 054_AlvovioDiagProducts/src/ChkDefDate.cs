@@ -99,7 +99,7 @@ namespace Alvovio.Diag.Products
         private void ChkIfSepInstalled()
         {
             string cid = "IsSepInstalled";
-            SdProd sepProdRow = SdProd.Lookup(Db, SdProd.ProductShortName.SEP.ToString());
+            SdProd sepProdRow = SdProd.Lookup(Db, SdProd.ProductShortName.EPClient.ToString());
             if (sepProdRow.Status == Database.ProductStatus.Present)
             {
                 string epVersion = sepProdRow.Version;

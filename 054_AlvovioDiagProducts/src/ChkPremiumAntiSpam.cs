@@ -1,11 +1,9 @@
 using System;
-using Symdiag.Helpers;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using System.Collections.Generic;
 using Alvovio.Diag.Os;
 using System.Security.AccessControl;
-using Alvovio.Diag.Msft;
 using SdProd = Alvovio.Diag.Tables.SdProd;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database;
@@ -156,7 +154,7 @@ namespace Alvovio.Diag.Products
             AddTest(new RptTestSingleCol(cid, testResult, LtString.Format("SMSMSESPAM_Last_Update_LT", pvtVal.ToString("G"))));
 
             // Ticks are stored so other checks can rebuild the exact DateTime from the setting.
-            new Tables.SdProdSetting(key, pvtVal.Ticks.ToString(), ShortName, SdProdSettingTbl.Type.Unknown).Write(Db);
+            new Tables.SdProdSetting(key, pvtVal.Ticks.ToString(), ShortName, SdProdSettingTbl.Type.DateTime).Write(Db);
         }
 
         private bool IsAntiSpamEnabled()

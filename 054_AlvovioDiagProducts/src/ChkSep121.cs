@@ -102,8 +102,8 @@ namespace Alvovio.Diag.Products
             // The SEP version row is always Neutral; only the LuOn row carries the pass or fail
             // status.
             SdRptTbl.StatusType currentStatus = SdRptTbl.StatusType.Neutral;
-            string prodName = Tables.SdProd.GetName(Db, SdProd.ProductShortName.SEP.ToString());
-            _SepVersion = Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.SEP.ToString());
+            string prodName = Tables.SdProd.GetName(Db, SdProd.ProductShortName.EPClient.ToString());
+            _SepVersion = Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.EPClient.ToString());
 
             string key = LtString.Format("PELVEZOSepNot_LT", prodName);
 

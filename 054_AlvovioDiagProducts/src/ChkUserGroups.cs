@@ -9,7 +9,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using System.Data;
 using Alvovio.Help.DC;
-using Alvovio.Diag.Framework.ConsoleCommand;
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Products
                 CheckCMAFDirPermissions();
                 CheckCMAFRegPermissions();
             }
-            return Status.Completed;
+            return SdCmdTbl.Status.Completed;
         }
 
         private bool CheckUserGroup()

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using SdTableStatus = Alvovio.Diag.Tables.SdCmdTbl.Status;
 using ScPELVEZOPerfMon=Alvovio.Diag.Products.PELVEZOPerfMon.ScPELVEZOPerfMon;
 using ScExternalCmd=Alvovio.Diag.Os.ScExternalCmd;
-using ScOsCmd=Alvovio.Diag.Os.ScOsCmd;
 using ProcPriority=System.Diagnostics.ProcessPriorityClass;
 using ScPELVEZOPerfMons=Alvovio.Diag.Products.PELVEZOPerfMon.ScPELVEZOPerfMons;
 

@@ -13,7 +13,7 @@ namespace Alvovio.Diag.Products
     /// <summary>
     /// This class formats PELVEZO data for HSD.
     /// </summary>
-    public class HSDEngine : DataFormatter
+    public abstract class HSDEngine : DataFormatter
     {
     }
 
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
             SdSystem sysInfo = DbVarClass<SdSystem>.Lookup(Db, Alvovio.Diag.Framework.App.Current.ExecutionDir);
             // This relies on the OS enum being ordered so that every value from WinVista upward is
             // a later Windows release.
-            if (sysInfo.OsType >= Alvovio.Diag.Tables.OsclTbl.Os.WinVista)
+            if (sysInfo.OsType >= SdOs.OsType.WinVista)
             {
                 sharedDir = systemDrive + "\\ProgramData\\Alvovio Shared";
             }
@@ -339,7 +339,7 @@ namespace Alvovio.Diag.Products
 
             // Written on every path. When ForName has no script item or the lookup throws,
             // updateDate is still DateTime.MinValue and the setting is stored as "0" ticks.
-            new SdProdSetting(propertyName, updateDate.Ticks.ToString(), "PELVEZO", SdProdSettingTbl.Type.Unicode).Write(Db);
+            new SdProdSetting(propertyName, updateDate.Ticks.ToString(), "PELVEZO", SdProdSettingTbl.Type.DateTime).Write(Db);
             return retVal;
         }
         #endregion

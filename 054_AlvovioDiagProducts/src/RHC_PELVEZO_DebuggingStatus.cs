@@ -7,6 +7,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -115,9 +116,9 @@ namespace Alvovio.Diag.Products
             // TestDebugStatus only returns Ok or Error, so this branch always returns Completed
             // with the shown code.
             if (tempStatus != RptTbl.StatusType.Unknown)
-                return Status.Completed;
+                return SdCmdTbl.Status.Completed;
 
-            return Status.Completed_FoundProblem;
+            return SdCmdTbl.Status.Completed_FoundProblem;
         }
 
         private RptTbl.StatusType TestDebugStatus()

@@ -4,8 +4,8 @@ using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Exchange;
 
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -76,14 +76,14 @@ namespace Alvovio.Diag.Products
         {
             // The check relies on the ExchangeType enum being ordered by version, so everything
             // earlier than E12 is compared as lower.
-            Exchange.ExchangeType exchangeType = Exchange.MsftExchange.GetExchangeType(Db);
-            if (exchangeType < Exchange.ExchangeType.E12)
-                return (Status.Enum_Incomplete_UnsupportedVersion);
+            MsftExchange.ExchangeVersionType exchangeType = MsftExchange.GetExchangeType(Db);
+            if (exchangeType < MsftExchange.ExchangeVersionType.E12)
+                return (SdCmdTbl.Status.Enum_Incomplete_UnsupportedVersion);
 
             CheckPriority("PELVEZORoutingAgent");
             CheckPriority("SMSMSESMTPAgent");
 
-            return Status.Completed;
+            return SdCmdTbl.Status.Completed;
         }
 
         private void CheckPriority(string agentName)

@@ -5,15 +5,14 @@ using System.Linq;
 
 using Alvovio.Help;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Database.LibWin;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.Framework.Lt;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Registry;
 using Alvovio.Diag.Tables;
 
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
+using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -70,7 +69,7 @@ namespace Alvovio.Diag.Products
         // Short name of the report
         public override string ShortName
         {
-            get { return DiagProducts.PELVEZO; }
+            get { return PELVEZO.ProductShortName; }
         }
 
         // Report Category
@@ -154,7 +153,7 @@ namespace Alvovio.Diag.Products
 
             // Only TestFail maps to Status.Fail; Warning, Fail and Info outcomes are carried by
             // the added test rows, not by this return value.
-            return ((rptStatus == StatusType.TestFail) ? Status.Fail : Status.Pass) ;
+            return ((rptStatus == StatusType.TestFail) ? SdCmdTbl.Status.Fail : SdCmdTbl.Status.Pass) ;
         }
 
         /// <summary>
@@ -263,7 +262,7 @@ namespace Alvovio.Diag.Products
                 // The product key path contains a version token that must be expanded before
                 // lookup, and it is read from the 64-bit view.
                 productcore = GetScanThreadsFromRegistry(
-                    @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\%SMSMSE.InPathVersion%\Server\Components\NaveCtrl",
+                    @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\%PELVEZO.InPathVersion%\Server\Components\NaveCtrl",
                     "ScannerCount", ExpandBy.InPathVersion, SystemView.Native64);
             }
 
@@ -336,7 +335,7 @@ namespace Alvovio.Diag.Products
 
             int exchnageEWSScanThreads = MSEMaxConcurrentConnections();
             int pelvezoScanThreads = GetScanThreadsFromRegistry(
-                    @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\%SMSMSE.InPathVersion%\Server\Components\NaveCtrl",
+                    @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\%PELVEZO.InPathVersion%\Server\Components\NaveCtrl",
                     "ScannerCount", ExpandBy.InPathVersion, SystemView.Native64);
 
             int vsapiScanThreads = GetScanThreadsFromRegistry(
@@ -467,7 +466,7 @@ namespace Alvovio.Diag.Products
             {
                 // The stored product variable holds the id of the collected policy text file. A
                 // missing or non-numeric id throws and gives -2.
-                long uID = long.Parse(SdProdVar.Get<string>(this.Db, "ThrottlingPolicy", DiagProducts.PELVEZO));
+                long uID = long.Parse(SdProdVar.Get<string>(this.Db, "ThrottlingPolicy", PELVEZO.ProductShortName));
                 String json = TextFileCollector.GetFile(this.Db, uID, FormatType.None);
 
                 // The file is read as "Key:Value" lines, one per line. Blank lines are dropped.

@@ -9,6 +9,9 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 
+using Status = Alvovio.Diag.Tables.SdCmdTbl.Status;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
+using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
@@ -48,7 +51,7 @@ namespace Alvovio.Diag.Products
         // Short name of the report
         public override string ShortName
         {
-            get { return DiagProducts.PELVEZO; }
+            get { return PELVEZO.ProductShortName; }
         }
 
         // Report Category
@@ -122,7 +125,7 @@ namespace Alvovio.Diag.Products
                                                     RptInternalError);
             }
             this.AddTest(pTest);
-            return Status.Pass;
+            return SdCmdTbl.Status.Pass;
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Alvovio.Diag.Os;
 using System.Security.AccessControl;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Tables.LivePelvezo;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
@@ -141,8 +140,8 @@ namespace Alvovio.Diag.Products
 
                 // Read before the install check so the ping below can carry whatever version
                 // string exists, even when Exchange is not reported as installed.
-                var exchangeVersion = Alvovio.Diag.Tables.SdProd.GetVersion(Sdb, SdProd.ProductShortName.Xch.ToString());
-				if (Alvovio.Diag.Tables.SdProd.IsInstalled(Sdb, SdProd.ProductShortName.Xch.ToString()))
+                var exchangeVersion = Alvovio.Diag.Tables.SdProd.GetVersion(Sdb, SdProd.ProductShortName.MsftExchange.ToString());
+				if (Alvovio.Diag.Tables.SdProd.IsInstalled(Sdb, SdProd.ProductShortName.MsftExchange.ToString()))
 				{
 					ExchangeVersion = MsftExchange.GetExchangeType(Sdb);
 
@@ -293,9 +292,9 @@ namespace Alvovio.Diag.Products
 			string sVer = string.Empty;
 			string sName = "ChkIIS";
 
-			if (Alvovio.Diag.Tables.SdProd.IsInstalled(Db, SdProd.ProductShortName.Iis.ToString()))
+			if (Alvovio.Diag.Tables.SdProd.IsInstalled(Db, SdProd.ProductShortName.MsftIIS.ToString()))
 			{               
-				sVer = Alvovio.Diag.Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.Iis.ToString());              
+				sVer = Alvovio.Diag.Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.MsftIIS.ToString());              
 				bResult = true;
 			}
 			else
@@ -318,9 +317,9 @@ namespace Alvovio.Diag.Products
             if (ExchangeVersion != MsftExchange.ExchangeVersionType.Ver2010)
                 return;
 
-            if (Alvovio.Diag.Tables.SdProd.IsInstalled(Db, SdProd.ProductShortName.PS.ToString()))
+            if (Alvovio.Diag.Tables.SdProd.IsInstalled(Db, SdProd.ProductShortName.MsftPowerShell.ToString()))
             {
-				sValue = Alvovio.Diag.Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.PS.ToString()); 
+				sValue = Alvovio.Diag.Tables.SdProd.GetVersion(Db, SdProd.ProductShortName.MsftPowerShell.ToString()); 
                 AddTest(new RptTestSingleCol(sName, SdRptTbl.StatusType.Pass, LtString.Format("SMSMSPowerShellInstalled_LT", sValue)));
             }
             else

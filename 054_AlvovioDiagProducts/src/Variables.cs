@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using MV=Alvovio.Diag.Framework.Win.RegValueKind;
-using IV=Alvovio.Diag.Framework.ListValue;
 using SV=Alvovio.Diag.Framework.SystemView;
 
 namespace Alvovio.Diag.Products

@@ -15,5 +15,7 @@ namespace Alvovio.Diag.Tables
         Unknown = 0x05,
         FutureStartDate = 0x06,
         SomeAboutToExpire = 0x07,
+        // PELVEZO's licence checks: valid, about to expire, expired within the grace period, expired
+        Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, GracePeriod = Grace, LongExpired = LicenseExpired, Expired = LicenseExpired,
     }
 }

@@ -192,7 +192,11 @@ namespace Alvovio.Diag.Tables
             ReportFailure = RanError, ERROR = RanError, Fail = RanError, ErrorExecuting = RanError, WARNING = DuplicateCmd,
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
-            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun
+            SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
+            // PELVEZO's formatters, debug actions and reports: a formatter's run, an action not started, running
+            // or done, a collector not run yet, a check that cannot run on the product's version, a report that
+            // ran and found a problem
+            Cmd_Success = RanOk, Cmd_Error = RanError, NotTaken = HasNotRun, InProcess = Running, INITED = HasNotRun, RUNNING = Running, COMPLETE = RanOk, Pending = HasNotRun, Enum_Incomplete_UnsupportedVersion = CantRun, Completed_FoundProblem = RanOk
         };
 
         /// <summary>

@@ -250,6 +250,8 @@ namespace Alvovio.Diag.Tables
             Stale = EndOfLife, Recent = Supported, Latest = Current, Recommended = Current,
             // the names the DCS server recognized versions use: a release out of support, an older deprecated one
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
+            // PELVEZO's recognized versions
+            Eol = EndOfLife,
         }
 
     } // class SdProdVersionTbl

@@ -117,7 +117,9 @@ namespace Alvovio.Diag.Tables
             ProductUpgrade,
             Installation,
             // the VIP Access product's help links
-            ProductsHelp, VersionsHelp
+            ProductsHelp, VersionsHelp,
+            // the application name, product name and help file links PELVEZO writes
+            AppName = 27, ProductName = 28, HelpFile = 29,
         }
         #endregion
     }

@@ -227,6 +227,14 @@ namespace Alvovio.Diag.Products
             Exchange2007 = 2,
             Exchange2010 = 3,
             Exchange2013 = 4,
+            Ver2003 = Exchange2003,
+            Ver2007 = Exchange2007,
+            Ver2010 = Exchange2010,
+            Ver2013 = Exchange2013,
+            E12 = Exchange2007,
+            // the Edge Transport role PELVEZO's debug settings ask for: a value of its own, which GetExchangeType
+            // (a version from the version number) does not give
+            EDGE_TRANSPORT = 5,
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Text;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Tables.LivePelvezo;
-using Alvovio.Diag.Framework.Reports;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
 using System.Reflection;

@@ -45,6 +45,11 @@ namespace Alvovio.Diag.Database
         OVERDEPLOYED = DemoProd + 1,
         TRIAL = Eval,
         SUBSCRIPTION = Offline,
-        ACTIVE = Maintenance
+        ACTIVE = Maintenance,
+
+        // the key classes PELVEZO's ClassifyKey gives: a trial or partner evaluation key ranks as Eval,
+        // a 1-year or not-for-resale key as DemoProd
+        Exec = Eval,
+        Xlpd = DemoProd
     }
 }

@@ -95,6 +95,8 @@ namespace Alvovio.Diag.Framework {
 			Rhel70,
 			Rhel71,
 			Rhel72,
+			// PELVEZO's install requirements
+			WinServer2003 = Win2003, WinServer2008 = Win2008, WinServer2008R2 = Win2008R2, WinServer2012 = Win2012, WinServer2012R2 = Win2012R2, WinServer2016 = Win2016,
 		}
 
 		public enum OsArchitecture {

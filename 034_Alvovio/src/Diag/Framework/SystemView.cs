@@ -43,6 +43,8 @@ namespace Alvovio.Diag.Framework
         Task = Native, This64BitView = Native, ThisOs = Native, Type_64 = Native, User = Native,
         Version64 = Native, View64Bit = Native, Win64 = Native, Windows64BitView = Native, X64 = Native,
         X86_64OnAmd64 = Native, Yes = Native, kApplications = Native, kGroups = Native, local = Native,
-        x64 = Native
+        x64 = Native,
+        // PELVEZO's debug settings: the native view, and both views
+        NORMAL_VIEW = Native, EXTENDED_VIEW = Both
     }
 }

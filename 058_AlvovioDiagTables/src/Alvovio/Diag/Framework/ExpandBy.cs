@@ -58,5 +58,9 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        // PELVEZO's collectors: %windir% and other environment variables, a path as it is, a product variable
+        // (%PELVEZO.InPathVersion%), a registry value in the 32-bit or the native view
+        WinDir = DosProcessVar, ENVIRONMENT_VARIABLE = DosProcessVar, AtPath = NoExpansion, InPathVersion = ProductVar,
+        RegKeyEqOsType32or64 = Wow64RegValue, RegKeyEqOsType64or64 = NativeRegValue,
     }
 }
