@@ -17,7 +17,9 @@ namespace Alvovio.Diag.Framework
             Epander_Status_Text,
             NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
-            Defect = Status_Text, AddTestDescription = Status_Text
+            Defect = Status_Text, AddTestDescription = Status_Text,
+            // Syvenor's debug status report combines these two: a status and text per test
+            Status = Status_Text, Performance = Text
         } ;
 
         #endregion

@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Framework
             return null;
         }
 
-        public void SendProactiveServicePing(PsDoc.Display context, string productShortName, StatusType status)
+        public void SendProactiveServicePing(PsDoc.Display context, string productShortName, StatusType status = StatusType.Normal)
         {
             var segmentations = new List<NameValuePair>();
 

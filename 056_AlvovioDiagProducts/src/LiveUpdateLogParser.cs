@@ -100,7 +100,7 @@ namespace Alvovio.Diag.Products
             try
             {
                 LiveupdateLogTbl tbl = new LiveupdateLogTbl();
-                string sql = CreateTable.Sql(tbl, ref stringTransforms);
+                string sql = CreateTable.Sql(tbl, out stringTransforms);
                 Sql.ExecuteNonScalar(_db, sql);
                 foreach (string s in stringTransforms)
                 {

@@ -2,7 +2,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Logging;
 using Alvovio.Help;
 using Alvovio.Diag.Os;
 

@@ -3,8 +3,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Database.ProdScan;
 using System.Collections.Generic;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.XRProxies;
-using Alvovio.Diag.Logging;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products

@@ -73,6 +73,8 @@ namespace Alvovio.Diag.Tables
             HTTPS,
             Both,
             Unknown,
+            // Syvenor's server test
+            Http = HTTP, Https = HTTPS,
         }
 
         /// <summary>

@@ -39,6 +39,8 @@ namespace Alvovio.Diag.Tables
             Ok,
             Error,
             Duplicate,
+            // Syvenor's server test
+            SecarsTestFailure = Error, Success = Ok,
         }
 
         #endregion

@@ -17,5 +17,7 @@ namespace Alvovio.Diag.Tables
         SomeAboutToExpire = 0x07,
         // PELVEZO's licence checks: valid, about to expire, expired within the grace period, expired
         Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, GracePeriod = Grace, LongExpired = LicenseExpired, Expired = LicenseExpired,
+        // Syvenor's licence report
+        AboutToExpire = LicenseAboutToExpire, InGracePeriod = Grace,
     }
 }

@@ -52,7 +52,9 @@ namespace Alvovio.Diag.Tables
 			ENV = Dos_Process, SYSTEM = Dos_Machine, SPECIAL_FOLDER = WindowFolders, USER_OBJECT_NAME = UserObjectName,
 			EnvVar = Dos_Process, Environment = Dos_Process, // 038's reports
 			// EPClient reads the Windows folder CommonApplicationData
-			PROGRAM_DATA_DIR = WindowFolders
+			PROGRAM_DATA_DIR = WindowFolders,
+			// Syvenor's folder map: an environment variable, a Windows folder
+			Env = Dos_Process, Folders = WindowFolders
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)

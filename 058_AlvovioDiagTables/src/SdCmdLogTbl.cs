@@ -63,6 +63,8 @@ namespace Alvovio.Diag.Tables
             START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
             // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
+            // Syvenor's debug switch
+            SD_FAILURE = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

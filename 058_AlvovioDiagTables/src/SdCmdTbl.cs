@@ -196,7 +196,9 @@ namespace Alvovio.Diag.Tables
             // PELVEZO's formatters, debug actions and reports: a formatter's run, an action not started, running
             // or done, a collector not run yet, a check that cannot run on the product's version, a report that
             // ran and found a problem
-            Cmd_Success = RanOk, Cmd_Error = RanError, NotTaken = HasNotRun, InProcess = Running, INITED = HasNotRun, RUNNING = Running, COMPLETE = RanOk, Pending = HasNotRun, Enum_Incomplete_UnsupportedVersion = CantRun, Completed_FoundProblem = RanOk
+            Cmd_Success = RanOk, Cmd_Error = RanError, NotTaken = HasNotRun, InProcess = Running, INITED = HasNotRun, RUNNING = Running, COMPLETE = RanOk, Pending = HasNotRun, Enum_Incomplete_UnsupportedVersion = CantRun, Completed_FoundProblem = RanOk,
+            // Syvenor's formatters and collectors: done, a value or log that is not there, a run that failed
+            SD_COMPLETED = RanOk, LowerStatus = RanErrorNotPresent, Invalid = RanErrorNotPresent, FailedToRun = RanError
         };
 
         /// <summary>

@@ -62,5 +62,7 @@ namespace Alvovio.Diag.Framework
         // (%PELVEZO.InPathVersion%), a registry value in the 32-bit or the native view
         WinDir = DosProcessVar, ENVIRONMENT_VARIABLE = DosProcessVar, AtPath = NoExpansion, InPathVersion = ProductVar,
         RegKeyEqOsType32or64 = Wow64RegValue, RegKeyEqOsType64or64 = NativeRegValue,
+        // Syvenor's debug items: a key taken as it is, a registry value in the 32-bit view
+        Default = NoExpansion, Registry32 = Wow64RegValue,
     }
 }

@@ -22,7 +22,9 @@ namespace Alvovio.Diag.Framework.PsDoc
         Word = WordDoc | BCSPremierePage,
         Appendix = WordDoc | BCSPremierePage,
         All = FlowDocument | WordDoc | BCSPremierePage,
-        DEFAULT = All
+        DEFAULT = All,
+        // Syvenor's ping report: no report, only the ping
+        SendNothing = None
     }
 }
 
