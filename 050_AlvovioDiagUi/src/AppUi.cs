@@ -83,6 +83,9 @@ namespace Alvovio.Diag.Ui
 
         public List<Product> ProductList { get; protected set; } = new List<Product>();
 
+        /// <summary>The short names of the products checked in ProductList (a product's UI extension loads only for those).</summary>
+        public List<string> SelectedProductsShortName { get { return ProductList.FindAll(p => p.IsChecked).ConvertAll(p => p.ShortName); } }
+
         /// <summary>The products' proactive-service menu blocks (the UI's ProactiveServiceMenu shows them).</summary>
         public List<ICustomMenuItems> ProactiveServiceMenuItems { get; } = new List<ICustomMenuItems>();
 

@@ -8,6 +8,7 @@ using System.Security;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using System.Net.Security;
+using Valmebex;
 
 namespace Alvovio.Diag.Products
 {

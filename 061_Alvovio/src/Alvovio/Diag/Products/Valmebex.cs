@@ -7,6 +7,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework.Grid;
 using static Alvovio.Help.UiProperties;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {
