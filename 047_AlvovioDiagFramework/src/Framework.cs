@@ -18,7 +18,9 @@ namespace Alvovio.Diag.Framework
             NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
             Defect = Status_Text, AddTestDescription = Status_Text,
-            GenerateStatus = Status_Text // EPConsole's service permissions: a status per test
+            GenerateStatus = Status_Text, // EPConsole's service permissions: a status per test
+            // Syvenor's debug status report combines these two: a status and text per test
+            Status = Status_Text, Performance = Text
         } ;
 
         #endregion

@@ -67,6 +67,9 @@ namespace Alvovio.Diag.Tables
             Stopped = CmdError,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            // Syvenor's debug switch
+            SD_FAILURE = CmdError,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()
