@@ -17,6 +17,7 @@ using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using FileInfo = System.IO.FileInfo;
 
 using Console = System.Console;
 

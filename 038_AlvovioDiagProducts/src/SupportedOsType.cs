@@ -27,6 +27,7 @@ namespace Alvovio.Diag.Products
             x86 = 32,
             x64 = 64,
             AnyIntel = x86 + x64,
+            X64 = x64,
         }
         public OsArchitecture Architecture { get; set; }
 

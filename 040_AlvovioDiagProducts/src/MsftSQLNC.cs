@@ -4,8 +4,7 @@ using System.Linq;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Utility;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using App = Alvovio.Diag.Framework.App;
 using Alvovio.Help;
 
@@ -82,13 +81,14 @@ namespace Alvovio.Diag.Products
             set { }
         }
 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // SetStatus returns the previous Status when the registry read throws, so the lookup
             // record is only linked after a value was actually found.
             if (SetStatus() == ProductStatus.Exists)
             {
-                MsftSQLNCVC vc = new MsftSQLNCVC();
+                MsftSQLNCVC vc = new MsftSQLNCVC { VersionString = Version };
+                vc.RowId = vc.Write(Db);
                 VarClassUID = vc.RowId;
             }
         }
@@ -108,6 +108,10 @@ namespace Alvovio.Diag.Products
 
 #endregion
 
+        public MsftSQLNC()
+        {
+        }
+
         public MsftSQLNC(string regPath, string regValue, NCVersion ncVersion)  
         {
             RegPath = regPath;
@@ -119,7 +123,7 @@ namespace Alvovio.Diag.Products
             // The reload command-line option restores the product from the relaunch state instead
             // of starting fresh.
             if (UiProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.Reload))
-                InitRelaunch(new ObjectName());
+                Reload(new ObjectName());
             else
                 Init(new ObjectName());
         }

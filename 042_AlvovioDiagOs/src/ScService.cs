@@ -26,7 +26,8 @@ namespace Alvovio.Diag.Os
 			/// AnyEnabled is every mode except Disabled; Any adds Disabled.
 			/// </summary>
 			AnyEnabled	= 0x0F,
-			Any			= 0x1F
+			Any			= 0x1F,
+			AutoDelayedIfRunning = AutoStart,
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

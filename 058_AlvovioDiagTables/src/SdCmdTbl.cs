@@ -193,7 +193,9 @@ namespace Alvovio.Diag.Tables
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
             SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
-            Na = NA
+            Na = NA,
+            UncaughtException = RanErrorExceptionNotReported,
+            Incomplete = RanError
         };
 
         /// <summary>

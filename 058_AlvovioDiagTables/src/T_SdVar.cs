@@ -106,6 +106,7 @@ namespace Alvovio.Diag.Tables
             StringVarHistoryData = SystemInformation, // ScServerType's SV_TYPE
             Runtime = DbVar, Local = DbVar, File = DbVar, // EPClient reads what DbVar.Set stored under these names
             System = SystemInformation, // the computer name as the DLP reports read it
+            Standard = DbVar,
         }
 
         public enum Fields

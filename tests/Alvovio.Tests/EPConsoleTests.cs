@@ -10,7 +10,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The server product plug-ins (EPConsole.dll, DCSServer.dll): their product XML and scan scripts.
+    /// The server product plug-in EPConsole.dll: its product XML and scan scripts.
     /// </summary>
     public class EPConsoleTests
     {
@@ -31,21 +31,6 @@ namespace Alvovio.Tests
                 Assert.NotEmpty(script.Reporters);
                 Assert.All(script.Reporters, r => Assert.Same(product.Assembly, r.GetType().Assembly));
             }
-        }
-
-        /// <summary>
-        /// The data center security server plug-in (DCSServer.dll): its one scan runs its services report.
-        /// </summary>
-        [Fact]
-        public void DcsServerXmlGivesItsServicesScan()
-        {
-            var product = new DCSServer { Status = ProductStatus.Installed };
-            ProductFromXml.Parse(product);
-
-            var scan = Assert.Single(product.ScanList);
-            Assert.Equal(ProdScan.CategoryType.TargetAnalyzer, scan.Category);
-            var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(Assert.Single(scan.ScriptFileList).ResourceName));
-            Assert.IsType<RHC_DCSServerServices>(Assert.Single(script.Reporters));
         }
     }
 }

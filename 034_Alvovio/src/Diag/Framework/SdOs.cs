@@ -95,6 +95,8 @@ namespace Alvovio.Diag.Framework {
 			Rhel70,
 			Rhel71,
 			Rhel72,
+			WinSrv2008 = Win2008, WinSrv2012 = Win2012, WinSrv2012R2 = Win2012R2,
+			WinSrv2008r2Xx64 = Win2008R2, WinSrv2012Xx64 = Win2012, WinSrv2012R2Xx64 = Win2012R2,
 		}
 
 		public enum OsArchitecture {

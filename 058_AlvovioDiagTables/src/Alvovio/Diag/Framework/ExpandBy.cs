@@ -59,5 +59,6 @@ namespace Alvovio.Diag.Framework
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
         Explicit = NoExpansion,
+        Alphabetically = NoExpansion,
     }
 }

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xaml;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Products;
+using Alvovio.Help;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll): each product's XML read by ProductFromXml
+    /// gives its scans, and each script loads from the assembly into the product's classes.
+    /// </summary>
+    public class SmallPartsTests
+    {
+        /// <summary>Parses the XML of an installed product and loads each scan's script as the engine does.</summary>
+        static Script[] Scripts(ProductWrite product, string dll, params string[] categories)
+        {
+            product.Status = ProductStatus.Installed;
+            ProductFromXml.Parse(product);
+            Assert.Equal(categories, product.ScanList.Select(s => s.Category.ToString()));
+            return product.ScanList.Select(s => s.ScriptFileList.Single()).Select(file =>
+            {
+                Assert.Equal(dll, file.ResourceFile);
+                return (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+            }).ToArray();
+        }
+
+        [Fact]
+        public void DcsServersXmlGivesItsScansAndTheServicesCollectorRunsBeforeItsReport()
+        {
+            var scripts = Scripts(new DCSServer(), "DCSServer.dll", "TargetAnalyzer", "Systemhealth", "EnterpriseDeviceControl");
+            Assert.IsType<ScDCSServerServices>(scripts[0].Collectors.Single());
+            Assert.IsType<RHC_DCSServerServices>(scripts[0].Reporters.Single());
+            Assert.Equal(new[] { typeof(RPI_SQLServerStatus), typeof(RPT_DCSServerInstallReq) }, scripts[1].Reporters.Select(r => r.GetType()));
+            Assert.IsType<ScDCSAPIInfo>(scripts[2].Collectors.Single());
+        }
+
+        [Fact]
+        public void ThePluginLoaderMakesTheSqlNativeClientProductAndItsXmlNamesIt()
+        {
+            var plugin = new Plugin<IProductPlugin>();
+            plugin.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MsftSQLNC.dll"), "Init");
+            var product = Assert.IsAssignableFrom<ProductWrite>(plugin.PluginList.Single());
+            Assert.Equal("MsftSQLNC", product.ShortName);
+            Scripts(product, "MsftSQLNC.dll");
+            var doc = SdResource.GetXmlDocument(product.Assembly, product.Source.NameSpace + ".Scripts", product.ProductFileXml.Single());
+            Assert.Equal(product.ShortName, doc.DocumentElement.FirstChild.Attributes["ShortName"].Value);
+        }
+
+        /// <summary>
+        /// A server's registry version gives its release and service pack; the DCS SQL report
+        /// supports 2012 and later only, by the versions' order.
+        /// </summary>
+        [Fact]
+        public void SqlServerVersionsGiveTheReleaseAndServicePackInOrder()
+        {
+            string name;
+            Assert.Equal(MsftSQL.Versions.SQL_2012_SP2, SqlServerVersion.Find("11.0.5100.0", out name));
+            Assert.Equal("Microsoft SQL Server 2012 SP2", name);
+            Assert.Equal(MsftSQL.Versions.SQL_2008_R2_SP3, SqlServerVersion.Find("10.50.6000.34", out name));
+            Assert.True(MsftSQL.Versions.SQL_2008_R2_SP3 < MsftSQL.Versions.SqlServer2012);
+            Assert.Equal(MsftSQL.Versions.SQL_2016, SqlServerVersion.Find("13.0.1601.5", out name));
+            Assert.Equal(MsftSQL.Versions.SQL_Unknown, SqlServerVersion.Find("15.0.2000.5", out name));
+        }
+    }
+}
