@@ -192,14 +192,14 @@ namespace Alvovio.Diag.Products {
 
                 //HKU\%sid%\Software\Microsoft\Windows\CurrentVersion\Ext\Settings\{5E070E69-4A36-497f-B1C6-43DC24201C8A}
                 var IEKeyPath = $@"HKEY_USERS\{currentUserSID}\Software\Microsoft\Windows\CurrentVersion\Ext\Settings\{ieKeyValueId}";
-                if (RegKey.TryOpen(new RegPath(IEKeyPath), SystemView.Native, ref key)) {
+                if (RegKey.TryOpen(new RegPath(IEKeyPath), SystemView.Native, out key)) {
                     keyPresent = true;
                     using (key) {
                         // Flags equal to 1 counts as disabled, any other number as enabled; a
                         // missing Flags value also counts as enabled, but a Flags value that fails
                         // to parse adds no test at all.
                         if (key.TryGetValue(ieFlagValueName, out RegValue flagsValue)) {
-                            if (flagsValue.TryParse(ref flags)) {
+                            if (flagsValue.TryParse(out flags)) {
                                 if (flags.Equals(1)) {
                                     AddTest(new RptTestSingleCol(id, SdRptTbl.StatusType.Warning, LtString.Format("RHC_NISToolBarInstalled_Disabled_LT", new object[] { IE })));
                                 } else {
@@ -221,12 +221,12 @@ namespace Alvovio.Diag.Products {
 
             } else {
                 var IEKeyPath = $@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Ext\Settings\{ieKeyValueId}";
-                if (RegKey.TryOpen(new RegPath(IEKeyPath), SystemView.Native, ref key)) {
+                if (RegKey.TryOpen(new RegPath(IEKeyPath), SystemView.Native, out key)) {
                     using (key) {
                         // Unlike the older-version branch, a missing or unparsable Flags value
                         // here adds no test and leaves keyPresent false, which falls through to
                         // the installed-only result below.
-                        if (key.TryGetValue(ieFlagValueName, out RegValue flagsValue) && flagsValue.TryParse(ref flagsOld)) {
+                        if (key.TryGetValue(ieFlagValueName, out RegValue flagsValue) && flagsValue.TryParse(out flagsOld)) {
                             keyPresent = true;
                             if (flagsOld.Equals(1)) {
                                 AddTest(new RptTestSingleCol(id, SdRptTbl.StatusType.Warning, LtString.Format("RHC_NISToolBarInstalled_Disabled_LT", new object[] { IE })));
@@ -266,7 +266,7 @@ namespace Alvovio.Diag.Products {
                 }
 
                 var fi = Os.FileInfo.CollectByPath(Db, firefoxExtensionPath, SystemView.Native);
-                var fileText = TextFileCollector.GetFile(Db, fi.UID, FsFiles.FormatType.FileOnly, new TextFileTransform.Transform[] { TextFileTransform.Transform.RemoveComments });
+                var fileText = TextFileCollector.GetFile(Db, fi.UID, FormatType.FileOnly, new TextFileTransform.Transform[] { TextFileTransform.Transform.RemoveComments });
 
                 string JSONtxt = fileText.ToString();
 
@@ -284,7 +284,7 @@ namespace Alvovio.Diag.Products {
                         // add-on whose name contains the toolbar name counts; every match adds its
                         // own test.
                         var FFkey = resources.Value<string>("name");
-                        if (SdString.Contains(FFkey, "Selsarex Toolbar", StringComparison.OrdinalIgnoreCase)) {
+                        if (FFkey.Contains("Selsarex Toolbar", StringComparison.OrdinalIgnoreCase)) {
                             foundInFF = true;
                             bool FFactive = false;
 
@@ -317,7 +317,7 @@ namespace Alvovio.Diag.Products {
             try {
 
                 var fi = Os.FileInfo.CollectByPath(Db, chromeExtensionPath, SystemView.Native);
-                var fileText = TextFileCollector.GetFile(Db, fi.UID, FsFiles.FormatType.FileOnly, new TextFileTransform.Transform[] { TextFileTransform.Transform.RemoveComments });
+                var fileText = TextFileCollector.GetFile(Db, fi.UID, FormatType.FileOnly, new TextFileTransform.Transform[] { TextFileTransform.Transform.RemoveComments });
                 //deserialize the request results into Json object                
                 var jsonObject = JObject.Parse(fileText);
 

@@ -124,7 +124,9 @@ namespace Alvovio.Diag.Tables
             HtmlAsText = XslTransformedHtml,
             ForceUnicode = PortableUnicode,
             // the names the EPClient policy readers use for the decrypted contents
-            Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted
+            Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted,
+            // the name Selsarex's toolbar report reads its JSON files by: the contents as collected
+            RemoveComments = None,
         }
         #endregion
     }

@@ -44,7 +44,7 @@ namespace Alvovio.Tests
         [Fact]
         public void NISsXmlGivesItsScansAndTheProfileListScriptCollectsTheKeyItsReportReads()
         {
-            var script = Scans(new NIS(), "Selsarex.dll", new[] { "Installation", "Uninstallation", "OsConfiguration", "NetworkInternet" }, "Uninstallation_LT");
+            var script = Scans(new NIS(), "Selsarex.dll", new[] { "Installation", "Uninstallation", "OsConfiguration", "NetworkInternet", "Tools" }, "Uninstallation_LT");
             var key = Assert.IsType<ScRegKeys>(script.Collectors.Single()).Keys.Single();
             Assert.Equal(@"HKLM\Software\Microsoft\Windows NT\CurrentVersion\ProfileList", key.Key);
             Assert.Equal(Alvovio.Diag.Framework.SystemView.Both, key.SystemView);

@@ -12,7 +12,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll): each product's XML read by ProductFromXml
+    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, Selsarex.dll's NIS tools): each product's XML read by ProductFromXml
     /// gives its scans, and each script loads from the assembly into the product's classes.
     /// </summary>
     public class SmallPartsTests
@@ -38,6 +38,17 @@ namespace Alvovio.Tests
             Assert.IsType<RHC_DCSServerServices>(scripts[0].Reporters.Single());
             Assert.Equal(new[] { typeof(RPI_SQLServerStatus), typeof(RPT_DCSServerInstallReq) }, scripts[1].Reporters.Select(r => r.GetType()));
             Assert.IsType<ScDCSAPIInfo>(scripts[2].Collectors.Single());
+        }
+
+        [Fact]
+        public void NisToolsScanRunsItsToolbarReport()
+        {
+            var product = new NIS { Status = ProductStatus.Installed };
+            ProductFromXml.Parse(product);
+            var file = product.FindScan("Tools_LT").ScriptFileList.Single();
+            Assert.Equal(ProdScan.CategoryType.Tools, product.FindScan("Tools_LT").Category);
+            var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+            Assert.Equal(typeof(NIS).Assembly.GetType("Alvovio.Diag.Products.RHC_NISToolBar"), script.Reporters.Single().GetType());
         }
 
         [Fact]

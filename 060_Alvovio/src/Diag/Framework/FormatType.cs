@@ -28,6 +28,7 @@ namespace Alvovio.Diag.Framework
         Safe = Text,
         Normal = Raw,
         App = Raw,
-        Product = Raw
+        Product = Raw,
+        FileOnly = Raw,
     }
 }
