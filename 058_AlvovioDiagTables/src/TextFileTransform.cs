@@ -125,6 +125,8 @@ namespace Alvovio.Diag.Tables
             ForceUnicode = PortableUnicode,
             // the names the EPClient policy readers use for the decrypted contents
             Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted,
+            // EPConsole reads the deployment Config.xml files as they were collected
+            ToUnix = None,
             // the name Selsarex's toolbar report reads its JSON files by: the contents as collected
             RemoveComments = None,
         }
