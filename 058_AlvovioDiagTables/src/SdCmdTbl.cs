@@ -205,7 +205,9 @@ namespace Alvovio.Diag.Tables
             // ran and found a problem
             Cmd_Success = RanOk, Cmd_Error = RanError, NotTaken = HasNotRun, InProcess = Running, INITED = HasNotRun, RUNNING = Running, COMPLETE = RanOk, Pending = HasNotRun, Enum_Incomplete_UnsupportedVersion = CantRun, Completed_FoundProblem = RanOk,
             // Syvenor's formatters and collectors: done, a value or log that is not there, a run that failed
-            SD_COMPLETED = RanOk, LowerStatus = RanErrorNotPresent, Invalid = RanErrorNotPresent, FailedToRun = RanError
+            SD_COMPLETED = RanOk, LowerStatus = RanErrorNotPresent, Invalid = RanErrorNotPresent, FailedToRun = RanError,
+            UncaughtException = RanErrorExceptionNotReported,
+            Incomplete = RanError
         };
 
         /// <summary>

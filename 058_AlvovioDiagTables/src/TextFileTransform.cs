@@ -127,6 +127,8 @@ namespace Alvovio.Diag.Tables
             Decode = Decrypted, Xml = Decrypted, XmlFull = Decrypted,
             // EPConsole reads the deployment Config.xml files as they were collected
             ToUnix = None,
+            // the name Selsarex's toolbar report reads its JSON files by: the contents as collected
+            RemoveComments = None,
         }
         #endregion
     }

@@ -70,5 +70,6 @@ namespace Alvovio.Diag.Framework
         RegKeyEqOsType32or64 = Wow64RegValue, RegKeyEqOsType64or64 = NativeRegValue,
         // Syvenor's debug items: a key taken as it is, a registry value in the 32-bit view
         Default = NoExpansion, Registry32 = Wow64RegValue,
+        Alphabetically = NoExpansion,
     }
 }
