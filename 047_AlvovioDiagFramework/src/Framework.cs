@@ -17,7 +17,16 @@ namespace Alvovio.Diag.Framework
             Epander_Status_Text,
             NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
-            Defect = Status_Text, AddTestDescription = Status_Text
+            Defect = Status_Text, AddTestDescription = Status_Text,
+            // the EPClient and endpoint reports' names: what each caller's AddTest calls take
+            AddMergeRow = Epander_Status_Text,
+            NoHeader = Epander_Status_Text,
+            ShowWrappedAndExpandTips = Status_Text,
+            MergeSameRow = Status_Text,
+            AppendRows = Status_Text,
+            ValidateFileVer = Text,
+            Performance = Status_Text,
+            Status = Status_Text
         } ;
 
         #endregion

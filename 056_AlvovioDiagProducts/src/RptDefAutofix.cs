@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Products
 			var autofix = new DeleteFromFolder(DebugActionRebootType.None)
 			{
 				Path = _RptDefs.Def.Dir.NativePath,					// The path to the Directory.
-				Type = DeleteFromFolder.DeleteType.Recursive,		// Delete the directory and all file/folders below it.
+				Type = DeleteFromFolder.DeleteType.ContentsAndSubItems,		// Delete all files/folders below the directory.
 				StopOnFailure = false,
 				IsFailureOk = true									// It is ok to know that the delete failed.
 			};
@@ -116,8 +116,8 @@ namespace Alvovio.Diag.Products
 			{
 				Path = _RptDefs.RegistryPath,
 				Type = values.Count == 0
-					? DeleteFromFolder.DeleteType.Recursive			// Delete the key and all keys and values under that key
-					: DeleteFromFolder.DeleteType.Values,			// Only delete specified values
+					? DeleteFromFolder.DeleteType.ContentsAndSubItems			// Delete all keys and values under that key
+					: DeleteFromFolder.DeleteType.SpecificContents,			// Only delete specified values
 				Values = values,										// Delete these values only
 				StopOnFailure = false,
 				IsFailureOk = true

@@ -9,6 +9,8 @@ using System.Data;
 using System.Text;
 using Alvovio.Diag.Database;
 using System.Windows.Markup;
+using SyvenorDef = Alvovio.Diag.Os.SyvenorDef;
+using SyvenorDefDir = Alvovio.Diag.Os.SyvenorDefDir;
 
 namespace Alvovio.Diag.Products
 {

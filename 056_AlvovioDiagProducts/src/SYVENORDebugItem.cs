@@ -3,8 +3,6 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Database;
-using Alvovio.Diag.Logging;
-using Alvovio.Diag.LocalServices;
 using Alvovio.Help;
 using System.Diagnostics;
 

@@ -73,6 +73,8 @@ namespace Alvovio.Diag.Tables
             HTTPS,
             Both,
             Unknown,
+            Http = HTTP,
+            Https = HTTPS,
         }
 
         /// <summary>

@@ -39,6 +39,9 @@ namespace Alvovio.Diag.Tables
             Ok,
             Error,
             Duplicate,
+            Success = Ok,
+            SecarsTestFailure = Error,
+            Successful = Ok,
         }
 
         #endregion
