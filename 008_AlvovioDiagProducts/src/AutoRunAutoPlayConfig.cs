@@ -8,6 +8,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Reporting;
 using static Alvovio.Diag.Framework.SdOs;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 
 namespace Alvovio.Diag.Products
 {

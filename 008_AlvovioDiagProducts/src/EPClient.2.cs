@@ -46,7 +46,14 @@ namespace Alvovio.Diag.Products
 			SEP_12_1_4, // 12.1.4.xxxx
 			SEP_12_1_5, // 12.1.5.xxxx
 			SEP_12_1_6, // 12.1.6.xxxx and 12.1.7.xxxx
-			SEP_14      //version >=14.0
+			SEP_14,     //version >=14.0
+			// the names the reports compare against; SetMajorRelease sets none of the later ones
+			Unknown = -1,
+			Not_Specified = Unknown,
+			SEP_12_2 = SEP_14,
+			SEP_14_0 = SEP_14,
+			SEP_14_2 = 9,
+			SEP_14_5_0 = 10
 		}
 
 		public enum Edition

@@ -52,7 +52,7 @@ public class EPWppLogger : WppLogger
             // providers, without the six unlabeled GUIDs, and with GUIProcessTransport and
             // SEDTransport moved to the end. The release is checked on every read, and each read
             // returns a new list.
-            if(EPClient.Local.MajorRelease >= 8)
+            if((int)EPClient.Local.MajorRelease >= 8)
             {
                 return new List<Provider>
                 {

@@ -89,7 +89,7 @@ namespace Alvovio.Diag.Products
         {
             get
             {
-                if (EPClient.Local.MajorRelease >= EPClient.eMajorReleaseType.RelSev)
+                if (EPClient.Local.MajorRelease >= EPClient.MajorRelease.SEP_12_1_6)
                 {
                     return new DebugSubmodel[] { EpSyLinkModel, EpSMCTSEModel, EpSMCModel, EpProductControlModel, EpWPPModel };
                 }

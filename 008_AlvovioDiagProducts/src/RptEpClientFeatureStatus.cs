@@ -9,6 +9,7 @@ namespace Alvovio.Diag.Products
     using Alvovio.Diag.Tables;
     using Alvovio.Help;
     using Alvovio.Diag.Os;
+    using SdOs = Alvovio.Diag.Framework.SdOs;
 
     /// <summary>
     /// One feature row in the report. A parent row rolls up the results of its sub-features; a leaf

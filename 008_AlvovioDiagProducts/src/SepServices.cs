@@ -4,6 +4,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 
 namespace Alvovio.Diag.Products
 {
@@ -169,12 +170,11 @@ namespace Alvovio.Diag.Products
 					using (Db db = App.Current.Sdb.OpenDb())
 					{
 						// Determine SdSystem and version of EP agent
-						SdSystem sdSys = SdSystemTbl.Lookup(db, App.Current.ExecutionDir);
-						// This flag comes from the OS type ordering (at or after SCO_5_X), not
-						// from the architecture field that the 12.1 and 14 lists use. It picks
-						// SPBBCDrv, Teefer2 and the start mode of RpcSs and DcomLaunch.
-						bool Supports64Bit = sdSys.OsType >= SdOs.Type.SCO_5_X;
-						bool Supports2008 = sdSys.OsType >= SdOs.Type.WS_2008;
+						SdSystem sdSys = SdSystem.Lookup(db, App.Current.ExecutionDir);
+						// This flag comes from the architecture field, as in the 12.1 and 14
+						// lists. It picks SPBBCDrv, Teefer2 and the start mode of RpcSs and DcomLaunch.
+						bool Supports64Bit = sdSys.Architecture == SdOs.OsArchitecture.Sixty_four_bit;
+						bool Supports2008 = sdSys.OsType >= SdOs.OsType.WS_2008;
 
 						// The client version comes from the product table under the name
 						// "EPClient". A bad version string throws into the catch below.
@@ -288,14 +288,14 @@ namespace Alvovio.Diag.Products
 				{
 					using (Db db = App.Current.Sdb.OpenDb())
 					{
-						SdSystem sdSys = SdSystemTbl.Lookup(db, App.Current.ExecutionDir);
+						SdSystem sdSys = SdSystem.Lookup(db, App.Current.ExecutionDir);
 						Supports64Bit = sdSys.Architecture == SdOs.OsArchitecture.Sixty_four_bit;
 						// Each flag is a strict comparison against the SdOs.Type ordering.
 						// SupportsSvr4 means below WS_2008, Supports2008 means below WIN_8, and
 						// Supports2012 means above WIN_7.
-						SupportsSvr4 = sdSys.OsType < SdOs.Type.WS_2008;
-						Supports2008 = sdSys.OsType < SdOs.Type.WIN_8;
-						Supports2012 = sdSys.OsType > SdOs.Type.WIN_7;
+						SupportsSvr4 = sdSys.OsType < SdOs.OsType.WS_2008;
+						Supports2008 = sdSys.OsType < SdOs.OsType.WIN_8;
+						Supports2012 = sdSys.OsType > SdOs.OsType.WIN_7;
 
 						// The registry read is limited to 12.1.2 through 12.1.4, the same releases
 						// checked again below. Other 12.1 releases leave ccSetServiceName null, so
@@ -459,11 +459,11 @@ namespace Alvovio.Diag.Products
 				{
 					using (Db db = App.Current.Sdb.OpenDb())
 					{
-						SdSystem sdSys = SdSystemTbl.Lookup(db, App.Current.ExecutionDir);
+						SdSystem sdSys = SdSystem.Lookup(db, App.Current.ExecutionDir);
 						Supports64Bit = sdSys.Architecture == SdOs.OsArchitecture.Sixty_four_bit;
-						SupportsSvr4 = sdSys.OsType < SdOs.Type.WS_2008;
-						Supports2008 = sdSys.OsType < SdOs.Type.WIN_8;
-						Supports8forward = sdSys.OsType > SdOs.Type.WIN_7;
+						SupportsSvr4 = sdSys.OsType < SdOs.OsType.WS_2008;
+						Supports2008 = sdSys.OsType < SdOs.OsType.WIN_8;
+						Supports8forward = sdSys.OsType > SdOs.OsType.WIN_7;
 
 						// A failure here leaves ccSetServiceName null and does not stop the rest
 						// of the list.

@@ -26,7 +26,11 @@ namespace Alvovio.Diag.Os
 			/// AnyEnabled is every mode except Disabled; Any adds Disabled.
 			/// </summary>
 			AnyEnabled	= 0x0F,
-			Any			= 0x1F
+			Any			= 0x1F,
+			Boot		= BootStart,
+			System		= SystemStart,
+			Auto		= AutoStart,
+			Manual		= DemandStart
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

@@ -97,6 +97,27 @@ namespace Alvovio.Diag.Framework {
 			Rhel72,
 			// the SSR system requirements' names
 			Win8 = Win8Client, Win8_1 = Win81, Win2008_2 = Win2008R2, Win2012_2 = Win2012R2,
+			// the EPClient reports' names (service packs and 64-bit editions are the same OS value)
+			Vista = WinVista,
+			Vista_SP1 = WinVista,
+			Vista_SP2 = WinVista,
+			Vista_SP3 = WinVista,
+			WinVista64 = WinVista,
+			Win7_SP1 = Win7,
+			Win7_64 = Win7,
+			Win764 = Win7,
+			Win7Server = Win2008R2,
+			Server2008_R2 = Win2008R2,
+			Server2008_R2_SP1 = Win2008R2,
+			Win8_64 = Win8Client,
+			Win8Server = Win2012,
+			Win8_1_64 = Win81,
+			Server2003 = Win2003,
+			Server2003_64bit = Win2003,
+			WindowsXP_64bit = WinXP,
+			WS_2008 = Win2008,
+			WIN_7 = Win7,
+			WIN_8 = Win8Client,
 		}
 
 		public enum OsArchitecture {
@@ -109,7 +130,8 @@ namespace Alvovio.Diag.Framework {
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
 			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
-			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32
+			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32,
+			Sixty_four_bit = Win64
 		}
 
 		public enum OsPlatformType {
