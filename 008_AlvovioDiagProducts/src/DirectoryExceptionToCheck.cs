@@ -156,7 +156,7 @@ namespace Alvovio.Diag.Products
   
                 // Every collected registry key whose path contains "AV\Exclusions\" is treated as
                 // one user exclusion entry, read from the native 64-bit view.
-                List<RegistryKeyRow> regExceptionsKeys = new List<RegistryKeyRow>(RegistryKeyTbl.LookupList(dbAccess.Db, new SqlWhere().And(RegistryKeyTbl.Path_LTH, SqlWhere.Operator.Like, @"%AV\Exclusions\%")));
+                List<RegistryKeyRow> regExceptionsKeys = new List<RegistryKeyRow>(RegistryKeyRow.LookupList(dbAccess.Db, new SqlWhere().And(RegistryKeyTbl.Path_LTH, SqlWhere.Operator.Like, @"%AV\Exclusions\%")));
                 StRegValue pathExceptions;
                 StRegValue subDirsExceptions;
                 UserExceptions userExceptions;

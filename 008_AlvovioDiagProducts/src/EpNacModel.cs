@@ -1,3 +1,4 @@
+using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
@@ -28,7 +29,7 @@ namespace Alvovio.Diag.Products
         {
             get
             {
-                if (EPClient.Local.MajorRelease >= EpBuildGen.EpBuildType.Gold)
+                if (EPClient.Local.MajorRelease >= EPClient.MajorRelease.SEP_12_1_3)
                 {
                     return @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Alvovio\Alvovio Endpoint Protection\SMC";
                 }

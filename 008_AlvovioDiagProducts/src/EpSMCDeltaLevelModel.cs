@@ -29,7 +29,7 @@ namespace Alvovio.Diag.Products
         {
             get
             {
-                if (EPClient.Local.MajorRelease >= EpBuildGen.EpBuildType.Gold)
+                if (EPClient.Local.MajorRelease >= EPClient.MajorRelease.SEP_12_1_3)
                 {
                     return @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Alvovio\Alvovio Endpoint Protection\SMC";
                 }

@@ -55,7 +55,7 @@ namespace Alvovio.Diag.Products
 			string keyToSmc = string.Empty;
 			string keyToLog = string.Empty;
 			// Gold and later builds use the Wow6432Node keys for both SMC and Log.
-			if (EPClient.Local.MajorRelease >= EpBuildGen.EpBuildType.Gold)
+			if (EPClient.Local.MajorRelease >= EPClient.MajorRelease.SEP_12_1_3)
 			{
 				keyToSmc = _WowSmcKey;
 				keyToLog = _WowSmcLogKey;

@@ -3,6 +3,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
+using static Alvovio.Help.DebugOption;
 using System;
 using System.Windows;
 using Microsoft.Win32.SafeHandles;

@@ -1,8 +1,10 @@
+using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 using Alvovio.Help;
+using static Alvovio.Help.DebugOption;
 using System.Collections.Generic;
 using U = Alvovio.Diag.Ui;
 

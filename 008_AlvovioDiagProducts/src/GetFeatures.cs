@@ -148,7 +148,7 @@ namespace Alvovio.Diag.Products
                     @"OnOff"));
 
                 // Host integrity is listed only for clients older than the V2008_2 major release.
-                if (EPClient.Local.MajorRelease < EPClient.Version.V2008_2)
+                if (EPClient.Local.MajorRelease < EPClient.MajorRelease.SEP_12_1_6)
                 {
                     epClientFeatures.FeatureList.Add(new Feature("GF_HostIntegrity_LT",
                         "SAVMain", Feature.FindFeatureType.RegistryNative,
@@ -191,8 +191,8 @@ namespace Alvovio.Diag.Products
         /// 
         private Feature.InstallState TranslateIState(MsiFeatureInstallState state)
         {
-            // Only Advertise, Missing and UnknownInstallState are mapped; every other MSI state,
-            // including a locally installed one, becomes Unknown_LT.
+            // Installed (Advertise), not installed (Missing) and partially installed
+            // (UnknownInstallState) are mapped; every other MSI state becomes Unknown_LT.
             switch (state)
             {
                 case MsiFeatureInstallState.Advertise:

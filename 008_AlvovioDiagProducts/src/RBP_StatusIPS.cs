@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Products
             bool result = false;
             try
             {
-                string version = SdProd.GetVersion(Db, SdProd.ProductShortName.SEP.ToString());
+                string version = SdProd.GetVersion(Db, SdProd.ProductShortName.EPClient.ToString());
 
                 MsiProductInfo MSI;
 

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Database;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 namespace Alvovio.Diag.Products
 {

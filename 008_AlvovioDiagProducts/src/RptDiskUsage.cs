@@ -33,7 +33,7 @@ namespace Alvovio.Diag.Products
         /// <param name="scriptItemName">Name of the script item.</param>
         /// <param name="hidden">If hidden is set to true then exclude binary files.</param>
         public DU_MachineAVLogs(Reporter reporter, String directoryName, String scriptItemName, Boolean hidden) 
-            : base(reporter, directoryName, scriptItemName, hidden, DataType.FilesAndDirectories)
+            : base(reporter, directoryName, scriptItemName, hidden, DataType.Directory)
         {
 
             // Size and ratio checks run only if the directory exists; UpdateTests and the survey
@@ -83,7 +83,7 @@ namespace Alvovio.Diag.Products
         /// <param name="scriptItemName">Name of the script item.</param>
         /// <param name="hidden">If hidden is set to true then exclude binary files.</param>
         public DU_UserAVLogs(Reporter reporter, String directoryName, String scriptItemName, Boolean hidden)
-            : base(reporter, directoryName, scriptItemName, hidden, DataType.FilesAndDirectories)
+            : base(reporter, directoryName, scriptItemName, hidden, DataType.Directory)
         {
             Boolean dirPresent = DirectoryPresent();
 
@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Products
         /// <param name="scriptItemName">Name of the script item.</param>
         /// <param name="hidden">If hidden is set to true then exclude binary files.</param>
         public DU_VirusDefs(Reporter reporter, String directoryName, String scriptItemName, Boolean hidden)
-            : base(reporter, directoryName, scriptItemName, hidden, DataType.FilesAndDirectories)
+            : base(reporter, directoryName, scriptItemName, hidden, DataType.Directory)
         {
             Boolean dirPresent = DirectoryPresent();
 

@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Products
 				{
 					try
 					{
-						regCommon.CollectKey("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\" + service.ServiceName);
+						regCommon.CollectKey("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\" + service.ServiceName, SystemView.NATIVE, ScRegKey.CollectType.SubKeys);
 					}
 					catch (Exception) { /* Any errors are ignored */}
 				}

@@ -279,7 +279,7 @@ namespace Alvovio.Diag.Products
             return new ScLogmanCmdItem()
             {
                 Name = cmdName, 
-                LogManCommand = ScLogmanCmdItem.LogManCommands.Stop,
+                LogManCommand = ScLogmanCmdItem.LogManCommands.STOP,
                 FileDestination = ScExternalCmd.CollectionDestType.None,
                 CollectorName = CollectorName,
                 SendToETS = true,

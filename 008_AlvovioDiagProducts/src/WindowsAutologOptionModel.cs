@@ -32,7 +32,7 @@ namespace Alvovio.Diag.Products
 
         public WindowsAutologOptionModel()
             :
-            base(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\WMI\Autologger\BrileRo-SEP", "Start", RegValueKind.REG_DWORD, SystemView.Native)
+            base(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\WMI\Autologger\BrileRo-SEP", "Start", RegValueKind.REG_DWORD, SystemView.Native, 0)
         {
             // A missing "Start" value reads as 0, which IsEnabledInRegistry treats as not enabled.
             InterpretIfMissingValue = 0;

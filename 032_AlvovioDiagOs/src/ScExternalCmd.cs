@@ -29,7 +29,8 @@ namespace Alvovio.Diag.Os
             SDB,
             SDBZ,
             TempDir, // left in the temp folder, not collected
-            DatabaseDest = SDB, SdbzDest = SDBZ
+            DatabaseDest = SDB, SdbzDest = SDBZ,
+            None = TempDir
         }
 
         public int ProcessTimeOut { get; set; }

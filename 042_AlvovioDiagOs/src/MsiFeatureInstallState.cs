@@ -11,6 +11,11 @@ namespace Alvovio.Diag.Os
 		Indeterminate = 3,
 		Error = 4,
 		// the names 038's MSI checks use
-		Local = Installed, Loc = Installed, LocalPartial = PartiallyInstalled
+		Local = Installed, Loc = Installed, LocalPartial = PartiallyInstalled,
+		// the EPClient feature checks' names
+		LOCAL = Installed,
+		Advertise = Installed,
+		Missing = NotInstalled,
+		UnknownInstallState = PartiallyInstalled
 	}
 }

@@ -8,7 +8,8 @@ namespace Alvovio.Diag.Products
     public class RHC_SecurityAdvisories
         : ParameterizedReporter
     {
-        public enum ReportType { ProductAdvisory, ProductAlert };
+        public enum ReportType { ProductAdvisory, ProductAlert,
+            Client = ProductAdvisory }; // the EPClient report's name for its product's advisories
 
         public ReportType TypeOfReport { get; set; }
         

@@ -196,6 +196,9 @@ namespace Alvovio.Diag.Tables
             Na = NA,
             // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
             Problem = RanOk, Nothing = RanOk, Stopped = RanError,
+            // the EPClient debug actions' names: not yet run, running
+            NotStarted = HasNotRun,
+            Started = Running,
         };
 
         /// <summary>
