@@ -28,6 +28,10 @@ namespace Alvovio.Diag.Os
 			AnyEnabled	= 0x0F,
 			Any			= 0x1F,
 			AutoDelayedIfRunning = AutoStart,
+			Boot		= BootStart,
+			System		= SystemStart,
+			Auto		= AutoStart,
+			Manual		= DemandStart
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

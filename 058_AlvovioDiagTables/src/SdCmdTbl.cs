@@ -207,7 +207,10 @@ namespace Alvovio.Diag.Tables
             // Syvenor's formatters and collectors: done, a value or log that is not there, a run that failed
             SD_COMPLETED = RanOk, LowerStatus = RanErrorNotPresent, Invalid = RanErrorNotPresent, FailedToRun = RanError,
             UncaughtException = RanErrorExceptionNotReported,
-            Incomplete = RanError
+            Incomplete = RanError,
+            // the EPClient debug actions' names: not yet run, running
+            NotStarted = HasNotRun,
+            Started = Running,
         };
 
         /// <summary>
