@@ -28,6 +28,9 @@ namespace Alvovio.Diag.Os
 			AnyEnabled	= 0x0F,
 			Any			= 0x1F,
 			AutoDelayedIfRunning = AutoStart,
+			manual = ManualStart,
+			auto = AutoStart,
+			Manual = ManualStart,
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

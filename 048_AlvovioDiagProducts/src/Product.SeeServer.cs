@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Products
     /// </summary>
     internal class SeeServer : SEE.SeeProduct
     {
-        internal static string ProductShortName = SdProd.ProductShortName.SEE.ToString();
+        internal static string ProductShortName = SdProd.ProductShortName.SeeServer.ToString();
         internal const string ProductName = "SeeServer_LT";
 
         private const string BaseKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Endpoint Encryption\managementserver";
@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Products
 
         public override List<string> ProductFileXml
         {
-            get { return new List<string> { BaseScriptsPath + "SeeServer.xml" }; }
+            get { return new List<string> { "SeeServer.xml" }; }
         }
 
         private static readonly List<string> _VersionFiles = new List<string>
@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Products
                 new SdProdVar(ProductShortName, "ProductBuild", SdProdVarTbl.ValueType.String, ProductBuild).Write(Db);
 
                 // Register vars
-                StRegValue installDir = StRegValue.CollectValueOf(Db, BaseKey, "InstallLocation");
+                StRegValue installDir = StRegValue.CollectValueOf(Db, BaseKey, "InstallLocation", SystemView.CurrentSystem);
                 // Directory mappings depend on the registry value being present; ScServerInfo
                 // needs SeeServerInstallationDir to find the config file.
                 if (installDir.IsPresent())
@@ -124,8 +124,8 @@ namespace Alvovio.Diag.Products
                     MapDir(SystemView.CurrentSystem, ServiceLogsDir, "SeeServerServicesLogsDir");
                     MapDir(SystemView.CurrentSystem, IISLogsDir, "IISLogsDir");
                 }
-                StRegValue.CollectValueOf(Db, BaseKey, "ProductBuild");
-                StRegValue.CollectValueOf(Db, BaseKey, "ProductVersion");
+                StRegValue.CollectValueOf(Db, BaseKey, "ProductBuild", SystemView.CurrentSystem);
+                StRegValue.CollectValueOf(Db, BaseKey, "ProductVersion", SystemView.CurrentSystem);
 
                 // Flow Doc
                 new FlowDoc("SeeServerSummary", SdResource.GetString(Assembly.GetExecutingAssembly(), string.Concat(BaseCollectorScriptsPath, "INFO_SeeServer.xaml")), new ObjectName(), ProductShortName).Write(Db);

@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Products
             {
                 return new List<string>
                 {
-                    "Alvovio.Diag.Products.Client.Scripts.SeeClient.xml"
+                    "SeeClient.xml"
                 };
             }
         }

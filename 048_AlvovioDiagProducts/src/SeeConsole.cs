@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Products
             {
                 return new List<string>
                 {
-                    SeeConsoleNamespace + "Scripts.SeeConsole.xml"
+                    "SeeConsole.xml"
                 };
             }
         }

@@ -12,7 +12,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, Selsarex.dll's NIS tools): each product's XML read by ProductFromXml
+    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, SEE.dll, Selsarex.dll's NIS tools): each product's XML read by ProductFromXml
     /// gives its scans, and each script loads from the assembly into the product's classes.
     /// </summary>
     public class SmallPartsTests
@@ -61,6 +61,18 @@ namespace Alvovio.Tests
             Scripts(product, "MsftSQLNC.dll");
             var doc = SdResource.GetXmlDocument(product.Assembly, product.Source.NameSpace + ".Scripts", product.ProductFileXml.Single());
             Assert.Equal(product.ShortName, doc.DocumentElement.FirstChild.Attributes["ShortName"].Value);
+        }
+
+        [Fact]
+        public void SeeServersXmlGivesItsManagementServerScanWithItsServicesAndInfo()
+        {
+            var plugin = new Plugin<IProductPlugin>();
+            plugin.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SEE.dll"), "Init");
+            Assert.Equal(new[] { "SeeClient", "SeeConsole", "SeeServer" }, plugin.PluginList.Select(p => p.ShortName).OrderBy(n => n));
+            var product = (ProductWrite)plugin.PluginList.Single(p => p.ShortName == "SeeServer");
+            var script = Scripts(product, "SEE.dll", "Central_Management_Server").Single();
+            Assert.Equal(new[] { "ScServerServices", "SeeServerInfo" }, script.Collectors.Select(c => c.GetType().Name));
+            Assert.Equal("RptServerServices", script.Reporters.Single().GetType().Name);
         }
 
         /// <summary>

@@ -34,7 +34,10 @@ namespace Alvovio.Diag.Reporting
             /// <summary>
             /// A report could not be scored
             /// </summary>
-            Reporting
+            Reporting,
+
+            // an unknown product version met while collecting the product
+            CollectProduct = UnknownVersion,
         }
 
         private ErrorSource _source;

@@ -7,6 +7,7 @@ namespace Alvovio.Diag.Products.SEE.Client
     using Help;
     using Os;
     using Tables;
+    using Globals = Alvovio.Help.Globals;
 
     internal class ClientServices
     {
