@@ -12,7 +12,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, SEE.dll, Selsarex.dll's NIS tools): each product's XML read by ProductFromXml
+    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, SEE.dll, Selsarex.dll's NIS tools) and the shared UI's saved-report check: each product's XML read by ProductFromXml
     /// gives its scans, and each script loads from the assembly into the product's classes.
     /// </summary>
     public class SmallPartsTests
@@ -73,6 +73,34 @@ namespace Alvovio.Tests
             var script = Scripts(product, "SEE.dll", "Central_Management_Server").Single();
             Assert.Equal(new[] { "ScServerServices", "SeeServerInfo" }, script.Collectors.Select(c => c.GetType().Name));
             Assert.Equal("RptServerServices", script.Reporters.Single().GetType().Name);
+        }
+
+        /// <summary>
+        /// Opening a saved report: a .sdbz is read as the archive its first bytes say (zip here) and one
+        /// holding a session database without a Version file is an old report; a .sdbz that is no
+        /// archive is not a report.
+        /// </summary>
+        [Fact]
+        public void ASavedReportIsReadAsTheArchiveItsHeaderNames()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-report-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string db = Path.Combine(dir, "Report.sddb"), zipped = Path.Combine(dir, "zipped.sdbz"), text = Path.Combine(dir, "text.sdbz");
+                File.WriteAllText(db, "session");
+                new ZipArchive(zipped).AddFile(db, "Report.sddb");
+                File.WriteAllText(text, "not an archive");
+                string version;
+
+                Assert.Equal(Alvovio.Diag.Ui.OpenReportFile.ReportFileVersion.Version1, Alvovio.Diag.Ui.OpenReportFile.DetectReportVersion(zipped, out version));
+                Assert.Null(Alvovio.Diag.Ui.OpenReportFile.GetArchiveInterfaceFor(text));
+                Assert.Equal(Alvovio.Diag.Ui.OpenReportFile.ReportFileVersion.Invalid, Alvovio.Diag.Ui.OpenReportFile.DetectReportVersion(text, out version));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
