@@ -31,7 +31,9 @@ namespace Alvovio.Diag.Os
 			Boot		= BootStart,
 			System		= SystemStart,
 			Auto		= AutoStart,
-			Manual		= DemandStart
+			Manual		= DemandStart,
+			manual = ManualStart,
+			auto = AutoStart,
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };
