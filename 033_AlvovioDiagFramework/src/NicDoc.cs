@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Framework
 
             FlowDocument.Blocks.Add(para);
 
-            Table dataTable = SetupNicDataTable();
+            System.Windows.Documents.Table dataTable = SetupNicDataTable();
 
             AddNicDataRows(dataTable);
 
@@ -62,11 +62,11 @@ namespace Alvovio.Diag.Framework
         }
 
 
-        private Table SetupNicDataTable()
+        private System.Windows.Documents.Table SetupNicDataTable()
 
         {
 
-            Table table = new Table();
+            System.Windows.Documents.Table table = new System.Windows.Documents.Table();
 
             int cols = 2;
 
@@ -85,11 +85,11 @@ namespace Alvovio.Diag.Framework
         }
 
 
-        private void AddNicDataRows(Table table)
+        private void AddNicDataRows(System.Windows.Documents.Table table)
 
         {
 
-            Os.NicGlobal nicGlobal = Os.NicGlobal.Lookup(Db);
+            Os.NicGlobal nicGlobal = Os.NicGlobal.Lookup(Db, App.Current.ExecutionDir);
 
             if ((object)nicGlobal != null)
 
@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Framework
                 // exactly as it is.
                 table.RowGroups[0].Rows.Add(NicDataRow("Primary Dns Suffix", nicGlobal.DhcpScopeName));
 
-                table.RowGroups[0].Rows.Add(NicDataRow("Node Type", nicGlobal.NodeType));
+                table.RowGroups[0].Rows.Add(NicDataRow("Node Type", nicGlobal.NodeType.ToString()));
 
                 table.RowGroups[0].Rows.Add(NicDataRow("WINS Proxy Enabled", nicGlobal.IsWinsProxyEnabledStr));
 
@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Framework
 
         {
 
-            Table dataTable = SetupNicDataTable();
+            System.Windows.Documents.Table dataTable = SetupNicDataTable();
 
             dataTable.RowGroups[0].Rows.Add(NicDataRow("Connection-specific DNS Suffix", nic.DnsSuffix));
 
@@ -181,7 +181,7 @@ namespace Alvovio.Diag.Framework
         /**
          * Add the IP Address and Subnet Mask. Currently only support for IP 4, IP 6 is on hold, because of the format of the inner join
          */
-        private void AddIP4(Table table, Nic nic)
+        private void AddIP4(System.Windows.Documents.Table table, Nic nic)
         {
             Sql<NicIpTbl> sql = new Sql<NicIpTbl>(Db);
             sql.AddFields(NicIpTbl.Address_LTH, NicIpAddressTbl.IPv4Mask_LTH);
@@ -210,7 +210,7 @@ namespace Alvovio.Diag.Framework
             {
             }
         }
-        private void AddNicServer(Table table, string nicId, string parameter, NicIpTbl.Type serverType)
+        private void AddNicServer(System.Windows.Documents.Table table, string nicId, string parameter, NicIpTbl.Type serverType)
         {
             SqlWhere where = new SqlWhere();
             where.And(NicIpTbl.TypeI, SqlWhere.Operator.Equal, (int)serverType);
@@ -229,13 +229,13 @@ namespace Alvovio.Diag.Framework
         }
 
 
-        private void AddLease(Table table, string nicId)
+        private void AddLease(System.Windows.Documents.Table table, string nicId)
 
         {
 
             SqlWhere addressWhere = new SqlWhere();
 
-            addressWhere.And(NicIpAddressTbl.PrefixOriginI, SqlWhere.Operator.Equal, (int)NicIpAddress.Origin.Dhcp);
+            addressWhere.And(NicIpAddressTbl.PrefixOriginI, SqlWhere.Operator.Equal, (int)System.Net.NetworkInformation.PrefixOrigin.Dhcp);
 
             // The DHCP addresses are matched on the adapter id by exact equality, unlike the LIKE
             // match in AddIP4.
@@ -253,7 +253,7 @@ namespace Alvovio.Diag.Framework
 
         }
 
-        private void AddFileDriverInfo(Table table, string nicfileDriver)
+        private void AddFileDriverInfo(System.Windows.Documents.Table table, string nicfileDriver)
         {
             if (string.IsNullOrEmpty(nicfileDriver))
             {

@@ -23,6 +23,11 @@ namespace Alvovio.Diag.Framework
 
         }
 
+        public Paragraph(Inline inline) : this()
+        {
+            Inlines.Add(inline);
+        }
+
         private void Paragraph_Loaded(object sender, RoutedEventArgs e)
 
         {

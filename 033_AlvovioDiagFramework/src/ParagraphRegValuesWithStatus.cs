@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Framework
         /// Two columns and header cells added here, matching the two cells AddBeforeValue always
         /// adds per row.
         /// </summary>
-        protected override void AddBeforeHeaders(TableRow row)
+        protected override void AddBeforeHeaders(System.Windows.Documents.TableRow row)
         {
             Columns.Add(CreateColumn());
             row.Cells.Add(new TableCell(new Paragraph(new Run("Status"))));
@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Framework
             row.Cells.Add(new TableCell(new Paragraph(new Run("Message"))));
         }
 
-        protected override void AddBeforeValue(TableRow row, StRegValue value)
+        protected override void AddBeforeValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
             if(this.Script == null)
             {
@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        void AddEmpty(TableRow row)
+        void AddEmpty(System.Windows.Documents.TableRow row)
         {
             row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));
             row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));

@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Framework
 
                         foreach (PropertyInfo pi in varclass.GetType().GetProperties())
                         {
-                            TableRow r = new TableRow();
+                            System.Windows.Documents.TableRow r = new System.Windows.Documents.TableRow();
                             r.Cells.Add(new TableCell(new Paragraph(new Run(pi.Name))));
                             r.Cells.Add(new TableCell(new Paragraph(new Run(pi.GetValue(varclass, null).ToString()))));
                             this.RowGroups[0].Rows.Add(r);
@@ -114,7 +114,7 @@ namespace Alvovio.Diag.Framework
 
                 foreach (object pointer in listProperty)
                 {
-                    TableRow row = new TableRow();
+                    System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
                     int counter = 0;
                     // Cells follow PropertyColumnOrder; a name that fails to read is skipped,
                     // shifting later cells left in that row.

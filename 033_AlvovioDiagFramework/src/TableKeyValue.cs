@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Framework
     /// Table whose columns are sized to the widest text measured in each, and which widens any
     /// enclosing FlowDocument to fit.
     /// </summary>
-    public class FitTable : Table
+    public class FitTable : System.Windows.Documents.Table
     {
         public FitTable() : base()
         {
@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Framework
 
                 foreach(TableRowGroup trg in RowGroups)
                 {
-                    foreach(TableRow row in trg.Rows)
+                    foreach(System.Windows.Documents.TableRow row in trg.Rows)
                     {
                         // counter holds the grid column where the current cell starts, advanced by
                         // each earlier cell's ColumnSpan.
@@ -183,7 +183,7 @@ namespace Alvovio.Diag.Framework
 
                     foreach (DataRow row in DataTable.Rows)
                     {
-                        TableRow r = new TableRow();
+                        System.Windows.Documents.TableRow r = new System.Windows.Documents.TableRow();
                         foreach(object o in row.ItemArray)
                         {
                             r.Cells.Add(new TableCell(new Paragraph(new Run(o.ToString()))));
@@ -209,7 +209,7 @@ namespace Alvovio.Diag.Framework
         {
             if(DisplayHeaders)
             {
-                TableRow row = new TableRow();
+                System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
                 row.FontWeight = FontWeights.Bold;
 
                 foreach(DataColumn dc in DataTable.Columns)
@@ -265,7 +265,7 @@ namespace Alvovio.Diag.Framework
                     }
                     foreach (SdKeyValue kvp in listKeyValue)
                     {
-                        TableRow r = new TableRow();
+                        System.Windows.Documents.TableRow r = new System.Windows.Documents.TableRow();
                         r.Cells.Add(new TableCell(new Paragraph(new Run(d.Text(kvp.Key)))));
                         TableCell c = new TableCell(new Paragraph(new Run(d.Text(kvp.Value))));
                         // Only the value cell is coloured; statuses other than the three listed

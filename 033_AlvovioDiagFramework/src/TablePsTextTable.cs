@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Framework
                 return;
             }
 
-            TableRow row = new TableRow();
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
             row.FontWeight = System.Windows.FontWeights.Bold;
             Run run;
 
@@ -73,12 +73,12 @@ namespace Alvovio.Diag.Framework
 
         private void AddRows()
         {
-            TableRow row;
+            System.Windows.Documents.TableRow row;
             Run run;
 
             foreach (PsTextRow textRow in this.PsTextTable.Rows.Items)
             {
-                row = new TableRow();
+                row = new System.Windows.Documents.TableRow();
 
                 foreach(PsText psText1 in textRow.Columns)
                 {

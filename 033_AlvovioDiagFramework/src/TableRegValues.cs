@@ -83,7 +83,7 @@ namespace Alvovio.Diag.Framework
 
         private void AddHeaders()
         {
-            TableRow row = new TableRow();
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
             row.FontWeight = System.Windows.FontWeights.Bold;
 
             // Subclasses add leading columns here; they must match what AddBeforeValue puts in
@@ -105,11 +105,11 @@ namespace Alvovio.Diag.Framework
             headers_added = true;
         }
 
-        protected virtual void AddBeforeHeaders(TableRow row)
+        protected virtual void AddBeforeHeaders(System.Windows.Documents.TableRow row)
         {
         }
 
-        protected virtual void AddAfterHeaders(TableRow row)
+        protected virtual void AddAfterHeaders(System.Windows.Documents.TableRow row)
         {
         }
 
@@ -176,7 +176,7 @@ namespace Alvovio.Diag.Framework
 
         void AddValue(StRegValue value, string relative_path)
         {
-            TableRow row = new TableRow();
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
 
             AddBeforeValue(row, value);
 
@@ -201,11 +201,11 @@ namespace Alvovio.Diag.Framework
             RowGroups[0].Rows.Add(row);
         }
 
-        protected virtual void AddBeforeValue(TableRow row, StRegValue value)
+        protected virtual void AddBeforeValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
         }
 
-        protected virtual void AddAfterValue(TableRow row, StRegValue value)
+        protected virtual void AddAfterValue(System.Windows.Documents.TableRow row, StRegValue value)
         {
         }
     }

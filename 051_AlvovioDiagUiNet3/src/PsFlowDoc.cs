@@ -8,6 +8,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Section = Alvovio.Diag.Framework.PsDoc.Section;
 using FontStyle = Alvovio.Diag.Framework.PsDoc.FontStyle;
+using Paragraph = System.Windows.Documents.Paragraph;
 
 namespace Alvovio.Diag.Ui.Net3
 {

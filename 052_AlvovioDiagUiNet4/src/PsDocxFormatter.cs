@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Novacode;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
+using Paragraph = Novacode.Paragraph;
 
 namespace Alvovio.Diag.Ui.Net4
 {

@@ -51,7 +51,10 @@ namespace Alvovio.Diag.Tables
             Warning,
             Ok,
             Information,
-            Unknown
+            Unknown,
+            failure = Error,
+            warning = Warning,
+            success = Ok,
         };
 
         #endregion

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
+using Paragraph = System.Windows.Documents.Paragraph;
 
 namespace Alvovio.Diag.Ui.Net3.HomeWidgets
 {

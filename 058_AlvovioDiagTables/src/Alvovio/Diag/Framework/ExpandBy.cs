@@ -58,5 +58,8 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        // 033's TextFile: a file inside a package, which it shows without expanding
+        Package = 19,
+        PartialPackage = 20,
     }
 }
