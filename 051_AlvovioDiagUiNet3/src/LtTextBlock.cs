@@ -20,6 +20,20 @@ namespace Alvovio.Diag.Ui.Net3
             Unloaded += (s, e) => UiProperties.Current.IsoChanged -= IsoChanged;
         }
 
+        /// <summary>
+        /// Text in the given language, from the given language database (the ShGrid cells).
+        /// </summary>
+        public LtTextBlock(Alvovio.Diag.Framework.DbLang dbLang, string text, string iso) : this()
+        {
+            Text = text;
+            Translate(dbLang, iso);
+        }
+
+        public void Translate(Alvovio.Diag.Framework.DbLang dbLang, string iso)
+        {
+            base.Text = string.IsNullOrEmpty(Text) ? Text : dbLang.Text(Text, iso);
+        }
+
         public new string Text
         {
             get { return (string)GetValue(TextProperty); }

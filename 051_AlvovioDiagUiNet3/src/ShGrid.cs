@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui.Net3;
+using Alvovio.Help;
 using Alvovio.Help.UI;
 
 using ShGrdw = Alvovio.Diag.Framework.Grid;
@@ -78,7 +79,7 @@ namespace Alvovio.Diag.Ui.Net3
 
 		private void TranslateShGrid(ShGrid shgrid, DbLang dbLang)
 		{
-			// Only TextBlockLt elements directly inside StackPanel children are translated; text
+			// Only LtTextBlock elements directly inside StackPanel children are translated; text
 			// blocks added straight to the grid are left unchanged.
 			foreach (UIElement child in Children)
 			{
@@ -88,9 +89,9 @@ namespace Alvovio.Diag.Ui.Net3
 
 					foreach (UIElement element in panel.Children)
 					{
-						if (element is TextBlockLt)
+						if (element is LtTextBlock)
 						{
-							(element as TextBlockLt).Translate(dbLang, _LastIso);
+							(element as LtTextBlock).Translate(dbLang, _LastIso);
 						}
 					}
 				}

@@ -16,10 +16,10 @@ namespace Alvovio.Diag.Ui.Net3
 			this.DbLang = dbLang;
 		}
 
-		public TextBlockLt CreateTextBlock(ShGrdw.ShText shText)
+		public LtTextBlock CreateTextBlock(ShGrdw.ShText shText)
 		{
 			// Create and populate text
-			var textBlock = new TextBlockLt(DbLang, shText.Text, App.Current.Iso);
+			var textBlock = new LtTextBlock(DbLang, shText.Text, App.Current.Iso);
 			textBlock.HorizontalAlignment = HorizontalAlignment.Left;			
 
 			if (shText.ShFont != null

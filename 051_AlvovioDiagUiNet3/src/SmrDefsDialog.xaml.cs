@@ -6,6 +6,9 @@ using Alvovio.Diag.Framework.Win.SMR;
 
 namespace Alvovio.Diag.Ui.Net3
 {
+    // Smr here is the SMR engine class (its DefStatusType), not the namespace Alvovio.Diag.Smr
+    using Smr = Alvovio.Diag.Framework.Win.SMR.Smr;
+
     /// <summary>
     /// Interaction logic for SmrDefsDialog.xaml
     /// </summary>

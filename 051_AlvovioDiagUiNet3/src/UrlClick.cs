@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Ui.Net3
                         }
                         else if (response.Equals("CopyURL_LT"))
                         {
-                            Framework.SdClipboard.SetData(System.Windows.DataFormats.UnicodeText, Url);
+                            SdClipboard.SetData(System.Windows.DataFormats.UnicodeText, Url);
                         }
                     }
                 }

@@ -10,7 +10,15 @@ namespace Alvovio.Diag.Reporting
         TranslateCloud,
         Licensing,
         Sfdc,
-        Training
+        Training,
+        // the links of a report (UrlClick: each its own UiActivityType)
+        Install = 7,
+        Article = 8,
+        MoreInfo = 9,
+        UninstallAV = 10,
+        Upgrade = 11,
+        Uninstall = 12,
+        DownloadTool = 13,
     }
 
     public interface IKbClick : IProductReporting
