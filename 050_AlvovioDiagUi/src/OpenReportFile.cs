@@ -13,8 +13,12 @@ using Alvovio.Help.DC;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help.Globals;
 using Alvovio.Help.Pings;
+using Process = System.Diagnostics.Process;
 
 namespace Alvovio.Diag.Ui {
+  // WinApi's FileSystem, not the file collector's class of the same name in the global namespace
+  using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
+
   /// <summary>
   /// Opens saved reports: classifies the file's format version, hands readable ones to the app, and
   /// offers a matching installed viewer for others.

@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Ui
         /// <summary>
         /// Called by the derived view model once its control has closed.
         /// </summary>
-        protected void Close(ViewModel viewModel)
+        public void Close(object viewModel)
         {
             UnHookEvents();
             OnClosed();

@@ -68,9 +68,9 @@ namespace Alvovio.Diag.Ui.Net3
             try
             {
                 var sb = new StringBuilder();
-                // Only IPv4 rows are read; loopback and link-local addresses are left out of the
-                // list.
-                foreach (NicIp nip in NicIp.LookupList(db, new SqlWhere().And(NicIpTbl.TypeI, SqlWhere.Operator.Equals, (int)NicIpTbl.INetType.Ipv4)))
+                // Only the adapters' own addresses (NicIP rows) are read; loopback and link-local
+                // addresses are left out of the list.
+                foreach (NicIp nip in NicIp.LookupList(db, new SqlWhere().And(NicIpTbl.TypeI, SqlWhere.Operator.Equals, (int)NicIpTbl.Type.NicIP)))
                 {
                     if (nip.Address != "127.0.0.1" &&
                         nip.Address != "::1" &&

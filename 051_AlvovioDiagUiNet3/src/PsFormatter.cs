@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Ui.Net3
 			_TypeMappings[typeof( Table )] = new PsTableFormatter();
 		}
 		
-		public static void Format( System.Windows.Documents.FlowDocument doc, Element e, FontStyle parent_style )
+		public static void Format( System.Windows.Documents.FlowDocument doc, Element e, FontStyle parent_style = null )
 		{
 			if( e.Display.IsFlowDoc() )
 			{

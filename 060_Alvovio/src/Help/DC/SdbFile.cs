@@ -42,6 +42,20 @@ namespace Alvovio.Help.DC
     }
 
     /// <summary>
+    /// Opens another session's database beside the current one (the reports a merge takes in):
+    /// its copy in temp, read-only, with its settings; it does not become the current session.
+    /// bw, when given, hears that the file is read.
+    /// </summary>
+    public void ReadAsSecondary(string fileNameInTemp, string fileNameOriginal, System.ComponentModel.BackgroundWorker bw)
+    {
+      FileNameOriginal = fileNameOriginal;
+      IsReadOnly = true;
+      _langdb_cache.Clear();
+      Write(fileNameInTemp);
+      if (bw != null && bw.WorkerReportsProgress) bw.ReportProgress(100);
+    }
+
+    /// <summary>
     /// Create SDB file for legacy code, does not create feedback package
     /// </summary>
     public static SdbFile Create() {
