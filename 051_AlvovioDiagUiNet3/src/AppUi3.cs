@@ -59,6 +59,11 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         public ViewModel MenuApp { get; set; }
 
+        /// <summary>
+        /// The product selection beside the reports (the Products view sets it when made).
+        /// </summary>
+        public ProductsViewModel ProductsViewUi { get; set; }
+
         public event EventHandler OpenReportFileStatusChanged;
 
         public OpenReportFileStatus OpenReportFileStatus

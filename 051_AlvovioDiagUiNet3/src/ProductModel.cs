@@ -162,7 +162,7 @@ namespace Alvovio.Diag.Ui.Net3
                                     // unsequenced products keep to the end. Example: ids 3, 0, 1
                                     // become 1, 3, 0.
                                     rptSeq.SequenceList.Sort(
-                                        delegate(Products x, Products y)
+                                        delegate(Reports.Products x, Reports.Products y)
                                         {
                                             if (x.ReportSeqId == 0)
                                             {
@@ -198,7 +198,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// Reorders reports to follow the sequence list. A null list returns the input unchanged;
         /// otherwise the input list is emptied of every matched report.
         /// </summary>
-        private List<SdRpt> SortedReport(List<SdRpt> sdRptList, List<Products> lstRep)
+        private List<SdRpt> SortedReport(List<SdRpt> sdRptList, List<Reports.Products> lstRep)
         {
             if (lstRep == null)
             {

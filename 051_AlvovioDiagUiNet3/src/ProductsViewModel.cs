@@ -8,6 +8,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.Database;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 namespace Alvovio.Diag.Ui.Net3
 {

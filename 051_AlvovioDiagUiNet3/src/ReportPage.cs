@@ -367,7 +367,7 @@ namespace Alvovio.Diag.Ui.Net3
                     {
                         ReportSequence sequence = (ReportSequence) row.GetObject(App.Current.ExecutionDir);
 
-                        foreach (Products report in sequence.SequenceList)
+                        foreach (Reports.Products report in sequence.SequenceList)
                         {
                             AddToDictionary(map, report);
                         }
@@ -385,7 +385,7 @@ namespace Alvovio.Diag.Ui.Net3
             return map;
         }
 
-        private void AddToDictionary(Dictionary<string, Dictionary<string, int>> dict, Products report)
+        private void AddToDictionary(Dictionary<string, Dictionary<string, int>> dict, Reports.Products report)
         {
             Dictionary<string, int> inner;
             if (!dict.TryGetValue(report.ProductName, out inner))

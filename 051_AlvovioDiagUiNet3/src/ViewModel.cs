@@ -116,6 +116,20 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
+        /// Translates the [Localize] texts again on each language change, until the view model
+        /// takes IsoChanged off UiProperties.Current.IsoChanged.
+        /// </summary>
+        protected void HookIsoChanged()
+        {
+            Alvovio.Help.UiProperties.Current.IsoChanged += IsoChanged;
+        }
+
+        protected void IsoChanged(string iso)
+        {
+            UpdateIsoText();
+        }
+
+        /// <summary>
         /// Runs when the UI language changes, for view models whose content depends on it.
         /// </summary>
         protected virtual void OnIsoChanged()

@@ -63,6 +63,14 @@ namespace Alvovio.Diag.Tables
             START = CmdStart, END = CmdDone, FatalError = CmdError, UnrecoverableError = CmdError, XiIssue = CmdError,
             // 037's Exchange commands and reports (Exception: logged after ReportToAlvovio)
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
+            // the report page's autofix entries (051 ReportModel, ReportDataAutofix)
+            BeginAutoFix = FixStart,
+            AutofixAttempt = FixStart,
+            EndAutoFix = FixDone,
+            AutofixPerformed = FixDone,
+            AutofixException = FixException,
+            AutofixError = FixError,
+            AdminPrivRequired = FixError,
 
         };
         private const string _tableName = "SdCmdLogTbl";
