@@ -69,6 +69,14 @@ namespace Alvovio.Diag.Tables
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
             // Syvenor's debug switch
             SD_FAILURE = CmdError,
+            // the report page's autofix entries (051 ReportModel, ReportDataAutofix)
+            BeginAutoFix = FixStart,
+            AutofixAttempt = FixStart,
+            EndAutoFix = FixDone,
+            AutofixPerformed = FixDone,
+            AutofixException = FixException,
+            AutofixError = FixError,
+            AdminPrivRequired = FixError,
 
         };
         private const string _tableName = "SdCmdLogTbl";
