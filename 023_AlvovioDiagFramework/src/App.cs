@@ -402,7 +402,7 @@ namespace Alvovio.Diag.Framework
         /// listing fails or throws, the input path is returned as the database and files_7z is
         /// null.
         /// </summary>
-        private string ExtractSdbFromSdbz(string sdbzfile, out string files_7z)
+        public string ExtractSdbFromSdbz(string sdbzfile, out string files_7z)
         {
             files_7z = null;
 

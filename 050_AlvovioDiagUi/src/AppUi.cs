@@ -119,5 +119,20 @@ namespace Alvovio.Diag.Ui
         public abstract void OpenReport(string filename, BackgroundWorker bw);
         public abstract void OnReportOpened();
         public abstract void Shutdown();
+
+        /// <summary>The link to a program that drives the UI; null when none is connected.</summary>
+        public Alvovio.Diag.Framework.Win.APIListener APIListener { get; set; }
+
+        /// <summary>The reboot the tool came back from has been dealt with.</summary>
+        public void ClearReboot()
+        {
+            RebootState = RebootType.Off;
+        }
+
+        /// <summary>Detaches the session database file, so what was written stays in the file at exit.</summary>
+        public void DetachDatabase()
+        {
+            if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
+        }
     }
 }

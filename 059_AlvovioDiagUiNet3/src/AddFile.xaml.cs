@@ -4,10 +4,7 @@ using System.Windows.Threading;
 using Alvovio.Diag.Tables;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Help;
-using Alvovio.Diag.Translation;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Plugins;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -2,8 +2,6 @@ using System.Windows;
 using Microsoft.Win32;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Help;
-using Alvovio.Diag.Translation;
 using Alvovio.Diag.Ui;
 
 namespace Alvovio.Diag.Ui.Net3

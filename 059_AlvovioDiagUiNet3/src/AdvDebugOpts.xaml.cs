@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.FlowDoc3.Ui;
 

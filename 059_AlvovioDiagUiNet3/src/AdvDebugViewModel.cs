@@ -2,7 +2,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.FlowDoc3.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net3

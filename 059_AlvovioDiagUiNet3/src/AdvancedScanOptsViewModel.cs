@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -3,10 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Newt3.FlowDoc;
-using Alvovio.Diag.Framework.FlowDoc3;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.FlowDoc3.Ui;
 

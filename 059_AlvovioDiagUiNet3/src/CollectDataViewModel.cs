@@ -1,8 +1,6 @@
 using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.FlowDoc3;
-using Alvovio.Diag.Ui.FlowDoc3;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 

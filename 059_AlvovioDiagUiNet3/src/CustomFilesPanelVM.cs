@@ -15,9 +15,7 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Ui.Net3;
-using Alvovio.Diag.Ui.WinApi;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 

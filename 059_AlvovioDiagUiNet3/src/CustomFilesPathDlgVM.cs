@@ -7,7 +7,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using Alvovio.Help.DC;
 

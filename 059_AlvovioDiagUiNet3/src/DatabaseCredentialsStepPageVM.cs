@@ -1,6 +1,5 @@
 using System.Windows;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net3.SetupWindow;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Association;
 
 namespace Alvovio.Diag.Ui.Net3
 {

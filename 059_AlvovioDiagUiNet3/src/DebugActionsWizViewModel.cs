@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Alvovio.Help;
 using Alvovio.Diag.Ui;
 using System.Collections;
-using Alvovio.Diag.Appnet;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Language;

@@ -7,7 +7,6 @@ using Alvovio.Help.UI;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
 using Alvovio.Help.Settings;
-using Alvovio.Diag.SecureWrapper;
 using Alvovio.Help.Pings;
 using System.Windows.Data;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.SecureWrapper;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Help.UI;

@@ -3,11 +3,9 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Ui.ViewModel;
 using System.Windows.Forms;
 using System.Drawing;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.AppUi;
 using UserControl = System.Windows.Controls.UserControl;
 using Application = System.Windows.Application;
 

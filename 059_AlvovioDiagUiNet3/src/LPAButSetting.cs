@@ -7,9 +7,6 @@ using System.Data.SqlClient;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Help;
-using Alvovio.Diag.Enums;
-using Alvovio.Diag.Translation;
 using Alvovio.Diag.Smr;
 
 namespace Alvovio.Diag.Ui.Net3

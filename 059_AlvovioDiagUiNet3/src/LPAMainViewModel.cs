@@ -4,12 +4,6 @@ using System.Windows.Controls;
 
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Help;
-using Alvovio.Diag.Enums;
-using Alvovio.Diag.Translation;
-using SifGenNetInterfaces;
-using Alvovio.Diag.Config;
-using Alvovio.Diag.Plugins;
 using Alvovio.Diag.Smr;
 
 namespace Alvovio.Diag.Ui.Net3

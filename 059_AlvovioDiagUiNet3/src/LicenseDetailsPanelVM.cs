@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Help;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;

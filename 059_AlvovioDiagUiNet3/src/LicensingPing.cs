@@ -7,6 +7,7 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
+using Alvovio.Help.Reporting;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -9,7 +9,6 @@ namespace Alvovio.Diag.Ui.Net3
     using System.Windows.Controls;
     using System.Windows.Data;
     using System.Windows.Input;
-    using Alvovio.Diag.Upload;
     using Alvovio.Diag.Tables;
     using System.Windows;
     using Alvovio.Diag.Framework.Sfdc;

@@ -4,10 +4,7 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Framework.Sfdc;
     using Alvovio.Diag.Framework;
     using System.Windows;
-    using Alvovio.Diag.Upload;
-    using Alvovio.Diag.Framework.Fileio;
     using Alvovio.Diag.Tables;
-    using Alvovio.Diag.Framework.Web;
 
 
     public partial class SfdcEntitlementsPage : UserControl

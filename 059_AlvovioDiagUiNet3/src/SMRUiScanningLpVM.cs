@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.Win.FileProduct;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

@@ -6,7 +6,6 @@ using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.Win.FileProduct;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -12,9 +12,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help.UI;
-using Alvovio.Diag.Remediations;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -10,7 +10,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag;
 using Alvovio.Help;
 using Alvovio.Help.UI;

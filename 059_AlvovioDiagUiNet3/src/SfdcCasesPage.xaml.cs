@@ -12,10 +12,8 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Sfdc;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
-using Alvovio.Diag.Scan;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Ui.Net3

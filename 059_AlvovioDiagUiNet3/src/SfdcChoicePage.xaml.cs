@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 

@@ -9,14 +9,8 @@ using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Sfdc;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.Extensions.SFDC;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.SharedExtensions;
-using Alvovio.Diag.Ui.ShellApp;
-using Alvovio.Diag.Ui.SharedExtensions.ShellApp;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Ui.ViewModel.Widget;
-using Alvovio.Diag.Ui.Widgets;
 using Alvovio.Diag.Ui.Net3.SfdcWidgets;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.WinApi;
-using Alvovio.Diag.Framework.Db;
 using Alvovio.Diag.Framework.Sfdc;
 using Alvovio.Diag.Framework.Language;
 using System.Windows.Controls;

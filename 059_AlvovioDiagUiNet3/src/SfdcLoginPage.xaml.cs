@@ -2,11 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Sfdc;
-using Alvovio.Diag.Ui.SharedExtensions;
-using Alvovio.Diag.Ui.ShellApp;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Ui.ViewModel.Widget;
-using Alvovio.Diag.Ui.Widgets;
 using Alvovio.Diag.Ui.Net3.SfdcWidgets;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel;
 using System.Windows.Controls;
 using System.Windows.Input;
 

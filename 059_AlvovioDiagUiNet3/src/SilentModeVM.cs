@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Enums;
 using System.Windows;
 
 namespace Alvovio.Diag.Ui.Net3

@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel;
-using Alvovio.Diag.Ui.AppUi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -4,9 +4,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.LiveTune.LiveTuneSearch;
 using Alvovio.Diag.Ui.Net3.ScanPages;
-using Alvovio.Diag.Ui.Notifications;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net3.Stuff;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -9,7 +9,6 @@ using Alvovio.Help;
 using Alvovio.Diag.Smr;
 using System.Windows.Forms;
 using System.Windows.Input;
-using Alvovio.Diag.Framework.UI;
 namespace Alvovio.Diag.Ui.Net3 {
     [Localize]
     class ThreatRestoreFilesVM : WindowViewModel<ThreatRestoreFiles > {

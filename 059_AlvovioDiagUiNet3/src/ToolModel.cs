@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.UI;
-using Alvovio.AV.OsTool;
 
 namespace Alvovio.Diag.Ui.Net3
 {

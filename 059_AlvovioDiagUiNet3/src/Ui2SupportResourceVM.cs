@@ -2,15 +2,12 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Diagnostics;
-using Alvovio.Diag.Ui.ViewModel;
 using System.Collections.Generic;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Help.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.AppUi;
 using System.Runtime.CompilerServices;
 
 namespace Alvovio.Diag.Ui.Net3

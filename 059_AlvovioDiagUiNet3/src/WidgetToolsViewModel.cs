@@ -3,7 +3,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.FlowDoc3;
 
 namespace Alvovio.Diag.Ui.Net3
 {

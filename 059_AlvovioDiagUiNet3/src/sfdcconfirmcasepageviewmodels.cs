@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework.Language;
 using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Manager;
 using Alvovio.Help;
 using Alvovio.Help.UI;
 using Alvovio.Diag.Framework;

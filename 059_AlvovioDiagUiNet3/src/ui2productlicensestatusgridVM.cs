@@ -8,7 +8,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.Cmd;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;

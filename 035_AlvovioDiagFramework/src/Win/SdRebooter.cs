@@ -17,5 +17,24 @@ namespace Alvovio.Diag.Framework.Win
         {
             System.Diagnostics.Process.Start("shutdown.exe", "/r /t 0");
         }
+
+        /// <summary>The launcher's RC_REBOOT_IN_PROGRESS (046 Program): an interface that exits with it is rebooted for.</summary>
+        public const int MagicExitCode = 19836935;
+
+        /// <summary>Set when the user agreed to a reboot; the interface then exits with MagicExitCode.</summary>
+        public static bool IsRebooting { get; set; }
+
+        /// <summary>On an exit without reboot: a reboot asked for in this run is dropped.</summary>
+        public static void CleanUp()
+        {
+            IsRebooting = false;
+        }
+
+        /// <summary>In the run the reboot started again: the reboot is over.</summary>
+        public static void ExecutePostRebootTasks()
+        {
+            if (HasRebooted)
+                IsRebooting = false;
+        }
     }
 }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Model;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.UI;
 

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Scan;
 using Alvovio.Diag.Ui.Net3;
 
 namespace Alvovio.Diag.Ui.Net3.HomeWidgets

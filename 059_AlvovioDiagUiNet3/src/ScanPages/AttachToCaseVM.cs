@@ -4,9 +4,7 @@ using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using System.Collections.Generic;
 using System.Windows;
-using Alvovio.Diag.Ui.Net3.Steps;
 using System.IO;
-using Alvovio.Diag.Ui.Notifications;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 

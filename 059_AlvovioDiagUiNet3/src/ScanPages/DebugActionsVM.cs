@@ -8,7 +8,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.Input;
 using Alvovio.Diag.Reporting;
 using Alvovio.Help;
 using Alvovio.Help.Pings;

@@ -1,6 +1,5 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Ui.Input;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
 using Alvovio.Help.Pings;

@@ -1,4 +1,3 @@
-using Alvovio.Diag.ConsumerData;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.UI;

@@ -10,11 +10,8 @@ using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
-using Alvovio.Diag.ConsumerData;
-using Alvovio.Diag.SelsarexDef;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
-using Alvovio.Diag.SymPack;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

@@ -10,7 +10,6 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.Common;
 using Alvovio.Help;
 using Alvovio.Diag.Framework.NativeApi;
 

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Ui.Net3.ProductPlugins;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -10,7 +9,6 @@ using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Alvovio.Help.UI;
 using Alvovio.Diag.Tables;
-using Smr;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Ui.Net3.Steps;
 using Alvovio.Help;
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using Alvovio.Diag.Config.Db;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Alvovio.BrileRo;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.FileProvider;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

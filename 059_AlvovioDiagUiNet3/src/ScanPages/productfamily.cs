@@ -1,5 +1,6 @@
 using System;
 using Alvovio.Diag.Ui;
+using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Help;

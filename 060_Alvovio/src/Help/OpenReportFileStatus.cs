@@ -27,5 +27,6 @@ namespace Alvovio.Help
         NotOpened = ~Opened,
         NotClosed = ~Closed,
         NotCollecting = ~Collecting,
+        Done = Opened,
     }
 }

@@ -40,4 +40,14 @@ namespace Alvovio.Help
         // VIP Access is offered with the consumer products
         Valmebex = SelsarexConsumer
     }
+
+    public static class ProductBrandExtensions
+    {
+        /// <summary>True when the brands name exactly one of the brand bits (the UI shows one brand's products).</summary>
+        public static bool IsSingle(this ProductBrand brand)
+        {
+            int bits = (int)brand;
+            return bits != 0 && (bits & (bits - 1)) == 0;
+        }
+    }
 }

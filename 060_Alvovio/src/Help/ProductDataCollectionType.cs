@@ -19,5 +19,11 @@ namespace Alvovio.Help
         Full = AllData,
         // the EPClient product's default: all its data
         FIRST_MGMT_GRP = AllData,
+        // the scan wizard's names: scan and collect all data, an Alvovio product's data, general
+        // data only, an Alvovio product's data in safe mode
+        ScanAndDiagnose = AllData,
+        AlvovioProductData = AllData,
+        GeneralProductData = Limited,
+        AlvovioProductSafeMode = 6,
     }
 }

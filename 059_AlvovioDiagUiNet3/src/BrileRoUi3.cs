@@ -1,0 +1,162 @@
+using System;
+using System.ComponentModel;
+using Alvovio.Diag.Framework;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using App = Alvovio.Diag.Framework.App;
+
+namespace Alvovio.Diag.Ui.Net3
+{
+    /// <summary>
+    /// The diagnostic tool's WPF UI: the start-up, the pages and menu buttons it adds, the open
+    /// report and the reboot it asks for. Reading Current makes the single instance, and its
+    /// constructor makes it AppUi's Current as well.
+    /// </summary>
+    public class BrileRoUi3 : AppUi3
+    {
+        private static readonly BrileRoUi3 _Instance = new BrileRoUi3();
+
+        private BrileRoUi3()
+        {
+            AppUi3.Current = this;
+        }
+
+        public static new BrileRoUi3 Current { get { return _Instance; } }
+
+        public StartupBrileRo Startup { get; set; }
+
+        /// <summary>Raised after each scan, so the home page widgets read the results again.</summary>
+        public event EventHandler ScanCompleted;
+
+        /// <summary>Creates the tool's App (BrileRo), which the start-up fills in.</summary>
+        public void Create()
+        {
+            App.Current = Alvovio.Diag.BrileRo.Current;
+        }
+
+        public void FireScanCompleted()
+        {
+            if (ScanCompleted != null) ScanCompleted(this, EventArgs.Empty);
+        }
+
+        public void AddSavePage()
+        {
+            AddPage(new SavePage());
+        }
+
+        public void AddThreatAnalysisPage()
+        {
+            AddPage(new ThreatAnalysisPage());
+        }
+
+        /// <summary>Adds the menu button of that name: its view model registers it with the menu.</summary>
+        public void AddButton(AppUi.Button button)
+        {
+            switch (button)
+            {
+                case AppUi.Button.Home:
+                    new Home2VM();
+                    break;
+                case AppUi.Button.Save:
+                    new SaveViewModel();
+                    break;
+            }
+        }
+
+        /// <summary>The buttons of a report: home, information, the report and best-practice tabs, the threat analysis.</summary>
+        public void AddReadOnlyButtonsToUi()
+        {
+            new HomeReadOnlyViewModel();
+            new InformationViewModel();
+            new TabReportViewModel(TabReportViewModel.TabType.Report);
+            new TabReportViewModel(TabReportViewModel.TabType.BestPractice);
+            new ThreatAnalysisReportVM();
+        }
+
+        /// <summary>Tells the menu bar its button list changed.</summary>
+        public void OnMenuButtonRefresh()
+        {
+            if (MenuButtons != null) MenuButtons.OnPropertyChanged("MenuButtonList");
+        }
+
+        /// <summary>After a relaunch: the reboot this session asked for is the one it comes back from.</summary>
+        public void OnRelaunched()
+        {
+            using (Db db = App.Current.Sdb.OpenDb())
+            {
+                RebootType reboot;
+                if (Enum.TryParse(DbVar.Get<string>(db, "RebootTypeStr", RebootType.Off.ToString()), out reboot))
+                    RebootState = reboot;
+            }
+        }
+
+        public override bool IsSameMachine()
+        {
+            using (Db db = App.Current.Sdb.OpenDb())
+            {
+                string machine = SdVar.Get<string>(db, "ComputerName", Alvovio.Diag.Tables.SdVarTbl.VarType.System, Environment.MachineName);
+                return string.Equals(machine, Environment.MachineName, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        /// <summary>The open report is this run's session (or the one it was relaunched with).</summary>
+        public override bool IsSameSession()
+        {
+            return App.Current.Sdb != null && App.Current.Sdb.Settings.SessionId == PingSingleton.Current.SessionId;
+        }
+
+        /// <summary>
+        /// Records the reboot in the session (the relaunch reads RebootTypeStr back) and marks the
+        /// tool as rebooting, so it exits with the code the launcher reboots on.
+        /// </summary>
+        public override bool EnableReboot(RebootType rebootType, bool askFirst)
+        {
+            if (askFirst && LtMessageBox.Show("RebootRequired_LT", UiNames.ThisApp, new string[] { "Yes_LT", "No_LT" }) != "Yes_LT")
+                return false;
+            using (Db db = App.Current.Sdb.OpenDb())
+            {
+                DbVar.Set(db, "RebootTypeStr", rebootType.ToString(), new ObjectName(this));
+            }
+            RebootState = rebootType;
+            Alvovio.Diag.Framework.Win.SdRebooter.IsRebooting = true;
+            return true;
+        }
+
+        /// <summary>Detaches the open report, so another can be opened.</summary>
+        public override bool CloseReport()
+        {
+            if (App.Current.Sdb != null)
+                App.Current.Sdb.Detach();
+            OpenReportFileStatus = OpenReportFileStatus.Closed;
+            return true;
+        }
+
+        /// <summary>Unpacks the saved report (.sdbz) and makes its database the session's.</summary>
+        public override void OpenReport(string filename, BackgroundWorker bw)
+        {
+            string files7z;
+            var sdb = new DbFile() { FileNameInTemp = App.Current.ExtractSdbFromSdbz(filename, out files7z), FileNameOriginal = filename, IsReadOnly = true };
+            using (Db db = sdb.OpenDb())
+            {
+                sdb.Settings.Read(db);
+            }
+            UserSdb.Current.Sdb = sdb;
+        }
+
+        /// <summary>An opened report shows its pages from the home page on.</summary>
+        public override void OnReportOpened()
+        {
+            OpenReportFileStatus = OpenReportFileStatus.Done;
+            AddPage(new HomePage());
+            AddPage(new ReportPage());
+            AddThreatAnalysisPage();
+            NavigateFirst();
+        }
+
+        protected override void ShutdownApplication()
+        {
+            // Goes through WPF shutdown, so the application's exit (DalreLinStartup.OnExit) runs.
+            System.Windows.Application.Current.Shutdown();
+        }
+    }
+}
