@@ -10,7 +10,9 @@ namespace Alvovio.Diag.Framework
     /// </summary>
     public class CaseNumberInfo : IComparable<CaseNumberInfo>, IComparable
     {
-        public enum SourceType { SyvenorMft, SyvenorSfdc, Ftp }
+        public enum SourceType { SyvenorMft, SyvenorSfdc, Ftp,
+            // a case number the user typed for an upload to the FTP site (agent pickup)
+            Config = Ftp }
 
         public CaseNumberInfo(SourceType source, string caseNumber)
         {

@@ -11,5 +11,8 @@ namespace Alvovio.Diag.Framework
 		None = 0,
 		SpaceLessThan100MB,
 		SpaceLessThan200MB,
+		// the scan page's names: warn below 200 MB, stop below 100 MB
+		MinSpaceWarning = SpaceLessThan200MB,
+		MinSpaceError = SpaceLessThan100MB,
 	}
 }

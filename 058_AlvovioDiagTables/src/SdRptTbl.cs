@@ -195,6 +195,8 @@ namespace Alvovio.Diag.Tables
             /// A test that asks rather than reports; a report section leaves such tests out.
             /// </summary>
             Question = 0x200000,
+            // the status the reproduce page shows while debug logging is on
+            Debug = Information,
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using Alvovio.Diag.Ui;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.FlowDoc3.Ui;
 
 namespace Alvovio.Diag.Ui.Net3
 {

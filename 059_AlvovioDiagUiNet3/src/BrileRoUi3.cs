@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using App = Alvovio.Diag.Framework.App;
@@ -31,7 +32,8 @@ namespace Alvovio.Diag.Ui.Net3
         /// <summary>Creates the tool's App (BrileRo), which the start-up fills in.</summary>
         public void Create()
         {
-            App.Current = Alvovio.Diag.BrileRo.Current;
+            // BrileRo's static constructor makes it App.Current.
+            var app = Alvovio.Diag.BrileRo.Current;
         }
 
         public void FireScanCompleted()
@@ -94,7 +96,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             using (Db db = App.Current.Sdb.OpenDb())
             {
-                string machine = SdVar.Get<string>(db, "ComputerName", Alvovio.Diag.Tables.SdVarTbl.VarType.System, Environment.MachineName);
+                string machine = SdVar.Get<string>(db, "ComputerName", SdVarTbl.VarType.System, Environment.MachineName);
                 return string.Equals(machine, Environment.MachineName, StringComparison.OrdinalIgnoreCase);
             }
         }
@@ -107,11 +109,12 @@ namespace Alvovio.Diag.Ui.Net3
 
         /// <summary>
         /// Records the reboot in the session (the relaunch reads RebootTypeStr back) and marks the
-        /// tool as rebooting, so it exits with the code the launcher reboots on.
+        /// tool as rebooting, so it exits with the code the launcher reboots on. Blocking asks the
+        /// user first, and a "No" leaves no reboot set.
         /// </summary>
-        public override bool EnableReboot(RebootType rebootType, bool askFirst)
+        public override bool EnableReboot(RebootType rebootType, bool blocking)
         {
-            if (askFirst && LtMessageBox.Show("RebootRequired_LT", UiNames.ThisApp, new string[] { "Yes_LT", "No_LT" }) != "Yes_LT")
+            if (blocking && LtMessageBox.Show("RebootRequired_LT", UiNames.ThisApp, new string[] { "Yes_LT", "No_LT" }) != "Yes_LT")
                 return false;
             using (Db db = App.Current.Sdb.OpenDb())
             {

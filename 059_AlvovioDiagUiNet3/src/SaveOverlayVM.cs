@@ -54,9 +54,9 @@ namespace Alvovio.Diag.Ui.Net3
             }
         }
 
-        public IScanPage CurrentVM
+        public IWizardPage CurrentVM
         {
-            get { return AttachVM as IScanPage ?? (IScanPage)SaveVM; }
+            get { return AttachVM as IWizardPage ?? (IWizardPage)SaveVM; }
         }
 
         [DependsOn("AttachVM")]
@@ -127,6 +127,12 @@ namespace Alvovio.Diag.Ui.Net3
         internal void CloseSfdcUpload()
         {
             AttachVM = null;
+        }
+
+        /// <summary>A page ends the save: the overlay closes.</summary>
+        public void Close(ViewModel page)
+        {
+            base.Close(this);
         }
 
         internal void RefreshUi()

@@ -110,6 +110,12 @@ namespace Alvovio.Diag.Ui.Net3
             get { return _DebuggableProducts.TrueForAny(p => p.IsChecked == true && p.EnabledDebugSettings != null); }
         }
 
+        /// <summary>A page ends the wizard: the overlay closes.</summary>
+        public void Close(ViewModel page)
+        {
+            base.Close(this);
+        }
+
         public new void RefreshUi()
         {
             base.RefreshUi();

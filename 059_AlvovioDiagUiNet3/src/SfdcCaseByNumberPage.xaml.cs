@@ -9,6 +9,17 @@ using Alvovio.Help.Pings;
 
 namespace Alvovio.Diag.Ui.Net3
 {
+	public partial class SfdcCaseByNumberPage
+	{
+		public SfdcCaseByNumberPage()
+		{
+			InitializeComponent();
+			LayoutRoot.DataContext = ViewModel = new SfdcCaseByNumberPageVM(this);
+		}
+
+		internal SfdcCaseByNumberPageVM ViewModel { get; private set; }
+	}
+
 	/// <summary>
 	/// Page for looking up one case by its number; a failed lookup or a rejected case always
 	/// returns to the cases list.

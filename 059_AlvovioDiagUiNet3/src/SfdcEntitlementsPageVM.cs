@@ -10,7 +10,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Sfdc;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Ui.ViewModel.Widget;
 using Alvovio.Diag.Ui.Net3.SfdcWidgets;
 
 namespace Alvovio.Diag.Ui.Net3

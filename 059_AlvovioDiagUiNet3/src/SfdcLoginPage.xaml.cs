@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Sfdc;
-using Alvovio.Diag.Ui.ViewModel.Widget;
 using Alvovio.Diag.Ui.Net3.SfdcWidgets;
 
 namespace Alvovio.Diag.Ui.Net3

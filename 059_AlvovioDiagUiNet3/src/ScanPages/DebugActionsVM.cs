@@ -684,7 +684,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 
             // Settings and the ping are saved before the reboot request, because the app shuts
             // down once the reboot is accepted.
-            return AppUi.Current.EnableReboot(AppUi.RebootType.DebugMode, askFirst: true);
+            return AppUi.Current.EnableReboot(AppUi.RebootType.DebugMode, blocking: true);
         }
         #endregion
 

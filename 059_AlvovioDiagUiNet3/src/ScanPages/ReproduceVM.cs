@@ -12,6 +12,7 @@ using Alvovio.Help;
 using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
 using Timer = System.Windows.Threading.DispatcherTimer;
+using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

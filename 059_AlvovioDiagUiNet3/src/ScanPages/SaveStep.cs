@@ -1,6 +1,7 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.UI;
+using Alvovio.Help;
 using System.Windows;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages

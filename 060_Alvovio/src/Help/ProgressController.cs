@@ -4,7 +4,8 @@ namespace Alvovio.Help
 {
     /// <summary>
     /// Progress of one part of a background job ("Overall", "Script"). Each change is reported
-    /// through the worker with the percent done and this controller as the user state.
+    /// through the worker with the percent done and a ProgressMessage of this controller as the
+    /// user state.
     /// </summary>
     public class ProgressController
     {
@@ -28,6 +29,8 @@ namespace Alvovio.Help
         /// <summary>A message shown untranslated.</summary>
         public string Message { get { return _Message; } set { _Message = value; _MessageLTID = null; Report(); } }
         public string ProgressLTID { get { return _ProgressLTID; } set { _ProgressLTID = value; Report(); } }
+        /// <summary>Percent done; null for a spinner or while the range is unknown.</summary>
+        public long? Position { get { return (Mode == ProgressModeType.Spinner || _Range <= 0) ? (long?)null : _Value * 100 / _Range; } }
 
         public void Reset(ProgressModeType mode, string operation, long range, int update_step = 1)
         {
@@ -66,7 +69,7 @@ namespace Alvovio.Help
         void Report()
         {
             if (_Bw != null && _Bw.WorkerReportsProgress)
-                _Bw.ReportProgress(_Range > 0 ? (int)(_Value * 100 / _Range) : 0, this);
+                _Bw.ReportProgress(_Range > 0 ? (int)(_Value * 100 / _Range) : 0, new ProgressMessage(Name, this));
         }
     }
 }
