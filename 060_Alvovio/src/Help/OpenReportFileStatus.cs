@@ -27,6 +27,7 @@ namespace Alvovio.Help
         NotOpened = ~Opened,
         NotClosed = ~Closed,
         NotCollecting = ~Collecting,
+        File = Opened,
         Done = Opened,
     }
 }
