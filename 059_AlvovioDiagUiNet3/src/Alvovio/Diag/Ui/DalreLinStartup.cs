@@ -15,6 +15,7 @@ using Alvovio.Help.Globals;
 using Alvovio.Help.UI;
 using Alvovio.Help.Pings;
 using Alvovio.Help.Settings;
+using ProductStatus = Alvovio.Diag.Database.ProductStatus;
 
 namespace Alvovio.Diag.Ui
 {
@@ -373,7 +374,7 @@ namespace Alvovio.Diag.Ui
             {
                 using (Db db = Alvovio.Diag.Framework.App.Current.Sdb.OpenDb())
                 {
-                    showBefore = db.Get<bool>("IsHelpfulDisplayed", true);
+                    showBefore = DbVar.Get<bool>(db, "IsHelpfulDisplayed", true);
                 }
             }
             catch
@@ -496,8 +497,8 @@ namespace Alvovio.Diag.Ui
                                 {
                                     // Sums command durations in seconds from the start and end
                                     // times; one command from 10:00:00 to 10:00:05 adds 5.
-                                    topCmds.TotalSecs = db.ExecuteScalar<long>("SELECT SUM((strftime('%s',EndTime_LTH) - strftime('%s',StartTime_LTH))) from sdcmdtbl");
-                                    System.Data.DataTable maxTable = db.ExecuteRows("SELECT (strftime('%s',EndTime_LTH) - strftime('%s',StartTime_LTH)) as Secs, source_lth from sdcmdtbl order by Secs desc limit 10");
+                                    topCmds.TotalSecs = Sql.ExecuteScalar<long>(db, "SELECT SUM((strftime('%s',EndTime_LTH) - strftime('%s',StartTime_LTH))) from sdcmdtbl");
+                                    System.Data.DataTable maxTable = Sql.ExecuteRows(db, "SELECT (strftime('%s',EndTime_LTH) - strftime('%s',StartTime_LTH)) as Secs, source_lth from sdcmdtbl order by Secs desc limit 10");
                                     foreach (System.Data.DataRow row in maxTable.Rows)
                                     {
                                         // Rows are ordered by longest first and each row
