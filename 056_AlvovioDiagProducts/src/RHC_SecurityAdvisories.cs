@@ -9,7 +9,8 @@ namespace Alvovio.Diag.Products
         : ParameterizedReporter
     {
         public enum ReportType { ProductAdvisory, ProductAlert,
-            ProductVer = ProductAdvisory }; // EPConsole: the advisories of its installed version
+            ProductVer = ProductAdvisory, // EPConsole: the advisories of its installed version
+            Client = ProductAdvisory }; // the EPClient report's name for its product's advisories
 
         public ReportType TypeOfReport { get; set; }
         

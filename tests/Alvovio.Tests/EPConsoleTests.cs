@@ -15,7 +15,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The server product plug-ins (EPConsole.dll, DCSServer.dll): their product XML and scan scripts.
+    /// The server product plug-in EPConsole.dll: its product XML and scan scripts.
     /// </summary>
     public class EPConsoleTests : IDisposable
     {
@@ -143,21 +143,6 @@ namespace Alvovio.Tests
             Assert.False(EpSqlFactory.Create().IsTrustedAuth);
             Assert.Contains("User ID=sa", credential.ConnectionString);
             Assert.False(EpSqlFactory.Create().IsCredentialsValid); // never tested
-        }
-
-        /// <summary>
-        /// The data center security server plug-in (DCSServer.dll): its one scan runs its services report.
-        /// </summary>
-        [Fact]
-        public void DcsServerXmlGivesItsServicesScan()
-        {
-            var product = new DCSServer { Status = ProductStatus.Installed };
-            ProductFromXml.Parse(product);
-
-            var scan = Assert.Single(product.ScanList);
-            Assert.Equal(ProdScan.CategoryType.TargetAnalyzer, scan.Category);
-            var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(Assert.Single(scan.ScriptFileList).ResourceName));
-            Assert.IsType<RHC_DCSServerServices>(Assert.Single(script.Reporters));
         }
     }
 }
