@@ -28,5 +28,6 @@ namespace Alvovio.Help
         NotClosed = ~Closed,
         NotCollecting = ~Collecting,
         File = Opened,
+        Done = Opened,
     }
 }
