@@ -6,11 +6,10 @@ using System.Data;
 using System.Text;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Framework.Win.Interop;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
 #endregion
 
@@ -55,7 +54,7 @@ namespace Alvovio.Diag.Products
             set { }
         }
 
-        public override Alvovio.Help.Database.ProductType Type
+        public override Alvovio.Diag.Database.ProductType Type
         {
             get { return ProductType.Manual; }
             set { }
@@ -83,7 +82,7 @@ namespace Alvovio.Diag.Products
 
         #region methods
 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // Written before SetStatus, with a fixed name, so it is recorded even when no master
             // server is found.
@@ -96,7 +95,7 @@ namespace Alvovio.Diag.Products
             {
                 var summaryNameSpace =assembly.GetManifestResourceNames();
                 assembly.GetManifestResourceStream("Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml");
-                new Alvovio.Diag.Tables.FlowDoc("NetBackup Master Server Summary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml"), new Alvovio.Diag.Framework.ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.NbuMaster).ToString()).Write(Db);
+                new Alvovio.Diag.Tables.FlowDoc("NetBackup Master Server Summary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml"), new Alvovio.Diag.Framework.ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.NBU).ToString()).Write(Db);
             }
             new Alvovio.Diag.Tables.BrileRoLink(Alvovio.Diag.Tables.BrileRoLink.Key.Website, "NBU_LT", "NBU.0", (int)Brand).Write(Db);
         }

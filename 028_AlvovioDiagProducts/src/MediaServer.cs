@@ -3,11 +3,10 @@
 using System;
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Win.Interop;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
 #endregion
 
@@ -42,7 +41,7 @@ namespace Alvovio.Diag.Products
             set { }
         }
 
-        public override Alvovio.Help.Database.ProductType Type
+        public override Alvovio.Diag.Database.ProductType Type
         {
             get { return ProductType.Manual; }
             set { }
@@ -78,7 +77,7 @@ namespace Alvovio.Diag.Products
 
         #region methods
 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // Status must be set before the summary document is written, because the document is
             // written only for an installed product.
@@ -88,7 +87,7 @@ namespace Alvovio.Diag.Products
                 var assembly = System.Reflection.Assembly.GetExecutingAssembly();
                 var summaryNameSpace =assembly.GetManifestResourceNames();
                 assembly.GetManifestResourceStream("Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml");
-                new Tables.FlowDoc("NBUMediaSummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml"), new ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.NbuMedia).ToString()).Write(Db);
+                new Tables.FlowDoc("NBUMediaSummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml"), new ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.EMM).ToString()).Write(Db);
             }
 
             // Uses ProductName after SetStatus, so the recorded value is the name chosen there, or

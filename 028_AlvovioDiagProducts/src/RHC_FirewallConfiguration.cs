@@ -1,8 +1,5 @@
-using Alvovio.Help.Database;
-using Alvovio.Diag.LibShared;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Products.Nbu;
-using ListitemTuple = Alvovio.Diag.Lib.Tuple<int, string>;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -1,9 +1,7 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.LibShared;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.RegistryNs;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
 namespace Alvovio.Diag.Products
 {

@@ -7,7 +7,7 @@ using System.Net.NetworkInformation;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Microsoft.Win32;
 using System.Security;
 using System.Linq;
@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Products
         {
             string description = String.Empty;
             // Missing admin rights is an Error; the account name appears in both messages.
-            if (AdminUserInfo.CheckCurrentUserPrivileges())
+            if (Framework.WinApi.OsApi.IsUserAnAdmin())
             {
                 description = LtString.Format("NBUHasUserRight_LT", System.Security.Principal.WindowsIdentity.GetCurrent().Name.ToString());
                 AddTest(new RptTestSingleCol("UserRights", SdRptTbl.StatusType.Ok, description));

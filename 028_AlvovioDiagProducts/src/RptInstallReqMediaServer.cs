@@ -1,13 +1,14 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.NetworkInformation;
 using System.Security.Principal;
 using System.Windows.Forms;
+using SystemInformation = System.Windows.Forms.SystemInformation;
 using static Alvovio.Diag.Framework.SdOs;
 using static Alvovio.Diag.Os.StRegValue;
 using static Alvovio.Diag.Os.CpuInfo;
@@ -21,9 +22,9 @@ namespace Alvovio.Diag.Products
     /// </summary>
     public class RptInstallReqMediaServer : RptSystemRequirements
     {
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Installation; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Installation; }
         }
 
         public override string ShortName
@@ -113,7 +114,7 @@ namespace Alvovio.Diag.Products
         {
             string msgKey;
 
-            if (AdminUserInfo.CheckCurrentUserPrivileges())
+            if (Framework.WinApi.OsApi.IsUserAnAdmin())
             {
                 msgKey = "EMMHasUserRight_LT";
                 string message = LtString.Format(msgKey, new object[] { WindowsIdentity.GetCurrent().Name.ToString() });

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Alvovio.Cpit;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
-using Alvovio.Help.Database.ProdScan;
-using Alvovio.Framework;
-using Alvovio.Cpit.CPSvc;
+using Alvovio.Diag.Database.ProdScan;
 using Microsoft.Win32;
+using DirectoryInfo = System.IO.DirectoryInfo;
 
 
 namespace Alvovio.Diag.Products
@@ -21,9 +19,9 @@ namespace Alvovio.Diag.Products
     {
         private string _Title = "MasterServerOkStatus_LT";
 
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Product; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Product; }
         }
         public override string ShortName
         {
@@ -174,9 +172,9 @@ namespace Alvovio.Diag.Products
     {
         private string _Title = "NBDBLogFile_LT";
 
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Product; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Product; }
         }
 
         public override string Overview
@@ -289,9 +287,9 @@ namespace Alvovio.Diag.Products
     {
         private string _Title = "NetworkConnectionTest_LT";
 
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Product; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Product; }
         }
         public override string ShortName
         {

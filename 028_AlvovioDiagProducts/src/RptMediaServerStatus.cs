@@ -1,7 +1,7 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
@@ -16,9 +16,9 @@ namespace Alvovio.Diag.Products
     /// </summary>
     public class RptMediaServerStatus : Alvovio.Diag.Framework.Reporter
     {
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.Installation; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.Installation; }
         }
 
         public override string Overview

@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Products
                 string privateTmpPath = App.Current.PrivateTempDir + "\\NBULicense.JSON";
 
                 //Use of FileInfo to read from NBULicense.JSON 
-                Alvovio.Diag.Os.FileInfo FileInfo = Alvovio.Diag.Os.FileInfo.LookupByPath(Db, privateTmpPath, Alvovio.Diag.Framework.SystemView.Host);
+                Alvovio.Diag.Os.FileInfo FileInfo = (Alvovio.Diag.Os.FileInfo)Alvovio.Diag.Os.FileInfo.LookupByPath(Db, privateTmpPath, Alvovio.Diag.Framework.SystemView.Host);
                 var file_content = FileInfo.CollectedText;
                 // The keys loop below assumes the JSON held a "keys" array; a missing file or
                 // missing array leaves nothing to iterate over.

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Cpit;
-using Alvovio.Cpit.CPSvc;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 

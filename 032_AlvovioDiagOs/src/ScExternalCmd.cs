@@ -29,7 +29,9 @@ namespace Alvovio.Diag.Os
             SDB,
             SDBZ,
             TempDir, // left in the temp folder, not collected
-            DatabaseDest = SDB, SdbzDest = SDBZ
+            DatabaseDest = SDB, SdbzDest = SDBZ,
+            // NBU's license tool: its output file in the private temp folder, collected as text into the session database
+            Private = SDB,
         }
 
         public int ProcessTimeOut { get; set; }

@@ -18,6 +18,9 @@ namespace Alvovio.Diag.Tables
             public const ExpandBy None = ExpandBy.None;
             // SSR: a path with the process's environment variables (%ProgramData%)
             public const ExpandBy Venv = ExpandBy.DosProcessVar;
+            // NBU: %programfiles% (the process's environment) and %windir% (the machine's)
+            public const ExpandBy EnvVariables = ExpandBy.DosProcessVar;
+            public const ExpandBy SystemVariables = ExpandBy.DosSystemVar;
         }
 
         // Methods

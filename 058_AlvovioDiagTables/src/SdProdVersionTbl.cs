@@ -252,6 +252,8 @@ namespace Alvovio.Diag.Tables
             OutOfSupport = NotSupported, Deprecated = EndOfLife,
             // the SSR recognized versions: an older release still supported
             Prior = Supported,
+            // the NBU recognized versions: releases with answers, releases without
+            GoodAnswers = Supported, NoAnswers = NotSupported,
         }
 
     } // class SdProdVersionTbl

@@ -123,6 +123,8 @@ namespace Alvovio.Diag.Tables {
       Paused = 7,
       // the EPMP update report's name
       ServiceRunning = Running,
+      // the NBU report's name for a service it has not looked up yet
+      NotInstalled = Unknown,
     };
 
     /// <summary>

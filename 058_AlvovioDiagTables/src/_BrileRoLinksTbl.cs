@@ -120,6 +120,8 @@ namespace Alvovio.Diag.Tables
             ProductsHelp, VersionsHelp,
             // the SSR product's links (its editions' and its name's)
             LaunchUrlBegin = 30, LaunchUrlEnd = 31,
+            // the NBU products' link
+            Website = 32,
         }
         #endregion
     }

@@ -97,6 +97,9 @@ namespace Alvovio.Diag.Framework {
 			Rhel72,
 			// the SSR system requirements' names
 			Win8 = Win8Client, Win8_1 = Win81, Win2008_2 = Win2008R2, Win2012_2 = Win2012R2,
+			// the NBU reports' names
+			Vista = WinVista, WinServ2008 = Win2008, WindowsServer2003 = Win2003, WindowsServer2008 = Win2008,
+			WindowsServer2008R2 = Win2008R2, Windows2008_R2 = Win2008R2, WindowsServer2012 = Win2012,
 		}
 
 		public enum OsArchitecture {
@@ -109,7 +112,9 @@ namespace Alvovio.Diag.Framework {
 			// other names callers use for the same two values
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
 			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
-			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32
+			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32,
+			// the NBU reports' names
+			Os32 = Win32, Os64 = Win64,
 		}
 
 		public enum OsPlatformType {

@@ -64,6 +64,9 @@ namespace Alvovio.Diag.Os
             }
         }
 
+        /// <summary>The view of the system's own registry and files (the native view).</summary>
+        public static SystemView StView { get { return SystemView.Native; } }
+
         public PlatformID Platform { get; set; }
         public int EditionId { get; set; }
         public string ServicePack { get; set; }
