@@ -65,7 +65,8 @@ namespace Alvovio.Diag.Tables
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
             // the SSR collectors log a caught exception with this
             Stopped = CmdError,
-
+            // the EV collectors' names
+            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

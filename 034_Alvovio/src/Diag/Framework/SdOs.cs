@@ -100,6 +100,10 @@ namespace Alvovio.Diag.Framework {
 			// the NBU reports' names
 			Vista = WinVista, WinServ2008 = Win2008, WindowsServer2003 = Win2003, WindowsServer2008 = Win2008,
 			WindowsServer2008R2 = Win2008R2, Windows2008_R2 = Win2008R2, WindowsServer2012 = Win2012,
+			// names EPConsole's reports use
+			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
+			// names the EV install requirements use
+			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012,
 		}
 
 		public enum OsArchitecture {
