@@ -6,7 +6,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Win = Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Win;
 
 namespace Alvovio.Diag.Products
 {
@@ -32,10 +31,10 @@ namespace Alvovio.Diag.Products
             }
         }
 
-        private static Help.Database.ProdScan.CategoryType[] AdvScanCategories = { 
-            Help.Database.ProdScan.CategoryType.backup_exec,
-            Help.Database.ProdScan.CategoryType.backup_exec2,
-            Help.Database.ProdScan.CategoryType.backup_exec_11d };
+        private static Diag.Database.ProdScan.CategoryType[] AdvScanCategories = { 
+            Diag.Database.ProdScan.CategoryType.backup_exec,
+            Diag.Database.ProdScan.CategoryType.backup_exec2,
+            Diag.Database.ProdScan.CategoryType.backup_exec_11d };
 
         #region Product Description
         /*
@@ -60,10 +59,10 @@ namespace Alvovio.Diag.Products
             get { return ProductNameLong; }
         }
 
-        public override Help.Database.ProductType Type
+        public override Diag.Database.ProductType Type
         {
             set {  }
-            get { return Help.Database.ProductType.single; }
+            get { return Diag.Database.ProductType.single; }
         }
 
         public override bool IsDisplayed
@@ -133,7 +132,7 @@ namespace Alvovio.Diag.Products
         //
         // Determines if Backup exec is on the current system.
         // 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             //
             // Mark product as existent/non-existent
@@ -146,7 +145,7 @@ namespace Alvovio.Diag.Products
             // SetStatus resets Status to not_installed before probing, so a failed or absent job
             // engine path always leaves the product marked not installed and skips install
             // folders, the summary document, debug mode and the RId values.
-            if (SetStatus() == Help.Database.ProductStatus.installed)
+            if (SetStatus() == Diag.Database.ProductStatus.installed)
             {
                 WriteInstallDir();
 
@@ -171,7 +170,7 @@ namespace Alvovio.Diag.Products
             //
             // PING
             //
-            if (Status == Help.Database.ProductStatus.installed && Version.CompareTo("13.0") >= 0)
+            if (Status == Diag.Database.ProductStatus.installed && Version.CompareTo("13.0") >= 0)
             {
                 // The DIO ping reads values from the collected registry table, so it is sent only
                 // when the key collection fails; after a successful collection no DIO ping is
@@ -260,12 +259,12 @@ namespace Alvovio.Diag.Products
             }
         }
 
-        public override IEnumerable<Help.Database.ProdScan.CategoryType> CategoriesWithAdvancedScanOptions
+        public override IEnumerable<Diag.Database.ProdScan.CategoryType> CategoriesWithAdvancedScanOptions
         {
             get { return AdvScanCategories; }
         }
 
-        public override void DisplayUiExt(Help.UiProperties.UiDotNetType dotNet, IEnumerable<Help.Database.ProdScan.CategoryType> scan_categories)
+        public override void DisplayUiExt(Help.UiProperties.UiDotNetType dotNet, IEnumerable<Diag.Database.ProdScan.CategoryType> scan_categories)
         {
 
             if (dotNet == Alvovio.Help.UiProperties.UiDotNetType.win_forms)
@@ -273,13 +272,13 @@ namespace Alvovio.Diag.Products
                 // The categories are copied to a list so they can be searched with Contains
                 // several times; the scan UI still receives the original sequence. Only Windows
                 // Forms is handled, and other UI types load nothing.
-                List<Help.Database.ProdScan.CategoryType> categories = new List<Help.Database.ProdScan.CategoryType>(scan_categories);
+                List<Diag.Database.ProdScan.CategoryType> categories = new List<Diag.Database.ProdScan.CategoryType>(scan_categories);
 
                 // scan extensions
                 if (
-                    categories.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec) ||
-                    categories.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec2) ||
-                    categories.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec_11d)
+                    categories.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec) ||
+                    categories.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec2) ||
+                    categories.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec_11d)
                     )
                 {
                     try
@@ -293,7 +292,7 @@ namespace Alvovio.Diag.Products
                     catch { }
                 }
 
-                if (categories.Contains(Alvovio.Help.Database.ProdScan.CategoryType.debug_logging))
+                if (categories.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.debug_logging))
                 {
                     try
                     {
@@ -403,20 +402,20 @@ namespace Alvovio.Diag.Products
                 Ui.AppUi.Current.Displayed = Ui.AppUi.UiType.dialog;
             }
         }
-        private Help.Database.ProductStatus SetStatus()
+        private Diag.Database.ProductStatus SetStatus()
         {
-            Status = Help.Database.ProductStatus.not_installed;
+            Status = Diag.Database.ProductStatus.not_installed;
 
             try
             {
-                FileInfo fi = FileInfo.CollectFromPathInRegistry(
+                FileInfo fi = (Alvovio.Diag.Os.FileInfo)FileInfo.CollectFromPathInRegistry(
                     Db,
                     @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\BackupExecJobEngine",
                     "ImagePath", SystemView.both);
 
                 if (FsObject.IsPresent(fi))
                 {
-                    Status = Help.Database.ProductStatus.installed;
+                    Status = Diag.Database.ProductStatus.installed;
                     // The version comes from the file version of the job engine executable named
                     // in the service ImagePath, not from the product's registry entries.
                     Version = fi.Version.Version;
@@ -484,30 +483,30 @@ namespace Alvovio.Diag.Products
             {
                 // All lookups share one try block, so the first failure leaves that path and every
                 // later one as empty strings; MapDir is still called with whatever was read.
-                DirectoryInfo d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v + "\\Install", "Path", SystemView.both);
+                DirectoryInfo d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v + "\\Install", "Path", SystemView.both);
                 InstallPath = d.NativePath;
                 // 12.5
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.both);
                 LogsDebugPath = d.NativePath;
                 // 12.0
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.both);
                 DataPath = d.NativePath;
                 // 12.0
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.both);
                 CatDataPath = d.NativePath;
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.both);
                 JobLogsPath = d.NativePath;
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.both);
                 // GetDirectoryName strips the last segment, so these map the parent of the stored
                 // path, for example "C:\A\etc" becomes "C:\A".
                 PDDEPath = System.IO.Path.GetDirectoryName(d.NativePath);
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Alternate Data Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Alternate Data Path", SystemView.both);
                 DR_AltPath = System.IO.Path.GetDirectoryName(d.NativePath);
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Data Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Data Path", SystemView.both);
                 DRDataPath = System.IO.Path.GetDirectoryName(d.NativePath);
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Installed", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Installed", SystemView.both);
                 DRInstallPath = System.IO.Path.GetDirectoryName(d.NativePath);
-                d = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Path", SystemView.both);
                 DRPath = System.IO.Path.GetDirectoryName(d.NativePath);
             }
             catch (Exception ex)
@@ -530,7 +529,7 @@ namespace Alvovio.Diag.Products
             MapDir(SystemView.both, DR_AltPath, "BE.Folder.DISRECALT");
         }
 
-        private void BE_DisplayUiExt(Ui.AppUi.DotNet dotNet, Ui.UiProductScans uiProductScan)
+        private void BE_DisplayUiExt(Help.UiProperties.UiDotNetType dotNet, Ui.UiProductScans uiProductScan)
         {
             // Adapts the app UI event to the overload below, passing the checked scan categories
             // and the scan object.
@@ -538,23 +537,23 @@ namespace Alvovio.Diag.Products
         }
 
         public void BE_DisplayUiExt(
-            App.UiDotNetType dotNet,
-            IEnumerable<Help.Database.ProdScan.CategoryType> categories,
+            Help.UiProperties.UiDotNetType dotNet,
+            IEnumerable<Diag.Database.ProdScan.CategoryType> categories,
             Ui.UiProductScans scans)
         {
-            List<Help.Database.ProdScan.CategoryType> categoriesList = new List<Help.Database.ProdScan.CategoryType>(categories);
+            List<Diag.Database.ProdScan.CategoryType> categoriesList = new List<Diag.Database.ProdScan.CategoryType>(categories);
 
             // scan extensions
             if ((
-                    categoriesList.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec) ||
-                    categoriesList.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec2) ||
-                    categoriesList.Contains(Alvovio.Help.Database.ProdScan.CategoryType.backup_exec_11d)
+                    categoriesList.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec) ||
+                    categoriesList.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec2) ||
+                    categoriesList.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.backup_exec_11d)
                 ) &&
                 Ui.AppUi.Current.SelectedProductsShortName.Contains(BE_MEDIA_SERVER.ProductShortName))
             {
                 switch (dotNet)
                 {
-                    case Diag.Framework.App.UiDotNetType.win_forms:
+                    case Help.UiProperties.UiDotNetType.win_forms:
                         try
                         {
                             if (scans != null)
@@ -582,14 +581,14 @@ namespace Alvovio.Diag.Products
             }
 
             // debug logging
-            bool contains = categoriesList.Contains(Alvovio.Help.Database.ProdScan.CategoryType.debug_logging);
+            bool contains = categoriesList.Contains(Alvovio.Diag.Database.ProdScan.CategoryType.debug_logging);
             // Debug logging is not tied to product selection here; choosing the debug_logging
             // category alone is enough to load the debug UI.
             if (contains)
             {
                 switch (dotNet)
                 {
-                    case Diag.Framework.App.UiDotNetType.win_forms:
+                    case Help.UiProperties.UiDotNetType.win_forms:
                         try
                         {
                             if (scans != null)

@@ -6,21 +6,18 @@ using System.IO;
 using System.Data;
 using System.Xml.Linq;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.WinDbg;
-using Alvovio.Diag.Framework.WinCom;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using SD.LanguagePack.Localization;
 
 using Alvovio.Help;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using static Alvovio.Help.UiProperties;
 using FileInfo = Alvovio.Diag.Os.FileInfo;
 using DirectoryInfo = Alvovio.Diag.Os.DirectoryInfo;
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {
@@ -86,7 +83,7 @@ namespace Alvovio.Diag.Products
             AppUi.Current.DisplayUiExt +=new AppUi.DisplayUiExtEventHandler(BE_DisplayUiExt);
         }
 
-        public override void FindProduct()
+        public override void CollectProduct()
         {
             // This runs before the install check, so the dynamic disk ping is sent even when the
             // agent is absent.
@@ -173,7 +170,7 @@ namespace Alvovio.Diag.Products
             {
                 // Native64On32 reads the native registry view, so a 32-bit host still sees the
                 // 64-bit service entry.
-                FileInfo accelerator_file = FileInfo.CollectFromPathInRegistry(Db, "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\services\\BackupExecAgentAccelerator", "ImagePath", SystemView.Native64On32);
+                FileInfo accelerator_file = (Alvovio.Diag.Os.FileInfo)FileInfo.CollectFromPathInRegistry(Db, "HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\services\\BackupExecAgentAccelerator", "ImagePath", SystemView.Native64On32);
                 if (FsObject.IsPresent(accelerator_file))
                 {
                     Status = ProductStatus.Installed;
@@ -232,28 +229,28 @@ namespace Alvovio.Diag.Products
             try
             {
                 {
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v_path + @"\Install", "Path", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v_path + @"\Install", "Path", SystemView.Native64On32);
                     pth1 = di.NativePath;
                 }
                 {
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.Native64On32);
                     pth2 = di.NativePath;
                 }
                 {
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.Native64On32);
                     pth3 = di.NativePath;
                 }
                 {
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.Native64On32);
                     pth4 = di.NativePath;
                 }
                 {
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.Native64On32);
                     pth5 = di.NativePath;
                 }
                 {
                     // Can't seem to find a key for BE so getting the PDDE path instead
-                    DirectoryInfo di = DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.Native64On32);
+                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.Native64On32);
                     // EtcPath points inside the PDDE tree, so its parent directory is what gets
                     // mapped.
                     string dd = Path.GetDirectoryName(di.NativePath);
@@ -292,7 +289,7 @@ namespace Alvovio.Diag.Products
             catch (Exception) { }
         }
 
-        void BE_DisplayUiExt(AppUi.DotNet dotNet, UiProductScans uiProductScan)
+        void BE_DisplayUiExt(Help.UiProperties.UiDotNetType dotNet, UiProductScans uiProductScan)
         {
             bool Data = uiProductScan.Checked.Contains(CategoryType.Storage) || uiProductScan.Checked.Contains(CategoryType.FileCat) || uiProductScan.Checked.Contains(CategoryType.SystemRecovery);
             // When BE_MS is also selected, the agent does not load the UI, which keeps the options
@@ -304,8 +301,8 @@ namespace Alvovio.Diag.Products
             {
                 // The .NET 2 UI gets no extension. Unlisted values also fall through without
                 // loading.
-                case AppUi.DotNet.Dotnet2: return;
-                case AppUi.DotNet.Dotnet4:
+                case Help.UiProperties.UiDotNetType.Dotnet2: return;
+                case Help.UiProperties.UiDotNetType.Dotnet4:
                     try
                     {
                         ScanUiExt.Load("BackupExecUi3.dll", "Alvovio.Diag.Products.BackupExecUi3", this, uiProductScan);

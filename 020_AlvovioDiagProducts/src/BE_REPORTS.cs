@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Controls;
 using Alvovio.Diag.Products.EventIdReportHelp;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
 namespace Alvovio.Diag.Products
 {

@@ -3,7 +3,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Products

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Diag.Products
 {

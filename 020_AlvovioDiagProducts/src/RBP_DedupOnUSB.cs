@@ -30,9 +30,9 @@ namespace Alvovio.Diag.Products
             get { return "BE_MS"; }
         }
 
-        public override Alvovio.Help.Database.ProdScan.CategoryType Category
+        public override Alvovio.Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.BackupandRestore; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.BackupandRestore; }
         }
 
         public override string Overview

@@ -4,7 +4,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 
 namespace Alvovio.Diag.Products
 {
@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Products
 
         public override CategoryType Category
         {
-            get { return Alvovio.Help.Database.ProdScan.CategoryType.BackupandRestore; }
+            get { return Alvovio.Diag.Database.ProdScan.CategoryType.BackupandRestore; }
         }
 
         public override string Overview

@@ -47,9 +47,9 @@ namespace Alvovio.Diag.Products
        /// <summary>
         /// Category for the report.
        /// </summary>
-       public override Help.Database.ProdScan.CategoryType Category 
+       public override Diag.Database.ProdScan.CategoryType Category 
         {
-            get { return Help.Database.ProdScan.CategoryType.Config; } 
+            get { return Diag.Database.ProdScan.CategoryType.Config; } 
         }
 
         /// <summary>

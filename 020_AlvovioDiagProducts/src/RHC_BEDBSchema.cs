@@ -29,9 +29,9 @@ namespace Alvovio.Diag.Products
         /// <summary>
         /// Category for the report.
         /// </summary>
-        public override Help.Database.ProdScan.CategoryType Category
+        public override Diag.Database.ProdScan.CategoryType Category
         {
-            get { return Help.Database.ProdScan.CategoryType.Install; }
+            get { return Diag.Database.ProdScan.CategoryType.Install; }
         }
 
         /// <summary>

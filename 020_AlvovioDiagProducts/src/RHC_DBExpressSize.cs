@@ -1,7 +1,6 @@
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Msft;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System;
@@ -184,7 +183,7 @@ namespace Alvovio.Diag.Products
                 {
                     flag = sqlInstVersionEdition.SQLVersion.ToLower().Contains(Str_SQL2k8R2.ToLower());
                     SQLDatUID = sqlInstVersionEdition.SQLFileUID;
-                    fileInfo = FileInfo.Lookup(Db, SQLDatUID);
+                    fileInfo = (Alvovio.Diag.Os.FileInfo)FileInfo.Lookup(Db, SQLDatUID);
                 }
             }
             catch (Exception ex)

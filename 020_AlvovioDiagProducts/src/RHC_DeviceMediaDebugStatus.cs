@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
-using Alvovio.Diag.Msft;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Database = Alvovio.Help.Database;

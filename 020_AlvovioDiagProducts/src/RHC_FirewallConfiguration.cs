@@ -3,7 +3,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Win;
 using Database = Alvovio.Help.Database;
 
 namespace Alvovio.Diag.Products

@@ -5,9 +5,9 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Diag.Products
 {

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 using Microsoft.Win32;
 

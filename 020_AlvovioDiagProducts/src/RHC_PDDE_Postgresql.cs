@@ -5,9 +5,9 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 
-using CategoryType = Alvovio.Help.Database.ProdScan.CategoryType;
+using CategoryType = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 
 
@@ -163,7 +163,7 @@ namespace Alvovio.Diag.Products
                 {
                     // The pid file path is fixed relative to the configured database path.
                     String strPidFilePath = String.Format(@"{0}\databases\pddb\data\postmaster.pid", DatabasePath);
-                    FileInfo fpidFile = FileInfo.CollectByPath(Db, strPidFilePath, SystemView.Native);
+                    FileInfo fpidFile = (Alvovio.Diag.Os.FileInfo)FileInfo.CollectByPath(Db, strPidFilePath, SystemView.Native);
                     if (FsObject.IsPresent(fpidFile))
                         result = true;
                 }

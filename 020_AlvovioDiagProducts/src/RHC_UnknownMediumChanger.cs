@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Grid;

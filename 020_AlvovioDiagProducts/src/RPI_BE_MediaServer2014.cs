@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Win = Alvovio.Diag.Framework.Win;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework.Win;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 
 namespace Alvovio.Diag.Products
 {

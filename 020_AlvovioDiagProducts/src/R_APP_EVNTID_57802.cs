@@ -4,7 +4,7 @@ using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using System;
 using System.Data;
 using System.Collections.Generic;
@@ -434,7 +434,7 @@ namespace Alvovio.Diag.Products
                     // The properties are static, so the object passed as target is ignored. Each
                     // value is expanded as a path before the lookup.
                     string sExpVal = Expand.Value(Db, Expand.By.Path, Prop.GetValue(Props.GetType(), null).ToString());
-                    DirectoryInfo diVerify = DirectoryInfo.LookupByPath(Db, sExpVal, SystemView.Active64);
+                    DirectoryInfo diVerify = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupByPath(Db, sExpVal, SystemView.Active64);
                     if (!diVerify.Exists)
                     {
                         bResults = false;

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
+using Grid = Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 namespace Alvovio.Diag.Products
 {
 	/// <summary>
@@ -182,7 +183,7 @@ namespace Alvovio.Diag.Products
             // counts as missing.
             foreach (BEDB_BtoD b2d in B2DFolders)
             {
-                DirectoryInfo dir = DirectoryInfo.LookupByPath(Db, b2d.DevPath, SystemView.Logged_On_User);
+                DirectoryInfo dir = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupByPath(Db, b2d.DevPath, SystemView.Logged_On_User);
 
                 if (!dir.Exists)
                 {

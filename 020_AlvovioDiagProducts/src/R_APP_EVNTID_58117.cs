@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using System.Diagnostics;
 using Alvovio.Diag.Products.EventIdReportHelp;
-using Alvovio.Diag.Framework.CE;
 
 namespace Alvovio.Diag.Products
 {

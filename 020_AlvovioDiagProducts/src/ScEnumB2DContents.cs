@@ -3,7 +3,7 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Os;
-using Alvovio.Diag.Os.Tables;
+using Alvovio.Diag.Products.BEDB;
 
 namespace Alvovio.Diag.Products
 {
@@ -13,7 +13,7 @@ namespace Alvovio.Diag.Products
     /// </summary>
     class ScEnumB2DContents : Collector
     {
-        public FileInfoCollector.CollectType CollectType { get; set; }
+        public Framework.CollectType CollectType { get; set; }
 
         public bool CollectFiles { get; set; }
 

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using Alvovio.Diag.Os.Tables;
 using Alvovio.Diag.Tables;
 using PathHelper = System.IO.Path;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
+using Alvovio.Help.DC;
 
 
 namespace Alvovio.Diag.Products
@@ -18,13 +18,13 @@ namespace Alvovio.Diag.Products
         List<string> _HtmlGroups = new List<string>() { "BE.JobLogs.Html" };
         string _Xsl = string.Empty;
 
-        FileInfoCollector _FileInfoCollector;
+        IFileInfoCollector _FileInfoCollector;
 
         /// <summary>
         /// After the base collection, looks up the collected display stylesheet and, if it has
         /// text, advances progress once per collected item before writing the HTML list view.
         /// </summary>
-        protected override void PostCollect(FileInfoCollector collector)
+        protected override void PostCollect(IFileInfoCollector collector)
         {
             base.PostCollect(collector);
             // Kept so WriteFile1 can attach the generated HTML files to this same collection.
@@ -37,7 +37,7 @@ namespace Alvovio.Diag.Products
                 ScriptItem scItem;
                 if (ScriptItemList.TryGetValue("DisplayXsl", out scItem))
                 {
-                    Diag.Os.FileInfo xslFileInfo = Diag.Os.FileInfo.Lookup(Db, (scItem as ScBinaryFile).FileUID);
+                    Diag.Os.FileInfo xslFileInfo = (Alvovio.Diag.Os.FileInfo)Diag.Os.FileInfo.Lookup(Db, (scItem as ScBinaryFile).FileUID);
                     // When the stylesheet file was not collected, neither the progress pass nor
                     // the view is written.
                     if (Diag.Os.FsObject.IsPresent(xslFileInfo))
@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Products
         {
             try
             {
-                Diag.Os.FileInfo fileInfo = Diag.Os.FileInfo.Lookup(Db, fileId);
+                Diag.Os.FileInfo fileInfo = (Alvovio.Diag.Os.FileInfo)Diag.Os.FileInfo.Lookup(Db, fileId);
 
                 var fileData = fileInfo.CollectedText;
 

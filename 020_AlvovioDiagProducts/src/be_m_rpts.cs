@@ -4,11 +4,10 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using Microsoft.Win32;
-using Alvovio.Help.Database;
+using Alvovio.Diag.Database;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Grid;
-using Alvovio.Diag.Helpers;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
@@ -486,7 +485,7 @@ namespace Alvovio.Diag.Products
         {
           // The same applies to the service's file record. A missing file record counts as a
           // non-vendor driver.
-          service = Alvovio.Diag.Os.FileInfo.Lookup (Db, serviceInfo.FileId);
+          service = (Alvovio.Diag.Os.FileInfo)Alvovio.Diag.Os.FileInfo.Lookup (Db, serviceInfo.FileId);
         }
         catch
         {

@@ -46,6 +46,8 @@ namespace Alvovio.Diag.Os
             Subkeys = SubKeys, Recursive = SubKeys, Keys = SubKeys, All = SubKeys,
             // 037 MsftExchange: the subkey names only
             Name = KeyOnly,
+            // BackupExec's key and all below it
+            recurse = SubKeys,
         }
         #endregion
 

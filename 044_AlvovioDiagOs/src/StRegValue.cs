@@ -31,6 +31,11 @@ namespace Alvovio.Diag.Os
 	// Snapshot registry value item.
 	public class StRegValue
 	{
+		public static bool IsPresent(StRegValue value)
+		{
+			return StRegValueExtension.IsPresent(value);
+		}
+
 		#region construction and internals
 
 		// Creates an instance from a registry value read off the registry. In this case,

@@ -21,6 +21,9 @@ namespace Alvovio.Diag.Tables
             // NBU: %programfiles% (the process's environment) and %windir% (the machine's)
             public const ExpandBy EnvVariables = ExpandBy.DosProcessVar;
             public const ExpandBy SystemVariables = ExpandBy.DosSystemVar;
+            // BackupExec: a path as it is, and a path with the process's environment variables
+            public const ExpandBy none = ExpandBy.None;
+            public const ExpandBy Path = ExpandBy.DosProcessVar;
         }
 
         // Methods

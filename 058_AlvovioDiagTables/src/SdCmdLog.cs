@@ -58,6 +58,11 @@ namespace Alvovio.Diag.Tables
     /// </summary>
     public class CmdLogEntry : SdCmdLog
     {
+        public CmdLogEntry(object source, SdCmdLogTbl.EntryType type, string message)
+            : this(new ObjectName(source), type, message)
+        {
+        }
+
         public CmdLogEntry(ObjectName source, SdCmdLogTbl.EntryType type, string message)
         {
             this.Source = source;

@@ -65,6 +65,8 @@ namespace Alvovio.Diag.Tables
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
             // the SSR collectors log a caught exception with this
             Stopped = CmdError,
+            // the BackupExec collectors and reports log their failures and caught exceptions with these
+            ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
         };

@@ -196,6 +196,8 @@ namespace Alvovio.Diag.Tables
             Na = NA,
             // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
             Problem = RanOk, Nothing = RanOk, Stopped = RanError,
+            // the BackupExec collectors and reports: not run yet, a run that went well, a component not installed, a bad result, a warning
+            Idle = HasNotRun, UnSet = HasNotRun, success = RanOk, COMP_NOT_INSTALLED = CantRun, BadResult = RanError, Warn = Warning,
             // EPConsole's collector and reports
             InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk,
             // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped

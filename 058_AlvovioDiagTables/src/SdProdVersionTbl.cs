@@ -254,6 +254,8 @@ namespace Alvovio.Diag.Tables
             Prior = Supported,
             // the NBU recognized versions: releases with answers, releases without
             GoodAnswers = Supported, NoAnswers = NotSupported,
+            // the BackupExec recognized versions: the supported releases and the newest one
+            bash = Supported, dash = Current, Tracked = Current,
             // the names the EV, CA and DA recognized versions use: a release out of support, one before the listed ones
             Valid = Supported, Discontinued = EndOfLife, Legacy = EndOfLife, Unrecognized = Unknown, DocOnly = Unknown,
         }

@@ -125,6 +125,8 @@ namespace Alvovio.Diag.Tables {
       ServiceRunning = Running,
       // the NBU report's name for a service it has not looked up yet
       NotInstalled = Unknown,
+      // the BackupExec PDDE report's name for a service that is installed and not running
+      INSTALLED = Stopped,
       // the EV reports' names (the Win32 SERVICE_* state names)
       UNKNOWN = Unknown, RUNNING = Running, STATE_STOPPED = Stopped, STATE_STARTING = StartPending, STATE_STOPPING = StopPending, STATE_RUNNING = Running, STATE_CONTINUEING = ContinuePending, STATE_PAUSING = PausePending, STATE_PAUSED = Paused,
     };

@@ -122,6 +122,8 @@ namespace Alvovio.Diag.Tables
             LaunchUrlBegin = 30, LaunchUrlEnd = 31,
             // the NBU products' link
             Website = 32,
+            // the BackupExec media server's links
+            first = 33, db0 = 34,
         }
         #endregion
     }

@@ -1,6 +1,5 @@
 using System;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Data;
 
 namespace Alvovio.Diag.Products.BEDB
 {

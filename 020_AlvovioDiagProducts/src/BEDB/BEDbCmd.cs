@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Data;
 
 namespace Alvovio.Diag.Products.BEDB
 {

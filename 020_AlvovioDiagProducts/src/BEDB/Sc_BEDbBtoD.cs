@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Products.BEDB
                 // quotes are doubled so a name containing one stays inside the SQL literal, and a
                 // null name becomes an empty string.
                 string sql = string.Format(QUERY_BTOD_DEV, 5, (_BEDatabase._SystemName ?? string.Empty).Replace("'", "''"), 1);
-                DataTable BEDBdt = Sql.ExecuteRows(_BEDatabase, sql, DbException.Throw);
+                DataTable BEDBdt = Sql.ExecuteRows(_BEDatabase, sql, DbException.Throw.Yes);
 
                 foreach (DataRow r in BEDBdt.Rows)
                 {
@@ -87,7 +87,7 @@ namespace Alvovio.Diag.Products.BEDB
                     uint DevID = Convert.ToUInt32(r[FDevID]);
                     // DevID is an unsigned integer, so only digits reach the SQL text.
                     sql = string.Format(QUERY_BTOD_DATA, DevID);
-                    DataTable BEDBdataRows = Sql.ExecuteRows(_BEDatabase, sql, DbException.Throw);
+                    DataTable BEDBdataRows = Sql.ExecuteRows(_BEDatabase, sql, DbException.Throw.Yes);
 
                     foreach (DataRow dataRow in BEDBdataRows.Rows)
                     {
@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Products.BEDB
                         // collection at that row. Rows inserted before it stay.
                         isql.AddField(BEDB_BtoDTbl.BEDB_BtoD_AllocateMaxSz_LTH,
                             Convert.ToBoolean(dataRow[dProp]));
-                        isql.Insert(DbException.Throw);
+                        isql.Insert(DbException.Throw.Yes);
                     }
                 }
             }

@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Products.BEDB
         {
             try
             {
-                DataTable BEDBdt = Sql.ExecuteRows(BEDatbase, BEDBQuery, DbException.Throw);
+                DataTable BEDBdt = Sql.ExecuteRows(BEDatbase, BEDBQuery, DbException.Throw.Yes);
                 GetAndWriteData(db, BEDBdt);
                 WriteViews(db);
             }
@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Products.BEDB
                         r[FpartNAME].ToString());
                     sql.AddField(BEDB_DataPartitionTbl.BEDB_DataPartition_PartitionGUID_LTH,
                         r[FpartGUID].ToString()); 
-                    sql.Insert(DbException.Throw);
+                    sql.Insert(DbException.Throw.Yes);
                 }
             }
             catch (Exception e)

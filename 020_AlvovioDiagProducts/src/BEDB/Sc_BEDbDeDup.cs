@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Products.BEDB
                 // Single quotes are doubled so the name stays inside the SQL literal, and a null
                 // name becomes an empty string.
                 string sql = string.Format(BEDBQuery, (ServName ?? string.Empty).Replace("'", "''"));
-                DataTable BEDBdt = Sql.ExecuteRows(BEDatbase, sql, DbException.Throw);
+                DataTable BEDBdt = Sql.ExecuteRows(BEDatbase, sql, DbException.Throw.Yes);
                 GetAndWriteData(db, BEDBdt);
                 WriteViews(db);
             }
@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Products.BEDB
                     // ServName is written as it was read, even when it is null.
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_ServerName_LTH, ServName);
 
-                    sql.Insert(DbException.Throw);
+                    sql.Insert(DbException.Throw.Yes);
                 }
             }
             catch (Exception e)

@@ -449,6 +449,7 @@ namespace Alvovio.Help {
             Net2Ui = V2, Net3 = V3, Net3Ui = V3, Wpf = V3,
             V2ForSdvUi = V2,
             V3ForSdvUi = V3,
+            Dotnet2 = V2,
         }
         // ===============================================================
         public bool InvokeUiThread (Alvovio.Diag.SdAction fn, bool wait = false)

@@ -20,5 +20,6 @@ namespace Alvovio.Diag.Framework
         Virtual,        // Microsoft Virtual Disk bus. WS08 (Windows Server 2008)
         FileBackedVirtual,// Virtual File-Backed Disk. WS08R2 (Windows Server 2008 R2)
         Spaces,            // Storage Space Disk. W2012 (Windows Server 2012)
+        Usb = USB,
     }
 }

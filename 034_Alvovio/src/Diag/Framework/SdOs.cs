@@ -100,6 +100,9 @@ namespace Alvovio.Diag.Framework {
 			// the NBU reports' names
 			Vista = WinVista, WinServ2008 = Win2008, WindowsServer2003 = Win2003, WindowsServer2008 = Win2008,
 			WindowsServer2008R2 = Win2008R2, Windows2008_R2 = Win2008R2, WindowsServer2012 = Win2012,
+			// the BackupExec install requirements' names
+			Client32_XP = WinXP, Client32_Vista = WinVista, Client64_Vista = WinVista, Client32_Win7 = Win7, Client64_Win7 = Win7,
+			Client32_Win8 = Win8Client, Client64_Win8 = Win8Client, Server32_2008 = Win2008, Server64_2008 = Win2008,
 			// names EPConsole's reports use
 			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
 			// names the EV install requirements use
