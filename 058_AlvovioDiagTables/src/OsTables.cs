@@ -53,7 +53,9 @@ namespace Alvovio.Diag.Tables
 			EnvVar = Dos_Process, Environment = Dos_Process, // 038's reports
 			// EPClient reads the Windows folder CommonApplicationData
 			PROGRAM_DATA_DIR = WindowFolders,
-			Env = Dos_Process, // EPConsole reads COMPUTERNAME
+			Env = Dos_Process, // EPConsole reads COMPUTERNAME; Syvenor's folder map: an environment variable
+			// Syvenor's folder map: a Windows folder
+			Folders = WindowFolders
 		}
 
 		public static T Get<T>(Db db, VarType type, string lookupName, MatchType matchType = MatchType.Equal)

@@ -69,6 +69,9 @@ namespace Alvovio.Diag.Tables
             ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            // Syvenor's debug switch
+            SD_FAILURE = CmdError,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

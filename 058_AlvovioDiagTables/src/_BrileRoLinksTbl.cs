@@ -124,6 +124,8 @@ namespace Alvovio.Diag.Tables
             Website = 32,
             // the BackupExec media server's links
             first = 33, db0 = 34,
+            // the application name, product name and help file links PELVEZO writes
+            AppName = 27, ProductName = 28, HelpFile = 29,
         }
         #endregion
     }

@@ -107,6 +107,10 @@ namespace Alvovio.Diag.Framework {
 			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
 			// names the EV install requirements use
 			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012,
+			// PELVEZO's install requirements
+			WinServer2003 = Win2003, WinServer2008 = Win2008, WinServer2008R2 = Win2008R2, WinServer2012 = Win2012, WinServer2012R2 = Win2012R2, WinServer2016 = Win2016,
+			WinSrv2008 = Win2008, WinSrv2012 = Win2012, WinSrv2012R2 = Win2012R2,
+			WinSrv2008r2Xx64 = Win2008R2, WinSrv2012Xx64 = Win2012, WinSrv2012R2Xx64 = Win2012R2,
 		}
 
 		public enum OsArchitecture {
