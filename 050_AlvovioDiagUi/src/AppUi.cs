@@ -86,6 +86,9 @@ namespace Alvovio.Diag.Ui
         /// <summary>The products' proactive-service menu blocks (the UI's ProactiveServiceMenu shows them).</summary>
         public List<ICustomMenuItems> ProactiveServiceMenuItems { get; } = new List<ICustomMenuItems>();
 
+        /// <summary>The short names of the products whose debug logging the user turned on (the scan options page sets it).</summary>
+        public List<string> DebugEnabledProducts { get; set; } = new List<string>();
+
         /// <summary>The short names of the products the user selected (checked) in ProductList.</summary>
         public List<string> SelectedProductsShortName
         {

@@ -53,6 +53,8 @@ namespace Alvovio.Diag.Tables
             Started,
             // a scan read from the product XML: offered, not yet run (set ToRun when chosen)
             Enable,
+            // a BackupExec script that always runs: shown checked and locked
+            AlwaysRun = 6,
         }
 
         #endregion

@@ -35,6 +35,8 @@ namespace Alvovio.Diag.Database
         LiveUpdate = AlvovioComponent,
         Tools = AlvovioComponent,
         Database = ThirdParty,
-        Other = ThirdParty
+        Other = ThirdParty,
+        // the BackupExec media server's type
+        single = AlvovioProduct,
     }
 }
