@@ -63,6 +63,15 @@ namespace Alvovio.Diag.Framework
         {
         }
 
+        /// <summary>
+        /// A database of the given type, named as the EV collectors name it: SQL Server, through
+        /// SqlServerFactory (the factory OpenMSSQLWithConnectString switches to).
+        /// </summary>
+        public CommonDb(Alvovio.Help.DBType dbType)
+            : this(dbType == Alvovio.Help.DBType.SQLServer ? new Alvovio.Help.SqlServerFactory() : throw new NotSupportedException(dbType.ToString()))
+        {
+        }
+
         public CommonDb(Alvovio.Help.IDbFactory dbFactory, ObjectName source)
         {
             Source = source;

@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Products
             {
                 // A missing key throws, and the empty catch reports that as not installed.
                 using (Win.RegKey regKeyInstall = Win.RegKey.Open(
-                    keyPath:    @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Discovery Accelerator\Install",
+                    full_path:    @"HKEY_LOCAL_MACHINE\SOFTWARE\ALRIDEX\Discovery Accelerator\Install",
                     view:       SystemView.Orig)
                 )
                 {

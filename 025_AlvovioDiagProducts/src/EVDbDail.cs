@@ -11,6 +11,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using DirectoryInfo = System.IO.DirectoryInfo;
 using Alvovio.Diag.Framework.WinApi;
 using System.Messaging;
 

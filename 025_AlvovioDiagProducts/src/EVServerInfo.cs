@@ -66,7 +66,7 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception e)
             {
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Output,  e.Message).Write(Db);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Output,  e.Message).Write(Db);
             }
         }
 
@@ -169,7 +169,7 @@ namespace Alvovio.Diag.Products
             if (tblAdvidx != null)
             {
                 string variable, sValue;
-                SdKeyValue.Status status = SdKeyValueTbl.Status.Gather;
+                SdKeyValueTbl.Status status = SdKeyValueTbl.Status.Gather;
 				string svrAdvIndexLookup = string.Format("EVServerInfoAdvIdx{0}", index);
 
 				foreach (DataRow row in tblAdvidx.Rows)

@@ -73,6 +73,12 @@ namespace Alvovio.Diag.Products
         public const string EVARCHIVETYPE = "EVArchiveType";
     }
 
+    /// <summary>The product short name the Domino policy collectors file their values under.</summary>
+    public static class GlobalNames
+    {
+        public const string EV = Products.EV.ProductShortName;
+    }
+
     internal enum TimePeriodUnits
     {
         Days,

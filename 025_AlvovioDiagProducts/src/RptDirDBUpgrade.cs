@@ -190,7 +190,7 @@ namespace Alvovio.Diag.Products
             if (!string.IsNullOrEmpty(this.SchemaVersion))
             {
                 SdVersion vers = new SdVersion(SdVersion.Type.Sql, this.SchemaVersion);
-                SdVersion evVersion = SdProd.GetVersion(Database, "EV");
+                SdVersion evVersion = new SdVersion(SdVersion.Type.Complete, SdProd.GetVersion(Database, "EV"));
                 // A schema at or above the product version means the upgrade has been applied.
                 // That case is recorded as healthy, and the space check is skipped.
                 if (SdVersion.IsResultGreaterThanOrEqual(vers.CompareTo(evVersion)))

@@ -102,10 +102,9 @@ namespace Alvovio.Diag.Products
             try
             {
                 Sql sql = new Sql(Db, EventLogTbl.ToString());
-                // Log name, source and event type must match exactly. The source value includes
-                // its trailing space, so trimming it would change which rows match.
+                // Log name, source and event type must match exactly.
                 sql.Where.And(EventLogTbl.LogName_LTH, SqlWhere.Operator.Equals, "Alvovio Enterprise Vault");
-                sql.Where.And(EventLogTbl.Source_LTH, SqlWhere.Operator.Equals, "Enterprise Vault ");
+                sql.Where.And(EventLogTbl.Source_LTH, SqlWhere.Operator.Equals, "Enterprise Vault");
                 sql.Where.And(EventLogTbl.EventTypeI, SqlWhere.Operator.Equals, (int)System.Diagnostics.EventLogEntryType.Error);
                 // Newest first, so when several events share a first message line, the one
                 // reported is the most recent.

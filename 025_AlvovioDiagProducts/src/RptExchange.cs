@@ -1,4 +1,5 @@
 using Alvovio.Diag.Framework;
+using Grid = Alvovio.Diag.Framework.Grid;
 using Alvovio.Diag.Tables;
 using System;
 using System.Collections.Generic;
@@ -191,7 +192,7 @@ namespace Alvovio.Diag.Products
             if (serverVersion.ExchangeVersion.Equals("Exchange version not found") || serverVersion.ExchangeType == EVExchangeCollector.ExchangeServerVersionType.Unknown)
             {
                 ExchServerVersionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error,
-                   LtString.Format("NOEXCHANGEVERSION_LT", serverVersion.ExchangeName), LtString.LongWordWrap);
+                   LtString.Format("NOEXCHANGEVERSION_LT", serverVersion.ExchangeName), Grid.TextCell.WrapType.Wrap);
             }
             else
             {
@@ -227,7 +228,7 @@ namespace Alvovio.Diag.Products
                     EVExchStr = LtString.Format("EXCHANGENOTSUPPORTED_LT", serverVersion.ExchangeVersion, serverVersion.ExchangeName);
                 }
 
-                ExchServerVersionTest.AddTest(EVExchRes, LtString.GetText(EVExchStr), LtString.LongWordWrap);
+                ExchServerVersionTest.AddTest(EVExchRes, LtString.GetText(EVExchStr), Grid.TextCell.WrapType.Wrap);
             }
         }
 
@@ -240,13 +241,13 @@ namespace Alvovio.Diag.Products
             if (permission.HasPermission)
             {
 
-                ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok, LtString.Format("EXCHANGEPERMISSION_LT", VSA, exchName), LtString.LongWordWrap);
+                ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok, LtString.Format("EXCHANGEPERMISSION_LT", VSA, exchName), Grid.TextCell.WrapType.Wrap);
 
             }
             else
             {
                 ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error,
-                      LtString.Format("EXCHANGENOPERMISSION_LT", VSA, exchName), LtString.LongWordWrap);
+                      LtString.Format("EXCHANGENOPERMISSION_LT", VSA, exchName), Grid.TextCell.WrapType.Wrap);
             }
 
             // Counter is static, so the organisation check runs only once for the first server
@@ -280,18 +281,18 @@ namespace Alvovio.Diag.Products
                     if (ver >= 10666 && ver < 12640)
                     {
                         ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok,
-                           LtString.Format("ACTIVEDIRECTORYORGOK_LT", VSA, adFullName, "Exchange Server 2007"), LtString.LongWordWrap);
+                           LtString.Format("ACTIVEDIRECTORYORGOK_LT", VSA, adFullName, "Exchange Server 2007"), Grid.TextCell.WrapType.Wrap);
                     }
                     else if (ver >= 12640)
                     {
                         ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok,
-                            LtString.Format("ACTIVEDIRECTORYORGOK_LT", VSA, adFullName, "Exchange Server 2010 or later"), LtString.LongWordWrap);
+                            LtString.Format("ACTIVEDIRECTORYORGOK_LT", VSA, adFullName, "Exchange Server 2010 or later"), Grid.TextCell.WrapType.Wrap);
                     }
                 }
                 else
                 {
                     ExchPermissionTest.AddTest(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error,
-                           LtString.Format("ACTIVEDIRECTORYORGNOTOK_LT", VSA, adFullName, ""), LtString.LongWordWrap);
+                           LtString.Format("ACTIVEDIRECTORYORGNOTOK_LT", VSA, adFullName, ""), Grid.TextCell.WrapType.Wrap);
                 }
             }
             Counter++;

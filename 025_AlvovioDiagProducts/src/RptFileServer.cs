@@ -83,7 +83,7 @@ namespace Alvovio.Diag.Products
             {
                 // Any failure here is logged only. The results gathered so far are still returned
                 // below.
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error, e.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, e.Message).Write(Database);
             }
             // Runs on success and on failure, so the caller always gets exactly four results in a
             // fixed order.
@@ -147,7 +147,7 @@ namespace Alvovio.Diag.Products
                 {
                     // A failed file lookup is logged at debug level only. The cluster decision
                     // then rests on the registry probe alone.
-                    new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Debug, "Exception Caught in GetRemoteFileInfo: " + e.Message).Write(Database);
+                    new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "Exception Caught in GetRemoteFileInfo: " + e.Message).Write(Database);
                 }
                 // The first two branches cover every combination of the two flags, so in practice
                 // the result is either an info row or an OK row.
@@ -172,7 +172,7 @@ namespace Alvovio.Diag.Products
             {
                 // Any failure, including the registry connection, still produces an info row
                 // rather than an error.
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Debug, "Exception Caught in FSACluster: " + ex.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "Exception Caught in FSACluster: " + ex.Message).Write(Database);
                 FSAClusterTest.AddTest(SdRptTbl.StatusType.Info, LtString.Format("FSAClusterINFO_LT", FSServer), TextCell.WrapType.Add);
             }
 

@@ -59,9 +59,9 @@ namespace Alvovio.Diag.Products
             isIISInstalled = false;
 			try
 			{
-				if(SdProd.IsInstalled(Database, SdProd.ProductShortName.IIS.ToString()) == true)
+				if(SdProd.IsInstalled(Database, SdProd.ProductShortName.MsftIIS.ToString()) == true)
 				{
-					String sVersion = SdProd.GetVersion(Database, SdProd.ProductShortName.IIS.ToString());
+					String sVersion = SdProd.GetVersion(Database, SdProd.ProductShortName.MsftIIS.ToString());
 					IISVer = new SdVersion(SdVersion.Type.BuildNumber,sVersion);
 					isIISInstalled = true;
 	                // For example, IIS 7.0 counts as supported for versions before EV10 but as an
@@ -98,7 +98,7 @@ namespace Alvovio.Diag.Products
 			{
                 // A failure is logged only, with no test row. isIISInstalled may already be true
                 // at that point.
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error, e.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, e.Message).Write(Database);
 			}
         }
 
@@ -200,7 +200,7 @@ namespace Alvovio.Diag.Products
             }
             catch(Exception e)
             {
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error, e.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, e.Message).Write(Database);
             }
             if (bExists == false)
             {
@@ -232,11 +232,11 @@ namespace Alvovio.Diag.Products
             }
             catch (ManagementException me)
             {
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error, "MEX Exception" + me.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "MEX Exception" + me.Message).Write(Database);
             }
             catch (Exception e)
             {
-                new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Error, "Exception" + e.Message).Write(Database);
+                new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "Exception" + e.Message).Write(Database);
             }
             return bExists;
         }

@@ -1211,7 +1211,7 @@ namespace Alvovio.Diag.Products
                 // If the SystemRoot variable is missing, sysroot is null and the exception is
                 // caught and reported as MMCErr.
                 string path = sysroot.Value + @"\System32\mmc.exe";
-                FileInfo mmcExe = FileInfo.LookupByPath(Db, path, SystemView.Native);
+                FileInfo mmcExe = (FileInfo)FileInfo.LookupByPath(Db, path, SystemView.Native);
                 if (mmcExe == null || !mmcExe.Exists)
                 {
                     test.AddTest(SdRptTbl.StatusType.Fail, "MMCErr_LT", TextCell.WrapType.NoWrappingAndPadding);

@@ -418,9 +418,9 @@ using Alvovio.Diag.Framework.Win;
             bool rpt = false;
             try
             {
-                if (Tables.SdProd.IsInstalled(Db, Tables.SdProd.ProductShortName.IIS.ToString()))
+                if (Tables.SdProd.IsInstalled(Db, Tables.SdProd.ProductShortName.MsftIIS.ToString()))
                 {
-                    string version = Tables.SdProd.GetVersion(Db, Tables.SdProd.ProductShortName.IIS.ToString());
+                    string version = Tables.SdProd.GetVersion(Db, Tables.SdProd.ProductShortName.MsftIIS.ToString());
                     SdVersion iisver = new SdVersion(SdVersion.Type.Two, version);
                     // Only an IIS version of 7.5 or higher passes. An installed but older IIS
                     // fails, and an IIS that is not installed fails with a different message.

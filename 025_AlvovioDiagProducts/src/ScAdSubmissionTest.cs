@@ -80,7 +80,7 @@ namespace Alvovio.Diag.Products
             catch (Exception ex)
             {
                 // Mark command as corrupted in command log.
-                (new CmdLogEntry(Source, CmdLogEntry.EntryType.ExpectedOther, ex.Message)).Write(Db);
+                (new CmdLogEntry(Source, SdCmdLogTbl.EntryType.ExpectedOther, ex.Message)).Write(Db);
                 // Corrupt, not Error, marks a failure after the connection and file were opened.
                 return SdCmdTbl.Status.Corrupt;
             }
@@ -127,7 +127,7 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception ex)
             {
-                (new CmdLogEntry(Source, CmdLogEntry.EntryType.ExpectedOther, ex.Message)).Write(Db);
+                (new CmdLogEntry(Source, SdCmdLogTbl.EntryType.ExpectedOther, ex.Message)).Write(Db);
             }
 
         }
@@ -202,7 +202,7 @@ namespace Alvovio.Diag.Products
             {
                 // The entry is created but not written, so this failure does not reach the command
                 // log.
-                new CmdLogEntry(new ObjectName("ScTaskStatus"), CmdLogEntry.EntryType.ExpectedOther, ex.Message);
+                new CmdLogEntry(new ObjectName("ScTaskStatus"), SdCmdLogTbl.EntryType.ExpectedOther, ex.Message);
                 return "";
             }
         }

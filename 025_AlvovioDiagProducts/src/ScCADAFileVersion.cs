@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Products
                     if (file.EndsWith(".exe") || file.EndsWith(".dll"))
                         {
                         // The x64 flag lets the version lookup follow the running architecture.
-                        FileSystem.VersionInfo ver = FileSystem.GetVersionInfo(file, (App.Current.Architecture == SdOs.OsArchitecture.x64) ? true : false);
+                        Framework.WinApi.FileSystem.VersionInfo ver = Framework.WinApi.FileSystem.GetVersionInfo(file, (App.Current.Architecture == SdOs.OsArchitecture.x64) ? true : false);
                         if (ver != null)
                             {
                             this.fileCollector.AppendToFile(string.Format("{0}  {1}", file, ver.FileVersion));

@@ -66,7 +66,7 @@ namespace Alvovio.Diag.Products
         {
             // Reads back the file that CheckCenteraServerAccess produced under the same counter
             // value. If the ping did not run, there is no file and nothing is written.
-            FileInfo fi = FileInfo.LookupByPath(Db, Path.Combine(App.Current.PrivateTempDir, "CenteraResult" + counter.ToString() + ".txt"), SystemView.ThisOs);
+            FileInfo fi = (FileInfo)FileInfo.LookupByPath(Db, Path.Combine(App.Current.PrivateTempDir, "CenteraResult" + counter.ToString() + ".txt"), SystemView.ThisOs);
             if (fi != null && fi.Exists)
             {
 
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Products
                     scmd.ExeOptions = "/S /C " + runexe;
                     scmd.RunUnrestricted = true;
                     new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Info, scmd.OutputFilename);
-                    scmd.FileDestination = ScExternalCmd.CollectionDestType.PrivateTempDir;
+                    scmd.FileDestination = ScExternalCmd.CollectionDestType.TempDir;
                     scmd.DirInArchive = "Misc Files";
                     scmd.Collect(this);
                 }

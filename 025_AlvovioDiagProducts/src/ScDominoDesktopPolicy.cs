@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception ex)
             {
-                (new CmdLogEntry(Source, CmdLogEntry.EntryType.ExpectedOther, ex.Message)).Write(Db);
+                (new CmdLogEntry(Source, SdCmdLogTbl.EntryType.ExpectedOther, ex.Message)).Write(Db);
             }
             // Reached only after an exception.
             return SdCmdTbl.Status.Corrupt;

@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception ex)
             {
-                (new CmdLogEntry(Source, CmdLogEntry.EntryType.ExpectedOther, ex.Message)).Write(Db);
+                (new CmdLogEntry(Source, SdCmdLogTbl.EntryType.ExpectedOther, ex.Message)).Write(Db);
             }
             return SdCmdTbl.Status.Corrupt;
         }

@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Products
             {
             ScTextFile TextFile = new ScTextFile();
             TextFile.Path = Path;
-            TextFile.Format = FsFiles.FormatType.WindowsText;
+            TextFile.Format = FormatType.WindowsText;
             TextFile.SystemView = SystemView.kGroups;
             TextFile.AllowExecutables = false;
             TextFile.AutoError = ScriptItem.ErrorHandling.Warning;

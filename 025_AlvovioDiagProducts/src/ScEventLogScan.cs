@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Products
             SdSystem System = DbVarClass<SdSystem>.Lookup(this.Db, App.Current.ExecutionDir);
             // Systems newer than Windows XP use the .evtx format, so the extension of the backup
             // file follows the OS type.
-            if (System.OsType > SdSystem.OsTypeCode.WinXP)
+            if (System.OsType > Framework.SdOs.OsType.WinXP)
                 {
                 //For Vista and above we need to copy the file with .evtx extension
                 EventLogFilePath = string.Format("{0}\\{1}.evtx", App.Current.PrivateTempDir, LogName);
@@ -62,7 +62,7 @@ namespace Alvovio.Diag.Products
 
             ScTextFile EVTextFile = new ScTextFile();
             EVTextFile.Path = EventLogFilePath;
-            EVTextFile.ExpandBy = Expand.By.None;
+            EVTextFile.ExpandBy = ExpandBy.None;
             EVTextFile.SystemView = SystemView.kApplications;
             ViewTextFileList ViewItem = new ViewTextFileList();
             ViewItem.Path = "DataByApplication_LT\\Alvovio_LT\\EV_LT\\AllFiles_LT";

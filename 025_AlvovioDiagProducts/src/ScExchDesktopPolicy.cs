@@ -158,7 +158,7 @@ namespace Alvovio.Diag.Products
 									// it is looked up here, once for every type-1 row. From EV9
 									// on, 0 reads "Full" and anything else "Light". Before that, 0
 									// reads "Normal (DCOM)" and anything else "HTTP-only".
-									double version = SdProd.GetVersion(Db, "EV");
+									string version = SdProd.GetVersion(Db, "EV");
 									EVVersionType iVersion = EVUtils.GetEVVersionType(version);
 									if (iVersion >= EVVersionType.EV9)
 									{

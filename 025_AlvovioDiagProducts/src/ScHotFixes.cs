@@ -63,8 +63,8 @@ namespace Alvovio.Diag.Products
 
                 Sql sql = new Sql(this.Db, FsFileVersion.ToString());
                 sql.AddFields(new string[] { FsDirectories.Path_LTH.ToString(), FsFiles.Filename_LTH.ToString(), FsFileVersion.FileVersion_LTH.ToString() });
-                sql.Join(Sql.JoinType.INNER, FsFiles.UID, FsFileVersion.FileUIDFK);
-                sql.Join(Sql.JoinType.INNER, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
+                sql.Join(Sql.JoinType.Inner, FsFiles.UID, FsFileVersion.FileUIDFK);
+                sql.Join(Sql.JoinType.Inner, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
                 sql.Where = new SqlWhere("ProductName_LTH ='Enterprise Vault'");
                 // A file is listed as hotfixed only when its file version differs from the product
                 // version, so a hotfix that keeps the same version string is not listed.
@@ -73,8 +73,8 @@ namespace Alvovio.Diag.Products
 
                 sql = new Sql(this.Db, FsFileVersion.ToString());
                 sql.AddFields(new string[] { FsDirectories.Path_LTH.ToString(), FsFiles.Filename_LTH.ToString(), FsFileVersion.FileVersion_LTH.ToString() });
-                sql.Join(Sql.JoinType.INNER, FsFiles.UID, FsFileVersion.FileUIDFK);
-                sql.Join(Sql.JoinType.INNER, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
+                sql.Join(Sql.JoinType.Inner, FsFiles.UID, FsFileVersion.FileUIDFK);
+                sql.Join(Sql.JoinType.Inner, FsDirectories.UID, FsFiles.ParentDirectory_LTH);
                 sql.Where = new SqlWhere("ProductName_LTH ='Enterprise Vault'");
                 new ScGridView(sql, new ObjectName(this), "DataByApplication_LT\\Alvovio_LT\\EV_LT\\AllFiles_LT\\FileVersion_LT").Write(this.Db);
 

@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Products
                     Os.FileInfoCollector directory = new Os.FileInfoCollector( Db );
                     //
                     // Create the File collector  for our HTML Doc
-                    Os.TextFileCollector file = new Os.TextFileCollector( FileNameWithPath, SystemView.Collected, Tables.FsFiles.FormatType.Html );
+                    Os.TextFileCollector file = new Os.TextFileCollector( FileNameWithPath, SystemView.Collected, FormatType.Html );
                     //
                     // Collect the file, the function will return the id the file was stored
                     Int64 fileID = file.Collect( Db, directory );
@@ -63,7 +63,7 @@ namespace Alvovio.Diag.Products
                         fileView.FileId = fileID;
                         //
                         // Make sure it is set as a HTML
-                        fileView.Format = Tables.FsFiles.FormatType.Html;
+                        fileView.Format = FormatType.Html;
                         // Set the path
                         fileView.Path = ViewPath;
                         //

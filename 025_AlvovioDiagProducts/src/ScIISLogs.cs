@@ -81,12 +81,12 @@ namespace Alvovio.Diag.Products
                     // any subdirectory below it, such as the per-site W3SVC folders. Both are
                     // limited to the last Logdays days.
                     dirTop.Path = Path.Combine(LogFileDirectory, "*.log");
-                    dirTop.ExpandBy = Expand.By.Files;
+                    dirTop.ExpandBy = ExpandBy.Files;
                     dirTop.SystemView = SystemView.Collected;
                     dirTop.LastDays = Logdays;
                     ScTextFile dirBot = new ScTextFile();
                     dirBot.Path = Path.Combine(LogFileDirectory, "**\\*.log");
-                    dirBot.ExpandBy = Expand.By.Files;
+                    dirBot.ExpandBy = ExpandBy.Files;
                     dirBot.SystemView = SystemView.Collected;
                     dirBot.LastDays = Logdays;
 
@@ -276,9 +276,9 @@ namespace Alvovio.Diag.Products
                     filecollector.AppendNewLine();
                     filecollector.AppendNewLine();
 
-                    // All virtual directories are loaded again for each site. Only those whose
-                    // metabase path starts with the site's path are listed under it.
-                    ICollection<IISDir> vDirs = Tables.IISDir.GetVirtualDirectories(Db);
+                    // The site's virtual directories; only those whose metabase path starts with
+                    // the site's path are listed under it.
+                    ICollection<IISDir> vDirs = iisDir.GetVirtualDirectories(Db);
                     if ((vDirs != null) && (vDirs.Count > 0))
                     {
                         foreach (IISDir iisVDir in vDirs)

@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Products
             catch (Exception ex)
             {
                 // Mark command as corrupted in command log.
-                (new CmdLogEntry(Source, CmdLogEntry.EntryType.ExpectedOther, ex.Message)).Write(Db);
+                (new CmdLogEntry(Source, SdCmdLogTbl.EntryType.ExpectedOther, ex.Message)).Write(Db);
             }
             // Reached only after an exception; success returns from inside the try.
             return SdCmdTbl.Status.Error;

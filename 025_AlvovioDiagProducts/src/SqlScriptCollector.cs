@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Products
             {
                 Os.ScTextFile sqlResultFile = new Os.ScTextFile();
                 sqlResultFile.Path = filename;
-                sqlResultFile.ExpandBy = Tables.Expand.By.None;
+                sqlResultFile.ExpandBy = ExpandBy.None;
                 sqlResultFile.SystemView = SystemView.Default;
                 Os.ViewTextFile viewResultFile = null;
                 if (string.IsNullOrEmpty(ViewPath) == false)

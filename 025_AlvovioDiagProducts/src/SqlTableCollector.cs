@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Products
             {
                 Os.ScTextFile sqlResultFile = new Os.ScTextFile();
                 sqlResultFile.Path = filename;
-                sqlResultFile.ExpandBy = Tables.Expand.By.None;
+                sqlResultFile.ExpandBy = ExpandBy.None;
                 sqlResultFile.SystemView = SystemView.Default;
                 Os.ViewTextFile viewResultFile = new Os.ViewTextFile();
                 viewResultFile.Path = string.Format(@"DataByApplication_LT\Alvovio_LT\{0}_LT\DBOTables_LT\{1}\{2}",

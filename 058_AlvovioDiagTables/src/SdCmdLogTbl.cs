@@ -65,6 +65,7 @@ namespace Alvovio.Diag.Tables
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

@@ -28,6 +28,8 @@ namespace Alvovio.Diag.Framework
         Safe = Text,
         Normal = Raw,
         App = Raw,
-        Product = Raw
+        Product = Raw,
+        // the EV reports collector's name for a plain text file
+        WindowsText = Text,
     }
 }

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xaml;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Products;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The archiving plug-in (EV.dll): the EV, CA and DA products' XML, scans and scripts, and the
+    /// rules their reports apply to what the collectors stored.
+    /// </summary>
+    public class EVTests : IDisposable
+    {
+        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-ev-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
+
+        public void Dispose()
+        {
+            if (_Sdb != null)
+            {
+                UserSdb.Current.Sdb = null;
+                if (UiProperties.Current != null)
+                    UiProperties.Current.Dispose();
+                _Sdb.Dispose();
+            }
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>ProductFromXml's scans of an installed product, each script loaded as the script loader loads it.</summary>
+        private static ProdScan.CategoryType[] ScanCategoriesWithScriptsOfTheProduct(ProductWrite product)
+        {
+            product.Status = ProductStatus.Installed;
+            ProductFromXml.Parse(product);
+            foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
+            {
+                Assert.Equal("EV.dll", file.ResourceFile);
+                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+                var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
+                Assert.NotEmpty(items);
+                Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
+            }
+            return product.ScanList.Select(s => s.Category).ToArray();
+        }
+
+        [Fact]
+        public void EVsProductXmlGivesItsScansWithScriptsOfItsClasses()
+        {
+            Assert.Equal(new[] { ProdScan.CategoryType.ConfigurationProblemDetector, ProdScan.CategoryType.Basic, ProdScan.CategoryType.VaultStorageOffline }, ScanCategoriesWithScriptsOfTheProduct(new EV()));
+        }
+
+        [Fact]
+        public void CAsProductXmlGivesItsScansWithScriptsOfItsClasses()
+        {
+            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.Basic }, ScanCategoriesWithScriptsOfTheProduct(new CA()));
+        }
+
+        [Fact]
+        public void DAsProductXmlGivesItsScansWithScriptsOfItsClasses()
+        {
+            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.Basic }, ScanCategoriesWithScriptsOfTheProduct(new DA()));
+        }
+
+        [Fact]
+        public void AServerVersionIsRecognizedByItsMajorVersionAndServicePack()
+        {
+            Assert.Equal(EVVersionType.EV10_SP4, EVUtils.GetEVVersionType("10.0.4.1354"));
+            Assert.Equal(EVVersionType.EV11, EVUtils.GetEVVersionType("11.0.0.1351"));
+            Assert.Equal(EVVersionType.EV9, EVUtils.GetEVVersionType("9.0"));
+            // a service pack no release had, a version before 8
+            Assert.Equal(EVVersionType.Unknown, EVUtils.GetEVVersionType("10.0.7.1"));
+            Assert.Equal(EVVersionType.Unknown, EVUtils.GetEVVersionType("7.5.0.1"));
+        }
+
+        [Fact]
+        public void EventLogReportIsAnErrorForAnErrorOfTheServerInItsEventLog()
+        {
+            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
+            Directory.CreateDirectory(_Dir);
+            string template = Path.Combine(_Dir, "ValreFen.SdDb");
+            SdMessageBox.IsDisplayedByConsole = true;
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
+            ICopyDatabase copy = new CopyDatabase { Source = template, Destination = Path.Combine(_Dir, "Session.SdDb") };
+            copy.Copy();
+            _Sdb = new DbFile();
+            _Sdb.Write(copy.Destination);
+            UserSdb.Current.Sdb = _Sdb;
+            string lang = Path.Combine(_Dir, "SdLang.SdDb");
+            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
+            {
+                db.Open(lang);
+                new CreateDb(db).TableCreate(new LangStrTbl());
+            }
+            var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
+            new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
+
+            using (var db = _Sdb.OpenDb())
+            {
+                // an error of the server in its event log, as the event log collector stores it
+                var row = new Sql<EventLogTbl>(db);
+                row.AddField(EventLogTbl.LogName_LTH, "Alvovio Enterprise Vault");
+                row.AddField(EventLogTbl.Source_LTH, "Enterprise Vault");
+                row.AddField(EventLogTbl.EventTypeI, (int)System.Diagnostics.EventLogEntryType.Error);
+                row.AddField(EventLogTbl.EventID_LTH, 13360L);
+                row.AddField(EventLogTbl.Date_LTH, DateTime.Now);
+                row.AddField(EventLogTbl.Message_LTH, "The index volume is marked as failed.\nDetails follow.");
+                row.Insert();
+
+                // the report in a scan of its own, read by the script loader from a loose script file
+                string script = Path.Combine(_Dir, "EV_EventLog.xaml");
+                File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
+                    + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Reporters><p:RptEventLogForEV /></Script.Reporters></Script>");
+                var scan = new Sql<SdProdScanTbl>(db);
+                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
+                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Basic);
+                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
+                long scanId = scan.Insert();
+                new SdProdScriptFile(Path.Combine(_Dir, "EV.dll"), script, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
+            }
+            ScriptEngine.Current.Start(false);
+
+            using (var db = _Sdb.OpenDb())
+            {
+                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EV");
+                Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
+            }
+        }
+    }
+}
