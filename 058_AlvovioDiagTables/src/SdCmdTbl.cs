@@ -193,6 +193,11 @@ namespace Alvovio.Diag.Tables
             ObjectNotFound = RanErrorNotPresent, CredentialInvalid = RanErrorNotEnoughInfo,
             // 037's Exchange products and reports (ROM: a completed run), 048's server info (NoExecution: not run)
             SKIP = CantRun, Good = RanOk, NoDataError = RanErrorNotPresent, SystemError = RanError, ROM = RanOk, NoExecution = HasNotRun,
+            Na = NA,
+            // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
+            Problem = RanOk, Nothing = RanOk, Stopped = RanError,
+            // EPConsole's collector and reports
+            InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk,
             // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped
             Successful = RanOk, STATUS_EXECUTED = RanOk, DbNotFound = RanErrorNotPresent, NotApplicable = CantRun, NoTarget = CantRun, STATUS_NOT_EXECUTED = HasNotRun, AccessDenied = RanError, Corrupt = RanError, FailedOther = RanError, Fatal = RanError, FatalError = RanError, CollectionFailed = RanError, STATUS_INTERNAL_ERROR = RanError, UnexpectedError = RanErrorExceptionNotReported, STATUS_TIMEOUT = RanErrorTimeout, Aborted = RunningCanceled,
         };
