@@ -16,6 +16,12 @@ namespace Alvovio.Diag.Framework
         {
             _Db = db;
         }
+
+        /// <summary>Names of session variables callers read (an unset one reads empty).</summary>
+        public static class DbVarKeys
+        {
+            public const string ComputerName = "ComputerName";
+        }
         /// <summary>
         /// Main methods (so far) for DbVar
         /// </summary>

@@ -10,6 +10,7 @@ using StRegValue = Alvovio.Diag.Os.StRegValue;
 using StRegKey = Alvovio.Diag.Os.StRegKey;
 using StringName = Alvovio.Diag.Framework.ObjectName;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
+using SdOs = Alvovio.Diag.Framework.SdOs;
 using Alvovio.Diag.Framework.Win;
 
     namespace Alvovio.Diag.Products {
@@ -20,7 +21,7 @@ using Alvovio.Diag.Framework.Win;
         /// Windows 7 is accepted only on x64. Server 2008 R2 has no architecture set here.
         /// </summary>
         private List<SupportedOsType> _SupportedOs = new List<SupportedOsType>() {
-            new SupportedOsType(SdOs.OsType.Windows7){ Architecture = SupportedOsType.OsArchitecture.X64 },
+            new SupportedOsType(SdOs.OsType.Windows7){ Architecture = SupportedOsType.OsArchitecture.x64 },
             new SupportedOsType(SdOs.OsType.WinServer2008R2) };
 
         public RptInstallReqForCADA()
@@ -84,7 +85,7 @@ using Alvovio.Diag.Framework.Win;
                     if (!loc.Contains(".exe"))
                         loc += @"msiexec.exe";
 
-                    FileInfo _msiInstall = FileInfo.CollectByPath(Db, loc, SystemView.x86);
+                    FileInfo _msiInstall = (FileInfo)FileInfo.CollectByPath(Db, loc, SystemView.x86);
 
                     if (_msiInstall != null && _msiInstall.Exists)
                     {
@@ -506,7 +507,7 @@ using Alvovio.Diag.Framework.Win;
                 if (Path != null && Path.Exists)
                 {
                     string path = Path.Value;
-                    FileInfo notesEXE = FileInfo.CollectByPath(Db, System.IO.Path.Combine(path, @"notes.exe"), s);
+                    FileInfo notesEXE = (FileInfo)FileInfo.CollectByPath(Db, System.IO.Path.Combine(path, @"notes.exe"), s);
                     if (notesEXE != null && notesEXE.Exists)
                     {
                         Version = notesEXE.Version.Version;

@@ -41,6 +41,8 @@ namespace Alvovio.Diag.Products
             Outlook2010SP3 = 12,
             Outlook2013 = 13,
             Outlook2013SP1 = 14,
+            // the names the EV and CA/DA Outlook checks use: no Outlook, a release, the MAPI clients of a release
+            NA = Unknown, Outlook2010RTM = Outlook2010, Outlook2007x64Mapi = Outlook2007, Outlook2010Mapi = Outlook2010, Outlook2013Mapi = Outlook2013,
         }  
         #endregion
 

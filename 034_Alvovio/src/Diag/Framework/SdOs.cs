@@ -99,8 +99,8 @@ namespace Alvovio.Diag.Framework {
 			Win8 = Win8Client, Win8_1 = Win81, Win2008_2 = Win2008R2, Win2012_2 = Win2012R2,
 			// names EPConsole's reports use
 			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
-			// names the EV install requirements use
-			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012,
+			// names the EV and CA/DA install requirements use
+			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012, WinServer2003 = Win2003, WinServer2008R2 = Win2008R2,
 		}
 
 		public enum OsArchitecture {

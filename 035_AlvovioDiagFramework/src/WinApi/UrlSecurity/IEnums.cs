@@ -11,7 +11,9 @@ namespace Alvovio.Diag.Framework.WinApi.UrlSecurity
         SilentLogon = 0x00000000,
         MustPromptUser = 0x00010000,
         ConditionalPrompt = 0x00020000,
-        AnonymousOnly = 0x00030000
+        AnonymousOnly = 0x00030000,
+        // the names the EV trusted sites collector gives the logon settings
+        UrlPolicyAllow = SilentLogon, UrlPolicyDisallow = MustPromptUser, UrlPolicyAutologonOnlyinIntranetZone = ConditionalPrompt, UrlPolicyAutologonWithNoUserName = AnonymousOnly,
     }
     public enum UrlAction : int
     {
@@ -32,7 +34,9 @@ namespace Alvovio.Diag.Framework.WinApi.UrlSecurity
         Untrusted = 4,
         PredefinedMax = 999,
         UserMin = 1000,
-        UserMax = 10000
+        UserMax = 10000,
+        // the EV trusted sites collector's name
+        UrlzoneIntranet = Intranet,
     }
     public enum UrlZoneReg : int
     {
