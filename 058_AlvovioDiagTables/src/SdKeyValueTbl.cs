@@ -52,8 +52,8 @@ namespace Alvovio.Diag.Tables
             Ok,
             Information,
             Unknown,
-            // the names the EV collectors give a gathered value, an alert, a note
-            Gather = Information, Info = Information, Informational = Information, Log = Information, None = Information, Off = Information, ErrorWarn = Warning, Warn = Warning, Alert = Warning, OkWithOptions = Ok, Success = Ok, Good = Ok,
+            // the names the EV collectors give a gathered value, an alert, a note (RHC_EVAlerts reports None as an error)
+            Gather = Information, Info = Information, Informational = Information, Log = Information, None = Error, Off = Information, ErrorWarn = Warning, Warn = Warning, Alert = Warning, OkWithOptions = Ok, Success = Ok, Good = Ok,
         };
 
         #endregion

@@ -44,7 +44,7 @@ namespace Alvovio.Tests
             {
                 Assert.Equal("EV.dll", file.ResourceFile);
                 var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
-                var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
+                var items = script.Collectors.Cast<object>().Concat(script.DataFormatters).Concat(script.Reporters).ToList();
                 Assert.NotEmpty(items);
                 Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
             }
@@ -80,8 +80,11 @@ namespace Alvovio.Tests
             Assert.Equal(EVVersionType.Unknown, EVUtils.GetEVVersionType("7.5.0.1"));
         }
 
-        [Fact]
-        public void EventLogReportIsAnErrorForAnErrorOfTheServerInItsEventLog()
+        /// <summary>
+        /// Runs one report of EV.dll over a session database holding the rows given, as the engine runs a
+        /// scan's script (read by the script loader from a loose script file), and gives its report row.
+        /// </summary>
+        private SdRpt RunReport(string reporter, Action<Db> rows)
         {
             Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
             Directory.CreateDirectory(_Dir);
@@ -102,7 +105,35 @@ namespace Alvovio.Tests
             var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
             new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
 
-            using (var db = _Sdb.OpenDb())
+            return RunReport(_Sdb, reporter, rows);
+        }
+
+        private SdRpt RunReport(DbFile sdb, string reporter, Action<Db> rows)
+        {
+            Directory.CreateDirectory(_Dir);
+            using (var db = sdb.OpenDb())
+            {
+                rows(db);
+                string script = Path.Combine(_Dir, "EV_Report.xaml");
+                File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
+                    + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Reporters><p:" + reporter + " /></Script.Reporters></Script>");
+                var scan = new Sql<SdProdScanTbl>(db);
+                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
+                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Basic);
+                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
+                long scanId = scan.Insert();
+                new SdProdScriptFile(Path.Combine(_Dir, "EV.dll"), script, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
+            }
+            ScriptEngine.Current.Start(false);
+
+            using (var db = sdb.OpenDb())
+                return TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EV");
+        }
+
+        [Fact]
+        public void EventLogReportIsAnErrorForAnErrorOfTheServerInItsEventLog()
+        {
+            var report = RunReport("RptEventLogForEV", db =>
             {
                 // an error of the server in its event log, as the event log collector stores it
                 var row = new Sql<EventLogTbl>(db);
@@ -113,24 +144,23 @@ namespace Alvovio.Tests
                 row.AddField(EventLogTbl.Date_LTH, DateTime.Now);
                 row.AddField(EventLogTbl.Message_LTH, "The index volume is marked as failed.\nDetails follow.");
                 row.Insert();
+            });
+            Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
+        }
 
-                // the report in a scan of its own, read by the script loader from a loose script file
-                string script = Path.Combine(_Dir, "EV_EventLog.xaml");
-                File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
-                    + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Reporters><p:RptEventLogForEV /></Script.Reporters></Script>");
-                var scan = new Sql<SdProdScanTbl>(db);
-                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
-                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Basic);
-                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
-                long scanId = scan.Insert();
-                new SdProdScriptFile(Path.Combine(_Dir, "EV.dll"), script, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
-            }
-            ScriptEngine.Current.Start(false);
-
-            using (var db = _Sdb.OpenDb())
+        [Fact]
+        public void AlertsReportWarnsOfTheAlertsTheServerCollectorsStored()
+        {
+            // the report shows its progress in the running tool
+            using (new ProductBaseTests.Started())
             {
-                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EV");
-                Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
+                var report = RunReport(UserSdb.Current.Sdb, "RHC_EVAlerts", db =>
+                {
+                    // as the site and server collectors store a note and an alert (a cache location not enabled)
+                    new SdKeyValue("EV", "EVAlerts", "EVSiteWebPort", "Site web port", SdKeyValueTbl.Status.Info).Write(db);
+                    new SdKeyValue("EV", "EVAlerts", "EVSiteCacheLoc", "Cache Location not enabled", SdKeyValueTbl.Status.ErrorWarn).Write(db);
+                });
+                Assert.Equal(SdRptTbl.StatusType.Warning, report.Status);
             }
         }
     }
