@@ -314,9 +314,9 @@ namespace Alvovio.Diag.Products
 							// while the metadata paths below are already resolved and use
 							// ExpandBy.None.
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\collection-broker.sqlt", 
-								ExpandBy.File));
+								ExpandBy.FsRegMap));
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\query-service.xml", 
-								ExpandBy.File));
+								ExpandBy.FsRegMap));
 							var describePath = GetIndexingMetadataPath();
 							// With no repository path found, only the two fixed data files are
 							// collected.

@@ -23,7 +23,9 @@ namespace Alvovio.Diag.Os
             ContentsOnly,
             ContentsAndSubItems,
             SubItemsOnly,
-            SpecificContents
+            SpecificContents,
+            // the Syvenor definitions autofix's names: the folder or key with all below it, the listed values
+            Recursive = Container, Values = SpecificContents
         }
 
         public DeleteType Type { get; set; }

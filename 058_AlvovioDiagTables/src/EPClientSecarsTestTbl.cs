@@ -39,6 +39,9 @@ namespace Alvovio.Diag.Tables
             Ok,
             Error,
             Duplicate,
+            // Syvenor's server test
+            SecarsTestFailure = Error, Success = Ok,
+            Successful = Ok,
         }
 
         #endregion

@@ -17,5 +17,9 @@ namespace Alvovio.Diag.Tables
         SomeAboutToExpire = 0x07,
         // the names the EV install requirements use
         Valid = LicenseValid, GracePeriod = Grace, Expired = LicenseExpired,
+        // PELVEZO's licence checks: valid, about to expire, expired within the grace period, expired
+        Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, LongExpired = LicenseExpired,
+        // Syvenor's licence report
+        AboutToExpire = LicenseAboutToExpire, InGracePeriod = Grace,
     }
 }

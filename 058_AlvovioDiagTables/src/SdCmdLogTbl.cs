@@ -68,6 +68,9 @@ namespace Alvovio.Diag.Tables
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
             ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
+            // Syvenor's debug switch
+            SD_FAILURE = CmdError,
+
         };
         private const string _tableName = "SdCmdLogTbl";
         new public static string ToString()

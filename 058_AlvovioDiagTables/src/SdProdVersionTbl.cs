@@ -254,6 +254,8 @@ namespace Alvovio.Diag.Tables
             Prior = Supported,
             // the names the EV, CA and DA recognized versions use: a release out of support, one before the listed ones
             Valid = Supported, Discontinued = EndOfLife, Legacy = EndOfLife, Unrecognized = Unknown, DocOnly = Unknown,
+            // PELVEZO's recognized versions
+            Eol = EndOfLife,
         }
 
     } // class SdProdVersionTbl

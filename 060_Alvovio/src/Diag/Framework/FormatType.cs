@@ -31,5 +31,6 @@ namespace Alvovio.Diag.Framework
         Product = Raw,
         // the EV reports collector's name for a plain text file
         WindowsText = Text,
+        FileOnly = Raw,
     }
 }

@@ -64,5 +64,12 @@ namespace Alvovio.Diag.Framework
         // EV: a path under a folder map name (%EV.InstallPath%), an application's configuration path read from the registry
         Directory = FsRegMap,
         RegistryRule = RegKey64Local,
+        // PELVEZO's collectors: %windir% and other environment variables, a path as it is, a product variable
+        // (%PELVEZO.InPathVersion%), a registry value in the 32-bit or the native view
+        WinDir = DosProcessVar, ENVIRONMENT_VARIABLE = DosProcessVar, AtPath = NoExpansion, InPathVersion = ProductVar,
+        RegKeyEqOsType32or64 = Wow64RegValue, RegKeyEqOsType64or64 = NativeRegValue,
+        // Syvenor's debug items: a key taken as it is, a registry value in the 32-bit view
+        Default = NoExpansion, Registry32 = Wow64RegValue,
+        Alphabetically = NoExpansion,
     }
 }
