@@ -233,7 +233,7 @@ namespace Alvovio.Diag.Products
 
             string sqlVersion = dtVersion.Rows[0][ "SQLVersion" ].ToString();
             string versionInfo ;
-            MsftSQL.Versions ver = MsftSQL.GetServerVersion( sqlVersion, out versionInfo );
+            MsftSQL.Versions ver = SqlServerVersion.Find( sqlVersion, out versionInfo );
 
             string[] sVersionTokens = sqlVersion.Split( '.' );
             // int.Parse throws on a version string with no numeric first part. That exception

@@ -26,6 +26,8 @@ namespace Alvovio.Diag.Products
             SQL_2016,
             // names callers use
             SqlServer2012 = SQL_2012,
+            // the EV SQL report's names for the releases
+            SQLv7 = SQL_7, SQLServer2000 = SQL_2000, SQLServer2005 = SQL_2005, SQLServer2008 = SQL_2008, SQLServer2008R2 = SQL_2008_R2, SQLServer2014 = SQL_2014,
         }
 
         /// <summary>The product rows of short name MsftSQL whose status is Installed.</summary>
