@@ -11,6 +11,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using DirectoryInfo = System.IO.DirectoryInfo;
 using Alvovio.Diag.Framework.WinApi;
 using System.Messaging;
 
@@ -313,9 +314,9 @@ namespace Alvovio.Diag.Products
 							// while the metadata paths below are already resolved and use
 							// ExpandBy.None.
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\collection-broker.sqlt", 
-								ExpandBy.File));
+								ExpandBy.FsRegMap));
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\query-service.xml", 
-								ExpandBy.File));
+								ExpandBy.FsRegMap));
 							var describePath = GetIndexingMetadataPath();
 							// With no repository path found, only the two fixed data files are
 							// collected.

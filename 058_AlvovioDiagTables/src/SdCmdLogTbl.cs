@@ -69,6 +69,7 @@ namespace Alvovio.Diag.Tables
             ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
             // Syvenor's debug switch
             SD_FAILURE = CmdError,
             // the report page's autofix entries (051 ReportModel, ReportDataAutofix)
