@@ -69,6 +69,11 @@ namespace Alvovio.Diag.Products
 			set { }
 		}
 
+		public override void OnInit()
+		{
+			SetStatus();
+		}
+
 		public override void CollectProduct()
 		{
 			WriteDirs();

@@ -78,11 +78,13 @@ namespace Alvovio.Diag.Framework
 		}
 
 		/// <summary>
-		/// The member of the enum named name, ignoring case.
+		/// The member of the enum named name; where no member has that exact name, ignoring case
+		/// (an enum may hold members whose names differ only in case, such as Products and PRODUCTS).
 		/// </summary>
 		public static object GetEnumItem(Type enumType, string name)
 		{
-			return Enum.Parse(enumType, name.Trim(), true);
+			name = name.Trim();
+			return Enum.IsDefined(enumType, name) ? Enum.Parse(enumType, name) : Enum.Parse(enumType, name, true);
 		}
 
 		/// <summary>

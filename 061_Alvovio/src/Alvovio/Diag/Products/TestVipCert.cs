@@ -42,12 +42,11 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception e)
             {
-                // HResult is read through reflection as a non-public instance property. If it
-                // cannot be read, the code stays 0 and the exception message is used.
+                // If HResult cannot be read, the code stays 0 and the exception message is used.
                 int errorCode = 0;
                 try
                 {
-                    errorCode = (int)e.GetType().GetProperty("HResult", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(e, null);
+                    errorCode = e.HResult;
                 }
                 catch (Exception)
                 {

@@ -1,0 +1,114 @@
+extern alias PELVEZO;
+extern alias Syvenor;
+extern alias Valmebex;
+extern alias VipAccess;
+using System;
+using System.IO;
+using System.Linq;
+using System.Xaml;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
+using Alvovio.Diag.Framework;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+using Category = Alvovio.Diag.Database.ProdScan.CategoryType;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The product plug-ins PELVEZO.dll, Syvenor.dll, Valmebex.dll, VipAccess.dll and MsftExchange.dll:
+    /// each product's XML read by ProductFromXml gives its scans, and their scripts load into the product's classes.
+    /// </summary>
+    public class RestProductsTests
+    {
+        /// <summary>
+        /// Parses the product's XML as ProductWrite does, loads each scan's script from the product's assembly
+        /// as the script engine's loader does, and gives per scan the names of the classes the script makes.
+        /// </summary>
+        static string[][] Scans(ProductWrite product, string dll, params Category[] categories)
+        {
+            ProductFromXml.Parse(product);
+            Assert.Equal(categories, product.ScanList.Select(s => s.Category).ToArray());
+            return product.ScanList.Select(scan =>
+            {
+                var file = Assert.Single(scan.ScriptFileList);
+                Assert.Equal(dll, file.ResourceFile);
+                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+                var items = script.Collectors.Cast<object>().Concat(script.DataFormatters).Concat(script.Reporters).ToList();
+                Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
+                return items.Select(item => item.GetType().Name).ToArray();
+            }).ToArray();
+        }
+
+        /// <summary>
+        /// PELVEZO's install requirements report reads the session database when it is made, as in a
+        /// scan: the scripts load with a new session database open.
+        /// </summary>
+        [Fact]
+        public void PelvezosXmlGivesItsScansAndTheirScriptsLoadItsReports()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "Session.SdDb")).New());
+            var sdb = new DbFile();
+            sdb.Write(Path.Combine(dir, "Session.SdDb"));
+            UserSdb.Current.Sdb = sdb;
+            new MinimalApp();
+            try
+            {
+                var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
+                    Category.Prerequisites, Category.Configuration, Category.ManSchedScanner, Category.CategoryAccessPermission, Category.Performance, Category.Settings);
+                Assert.Equal(new[] { "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[0]);
+                Assert.Equal(new[] { "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam" }, scans[2]);
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
+                sdb.Dispose();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>
+        /// Syvenor finds itself installed when the loader starts it (Init), so its XML's scans are taken.
+        /// </summary>
+        [Fact]
+        public void SyvenorStartedGivesItsScans()
+        {
+            var product = new Syvenor::Alvovio.Diag.Products.Syvenor();
+            product.Init(new ObjectName("RestProductsTests"));
+            var scans = Scans(product, "Syvenor.dll", Category.ProductStatus, Category.Virus_Sig, Category.Licensing, Category.ProdIssues, Category.System);
+            Assert.Equal(new[] { "ScLiveUpdateParser", "ScLatestVersion", "RHC_LatestVersion", "RHC_SecurityAdvisories" }, scans[0]);
+        }
+
+        /// <summary>
+        /// The VIP certificate test ends on the certificate file before any request: a missing file is
+        /// reported by its text key, not by the exception's message.
+        /// </summary>
+        [Fact]
+        public void VipCertTestOfAMissingFileReportsAnInvalidFile()
+        {
+            var status = new Valmebex::Alvovio.Diag.Products.VipCertStatus("localhost", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".p12"));
+            new Valmebex::Alvovio.Diag.Products.TestVipCert(status, null).Test();
+            Assert.Equal(Valmebex::Alvovio.Diag.Products.VipCertStatus.StatusType.Error, status.Status);
+            Assert.Equal("InvalidVIPFile_LT", status.Result);
+        }
+
+        [Fact]
+        public void VipAccesssXmlGivesItsScans()
+        {
+            var scans = Scans(new VipAccess::Alvovio.Diag.Products.VipAccess { Status = ProductStatus.Installed }, "VipAccess.dll", Category.OsCheck, Category.Products);
+            Assert.Equal(new[] { new[] { "RptInstallReq" }, new[] { "RptVipServices" } }, scans);
+        }
+
+        [Fact]
+        public void MsftExchangesXmlGivesItsBackupScan()
+        {
+            var scans = Scans(new Alvovio.Diag.Products.MsftExchange { Status = ProductStatus.Installed }, "MsftExchange.dll", Category.CT_NONE);
+            Assert.Equal(new[] { "RBP_RecentBackup", "RBP_AdminToolVersion", "RBP_BackupInProgress", "RBP_MountState", "RBP_BackupRights" }, scans.Single());
+        }
+    }
+}
