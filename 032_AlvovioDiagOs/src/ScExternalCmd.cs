@@ -32,6 +32,7 @@ namespace Alvovio.Diag.Os
             DatabaseDest = SDB, SdbzDest = SDBZ,
             // PELVEZO's performance monitor: the query's report goes into the database, a trace file stays where it is written
             ReportOnly = SDB, COLLECTION_FILENAME_DIRECT = TempDir,
+            None = TempDir
         }
 
         public int ProcessTimeOut { get; set; }

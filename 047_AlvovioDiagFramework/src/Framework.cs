@@ -18,8 +18,17 @@ namespace Alvovio.Diag.Framework
             NullIfEmpty = Status_Text, // RptDiskUsage: a status grid, left out when empty as every Tests grid is
             // the EPMP reports' names: a status and text per test
             Defect = Status_Text, AddTestDescription = Status_Text,
+            GenerateStatus = Status_Text, // EPConsole's service permissions: a status per test
+            // the EPClient and endpoint reports' names: what each caller's AddTest calls take
+            AddMergeRow = Epander_Status_Text,
+            NoHeader = Epander_Status_Text,
+            ShowWrappedAndExpandTips = Status_Text,
+            MergeSameRow = Status_Text,
+            AppendRows = Status_Text,
+            ValidateFileVer = Text,
             // Syvenor's debug status report combines these two: a status and text per test
-            Status = Status_Text, Performance = Text
+            Performance = Status_Text,
+            Status = Status_Text
         } ;
 
         #endregion

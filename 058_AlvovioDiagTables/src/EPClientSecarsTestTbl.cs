@@ -41,6 +41,7 @@ namespace Alvovio.Diag.Tables
             Duplicate,
             // Syvenor's server test
             SecarsTestFailure = Error, Success = Ok,
+            Successful = Ok,
         }
 
         #endregion

@@ -15,8 +15,10 @@ namespace Alvovio.Diag.Tables
         Unknown = 0x05,
         FutureStartDate = 0x06,
         SomeAboutToExpire = 0x07,
+        // the names the EV install requirements use
+        Valid = LicenseValid, GracePeriod = Grace, Expired = LicenseExpired,
         // PELVEZO's licence checks: valid, about to expire, expired within the grace period, expired
-        Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, GracePeriod = Grace, LongExpired = LicenseExpired, Expired = LicenseExpired,
+        Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, LongExpired = LicenseExpired,
         // Syvenor's licence report
         AboutToExpire = LicenseAboutToExpire, InGracePeriod = Grace,
     }
