@@ -73,6 +73,21 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// PELVEZO's key classes: a 10-day key and a trial key are evaluations, a not-for-resale key a
+        /// demonstration key, neither counted as production; a plain key with a grace period is production.
+        /// </summary>
+        [Fact]
+        public void PelvezoCountsOnlyFullKeysAsProduction()
+        {
+            var product = new PELVEZO::Alvovio.Diag.Products.PELVEZO();
+            LicenseType Type(Alvovio.Diag.Tables.License key) => product.GetLicenseType(new[] { key });
+            Assert.Equal(LicenseType.Eval, Type(new Alvovio.Diag.Tables.License { LicenseName = "Brightmail AntiSpam 10 Day License", GracePeriod = 30 }));
+            Assert.Equal(LicenseType.Eval, Type(new Alvovio.Diag.Tables.License { LicenseName = "Brightmail AntiSpam", IsTrial = true, GracePeriod = 30 }));
+            Assert.Equal(LicenseType.DemoProd, Type(new Alvovio.Diag.Tables.License { LicenseName = "Brightmail AntiSpam Not For Resale", GracePeriod = 30 }));
+            Assert.Equal(LicenseType.Maintenance, Type(new Alvovio.Diag.Tables.License { LicenseName = "Brightmail AntiSpam", GracePeriod = 30 }));
+        }
+
+        /// <summary>
         /// Syvenor finds itself installed when the loader starts it (Init), so its XML's scans are taken.
         /// </summary>
         [Fact]
