@@ -264,7 +264,7 @@ namespace Alvovio.Diag.Products
         /// </summary>
         void AddSecarsTests()
         {
-            var securs = new SecarsTest(Db, EPClientManagerTbl.Derivation.EnvironmentBased);
+            var securs = new SecarsTest(Db, EPClientManagerTbl.Derivation.Client);
             if (securs.ManagerTests.Count == 0)
                 return;
 
