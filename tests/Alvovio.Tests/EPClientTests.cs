@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xaml;
 using Alvovio.Diag;
+using Alvovio.Diag.Database;
+using Alvovio.Diag.Products;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
@@ -69,6 +72,26 @@ namespace Alvovio.Tests
             ScriptEngine.Current.Start(false);
         }
 
+        /// <summary>
+        /// The product's XML, read by ProductFromXml as ProductWrite.Write does for an installed client,
+        /// gives its scans; each scan's script is in EPClient.dll and loads into the product's reports.
+        /// </summary>
+        [Fact]
+        public void EPClientsXmlGivesItsScansAndTheirScriptsLoadItsReports()
+        {
+            var product = new EPClient { Status = ProductStatus.Installed };
+            ProductFromXml.Parse(product);
+            Assert.Equal(new[] { "ConfigurationValidation", "ProdConfigurations", "Reporter", "Problem", "Install", "HIGH", "EpClientCheckup", "EndpointProtection", "Uninstall" },
+                product.ScanList.Select(s => s.Category.ToString()));
+            foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
+            {
+                Assert.Equal("EPClient.dll", file.ResourceFile);
+                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
+                Assert.NotEmpty(script.Reporters);
+                Assert.All(script.Reporters.Cast<object>(), r => Assert.Same(product.Assembly, r.GetType().Assembly));
+            }
+        }
+
         [Fact]
         public void PtpErrorsReportIsAnErrorForAPtsErrorCodeInTheAntivirusEvents()
         {
@@ -88,7 +111,7 @@ namespace Alvovio.Tests
 
             using (var db = _Sdb.OpenDb())
             {
-                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EPClient");
+                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EPClient" && r.Title.Contains("RPI_PTPErrors"));
                 Assert.Equal("| EPClient_RPI_PTPErrors_TitleError_LT| ", report.Title);
                 Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
             }
