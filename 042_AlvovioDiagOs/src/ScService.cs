@@ -27,6 +27,7 @@ namespace Alvovio.Diag.Os
 			/// </summary>
 			AnyEnabled	= 0x0F,
 			Any			= 0x1F,
+			AutoDelayedIfRunning = AutoStart,
 			Boot		= BootStart,
 			System		= SystemStart,
 			Auto		= AutoStart,

@@ -73,8 +73,8 @@ namespace Alvovio.Diag.Tables
             HTTPS,
             Both,
             Unknown,
-            Http = HTTP,
-            Https = HTTPS,
+            // Syvenor's server test
+            Http = HTTP, Https = HTTPS,
         }
 
         /// <summary>

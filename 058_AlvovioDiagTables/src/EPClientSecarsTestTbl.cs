@@ -39,8 +39,8 @@ namespace Alvovio.Diag.Tables
             Ok,
             Error,
             Duplicate,
-            Success = Ok,
-            SecarsTestFailure = Error,
+            // Syvenor's server test
+            SecarsTestFailure = Error, Success = Ok,
             Successful = Ok,
         }
 

@@ -65,6 +65,10 @@ namespace Alvovio.Diag.Tables
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
             // the SSR collectors log a caught exception with this
             Stopped = CmdError,
+            // the EV collectors' names
+            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            // Syvenor's debug switch
+            SD_FAILURE = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

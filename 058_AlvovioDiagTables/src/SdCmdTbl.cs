@@ -196,6 +196,18 @@ namespace Alvovio.Diag.Tables
             Na = NA,
             // the SSR text conversion: a file converted (Problem), none to convert (Nothing), an exception (Stopped)
             Problem = RanOk, Nothing = RanOk, Stopped = RanError,
+            // EPConsole's collector and reports
+            InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk,
+            // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped
+            Successful = RanOk, STATUS_EXECUTED = RanOk, DbNotFound = RanErrorNotPresent, NotApplicable = CantRun, NoTarget = CantRun, STATUS_NOT_EXECUTED = HasNotRun, AccessDenied = RanError, Corrupt = RanError, FailedOther = RanError, Fatal = RanError, FatalError = RanError, CollectionFailed = RanError, STATUS_INTERNAL_ERROR = RanError, UnexpectedError = RanErrorExceptionNotReported, STATUS_TIMEOUT = RanErrorTimeout, Aborted = RunningCanceled,
+            // PELVEZO's formatters, debug actions and reports: a formatter's run, an action not started, running
+            // or done, a collector not run yet, a check that cannot run on the product's version, a report that
+            // ran and found a problem
+            Cmd_Success = RanOk, Cmd_Error = RanError, NotTaken = HasNotRun, InProcess = Running, INITED = HasNotRun, RUNNING = Running, COMPLETE = RanOk, Pending = HasNotRun, Enum_Incomplete_UnsupportedVersion = CantRun, Completed_FoundProblem = RanOk,
+            // Syvenor's formatters and collectors: done, a value or log that is not there, a run that failed
+            SD_COMPLETED = RanOk, LowerStatus = RanErrorNotPresent, Invalid = RanErrorNotPresent, FailedToRun = RanError,
+            UncaughtException = RanErrorExceptionNotReported,
+            Incomplete = RanError,
             // the EPClient debug actions' names: not yet run, running
             NotStarted = HasNotRun,
             Started = Running,

@@ -106,6 +106,8 @@ namespace Alvovio.Diag.Tables
             StringVarHistoryData = SystemInformation, // ScServerType's SV_TYPE
             Runtime = DbVar, Local = DbVar, File = DbVar, // EPClient reads what DbVar.Set stored under these names
             System = SystemInformation, // the computer name as the DLP reports read it
+            Env = SystemInformation, Global = DbVar, // EPConsole: the computer name; the site name its reports' SQL reads by name
+            Standard = DbVar,
         }
 
         public enum Fields

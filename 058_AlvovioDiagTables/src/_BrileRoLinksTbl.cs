@@ -120,6 +120,8 @@ namespace Alvovio.Diag.Tables
             ProductsHelp, VersionsHelp,
             // the SSR product's links (its editions' and its name's)
             LaunchUrlBegin = 30, LaunchUrlEnd = 31,
+            // the application name, product name and help file links PELVEZO writes
+            AppName = 27, ProductName = 28, HelpFile = 29,
         }
         #endregion
     }
