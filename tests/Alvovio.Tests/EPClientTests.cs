@@ -92,6 +92,22 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>
+        /// The malware best-practice report (the real-time scan settings check) finds the settings
+        /// wrong when none of them was collected.
+        /// </summary>
+        [Fact]
+        public void MalwareBestPracticeIsAnErrorWhenTheRealTimeScanSettingsAreMissing()
+        {
+            RunScript("Alvovio.Diag.Products.Scripts.EPClient_HIGH.xaml");
+
+            using (var db = _Sdb.OpenDb())
+            {
+                var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title == "EpApSettingsError_LT");
+                Assert.Equal(SdRptTbl.StatusType.Critical, report.Status);
+            }
+        }
+
         [Fact]
         public void PtpErrorsReportIsAnErrorForAPtsErrorCodeInTheAntivirusEvents()
         {
