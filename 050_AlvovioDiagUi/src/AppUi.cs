@@ -86,6 +86,9 @@ namespace Alvovio.Diag.Ui
         /// <summary>The products' proactive-service menu blocks (the UI's ProactiveServiceMenu shows them).</summary>
         public List<ICustomMenuItems> ProactiveServiceMenuItems { get; } = new List<ICustomMenuItems>();
 
+        /// <summary>The short names of the products whose debug logging the user turned on (the scan options page sets it).</summary>
+        public List<string> DebugEnabledProducts { get; set; } = new List<string>();
+
         /// <summary>The short names of the products the user selected (checked) in ProductList.</summary>
         public List<string> SelectedProductsShortName
         {
@@ -125,5 +128,20 @@ namespace Alvovio.Diag.Ui
         public abstract void OpenReport(string filename, BackgroundWorker bw);
         public abstract void OnReportOpened();
         public abstract void Shutdown();
+
+        /// <summary>The link to a program that drives the UI; null when none is connected.</summary>
+        public Alvovio.Diag.Framework.Win.APIListener APIListener { get; set; }
+
+        /// <summary>The reboot the tool came back from has been dealt with.</summary>
+        public void ClearReboot()
+        {
+            RebootState = RebootType.Off;
+        }
+
+        /// <summary>Detaches the session database file, so what was written stays in the file at exit.</summary>
+        public void DetachDatabase()
+        {
+            if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
+        }
     }
 }

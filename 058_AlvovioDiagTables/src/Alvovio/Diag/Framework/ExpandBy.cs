@@ -71,5 +71,8 @@ namespace Alvovio.Diag.Framework
         // Syvenor's debug items: a key taken as it is, a registry value in the 32-bit view
         Default = NoExpansion, Registry32 = Wow64RegValue,
         Alphabetically = NoExpansion,
+        // 033's TextFile: a file inside a package, which it shows without expanding
+        Package = 19,
+        PartialPackage = 20,
     }
 }
