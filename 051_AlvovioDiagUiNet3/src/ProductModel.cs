@@ -99,7 +99,7 @@ namespace Alvovio.Diag.Ui.Net3
                     // shows all other categories.
                     SqlWhere.Operator op = (reportType == TabReportViewModel.TabType.BestPractice) ?
                         SqlWhere.Operator.e : SqlWhere.Operator.ne;
-                    sql.Where.And(SdRptTbl.CategoryI, op, (int)SdRptTbl.CategoryType.BestPractice);
+                    sql.Where.And(SdRptTbl.CategoryI, op, (int)ProdScan.CategoryType.BestPractice);
 
                     // Hidden stands for no status filter here, so all statuses for the product are
                     // returned.

@@ -25,6 +25,9 @@ namespace Alvovio.Diag.Smr
             // A run whose local steps finished without the reputation service (SmrScanLP, ThreatScan).
             Partial = NeedReputation,
             CompletedOffline = NeedReputation,
+            // the threat status pages (051): no load-point file yet, a run without the reputation database
+            NoFile = NotRun,
+            NoRepDbAccess = NeedReputation,
         };
 
         /// <summary>

@@ -22,6 +22,22 @@ namespace Alvovio.Diag.Framework
 				Var = Var.Remove(Var.Length - delimEnd.Length);
 			}
 		}
+		// the static forms callers name through SdString; System.ExtensionMethods does the work
+		public static string BisectAt(string str, char delimiter, out string second_part)
+		{
+			return str.BisectAt(delimiter, out second_part);
+		}
+
+		public static string BisectAtLast(string str, char delimiter, out string second_part)
+		{
+			return str.BisectAtLast(delimiter, out second_part);
+		}
+
+		public static bool Contains(string source, string value, StringComparison compareMode)
+		{
+			return source.Contains(value, compareMode);
+		}
+
 		public static string[] ToArray(string strCommaList)
 		{
 			List<string> l = ToList(strCommaList);
