@@ -6,6 +6,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Smr;
 using Table = System.Windows.Documents.Table;
+using TableRow = System.Windows.Documents.TableRow;
 using Paragraph = System.Windows.Documents.Paragraph;
 using TranslationContext = Alvovio.Diag.Framework.TranslationContext;
 

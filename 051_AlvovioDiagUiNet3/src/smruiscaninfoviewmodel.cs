@@ -18,6 +18,9 @@ using Paragraph = System.Windows.Documents.Paragraph;
 
 namespace Alvovio.Diag.Ui.Net3
 {
+	// WinApi's FileSystem, not the file collector's class of the same name in the global namespace
+	using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
+
 	[Localize]
 	public class SMRUiScanInfoViewModel: WindowViewModel<SMRUiScanInfo>
 	{

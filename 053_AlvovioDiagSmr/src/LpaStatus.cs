@@ -28,6 +28,9 @@ namespace Alvovio.Diag.Smr
             // the threat status pages (051): no load-point file yet, a run without the reputation database
             NoFile = NotRun,
             NoRepDbAccess = NeedReputation,
+            // the home page's load-point widget: no reputation database reached, results to show
+            NoRepDb = NeedReputation,
+            Results = Completed,
         };
 
         /// <summary>
