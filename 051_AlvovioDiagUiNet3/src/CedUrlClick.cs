@@ -2,6 +2,7 @@ namespace Alvovio.Diag.Ui.Net3
 {
     using System.Collections.Generic;
     using Alvovio.Diag.Framework;
+    using Alvovio.Diag.Reporting;
     using Alvovio.Help;
 
     /// <summary>
@@ -23,6 +24,52 @@ namespace Alvovio.Diag.Ui.Net3
             KbClickPing dataProvider = new KbClickPing(Url);
             string product = string.IsNullOrEmpty(productShortName) ? ParseProduct(dataProvider.Error) : productShortName;
             SendKbClickPing(FindProduct(ParseProduct(product)), dataProvider.GetKnowledgeUrl(), GetOperation(dataProvider.Error));
+        }
+
+        /// <summary>
+        /// The product of this session with that short name, or null when the session has none.
+        /// </summary>
+        protected IProductReporting FindProduct(string shortName)
+        {
+            try
+            {
+                using (Db db = App.Current.Sdb.OpenDb())
+                {
+                    var sdProd = Alvovio.Diag.Tables.SdProd.Lookup(db, shortName);
+                    return sdProd == null ? null : new Product(sdProd);
+                }
+            }
+            catch (System.Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Reports the click (KbClick) with the product's fields, or the short name alone when the
+        /// product is unknown.
+        /// </summary>
+        protected void SendKbClickPing(IProductReporting product, string url, string operation)
+        {
+            var click = new KbClick
+            {
+                AppType = AppType.BrileRo,
+                KbClickType = KbClickType,
+                Url = url,
+                Operation = operation,
+                UiLanguage = UiProperties.Current.Iso,
+                ShortName = UnknownStr
+            };
+            if (product != null)
+            {
+                click.ShortName = product.ShortName;
+                click.Status = product.Status;
+                click.ProdType = product.ProdType;
+                click.Version = product.Version;
+                click.RVersion = product.RVersion;
+                click.RId = product.RId;
+            }
+            new Alvovio.Help.Pings.JsonPing<KbClick>(click).Send();
         }
 
         /// <summary>

@@ -51,13 +51,22 @@ namespace Alvovio.Help
 
         public virtual void Send()
         {
-            var telemetry = new EnttTelemetry(Product, Version, Error, Module, null, Language);
-            telemetry.addExtendedParameter("machine_id", MachineId);
-            telemetry.addExtendedParameter("session_id", SessionId);
+            Create(this).postTelemetry(UseHttps);
+        }
+
+        /// <summary>
+        /// The telemetry request a ping's fields make (Send posts it; a knowledge-link click asks it
+        /// for its address).
+        /// </summary>
+        public static EnttTelemetry Create(IPing ping)
+        {
+            var telemetry = new EnttTelemetry(ping.Product, ping.Version, ping.Error, ping.Module, null, ping.Language);
+            telemetry.addExtendedParameter("machine_id", ping.MachineId);
+            telemetry.addExtendedParameter("session_id", ping.SessionId);
             telemetry.addExtendedParameter("ping_seq", (++PingSeq).ToString());
-            foreach (Parameter parameter in ParameterList)
-                telemetry.addExtendedParameter(parameter.Name, parameter.Value, ReplaceFirstOccurrence);
-            telemetry.postTelemetry(UseHttps);
+            foreach (Parameter parameter in ping.ParameterList)
+                telemetry.addExtendedParameter(parameter.Name, parameter.Value, ping.ReplaceFirstOccurrence);
+            return telemetry;
         }
     }
 }
