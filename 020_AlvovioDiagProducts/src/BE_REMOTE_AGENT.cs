@@ -94,7 +94,7 @@ namespace Alvovio.Diag.Products
             if( SetStatus() == ProductStatus.Installed)
             {                
                 WriteInstallDir();
-                new FlowDoc("BE_RASummary", SdResource.GetString(Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.BE_RA_Summary.xaml"), new ObjectName(), SdProd.ProductShortName.BE_REMOTE_AGENT.ToString()).Write(this.Db);
+                new FlowDoc("BE_RASummary", SdResource.GetString(Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.BE_RA_Summary.xaml"), new ObjectName(), SdProd.ProductShortName.BE_RA.ToString()).Write(this.Db);
                 SetRIDs(Version);
             }
         }
