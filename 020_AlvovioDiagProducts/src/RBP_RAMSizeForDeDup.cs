@@ -6,6 +6,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Grid;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 
+using static Alvovio.Diag.Tables.SdCmdTbl.Status;
 namespace Alvovio.Diag.Products
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Alvovio.Diag.Os;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 using HCT = Alvovio.Diag.Tables.SdRptTbl;
 
+using static Alvovio.Diag.Tables.SdCmdTbl.Status;
 namespace Alvovio.Diag.Products
 {
     /// <summary>

@@ -63,7 +63,7 @@ namespace Alvovio.Diag.Products
                             // as the file is present.
                             const string viewPath = @"DataByApplication_LT\Alvovio_LT\BackupExec_LT\JobLogs_LT\Html_LT";
                             var view = new ViewTextFileList();
-                            view.Format = FsFiles.FormatType.Html;
+                            view.Format = FormatType.Html;
                             view.Groups = _HtmlGroups;
                             view.Path = viewPath;
                             view.Source = new ObjectName();
@@ -120,7 +120,7 @@ namespace Alvovio.Diag.Products
                 }
                 // The writer is closed by the using block before this point, so the collector
                 // reads a complete file.
-                var collector = new TextFileCollector(NameOfFile, SystemView.NoWow64Redirect, FsFiles.FormatType.Html);
+                var collector = new TextFileCollector(NameOfFile, SystemView.NoWow64Redirect, FormatType.Html);
                 collector.Groups = _HtmlGroups;
                 collector.Collect(Db, _FileInfoCollector);
                 File.Delete(NameOfFile);

@@ -78,7 +78,7 @@ namespace Alvovio.Diag.Products
     public override SdCmdTbl.Status Run() 
     {
       // The first thing we have to do is make sure we're running on Windows. If not, there's nothing to do.
-      if (DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir).OsType >= SdSystem.Type.Nix)
+      if (DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir).OsType >= SdOs.OsType.OsX)
       {
         Status = SdRptTbl.StatusType.NotApplicable;
         return SdCmdTbl.Status.Error;
@@ -296,7 +296,7 @@ namespace Alvovio.Diag.Products
     public override SdCmdTbl.Status Run() 
     {
       // The first thing we have to do is make sure we're running on Windows. If not, there's nothing to do.
-      if (DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir).OsType >= SdSystem.Type.Nix)
+      if (DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir).OsType >= SdOs.OsType.OsX)
       {
         Status = SdRptTbl.StatusType.NotApplicable;
         return SdCmdTbl.Status.Error;
@@ -493,7 +493,7 @@ namespace Alvovio.Diag.Products
 
         if (service != null)
         {
-          ProductVersion version = service.Version;
+          var version = service.Version;
           // This is a case-insensitive substring match on the company name in the driver file's
           // version information. Either of the two names is accepted.
           _found = version.CompanyName.ToLower().Contains ("alvovio".ToLower()) || version.CompanyName.ToLower().Contains ("gardetec".ToLower());

@@ -127,18 +127,18 @@ namespace Alvovio.Diag.Framework
         }
 
         // used to construct url for CED
-        public RptKb(string title, ObjectName source, int reportSubGuid, string purpose, string destUrl)
+        public RptKb(string RptKBTitle, ObjectName Object, int TestId, string RptKbPurpose, string DocumentId)
             : this()
         {
-            Title = title;
+            Title = RptKBTitle;
             // The Url is built from source here, so a null source fails in CreateKbId before
             // Source is stored.
-            Url = CED.UrlForCedKb(CreateKbId(source), reportSubGuid);
+            Url = CED.UrlForCedKb(CreateKbId(Object), TestId);
             IsCedUrl = true;
-            Source = source;
-            ReportSubGuid = reportSubGuid;
-            Purpose = purpose;
-            DestUrl = destUrl;
+            Source = Object;
+            ReportSubGuid = TestId;
+            Purpose = RptKbPurpose;
+            DestUrl = DocumentId;
         }
         /// <summary>
         /// Constructs a CED URL whilst allowing additional product short-name to be specified.

@@ -198,6 +198,7 @@ namespace Alvovio.Diag.Tables
             Problem = RanOk, Nothing = RanOk, Stopped = RanError,
             // the BackupExec collectors and reports: not run yet, a run that went well, a component not installed, a bad result, a warning
             Idle = HasNotRun, UnSet = HasNotRun, success = RanOk, COMP_NOT_INSTALLED = CantRun, BadResult = RanError, Warn = Warning,
+            PassedWarning = Warning,
             // EPConsole's collector and reports
             InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk,
             // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped

@@ -44,7 +44,7 @@ namespace Alvovio.Tests
         [Fact]
         public void BackupExecMediaServerAndRemoteAgentXmlsGiveTheirScans()
         {
-            Assert.True(ScansAre(new BE_MEDIA_SERVER(), "InstallReq", "BackupandRestore", "RogueHunter", "Installation", "EventLog", "Error", "Backup", "SecurityAndTools"));
+            Assert.True(ScansAre(new BE_MEDIA_SERVER(), "InstallReq", "BackupandRestore", "RogueHunter", "Installation", "EventLog", "Error", "Backup", "SecurityAndTools", "Config", "Install", "ProductFunctionality"));
             Assert.True(ScansAre(new BE_REMOTE_AGENT(), "InstallReq"));
         }
 
