@@ -28,6 +28,12 @@ namespace Alvovio.Diag.Os
 			AnyEnabled	= 0x0F,
 			Any			= 0x1F,
 			AutoDelayedIfRunning = AutoStart,
+			Boot		= BootStart,
+			System		= SystemStart,
+			Auto		= AutoStart,
+			Manual		= DemandStart,
+			manual = ManualStart,
+			auto = AutoStart,
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

@@ -197,6 +197,8 @@ namespace Alvovio.Diag.Tables
             Question = 0x200000,
             // PELVEZO's checks: a check that failed to run
             TestFail = Error,
+            // the status the reproduce page shows while debug logging is on
+            Debug = Information,
         }
 
         /// <summary>

@@ -29,6 +29,8 @@ namespace Alvovio.Diag.Framework
         Normal = Raw,
         App = Raw,
         Product = Raw,
+        // the EV reports collector's name for a plain text file
+        WindowsText = Text,
         FileOnly = Raw,
     }
 }
