@@ -61,6 +61,8 @@ namespace Alvovio.Diag.Tables
         {
             Client,
             Console,
+            // EPConsole's self test: the addresses the console writes for itself
+            UserIp = Console,
         }
 
         /// <summary>

@@ -42,6 +42,7 @@ namespace Alvovio.Diag.Tables
             // Syvenor's server test
             SecarsTestFailure = Error, Success = Ok,
             Successful = Ok,
+            Succeed = Ok, // EPConsole's self test
         }
 
         #endregion
