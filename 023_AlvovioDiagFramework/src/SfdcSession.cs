@@ -23,7 +23,9 @@ namespace Alvovio.Diag.Framework
     {
         public const int AttachmentLagTimeMinutes = 40;
 
-        public enum AuthError { Success=0, NoResponse, BadCredentials, NotAPortalUser, SystemError, Failed, NotSelected };
+        public enum AuthError { Success=0, NoResponse, BadCredentials, NotAPortalUser, SystemError, Failed, NotSelected,
+            // the login page's names; MftLogin: the file transfer sign-in was chosen, no account error to show
+            NoError = Success, AuthTimeout = NoResponse, OtherError = Failed, EmailOrPasswordEmpty = BadCredentials, InvalidUserOrPass = BadCredentials, MftLogin = 7 };
 
         private Alvovio.Diag.Framework.Sfdc.OAuth _OAuth;
         public  delegate bool SessionTimeoutHandler();

@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Ui.Net3
 				{                   
 					// Location must already be set to the saved file's path before this command
 					// runs.
-					FileSystem.ShowInExplorer(Location, SystemView.Native);
+					Framework.WinApi.FileSystem.ShowInExplorer(Location, SystemView.Native);
 				});
 			}
 		}

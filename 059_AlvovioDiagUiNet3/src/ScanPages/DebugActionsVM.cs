@@ -537,7 +537,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
                 }
             }
 
-            if (SelectedDebugModels.TrueForAny(m => m.IsRebootExpected))
+            if (SelectedDebugModels.TrueForAny(m => m.RequiresReboot))
             {
                 // The reboot setup action sits only in the post-reboot group and the full list,
                 // not the pre-reboot group.
@@ -589,7 +589,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
                 }
             }
 
-            if (SelectedDebugModels.TrueForAny(m => m.IsRebootExpected))
+            if (SelectedDebugModels.TrueForAny(m => m.RequiresReboot))
             {
                 IDebugActionItem reboot_cancel = new DebugRebootCancelAction();
                 actions.Add(reboot_cancel);
@@ -631,9 +631,9 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
                     var new_config = product.EnabledDebugSettings;
                     if (new_config != null)
                     {
-                        // Committed with byUser false here; restore below commits with byUser
+                        // Committed with restoring false here; restore below commits with restoring
                         // true.
-                        new_config.Commit(byUser: false);
+                        new_config.Commit(restoring: false);
                     }
                 }
                 return true;
@@ -654,7 +654,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
                     if (old_config != null)
                     {
                         // Products with no saved previous settings are left as they are.
-                        old_config.Commit(byUser: true);
+                        old_config.Commit(restoring: true);
                     }
                 }
                 return true;

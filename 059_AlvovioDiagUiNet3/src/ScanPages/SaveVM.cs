@@ -12,6 +12,7 @@ using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
+using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {
@@ -273,7 +274,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
             {
                 try
                 {
-                    WinApi.FileSystem.ShowInExplorer(location, SystemView.Details);
+                    Framework.WinApi.FileSystem.ShowInExplorer(location, SystemView.Details);
                 }
                 catch (Exception)
                 {
@@ -363,7 +364,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
             }
             if (Overlay != null)
             {
-                var vm = Overlay as ViewModel;
+                var vm = Overlay as SaveOverlayVM;
                 if (vm != null)
                     vm.Close(this);
 

@@ -15,5 +15,12 @@ namespace Alvovio.Diag.Reporting
         CreateCaseCancelAddEvidence,
         CreateCaseFailAddEvidence,
         FailCreateCase,
+        // the upload page's names: case created or not, files sent by FTP, evidence attached or not
+        CaseCreatedFtpOkAttachOk = CreateCase,
+        FtpOkAttachOk = AddEvidenceToCase,
+        CaseCreatedFtpCancelled = CreateCaseCancelAddEvidence,
+        CaseCreatedFtpFailed = CreateCaseFailAddEvidence,
+        CaseCreationFailed = FailCreateCase,
+        AttachFailedButUpoloadSucceeded = FailAddEvidenceToCase,
     }
 }
