@@ -30,6 +30,8 @@ namespace Alvovio.Diag.Os
             SDBZ,
             TempDir, // left in the temp folder, not collected
             DatabaseDest = SDB, SdbzDest = SDBZ,
+            // NBU's license tool: its output file in the private temp folder, collected as text into the session database
+            Private = SDB,
             // PELVEZO's performance monitor: the query's report goes into the database, a trace file stays where it is written
             ReportOnly = SDB, COLLECTION_FILENAME_DIRECT = TempDir,
             None = TempDir

@@ -65,10 +65,21 @@ namespace Alvovio.Diag.Tables
             Exception = CmdExceptionReported, CommandFailure = CmdError, INFORMATION = CmdInfo,
             // the SSR collectors log a caught exception with this
             Stopped = CmdError,
+            // the BackupExec collectors and reports log their failures and caught exceptions with these
+            ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
             Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
             // Syvenor's debug switch
             SD_FAILURE = CmdError,
+            // the report page's autofix entries (051 ReportModel, ReportDataAutofix)
+            BeginAutoFix = FixStart,
+            AutofixAttempt = FixStart,
+            EndAutoFix = FixDone,
+            AutofixPerformed = FixDone,
+            AutofixException = FixException,
+            AutofixError = FixError,
+            AdminPrivRequired = FixError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -97,6 +97,12 @@ namespace Alvovio.Diag.Framework {
 			Rhel72,
 			// the SSR system requirements' names
 			Win8 = Win8Client, Win8_1 = Win81, Win2008_2 = Win2008R2, Win2012_2 = Win2012R2,
+			// the NBU reports' names
+			Vista = WinVista, WinServ2008 = Win2008, WindowsServer2003 = Win2003, WindowsServer2008 = Win2008,
+			WindowsServer2008R2 = Win2008R2, Windows2008_R2 = Win2008R2, WindowsServer2012 = Win2012,
+			// the BackupExec install requirements' names
+			Client32_XP = WinXP, Client32_Vista = WinVista, Client64_Vista = WinVista, Client32_Win7 = Win7, Client64_Win7 = Win7,
+			Client32_Win8 = Win8Client, Client64_Win8 = Win8Client, Server32_2008 = Win2008, Server64_2008 = Win2008,
 			// names EPConsole's reports use
 			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
 			// names the EV install requirements use
@@ -106,7 +112,6 @@ namespace Alvovio.Diag.Framework {
 			WinSrv2008 = Win2008, WinSrv2012 = Win2012, WinSrv2012R2 = Win2012R2,
 			WinSrv2008r2Xx64 = Win2008R2, WinSrv2012Xx64 = Win2012, WinSrv2012R2Xx64 = Win2012R2,
 			// the EPClient reports' names (service packs and 64-bit editions are the same OS value)
-			Vista = WinVista,
 			Vista_SP1 = WinVista,
 			Vista_SP2 = WinVista,
 			Vista_SP3 = WinVista,
@@ -139,7 +144,9 @@ namespace Alvovio.Diag.Framework {
 			x86 = Win32, x32 = Win32, X86 = Win32, _32 = Win32,
 			x64 = Win64, X64 = Win64, _64 = Win64, W64 = Win64,
 			ArchitecturX86 = Win32, Bits32 = Win32, ArchitecturX64 = Win64, Bits64 = Win64, AMD64 = Win64, x86_32 = Win32,
-			Sixty_four_bit = Win64
+			Sixty_four_bit = Win64,
+			// the NBU reports' names
+			Os32 = Win32, Os64 = Win64,
 		}
 
 		public enum OsPlatformType {
