@@ -81,7 +81,7 @@ namespace Alvovio.Tests
         {
             var product = new EPClient { Status = ProductStatus.Installed };
             ProductFromXml.Parse(product);
-            Assert.Equal(new[] { "ConfigurationValidation", "ProdConfigurations", "Reporter", "Problem", "Install", "HIGH", "EpClientCheckup", "EndpointProtection", "Uninstall" },
+            Assert.Equal(new[] { "ConfigurationValidation", "ProdConfigurations", "Reporter", "Problem", "Install", "HIGH", "EpClientCheckup", "EndpointProtection", "Uninstall", "ProductStatus", "OsConfiguration" },
                 product.ScanList.Select(s => s.Category.ToString()));
             foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
             {
