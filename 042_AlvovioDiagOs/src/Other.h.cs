@@ -24,8 +24,8 @@ namespace Alvovio.Diag.Os
             ContentsAndSubItems,
             SubItemsOnly,
             SpecificContents,
-            // the Syvenor definitions autofix's names: the folder or key with all below it, the listed values
-            Recursive = Container, Values = SpecificContents
+            // the Syvenor definitions autofix's names: all below the folder or key (Container deletes nothing here), the listed values
+            Recursive = ContentsAndSubItems, Values = SpecificContents
         }
 
         public DeleteType Type { get; set; }
