@@ -2,6 +2,7 @@ using Alvovio.Diag.Database.ProdScan;
 using System.Windows.Input;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 

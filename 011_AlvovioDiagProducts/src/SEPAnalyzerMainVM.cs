@@ -7,7 +7,6 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.SEPAnalyazer;
-using Alvovio.Diag.Framework.ActiveXControls;
 using Alvovio.Help;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Framework.Language;

@@ -3,7 +3,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
 using Alvovio.Help.Pings;
-using Alvovio.Help.SystemInfo;
 using Alvovio.Diag.Reporting;
 using System.Collections.Generic;
 

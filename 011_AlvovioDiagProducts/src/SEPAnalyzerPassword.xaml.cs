@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.ActiveXControls;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Diag.Ui.Net3;
 
@@ -39,7 +38,7 @@ namespace Alvovio.Diag.Products
         private void CollectButton_Click(object sender, RoutedEventArgs e)
         {
             // Add is called on every click, so pressing Collect again adds these keys again.
-            App.Current.VarList.Add("SEPAnalyzer.Password", new SdSecureString(txtPassword));
+            App.Current.VarList.Add("SEPAnalyzer.Password", new SdSecureString(txtPassword.SecurePassword, false));
             App.Current.VarList.Add("SEPAnalyzer.DBUser", txtUserName.Text);
             // The key spelling "TrustedCrendentials" has to match whatever reads it.
             App.Current.VarList.Add("SEPAnalyzer.TrustedCrendentials", ViewModel.TrustedConnection);

@@ -7,6 +7,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.SEPAnalyazer;
 using Alvovio.Help;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Products
 {

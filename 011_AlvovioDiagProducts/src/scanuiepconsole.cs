@@ -32,6 +32,19 @@ namespace Alvovio.Diag.Products
 			_DisplayName = new LtString(base.ProductWrite.Name);
 		}
 
+		// No settings UI is created, so there is nothing to save, restore or clear.
+		public override void UiSettingsSave()
+		{
+		}
+
+		public override void UiSettingsRestore()
+		{
+		}
+
+		public override void UiSettingsClear()
+		{
+		}
+
 		// Translation
 		public override void SetTranslation(string iso ,DbLang dbLang)
 		{
