@@ -11,6 +11,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using DirectoryInfo = System.IO.DirectoryInfo;
 using Alvovio.Diag.Framework.WinApi;
 using System.Messaging;
 
@@ -311,32 +312,32 @@ namespace Alvovio.Diag.Products
 							indexFiles.Groups.Add("EVIndexingFiles");
 							// The %EV.InstallPath% token is left for the file collector to expand,
 							// while the metadata paths below are already resolved and use
-							// Expand.By.None.
+							// ExpandBy.None.
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\collection-broker.sqlt", 
-								Expand.By.File));
+								ExpandBy.FsRegMap));
 							indexFiles.Items.Add(CreateScTextFile(@"%EV.InstallPath%\EVIndexing\data\query-service.xml", 
-								Expand.By.File));
+								ExpandBy.FsRegMap));
 							var describePath = GetIndexingMetadataPath();
 							// With no repository path found, only the two fixed data files are
 							// collected.
 							if (!string.IsNullOrEmpty(describePath))
 							{
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, "*.xml"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath,"*.index"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, "*.fatal_error"),
-									Expand.By.None));
+									ExpandBy.None));
 
 
 								// Also takes the same file patterns from the parent of the
 								// metadata folder, one level above the repository's parent.
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.xml"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.index"),
-									Expand.By.None));
+									ExpandBy.None));
 								indexFiles.Items.Add(CreateScTextFile(Path.Combine(describePath, @"..\*.fatal_error"),
-									Expand.By.None));
+									ExpandBy.None));
 							}
 
             indexFiles.DirectCmd(new ObjectName(this));
@@ -344,7 +345,7 @@ namespace Alvovio.Diag.Products
             return SdCmdTbl.Status.Ok;
         }
 
-			private ScTextFile CreateScTextFile(string Path, Expand.By Expandby)
+			private ScTextFile CreateScTextFile(string Path, ExpandBy Expandby)
 			{
 								var file = new ScTextFile();
 								file.Path = Path;

@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Products
          * @param Columns - The list of columns to select
          * @param WhereClause - Any additional query clause to restrict results
          */
-        public void CollectTable(string Tablename, List<string> Columns, string WhereClause,bool SaveAsSDBZTable=true)
+        public void CollectTable(string Tablename, List<string> Columns = null, string WhereClause = null, bool SaveAsSDBZTable=true)
         {
             // An empty table name, a missing connection or a closed connection makes the call do
             // nothing and log nothing.
@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Products
             {
                 Os.ScTextFile sqlResultFile = new Os.ScTextFile();
                 sqlResultFile.Path = filename;
-                sqlResultFile.ExpandBy = Tables.Expand.By.None;
+                sqlResultFile.ExpandBy = ExpandBy.None;
                 sqlResultFile.SystemView = SystemView.Default;
                 Os.ViewTextFile viewResultFile = new Os.ViewTextFile();
                 viewResultFile.Path = string.Format(@"DataByApplication_LT\Alvovio_LT\{0}_LT\DBOTables_LT\{1}\{2}",

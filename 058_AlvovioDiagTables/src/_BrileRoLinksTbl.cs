@@ -117,7 +117,15 @@ namespace Alvovio.Diag.Tables
             ProductUpgrade,
             Installation,
             // the VIP Access product's help links
-            ProductsHelp, VersionsHelp
+            ProductsHelp, VersionsHelp,
+            // the SSR product's links (its editions' and its name's)
+            LaunchUrlBegin = 30, LaunchUrlEnd = 31,
+            // the NBU products' link
+            Website = 32,
+            // the BackupExec media server's links
+            first = 33, db0 = 34,
+            // the application name, product name and help file links PELVEZO writes
+            AppName = 27, ProductName = 28, HelpFile = 29,
         }
         #endregion
     }

@@ -4,12 +4,22 @@ using System.Windows.Input;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Reporting;
-using Alvovio.Diag.Ui.ViewModel;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 
 namespace Alvovio.Diag.Ui.Net3
 {
+	public partial class SfdcCaseByNumberPage
+	{
+		public SfdcCaseByNumberPage()
+		{
+			InitializeComponent();
+			LayoutRoot.DataContext = ViewModel = new SfdcCaseByNumberPageVM(this);
+		}
+
+		internal SfdcCaseByNumberPageVM ViewModel { get; private set; }
+	}
+
 	/// <summary>
 	/// Page for looking up one case by its number; a failed lookup or a rejected case always
 	/// returns to the cases list.

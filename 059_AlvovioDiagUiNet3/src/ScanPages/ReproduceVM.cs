@@ -3,19 +3,16 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
-using Alvovio.Diag.ConsumerData;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.SelsarexDef;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Utilities;
-using Alvovio.Diag.FileProvider.ReportableData;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
 using Timer = System.Windows.Threading.DispatcherTimer;
+using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 
 namespace Alvovio.Diag.Ui.Net3.ScanPages
 {

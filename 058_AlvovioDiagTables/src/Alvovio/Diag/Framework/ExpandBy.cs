@@ -58,6 +58,19 @@ namespace Alvovio.Diag.Framework
         Generic = WindowsFolderVar, Nothing = NoExpansion, InstDirPortable = ProductDirectory,
         // 037's Exchange commands: a file named by its full path
         Name = NoExpansion,
+        Explicit = NoExpansion,
+        // EPConsole's additional database queries: a result file named by its full path
+        Unexpanded = NoExpansion,
+        // EV: a path under a folder map name (%EV.InstallPath%), an application's configuration path read from the registry
+        Directory = FsRegMap,
+        RegistryRule = RegKey64Local,
+        // PELVEZO's collectors: %windir% and other environment variables, a path as it is, a product variable
+        // (%PELVEZO.InPathVersion%), a registry value in the 32-bit or the native view
+        WinDir = DosProcessVar, ENVIRONMENT_VARIABLE = DosProcessVar, AtPath = NoExpansion, InPathVersion = ProductVar,
+        RegKeyEqOsType32or64 = Wow64RegValue, RegKeyEqOsType64or64 = NativeRegValue,
+        // Syvenor's debug items: a key taken as it is, a registry value in the 32-bit view
+        Default = NoExpansion, Registry32 = Wow64RegValue,
+        Alphabetically = NoExpansion,
         // 033's TextFile: a file inside a package, which it shows without expanding
         Package = 19,
         PartialPackage = 20,
