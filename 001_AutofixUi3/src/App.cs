@@ -66,6 +66,7 @@ namespace AutofixUi3
 			
 			var sh = new SH.StartupBrileRo(c);
 			sh.Initialize(new SH.UiProperties("Alvovio Diagnostic Tool", c, SH.Globals.UiDotNet.v35), SH.RunMode.Compact);
+            sh.DetectInstalledProducts();
 
             sh.DoReOpenSdb();
 
@@ -131,7 +132,7 @@ namespace AutofixUi3
         #endregion
         #region AutofixAppUi3
 
-        class AutofixAppUi3 : SUN3.AppUi3
+        partial class AutofixAppUi3 : SUN3.AppUi3
         {
             /// <summary>
             /// Reading Current creates this single instance, and its constructor makes it the base

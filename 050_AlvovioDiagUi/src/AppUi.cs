@@ -129,6 +129,11 @@ namespace Alvovio.Diag.Ui
         public abstract void OnReportOpened();
         public abstract void Shutdown();
 
+        /// <summary>Adds the application's own menu buttons; an application with no menu adds none.</summary>
+        public virtual void CreateMenuButtons()
+        {
+        }
+
         /// <summary>The link to a program that drives the UI; null when none is connected.</summary>
         public Alvovio.Diag.Framework.Win.APIListener APIListener { get; set; }
 
