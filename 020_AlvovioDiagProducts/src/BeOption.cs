@@ -27,7 +27,8 @@ namespace Alvovio.Diag.Products
             PDDE_logs,
             Dir_PDDE,
             BEDB_BAK,
-            BE_Catalogs
+            BE_Catalogs,
+            Header
         }
 
         bool _IsChecked;

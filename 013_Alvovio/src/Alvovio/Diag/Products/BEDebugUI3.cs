@@ -2,9 +2,6 @@ using System.Windows;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.Core;
-using Alvovio.Diag.Pod;
-using Alvovio.Diag.Ui.Controls.Net3;
 using Alvovio.Help.Database;
 using Alvovio.Diag.Ui.Net3;
 

@@ -1,7 +1,6 @@
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
-using Alvovio.Diag.Ui.Controls.Net3;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
 using System.Collections.Generic;
