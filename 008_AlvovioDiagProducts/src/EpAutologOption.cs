@@ -28,7 +28,10 @@ namespace Alvovio.Diag.Products
         /// </summary>
         Disabled,
         WppOnly,
-        Full
+        Full,
+        Normal = WppOnly,
+        OnReboot = Full,
+        Off = Disabled
     }
     public override string DisplayType { get { return "ComboBoxNoLabel"; } }
 

@@ -2,11 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Security.Principal;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.Net4;
 using Alvovio.Diag.Ui.Net3;
 using System.Xml.Serialization;
 using Microsoft.Win32;
-using Alvovio.BrileRoer;
 
 namespace Alvovio.Diag.Products {
 	public partial class ScanTestUi : UserControl {

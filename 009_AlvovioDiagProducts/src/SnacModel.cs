@@ -6,6 +6,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
 
 using Alvovio.Diag.Framework.Language;
+using LocalizeAttribute = Alvovio.Diag.Framework.Language.Localize;
 
 namespace Alvovio.Diag.Products {
 	[LocalizeAttribute]

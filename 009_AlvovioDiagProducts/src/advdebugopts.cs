@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.RegValue;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;
 using System.Windows.Input;

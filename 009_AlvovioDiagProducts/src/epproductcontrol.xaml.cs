@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
-using Alvovio.Diag.Framework.RegValue;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Help;

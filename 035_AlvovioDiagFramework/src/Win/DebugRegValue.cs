@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
         public string ValueName { get; private set; }
         public RegValueKind ValueKind { get; private set; }
         public SystemView SystemView { get; private set; }
-        public string ToolTip { get; set; }
+        public LtString ToolTip { get; set; }
 
         public DebugRegValue(string title, string keyName, string valueName, RegValueKind valueKind, SystemView systemView, object initial_disabled_value = null)
         {

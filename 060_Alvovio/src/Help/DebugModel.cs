@@ -191,6 +191,8 @@ namespace Alvovio.Help
 
         public List<DebugOption> Controls { get; protected set; }
 
+        public List<DebugOption> VisibleControls { get { return Controls.FindAll(c => c.Visible); } }
+
         public virtual DebugModel.DebugStatus Status
         {
             get
