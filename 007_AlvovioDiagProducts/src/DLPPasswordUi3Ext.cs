@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Products
         
         public override string DisplayName => _DisplayName.Text;
         public override string ShortName => ProductWrite.ShortName;
-        public override Alvovio.Help.Database.ProductStatus Status => ProductWrite.Status;
+        public override Alvovio.Diag.Database.ProductStatus Status => ProductWrite.Status;
 
         public override void CreateUi()
         {
@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Products
             get
             {
                 // A new secure string is built from the password box on every read.
-                return new SdSecureString(View.txtPassword);
+                return new SdSecureString(View.txtPassword.SecurePassword, false);
             }
             set
             {
