@@ -1,11 +1,10 @@
 using System.Windows;
 using System.Windows.Input;
-using Alvovio.Diag.DiagTables;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
-using Syvenor.ProductData;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 
 namespace Alvovio.Diag.Products
 {
