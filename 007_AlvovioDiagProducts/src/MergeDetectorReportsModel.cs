@@ -6,6 +6,7 @@ using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui.Net3;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 
 namespace Alvovio.Diag.Products
 {
@@ -266,7 +267,7 @@ namespace Alvovio.Diag.Products
             // Rounds to a tenth of a GHz. For example, 2394 MHz gives RoundDiv(2394, 100) = 24,
             // which becomes 2.4.
             row[5] = SdMath.RoundDiv(cpus[0].MHz, 100) / 10.0; // convert MHz to GHz
-            row[6] = LogicalCpu.LookupCoreCount(db);
+            row[6] = CpuInfo.CountCores(db);
         }
 
         /// <summary>

@@ -108,6 +108,7 @@ namespace Alvovio.Diag.Tables
             System = SystemInformation, // the computer name as the DLP reports read it
             Env = SystemInformation, Global = DbVar, // EPConsole: the computer name; the site name its reports' SQL reads by name
             Standard = DbVar,
+            Hid = SystemInformation, // the computer name the DLP detector reports read
         }
 
         public enum Fields
