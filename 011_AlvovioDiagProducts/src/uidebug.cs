@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Products
 			RegValue regValue;
 			// If the value is missing, Display keeps its previous content (null at first), and
 			// AfterRead still runs so subclasses can map it.
-			if (RegKey.TryGetValue(RegKeyStr, RegValueName, _SystemView, out regValue))
+			if (RegKey.TryGetValue(RegKeyStr, RegValueName, out regValue, _SystemView))
 			{
 				_Display = regValue.ToString();
 			}
