@@ -29,5 +29,8 @@ namespace Alvovio.Help
         NotCollecting = ~Collecting,
         File = Opened,
         Done = Opened,
+        // a scanned report and a saved (or opened) report both leave the status at Opened (Done)
+        ReportScanned = Opened,
+        ReportSaved = Opened,
     }
 }
