@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Products
             // The password is read straight from the PasswordBox at apply time rather than through
             // a bound property, since PasswordBox exposes no bindable password; it is never loaded
             // back in OnCreated, so the box starts empty each time.
-            App.Current.VarList.Add("DCSServer.UMCPassword", new Framework.WinApi.SdSecureString(base.View.txtPassword));
+            App.Current.VarList.Add("DCSServer.UMCPassword", new Framework.WinApi.SdSecureString(base.View.txtPassword.SecurePassword, false));
             App.Current.VarList.Add("DCSServer.UMCUsername", UMCUsername);
             App.Current.VarList.Add("DCSServer.UMCIP", UMCIP);
             App.Current.VarList.Add("DCSServer.UMCPort", UMCPort);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Documents;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Shared.Exchange;
 using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Framework

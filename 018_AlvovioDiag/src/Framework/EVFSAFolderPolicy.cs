@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Documents;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Shared.Exchange;
 
 namespace Alvovio.Diag.Framework
 {

@@ -6,7 +6,6 @@ using System.Data;
 using Sd = Alvovio.Diag;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Shared.Exchange;
 using Alvovio.Diag.Tables;
 using TC = System.Windows.Controls;
 

@@ -3,7 +3,6 @@ using System.Data;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Db;
 using Alvovio.Diag.Tables;
 
 

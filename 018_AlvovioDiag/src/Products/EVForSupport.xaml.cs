@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Products
             get { return ProductWrite.ShortName; }
         }
 
-        public override Alvovio.Help.Database.ProductStatus Status
+        public override Alvovio.Diag.Database.ProductStatus Status
         {
             get { return ProductWrite.Status; }
         }

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Products
             get { return ProductWrite.ShortName; }
         }
 
-        public override ProductStatus Status
+        public override Alvovio.Diag.Database.ProductStatus Status
         {
             get { return ProductWrite.Status; }
         }

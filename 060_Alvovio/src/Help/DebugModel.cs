@@ -191,6 +191,12 @@ namespace Alvovio.Help
 
         public List<DebugOption> Controls { get; protected set; }
 
+        /// <summary>The options a view shows: those with Visible set.</summary>
+        public List<DebugOption> VisibleControls
+        {
+            get { return Controls.FindAll(c => c.Visible); }
+        }
+
         public virtual DebugModel.DebugStatus Status
         {
             get
