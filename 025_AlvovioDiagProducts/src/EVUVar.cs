@@ -63,7 +63,9 @@ namespace Alvovio.Diag.Products
         SharePointArch = 8,
         PSTFileArch = 16,
         Indexing = 32,
-        IMAP = 64
+        IMAP = 64,
+        // the names the EV support page (018) sets its default areas with
+        Exch = ExchangeArch, FSA = FSAArch, Lotus = LotusArch, SharePoint = SharePointArch, PST = PSTFileArch
     };
 
     /// <summary>The product variables the EV product and its collectors share.</summary>

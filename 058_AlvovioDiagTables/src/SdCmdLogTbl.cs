@@ -80,6 +80,8 @@ namespace Alvovio.Diag.Tables
             AutofixException = FixException,
             AutofixError = FixError,
             AdminPrivRequired = FixError,
+            // the EV configuration and flow-document pages log their failures with these
+            AppErrMsg = CmdError, Err = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

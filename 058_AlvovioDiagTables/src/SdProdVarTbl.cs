@@ -63,7 +63,9 @@ namespace Alvovio.Diag.Tables
             Volatile,
 
             // the names the callers use, each the same as the one it is set to
-            STRING = String, Str = String, TypeString = String, Text = String, single = String
+            STRING = String, Str = String, TypeString = String, Text = String, single = String,
+            // the EV support page's settings, written as text
+            Tcl = String
         }
 
         public Fields Columns { get; private set; }

@@ -97,7 +97,7 @@ namespace Alvovio.Diag.Products
             {
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
-                    new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Exception, e.ToString()).Write(db);
+                    new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Exception, e.ToString()).Write(db);
                 }
             }
         }
@@ -132,10 +132,10 @@ namespace Alvovio.Diag.Products
                 {
                     using (Db db = App.Current.Sdb.OpenDb())
                     {
-                        new SdProdVar(ShortName, "EVArchiveType", SdProdVar.ValueType.Tcl, ((Int32)EvS.ArchiveType).ToString()).Write(db);
+                        new SdProdVar(ShortName, "EVArchiveType", SdProdVarTbl.ValueType.Tcl, ((Int32)EvS.ArchiveType).ToString()).Write(db);
                         // Reads the text box straight off the control because it has no view model
                         // binding.
-                        new SdProdVar(ShortName, "EventLogDays", SdProdVar.ValueType.Tcl, (EvS.Control as EVForSupport).txtEventDays.Text).Write(db);
+                        new SdProdVar(ShortName, "EventLogDays", SdProdVarTbl.ValueType.Tcl, (EvS.Control as EVForSupport).txtEventDays.Text).Write(db);
                     }
                 }
 
@@ -144,7 +144,7 @@ namespace Alvovio.Diag.Products
             {
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
-                    new CmdLogEntry(new ObjectName(this), CmdLogEntry.EntryType.Exception, e.ToString()).Write(db);
+                    new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Exception, e.ToString()).Write(db);
                 }
             }
         }

@@ -13,6 +13,7 @@ using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using RegKey = Alvovio.Diag.Framework.Win.RegKey;
+using ComboBox = System.Windows.Controls.ComboBox;
 using Alvovio.Diag;
 
 namespace Alvovio.Diag.Products

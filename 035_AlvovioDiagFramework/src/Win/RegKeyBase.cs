@@ -128,6 +128,17 @@ namespace Alvovio.Diag.Framework.Win
     }
 
     /// <summary>Read a value of a key; false if the key or the value is missing.</summary>
+    public static bool TryGetValue (RegPath path, string value_name, SystemView view, out RegValue value)
+    {
+      value = null;
+      RegKey key;
+      if (!TryOpen (path, view, out key))
+        return false;
+      using (key)
+        return key.TryGetValue (value_name, out value);
+    }
+
+    /// <summary>Read a value of a key; false if the key or the value is missing.</summary>
     public static bool TryGetValue (string full_path, string value_name, out RegValue value, SystemView view = SystemView.Native)
     {
       value = null;
