@@ -547,7 +547,7 @@ namespace Alvovio.Diag.Products
                     return;
                 }
                 IAction action = Factory.ObjectFactory.CreateFromFile<IAction>(
-                    System.IO.Path.Combine(App.Current.ExecutionDir, @"EpConsoleUi3.dll"),
+                    System.IO.Path.Combine(App.Current.ExecutionDir, @"EPConsoleUi3.dll"),
                     @"Alvovio.Diag.Products.ShowEpConsoleProactiveServiceReport");
                 if (action != null)
                 {
