@@ -113,13 +113,14 @@ namespace Alvovio.Diag.Ui.Net3
                             string safeMode = null;
                             try
                             {
-                                res = AutofixHandler.Fix(ref safeMode);
+                                var fixResult = ((IAutofixHandlerImmediate)AutofixHandler).Fix(out safeMode).Result;
+                                res = fixResult == Diag.Reporting.AutofixResult.Type.Canceled ? AutofixResult.Cancel : fixResult == Diag.Reporting.AutofixResult.Type.SafeMode ? AutofixResult.AdminPrivRequired : fixResult == Diag.Reporting.AutofixResult.Type.Error ? AutofixResult.Error : AutofixResult.Success;
                                 switch (res)
                                 {
                                     case AutofixResult.Cancel:
                                         entry = new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.EndAutoFix, "Canceled - " + AutofixId); break;
                                     case AutofixResult.AdminPrivRequired:
-                                        // safeMode is filled by the handler through ref; a null
+                                        // safeMode is filled by the handler through out; a null
                                         // value is logged as an empty string.
                                         entry = new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.AdminPrivRequired, safeMode ?? ""); break;
                                     default:
@@ -393,6 +394,18 @@ namespace Alvovio.Diag.Ui.Net3
                     CopyGridRowToClipboard(dbLang, row, addtab, clipBoardData);
                 }
             }
+        }
+        void CopyGridHeaderToClipBoard(DbLang dbLang, ShGrid displayGrid, bool addTab, StringBuilder clipboard)
+        {
+            // The header texts on one line, tab separated and indented like the rows below them.
+            if (addTab == true)
+                clipboard.Append("\t");
+            foreach (Header header in displayGrid.Headers)
+            {
+                clipboard.Append(dbLang.Text(header.Text, App.Current.Iso));
+                clipboard.Append("\t");
+            }
+            clipboard.AppendLine();
         }
         void CopyGridRowToClipboard(DbLang dbLang, Row row, bool addTab, StringBuilder clipboard)
         {

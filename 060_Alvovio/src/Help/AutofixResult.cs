@@ -9,6 +9,7 @@ namespace Alvovio.Help {
 		Error           = 2,
 		Canceled        = 3,
 		// the names the Selsarex autofixes return
-		Success = Succeeded, SuccessRebootRequired = SucceededReboot, RebootRequired = SucceededReboot, Cancel = Canceled
+		Success = Succeeded, SuccessRebootRequired = SucceededReboot, RebootRequired = SucceededReboot, Cancel = Canceled,
+		AdminPrivRequired = Error,
 	}
 }
