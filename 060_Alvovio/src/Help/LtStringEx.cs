@@ -8,7 +8,7 @@ namespace Alvovio.Help
     /// An LtString made from a key and its arguments, and translation of a key in one call: the
     /// language database and language default to those of UiProperties.Current.
     /// </summary>
-    public class LtStringEx : LtString
+    public class LtStringEx : LtString, ITranslate
     {
         public LtStringEx()
         {
@@ -48,6 +48,11 @@ namespace Alvovio.Help
         public static string Translate(string ltid, DbLang dbLang)
         {
             return Translate(ltid, null, dbLang);
+        }
+
+        public string TranslateString(string ltid, DbLang db)
+        {
+            return Translate(ltid, db);
         }
 
         public static string Translate(string ltid, string iso, DbLang dbLang = null)
