@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using UiProductDisplayMode = Alvovio.Help.ProductBrand;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -38,7 +38,8 @@ namespace Alvovio.Help
         backup_exec = AlvovioEnterprise,
         ProdEdition = AlvovioEnterprise,
         // VIP Access is offered with the consumer products
-        Valmebex = SelsarexConsumer
+        Valmebex = SelsarexConsumer,
+        ConsumerMask = SelsarexConsumer,
     }
 
     public static class ProductBrandExtensions
