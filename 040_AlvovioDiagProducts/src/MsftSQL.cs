@@ -43,6 +43,18 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
+        /// A Native Client version string has the server's MAJOR.INDEX.BUILD form, so it maps to
+        /// the server release it shipped with; the name is the Native Client of that major version.
+        /// </summary>
+        public static Versions GetClientVersion(string version, out string name)
+        {
+            Versions found = SqlServerVersion.Find(version, out name);
+            if (found != Versions.SQL_Unknown)
+                name = string.Format("{0} Native Client {1}.0", SqlServerVersion.NormalizedShortName, version.Split('.')[0]);
+            return found;
+        }
+
+        /// <summary>
         /// The instance's id comes from "Instance Names\SQL" and its edition from the instance's
         /// Setup key, in the native view and then the 32-bit one; Express when the edition says so.
         /// </summary>

@@ -14,6 +14,15 @@ namespace Alvovio.Diag.Products
     /// </summary>
     public class SqlServerVersion
     {
+        /// <summary>The product name the reports print before a release or " Native Client".</summary>
+        public const string NormalizedShortName = "Microsoft SQL Server";
+
+        /// <summary>The release levels the reports compare a found version against.</summary>
+        public static class Versions
+        {
+            public const MsftSQL.Versions SQL2008SP1 = MsftSQL.Versions.SQL_2008_SP1;
+        }
+
         /// <summary>
         /// Convert the key Version read from Registry to Microsoft SQL Server Version recognized by this scan.
         /// </summary>

@@ -55,10 +55,10 @@ namespace Alvovio.Tests
             ProductFromXml.Parse(product);
 
             Assert.Equal(new[] { ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.Config, ProdScan.CategoryType.Health, ProdScan.CategoryType.OPERATING_SYSTEMS,
-                    ProdScan.CategoryType.OsConfiguration, ProdScan.CategoryType.PPlan, ProdScan.CategoryType.ProductStatus, ProdScan.CategoryType.UsageProblem },
+                    ProdScan.CategoryType.OsConfiguration, ProdScan.CategoryType.PPlan, ProdScan.CategoryType.Preinstall, ProdScan.CategoryType.ProductStatus, ProdScan.CategoryType.UsageProblem },
                 product.ScanList.Select(s => s.Category).OrderBy(c => (int)c).ToArray());
             var files = product.ScanList.SelectMany(s => s.ScriptFileList).ToList();
-            Assert.Equal(8, files.Count);
+            Assert.Equal(9, files.Count);
 
             // the reports are made during a scan, with the App and its session open
             SdMessageBox.IsDisplayedByConsole = true;

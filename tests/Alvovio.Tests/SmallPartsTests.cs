@@ -36,7 +36,7 @@ namespace Alvovio.Tests
             var scripts = Scripts(new DCSServer(), "DCSServer.dll", "TargetAnalyzer", "Systemhealth", "EnterpriseDeviceControl");
             Assert.IsType<ScDCSServerServices>(scripts[0].Collectors.Single());
             Assert.IsType<RHC_DCSServerServices>(scripts[0].Reporters.Single());
-            Assert.Equal(new[] { typeof(RPI_SQLServerStatus), typeof(RPT_DCSServerInstallReq) }, scripts[1].Reporters.Select(r => r.GetType()));
+            Assert.Equal(new[] { typeof(DCSServer).Assembly.GetType("Alvovio.Diag.Products.RPI_SQLServerStatus", true), typeof(RPT_DCSServerInstallReq) }, scripts[1].Reporters.Select(r => r.GetType()));
             Assert.IsType<ScDCSAPIInfo>(scripts[2].Collectors.Single());
         }
 
