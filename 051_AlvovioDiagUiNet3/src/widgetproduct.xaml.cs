@@ -176,7 +176,7 @@ namespace Alvovio.Diag.Ui.Net3
 
             // Only an installed product shows its version; others show the "not installed" text,
             // and may still be marked scanned by SetScans.
-            if (_Product.Status == Alvovio.Help.Database.ProductStatus.Installed)
+            if (_Product.Status == Alvovio.Diag.Database.ProductStatus.Installed)
             {
                 IsInstalledOrScanned = true;
                 InstalledVersion = ((Product)_Product).Version;
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Ui.Net3
             sql.AddField(SdProdScanTbl.Category_LTHD);
             sql.Where.And(SdProdScanTbl.ProdRowIdFK, SqlWhere.Operator.Eq, _Product.RowId);
             // Only completed scans count; failed or running scans set no flags.
-            sql.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Eq, (int)ScanStatus.Status.COMPLETED);
+            sql.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Eq, (int)SdProdScanTbl.StatusType.HasRun);
             DataTable dt = sql.ExecuteRows(DbException.Throw.Yes);
 
             foreach (DataRow dr in dt.Rows)
