@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
@@ -16,6 +17,14 @@ namespace Alvovio.Diag.Ui
         /// </summary>
         public static List<ProductShortName> Create(bool hasRun)
         {
+            return Create(hasRun, null);
+        }
+
+        /// <summary>
+        /// category: only the products with a scan of that category; null for any category.
+        /// </summary>
+        internal static List<ProductShortName> Create(bool hasRun, ProdScan.CategoryType? category)
+        {
             var products = new List<ProductShortName>();
             string session = UserSdb.Current.Sdb.Settings.SessionId;
             using (Db db = App.Current.Sdb.OpenDb())
@@ -24,6 +33,8 @@ namespace Alvovio.Diag.Ui
                 {
                     var sql = new Sql<SdProdScanTbl>(db);
                     sql.Where.And(SdProdScanTbl.ProdRowIdFK, SqlWhere.Operator.Equal, prod.RowId);
+                    if (category.HasValue)
+                        sql.Where.And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equal, (int)category.Value);
                     if (hasRun)
                         sql.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.HasRun);
                     if (sql.RowCount() > 0)
