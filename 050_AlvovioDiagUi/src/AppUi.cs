@@ -137,6 +137,15 @@ namespace Alvovio.Diag.Ui
         /// <summary>The link to a program that drives the UI; null when none is connected.</summary>
         public Alvovio.Diag.Framework.Win.APIListener APIListener { get; set; }
 
+        /// <summary>
+        /// A window of the tool is closing: the UI is marked closing, so background work (plug-in
+        /// loading) stops; it stays marked even when the close is then cancelled, as the main window's own prompt does.
+        /// </summary>
+        public void OnClosing(object sender, object eventArgs)
+        {
+            UiProperties.Current.IsClosing = true;
+        }
+
         /// <summary>The reboot the tool came back from has been dealt with.</summary>
         public void ClearReboot()
         {

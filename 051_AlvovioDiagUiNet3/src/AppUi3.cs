@@ -44,6 +44,9 @@ namespace Alvovio.Diag.Ui.Net3
 
         public bool SuppressWasHelpfulDlg { get; set; }
 
+        /// <summary>Whether the main window shows its status bar; shown unless set.</summary>
+        public System.Windows.Visibility StatusBarVisibility { get; set; }
+
         /// <summary>
         /// The menu bar's buttons; set by the MenuButtons control when it is made.
         /// </summary>

@@ -206,10 +206,10 @@ namespace Alvovio.Diag.Ui.Net3
             BackGroundPanel = System.Windows.Media.Brushes.White;
             IsFileNameInTitle = false;
             WasHelpfulDisplayed = false;
-            Closing += new EventHandler(MainWindowViewModel_Closing);
+            Closing += new ViewModelEventHandler(MainWindowViewModel_Closing);
         }
 
-        void MainWindowViewModel_Closing(object sender, EventArgs eventArgs)
+        void MainWindowViewModel_Closing(object sender, object eventArgs)
         {
             AppUi.Current.OnClosing(sender, eventArgs);
         }
