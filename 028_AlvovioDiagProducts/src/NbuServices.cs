@@ -149,29 +149,29 @@ namespace Alvovio.Diag.Products
                 // One array instance is shared by every entry in this list. Changing its contents
                 // through any one entry would change it for all of them.
                 int[] groupIds = { 0 };
-                nbuServices.Add(new ScService("NetBackup Agent Request Server"                , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Audit Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Client Service"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup CloudStore Service Container"        , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Compatibility Service"               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Database Manager"                    , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Enterprise Media Manager"            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Event Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Indexing Manager"                    , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Job Manager"                         , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Legacy Client Service"               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Legacy Network Service"              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Policy Execution Manager"            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("SQLANYs_VERITAS_NB"                            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Remote Manager and Monitor Service"  , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Request Daemon"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Resource Broker"                     , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Layer"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Monitor"                     , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Storage Lifecycle Manager"           , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Vault Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Volume Manager"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("VRTSpbx"                                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Agent Request Server"                , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Audit Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Client Service"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup CloudStore Service Container"        , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Compatibility Service"               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Database Manager"                    , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Enterprise Media Manager"            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Event Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Indexing Manager"                    , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Job Manager"                         , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Legacy Client Service"               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Legacy Network Service"              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Policy Execution Manager"            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("SQLANYs_VERITAS_NB"                            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Remote Manager and Monitor Service"  , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Request Daemon"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Resource Broker"                     , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Layer"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Monitor"                     , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Storage Lifecycle Manager"           , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Vault Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Volume Manager"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("VRTSpbx"                                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
                 return nbuServices;
             }
         }
@@ -188,42 +188,42 @@ namespace Alvovio.Diag.Products
                 List<ScService> nbuServices = new List<ScService>();
                 // Shared by every entry in this list, the same as the array in the basic list.
                 int[] groupIds = { 0 };
-                nbuServices.Add(new ScService("NetBackup Agent Request Server"                , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Audit Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Client Service"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup CloudStore Service Container"        , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Compatibility Service"               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Database Manager"                    , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Enterprise Media Manager"            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Event Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Indexing Manager"                    , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Job Manager"                         , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Legacy Client Service"               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Legacy Network Service"              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Policy Execution Manager"            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("SQLANYs_VERITAS_NB"                            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Remote Manager and Monitor Service"  , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Request Daemon"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Resource Broker"                     , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Layer"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Monitor"                     , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Storage Lifecycle Manager"           , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Vault Manager"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Volume Manager"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("VRTSpbx"                                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Agent Request Server"                , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Audit Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Client Service"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup CloudStore Service Container"        , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Compatibility Service"               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Database Manager"                    , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Enterprise Media Manager"            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Event Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Indexing Manager"                    , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Job Manager"                         , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Legacy Client Service"               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Legacy Network Service"              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Policy Execution Manager"            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("SQLANYs_VERITAS_NB"                            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Remote Manager and Monitor Service"  , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Request Daemon"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Resource Broker"                     , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Layer"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Monitor"                     , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Storage Lifecycle Manager"           , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Vault Manager"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Volume Manager"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("VRTSpbx"                                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
                 // From here to the end, the entries mirror NbuMasterOptional in order.
-                nbuServices.Add(new ScService("nbatd"                                         , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("nbazd"                                         , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("BMR Boot Service"                              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("BMR Master Service"                            , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup BMR MTFTP Service"                   , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup BMR PXE Service"                     , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("spoold"                                        , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("spad"                                          , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Device Manager"                      , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Key Management Service"              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Proxy Service"                       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup SAN Client Fibre Transport Service"  , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("nbatd"                                         , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("nbazd"                                         , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("BMR Boot Service"                              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("BMR Master Service"                            , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup BMR MTFTP Service"                   , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup BMR PXE Service"                     , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("spoold"                                        , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("spad"                                          , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Device Manager"                      , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Key Management Service"              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Proxy Service"                       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup SAN Client Fibre Transport Service"  , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
                 return nbuServices;
             }
         }
@@ -240,13 +240,13 @@ namespace Alvovio.Diag.Products
                 // A separate array from the ones in the other lists, but shared by all seven
                 // entries here.
                 int[] groupIds = { 0 };
-                nbuServices.Add(new ScService("NetBackup Client Service"              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Compatibility Service"       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Layer"               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Service Monitor"             , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Volume Manager"              , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("NetBackup Legacy Client Service"       , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
-                nbuServices.Add(new ScService("VRTSpbx"                               , ScService.StartMode.AutoStart   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Client Service"              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Compatibility Service"       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Layer"               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Service Monitor"             , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Volume Manager"              , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("NetBackup Legacy Client Service"       , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
+                nbuServices.Add(new ScService("VRTSpbx"                               , ScService.StartMode.Automatic   , groupIds   , false, true, /*optional*/ true, /*condition*/ null));
                 return nbuServices;
             }
         }

@@ -34,6 +34,7 @@ namespace Alvovio.Diag.Os
 			Manual		= DemandStart,
 			manual = ManualStart,
 			auto = AutoStart,
+			Automatic = AutoStart, // the DLP Enforce and NBU service lists
 		}
 		public static class ExitCodes {
 			public static int[]	Ok			= new int[]{ 0 };

@@ -68,21 +68,21 @@ namespace Alvovio.Diag.Products.DLP
 
     private readonly List<ScService> _BaseServices = new List<ScService>
     {
-      new ScService("vfsmfd", ScService.StartMode.SystemStart, RptServices.StatusOk, true, true, true, null)
+      new ScService("vfsmfd", ScService.StartMode.System, RptServices.StatusOk, true, true, true, null)
       { 
         IsADriver = true
       },
-      new ScService("vrtam", ScService.StartMode.SystemStart, RptServices.StatusOk, true, true, true, null)
+      new ScService("vrtam", ScService.StartMode.System, RptServices.StatusOk, true, true, true, null)
       { 
         IsADriver = true
       },
-      new ScService("edpa", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-      new ScService("WDP", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null)
+      new ScService("edpa", ScService.StartMode.Auto, RptServices.StatusOk, true, true, true, null),
+      new ScService("WDP", ScService.StartMode.Auto, RptServices.StatusOk, true, true, true, null)
     };
 
     private readonly List<ScService> _Services14_5 = new List<ScService>
     {
-      new ScService("vnwcd", ScService.StartMode.SystemStart, RptServices.StatusOk, true, true, true, null)
+      new ScService("vnwcd", ScService.StartMode.System, RptServices.StatusOk, true, true, true, null)
       {
         IsADriver = true
       }
@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Products.DLP
 
     private readonly List<ScService> _VersionedServices = new List<ScService>
     {
-      new ScService("SFsCtrx", ScService.StartMode.SystemStart, RptServices.StatusOkOrNever, false, true, true, null)
+      new ScService("SFsCtrx", ScService.StartMode.System, RptServices.StatusOkOrNever, false, true, true, null)
       { 
         IsADriver = true,
         IsDisplayedIfStopped = true
@@ -99,7 +99,7 @@ namespace Alvovio.Diag.Products.DLP
 
     private readonly List<ScService> _VersionedServices14_0 = new List<ScService>
     {
-      new ScService("tdifd", ScService.StartMode.SystemStart, RptServices.StatusOk, true, true, true, null)
+      new ScService("tdifd", ScService.StartMode.System, RptServices.StatusOk, true, true, true, null)
       { 
         IsADriver = true
       }

@@ -48,25 +48,25 @@ namespace Alvovio.Diag.Products.DLP
         }
 
         readonly List<ScService> _BaseServices = new List<ScService>() {
-            new ScService("OracleJobSchedulerPROTECT", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("OracleServicePROTECT", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("EvsalorIncidentPersister", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("EvsalorManager", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("EvsalorNotifier", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("EvsalorUpdate", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("EvsalorMonitorController", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
+            new ScService("OracleJobSchedulerPROTECT", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("OracleServicePROTECT", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("EvsalorIncidentPersister", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("EvsalorManager", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("EvsalorNotifier", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("EvsalorUpdate", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("EvsalorMonitorController", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
         };
         readonly List<ScService> _11PlusServices = new List<ScService>() {
-            new ScService("OracleVssWriterPROTECT", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
+            new ScService("OracleVssWriterPROTECT", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
         };
 
 
         static readonly List<ScService> _LinuxServices = new List<ScService>() {
-            new ScService("Evsalor Incident Persister", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("Evsalor Manager", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("Evsalor Monitor Controller", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("Evsalor Notifier", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
-            new ScService("Evsalor Update", ScService.StartMode.AutoStart, RptServices.StatusOk, true, true, true, null),
+            new ScService("Evsalor Incident Persister", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("Evsalor Manager", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("Evsalor Monitor Controller", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("Evsalor Notifier", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
+            new ScService("Evsalor Update", ScService.StartMode.Automatic, RptServices.StatusOk, true, true, true, null),
         };
     }
 }

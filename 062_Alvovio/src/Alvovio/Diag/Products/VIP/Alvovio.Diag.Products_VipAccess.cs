@@ -264,7 +264,7 @@ namespace Alvovio.Diag.Products
                 // A fresh list is built on each read, so the report and the collector never share
                 // an instance.
                 List<ScService> _services = new List<ScService>();
-                _services.Add(new ScService("VIPAppService", ScService.StartMode.AutoStart, ScService.ExitCodes.Ok, true, true, true, null));
+                _services.Add(new ScService("VIPAppService", ScService.StartMode.Auto, ScService.ExitCodes.Ok, true, true, true, null));
                 return _services;
             }
         }
