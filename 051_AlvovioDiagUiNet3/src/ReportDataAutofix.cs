@@ -178,7 +178,7 @@ namespace Alvovio.Diag.Ui.Net3 {
             } else {
                 // Only this result type reruns automatically in the next session; every other
                 // reboot result asks the user.
-                var rebootMode = result.Result == AutofixResult.Type.RebootRequestedAndDoRerunInNextSessionAutomaticallyIfUserAllows ? AppUi.RebootType.ReportBasedTakeaction : AppUi.RebootType.AskUser;
+                var rebootMode = result.Result == AutofixResult.Type.SafeMode ? AppUi.RebootType.ReportBasedTakeaction : AppUi.RebootType.AskUser;
                 AppUi.Current.EnableReboot(rebootMode, result.IsReRun);
                 // Shutdown comes after EnableReboot so the reboot mode and rerun flag are set
                 // before the app exits.

@@ -128,7 +128,7 @@ namespace Alvovio.Diag.Tables
             // names).
             Fail = Error, Failed = Error, Failure = Error, FAILURE = Error, ERROR = Error, error = Error, SD_ERROR = Error,
             StError = Error, kError = Error, Critical = Error, CRITICAL = Error, Bad = Error, BadStatus = Error, BadFile = Error,
-            Fatal = Error, Red = Error, InternalError = Error, Internal = Error, InternalScriptFailure = Error, ScriptError = Error, Incorrect_LT = Error,
+            Fatal = Error, Red = Error, InternalError = Error, Internal = Error, InternalScriptFailure = Error, Incorrect_LT = Error,
             UpdateFailed_LT = Error, Abnormal = Error, Virus = Error, ExpiredRed = Error, HurtMe = Error,
             RequiresAttention = Error, Risk = Error, High = Error, Invalid = Error, Unexpected = Error, NoDataError = Error,
             NotLicensed = Error, NoLicense = Error, misconfigured = Error,
@@ -140,7 +140,7 @@ namespace Alvovio.Diag.Tables
             NODATA = NoData, NoData_LT = NoData, NoDataFound = NoData, NOINFORMATION = NoData, NoInfo = NoData, StNoData = NoData,
             Grey = NoData, Unknown = NoData, unknown = NoData, UNKNOWN = NoData, UNAVAILABLE = NoData, NotAvailable = NoData, NotCollected = NoData,
             NO_RESULTS = NoData, NORESULT = NoData, NoFile = NoData, Undefined = NoData, Undefined_LT = NoData, UNDEF = NoData,
-            Indeterminate = NoData, Inconclusive = NoData, NotCompared = NoData, NotChecked = NoData, Unchecked = NoData,
+            Indeterminate = NoData, Inconclusive = NoData, ScriptError = NoData, NotCompared = NoData, NotChecked = NoData, Unchecked = NoData,
             NotTested = NoData, NotInstalled = NoData, NotPresent = NoData, NOT_PRESENT = NoData, NotAssigned = NoData,
             MessageGood = Ok, Pass = Ok, PASS = Ok, Passed = Ok, OK = Ok, ok = Ok, Okay = Ok, SD_OK = Ok, StOk = Ok, Good = Ok, GoodStatus = Ok,
             Healthy = Ok, NORMAL = Ok, Normal = Ok, Success = Ok, success = Ok, Correct_LT = Ok, WorkingAsExpected = Ok,
