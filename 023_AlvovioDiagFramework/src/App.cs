@@ -333,7 +333,7 @@ namespace Alvovio.Diag.Framework
             // A successful first combine left save_filename rooted, so combining it again keeps
             // that rooted value unchanged.
             save_filename = Path.Combine(archive_path, save_filename);
-            DbFileSave.Save(Current.Sdb.FileNameInTemp, save_filename);
+            DbFileSave.Save(Current.Sdb.FileNameInTemp, ArchivePath, save_filename, null);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Tables;
-using Alvovio.Diag.Framework.FlowDoc3.Ui;
 
 namespace Alvovio.Diag.Ui.Net3
 {

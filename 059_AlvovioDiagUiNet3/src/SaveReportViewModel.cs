@@ -86,7 +86,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // version, the comparison gives 0 and the feature is on.
                 SdVersion nv3StartCaseVersion = new SdVersion(SdVersion.Type.Ppm, App.Current.Version);
 
-                return (nv3StartCaseVersion.CompareTo(new SdVersion(SdVersion.Type.Ppm, enableSfdc)) != -1);
+                return (nv3StartCaseVersion.CompareTo(new SdVersion(SdVersion.Type.Ppm, enableSfdc)) != SdVersion.Result.Less);
             }
         }
 
@@ -109,6 +109,16 @@ namespace Alvovio.Diag.Ui.Net3
         internal SaveReportViewModel()
         {
             Init();
+        }
+
+        /// <summary>
+        /// The view's own view model: it becomes the view's DataContext, and the folder and file
+        /// name are taken each time the view shows.
+        /// </summary>
+        internal SaveReportViewModel(SaveReport view) : this()
+        {
+            view.DataContext = this;
+            view.Loaded += (sender, e) => SetDestFolderAndFile();
         }
 
         void Init()
@@ -282,6 +292,46 @@ namespace Alvovio.Diag.Ui.Net3
             // write.
             IsSaved = true;
             return cust;
+        }
+
+        /// <summary>
+        /// Opens the support-case upload of the report, to be saved in the chosen folder under the
+        /// file name, with the customer's details.
+        /// </summary>
+        internal void ButtonUploadClicked()
+        {
+            if (EnoughDataCollectedForSave() == false)
+                return;
+
+            new SfdcUploadWindowVM(Path.Combine(DestFolder, File), GetCustInfo()).ShowDialog();
+        }
+
+        internal void ButtonBrowseClicked()
+        {
+            string dir = SdFolderBrowserDialog.ShowDialog(null, DestFolder);
+            if (!string.IsNullOrEmpty(dir))
+                DestFolder = dir;
+        }
+
+        /// <summary>
+        /// Shows the saved report in the explorer, or the folder when the report is not there.
+        /// </summary>
+        internal void ButtonOpenFileLocationClicked()
+        {
+            if (!Directory.Exists(DestFolder))
+            {
+                LtMessageBox.Show(LtString.Format("{1}\n{2}", FolderDoesNotExistStr.Id, DestFolder), null);
+                return;
+            }
+            string pathname = Path.Combine(DestFolder, File);
+            try
+            {
+                Framework.WinApi.FileSystem.ShowInExplorer(System.IO.File.Exists(pathname) ? pathname : DestFolder, SystemView.Details);
+            }
+            catch (Exception)
+            {
+                LtMessageBox.Show(LtString.Format("{1}\n{2}", CantOpenStr.Id, DestFolder), null);
+            }
         }
     } // end of class SaveReportViewModel
 }

@@ -13,6 +13,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag;
 using Alvovio.Help;
 using Alvovio.Help.UI;
+using DC = Alvovio.Help.DC;
 
 
 namespace Alvovio.Diag.Ui.Net3
@@ -68,7 +69,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         internal void SendPing(long size)
         {
-            this.ParameterList.Add(new Framework.Parameter("SizeInBytes", size.ToString()));
+            this.ParameterList.Add(new Parameter("SizeInBytes", size.ToString()));
             this.Send();
         }
     }
