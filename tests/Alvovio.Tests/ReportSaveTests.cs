@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
+using Alvovio.Diag.Ui;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// A session saved as a report file (.sdbz) as the Save page saves it (AppUi.Save, with the
+    /// customer's details) opens again: the opener finds its version, its database and the files
+    /// collected in the session.
+    /// </summary>
+    public class ReportSaveTests : IDisposable
+    {
+        class ConsoleUiProperties : UiProperties
+        {
+            public ConsoleUiProperties() { Current = this; }
+        }
+
+        /// <summary>The UI host; the save asks nothing of its pages.</summary>
+        class HostUi : AppUi
+        {
+            public override bool Navigate(string pageName) { throw new NotSupportedException(); }
+            public override bool Navigate(string pageName, string subCommand) { throw new NotSupportedException(); }
+            public override bool IsSameMachine() { throw new NotSupportedException(); }
+            public override bool IsSameSession() { throw new NotSupportedException(); }
+            public override bool EnableReboot(RebootType rebootType, bool blocking) { throw new NotSupportedException(); }
+            public override bool CloseReport() { throw new NotSupportedException(); }
+            public override void OpenReport(string filename, System.ComponentModel.BackgroundWorker bw) { throw new NotSupportedException(); }
+            public override void OnReportOpened() { throw new NotSupportedException(); }
+            public override void Shutdown() { throw new NotSupportedException(); }
+        }
+
+        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-save-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void SavedSessionOpensAgainWithItsCollectedFiles()
+        {
+            Directory.CreateDirectory(_Dir);
+            SdMessageBox.IsDisplayedByConsole = true;
+            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
+            string session = Path.Combine(_Dir, "HOST_20240131_235959_4321.SdDb");
+            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
+            using (var db = new Db(session, new ObjectName()))
+                DbVar.Set(db, "Version.Sd", "2.1.7");
+            string files = Path.Combine(_Dir, "Files.7z");
+            File.WriteAllText(files, "collected");
+            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
+                new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
+            new MinimalApp { ArchivePath = files };
+
+            string report = Path.Combine(_Dir, "HOST.sdbz");
+            ulong written = 0;
+            new HostUi().Save(session, report, new CustomerInfo { Name = "Ann", Case = "00123" }, (pos, range) => { written = pos; return true; });
+            Assert.True(written > 0);
+
+            var opened = new ReportFile(report, false);
+            Assert.True(opened.TryOpenFile());
+            Assert.True(opened.TryCopySdbToTemp(null, false));
+            Assert.Equal("collected", File.ReadAllText(opened.Sd7zFile));
+            using (var db = new Db(opened.SdbFileInTemp, new ObjectName(), true))
+                Assert.Equal("00123", CustomerInfo.Lookup(db).Case);
+        }
+    }
+}
