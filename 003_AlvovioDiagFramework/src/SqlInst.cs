@@ -18,7 +18,8 @@ namespace Alvovio.Diag.Framework {
             DESC = desc,
             ASC = asc,
             Asc = asc,
-            Desc = desc, ASCENDING = asc
+            Desc = desc, ASCENDING = asc,
+            LongToShortDeafault = desc
         }
 
         #endregion

@@ -2,7 +2,7 @@ namespace Alvovio.Diag.Ui.Net3
 {
     public class LpaPage : NavBarPage
     {
-        LoadPointEx _Ui = null;
+        LoadPoint _Ui = null;
 
         /// <summary>
         /// Set by the most recently constructed LpaPage, so it refers to that instance.
@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         internal void Update()
         {
-            LoadPointExViewModel vm = new LoadPointExViewModel();
+            LoadPointViewModel vm = new LoadPointViewModel();
             PageContent = _Ui = vm.View;
         }
     }

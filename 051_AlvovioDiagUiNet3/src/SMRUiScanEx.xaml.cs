@@ -28,7 +28,7 @@ namespace Alvovio.Diag.Ui.Net3
 		/// </summary>
 		public static readonly DependencyProperty CreatedByProperty = DependencyProperty.Register("CreatedBy", typeof(CreatedByType), typeof(SMRUiScanEx), new UIPropertyMetadata(new PropertyChangedCallback(SourceChangedCallback)));
 
-		SortableListView _SortableListView;
+		Obsolete.SortableListView _SortableListView;
 
 		/// <summary>
 		/// Returns null when DataContext is not an SMRUiScanExVM, so callers such as FilterClick
@@ -145,7 +145,7 @@ namespace Alvovio.Diag.Ui.Net3
 			// The sorter is built on the first header click, not in the constructor, so that the
 			// view model and its MapHeaderProperties exist by the time it is needed.
 			if (_SortableListView == null)
-				_SortableListView = new SortableListView(this, ListView, ViewModel.MapHeaderProperties);
+				_SortableListView = new Obsolete.SortableListView(this, ListView, ViewModel.MapHeaderProperties);
 
 			_SortableListView.GridViewColumnHeaderClickedHandler(sender, e);
 		}

@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Ui.Net3{
 			var dir=SdFolderBrowserDialog.ShowDialog(stringTitle.Text);
 			// Nothing is copied when the dialog is cancelled or the folder cannot be created.
 			if(	!String.IsNullOrEmpty(dir)&&Alvovio.Diag.Framework.Win.SdPath.CreateDirPath(dir)){
-				var results=new CopyFiles().CopyItems(dir,this.SmrItemList);
+				var results=new CopyFiles().CopyItems(dir,this.SmrItemList,Alvovio.Diag.Reporting.UiActionCopy.CopyType.Lpa);
 				var copyResultVM=new CopyResultVM(results); copyResultVM.ShowDialog();
 			}
 		}

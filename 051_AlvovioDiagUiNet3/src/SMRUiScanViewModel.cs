@@ -187,7 +187,7 @@ namespace Alvovio.Diag.Ui.Net3 {
         }
 
         public void FilterClick() {
-            var showDlg = new SMRUiFilterViewModel(SMRHomePageButton.SmrItemFilters).ShowDialog();
+            var showDlg = new SMRUiFilterViewModel(SMRHomePageButton.SmrItemFilters, false).ShowDialog();
             // True only when the dialog returned true; false and null both leave the list as it
             // was.
             if (showDlg.GetValueOrDefault() && showDlg.HasValue) {

@@ -31,6 +31,8 @@ namespace Alvovio.Diag.Smr
             // the home page's load-point widget: no reputation database reached, results to show
             NoRepDb = NeedReputation,
             Results = Completed,
+            // 051's load-point page: the report finished, the reputation update included
+            Complete = Completed,
         };
 
         /// <summary>
@@ -93,6 +95,14 @@ namespace Alvovio.Diag.Smr
                 return 0;
             }
         }
+        /// <summary>
+        /// Saves the status of a later reputation update of the files (051 LpaNoRepDb).
+        /// </summary>
+        public void Save(StatusType status)
+        {
+            Save(status, RepOnlineStatus.OnlineUpdate);
+        }
+
         public void Save(StatusType status, RepOnlineStatus repOnlineStatus)
         {
             using (Db db = App.Current.Sdb.OpenDb())

@@ -35,6 +35,10 @@ namespace Alvovio.Help
             }
         }
 
+        public LtStringEx(LtString other) : base(other)
+        {
+        }
+
         public static implicit operator LtStringEx(string key)
         {
             return key == null ? null : new LtStringEx(key);

@@ -39,7 +39,9 @@ namespace Alvovio.Diag.Reporting
 
     public class UiActionCopy
     {
-        public enum CopyType { Lpa, Spe, ThreatScan }
+        public enum CopyType { Lpa, Spe, ThreatScan,
+            PerRegistration = 3,
+        }
 
         /// <summary>
         /// Data carries the enum member name as text and Data2 the count in decimal, so renaming a
@@ -59,7 +61,9 @@ namespace Alvovio.Diag.Reporting
 
     public class UiActionRemove
     {
-        public enum Type { ThreatScan }
+        public enum Type { ThreatScan,
+            StartRemove = 1,
+        }
 
         /// <summary>
         /// Mirrors UiActionCopy.Create but records a Remove activity; Category is always

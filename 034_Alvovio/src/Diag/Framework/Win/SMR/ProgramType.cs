@@ -35,6 +35,10 @@ namespace Alvovio.Diag.Framework.Win.SMR
         RegistryValue = 11300,
         Rootkit = 11400,
         TmpPath = 11500,
-        ExeScanner = 11600
+        ExeScanner = 11600,
+        // SMRUiScanViewModel.CanCopy: digital-signature entries, placeholders as above.
+        DigSig_Cryptography = 11700,
+        DigSig_Embedded = 11800,
+        DigSig_HashStr = 11900
     }
 }
