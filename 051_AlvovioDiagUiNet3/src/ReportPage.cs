@@ -32,6 +32,7 @@ namespace Alvovio.Diag.Ui.Net3
         public ReportPage()
         {
             base.Name = Name;
+            Invalidate(); // a new page holds no reports yet: it loads them when it shows
 
             var ui = new ReportPageUi();
             ui.DataContext = this;
