@@ -158,17 +158,10 @@ namespace Alvovio.Diag.Ui
             if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
         }
 
-        /// <summary>
-        /// Saves the session database as a report file (.sdbz): the customer's details are written
-        /// into it first, and the collected files (the session's Files.7z) go in beside it. The
-        /// callback gets the progress and stops the save by returning false.
-        /// </summary>
+        /// <summary>Saves the session database as a report file (.sdbz), as App.Save does.</summary>
         public void Save(string sdbFile, string saveFile, Alvovio.Diag.Tables.CustomerInfo customerInfo, Alvovio.Help.DC.ProgressCallbackFn fn)
         {
-            if (customerInfo != null)
-                using (var db = new Alvovio.Diag.Framework.Db(sdbFile, new Alvovio.Diag.Framework.ObjectName(this)))
-                    customerInfo.Write(db);
-            Alvovio.Diag.Framework.DbFileSave.Save(sdbFile, Alvovio.Diag.Framework.App.Current.ArchivePath, saveFile, fn);
+            Alvovio.Diag.Framework.App.Current.Save(sdbFile, saveFile, customerInfo, fn);
         }
     }
 }
