@@ -52,6 +52,7 @@ namespace Alvovio.Help
         {
             _AppPlugins = new AppPlugins(new Progress()).Preload();
             SdFactory.Return<IUiProperties>().UiProductDisplayMode = _AppPlugins.InstalledBrands;
+            ApplicationSettings.InstalledBrands = _AppPlugins.InstalledBrands;
         }
 
         public void BeginInitialDataCollection()

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui
@@ -157,5 +159,43 @@ namespace Alvovio.Diag.Ui
         {
             if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
         }
+
+        /// <summary>
+        /// The products of the open session that are shown (type 0, displayed), translated into
+        /// the UI's language and sorted, as an opened report file reads them.
+        /// </summary>
+        public List<Product> ReadProductList()
+        {
+            var list = new List<Product>();
+            using (DbLang dbLang = App.Current.Sdb.OpenDbLang())
+            {
+                var where = new SqlWhere();
+                where.And(SdProdTbl.TypeI, SqlWhere.Operator.Equal, 0);
+                where.And(SdProdTbl.IsDisplayed, SqlWhere.Operator.Equal, true);
+                foreach (SdProd row in SdProd.LookupList(dbLang, where))
+                {
+                    var product = new Product(row);
+                    product.SetTranslation(dbLang, App.Current.Iso);
+                    list.Add(product);
+                }
+            }
+            list.Sort();
+            return list;
+        }
+
+        /// <summary>ProductList read again from the open session (ReadProductList).</summary>
+        public void FillProductList()
+        {
+            ProductList = ReadProductList();
+        }
+
+        /// <summary>The products of ProductList that were found installed.</summary>
+        public List<Product> InstalledProductList
+        {
+            get { return ProductList.FindAll(p => p.Status != Alvovio.Diag.Database.ProductStatus.NotInstalled); }
+        }
+
+        /// <summary>The products' tools-menu blocks (the UI's Tools menu shows them).</summary>
+        public List<ICustomMenuItems> ToolsMenuItems { get; } = new List<ICustomMenuItems>();
     }
 }

@@ -74,7 +74,9 @@ namespace Alvovio.Diag.Ui.Net3
 		public enum Component
 		{
 			BrileRo,
-			Licensing
+			Licensing,
+			// names callers use
+			LicensingSummary = Licensing,
 		}
 
 		private string _ExitStr = "Exit_LT";

@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Ui.Net3
                 SQL.Join(SqlInst.JoinType.Inner, SdProdScanTbl.ProdRowIdFK, SdProdTbl.RowId);
                 // Only products with a complete scan get a filter entry. Distinct removes repeated
                 // short names that come from several scan rows.
-                SQL.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equal, (int)ScanStatus.Complete);
+                SQL.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Equal, (int)SdProdScanTbl.StatusType.HasRun);
                 
                 var productList = SQL.ExecuteRows();                            
 

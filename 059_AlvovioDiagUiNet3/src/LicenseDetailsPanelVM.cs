@@ -21,6 +21,7 @@ using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using Alvovio.Diag.Framework.WinApi;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
+using License = Alvovio.Diag.Tables.License;
 
 namespace Alvovio.Diag.Ui.Net3
 {

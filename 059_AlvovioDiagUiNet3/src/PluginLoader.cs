@@ -4,6 +4,7 @@ using System.Windows.Threading;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Help;
+using AppPlugins = Alvovio.Diag.Framework.AppPlugins;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -193,7 +193,7 @@ namespace Alvovio.Diag.Ui.Net3
 						// With no links for this key, it pings and opens the generic URL with an
 						// empty CED id directly.
 						SendUiResourceActionPing(ResourceClicked.CreateError(link, string.Empty));
-						new CedUrlClicked(CreateCedUrl(link, ""), Alvovio.Help.Reporting.KbClickType.Help).Display();
+						new CedUrlClicked(CreateCedUrl(link, ""), Alvovio.Diag.Reporting.KbClickType.Help).Display();
 					}
 				}
 			}
@@ -231,7 +231,7 @@ namespace Alvovio.Diag.Ui.Net3
 			else
 			{
 				SendUiResourceActionPing((sender as MenuItem).Tag.ToString());
-				new CedUrlClicked((sender as MenuItem).DataContext.ToString(), Alvovio.Help.Reporting.KbClickType.Help).Display();
+				new CedUrlClicked((sender as MenuItem).DataContext.ToString(), Alvovio.Diag.Reporting.KbClickType.Help).Display();
 			}
 		}
 

@@ -360,12 +360,12 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
             void SetScans(Db db)
             {
                 Sql<Tables.SdProdScanTbl> sql = new Sql<SdProdScanTbl>(db);
-                // Only distinct categories with an Ok status are selected for this product. Column
+                // Only distinct categories of scans that have run are selected for this product. Column
                 // 0 is the category and column 1 is its localized name.
                 sql.AddFieldKeyword(Tables.SdProdScanTbl.CategoryI, SqlInst.Keyword.Distinct);
                 sql.AddField(Tables.SdProdScanTbl.Category_LTHD);
                 sql.Where.And(Tables.SdProdScanTbl.ProdRowIdFK, SqlWhere.Operator.Equal, _Product.RowId);
-                sql.Where.And(Tables.SdProdScanTbl.StatusI, SqlWhere.Operator.Equal, Database.ProdScan.StatusType.Ok);
+                sql.Where.And(Tables.SdProdScanTbl.StatusI, SqlWhere.Operator.Equal, (int)Tables.SdProdScanTbl.StatusType.HasRun);
 
                 List<string> names = new List<string>();
                 foreach (System.Data.DataRow row in sql.ExecuteRows().Rows)
@@ -528,7 +528,7 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
                 // Custom files count only when the option is on and at least one listed file was
                 // actually scanned. A null list counts as not scanned.
                 CustomFiles  = settings.ScanCustomFiles && settings.CustomFiles != null
-                                                        && settings.CustomFiles.Count(f => f.Scanned) > 0;
+                                                        && SdEnumerable.Count(settings.CustomFiles, f => f.Scanned) > 0;
                 UserProfiles = settings.ScanUserProfiles;
             }
 

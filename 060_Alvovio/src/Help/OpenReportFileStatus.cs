@@ -32,5 +32,7 @@ namespace Alvovio.Help
         // a scanned report and a saved (or opened) report both leave the status at Opened (Done)
         ReportScanned = Opened,
         ReportSaved = Opened,
+        // the tools that work on this machine: shown while no report file is opened
+        OpenNotAllowed = NotOpened,
     }
 }

@@ -40,6 +40,12 @@ namespace Alvovio.Help
         // VIP Access is offered with the consumer products
         Valmebex = SelsarexConsumer,
         ConsumerMask = SelsarexConsumer,
+        kAll = All,
+        kAlvovio = AlvovioEnterprise,
+        kSelsarex = SelsarexConsumer,
+        BusinessNA = AlvovioEnterprise,
+        Endpoint = AlvovioEnterprise,
+        Undefined = None,
     }
 
     public static class ProductBrandExtensions

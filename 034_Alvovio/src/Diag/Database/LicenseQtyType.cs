@@ -6,6 +6,8 @@ namespace Alvovio.Diag.Database
     public enum LicenseQtyType
     {
         Licenses,
-        Users
+        Users,
+        // names callers use
+        User = Users,
     }
 }

@@ -19,6 +19,14 @@ namespace Alvovio.Diag.Reporting
         Upgrade = 11,
         Uninstall = 12,
         DownloadTool = 13,
+        // the links of the tool's own pages and menus
+        Help = 14,
+        DynamicHelp = 15,
+        Page = 16,
+        MenuClicked = 17,
+        WhereItGoes = 18,
+        kCedLink = Resource,
+        kProductTraining = Training,
     }
 
     public interface IKbClick : IProductReporting

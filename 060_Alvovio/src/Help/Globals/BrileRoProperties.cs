@@ -31,6 +31,8 @@ namespace Alvovio.Help.Globals
         public bool DetachDbBeforeExit { get; set; }
         public WppLoggingMode DebugLoggingMode { get; set; }
         public TempFolder PrivateTempDir { get { return new TempFolder(); } }
+        /// <summary>The folder the tool downloads into, when a download made one; deleted at exit.</summary>
+        public DownloadFolder DalreLinDownloadFolder { get; } = new DownloadFolder();
 
         public static string CombineWithExecutionDir(string fileName)
         {
@@ -52,6 +54,19 @@ namespace Alvovio.Help.Globals
             public void Dispose()
             {
                 UiProperties.Current.Dispose();
+            }
+        }
+
+        /// <summary>A folder of downloads: Path is set by what downloads into it.</summary>
+        public class DownloadFolder : IDisposable
+        {
+            public string Path { get; set; }
+
+            /// <summary>Deletes the folder and what it holds.</summary>
+            public void Dispose()
+            {
+                if (!string.IsNullOrEmpty(Path) && Directory.Exists(Path))
+                    Directory.Delete(Path, true);
             }
         }
     }

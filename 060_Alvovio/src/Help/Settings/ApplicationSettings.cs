@@ -12,5 +12,16 @@ namespace Alvovio.Help.Settings
         {
             return UiProperties.Current.UiProductDisplayMode == ProductBrand.Consumer;
         }
+
+        /// <summary>The brands of the installed products (the start-up sets them when it loads the plug-ins).</summary>
+        public static ProductBrand InstalledBrands { get; set; }
+
+        /// <summary>
+        /// True when products of both brands are installed, so the user may choose which the UI shows.
+        /// </summary>
+        public static bool HasUIChoice()
+        {
+            return (InstalledBrands & ProductBrand.Both) == ProductBrand.Both;
+        }
     }
 }
