@@ -197,5 +197,18 @@ namespace Alvovio.Diag.Ui
 
         /// <summary>The products' tools-menu blocks (the UI's Tools menu shows them).</summary>
         public List<ICustomMenuItems> ToolsMenuItems { get; } = new List<ICustomMenuItems>();
+
+        /// <summary>
+        /// Saves the session database as a report file (.sdbz): the customer's details are written
+        /// into it first, and the collected files (the session's Files.7z) go in beside it. The
+        /// callback gets the progress and stops the save by returning false.
+        /// </summary>
+        public void Save(string sdbFile, string saveFile, Alvovio.Diag.Tables.CustomerInfo customerInfo, Alvovio.Help.DC.ProgressCallbackFn fn)
+        {
+            if (customerInfo != null)
+                using (var db = new Alvovio.Diag.Framework.Db(sdbFile, new Alvovio.Diag.Framework.ObjectName(this)))
+                    customerInfo.Write(db);
+            Alvovio.Diag.Framework.DbFileSave.Save(sdbFile, Alvovio.Diag.Framework.App.Current.ArchivePath, saveFile, fn);
+        }
     }
 }
