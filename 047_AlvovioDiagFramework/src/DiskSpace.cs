@@ -14,5 +14,8 @@ namespace Alvovio.Diag.Framework
 		// the scan page's names: warn below 200 MB, stop below 100 MB
 		MinSpaceWarning = SpaceLessThan200MB,
 		MinSpaceError = SpaceLessThan100MB,
+		// the older scan windows' names (059 scanning, scanning2)
+		NotEnough_200MB = SpaceLessThan200MB,
+		NotEnough_100MB = SpaceLessThan100MB,
 	}
 }

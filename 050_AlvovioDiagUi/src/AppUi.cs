@@ -144,6 +144,7 @@ namespace Alvovio.Diag.Ui
         public void OnClosing(object sender, object eventArgs)
         {
             UiProperties.Current.IsClosing = true;
+            if (Closing != null) Closing(sender, EventArgs.Empty);
         }
 
         /// <summary>The reboot the tool came back from has been dealt with.</summary>
@@ -156,6 +157,23 @@ namespace Alvovio.Diag.Ui
         public void DetachDatabase()
         {
             if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
+        }
+
+        /// <summary>A window of the tool is closing (OnClosing): pages that changed settings put them back.</summary>
+        public event EventHandler Closing;
+
+        /// <summary>The scan options extensions keep what the user set in them.</summary>
+        public void SaveScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsSave();
+        }
+
+        /// <summary>The scan options extensions drop what the user set in them.</summary>
+        public void CancelScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsCancel();
         }
     }
 }

@@ -48,5 +48,32 @@ namespace Alvovio.Diag
                 SdProdScan.EnableProductScans(db, ProdScan.CategoryType.CustomFile, ForProduct);
             }
         }
+
+        static long _NextSequence;
+
+        /// <summary>A file of the custom-file list: its path, its file id in the session (0: not looked up) and its order.</summary>
+        public CustomFileItem(string filePath, long fileUid)
+        {
+            FilePath = filePath;
+            FileUid = fileUid;
+            IsPending = true;
+            Sequence = System.Threading.Interlocked.Increment(ref _NextSequence);
+        }
+
+        public string FilePath { get; private set; }
+        public long FileUid { get; private set; }
+        /// <summary>Order of creation: the list keeps pending files in it.</summary>
+        public long Sequence { get; private set; }
+        /// <summary>Still to collect (false: collected in this session).</summary>
+        public bool IsPending { get; set; }
+        /// <summary>A path the collection could not collect ("CustomFiles.Errors").</summary>
+        public bool IsError { get; set; }
+        public bool IncludeSubfolders { get; set; }
+
+        /// <summary>The line ScCustomFiles reads from "CustomFiles.Pending": a leading "+" takes the subfolders too.</summary>
+        public string FileSpec
+        {
+            get { return IncludeSubfolders ? "+" + FilePath : FilePath; }
+        }
     }
 }

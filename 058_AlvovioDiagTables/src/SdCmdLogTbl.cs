@@ -82,6 +82,8 @@ namespace Alvovio.Diag.Tables
             AdminPrivRequired = FixError,
             // the EV configuration and flow-document pages log their failures with these
             AppErrMsg = CmdError, Err = CmdError,
+            // 059's debug-actions window logs a failed action with this
+            Failed = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

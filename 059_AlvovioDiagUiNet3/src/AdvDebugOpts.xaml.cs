@@ -26,6 +26,15 @@ namespace Alvovio.Diag.Ui.Net3
             DataContext = new AdvDebugOptsViewModel(pages, this);
         }
 
+        /// <summary>
+        /// The wizard's form (ScanPages.AdvDebugOptsVM makes it): the view model lists the
+        /// products' own debug option panels.
+        /// </summary>
+        public AdvDebugOpts()
+        {
+            InitializeComponent();
+        }
+
         public AdvDebugOpts(AdvDebugOptsViewModel vm)
         {
             InitializeComponent();

@@ -1,5 +1,4 @@
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.FlowDoc3.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;

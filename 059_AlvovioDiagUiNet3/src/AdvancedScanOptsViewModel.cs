@@ -181,12 +181,12 @@ namespace Alvovio.Diag.Ui.Net3
         /// True when the plugin offers advanced options in any selected category other than
         /// COLLECT_UNINSTALL_REINSTALL, which never shows a scan UI on its own.
         /// </summary>
-        internal static bool IsScanUiDisplayed(Help.IProductPlugin plugin, System.Collections.Generic.ICollection<Help.Database.ProdScan.CategoryType> selectedCategories)
+        internal static bool IsScanUiDisplayed(Help.IProductPlugin plugin, System.Collections.Generic.ICollection<Database.ProdScan.CategoryType> selectedCategories)
         {
             foreach (var category in plugin.CategoriesWithAdvancedScanOptions)
             {
                 if (selectedCategories.Contains(category)
-                    && category != Help.Database.ProdScan.CategoryType.COLLECT_UNINSTALL_REINSTALL)
+                    && category != Database.ProdScan.CategoryType.COLLECT_UNINSTALL_REINSTALL)
                     return true;
             }
             return false;

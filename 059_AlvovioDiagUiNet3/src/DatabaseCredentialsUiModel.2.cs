@@ -302,5 +302,33 @@ namespace Alvovio.Diag.Ui.Net3
                 }
             }
         }
+
+        /// <summary>A password box shows its field's password (the box's Tag is the field's id).</summary>
+        internal void PasswordBoxInitialized(PasswordBox pb)
+        {
+            var field = FindSecureField(pb);
+            if (field != null && field.Value != null)
+                pb.Password = field.Value.GetStringInsecure();
+        }
+
+        /// <summary>A password edit goes into its field as a secure string and invalidates an earlier test.</summary>
+        internal void PasswordBoxChanged(PasswordBox pb)
+        {
+            var field = FindSecureField(pb);
+            if (field != null)
+                field.Value = new Framework.WinApi.SdSecureString(pb.SecurePassword.Copy(), false);
+            TextUpdated();
+        }
+
+        private CredFieldSecureString FindSecureField(PasswordBox pb)
+        {
+            string id = (pb == null || pb.Tag == null) ? null : pb.Tag.ToString();
+            foreach (var field in Fields)
+            {
+                if (field.Id == id)
+                    return field as CredFieldSecureString;
+            }
+            return null;
+        }
     }
 }

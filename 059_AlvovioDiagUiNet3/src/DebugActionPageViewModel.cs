@@ -6,6 +6,7 @@ using System.ComponentModel;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -169,7 +170,7 @@ namespace Alvovio.Diag.Ui.Net3
 
                         foreach (IDebugActionItem item in mp.Value.DebugActionsOn)
                         {
-                            DebugItemList.Add(new LtString(item.Description));
+                            DebugItemList.Add(new LtString(item.Name));
                         }
                     }
                     else
@@ -178,7 +179,7 @@ namespace Alvovio.Diag.Ui.Net3
 
                         foreach (IDebugActionItem item in mp.Value.DebugActionsOff)
                         {
-                            DebugItemList.Add(new LtString(item.Description));
+                            DebugItemList.Add(new LtString(item.Name));
                         }
                     }
                 }
@@ -282,8 +283,8 @@ namespace Alvovio.Diag.Ui.Net3
                         foreach (IDebugActionItem item in mp.Value)
                         {
                             // Update progress message
-                            App.Current.ProgressSubItem.UpdateOperation(LtString.Format(item.Description));
-                            if (item.TakeAction() != SdCmdTbl.Status.Passed)
+                            App.Current.ProgressSubItem.UpdateOperation(LtString.Format(item.Name));
+                            if (item.Run(null, WorkerThread) != SdCmdTbl.Status.Passed)
                             {
                                 e.Result = false;
                             }
@@ -317,8 +318,8 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Builds its list from each item's Status after the run, so it depends on TakeAction
-        /// having updated Status. Shows the dialog only when at least one action did not pass.
+        /// Builds its list from each item's RunStatus after the run, so it depends on Run
+        /// having updated RunStatus. Shows the dialog only when at least one action did not pass.
         /// </summary>
         void DisplayFailedActions()
         {
@@ -329,9 +330,9 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     foreach (IDebugActionItem item in mp.Value)
                     {
-                        if (item.Status != SdCmdTbl.Status.Passed)
+                        if (item.RunStatus != SdCmdTbl.Status.Passed)
                         {
-                            failedActions.Add(new LtString(item.Description));
+                            failedActions.Add(new LtString(item.Name));
                         }
                     }
                 }

@@ -8,6 +8,7 @@ using System.Collections;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Framework.Language;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -129,8 +130,8 @@ namespace Alvovio.Diag.Ui.Net3
                                 RestartDebugActions.Add(Setting.Key, Setting.Value.DebugActionsOn);
                                 foreach (var DebugActionItem in Setting.Value.DebugActionsOn)
                                 {
-                                    DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, DebugActionItem.Description);
-                                    DebugItemList.Add(new LtString(DebugActionItem.Description));
+                                    DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, DebugActionItem.Name);
+                                    DebugItemList.Add(new LtString(DebugActionItem.Name));
                                 }
                             }
                             else
@@ -138,7 +139,7 @@ namespace Alvovio.Diag.Ui.Net3
                                 RestartDebugActions.Add(Setting.Key, Setting.Value.DebugActionsOff);
                                 foreach (var DebugActionItem in Setting.Value.DebugActionsOff)
                                 {
-                                    DebugItemList.Add(new LtString(DebugActionItem.Description));
+                                    DebugItemList.Add(new LtString(DebugActionItem.Name));
                                 }
                             }
                         }
@@ -231,10 +232,10 @@ namespace Alvovio.Diag.Ui.Net3
                         Diag.Framework.App.Current.ProgressSubItem.Reset(ProgressModeType.Step, LtString.Format("ProgressActionItemOp_LT"), Setting.Value.Count, 1);
                         foreach (var InstallActionItem in Setting.Value)
                         {
-                            App.Current.ProgressSubItem.UpdateOperation(LtString.Format(InstallActionItem.Description));
+                            App.Current.ProgressSubItem.UpdateOperation(LtString.Format(InstallActionItem.Name));
                             // A single action that does not return Completed marks the whole run
                             // Failed, but the remaining actions still run.
-                            if (InstallActionItem.TakeAction() != SdCmdTbl.Status.Completed)
+                            if (InstallActionItem.Run(null, WorkerThread) != SdCmdTbl.Status.Completed)
                             {
                                 e.Result = DebugActionState.Failed;
                             }
@@ -288,9 +289,9 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     foreach (var InstallActionItem in Setting.Value)
                     {
-                        if (InstallActionItem.Status != SdCmdTbl.Status.Completed)
+                        if (InstallActionItem.RunStatus != SdCmdTbl.Status.Completed)
                         {
-                            failedActions.Add(new LtString(InstallActionItem.Description));
+                            failedActions.Add(new LtString(InstallActionItem.Name));
                         }
                     }
                 }

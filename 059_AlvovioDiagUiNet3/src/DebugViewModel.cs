@@ -186,7 +186,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 // ask to reboot
                 if ((IsRebootMode)
-                    && (LtMessageBoxEx.Show(LtString.Format("DebugViewModel_RebootDlg_LT", Environment.NewLine), "", MessageBoxButtons.YesNo) == DialogResult.Yes))
+                    && (LtMessageBox.Show(LtString.Format("DebugViewModel_RebootDlg_LT", Environment.NewLine), "", MessageBoxButtons.YesNo) == DialogResult.Yes))
                 {
                     // The reboot flag must be set before the cleanup below so that debug is not
                     // turned off.

@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Ui.Net3
     protected override bool IsReportDisplayed { get { return true; } }
 
     public ScanActionVM(Ui2ActionWidget ui2ActionWidget, ScanOptions2.Mode mode, string title, string description)
-      : base(ui2ActionWidget, title, description)
+      : base(title, description)
     {
       _Mode = mode;
     }
@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Ui.Net3
     /// <summary>
     /// Opens the scan options dialog modally in the mode given at construction.
     /// </summary>
-    public override void Clicked()
+    public override void Clicked(string arg = null)
     {
       new ScanOptions2(_Mode).ShowDialog();
     }

@@ -262,7 +262,7 @@ namespace Alvovio.Diag.Ui.Net3 {
 							Products.Add(prodObj);
 							// Only products with status Latest count as installed; every other
 							// status goes to the other list.
-							if (prodObj.Status == ProductStatus.Latest) {
+							if (prodObj.Status == Database.ProductStatus.Latest) {
 								installedProducts.Add(prodObj);
 							} else {
 								// When other products are hidden, a preselection from the command

@@ -12,7 +12,7 @@ using Alvovio.Help;
 using Alvovio.Diag.Smr;
 using Alvovio.Help.Database;
 using Alvovio.Diag.Tables;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using System.Windows.Forms;
 using Application = System.Windows.Application;
 using ListBox = System.Windows.Controls.ListBox;
@@ -460,7 +460,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 Activity = ActivityType,
                 Mode = Alvovio.Help.Reporting.UiModeType.None,
-                Products = View.SelectProduct.ViewModel.GetSelectedProducts().ConvertAll<Alvovio.Help.Reporting.IProductReporting>(p => p)
+                Products = View.SelectProduct.ViewModel.GetSelectedProducts().ConvertAll<Alvovio.Help.Reporting.IProductReporting>(p => Alvovio.Help.Pings.JsonPing.Copy<Alvovio.Help.Reporting.ProductReporting, Product>(p))
             };
 
             Alvovio.Help.Pings.JsonPing.Send<Alvovio.Help.Reporting.UiActionProducts>(activity);

@@ -7,7 +7,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Database;
-using Alvovio.Help.Database.ProdScan;
+using Alvovio.Diag.Database.ProdScan;
 using Alvovio.Help.Reporting;
 
 namespace Alvovio.Diag.Ui.Net3 {

@@ -328,7 +328,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
 
             _IsNextEnabled = enableNext;
-            WizButton.Action state = enableNext ? WizButton.Action.Enable : WizButton.Action.Disable;
+            WizButton.Action state = enableNext ? WizButton.Action.Enabled : WizButton.Action.Disabled;
             Wiz.ButtonAction ( WizButton.ButtonType.Next, state );
         }
 

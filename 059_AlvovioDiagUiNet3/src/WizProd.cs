@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Ui.Net3
             cancelButton.Margin = new Thickness ( 4, 0, 10, 0 );
             WizButtonList.Add ( cancelButton );
             WizButtonList.Add ( new WizButton ( WizButton.ButtonType.Next, this.NextButton ) );
-            WizButtonList.Add ( new WizButton ( WizButton.ButtonType.Back, this.BackButton ) );
+            WizButtonList.Add ( new WizButton ( WizButton.ButtonType.Previous, this.BackButton ) );
             WizUi.DisplayWizButtons ();
         }
 

@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Ui.Net3
             this.Closing += WizUiViewModel_Closing;
         }
 
-        void WizUiViewModel_Closing ( object sender, System.EventArgs eventArgs )
+        void WizUiViewModel_Closing ( object sender, object eventArgs )
         {
             AppUi.Current.OnClosing ( sender, eventArgs );
         }

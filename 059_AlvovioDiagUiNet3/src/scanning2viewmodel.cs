@@ -5,6 +5,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
 using Alvovio.Diag.Smr;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -72,7 +73,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     CancelRequested = true;
                     Canceled = true;
-                    Control.ScanFinished = true;
+                    View.ScanFinished = true;
                 }
 
                 DialogOpen = false;
@@ -130,7 +131,7 @@ namespace Alvovio.Diag.Ui.Net3
             CancelScanStr = "CancelScan_LT";
             RebootingStr = "RebootingDots_LT";
 
-            App.Current.ProgressSubItem.Reset(ProgressModeType.Indeterminate, InitialzingStr.Text);
+            App.Current.ProgressSubItem.Reset(ProgressModeType.Indeterminate, InitialzingStr.Text, null);
 
             this.Created += ScanningViewModel_Created;
         }        
@@ -211,7 +212,7 @@ namespace Alvovio.Diag.Ui.Net3
                 case FinalResultType.NeedsReboot:
                     // The app shuts down only if the reboot was set up, with the threat scan to
                     // resume afterwards; if not, no scripts run and the dialog stays open.
-                    if (AppUi.Current.EnableReboot(AppUi.RebootType.Reboot_ResumeThreatScanAfter, true))
+                    if (AppUi.Current.EnableReboot(AppUi.RebootType.ThreatScan, true))
                     {
                         AppUi.Current.Shutdown();
                     }
@@ -353,8 +354,8 @@ namespace Alvovio.Diag.Ui.Net3
         private void CloseWindow()
         {
             DelayedClose = false;
-            Control.ScanFinished = true;
-            Control.Host.ViewModel.OnScanStop(!CancelRequested);
+            View.ScanFinished = true;
+            View.Host.ViewModel.OnScanStop(!CancelRequested);
         }    
     }
 }

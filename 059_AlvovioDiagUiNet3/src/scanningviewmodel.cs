@@ -5,6 +5,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Help;
+using Progress = Alvovio.Diag.Framework.Progress;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -49,7 +50,7 @@ namespace Alvovio.Diag.Ui.Net3
                 if (DelayedClose)
                 {
                     Canceled = true;
-                    Control.ScanFinished = true;
+                    View.ScanFinished = true;
                 }
 
                 DialogOpen = false;
@@ -90,7 +91,7 @@ namespace Alvovio.Diag.Ui.Net3
             bw.DoWork += StartScan;
             bw.RunWorkerCompleted += ScanDone;
 
-            App.Current.ProgressSubItem.Reset(ProgressModeType.Indeterminate,InitialzingStr.Text);
+            App.Current.ProgressSubItem.Reset(ProgressModeType.Indeterminate, InitialzingStr.Text, null);
 
             this.Created += ScanningViewModel_Created;
         }        
@@ -217,10 +218,10 @@ namespace Alvovio.Diag.Ui.Net3
         private void CloseWindow()
         {
             DelayedClose = false;
-            Control.ScanFinished = true;
+            View.ScanFinished = true;
             // ScanFinished must be set before Close, or Window_Closing would cancel the close and
             // prompt again.
-            Control.Close();
+            View.Close();
         }
 
         private void StartScan(object sender, DoWorkEventArgs e)

@@ -55,6 +55,9 @@ namespace Alvovio.Diag.Database {
 			// the BackupExec scans' categories, each a value of its own
 			backup_exec = 500, backup_exec2 = 501, backup_exec_11d = 502, debug_logging = 503, Storage = 504, FileCat = 505, SystemRecovery = 506,
 			BackupandRestore = 507, Error = 508, InstallReq = 509, Backup = 510, SecurityAndTools = 511,
+			// the scan-options window's categories (059 ScanOptions2 and its pages), each a value of its own
+			COLLECT_UNINSTALL_REINSTALL = 512, CmdLine = 513, Os = 514, PreliminaryChecks = 515, Environmental = 516, DiagnosticsScan = 517,
+			LogsOnlyScan = 518, Processes_Services = 519, SpecificFiles = 520, Drivers = 521, External = 522, FileDownload = 523, DebugScan = 524,
 		};
 	}
 }
