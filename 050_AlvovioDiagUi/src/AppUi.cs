@@ -175,5 +175,23 @@ namespace Alvovio.Diag.Ui
             foreach (var uiext in ScanUiExtList)
                 uiext.UiSettingsCancel();
         }
+
+        /// <summary>The session's displayed products that are installed, in the order the session lists them.</summary>
+        public List<Product> InstalledProductList
+        {
+            get
+            {
+                var list = new List<Product>();
+                using (Alvovio.Diag.Framework.Db db = Alvovio.Diag.Framework.App.Current.Sdb.OpenDb())
+                {
+                    foreach (Alvovio.Diag.Tables.SdProd prod in Alvovio.Diag.Tables.SdProd.LookupDisplayedProducts(db))
+                    {
+                        if (prod.Status == Alvovio.Diag.Database.ProductStatus.Installed)
+                            list.Add(new Product(prod));
+                    }
+                }
+                return list;
+            }
+        }
     }
 }

@@ -14,5 +14,8 @@ namespace Alvovio.Diag.Ui {
         public abstract void DisableDebug ();
         public abstract void DisableDebugOnly ();
         public abstract bool DisplayAdvanced ();
+
+        /// <summary>The debug level the user picked for the product in the select-product grid.</summary>
+        public SimpleDebug.StateType DebugState { get; set; }
     }
 }

@@ -102,6 +102,8 @@ namespace Alvovio.Diag.Ui {
             Disabled,
             Enabled,
             Advanced,
+            // the select-product grid's name for the simple (enabled) level
+            Default = Enabled,
         }
         public StateType        State { get; set; }
         public string           Name { get { return State.ToString (); } }

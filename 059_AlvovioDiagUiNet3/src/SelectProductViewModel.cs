@@ -340,7 +340,7 @@ namespace Alvovio.Diag.Ui.Net3
             Type type = dataGridView.CurrentCell.GetType();
             if ( type.Equals ( typeof ( DataGridViewComboBoxCell ) ) )
             {
-                var comboBox = e.Control as ComboBox;
+                var comboBox = e.Control as System.Windows.Forms.ComboBox;
                 // The row index is used on _InstalledProduct directly, so this assumes the grid
                 // row order matches the list order.
                 ScanUiExt scanUiExt = FindScanUiExt
@@ -435,7 +435,7 @@ namespace Alvovio.Diag.Ui.Net3
                             );
                             var dialog = new AdvDebugViewModel 
                             ( 
-                                scanUiExt.UiViewModel
+                                ( ViewModel ) scanUiExt.UiViewModel
                             );
                             // If the user selects ok keep the current selection so we
                             // can come back and edit it again if we need to.
