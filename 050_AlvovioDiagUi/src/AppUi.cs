@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Tables;
 using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui
@@ -144,6 +146,7 @@ namespace Alvovio.Diag.Ui
         public void OnClosing(object sender, object eventArgs)
         {
             UiProperties.Current.IsClosing = true;
+            if (Closing != null) Closing(sender, EventArgs.Empty);
         }
 
         /// <summary>The reboot the tool came back from has been dealt with.</summary>
@@ -158,10 +161,77 @@ namespace Alvovio.Diag.Ui
             if (Alvovio.Help.Globals.UserSdb.Current.Sdb != null) Alvovio.Help.Globals.UserSdb.Current.Sdb.Detach();
         }
 
+        /// <summary>
+        /// The products of the open session that are shown (type 0, displayed), translated into
+        /// the UI's language and sorted, as an opened report file reads them.
+        /// </summary>
+        public List<Product> ReadProductList()
+        {
+            var list = new List<Product>();
+            using (DbLang dbLang = App.Current.Sdb.OpenDbLang())
+            {
+                var where = new SqlWhere();
+                where.And(SdProdTbl.TypeI, SqlWhere.Operator.Equal, 0);
+                where.And(SdProdTbl.IsDisplayed, SqlWhere.Operator.Equal, true);
+                foreach (SdProd row in SdProd.LookupList(dbLang, where))
+                {
+                    var product = new Product(row);
+                    product.SetTranslation(dbLang, App.Current.Iso);
+                    list.Add(product);
+                }
+            }
+            list.Sort();
+            return list;
+        }
+
+        /// <summary>ProductList read again from the open session (ReadProductList).</summary>
+        public void FillProductList()
+        {
+            ProductList = ReadProductList();
+        }
+
+        /// <summary>The products' tools-menu blocks (the UI's Tools menu shows them).</summary>
+        public List<ICustomMenuItems> ToolsMenuItems { get; } = new List<ICustomMenuItems>();
+
         /// <summary>Saves the session database as a report file (.sdbz), as App.Save does.</summary>
         public void Save(string sdbFile, string saveFile, Alvovio.Diag.Tables.CustomerInfo customerInfo, Alvovio.Help.DC.ProgressCallbackFn fn)
         {
             Alvovio.Diag.Framework.App.Current.Save(sdbFile, saveFile, customerInfo, fn);
+        }
+
+        /// <summary>A window of the tool is closing (OnClosing): pages that changed settings put them back.</summary>
+        public event EventHandler Closing;
+
+        /// <summary>The scan options extensions keep what the user set in them.</summary>
+        public void SaveScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsSave();
+        }
+
+        /// <summary>The scan options extensions drop what the user set in them.</summary>
+        public void CancelScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsCancel();
+        }
+
+        /// <summary>The session's displayed products that are installed, in the order the session lists them.</summary>
+        public List<Product> InstalledProductList
+        {
+            get
+            {
+                var list = new List<Product>();
+                using (Alvovio.Diag.Framework.Db db = Alvovio.Diag.Framework.App.Current.Sdb.OpenDb())
+                {
+                    foreach (Alvovio.Diag.Tables.SdProd prod in Alvovio.Diag.Tables.SdProd.LookupDisplayedProducts(db))
+                    {
+                        if (prod.Status == Alvovio.Diag.Database.ProductStatus.Installed)
+                            list.Add(new Product(prod));
+                    }
+                }
+                return list;
+            }
         }
     }
 }
