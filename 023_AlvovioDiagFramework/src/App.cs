@@ -600,5 +600,18 @@ namespace Alvovio.Diag.Framework
         private CacheTable<string, string> _langdb_cache = new CacheTable<string, string>(1000);
 
         public Dictionary<string, IProductPlugin> ProductPlugins { get { return PelnoFenucts.Current.Plugins; } }
+
+        /// <summary>
+        /// Saves the session database sdb as the report file (.sdbz) with the customer's details
+        /// written into it. fn is told the bytes written; when it returns false the save stops and
+        /// no file is written.
+        /// </summary>
+        public void Save(string sdb, string file, CustomerInfo info, ProgressCallbackFn fn)
+        {
+            if (info != null)
+                using (Db db = new Db(sdb, new ObjectName(this), false))
+                    info.Write(db);
+            DbFileSave.Save(sdb, file, fn);
+        }
     }
 }

@@ -12,7 +12,9 @@ namespace Alvovio.Diag.Framework
     {
         public enum SourceType { SyvenorMft, SyvenorSfdc, Ftp,
             // a case number the user typed for an upload to the FTP site (agent pickup)
-            Config = Ftp }
+            Config = Ftp,
+            // a case this tool is creating on the case site (no number yet)
+            AlvovioDiagnosticTool = 3 }
 
         public CaseNumberInfo(SourceType source, string caseNumber)
         {

@@ -14,7 +14,9 @@ namespace Alvovio.Diag.Framework {
 		    /// <summary> This is an unknown platform. </summary>
 		    UnknownPlatform = 1,
 		    /// <summary> This plaform is supported but no SFDC mapping found</summary>
-		    UnknownVersion = 2
+		    UnknownVersion = 2,
+		    // the create-case page's name for Ok
+		    Success = Ok
 	    }
 
         internal const string Platform = "Windows 7";

@@ -103,9 +103,9 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>The cases of the MFT account: its folders named with eight digits.</summary>
-        public List<CaseNumberInfo> GetMftCaseNumbers(string username, string password)
+        public List<CaseNumberInfo> GetMftCaseNumbers(string username, ISecureString password)
         {
-            var request = Request(new Uri(string.Format("ftp://{0}/", ServerDomainName)), new NetworkCredential(username, password));
+            var request = Request(new Uri(string.Format("ftp://{0}/", ServerDomainName)), new NetworkCredential(username, password == null ? string.Empty : password.GetStringInsecure()));
             request.Method = WebRequestMethods.Ftp.ListDirectory;
             var dirs = new List<string>();
             using (var response = request.GetResponse())

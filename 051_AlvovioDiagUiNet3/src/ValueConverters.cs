@@ -39,4 +39,20 @@ namespace Alvovio.Diag.Ui.Net3
             throw new NotSupportedException();
         }
     }
+
+    /// <summary>
+    /// True when the bound value differs from the converter parameter.
+    /// </summary>
+    public class InequalityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return !Equals(value, parameter);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
 }

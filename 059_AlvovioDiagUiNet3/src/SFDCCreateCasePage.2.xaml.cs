@@ -14,6 +14,7 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Framework.Sfdc;
     using Alvovio.Help.Pings;
     using Alvovio.Diag.Reporting;
+    using SfdcPlatform = Alvovio.Diag.Framework.SfdcPlatform;
 
     [Alvovio.Diag.Framework.Language.Localize]
     public class SfdcCreateCasePageVM : SfdcSessionViewModel<SfdcCreateCasePage>
@@ -42,7 +43,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
-                    SdSystem os = SdSystemTbl.Lookup(db, App.Current.ExecutionDir);
+                    SdSystem os = SdSystem.Lookup(db, App.Current.ExecutionDir);
                     return "Actual OS detected by SymDiag: " + os.Name + Environment.NewLine + "OS name as reported by system: " + os.ProductName;
                 }
             }
@@ -643,7 +644,7 @@ namespace Alvovio.Diag.Ui.Net3
 
                 using (var db = App.Current.Sdb.OpenDb())
                 {
-                    foreach (var sdprod in SdProdTbl.LookupList(db))
+                    foreach (var sdprod in SdProd.LookupList(db))
                     {
                         if (sdprod.Status == Database.ProductStatus.Available && scanned_products.TrueForAll(p => p != sdprod.ShortName))
                         {

@@ -516,5 +516,13 @@ namespace Alvovio.Diag.Ui.Net3
 			View.IsVisibleChanged -= View_IsVisibleChanged;
 			sfdcApiResultPing.Send();
 		}
+
+		/// <summary>Selects the product filter entry with that label id, when the list has it.</summary>
+		private void TrySelect(string ltid)
+		{
+			int index = IndexOfLtId(ProductNames, ltid);
+			if (index >= 0)
+				SelectedProduct = index;
+		}
 	}
 }

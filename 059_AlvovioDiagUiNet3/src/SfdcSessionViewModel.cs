@@ -9,6 +9,9 @@ namespace Alvovio.Diag.Ui.Net3
     {
         protected ButtonItem[] _Buttons;
 
+        /// <summary>The page's work on the portal session (sign-in, case list, upload).</summary>
+        protected SfdcBackgroundWorker _Worker;
+
         protected SfdcSessionViewModel(T view)
             : base(view)
         {
@@ -24,9 +27,21 @@ namespace Alvovio.Diag.Ui.Net3
         {
         }
 
+        /// <summary>The page's work still running is cancelled; the session waits for it before it goes.</summary>
         public virtual BackgroundWorker OnSessionClosed()
         {
-            return null;
+            if (_Worker != null && _Worker.IsBusy)
+                _Worker.CancelAsync();
+            return _Worker;
+        }
+
+        /// <summary>The index of the entry with that label id in a product filter list, -1 when it has none.</summary>
+        protected static int IndexOfLtId(IList<Framework.LtString> names, string ltid)
+        {
+            for (int i = 0; i < names.Count; i++)
+                if (names[i].Id == ltid)
+                    return i;
+            return -1;
         }
     }
 }

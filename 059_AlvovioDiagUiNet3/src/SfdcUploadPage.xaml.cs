@@ -516,9 +516,9 @@ namespace Alvovio.Diag.Ui.Net3
             string file = this.Parent.SavePath;
             CustomerInfo info = this.Parent.CustomerInfo;
             UpdateCustomerInfo(info);
-            ExtensionMethods.CheckForCancel(bw);
+            SdBackgroundWorker.CheckForCancel(bw);
             bw.ReportProgress(0, "SavingFile_LT");
-            AppUi.Current.Save(sdb, file, info, delegate(UInt64 pos, UInt64 range)
+            App.Current.Save(sdb, file, info, delegate(UInt64 pos, UInt64 range)
             {
                 // Allocate approximately 12% progress to this operation.
                 if (pos != UInt64.MaxValue) // Unknown, indeterminate
@@ -531,7 +531,7 @@ namespace Alvovio.Diag.Ui.Net3
             try { _TotalSizeKb = (UInt64)new FileInfo(file).Length / 1024; }
             catch { }
 
-            ExtensionMethods.CheckForCancel(bw);
+            SdBackgroundWorker.CheckForCancel(bw);
             this.SavedPath = file;
             // The in-memory data counts as saved only after the file is written and no cancel was
             // found.
@@ -615,7 +615,7 @@ namespace Alvovio.Diag.Ui.Net3
                 if (this.uploader.UploadFileToSupport(p, this.ftp_cred, this.Case.CaseNumberInfo.CaseNumber,
                             UiProperties.Current.UiProductDisplayMode == ProductBrand.Cloud) != UploadStatus.Success)
                 {
-                    ExtensionMethods.CheckForCancel(bw);
+                    SdBackgroundWorker.CheckForCancel(bw);
                     return false;
                 }
             }
@@ -632,7 +632,7 @@ namespace Alvovio.Diag.Ui.Net3
             if (this.uploader.HashSHA256 != null)
                 this.sha256 = BitConverter.ToString(this.uploader.HashSHA256).Replace("-", "");
 
-            ExtensionMethods.CheckForCancel(bw);
+            SdBackgroundWorker.CheckForCancel(bw);
             return true;
         }
 

@@ -516,9 +516,9 @@ namespace Alvovio.Diag.Ui.Net3
                         var last_phase = new Sql<SdProdScanTbl>(db);
                         last_phase.Join(SqlInst.JoinType.InnerJoin, SdProdTbl.RowId, SdProdScanTbl.ProdRowIdFK);
                         last_phase.AddField(SdProdTbl.ShortName);
-                        last_phase.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Eq, (int)ProdScan.ScanStatus.Complete);
+                        last_phase.Where.And(SdProdScanTbl.StatusI, SqlWhere.Operator.Eq, (int)SdProdScanTbl.StatusType.HasRun);
                         last_phase.Where.And(SdProdScanTbl.CategoryI, SqlWhere.Operator.NotEq, (int)ProdScan.CategoryType.DependentCorrupt);
-                        foreach (var row in last_phase.ExecuteRows().Rows)
+                        foreach (System.Data.DataRow row in last_phase.ExecuteRows().Rows)
                             _ScannedProducts.Add(row[0].ToString());
                     }
                     // A completed scan of this kind counts as the "EPClient" product even though

@@ -118,7 +118,7 @@ namespace Alvovio.Diag.Ui.Net3.SfdcWidgets
             {
                // Each read builds a new SdSecureString from the PasswordBox. The widget keeps no
                // password field of its own.
-               get { return new Alvovio.Diag.Framework.WinApi.SdSecureString(_Internals._Widget.PasswordBox); }
+               get { return new Alvovio.Diag.Framework.WinApi.SdSecureString(_Internals._Widget.PasswordBox.SecurePassword, false); }
             }
          }
       }

@@ -244,7 +244,7 @@ namespace Alvovio.Diag.Ui.Net3.SfdcWidgets
 
             public SdSecureString Password
             {
-               get { return new SdSecureString(_Internals._Widget.PasswordBox); }
+               get { return new SdSecureString(_Internals._Widget.PasswordBox.SecurePassword, false); }
             }
          }
       }

@@ -40,6 +40,13 @@ namespace Alvovio.Help
         // VIP Access is offered with the consumer products
         Valmebex = SelsarexConsumer,
         ConsumerMask = SelsarexConsumer,
+        // the consumer display mode the upload pages ask for; Extended: the enterprise products shown
+        ConsumerMode = SelsarexConsumer,
+        Extended = AlvovioEnterprise,
+        // brands of their own that the upload pages ask for (cloud upload, the Monsoon case site);
+        // no product here declares them
+        Cloud = 8,
+        Monsoon = 16,
     }
 
     public static class ProductBrandExtensions

@@ -65,7 +65,9 @@ namespace Alvovio.Diag.Framework{
             return new EnumerableUnion<T>(first_segment, other_segments);
         }
 
-        public static void ForEach<T>(this IEnumerable<T> enumerable, Action<T> action)
+        // no longer an extension: System.Collections.Generic.ExtensionMethods.ForEach is the same one,
+        // and files that import both namespaces could not call either
+        public static void ForEach<T>(IEnumerable<T> enumerable, Action<T> action)
         {
             foreach (var elem in enumerable)
                 action(elem);

@@ -19,6 +19,8 @@ namespace Alvovio.Diag.Reporting
         Upgrade = 11,
         Uninstall = 12,
         DownloadTool = 13,
+        // the upload window's links to the portal and to contacting support
+        WhereItGoes = 14,
     }
 
     public interface IKbClick : IProductReporting

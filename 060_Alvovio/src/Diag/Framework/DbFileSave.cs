@@ -1,4 +1,5 @@
 using System.IO;
+using Alvovio.Help.DC;
 using Ionic.Zip;
 
 namespace Alvovio.Diag.Framework
@@ -11,12 +12,19 @@ namespace Alvovio.Diag.Framework
     {
         public const string ReportVersion = "2.1";
 
-        public static void Save(string dbFileName, string saveFileName)
+        /// <summary>fn is told the bytes written; when it returns false the save stops and no file is written.</summary>
+        public static void Save(string dbFileName, string saveFileName, ProgressCallbackFn fn = null)
         {
             using (var zip = new ZipFile())
             {
                 zip.AddFile(dbFileName, string.Empty);
                 zip.AddEntry("Version", ReportVersion);
+                if (fn != null)
+                    zip.SaveProgress += (s, e) =>
+                    {
+                        if (e.EventType == ZipProgressEventType.Saving_EntryBytesRead && !fn((ulong)e.BytesTransferred, (ulong)e.TotalBytesToTransfer))
+                            e.Cancel = true;
+                    };
                 zip.Save(saveFileName);
             }
         }

@@ -29,6 +29,12 @@ namespace Alvovio.Diag.Framework.WinApi
             m_value = value ?? new SecureString();
         }
 
+        /// <summary>A copy of another secret (which keeps its own).</summary>
+        public SdSecureString(SdSecureString value)
+        {
+            m_value = value == null ? new SecureString() : value.m_value.Copy();
+        }
+
         public override int Length
         {
             get { return m_value.Length; }
