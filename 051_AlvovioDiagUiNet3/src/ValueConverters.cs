@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Data;
 
 namespace Alvovio.Diag.Ui.Net3
@@ -48,6 +49,23 @@ namespace Alvovio.Diag.Ui.Net3
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !Equals(value, parameter);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// Visible when the bound value, by its name, is the converter parameter (an enum member named
+    /// in markup), else collapsed.
+    /// </summary>
+    public class NameVisibilityConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value != null && value.ToString() == (string)parameter ? Visibility.Visible : Visibility.Collapsed;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // view is checked.
                 BindingOperations.SetBinding(uploadButton, ButtonItem.DefaultProperty, new Binding("IsChecked") { Source = View.UploadToFTP });
                 BindingOperations.SetBinding(uploadButton, ButtonItem.EnabledProperty, new Binding("IsChecked") { Source = View.UploadToFTP });
-                BindingOperations.SetBinding(uploadButton, ButtonItem.VisibleProperty, new Binding("IsAgentPickupEnabled") { Source = this });
+                BindingOperations.SetBinding(uploadButton, ButtonItem.VisibleProperty, new Binding("IsAgentPickupVisible") { Source = this });
             }
             _Buttons = new ButtonItem[] { uploadButton };
         }
