@@ -3,22 +3,25 @@ using System.Windows.Controls;
 
 namespace Alvovio.Diag.Ui.Net3
 {
-    public partial class BulletMessageBoxVM
+    public class BulletMessageBoxVM
     {
         /// <summary>
-        /// Shows pos of range on the bar from any thread: its value scaled to the bar's range, or
-        /// indeterminate when pos is UInt64.MaxValue (unknown).
+        /// Shows pos of range on the bar; a position of UInt64.MaxValue is unknown and makes the bar
+        /// indeterminate. Callable from any thread: the bar is set on its own.
         /// </summary>
-        public static void UpdateProgressBar(UInt64 pos, UInt64 range, ProgressBar bar)
+        public static void UpdateProgressBar(ulong pos, ulong range, ProgressBar bar)
         {
-            if (bar == null)
-                return;
-            bar.Dispatcher.BeginInvoke(new Action(() =>
+            if (!bar.Dispatcher.CheckAccess())
             {
-                bar.IsIndeterminate = pos == UInt64.MaxValue;
-                if (!bar.IsIndeterminate && range > 0)
-                    bar.Value = bar.Minimum + (bar.Maximum - bar.Minimum) * Math.Min(pos, range) / range;
-            }));
+                bar.Dispatcher.BeginInvoke(new Action(() => UpdateProgressBar(pos, range, bar)));
+                return;
+            }
+            bar.IsIndeterminate = pos == UInt64.MaxValue;
+            if (!bar.IsIndeterminate)
+            {
+                bar.Maximum = range;
+                bar.Value = pos;
+            }
         }
     }
 }

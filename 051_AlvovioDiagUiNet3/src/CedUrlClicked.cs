@@ -1,8 +1,11 @@
-using Alvovio.Diag.Reporting;
-
 namespace Alvovio.Diag.Ui.Net3
 {
-    /// <summary>A CED link clicked: opens it and reports the click for the product named.</summary>
+    using Alvovio.Diag.Reporting;
+
+    /// <summary>
+    /// A CED link of the tool's own pages and menus clicked: Display opens it and reports the
+    /// click of that kind for the product named (or the one the link's error code names).
+    /// </summary>
     public class CedUrlClicked : CedUrlClick
     {
         private readonly KbClickType _KbClickType;
@@ -10,7 +13,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         protected override KbClickType KbClickType { get { return _KbClickType; } }
 
-        public CedUrlClicked(string cedUrl, KbClickType kbClickType, string productShortName)
+        public CedUrlClicked(string cedUrl, KbClickType kbClickType, string productShortName = "")
             : base(cedUrl)
         {
             _KbClickType = kbClickType;
