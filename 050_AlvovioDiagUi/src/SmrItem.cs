@@ -69,6 +69,12 @@ namespace Alvovio.Diag.Ui
 
         public RecommendType Recommend { get; protected set; }
 
+        /// <summary>The text id of the recommendation, as the file information shows it.</summary>
+        public LtString RecommendStr
+        {
+            get { return "SmrItemRecommendType_" + Recommend + "_LT"; }
+        }
+
         public abstract bool CanLocate { get; }
         public abstract bool CanCopy { get; }
         public abstract long FileId { get; }

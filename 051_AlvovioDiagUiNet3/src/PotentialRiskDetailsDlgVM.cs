@@ -16,6 +16,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.UI;
 using DependsOn = Alvovio.Diag.Framework.DependsOnAttribute;
+using SmrSideEffect = Alvovio.Diag.Tables.SmrSideEffect;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -432,7 +433,7 @@ namespace Alvovio.Diag.Ui.Net3
 		}
         void OnLocateFileCmd(object o)
         {
-			FileSystem.ShowInExplorer(ThreatItem.FilePath, SystemView.Default);
+			Framework.WinApi.FileSystem.ShowInExplorer(ThreatItem.FilePath, SystemView.Default);
         }
 		private void CopyReportToClipboard()
 		{

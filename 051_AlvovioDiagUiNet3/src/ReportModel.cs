@@ -395,7 +395,7 @@ namespace Alvovio.Diag.Ui.Net3
                 }
             }
         }
-        void CopyGridHeaderToClipBoard(DbLang dbLang, ShGrid displayGrid, bool addTab, StringBuilder clipboard)
+        internal static void CopyGridHeaderToClipBoard(DbLang dbLang, ShGrid displayGrid, bool addTab, StringBuilder clipboard)
         {
             // The header texts on one line, tab separated and indented like the rows below them.
             if (addTab == true)

@@ -47,11 +47,9 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         public ThreatAnalysisReportCompleteVM()
         {
-            // Init runs Update before the processes panel is linked to the detected items list
-            // below, so a finished scan reloads processes with no file list.
-            Init();
             // Lets the processes panel use the detected items panel for its file data.
             View.ProcessesPanel.ViewModel.FileList = View.DetectedItemsPanel.ViewModel;
+            Init();
             Loaded += ThreatAnalysisReportCompleteVM_Loaded;
         }
 

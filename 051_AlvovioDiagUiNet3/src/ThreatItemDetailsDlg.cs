@@ -15,6 +15,8 @@ namespace Alvovio.Diag.Ui.Net3
     using Alvovio.Diag.Tables;
     using Alvovio.Diag.Framework.Win.SMR;
     using Alvovio.Diag.Smr;
+    using SmrSideEffect = Alvovio.Diag.Tables.SmrSideEffect;
+    using SmrLpTest = Alvovio.Diag.Smr.SmrLpTest;
     
     /// <summary>
     /// Interaction logic for ThreatItemDetailsDlg.xaml
@@ -372,11 +374,11 @@ namespace Alvovio.Diag.Ui.Net3
 
             int peScore = 0;
 
-            // Only Bad, VeryBad and NotGood yield a nonzero score. Every other status leaves
-            // peScore at 0, so the reason row is not added.
+            // Only Submit, VeryBad (investigate) and NotGood (bad) yield a nonzero score, as in
+            // CombinedSmrItem's score. Every other status leaves peScore at 0, so the reason row is not added.
             switch (ThreatItem.PeStatus)
             {
-                case SmrLpFileTbl.StatusType.Bad:
+                case SmrLpFileTbl.StatusType.Submit:
                 case SmrLpFileTbl.StatusType.VeryBad:
                     peScore = -100;
                     break;

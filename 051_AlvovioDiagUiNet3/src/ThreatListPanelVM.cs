@@ -411,7 +411,7 @@ namespace Alvovio.Diag.Ui.Net3
             var copy = new CopyFiles { Worker = worker };
             return copy.CopyItems(destfolder,
                                             new EnumerableConverter<CombinedSmrItem, SmrItem>(itemlist),
-                                            UiActionCopy.CopyType.ADD);
+                                            UiActionCopy.CopyType.ThreatScan);
         }
         #endregion
 

@@ -10,6 +10,7 @@ using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Smr;
+using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.UI;
 using Alvovio.Help.Pings;
@@ -86,7 +87,7 @@ namespace Alvovio.Diag.Ui.Net3
 
             reboot = RemovePrograms(out cntRemoved);
 
-            JsonPing.Send(UiActionRemove.Create(UiActionRemove.Type.Threat, cntRemoved));
+            JsonPing.Send(UiActionRemove.Create(UiActionRemove.Type.ThreatScan, cntRemoved));
         }
 
         private void PopulateItemLists(IEnumerable<CombinedSmrItem> items)

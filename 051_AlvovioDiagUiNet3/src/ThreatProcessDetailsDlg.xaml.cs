@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Ui.Net3
 				using (Db db = App.Current.Sdb.OpenDb())
 				{
 					SqlWhere sqlW = new SqlWhere();
-					sqlW.And(SdCmdLogTbl.EntryTypeI, SqlWhere.Operator.Equal, (int)SdCmdLog.Type.Message);
+					sqlW.And(SdCmdLogTbl.EntryTypeI, SqlWhere.Operator.Equal, (int)SdCmdLogTbl.EntryType.CmdDone);
 					sqlW.And(SdCmdLogTbl.Source_LTH, SqlWhere.Operator.Equal, "Alvovio.Diag.Os.ScProcessAll");
 					SdCmdLog sdC = SdCmdLog.Lookup(db, sqlW);
 					if (sdC != null)

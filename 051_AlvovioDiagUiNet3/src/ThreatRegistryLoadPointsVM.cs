@@ -179,7 +179,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 if (displayGrid.ShowHeaders)
                 {
-                    CopyGridHeaderToClipBoard(dbLang, displayGrid, addtab, clipBoardData);
+                    ReportModel.CopyGridHeaderToClipBoard(dbLang, displayGrid, addtab, clipBoardData);
                 }
                 foreach (Row row in displayGrid.Rows)
                 {

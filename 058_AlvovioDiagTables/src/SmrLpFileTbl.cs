@@ -39,6 +39,21 @@ namespace Alvovio.Diag.Tables
             Clean = Good,
             Mal = Bad,
             Spyware = 17,
+            // Names the threat list, insight and details dialogs use (Fail and Threat are its two
+            // investigate states; the PE test names take the scores CombinedSmrItem gives them).
+            Approved = Good,
+            Rejected = Bad,
+            Threat = Investigate,
+            Fail = Submit,
+            GOOD = Good,
+            BAD = Bad,
+            UNKNOWN = Unknown,
+            NONE = None,
+            Hacktool = Investigate,
+            Virus = Submit,
+            Risk = Bad,
+            VeryBad = Investigate,
+            NotGood = Bad,
         };
 
         public enum Fields

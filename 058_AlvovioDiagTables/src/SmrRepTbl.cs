@@ -93,6 +93,12 @@ namespace Alvovio.Diag.Tables
             WARNING = NoTrustSome,
             UNAVAILABLE = NotEnoughInfo,
             OK = AlvovioTrusted,
+            // Names the threat insight dialog uses.
+            NO_TRUST_MANY = NoTrustMany,
+            NO_TRUST_SOME = NoTrustSome,
+            NOT_ENOUGH_INFO = NotEnoughInfo,
+            TRUST_SOME = TrustSome,
+            TRUSTED = AlvovioTrusted,
         }
 
         public enum PrevalenceType
@@ -104,6 +110,9 @@ namespace Alvovio.Diag.Tables
             Unkown = Unknown,
             Low = Few,
             High = Many,
+            // Names the threat insight dialog uses.
+            FEW_USERS = Few,
+            MANY_USERS = Many,
         }
 
 		public static Alvovio.Diag.Framework.Field RowId { get { return new Alvovio.Diag.Framework.Field(_tableName, Fields.RowId); } }

@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Framework
 			return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
 		}
 
-		public static T GetEnumItem<T>(string name)
+		public static T GetEnumItem<T>(this string name)
 		{
 			return (T)GetEnumItem(typeof(T), name);
 		}
@@ -106,7 +106,7 @@ namespace Alvovio.Diag.Framework
 		/// Bytes as text in the largest unit that keeps the number at least 1, e.g. 1536 gives
 		/// "1.5 KB".
 		/// </summary>
-		public static string FormatSize(long bytes)
+		public static string FormatSize(this long bytes)
 		{
 			string[] units = { "bytes", "KB", "MB", "GB", "TB", "PB" };
 			double size = bytes;
