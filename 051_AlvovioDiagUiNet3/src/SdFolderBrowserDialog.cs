@@ -3,16 +3,17 @@ using System.Windows.Forms;
 namespace Alvovio.Diag.Ui.Net3
 {
     /// <summary>
-    /// Asks for a folder: the folder picker with the given description, starting at selectedPath;
-    /// gives the folder chosen, or null when the user cancels.
+    /// Asks the user for a folder; returns the chosen path, or null when the dialog is cancelled.
     /// </summary>
     public static class SdFolderBrowserDialog
     {
-        public static string ShowDialog(string description, string selectedPath = null)
+        public static string ShowDialog(string description = null, string selectedPath = null)
         {
-            using (var dialog = new FolderBrowserDialog { Description = description ?? string.Empty, ShowNewFolderButton = true })
+            using (var dialog = new FolderBrowserDialog())
             {
-                if (!string.IsNullOrEmpty(selectedPath))
+                if (description != null)
+                    dialog.Description = description;
+                if (selectedPath != null)
                     dialog.SelectedPath = selectedPath;
                 return dialog.ShowDialog() == DialogResult.OK ? dialog.SelectedPath : null;
             }
