@@ -41,7 +41,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         public int Result { get; private set; }
 
-        public void SetButtons(string[] buttons)
+        public void SetButtons(params string[] buttons)
         {
             Buttons = DialogButton.Create(buttons, result => { Result = result; CloseWindow(); });
         }
