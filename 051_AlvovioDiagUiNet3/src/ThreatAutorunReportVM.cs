@@ -12,7 +12,7 @@ using Alvovio.Diag.Tables;
 namespace Alvovio.Diag.Ui.Net3
 {
     [Localize]
-    internal class ThreatAutorunReportVM : UserControlViewModel<ThreatAutorunReport>
+    internal class ThreatAutorunReportVM : UserControlViewModel<ThreatReport.AutorunsTab>
     {
         public LtString ResultStr { get; private set; }
         public LtString NotPresentStr { get; private set; }
@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private bool _HideBlankLines = true;
 
-        internal ThreatAutorunReportVM(ThreatAutorunReport control)
+        internal ThreatAutorunReportVM(ThreatReport.AutorunsTab control)
             : base(control)
         {
             ResultStr = "";
@@ -37,7 +37,9 @@ namespace Alvovio.Diag.Ui.Net3
 
             // Setup the command
             CopyReportToClipBoardCmd = new RelayCommand(o => CopyReportToClipboard());
-            Created += new ViewModelEventHandler(ThreatAutorunReportVM_Created);
+            // A user control raises no Created (ViewModel hooks only Loaded and Unloaded there), so
+            // the list is built here, once.
+            ThreatAutorunReportVM_Created(this, null);
         }
 
         #region report functions

@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Ui.Net3.ThreatReport
         {
             InitializeComponent();
 
-            this.DataContext = new AutorunsTabVM(this);
+            this.DataContext = new ThreatAutorunReportVM(this);
         }
     }
 }
