@@ -12,6 +12,7 @@ using Alvovio.Help.DC;
 
 namespace Alvovio.Diag.Ui.Net3
 {
+    using FileSystem = Alvovio.Diag.Framework.WinApi.FileSystem;
     /// <summary>
     /// View model for entering one file or folder path, with optional wildcards, and browsing for
     /// it.
