@@ -36,22 +36,22 @@ namespace Alvovio.Diag.Ui.Net3
         public int Result { get; private set; }
 
         /// <summary>
-        /// Shows pos of range on the bar (UInt64.MaxValue: unknown, the bar runs indeterminate);
-        /// may be called from a worker thread.
+        /// Shows pos of range on the bar; a position of UInt64.MaxValue is unknown and makes the bar
+        /// indeterminate. Callable from any thread: the bar is set on its own.
         /// </summary>
-        public static void UpdateProgressBar(UInt64 pos, UInt64 range, ProgressBar bar)
+        public static void UpdateProgressBar(ulong pos, ulong range, ProgressBar bar)
         {
-            if (bar == null)
-                return;
-            bar.Dispatcher.BeginInvoke(new Action(() =>
+            if (!bar.Dispatcher.CheckAccess())
             {
-                bar.IsIndeterminate = (pos == UInt64.MaxValue);
-                if (!bar.IsIndeterminate)
-                {
-                    bar.Maximum = range;
-                    bar.Value = Math.Min(pos, range);
-                }
-            }));
+                bar.Dispatcher.BeginInvoke(new Action(() => UpdateProgressBar(pos, range, bar)));
+                return;
+            }
+            bar.IsIndeterminate = pos == UInt64.MaxValue;
+            if (!bar.IsIndeterminate)
+            {
+                bar.Maximum = range;
+                bar.Value = pos;
+            }
         }
     }
 }
