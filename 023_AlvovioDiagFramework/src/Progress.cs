@@ -24,6 +24,8 @@ namespace Alvovio.Diag.Framework
             Range = 8,
             Mode = 16,
             All = -1,
+            // the range of the progress bar (059 SMRUiScanningViewModel)
+            MaxCount = Range,
         }
         private UpdateType _UpdateType;
 

@@ -15,6 +15,19 @@ namespace Alvovio.Diag.Ui
         {
         }
 
+        bool? _CanLocate;
+
+        /// <summary>Turns locating (and so copying) on or off for this item; the history list turns it off.</summary>
+        public void SetCanLocate(bool canLocate)
+        {
+            _CanLocate = canLocate;
+        }
+
+        public override bool CanLocate
+        {
+            get { return _CanLocate ?? base.CanLocate; }
+        }
+
         /// <summary>The engine's open handle of the program's file; the engine closes it, not the caller.</summary>
         public SafeFileHandle GetFileHandle()
         {

@@ -127,6 +127,9 @@ namespace Alvovio.Diag.Tables
             Client_LT,
             // the remote console RHC_IEESC looks for
             SEPMREM,
+            // the products whose load-point scan offers the product scan (LPAButScan)
+            NWP = 42,
+            NW = 43,
         }
 
 

@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Ui.Net3
                 _IsSelsarexInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.NWP.ToString()) ||
                                     SdProd.IsInstalled(db, SdProd.ProductShortName.NW.ToString());
 
-                _IsSepInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.SEP.ToString());
+                _IsSepInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.EPClient.ToString());
                 
                 _HasCheckBox = _IsSelsarexInstalled || _IsSepInstalled;
 
@@ -102,7 +102,7 @@ namespace Alvovio.Diag.Ui.Net3
                     // every other case gets the no-rep-db panel.
                     if (SmrScanBase.IsRepDbAvailable && !App.Current.IsSilentMode)
                     {
-                        ViewModel.LPAUiViewModel.DisplayPanel(new LoadPointExViewModel(ViewModel.LPAUiViewModel, this).Control as UIElement, new SMRUiViewModel.CloseView(CloseButton), true);
+                        ViewModel.LPAUiViewModel.DisplayPanel(new SMRUiScanLPAViewModel(ViewModel.LPAUiViewModel, this).Control as UIElement, new SMRUiViewModel.CloseView(CloseButton), true);
                     }
                     else
                     {

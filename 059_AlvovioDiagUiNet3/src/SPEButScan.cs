@@ -7,6 +7,8 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Framework.Win.SMR;
+using LpaItemStatus = Alvovio.Diag.Tables.SmrLpFileTbl.StatusType;
 
 namespace Alvovio.Diag.Ui.Net3
 {
