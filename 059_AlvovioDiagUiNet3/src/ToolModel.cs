@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Language;
+using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help.UI;
