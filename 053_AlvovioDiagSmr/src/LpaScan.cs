@@ -78,9 +78,15 @@ namespace Alvovio.Diag.Smr
 
         public LpSettings Clone()
         {
-            // Shallow copy: the clone shares the LpScanBool objects and ScanMoreList, so changing
-            // them changes the source too.
-            return MemberwiseClone() as LpSettings;
+            // The settings panel edits the clone, so the choices and the list are copied: a
+            // cancelled edit leaves the source as it was.
+            LpSettings clone = MemberwiseClone() as LpSettings;
+            clone.ScanLP = new LpScanBool(ScanLP.IsSelected) { HasRun = ScanLP.HasRun };
+            clone.ScanProgramFiles = new LpScanBool(ScanProgramFiles.IsSelected) { HasRun = ScanProgramFiles.HasRun };
+            clone.ScanAdditional = new LpScanBool(ScanAdditional.IsSelected) { HasRun = ScanAdditional.HasRun };
+            clone.ScanProduct = new LpScanBool(ScanProduct.IsSelected) { HasRun = ScanProduct.HasRun };
+            clone.ScanMoreList = new List<ScanMore>(ScanMoreList);
+            return clone;
         }
     }
 }
