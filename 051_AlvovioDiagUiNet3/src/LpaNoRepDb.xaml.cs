@@ -195,8 +195,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         /// <summary>
         /// Handlers are detached so the worker keeps no references to this view model. The status
-        /// is saved as complete whether or not the work raised an error, because e.Error is not
-        /// read.
+        /// is saved as complete only when the update raised no error.
         /// </summary>
         private void LpaUpdateDone(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -204,7 +203,8 @@ namespace Alvovio.Diag.Ui.Net3
             _Bw.DoWork -= LpaUpdate;
             _Bw.ProgressChanged -= LpaUpdateProgressChanged;
 
-            new LpaStatus().Save(LpaStatus.StatusType.Complete);
+            if (e.Error == null)
+                new LpaStatus().Save(LpaStatus.StatusType.Complete);
 
             // Any failure while refreshing the page is swallowed, so the saved status still
             // stands.
