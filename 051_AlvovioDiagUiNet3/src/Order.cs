@@ -1,8 +1,8 @@
 namespace Alvovio.Diag.Ui.Net3
 {
     /// <summary>
-    /// Where a page's button stands in the menu bar (MenuButton's order), in the places the fixed
-    /// orders leave: Home 0, ThreatAnalysisReport 3, the report tabs 5 and 6 (TabType), Save 7.
+    /// Places of the menu bar's buttons that their pages name (MenuButton's order); the other
+    /// pages give theirs as numbers: home 0, threat analysis report 3, report 5, best practices 6.
     /// </summary>
     public enum Order
     {
