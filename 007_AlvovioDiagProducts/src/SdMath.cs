@@ -26,5 +26,11 @@ namespace Alvovio.Diag.Products
         {
             return Math.Round(bytes / BytesPerGiB, 1, MidpointRounding.AwayFromZero);
         }
+
+        /// <summary>A drive's byte count in GiB, rounded to a tenth.</summary>
+        public static double RoundToTenthGiB(long bytes)
+        {
+            return Math.Round(bytes / BytesPerGiB, 1, MidpointRounding.AwayFromZero);
+        }
     }
 }

@@ -11,6 +11,7 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using Display = Alvovio.Diag.Framework.PsDoc.Display;
 
 namespace Alvovio.Diag.Products
 {

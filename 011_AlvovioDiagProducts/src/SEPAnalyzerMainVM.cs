@@ -7,6 +7,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.SEPAnalyazer;
+using ScanStatus = Alvovio.Diag.SEPAnalyazer.ScanStatus;
 using Alvovio.Help;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Framework.Language;
@@ -105,7 +106,7 @@ namespace Alvovio.Diag.Products
                         }
 
                         new SEPAnalyzerAddReport(null).Run();
-                        AppUi3.Current.AddSavePage();
+                        BrileRoUi3.Current.AddSavePage();
                         ((AppUi)AppUi3.Current).Navigate("SEPAnalyzer_LT", null);
 
                         this.View.AddedReport = true;

@@ -28,7 +28,8 @@ namespace Alvovio.Diag.Framework
         /// Where a text is translated from: Resource is the program's own text (Local); LTString and
         /// Parent texts are translated as the document's.
         /// </summary>
-        public enum LocalizeType { DoNotLocalize, Local, Sdb, LTString, Parent, Resource = Local, None = DoNotLocalize, LTFile = Sdb };
+        public enum LocalizeType { DoNotLocalize, Local, Sdb, LTString, Parent, Resource = Local, None = DoNotLocalize, LTFile = Sdb,
+            Net4 = Local };
         public FlowDocument FlowDocument { get; protected set; }
 
         public abstract void CreateDoc();

@@ -28,6 +28,18 @@ namespace Alvovio.Diag.SEPAnalyazer
         Error = 1,
         Exception = 2,
         Comeplete = 3,
+        // the names the console's SEPAnalyzer window (SEPAnalyzerMainVM) switches on: an item that
+        // stops the scan has told the user itself; a finished scan gets its report
+        SUCCESSFUL = Error,
+        CANCELLED = Cancelled,
+        CONNECTION_FAILED = Exception,
+        COMPLETED_WITH_ERRORS = Comeplete,
+        // the names its proactive-service scan page (EpPsScanningVm) switches on: a cancelled scan
+        // has no results and runs again
+        NO_RESULTS_AVAILBLE = Cancelled,
+        ANALYZING = Error,
+        COLLECT_ERROR = Exception,
+        COMPLETE = Comeplete,
     }
 
     public class ScanStatusData

@@ -215,5 +215,15 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         protected abstract void ShutdownApplication();
+
+        /// <summary>
+        /// True when this machine's DNS domain is the maker's (alvovio.com or a domain under it).
+        /// </summary>
+        public bool IsOnAlvovioNetwork()
+        {
+            string domain = System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().DomainName ?? string.Empty;
+            return domain.Equals("alvovio.com", StringComparison.OrdinalIgnoreCase)
+                || domain.EndsWith(".alvovio.com", StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -3,6 +3,7 @@ using Alvovio.Diag.Ui;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Ui.Net3.ScanPages;
 using Alvovio.Diag.SEPAnalyazer;
+using ScanStatus = Alvovio.Diag.SEPAnalyazer.ScanStatus;
 using System.ComponentModel;
 
 namespace Alvovio.Diag.Products.Ui.ProactiveService
@@ -41,7 +42,7 @@ namespace Alvovio.Diag.Products.Ui.ProactiveService
 
                     var pageCmd = new SEPAnalyzerAddReport();
                     pageCmd.Run();
-                    AppUi3.Current.AddSavePage();
+                    BrileRoUi3.Current.AddSavePage();
                     goto_button = "SEPAnalyzer_LT";
                     break;
             }
