@@ -48,6 +48,7 @@ namespace Alvovio.Diag.Products
         EV12, EV13,
         // names the reports compare with (v7: the releases before EV8, which read as Unknown)
         v7 = Unknown, ExVault80 = EV8, EV90 = EV9, Ev90 = EV9, Version10 = EV10, EV10_0 = EV10, v12 = EV12, EV12_0 = EV12,
+        EV_9_0 = EV9, // the Exchange targets document (018) checks EV 9 and later with it
     };
 
     /// <summary>

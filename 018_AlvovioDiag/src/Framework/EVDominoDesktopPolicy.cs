@@ -21,7 +21,7 @@ namespace Alvovio.Diag.Framework
             if(policyCount <= 0)
                 return;
 
-            var blockList = new List<Block>();
+            var blockList = new List<System.Windows.Documents.Block>();
 
             for(int i = 0; i < policyCount; i++)
             {

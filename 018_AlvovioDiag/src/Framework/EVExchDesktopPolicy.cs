@@ -17,24 +17,24 @@ namespace Alvovio.Diag.Framework
             {
                 return;
             }
-            List<Block> BlockToAddCollection = new List<Block>();
+            List<System.Windows.Documents.Block> BlockToAddCollection = new List<System.Windows.Documents.Block>();
             // Policies are addressed by position, not by id, so key N refers to the Nth collected
             // desktop policy (index 0 shows as heading 1).
             for (int i = 0; i < DsktPolCount; i++)
             {
-                Table PolicyTable = EVFlowDocUtils.CreateTable(1);
+                System.Windows.Documents.Table PolicyTable = EVFlowDocUtils.CreateTable(1);
                 PolicyTable.Style = FlowDocument.Resources["SdFontStyle"] as System.Windows.Style;
                 
                 // The heading number is the loop index plus one, so the first policy reads as
                 // number 1.
-                TableRow HeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("ExchDesktopPolicyIndexed_LT", (i + 1)));
+                System.Windows.Documents.TableRow HeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("ExchDesktopPolicyIndexed_LT", (i + 1)));
                 HeadRow.Style = FlowDocument.Resources["SdBigBoldFontStyle"] as System.Windows.Style;
                 PolicyTable.RowGroups[0].Rows.Add(HeadRow);
                 // Each data row looks up key prefix plus index, e.g. "ExchDeskPolicyGen0" for the
                 // first policy, so prefixes and indices must match what was stored.
                 PolicyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(i, "ExchDeskPolicyGen"));
 
-                TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("OptionsTab_LT");
+                System.Windows.Documents.TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("OptionsTab_LT");
                 TabRow.Style = FlowDocument.Resources["SdBoldFontStyle"] as System.Windows.Style;
                 PolicyTable.RowGroups[0].Rows.Add(TabRow);
                 PolicyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(i, "ExchDeskPolicyOptions"));

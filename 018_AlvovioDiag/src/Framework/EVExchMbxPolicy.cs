@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Framework
                 return;
             }
 
-            List<Block> tmpDoc = new List<Block>();
+            List<System.Windows.Documents.Block> tmpDoc = new List<System.Windows.Documents.Block>();
 
             for (int i = 0; i < totCount; i++)
             {

@@ -18,12 +18,12 @@ namespace Alvovio.Diag.Framework
         {
             try
             {
-                Table MainTable = new Table();
+                System.Windows.Documents.Table MainTable = new System.Windows.Documents.Table();
 
                 string[] tablecolumnnames = { "Type", "Description", "Details", "ExchangeVersion" };
 
                 // header row
-                TableRow headerrow = new TableRow();
+                System.Windows.Documents.TableRow headerrow = new System.Windows.Documents.TableRow();
                 headerrow.FontWeight = FontWeights.Bold;
                 {
                     // The loop bound must match the length of tablecolumnnames; every data row
@@ -63,16 +63,16 @@ namespace Alvovio.Diag.Framework
         }
 
 
-        void AddExchTargetTbl(Table MainTable)
+        void AddExchTargetTbl(System.Windows.Documents.Table MainTable)
         {
             // The third column is selected but never read; the version cell is always filled with
             // "N/A".
-            DataTable exchRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT DomainName, GCOverride, 'N/A' FROM dbo_Organization", DbException.Throw);
+            DataTable exchRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT DomainName, GCOverride, 'N/A' FROM dbo_Organization", DbException.Throw.Exception);
             if (exchRows != null && exchRows.Rows.Count > 0)
             {
                 foreach (DataRow rowObj in exchRows.Rows)
                 {
-                    TableRow row = new TableRow();
+                    System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
                     row.Cells.Add(GetTextCell("Exchange Organization"));
                     row.Cells.Add(GetTextCell(rowObj[0].ToString()));
                     string gc = rowObj[1].ToString();
@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Framework
                 }
             }
 
-            DataTable ExchServerRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT ExchangeComputer, ExchangeServerGCOverride, ExchServerVersion FROM dbo_ExchangeServerEntry", DbException.Throw);
+            DataTable ExchServerRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT ExchangeComputer, ExchangeServerGCOverride, ExchServerVersion FROM dbo_ExchangeServerEntry", DbException.Throw.Exception);
             if (ExchServerRows != null && ExchServerRows.Rows.Count > 0)
             {
                 // get product detials;
@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Framework
 
                 foreach (DataRow rowObj in ExchServerRows.Rows)
                 {
-                    TableRow row = new TableRow();
+                    System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
                     row.Cells.Add(GetTextCell("Exchange Server Target"));
                     row.Cells.Add(GetTextCell(rowObj[0].ToString()));
                     string gc = rowObj[1].ToString();
@@ -181,14 +181,14 @@ namespace Alvovio.Diag.Framework
             return cell;
         }
 
-        void AddPublicFolderTbl(Table MainTable)
+        void AddPublicFolderTbl(System.Windows.Documents.Table MainTable)
         {
-            DataTable PublicFolderEntry = Sql.ExecuteRows((CommonDb)base.Db, "SELECT PublicFolderTargetEntryId, RootPublicFolderPath FROM dbo_PublicFolderTarget", DbException.Throw);
+            DataTable PublicFolderEntry = Sql.ExecuteRows((CommonDb)base.Db, "SELECT PublicFolderTargetEntryId, RootPublicFolderPath FROM dbo_PublicFolderTarget", DbException.Throw.Exception);
             if (PublicFolderEntry != null && PublicFolderEntry.Rows.Count > 0)
             {
                 foreach (DataRow rowObj in PublicFolderEntry.Rows)
                 {
-                    TableRow row = new TableRow();
+                    System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
 
                     // Public folder targets have no details or version, so two empty cells keep
                     // the row at four columns.
@@ -202,9 +202,9 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        void AddJournalingTargetTbl(Table MainTable)
+        void AddJournalingTargetTbl(System.Windows.Documents.Table MainTable)
         {
-            DataTable Journaling = Sql.ExecuteRows((CommonDb)base.Db, "SELECT JournalingTargetEntryId, ExchangeMailboxEntryId, ArchiveEnabled FROM dbo_JournalingTarget", DbException.Throw);
+            DataTable Journaling = Sql.ExecuteRows((CommonDb)base.Db, "SELECT JournalingTargetEntryId, ExchangeMailboxEntryId, ArchiveEnabled FROM dbo_JournalingTarget", DbException.Throw.Exception);
 
             if (Journaling != null && Journaling.Rows.Count > 0)
             {
@@ -222,7 +222,7 @@ namespace Alvovio.Diag.Framework
                     string Name = rowObj["JournalingTargetEntryId"].ToString();
                     // Quotes are doubled so the id stays a single SQL string literal.
                     string stmt = string.Format("SELECT * FROM dbo_ExchangeMailboxEntry where ExchangeMailboxEntryId = '{0}'", rowObj["ExchangeMailboxEntryId"].ToString().Replace("'", "''"));
-                    DataTable Mailbox = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw);
+                    DataTable Mailbox = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.Exception);
                     if (Mailbox != null && Mailbox.Rows.Count > 0)
                     {
                         // The target id is shown only when no matching mailbox row is found;
@@ -230,7 +230,7 @@ namespace Alvovio.Diag.Framework
                         Name = Mailbox.Rows[0]["MbxDisplayName"].ToString();
                     }
 
-                    TableRow row = new TableRow();
+                    System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
 
                     row.Cells.Add(GetTextCell("Journal Target"));
                     row.Cells.Add(GetTextCell(Name));

@@ -16,14 +16,14 @@ namespace Alvovio.Diag.Framework
         {
             // The same policy type '0' as the volume policy section is used, so both sections have
             // one table per such row.
-            DataTable folderPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw);
+            DataTable folderPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
 
             if (folderPolicies == null || folderPolicies.Rows.Count <= 0)
             {
                 return;
             }
 
-            List<Block> BlockToAddCollection = new List<Block>();
+            List<System.Windows.Documents.Block> BlockToAddCollection = new List<System.Windows.Documents.Block>();
 
             int index = 0;
 
@@ -33,18 +33,18 @@ namespace Alvovio.Diag.Framework
                 // prefix and index.
                 string key = "FSAFolderPolicyGen" + index;
 
-                Table folderpolicyTable = EVFlowDocUtils.CreateTable(1);
+                System.Windows.Documents.Table folderpolicyTable = EVFlowDocUtils.CreateTable(1);
                 folderpolicyTable.Style = FlowDocument.Resources["SdFontStyle"] as System.Windows.Style;
 
                 //top level header.
-                TableRow folderPolicyheadrow = EVFlowDocUtils.EVHeaderRow(LtString.Format("FSAFolderPolicyIndexed_LT",(index + 1)));
+                System.Windows.Documents.TableRow folderPolicyheadrow = EVFlowDocUtils.EVHeaderRow(LtString.Format("FSAFolderPolicyIndexed_LT",(index + 1)));
                 folderPolicyheadrow.Style = FlowDocument.Resources["SdBigBoldFontStyle"] as System.Windows.Style;
                 folderpolicyTable.RowGroups[0].Rows.Add(folderPolicyheadrow);
                 
                 //General.
                 folderpolicyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(index, "FSAFolderPolicyGen"));
                                 
-                TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
+                System.Windows.Documents.TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
                 TabRow.Style = FlowDocument.Resources["SdBoldFontStyle"] as System.Windows.Style;
                 folderpolicyTable.RowGroups[0].Rows.Add(TabRow);
 

@@ -21,12 +21,12 @@ namespace Alvovio.Diag.Framework
         {
             try
             {
-                Table MainTable = new Table();
+                System.Windows.Documents.Table MainTable = new System.Windows.Documents.Table();
 
                 string[] tablecolumnnames = {"ServerName_LT", "TargetType_LT", "PassThrough_LT", "BackupMode_LT", "Archving_LT"};
 
                 // header row
-                TableRow headerrow = new TableRow();
+                System.Windows.Documents.TableRow headerrow = new System.Windows.Documents.TableRow();
                 headerrow.FontWeight = FontWeights.Bold;
                 {
                     for (int i = 0; i < 5; ++i)
@@ -49,14 +49,14 @@ namespace Alvovio.Diag.Framework
                 string stmt = string.Format("SELECT FS.DnsName,  FSV.VolumeName, FS.FileServerType, FS.IsUsePassThroughRead,  FS.PassThroughDiskCacheLocation, FS.BackupMode, FS.Archive, FSV.Archive as VolArchive from dbo_FileServerVolumeEntry FSV JOIN dbo_FileServerEntry FS on FSV.FileServerEntryId = FS.FileServerEntryId ");
                 // NoThrow here, and no rows ends the section with nothing added and no alerts
                 // written.
-                DataTable volsnapTable = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.NoThrow);
+                DataTable volsnapTable = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.No);
                 if (volsnapTable == null || volsnapTable.Rows.Count <= 0)
                 {
                     return;
                 }
                 foreach (DataRow row in volsnapTable.Rows)
                 {
-                    TableRow datarow = new TableRow();
+                    System.Windows.Documents.TableRow datarow = new System.Windows.Documents.TableRow();
                     datarow.Style = FlowDocument.Resources["SdFontStyle"] as System.Windows.Style;
 
                     // Built before the cells so the same "server\volume" text is used in the row

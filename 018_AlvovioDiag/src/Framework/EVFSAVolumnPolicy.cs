@@ -14,14 +14,14 @@ namespace Alvovio.Diag.Framework
     {
         public override void CreateDoc()
         {
-            DataTable VolumePolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw);
+            DataTable VolumePolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
 
             if (VolumePolicies == null || VolumePolicies.Rows.Count <= 0)
             {
                 return;
             }
 
-            List<Block> BlockToAddCollection = new List<Block>();
+            List<System.Windows.Documents.Block> BlockToAddCollection = new List<System.Windows.Documents.Block>();
 
             int index = 0;
 
@@ -31,16 +31,16 @@ namespace Alvovio.Diag.Framework
                 // prefix and index.
                 string key = "FSAVolumnPolicyGen" + index;
 
-                Table policyTable = EVFlowDocUtils.CreateTable(1);
+                System.Windows.Documents.Table policyTable = EVFlowDocUtils.CreateTable(1);
                 policyTable.Style = FlowDocument.Resources["SdFontStyle"] as System.Windows.Style;
                 
-                TableRow volumePolicyHeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("FSAVolumnPolicyIndexed_LT",(index+1)));
+                System.Windows.Documents.TableRow volumePolicyHeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("FSAVolumnPolicyIndexed_LT",(index+1)));
                 volumePolicyHeadRow.Style = FlowDocument.Resources["SdBigBoldFontStyle"] as System.Windows.Style;
                 policyTable.RowGroups[0].Rows.Add(volumePolicyHeadRow);
                 
                 policyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(index, "FSAVolumnPolicyGen"));
 
-                TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
+                System.Windows.Documents.TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
                 TabRow.Style = FlowDocument.Resources["SdBoldFontStyle"] as System.Windows.Style;
                 policyTable.RowGroups[0].Rows.Add(TabRow);
 

@@ -14,9 +14,9 @@ namespace Alvovio.Diag.Framework
     public class EVFlowDocUtils
     {
         //create table of certain size
-        public static Table CreateTable(int col)
+        public static System.Windows.Documents.Table CreateTable(int col)
         {
-            Table policyTable = new Table();
+            System.Windows.Documents.Table policyTable = new System.Windows.Documents.Table();
             {
                 for (int i = 0; i < col; ++i)
                 {
@@ -33,9 +33,9 @@ namespace Alvovio.Diag.Framework
 
 
         //create a table row of header type with background color
-        public static TableRow EVHeaderRow(string text)
+        public static System.Windows.Documents.TableRow EVHeaderRow(string text)
         {
-            TableRow headerrow = EVSubHeaderRow(text);
+            System.Windows.Documents.TableRow headerrow = EVSubHeaderRow(text);
             headerrow.Background = Brushes.Orange;
 
             return headerrow;
@@ -45,9 +45,9 @@ namespace Alvovio.Diag.Framework
         /// One cell holding the text and a thin black rule under it; Stretch.Fill widens the line
         /// from 0..1 to the cell width.
         /// </summary>
-        public static TableRow EVSubHeaderRow(string text)
+        public static System.Windows.Documents.TableRow EVSubHeaderRow(string text)
         {
-            TableRow headerrow = new TableRow();
+            System.Windows.Documents.TableRow headerrow = new System.Windows.Documents.TableRow();
             TableCell cell = new TableCell();
             cell.Blocks.Add(HeaderText(text));
             headerrow.Cells.Add(cell);
@@ -80,12 +80,12 @@ namespace Alvovio.Diag.Framework
         /// The lookup key is text followed by the index, e.g. ("SPPolicyGen", 2) gives
         /// "SPPolicyGen2", read from the "EV" product values.
         /// </summary>
-        public static TableRow EVDataRow(int index, string text)
+        public static System.Windows.Documents.TableRow EVDataRow(int index, string text)
         {
             string key = text + index.ToString();
             TableKeyValue tableKeyVal = new TableKeyValue("EV", key, false, true);
             TableCell cell = new TableCell(tableKeyVal);
-            TableRow DataRow = new TableRow();
+            System.Windows.Documents.TableRow DataRow = new System.Windows.Documents.TableRow();
             DataRow.Cells.Add(cell);
 
             return DataRow;
@@ -94,13 +94,13 @@ namespace Alvovio.Diag.Framework
         /// <summary>
         /// ColCount is not used; the column count comes from the query result.
         /// </summary>
-        public static TableRow EVSqlTableRow(string SqlStr, int ColCount)
+        public static System.Windows.Documents.TableRow EVSqlTableRow(string SqlStr, int ColCount)
         {
             TableSql tablesql = new TableSql();
             tablesql.SqlStr = SqlStr;
             tablesql.DisplayHeaders = true;
             TableCell cell = new TableCell(tablesql);
-            TableRow datarow = new TableRow();
+            System.Windows.Documents.TableRow datarow = new System.Windows.Documents.TableRow();
             datarow.Cells.Add(cell);
 
             return datarow;

@@ -14,30 +14,30 @@ namespace Alvovio.Diag.Framework
     {
         public override void CreateDoc()
         {
-            DataTable SPPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select *  from dbo_PolicyEntry where potype = '2' ", DbException.Throw);
+            DataTable SPPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select *  from dbo_PolicyEntry where potype = '2' ", DbException.Throw.Exception);
 
             if (SPPolicies == null || SPPolicies.Rows.Count <= 0)
             {
                 return;
             }
 
-            List<Block> BlockToAddCollection = new List<Block>();
+            List<System.Windows.Documents.Block> BlockToAddCollection = new List<System.Windows.Documents.Block>();
 
             int index = 0;
 
             foreach (DataRow row in SPPolicies.Rows)
             {                
                 // Create the main SP table and sub header
-                Table SPpolicyTable = EVFlowDocUtils.CreateTable(1);
+                System.Windows.Documents.Table SPpolicyTable = EVFlowDocUtils.CreateTable(1);
                 SPpolicyTable.Style = FlowDocument.Resources["SdFontStyle"] as System.Windows.Style;
                 
-                TableRow SPPolicyHeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("SPPolicyIndexed_LT",(index + 1)));
+                System.Windows.Documents.TableRow SPPolicyHeadRow = EVFlowDocUtils.EVHeaderRow(LtString.Format("SPPolicyIndexed_LT",(index + 1)));
                 SPPolicyHeadRow.Style = FlowDocument.Resources["SdBigBoldFontStyle"] as System.Windows.Style;
                 SPpolicyTable.RowGroups[0].Rows.Add(SPPolicyHeadRow);
                 SPpolicyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(index, "SPPolicyGen"));
 
                 // Targets
-                TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
+                System.Windows.Documents.TableRow TabRow = EVFlowDocUtils.EVSubHeaderRow("TargetsTab_LT");
                 TabRow.Style = FlowDocument.Resources["SdBoldFontStyle"] as System.Windows.Style;
                 SPpolicyTable.RowGroups[0].Rows.Add(TabRow);
                 SPpolicyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVDataRow(index, "SPPolicyTargets"));
@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Framework
 
                 // Rules if any
                 string stmt = string.Format("SELECT rowid, * from dbo_SpPolicyRulesEntry where poPolicyEntryId = '{0}'  and ruEnabled = '1' order by ruRanking ", row[0].ToString().Replace("'", "''"));
-                DataTable Spinfo = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw);
+                DataTable Spinfo = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.Exception);
                 if (Spinfo != null && Spinfo.Rows.Count > 0)
                 {
                     string datakey ="";

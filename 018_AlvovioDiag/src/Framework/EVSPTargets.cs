@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Framework
 			{
 				// Blocks are collected first and added together, so a failure in any table query
 				// leaves the document without any of the three tables.
-				List<Block> _BlockList = new List<Block>();
+				List<System.Windows.Documents.Block> _BlockList = new List<System.Windows.Documents.Block>();
 				_BlockList.Add(AddSPServerTbl());
 				_BlockList.Add(AddSiteCollectionTbl());
 				_BlockList.Add(AddSiteTbl());
@@ -35,9 +35,9 @@ namespace Alvovio.Diag.Framework
 		/// <summary>
 		/// Header row plus one row per server entry; a null or empty result leaves just the header.
 		/// </summary>
-		private Table AddSPServerTbl()
+		private System.Windows.Documents.Table AddSPServerTbl()
 		{
-			Table _Table = new Table();
+			System.Windows.Documents.Table _Table = new System.Windows.Documents.Table();
 			string[] _StrArray ={ "Target Server", " Archive this SharePoint Target", "Auto-enable Site Collections  " };
 			var _TableRow = new System.Windows.Documents.TableRow();
 
@@ -100,9 +100,9 @@ namespace Alvovio.Diag.Framework
 		/// <summary>
 		/// Same layout as the server table, one row per top-level site collection target.
 		/// </summary>
-		private Table AddSiteCollectionTbl()
+		private System.Windows.Documents.Table AddSiteCollectionTbl()
 		{
-			Table _Table = new Table();
+			System.Windows.Documents.Table _Table = new System.Windows.Documents.Table();
 
 			string[] strArray = { "Target Site Collection", " Archive the top level web site ", " Archive Subsites " };
 			var _TableRow = new System.Windows.Documents.TableRow();
@@ -158,9 +158,9 @@ namespace Alvovio.Diag.Framework
 
 
 		//For Site row addition
-		private Table AddSiteTbl()
+		private System.Windows.Documents.Table AddSiteTbl()
 		{
-			Table _Table = new Table();
+			System.Windows.Documents.Table _Table = new System.Windows.Documents.Table();
 			string[] strArray = { "Site Collection", "Target Site", "Archive This Site", " Archive Subsites " };
 			System.Windows.Documents.TableRow _TableRow = new System.Windows.Documents.TableRow();
 			_TableRow.FontWeight = FontWeights.Bold;

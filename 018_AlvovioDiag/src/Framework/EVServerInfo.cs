@@ -19,11 +19,11 @@ namespace Alvovio.Diag.Framework
             try
             {
                 //Null checks first
-                if(FlowDocDB == null)
+                if(FlowDocDb == null)
                     return;
 
                 // Without a name there is no index to parse, so no section is produced.
-                if(FlowDocDB.Name == null)
+                if(FlowDocDb.Name == null)
                     return;
 
                 //We are trying to define here the SvrIndex.
@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Framework
                 string SDLindex;
                 // The suffix after the last '.' is the server index; "Craft.2" gives index 2 and
                 // ComputerEntry rowid 3.
-                SdString.BisectAtLast(FlowDocDB.Name, '.', out SDLindex);
+                SdString.BisectAtLast(FlowDocDb.Name, '.', out SDLindex);
                 var SDLNumber = int.Parse(SDLindex);
 
                 //Get the comp entry id that we need for doing queries
@@ -110,7 +110,7 @@ namespace Alvovio.Diag.Framework
         /// Adds a header and data row for each task on the computer, leaving out task types 8 and
         /// 15.
         /// </summary>
-        private void AddTasks(int SVRindex, string CompID, Table MainTable)
+        private void AddTasks(int SVRindex, string CompID, System.Windows.Documents.Table MainTable)
         {
             //Get the tasks for the server that we are doing a entry for
             var query = string.Format("SELECT rowid, Name FROM dbo_Task where ComputerEntryId = '{0}' and TaskType not in  ('8', '15') ", CompID.Replace("'", "''"));
@@ -140,7 +140,7 @@ namespace Alvovio.Diag.Framework
         /// Adds a header and a queried table of index root paths for the computer, whose shape
         /// depends on the installed EV version.
         /// </summary>
-        private void AddIndexingInfo(string CompID, Table MainTable)
+        private void AddIndexingInfo(string CompID, System.Windows.Documents.Table MainTable)
         {
             SdVersion EVVersion = null;
 

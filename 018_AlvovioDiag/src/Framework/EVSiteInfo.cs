@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Framework
         {
             try
             {
-                var filename = FlowDocDB.Name;
+                var filename = FlowDocDb.Name;
                 //We are trying to define here the SiteIndex.
                 //The tablename which we use is Craft.0, Craft.1, etc for specific indexes, for some tables like the one we are trying to do
                 //we want to add the sitename, we add that at the top... the rest of the tables need to be keyed off a common even though

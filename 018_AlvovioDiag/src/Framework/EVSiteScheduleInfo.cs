@@ -17,16 +17,16 @@ namespace Alvovio.Diag.Framework
             try
             {
                 // The Rowid pass in will be one less than the rowid stored in the database
-                if (this.FlowDocDB == null)
+                if (this.FlowDocDb == null)
                     return;
-                if (this.FlowDocDB.Name == null)
+                if (this.FlowDocDb.Name == null)
                     return;
 
                 string ColValue;
                 // The row id is taken from the text after the last '.' in the document name; a
                 // non-numeric suffix makes Int32.Parse throw, which lands in the catch and is
                 // logged.
-                SdString.BisectAtLast(FlowDocDB.Name, '.', out ColValue);
+                SdString.BisectAtLast(FlowDocDb.Name, '.', out ColValue);
                 int RowId = Int32.Parse(ColValue);
 
                 // The database rowid is one more than the value in the name, hence RowId + 1. The
@@ -40,25 +40,25 @@ namespace Alvovio.Diag.Framework
                     return;
 
                 // Add item to the flow doc
-                Table tbl = EVFlowDocUtils.CreateTable(1);
+                System.Windows.Documents.Table tbl = EVFlowDocUtils.CreateTable(1);
                 tbl.Style = this.FlowDocument.Resources["SdFontStyle"] as Style;
 
                 //Add Default Archiving Section
-                TableRow row = EVFlowDocUtils.EVHeaderRow("Default Archiving Schedule (Site Schedule)");
+                System.Windows.Documents.TableRow row = EVFlowDocUtils.EVHeaderRow("Default Archiving Schedule (Site Schedule)");
                 row.Style = this.FlowDocument.Resources["SdBigBoldFontStyle"] as Style;
                 tbl.RowGroups[0].Rows.Add(row);
                 // The label argument is not used by DisplaySchedule; only the schedule text
                 // decides the output.
                 tbl.RowGroups[0].Rows.Add(DisplaySchedule(evInfo.Rows[0][0].ToString(), "Site Archiving Schedule"));
                 // An empty row puts space between sections; the last section needs none.
-                tbl.RowGroups[0].Rows.Add(new TableRow());
+                tbl.RowGroups[0].Rows.Add(new System.Windows.Documents.TableRow());
 
                 //Epiry Schedule
                 row = EVFlowDocUtils.EVHeaderRow("Expiry Schedule");
                 row.Style = this.FlowDocument.Resources["SdBigBoldFontStyle"] as Style;
                 tbl.RowGroups[0].Rows.Add(row);
                 tbl.RowGroups[0].Rows.Add(DisplaySchedule(evInfo.Rows[0][2].ToString(), "Expiry Schedule"));
-                tbl.RowGroups[0].Rows.Add(new TableRow());
+                tbl.RowGroups[0].Rows.Add(new System.Windows.Documents.TableRow());
 
                 //Default Public Folder Schedule
                 row = EVFlowDocUtils.EVHeaderRow("Default Public Folder Schedule");
@@ -79,7 +79,7 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        private TableRow DisplaySchedule(string Schedule, string name)
+        private System.Windows.Documents.TableRow DisplaySchedule(string Schedule, string name)
         {
             // The first two characters pick the grid layout and the rest holds the weekly bit
             // pattern; a Schedule shorter than two characters throws and is logged by CreateDoc.
@@ -98,16 +98,16 @@ namespace Alvovio.Diag.Framework
                 // "82" and any unknown prefix produce an empty row, so that section shows only its
                 // header.
                 case "82":
-                    return new TableRow();
+                    return new System.Windows.Documents.TableRow();
                 default:
-                    return new TableRow();
+                    return new System.Windows.Documents.TableRow();
             }
                
         }
 
-        private TableRow GetScheduleDisabled()
+        private System.Windows.Documents.TableRow GetScheduleDisabled()
         {
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = this.FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -118,7 +118,7 @@ namespace Alvovio.Diag.Framework
             tbl.Columns.Add(col);
            
             //line spacing. Put the other text on a new line and red
-            TableRow emptyRow = new TableRow();
+            System.Windows.Documents.TableRow emptyRow = new System.Windows.Documents.TableRow();
             TableCell emptyCell= new TableCell();
             Paragraph emptyPara = new Paragraph();
             emptyPara.Inlines.Add(new RunLt("Schedule is disabled"));
@@ -128,14 +128,14 @@ namespace Alvovio.Diag.Framework
             emptyRow.Foreground = Brushes.Red;
             tbl.RowGroups[0].Rows.Add(emptyRow);
             //Return
-            TableRow retRow = new TableRow();
+            System.Windows.Documents.TableRow retRow = new System.Windows.Documents.TableRow();
             // The grid is placed inside a single cell so it fits as one row of the outer
             // one-column table.
             retRow.Cells.Add(new TableCell(tbl));
             return retRow;
         }
        
-        private TableRow GetScheduleTable24Hr(string schedule)
+        private System.Windows.Documents.TableRow GetScheduleTable24Hr(string schedule)
         {
 
             // The first entry heads the day-name column, followed by one column per hour, 25
@@ -143,7 +143,7 @@ namespace Alvovio.Diag.Framework
             string[] headerSec1 = new string[] { "Hour of The Day" , "00", "01", "02", "03", "04", "05", "06", "07","08","09","10","11","12","13","14","15","16","17","18","19","20","21","22","23" };
             int GrdBy = 6;
 
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = this.FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -155,12 +155,12 @@ namespace Alvovio.Diag.Framework
             AddSchedule(schedule, GrdBy, tbl);
 
             //Return
-            TableRow retRow = new TableRow();
+            System.Windows.Documents.TableRow retRow = new System.Windows.Documents.TableRow();
             retRow.Cells.Add(new TableCell(tbl));
             return retRow;
         }
 
-        private TableRow GetScheduleTable15Min(string schedule)
+        private System.Windows.Documents.TableRow GetScheduleTable15Min(string schedule)
         {
 
             // Each hour label is followed by three blanks so that one hour spans four quarter-hour
@@ -221,7 +221,7 @@ namespace Alvovio.Diag.Framework
 
             int GrdBy = 24;
 
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = this.FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -236,7 +236,7 @@ namespace Alvovio.Diag.Framework
             AddSchedule(schedule, GrdBy, tbl);
 
             //Return
-            TableRow retRow = new TableRow();
+            System.Windows.Documents.TableRow retRow = new System.Windows.Documents.TableRow();
             retRow.Cells.Add(new TableCell(tbl));
             return retRow;
         }
@@ -245,9 +245,9 @@ namespace Alvovio.Diag.Framework
         /// When newColumns is true, one table column is also added per name, so this call must come
         /// before any rows that use those columns.
         /// </summary>
-        private void AddHeaderRow(string[] ColNames, bool newColumns, Table tbl)
+        private void AddHeaderRow(string[] ColNames, bool newColumns, System.Windows.Documents.Table tbl)
         {
-            TableRow row = new TableRow();
+            System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
             row.FontWeight = FontWeights.Bold;
 
             for (int i = 0; i < ColNames.Length; i++)
@@ -276,7 +276,7 @@ namespace Alvovio.Diag.Framework
             tbl.RowGroups[0].Rows.Add(row);
         }
 
-        private void AddSchedule(string schedule, int GrpBy , Table tbl)
+        private void AddSchedule(string schedule, int GrpBy , System.Windows.Documents.Table tbl)
         {
             // Each hex digit expands to 4 bits, so a day of GrpBy hex digits gives Len slots: 6
             // digits -> 24 hourly slots, 24 digits -> 96 quarter-hour slots.
@@ -307,8 +307,8 @@ namespace Alvovio.Diag.Framework
                 
                 
                 //Create a new Row
-                TableRow row = new TableRow();
-                row = new TableRow();
+                System.Windows.Documents.TableRow row = new System.Windows.Documents.TableRow();
+                row = new System.Windows.Documents.TableRow();
                 string DayOfWeek = "";
                 switch (i)
                 {

@@ -20,11 +20,11 @@ namespace Alvovio.Diag.Framework
         {
             try
             {
-                if (FlowDocDB == null)
+                if (FlowDocDb == null)
                 {
                     return;
                 }
-                if (FlowDocDB.Name == null)
+                if (FlowDocDb.Name == null)
                 {
                     return;
                 }
@@ -33,13 +33,13 @@ namespace Alvovio.Diag.Framework
                 // The page name is split at its last '.' and the part placed in tempName must
                 // parse as an integer, or Int32.Parse throws and the catch below logs the error
                 // and ends the page early.
-                SdString.BisectAtLast(FlowDocDB.Name, '.', out tempName);
+                SdString.BisectAtLast(FlowDocDb.Name, '.', out tempName);
                 Int32 locId = Int32.Parse(tempName);
 
                 String serverName = String.Empty;
                 // With no computer entries the page stays empty; a server whose task query returns
                 // no rows is skipped, so it gets no table at all.
-                DataTable dt = Sql.ExecuteRows(Db, "SELECT ComputerEntryId, ComputerName from dbo_ComputerEntry", DbException.Throw);
+                DataTable dt = Sql.ExecuteRows(Db, "SELECT ComputerEntryId, ComputerName from dbo_ComputerEntry", DbException.Throw.Exception);
                 if (dt == null || dt.Rows.Count <= 0)
                 {
                     return;
@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Framework
                     serverName = dr["ComputerName"].ToString();
                     // Task types 1, 8, 11 and 15 are left off this page. The id is quoted with
                     // doubled single quotes so that it sits inside one SQL string literal.
-                    DataTable dtskd = Sql.ExecuteRows(Db, string.Format("SELECT * from dbo_Task where TaskType not in ( 1,8,11,15) AND ComputerEntryId ='{0}'", dr["ComputerEntryId"].ToString().Replace("'", "''")), DbException.Throw);
+                    DataTable dtskd = Sql.ExecuteRows(Db, string.Format("SELECT * from dbo_Task where TaskType not in ( 1,8,11,15) AND ComputerEntryId ='{0}'", dr["ComputerEntryId"].ToString().Replace("'", "''")), DbException.Throw.Exception);
                     if (dtskd == null || dtskd.Rows.Count <= 0)
                     {
                         continue;
@@ -88,18 +88,18 @@ namespace Alvovio.Diag.Framework
             }
         }
 
-        private TableRow DisplayMailBoxSync(DataRow drTask)
+        private System.Windows.Documents.TableRow DisplayMailBoxSync(DataRow drTask)
         {
             // Only task types whose text starts with "0" get a sync row. Every other type gets an
             // empty TableRow, so each task always adds exactly three rows.
             if (!string.IsNullOrEmpty(drTask["TaskType"].ToString()) && drTask["TaskType"].ToString().StartsWith("0"))
             {
-                DataTable dt = Sql.ExecuteRows(Db, string.Format("select * from dbo_ArchivingRetrievalTask where TaskEntryId='{0}'", drTask["TaskEntryId"].ToString().Replace("'", "''")), DbException.Throw);
+                DataTable dt = Sql.ExecuteRows(Db, string.Format("select * from dbo_ArchivingRetrievalTask where TaskEntryId='{0}'", drTask["TaskEntryId"].ToString().Replace("'", "''")), DbException.Throw.Exception);
                 if (dt != null && dt.Rows.Count > 0)
                     return GetMailboxSync(dt.Rows[0]);
-                return new TableRow();
+                return new System.Windows.Documents.TableRow();
             }
-            return new TableRow();
+            return new System.Windows.Documents.TableRow();
         }
 
         /// <summary>
@@ -107,11 +107,11 @@ namespace Alvovio.Diag.Framework
         /// Otherwise the first two characters of Schedule pick the layout, so Schedule must be at
         /// least two characters long or Substring throws.
         /// </summary>
-        private TableRow DisplaySchedule(string Schedule, string siteSchedule, string taskType = "")
+        private System.Windows.Documents.TableRow DisplaySchedule(string Schedule, string siteSchedule, string taskType = "")
         {
             if (!string.IsNullOrEmpty(siteSchedule) && siteSchedule.StartsWith("1"))
             {
-                Table tbl = new Table();
+                System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
                 tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
                 tbl.BorderThickness = new Thickness(1);
                 tbl.RowGroups.Add(new TableRowGroup());
@@ -120,7 +120,7 @@ namespace Alvovio.Diag.Framework
                 tc1.Width = new GridLength(0, GridUnitType.Auto);
                 tbl.Columns.Add(tc1);
 
-                var trSiteSche = new TableRow();
+                var trSiteSche = new System.Windows.Documents.TableRow();
                 var tdSite = new TableCell();
                 var parSiteSche = new Paragraph();
                 parSiteSche.Inlines.Add(new Run("This task is set to use the site schedule"));
@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Framework
                 trSiteSche.Foreground = Brushes.Green;
 
                 tbl.RowGroups[0].Rows.Add(trSiteSche);
-                var mailBox = new TableRow();
+                var mailBox = new System.Windows.Documents.TableRow();
                 mailBox.Cells.Add(new TableCell(tbl));
 
                 return mailBox;
@@ -149,13 +149,13 @@ namespace Alvovio.Diag.Framework
                 case "82":
                     return GetScheduleTableAMPM(Schedule);
                 default:
-                    return new TableRow();
+                    return new System.Windows.Documents.TableRow();
             }
         }
 
-        private TableRow GetScheduleDisabled()
+        private System.Windows.Documents.TableRow GetScheduleDisabled()
         {
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -164,7 +164,7 @@ namespace Alvovio.Diag.Framework
             tc1.Width = new GridLength(0, GridUnitType.Auto);
             tbl.Columns.Add(tc1);
 
-            var tr = new TableRow();
+            var tr = new System.Windows.Documents.TableRow();
             var td = new TableCell();
             var par = new Paragraph();
             par.Inlines.Add(new Run("Schedule is disabled"));
@@ -173,7 +173,7 @@ namespace Alvovio.Diag.Framework
             tr.Foreground = Brushes.Red;
 
             tbl.RowGroups[0].Rows.Add(tr);
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
 
             return trChild;
@@ -183,11 +183,11 @@ namespace Alvovio.Diag.Framework
         /// Hour grid: 6 hex characters per day make 24 bits, one cell per hour. After the prefix
         /// the string must hold 7 × 6 = 42 characters.
         /// </summary>
-        private TableRow GetScheduleTable24Hr(string schedule)
+        private System.Windows.Documents.TableRow GetScheduleTable24Hr(string schedule)
         {
             int GrpBy = 6;
 
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -197,7 +197,7 @@ namespace Alvovio.Diag.Framework
             AddHeaderRow(ColName, true, tbl);
             AddSchedule(schedule, GrpBy, tbl);
 
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
             return trChild;
         }
@@ -206,11 +206,11 @@ namespace Alvovio.Diag.Framework
         /// Quarter-hour grid: 24 hex characters per day make 96 bits, four cells per hour. After
         /// the prefix the string must hold 7 × 24 = 168 characters.
         /// </summary>
-        private TableRow GetScheduleTable15Min(string schedule)
+        private System.Windows.Documents.TableRow GetScheduleTable15Min(string schedule)
         {
             int GrpBy = 24;
 
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -276,16 +276,16 @@ namespace Alvovio.Diag.Framework
 
             AddSchedule(schedule, GrpBy, tbl);
 
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
 
             return trChild;
         }
 
-        private TableRow GetScheduleTableAMPM(string schedule)
+        private System.Windows.Documents.TableRow GetScheduleTableAMPM(string schedule)
         {
             var ProvStr = GetAMPMProvision(schedule);
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -298,7 +298,7 @@ namespace Alvovio.Diag.Framework
             tc2.Width = new GridLength(0, GridUnitType.Auto);
             tbl.Columns.Add(tc2);
 
-            var tr = new TableRow();
+            var tr = new System.Windows.Documents.TableRow();
             var td1 = new TableCell();
             var par1 = new Paragraph();
             par1.Inlines.Add(new Run(string.Format("AM Provisioning to run at :{0}", ProvStr[0])));
@@ -314,15 +314,15 @@ namespace Alvovio.Diag.Framework
             tr.Foreground = Brushes.Black;
 
             tbl.RowGroups[0].Rows.Add(tr);
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
 
             return trChild;
         }
 
-        private TableRow GetSiteScheduleTable()
+        private System.Windows.Documents.TableRow GetSiteScheduleTable()
         {
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -331,7 +331,7 @@ namespace Alvovio.Diag.Framework
             tc1.Width = new GridLength(0, GridUnitType.Auto);
             tbl.Columns.Add(tc1);
 
-            var tr = new TableRow();
+            var tr = new System.Windows.Documents.TableRow();
             var td = new TableCell();
             var par = new Paragraph();
             par.Inlines.Add(new Run("This task is set to use the site schedule"));
@@ -340,7 +340,7 @@ namespace Alvovio.Diag.Framework
             tr.Foreground = Brushes.Green;
 
             tbl.RowGroups[0].Rows.Add(tr);
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
 
             return trChild;
@@ -398,9 +398,9 @@ namespace Alvovio.Diag.Framework
             return AmPm;
         }
 
-        private TableRow GetMailboxSync(DataRow dr)
+        private System.Windows.Documents.TableRow GetMailboxSync(DataRow dr)
         {
-            Table tbl = new Table();
+            System.Windows.Documents.Table tbl = new System.Windows.Documents.Table();
             tbl.Style = FlowDocument.Resources["SdFontStyle"] as Style;
             tbl.BorderThickness = new Thickness(1);
             tbl.RowGroups.Add(new TableRowGroup());
@@ -409,7 +409,7 @@ namespace Alvovio.Diag.Framework
             tc1.Width = new GridLength(0, GridUnitType.Auto);
             tbl.Columns.Add(tc1);
 
-            var tr = new TableRow();
+            var tr = new System.Windows.Documents.TableRow();
 
             var td1 = new TableCell();
             var par1 = new Paragraph();
@@ -454,7 +454,7 @@ namespace Alvovio.Diag.Framework
 
             tbl.RowGroups[0].Rows.Add(tr);
 
-            var trChild = new TableRow();
+            var trChild = new System.Windows.Documents.TableRow();
             trChild.Cells.Add(new TableCell(tbl));
 
             return trChild;
@@ -464,9 +464,9 @@ namespace Alvovio.Diag.Framework
         /// Column definitions are added only when newColumns is true. Call it once with true per
         /// table, so the column count equals the length of the first header array.
         /// </summary>
-        private void AddHeaderRow(string[] ColNames, bool newColumns, Table tbl)
+        private void AddHeaderRow(string[] ColNames, bool newColumns, System.Windows.Documents.Table tbl)
         {
-            var trs = new TableRow();
+            var trs = new System.Windows.Documents.TableRow();
             trs.FontWeight = FontWeights.Bold;
             for (int j = 0; j < ColNames.Length; j++)
             {
@@ -493,7 +493,7 @@ namespace Alvovio.Diag.Framework
         /// Renders 7 day rows starting with Sunday. Each day takes GrpBy hex characters, which
         /// expand to GrpBy × 4 bits, one cell per bit: a '1' is blue and a '0' is light grey.
         /// </summary>
-        private void AddSchedule(String schedule, int GrpBy, Table tbl)
+        private void AddSchedule(String schedule, int GrpBy, System.Windows.Documents.Table tbl)
         {
             int dataPerDay = GrpBy * 4;
 
@@ -515,11 +515,11 @@ namespace Alvovio.Diag.Framework
 
                     sInputBits = EVFlowDocUtils.Hex2Binary(HexSchedule, (dataPerDay));
                 }
-                TableRow rowData = new TableRow();
+                System.Windows.Documents.TableRow rowData = new System.Windows.Documents.TableRow();
 
                 // Row Header.
 
-                rowData = new TableRow();
+                rowData = new System.Windows.Documents.TableRow();
                 string sDay = "";
                 switch (i)
                 {

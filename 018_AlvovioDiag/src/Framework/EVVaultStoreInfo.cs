@@ -15,10 +15,10 @@ namespace Alvovio.Diag.Framework
         public override void CreateDoc()
         {
             //Null checks first
-            if(FlowDocDB == null)
+            if(FlowDocDb == null)
                 return;
 
-            if(FlowDocDB.Name == null)
+            if(FlowDocDb.Name == null)
                 return;
 
             //We are trying to define here the SvrIndex.
@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Framework
             //eg EVServerInfo_1
 
             string SDLindex;
-            SdString.BisectAtLast(FlowDocDB.Name, '.', out SDLindex);
+            SdString.BisectAtLast(FlowDocDb.Name, '.', out SDLindex);
 
             // A non-numeric suffix throws here; this class has no catch.
             var SDLNumber = int.Parse(SDLindex);
