@@ -8,7 +8,6 @@ using System.Windows;
 using Alvovio.Help;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Framework.HTTP;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Ui;

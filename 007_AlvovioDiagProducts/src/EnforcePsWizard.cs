@@ -1,18 +1,12 @@
-using Alvovio.Diag.DiagTables;
 using System.Collections.Generic;
 using Alvovio.Diag.Ui;
-using Syvenor.ProductData;
 using Alvovio.Help;
-using Alvovio.Help.Ui;
-using Alvovio.Help.Ui.Utility;
 using Alvovio.Diag.Ui.Net3;
 using System.Windows;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui.Net3.ScanPages;
-using Alvovio.Diag.CheckFix.Detection;
-using Alvovio.Diag.Ui.Net3.MergeReports;
 
 namespace Alvovio.Diag.Products
 {
