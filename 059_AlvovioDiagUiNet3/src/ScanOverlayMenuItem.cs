@@ -3,17 +3,17 @@ using Alvovio.Help;
 namespace Alvovio.Diag.Ui.Net3
 {
     /// <summary>
-    /// A product's menu item (Ui3MenuItem names it in the product's UI assembly) that sends the
-    /// product's usage ping and opens its scan wizard T over the main window.
+    /// A product's proactive-service menu entry, made by name through its Ui3MenuItem: it sends the
+    /// product's usage ping and opens the product's scan overlay at once.
     /// </summary>
-    public abstract class ScanOverlayMenuItem<T> : IAction<CustomMenuItem> where T : ScanOverlayVM, new()
+    public abstract class ScanOverlayMenuItem<T> : IAction<CustomMenuItem> where T : IOverlayViewModel, new()
     {
-        protected abstract void SendPing();
-
-        public void Run(CustomMenuItem item)
+        public void Run(CustomMenuItem menuItem)
         {
             SendPing();
-            AppUi3.Current.QueueOverlay(new T());
+            AppUi3.Current.QueueOverlay(new T(), false);
         }
+
+        protected abstract void SendPing();
     }
 }

@@ -22,7 +22,7 @@ namespace Alvovio.Tests
         }
 
         /// <summary>The UI host; the save asks nothing of its pages.</summary>
-        class HostUi : AppUi
+        internal class HostUi : AppUi
         {
             public override bool Navigate(string pageName) { throw new NotSupportedException(); }
             public override bool Navigate(string pageName, string subCommand) { throw new NotSupportedException(); }
