@@ -476,8 +476,8 @@ namespace Alvovio.Diag.Ui.Net3
             }
             ReportTypeFilters = categoryfilter;
 
-            // Status filters are added in a fixed order, Error, Problem, Degraded, Interrupted;
-            // any other status gets no checkbox and so never passes ApplyFilter.
+            // Status filters are added in a fixed order, Error, Problem, Degraded, Interrupted,
+            // then every other status the reports have, so each report has its checkbox.
             List<ReportStatusFilter> statusfilter = new List<ReportStatusFilter>();
             if (statuses.Contains(SdRptTbl.StatusType.Error))
             {
@@ -495,12 +495,14 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 statusfilter.Add(new ReportStatusFilter(SdRptTbl.StatusType.Interrupted, this));
             }
+            foreach (SdRptTbl.StatusType status in statuses)
+                if (!statusfilter.TrueForAny(filter => filter.Status == status))
+                    statusfilter.Add(new ReportStatusFilter(status, this));
             ReportStatusFilters = statusfilter;
         }
 
         /// <summary>
-        /// Only checked filters pass; a category or status with no checkbox is never in the sets,
-        /// so its reports stay hidden.
+        /// Only checked filters pass.
         /// </summary>
         private void ApplyFilters()
         {
