@@ -62,6 +62,12 @@ namespace Alvovio.Diag.Framework
             return Text;
         }
 
+        /// <summary>Orders by the text (the translation where set), in the current culture.</summary>
+        public int CompareTo(LtString other)
+        {
+            return string.Compare(ToString(), other == null ? null : other.ToString(), StringComparison.CurrentCulture);
+        }
+
         /// <summary>
         /// "| key|arg1|arg2": the key's text with {1}, {2}, ... replaced by the arguments, each
         /// translated in turn. Without arguments the key itself is returned.

@@ -127,6 +127,15 @@ namespace Alvovio.Diag.Tables
             Client_LT,
             // the remote console RHC_IEESC looks for
             SEPMREM,
+            // short names the licence page picks a training link by: endpoint (AVE, NAV), DLP
+            // (IES, IGA, IMG); DCS and VIP are the DCS server's and VIP Access's
+            AVE,
+            NAV,
+            IES,
+            IGA,
+            IMG,
+            DCS = DCSServer,
+            VIP = VipAccessDesktop,
         }
 
 

@@ -6,7 +6,9 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
+using Alvovio.Help;
 using Alvovio.Help.UI;
+using UiProductDisplayMode = Alvovio.Help.ProductBrand;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -1,6 +1,7 @@
 using System;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
+using AppPlugins = Alvovio.Diag.Framework.AppPlugins;
 
 namespace Alvovio.Diag.Ui.Net3
 {

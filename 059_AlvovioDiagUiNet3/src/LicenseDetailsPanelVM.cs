@@ -16,12 +16,14 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
+using Globals = Alvovio.Help.Globals;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using RegKey = Alvovio.Diag.Framework.Win.RegKey;
 using Alvovio.Diag.Framework.WinApi;
 using StatusType = Alvovio.Diag.Tables.SdRptTbl.StatusType;
 using License = Alvovio.Diag.Tables.License;
+using Process = Alvovio.Diag.Framework.WinApi.Process;
 
 namespace Alvovio.Diag.Ui.Net3
 {
@@ -218,8 +220,8 @@ namespace Alvovio.Diag.Ui.Net3
         /// The ranges split at 30 and 31, so at most one of Info and Warning is true for a given
         /// day count.
         /// </summary>
-        public bool InfoBannerVisible => ProdDaysLeft.IsInRange(31, 90);
-        public bool WarningBannerVisible => ProdDaysLeft.IsInRange(0, 30);
+        public bool InfoBannerVisible => MiscExtensions.IsInRange(ProdDaysLeft, 31, 90);
+        public bool WarningBannerVisible => MiscExtensions.IsInRange(ProdDaysLeft, 0, 30);
         public bool ExpiredWarningBannerVisible => ExpiredCount > 0 && MaintenanceStatus == StatusType.Yellow;
         public bool ErrorBannerVisible => ProdDaysLeft < 0 || ExpiredCount > 0 && MaintenanceStatus == StatusType.Red;
 
@@ -387,7 +389,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
             catch (Exception e)
             {
-                LtMessageBox.Show("LicCalSaveError_LT".Format(e.Message));
+                LtMessageBox.Show(LtString.Format("LicCalSaveError_LT", e.Message));
             }
 
             return null;
@@ -405,7 +407,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
             catch (Exception e)
             {
-                LtMessageBox.Show("LicCalSaveError_LT".Format(e.Message));
+                LtMessageBox.Show(LtString.Format("LicCalSaveError_LT", e.Message));
             }
             return false;
         }
@@ -460,7 +462,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // alarm id and the alarm UID differ within one file. They are not stable between
                 // saves.
                 builder.Append("\nUID:" + uid++);
-                builder.Append("\nSUMMARY:" + ("{1}: {2}".Format(ProductDisplayName.Id, "LicCalRenewToday_LT"))
+                builder.Append("\nSUMMARY:" + (LtString.Format("{1}: {2}", ProductDisplayName.Id, "LicCalRenewToday_LT"))
                                                       .Translate());
                 // DTSTART and DTEND carry no time zone suffix, so calendar clients read them as
                 // floating local time: 9:00 to 10:00 on the reminder date.
@@ -470,7 +472,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // The escaped "\n" is passed as the line separator because iCalendar text values
                 // cannot contain raw newlines.
                 builder.Append("\nDESCRIPTION:"
-                               + ("LicCalEventDescription_LT".Format("\\n", GetLicenseNames(ordered.Value, ProductDisplayName.Id), contracts, ordered.Key.ToShortDateString(), "LicRenewDescription_LT", faq_link))
+                               + (LtString.Format("LicCalEventDescription_LT", "\\n", GetLicenseNames(ordered.Value, ProductDisplayName.Id), contracts, ordered.Key.ToShortDateString(), "LicRenewDescription_LT", faq_link))
                                .Translate());
                 builder.Append("\nBEGIN:VALARM");
                 builder.Append("\nX-WR-ALARMUID:" + uid++);
@@ -537,7 +539,7 @@ namespace Alvovio.Diag.Ui.Net3
                     return "Today_LT".Translate();
                 if (days == 1)
                     return "OneDay_LT".Translate();
-                return "NDays_LT".Format(days).Translate();
+                return LtString.Format("NDays_LT", days).Translate();
             }
 
             return date.Date.ToShortDateString();
@@ -585,8 +587,8 @@ namespace Alvovio.Diag.Ui.Net3
 
             // These strings are formatted once. Later changes to TrialDays or NextExpiration do
             // not update them.
-            NDayTrialLicenseStr = "NDayTrialLicense_LT".Format(TrialDays);
-            NDaysRemainingStr = "NDaysRemaining_LT".Format(DaysLeft);
+            NDayTrialLicenseStr = LtString.Format("NDayTrialLicense_LT", TrialDays);
+            NDaysRemainingStr = LtString.Format("NDaysRemaining_LT", DaysLeft);
             if (DaysLeft == 1)
                 NDaysRemainingStr = "OneDayRemaining_LT";    
         }

@@ -24,7 +24,7 @@ namespace Alvovio.Diag.Ui.Net3
 			WindowTitle = LtString.Format("SupportedProductsPI_LT", "Alvovio Help");
 			MenuTitle = "PreInstallScanSelector_LT";
 
-			foreach (var product in AppUi.AppUi.Current.ProductList)
+			foreach (var product in AppUi.Current.ProductList)
 			{
 				SupportedProductsList.Add(new SupportedProductViewModel(product));
 			}
@@ -78,11 +78,11 @@ namespace Alvovio.Diag.Ui.Net3
 		private void ChangeProductIsChecked()
 		{
 			bool notFound = true;
-			for (int i = 0; (i < AppUi.AppUi.Current.ProductList.Count) && (notFound != false); i++)
+			for (int i = 0; (i < AppUi.Current.ProductList.Count) && (notFound != false); i++)
 			{
-				if (ShortName == AppUi.AppUi.Current.ProductList[i].ShortName)
+				if (ShortName == AppUi.Current.ProductList[i].ShortName)
 				{
-					AppUi.AppUi.Current.ProductList[i].IsChecked = IsChecked;
+					AppUi.Current.ProductList[i].IsChecked = IsChecked;
 					notFound = false;
 				}
 			}

@@ -12,6 +12,7 @@ using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Reporting;
+using KbClickType = Alvovio.Diag.Reporting.KbClickType;
 
 namespace Alvovio.Diag.Ui.Net3 {
    /// <summary>

@@ -3,6 +3,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.Pings;
 using Alvovio.Help.Reporting;
+using KbClickType = Alvovio.Diag.Reporting.KbClickType;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -9,6 +9,7 @@ using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Alvovio.Help.UI;
+using License = Alvovio.Diag.Tables.License;
 
 namespace Alvovio.Diag.Ui.Net3.HomeWidgets
 {
@@ -254,6 +255,25 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
       FilterList(null, null);
     }
 
+    /// <summary>
+    /// Fills the bound collections from the unfiltered lists with the products of the brands the
+    /// UI shows (UiProperties' display mode); runs again when a UI property changes.
+    /// </summary>
+    private void FilterList(object sender, PropertyChangedEventArgs e)
+    {
+      _LicensedProducts.Clear();
+      _ClientProducts.Clear();
+      foreach (var product in AllLicensedProducts)
+        if (UiProperties.Current == null || UiProperties.Current.IsUiProductDisplayed(product.ProductBrand))
+          _LicensedProducts.Add(product);
+      foreach (var product in AllClientProducts)
+        if (UiProperties.Current == null || UiProperties.Current.IsUiProductDisplayed(product.ProductBrand))
+          _ClientProducts.Add(product);
+      WidgetTitle = GetHeaderLTID();
+      OnPropertyChanged("LicensedProducts");
+      OnPropertyChanged("ClientProducts");
+    }
+
     public ICommand ShowLicenseDetailsCmd
     {
       get
@@ -394,7 +414,7 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
         {
           // Clearing and re-collecting are in one transaction, so a failed collection rolls back
           // and the earlier licenses stay.
-          db.TransactionBegin();
+          Sql.TransactionBegin(db);
           try
           {
             License.ClearAllForProduct(db, "*");
@@ -404,11 +424,11 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
               if (product != null)
                 product.CollectLicenses(db);
             }
-            db.TransactionEnd();
+            Sql.TransactionEnd(db);
           }
           catch
           {
-            db.TransactionRollBack();
+            Sql.TransactionRollBack(db);
           }
         }
       }

@@ -46,6 +46,8 @@ namespace Alvovio.Help
         BusinessNA = AlvovioEnterprise,
         Endpoint = AlvovioEnterprise,
         Undefined = None,
+        kConsumer = SelsarexConsumer,
+        SelsarexEnterprise = AlvovioEnterprise,
     }
 
     public static class ProductBrandExtensions

@@ -50,6 +50,13 @@ namespace Alvovio.Diag.Database
         // the key classes PELVEZO's ClassifyKey gives: a trial or partner evaluation key ranks as Eval,
         // a 1-year or not-for-resale key as DemoProd
         Exec = Eval,
-        Xlpd = DemoProd
+        Xlpd = DemoProd,
+
+        // the license classes of the tool's licence pages: a production (normal) license, a
+        // pre-release (temporary) one, and the trial kinds that state an expiration
+        Production = Normal,
+        PrereleaseTrial = Temporary,
+        AnyStatedExpiration = Trial,
+        UserCountThenAnyStatedExpiration = Trial,
     }
 }

@@ -58,9 +58,13 @@ namespace Alvovio.Help
         {
         }
 
+        /// <summary>Raised with the progress of the start-up's background work (a relaunch's overlay shows it).</summary>
+        public event ProgressChangedEventHandler ProgressChanged;
+
         /// <summary>Progress of the start-up's background work.</summary>
         protected virtual void ReportProgress(ProgressChangedEventArgs e)
         {
+            if (ProgressChanged != null) ProgressChanged(this, e);
         }
 
         RunMode RunModeFromCmdLine()
