@@ -16,7 +16,6 @@ using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Globals = Alvovio.Help.Globals;
 using Alvovio.Diag.Framework.Win;
 using RegValue = Alvovio.Diag.Framework.Win.RegValue;
 using RegKey = Alvovio.Diag.Framework.Win.RegKey;

@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Reporting;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Globals = Alvovio.Help.Globals;
 using Alvovio.Help.Pings;
 using Alvovio.Help.UI;
 
