@@ -65,7 +65,7 @@ namespace Alvovio.Tests
                 typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
             }
 
-            static void ClearRegistrations()
+            internal static void ClearRegistrations()
             {
                 SdFactory.ClearTypes(TranslationContext.Sdb);
                 SdFactory.ClearTypes(TranslationContext.Local);

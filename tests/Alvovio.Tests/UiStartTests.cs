@@ -1,0 +1,45 @@
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// The diagnostic UI's start (059 DalreLinStartup.AppStartup): the start-up it makes reads the
+    /// run mode from the program's command line, and the start acts on that mode.
+    /// </summary>
+    public class UiStartTests
+    {
+        /// <summary>As AppStartup starts it: the UI's command line, StartupBrileRo, Initialize.</summary>
+        static RunMode RunModeOf(params string[] args)
+        {
+            ProductBaseTests.Started.ClearRegistrations();
+            var commandLine = new Alvovio.Diag.Framework.CmdLine(args);
+            var start = new StartupBrileRo(commandLine);
+            var uiProperties = new UiProperties("Alvovio Diagnostic Tool", commandLine, UiDotNet.DotNet4);
+            try
+            {
+                start.Initialize(uiProperties);
+                return start.RunMode;
+            }
+            finally
+            {
+                uiProperties.Dispose();
+                ProductBaseTests.Started.ClearRegistrations();
+            }
+        }
+
+        [Fact]
+        public void RunModeComesFromTheCommandLine()
+        {
+            Assert.Equal(RunMode.None, RunModeOf());
+            Assert.Equal(RunMode.Silent, RunModeOf("-silent"));
+            Assert.Equal(RunMode.File, RunModeOf("report.sdbz"));
+            // a relaunch names its session file, and is no opening of a report file
+            Assert.Equal(RunMode.Relaunch, RunModeOf("-relaunch", "/tmp/x.SdDb"));
+            Assert.Equal(RunMode.ExtractFiles, RunModeOf("-ExtractFiles", "report.sdbz"));
+            Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvt", "report.sdbz"));
+            Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugOffAll"));
+        }
+    }
+}
