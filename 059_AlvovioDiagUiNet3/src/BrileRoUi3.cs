@@ -51,13 +51,16 @@ namespace Alvovio.Diag.Ui.Net3
             AddPage(new ThreatAnalysisPage());
         }
 
-        /// <summary>Adds the menu button of that name: its view model registers it with the menu.</summary>
+        /// <summary>
+        /// Adds the menu button of that name: its view model registers it with the menu. Home is the
+        /// home page the start adds (HomePage).
+        /// </summary>
         public void AddButton(AppUi.Button button)
         {
             switch (button)
             {
                 case AppUi.Button.Home:
-                    new Home2VM();
+                    AddPage(new HomePage());
                     break;
                 case AppUi.Button.Save:
                     new SaveViewModel();

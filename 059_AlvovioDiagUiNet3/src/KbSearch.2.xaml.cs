@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using System.Diagnostics;
 using System.ComponentModel;
 using Alvovio.Help;
+using WinApi = Alvovio.Diag.Framework.WinApi;
 
 namespace Alvovio.Diag.Ui.Net3
 {

@@ -8,6 +8,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Ui.Net3;
 using Alvovio.Diag.Framework.Language;
 using Alvovio.Diag.Framework.Win;
+using AppWpf = Alvovio.Diag.Ui.DalreLinStartup;
 
 namespace Alvovio.Diag.Ui.Net3 {
    /// <summary>
