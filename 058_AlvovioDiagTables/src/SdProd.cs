@@ -127,13 +127,16 @@ namespace Alvovio.Diag.Tables
             Client_LT,
             // the remote console RHC_IEESC looks for
             SEPMREM,
+            // the products whose load-point scan offers the product scan (LPAButScan)
+            NWP = 42,
+            NW = 43,
             // short names the licence page picks a training link by: endpoint (AVE, NAV), DLP
             // (IES, IGA, IMG); DCS and VIP are the DCS server's and VIP Access's
-            AVE,
-            NAV,
-            IES,
-            IGA,
-            IMG,
+            AVE = 44,
+            NAV = 45,
+            IES = 46,
+            IGA = 47,
+            IMG = 48,
             DCS = DCSServer,
             VIP = VipAccessDesktop,
         }
