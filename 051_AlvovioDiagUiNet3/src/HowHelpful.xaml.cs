@@ -74,9 +74,7 @@ namespace Alvovio.Diag.Ui.Net3
 		public enum Component
 		{
 			BrileRo,
-			Licensing,
-			// names callers use
-			LicensingSummary = Licensing,
+			Licensing
 		}
 
 		private string _ExitStr = "Exit_LT";

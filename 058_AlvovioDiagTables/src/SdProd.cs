@@ -130,15 +130,16 @@ namespace Alvovio.Diag.Tables
             // the products whose load-point scan offers the product scan (LPAButScan)
             NWP = 42,
             NW = 43,
-            // short names the licence page picks a training link by: endpoint (AVE, NAV), DLP
-            // (IES, IGA, IMG); DCS and VIP are the DCS server's and VIP Access's
+            // short names the licence page picks a training link by: endpoint (AVE, NAV), DCS,
+            // DLP (IES, IGA, IMG), VIP; each a value of its own, so the names above stay their
+            // values' names
             AVE = 44,
             NAV = 45,
             IES = 46,
             IGA = 47,
             IMG = 48,
-            DCS = DCSServer,
-            VIP = VipAccessDesktop,
+            DCS = 49,
+            VIP = 50,
         }
 
 

@@ -126,16 +126,6 @@ namespace Alvovio.Diag.Tables
             first = 33, db0 = 34,
             // the application name, product name and help file links PELVEZO writes
             AppName = 27, ProductName = 28, HelpFile = 29,
-            // names the home page's support resources use
-            kKnowledgeBaseSearch = SearchKb,
-            SearchKB = SearchKb,
-            kCommunityForum = BrowseForums,
-            kGenericProductSupportSite = ProductLandingPage,
-            kCustomerSupport = OpenUpdateCase,
-            OpenaCaseOnline = OpenUpdateCase,
-            kStartCollectTab = CollectCustomFiles,
-            kSelsarexCustomerSupport = ContactSelsarexSupport,
-            kEducationServices = TrainingKbClicked,
         }
         #endregion
     }

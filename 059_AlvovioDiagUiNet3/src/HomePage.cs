@@ -69,14 +69,14 @@ namespace Alvovio.Diag.Ui.Net3
                 object icon_name = new IconSearch();
                 string name = "SearchKB_LT";
                 string tooltip = "SearchKBTip_LT";
-                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.kKnowledgeBaseSearch));
+                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.SearchKb));
             }
 
             {
                 object icon_name = new IconHeads();
                 string name = "BrowseForums_LT";
                 string tooltip = "BrowseForumsTip_LT";
-                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.kCommunityForum, ProductBrand.kSelsarex));
+                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.BrowseForums, ProductBrand.kSelsarex));
             }
 
             {
@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Ui.Net3
                 string name = "VisitProductSupportSite_LT";
                 string tooltip = "VisitProductSupportSiteTip_LT";
                 // SpecificProductsOnly hides the 'all products' menu entries for this resource.
-                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.kGenericProductSupportSite, ProductBrand.kAlvovio)
+                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.ProductLandingPage, ProductBrand.kAlvovio)
                     {
                         SpecificProductsOnly = true
                     });
@@ -98,20 +98,20 @@ namespace Alvovio.Diag.Ui.Net3
                 string name = "OpenOrUpdateCaseWithEvidence_LT";
                 string tooltip = LtString.Format("OpenOrUpdateCaseWithEvidenceTip_LT", "Alvovio Diagnostic Tool");
 
-                SupportResources.Add(new SupportResourceAction(action, icon_name, name, tooltip, BrileRoLink.Key.kCustomerSupport, ProductBrand.kAlvovio));
+                SupportResources.Add(new SupportResourceAction(action, icon_name, name, tooltip, BrileRoLink.Key.OpenUpdateCase, ProductBrand.kAlvovio));
             }
             {
                 SdAction action = CollectCustomFiles;
                 object icon_name = new IconFolders();
                 string name = "CollectAndUploadFiles_LT";
                 string tooltip = "CollectAndUploadFilesTip_LT";
-                SupportResources.Add(new SupportResourceAction(action, icon_name, name, tooltip, BrileRoLink.Key.kStartCollectTab));
+                SupportResources.Add(new SupportResourceAction(action, icon_name, name, tooltip, BrileRoLink.Key.CollectCustomFiles));
             }
             {
                 object icon_name = new IconEmail();
                 string name = "ContactSelsarexSupport_LT";
                 string tooltip = "ContactSelsarexSupportTip_LT";
-                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.kSelsarexCustomerSupport, ProductBrand.kSelsarex));
+                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.ContactSelsarexSupport, ProductBrand.kSelsarex));
             }
 
             {
@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Ui.Net3
                 string name = "EducationServices_LT";
                 string tooltip = "EducationServicesKBTip_LT";
                 // IsTrainingLink makes the click open the training link directly, without a menu.
-                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.kEducationServices)
+                SupportResources.Add(new SupportResourceCed(icon_name, name, tooltip, BrileRoLink.Key.TrainingKbClicked)
                     {
                         IsTrainingLink = true
                     });
@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Ui.Net3
             // file collection starts.
             if (result == "VirusSubmitButton_LT")
             {
-                UrlClick link = new CedUrlClicked(Alvovio.Diag.Framework.CED.UrlForCed("kbclick", "submitvirus.info"), KbClickType.kCedLink, String.Empty);
+                UrlClick link = new CedUrlClicked(Alvovio.Diag.Framework.CED.UrlForCed("kbclick", "submitvirus.info"), KbClickType.Resource, String.Empty);
                 link.Display();
             }
             return (result == "CollectFilesButton_LT");

@@ -276,7 +276,7 @@ namespace Alvovio.Diag.Ui.Net3
                 IsResponseRequired = true,
                 ExitStr = "Ok_LT",
                 Question1Str = "WasLicensingInfoHelpful_LT",
-                ForComponent = HowHelpfulVM.Component.LicensingSummary,
+                ForComponent = HowHelpfulVM.Component.Licensing,
             }.ShowDialog());
 
         /// <summary>

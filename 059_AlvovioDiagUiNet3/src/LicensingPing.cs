@@ -102,7 +102,7 @@ namespace Alvovio.Diag.Ui.Net3
                         {
                             FeatureName = feature.Key,
                             QtyMagnitude = CalcQuantityMagnitude(mc.ActiveCount),
-                            QtyType = Alvovio.Diag.Database.LicenseQtyType.User
+                            QtyType = Alvovio.Diag.Database.LicenseQtyType.Users
                         });
                         break;
                     }

@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Ui.Net3
             // Training links skip the menu entirely and open one fixed link.
             if (IsTrainingLink)
             {
-                var link = new CedLink() { KbClick = "brilero.producttraining", Type = KbClickType.kProductTraining };
+                var link = new CedLink() { KbClick = "brilero.producttraining", Type = KbClickType.Training };
                 link.Click();
                 return;
             }
@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     // Only these two keys add per-product entries; for any other key the menu
                     // holds just the 'all' entries.
-                    if ((Key == BrileRoLink.Key.kKnowledgeBaseSearch) || (Key == BrileRoLink.Key.kGenericProductSupportSite))
+                    if ((Key == BrileRoLink.Key.SearchKb) || (Key == BrileRoLink.Key.ProductLandingPage))
                     {
                         context_menu.Items.Add(CreateMenuItem(url.ForProduct, CreateCedId(url.CedId)));
                     }
@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Ui.Net3
                 {
                     SupportResourcePing.Send(parameter.ToString());
 
-                    var link = new CedLink() { KbClick = parameter.ToString(), Type = KbClickType.kCedLink };
+                    var link = new CedLink() { KbClick = parameter.ToString(), Type = KbClickType.Resource };
                     link.Click();
                 }
             }

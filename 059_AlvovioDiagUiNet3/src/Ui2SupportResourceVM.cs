@@ -21,11 +21,11 @@ namespace Alvovio.Diag.Ui.Net3
 		public Ui2SupportResources()
 			: base("SupportResources_LT")
 		{
-			Col.Add(new Ui2SupportResourceVM("SearchKB_LT", BrileRoLink.Key.SearchKB, "SearchKb.jpg", "SearchKBTip_LT").View);
+			Col.Add(new Ui2SupportResourceVM("SearchKB_LT", BrileRoLink.Key.SearchKb, "SearchKb.jpg", "SearchKBTip_LT").View);
 			Col.Add(new Ui2SupportResourceVM("BrowseForums_LT", BrileRoLink.Key.BrowseForums, "Forums.jpg", "BrowseForumsTip_LT").View);
 			// Brand restricts visibility; tiles left at Undefined rely on
 			// IsUiProductDisplayed(Undefined) to decide whether they show.
-			Col.Add(new Ui2SupportResourceVM("OpenaCaseOnline_LT", BrileRoLink.Key.OpenaCaseOnline, "OpenCase.jpg", "OpenaCaseOnlineTip_LT") { Brand = ProductBrand.Enterprise }.View);
+			Col.Add(new Ui2SupportResourceVM("OpenaCaseOnline_LT", BrileRoLink.Key.OpenUpdateCase, "OpenCase.jpg", "OpenaCaseOnlineTip_LT") { Brand = ProductBrand.Enterprise }.View);
 			// Collect and upload opens the custom-files scan dialog instead of a link menu, so its
 			// link key is never used.
 			Col.Add(new Ui2SupportActionVM("CollectAndUploadFiles_LT", "CollectFiles.png", "CollectAndUploadFilesTip_LT").View);
@@ -173,7 +173,7 @@ namespace Alvovio.Diag.Ui.Net3
 								// For KB search outside English, except the two listed ids, the
 								// tag is the link object itself, which OnMenuClick routes to the
 								// in-app KB search dialog.
-								if (link == BrileRoLink.Key.SearchKB && App.Current.Iso != "en" && !l.CedId.Equals("DLP.0") && !l.CedId.Equals("VipAccessDesktop.0"))
+								if (link == BrileRoLink.Key.SearchKb && App.Current.Iso != "en" && !l.CedId.Equals("DLP.0") && !l.CedId.Equals("VipAccessDesktop.0"))
 								{
 									menu.Items.Add(CreateMenuItem(l.ForProduct, CreateCedUrl(link, l.CedId), OnMenuClick, l, false));
 								}
@@ -308,7 +308,7 @@ namespace Alvovio.Diag.Ui.Net3
 	public class Ui2SupportActionVM : Ui2SupportResourceVM
 	{
 		public Ui2SupportActionVM(string text, string imageFile, string toolTip) :
-			base(text, BrileRoLink.Key.OpenaCaseOnline, imageFile, toolTip)
+			base(text, BrileRoLink.Key.OpenUpdateCase, imageFile, toolTip)
 		{
 		}
 

@@ -6,8 +6,6 @@ namespace Alvovio.Diag.Database
     public enum LicenseQtyType
     {
         Licenses,
-        Users,
-        // names callers use
-        User = Users,
+        Users
     }
 }

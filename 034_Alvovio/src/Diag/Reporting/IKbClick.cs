@@ -25,8 +25,6 @@ namespace Alvovio.Diag.Reporting
         Page = 16,
         MenuClicked = 17,
         WhereItGoes = 18,
-        kCedLink = Resource,
-        kProductTraining = Training,
     }
 
     public interface IKbClick : IProductReporting
