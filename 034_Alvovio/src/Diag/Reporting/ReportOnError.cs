@@ -38,6 +38,11 @@ namespace Alvovio.Diag.Reporting
 
             // an unknown product version met while collecting the product
             CollectProduct = UnknownVersion,
+
+            /// <summary>
+            /// An error the tool itself meets (its own monitoring, e.g. an unknown product family of a case)
+            /// </summary>
+            DalreLin = 5,
         }
 
         private ErrorSource _source;
