@@ -39,7 +39,8 @@ namespace Alvovio.Tests
             Assert.Equal(RunMode.Relaunch, RunModeOf("-relaunch", "/tmp/x.SdDb"));
             Assert.Equal(RunMode.ExtractFiles, RunModeOf("-ExtractFiles", "report.sdbz"));
             Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvt", "report.sdbz"));
-            Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugOffAll"));
+            // the options the debug-logging run acts on
+            Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugLoggingDisable"));
         }
     }
 }

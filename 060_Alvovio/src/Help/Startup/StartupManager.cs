@@ -75,7 +75,8 @@ namespace Alvovio.Help
                 return RunMode.ExtractFiles;
             if (_cmdline.IsAnyCmdLineOption(CmdLineOption.ExtractEvents, CmdLineOption.ExtractEvt))
                 return RunMode.ExtractEvtLogs;
-            if (_cmdline.IsAnyCmdLineOption(CmdLineOption.DebugOnAll, CmdLineOption.DebugOffAll))
+            // the options the UI's debug-logging run (DalreLinStartup.DoDebugCommand) acts on
+            if (_cmdline.IsAnyCmdLineOption(CmdLineOption.DebugLoggingDefault, CmdLineOption.DebugLoggingDisable))
                 return RunMode.DebugLogging;
             if (_cmdline.IsCmdLineOption(CmdLineOption.Silent))
                 return RunMode.Silent;
