@@ -38,7 +38,7 @@ namespace Alvovio.Tests
             // a relaunch names its session file, and is no opening of a report file
             Assert.Equal(RunMode.Relaunch, RunModeOf("-relaunch", "/tmp/x.SdDb"));
             Assert.Equal(RunMode.ExtractFiles, RunModeOf("-ExtractFiles", "report.sdbz"));
-            Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvt", "report.sdbz"));
+            Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvents", "report.sdbz"));
             // the options the debug-logging run acts on
             Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugLoggingDisable"));
         }
