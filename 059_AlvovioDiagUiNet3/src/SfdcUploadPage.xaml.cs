@@ -518,7 +518,7 @@ namespace Alvovio.Diag.Ui.Net3
             UpdateCustomerInfo(info);
             SdBackgroundWorker.CheckForCancel(bw);
             bw.ReportProgress(0, "SavingFile_LT");
-            App.Current.Save(sdb, file, info, delegate(UInt64 pos, UInt64 range)
+            AppUi.Current.Save(sdb, file, info, delegate(UInt64 pos, UInt64 range)
             {
                 // Allocate approximately 12% progress to this operation.
                 if (pos != UInt64.MaxValue) // Unknown, indeterminate
