@@ -6,11 +6,13 @@ namespace Alvovio.Diag.Ui.Net3
     /// A row of the threat process list (ThreatProcessListView): what the list sorts on and
     /// copies.
     /// </summary>
+    [Alvovio.Diag.Framework.Language.Localize]
     public class ThreatListItem
     {
         public int ProcessId { get; set; }
         public int Score { get; set; }
         public string Name { get; set; }
+        [Alvovio.Diag.Framework.Language.Localize]
         public LtString Reputation { get; set; }
         public string ProductName { get; set; }
         public string CompanyName { get; set; }
@@ -24,6 +26,7 @@ namespace Alvovio.Diag.Ui.Net3
         public Alvovio.Diag.Tables.Process Process { get; set; }
         public int ProcessBit { get; set; }
         public Alvovio.Diag.Tables.SmrLpFileTbl.StatusType Status { get; set; }
+        [Alvovio.Diag.Framework.Language.Localize]
         public System.Collections.ObjectModel.ObservableCollection<ThreatProcessModule> Modules { get; set; }
     }
 
