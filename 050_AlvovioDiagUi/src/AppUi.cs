@@ -146,6 +146,7 @@ namespace Alvovio.Diag.Ui
         public void OnClosing(object sender, object eventArgs)
         {
             UiProperties.Current.IsClosing = true;
+            if (Closing != null) Closing(sender, EventArgs.Empty);
         }
 
         /// <summary>The reboot the tool came back from has been dealt with.</summary>
@@ -189,12 +190,6 @@ namespace Alvovio.Diag.Ui
             ProductList = ReadProductList();
         }
 
-        /// <summary>The products of ProductList that were found installed.</summary>
-        public List<Product> InstalledProductList
-        {
-            get { return ProductList.FindAll(p => p.Status != Alvovio.Diag.Database.ProductStatus.NotInstalled); }
-        }
-
         /// <summary>The products' tools-menu blocks (the UI's Tools menu shows them).</summary>
         public List<ICustomMenuItems> ToolsMenuItems { get; } = new List<ICustomMenuItems>();
 
@@ -209,6 +204,41 @@ namespace Alvovio.Diag.Ui
                 using (var db = new Alvovio.Diag.Framework.Db(sdbFile, new Alvovio.Diag.Framework.ObjectName(this)))
                     customerInfo.Write(db);
             Alvovio.Diag.Framework.DbFileSave.Save(sdbFile, Alvovio.Diag.Framework.App.Current.ArchivePath, saveFile, fn);
+        }
+
+        /// <summary>A window of the tool is closing (OnClosing): pages that changed settings put them back.</summary>
+        public event EventHandler Closing;
+
+        /// <summary>The scan options extensions keep what the user set in them.</summary>
+        public void SaveScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsSave();
+        }
+
+        /// <summary>The scan options extensions drop what the user set in them.</summary>
+        public void CancelScanUiExtSettings()
+        {
+            foreach (var uiext in ScanUiExtList)
+                uiext.UiSettingsCancel();
+        }
+
+        /// <summary>The session's displayed products that are installed, in the order the session lists them.</summary>
+        public List<Product> InstalledProductList
+        {
+            get
+            {
+                var list = new List<Product>();
+                using (Alvovio.Diag.Framework.Db db = Alvovio.Diag.Framework.App.Current.Sdb.OpenDb())
+                {
+                    foreach (Alvovio.Diag.Tables.SdProd prod in Alvovio.Diag.Tables.SdProd.LookupDisplayedProducts(db))
+                    {
+                        if (prod.Status == Alvovio.Diag.Database.ProductStatus.Installed)
+                            list.Add(new Product(prod));
+                    }
+                }
+                return list;
+            }
         }
     }
 }

@@ -1,31 +1,46 @@
-using Alvovio.Diag.Framework;
+using System.Windows.Controls;
 using Alvovio.Diag.Framework.WinApi;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Ui.Net3
 {
     /// <summary>
-    /// Asks for a user name and password in the password window, with the given notice and title,
-    /// until the caller's check takes them (its result is returned) or the user cancels (null).
+    /// Asks for a user name and password (the ProxyPasswordRequest window) until the caller's
+    /// validation turns them into a T; null when the user closes the window.
     /// </summary>
-    class PasswordRequestViewModel<T> : ProxyPasswordRequestViewModel where T : class
+    public class PasswordRequestViewModel<T> : WindowViewModel<ProxyPasswordRequest>
+        where T : class
     {
-        internal delegate bool Check(string username, SdSecureString password, out T result);
+        public delegate bool ValidateFn<TPassword>(string username, TPassword password, out T result);
 
-        internal static T ShowDialog(string noticeLtid, string titleLtid, Check check, string username)
+        private PasswordRequestViewModel(string message, string title, string username)
+        {
+            View.Title = LtStringEx.Translate(title);
+            // the window's markup has no text of its own: the message goes above the boxes
+            ((Panel)View.Content).Children.Insert(0, new TextBlock { Text = LtStringEx.Translate(message) });
+            View.UserBox.Text = username;
+        }
+
+        public static T ShowDialog(string message, string title, ValidateFn<string> validate, string username)
+        {
+            return Ask(message, title, username, (view, user) => { T result; return validate(user, view.PassBox.Password, out result) ? result : null; });
+        }
+
+        public static T ShowDialog(string message, string title, ValidateFn<SdSecureString> validate, string username)
+        {
+            return Ask(message, title, username, (view, user) => { T result; return validate(user, new SdSecureString(view.PassBox.SecurePassword, false), out result) ? result : null; });
+        }
+
+        private static T Ask(string message, string title, string username, System.Func<ProxyPasswordRequest, string, T> validate)
         {
             while (true)
             {
-                var vm = new PasswordRequestViewModel<T>();
-                vm.NoticeStr = noticeLtid;
-                vm.TitleStr = titleLtid;
-                vm.UserName = username ?? string.Empty;
-                vm.UpdateIsoText();
+                var vm = new PasswordRequestViewModel<T>(message, title, username);
                 if (vm.ShowDialog() != true)
                     return null;
-
-                T result;
                 username = vm.View.UserBox.Text;
-                if (check(username, new SdSecureString(vm.View.PassBox.SecurePassword, false), out result))
+                T result = validate(vm.View, username);
+                if (result != null)
                     return result;
             }
         }

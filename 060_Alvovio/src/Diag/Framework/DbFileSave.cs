@@ -13,9 +13,10 @@ namespace Alvovio.Diag.Framework
     {
         public const string ReportVersion = "2.1";
 
-        public static void Save(string dbFileName, string saveFileName)
+        /// <summary>fn is told the bytes written; when it returns false the save stops and no file is written.</summary>
+        public static void Save(string dbFileName, string saveFileName, ProgressCallbackFn fn = null)
         {
-            Save(dbFileName, null, saveFileName, null);
+            Save(dbFileName, null, saveFileName, fn);
         }
 
         /// <summary>
