@@ -6,7 +6,8 @@ namespace Alvovio.Diag.Ui.Net3
 
     /// <summary>
     /// The threat list of the threat analysis report: the detected items with their colour
-    /// filters and the actions on the right. The list's sorting is the view model's.
+    /// filters and the actions on the right. The list's sorting is the view model's: a header
+    /// click is handled after the list's own, so the view model's order is the one shown.
     /// </summary>
     public partial class ThreatListPanel : UserControl
     {
@@ -22,16 +23,19 @@ namespace Alvovio.Diag.Ui.Net3
         private void ColumnHeader_Click(object sender, RoutedEventArgs e)
         {
             var header = e.OriginalSource as GridViewColumnHeader;
-            var column = (header == null) ? null : header.Column as GridViewColumnLT;
-            if (column == null)
+            if (header == null || header.Column == null)
                 return;
 
+            // The check box column has no text id: the view model sorts it as "Check".
+            var column = header.Column as GridViewColumnLT;
             foreach (var c in ((GridView)detectedRisksList.View).Columns)
             {
                 if (c is GridViewColumnLT && c != column)
                     ((GridViewColumnLT)c).Sort = GridViewColumnLT.SortOrder.None;
             }
-            column.Sort = ViewModel.SortBy(column.HeaderLT == null ? null : column.HeaderLT.Id);
+            var order = ViewModel.SortBy(column == null ? null : column.HeaderLTID);
+            if (column != null)
+                column.Sort = order;
         }
 
         private void ItemCheck_Click(object sender, RoutedEventArgs e)
