@@ -17,6 +17,7 @@ namespace Alvovio.Diag.Ui.Net3
             Available,
             NotAvailable,
             Failed = NotAvailable,
+            NotConfigurable = NotAvailable,
         }
 
         private static ThreatAnalysisRepDbStatus _Current = new ThreatAnalysisRepDbStatus();

@@ -525,6 +525,8 @@ namespace Alvovio.Diag.Smr
             /// A directory.
             /// </summary>
             Directory,
+            // the name the threat analysis scan options page uses
+            Folder = Directory,
          }
 
          /// <summary>

@@ -130,6 +130,8 @@ namespace Alvovio.Diag.Tables
             // the products whose load-point scan offers the product scan (LPAButScan)
             NWP = 42,
             NW = 43,
+            // the earlier consumer product the threat analysis scan options page also looks for
+            NIS2011 = 44,
         }
 
 

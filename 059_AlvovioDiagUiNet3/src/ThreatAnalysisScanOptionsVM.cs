@@ -19,6 +19,7 @@ using Alvovio.Help.Database;
 using System.Security.Principal;
 using Alvovio.Help.Reporting;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;
+using Process = Alvovio.Diag.Framework.WinApi.Process;
 #endregion
 
 namespace Alvovio.Diag.Ui.Net3
@@ -233,7 +234,7 @@ namespace Alvovio.Diag.Ui.Net3
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 IsNisInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.NIS.ToString()) || SdProd.IsInstalled(db, SdProd.ProductShortName.NIS2011.ToString());
-                IsSepInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.SEP.ToString());
+                IsSepInstalled = SdProd.IsInstalled(db, SdProd.ProductShortName.EPClient.ToString());
             }
 
             TitleStr = UiNames.ThisApp;
