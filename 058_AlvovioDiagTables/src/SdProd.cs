@@ -140,6 +140,8 @@ namespace Alvovio.Diag.Tables
             IMG = 48,
             DCS = 49,
             VIP = 50,
+            // the earlier consumer product the threat analysis scan options page also looks for
+            NIS2011 = 51,
         }
 
 
