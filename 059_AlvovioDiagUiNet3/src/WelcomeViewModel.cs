@@ -89,7 +89,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // Propagate the expand all settings.
                 var uiProductScans = new UiProductScans ();
                 uiProductScans.AddToChecked ( ProdScan.CategoryType.ExpandAll );
-                AppUi.Current.OnDisplayUiExt ( AppUi.DotNet.Net4, uiProductScans );
+                AppUi.Current.OnDisplayUiExt ( UiProperties.UiDotNetType.Dotnet4, uiProductScans );
                 return true;
             }
         }

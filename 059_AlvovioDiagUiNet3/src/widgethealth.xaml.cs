@@ -155,7 +155,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // branch below only applies to values that convert to zero.
                 sql.Where.And(Tables.FsDriveTbl.TotalFreeSpace_LTH, SqlWhere.Operator.NotEqual, '0');
 
-                System.Data.DataTable dataTable = sql.ExecuteRows(Db.ExecuteSqlOptions.None);
+                System.Data.DataTable dataTable = sql.ExecuteRows();
                 foreach (System.Data.DataRow row in dataTable.Rows)
                 {
                     // Columns are read by position, in the order given to AddFields: name, total
