@@ -46,6 +46,8 @@ namespace Alvovio.Help
         BusinessNA = AlvovioEnterprise,
         Endpoint = AlvovioEnterprise,
         Undefined = None,
+        kConsumer = SelsarexConsumer,
+        SelsarexEnterprise = AlvovioEnterprise,
         // the consumer display mode the upload pages ask for; Extended: the enterprise products shown
         ConsumerMode = SelsarexConsumer,
         Extended = AlvovioEnterprise,

@@ -58,9 +58,13 @@ namespace Alvovio.Help
         {
         }
 
+        /// <summary>Raised with the progress of the start-up's background work (a relaunch's overlay shows it).</summary>
+        public event ProgressChangedEventHandler ProgressChanged;
+
         /// <summary>Progress of the start-up's background work.</summary>
         protected virtual void ReportProgress(ProgressChangedEventArgs e)
         {
+            if (ProgressChanged != null) ProgressChanged(this, e);
         }
 
         RunMode RunModeFromCmdLine()
@@ -71,7 +75,8 @@ namespace Alvovio.Help
                 return RunMode.ExtractFiles;
             if (_cmdline.IsAnyCmdLineOption(CmdLineOption.ExtractEvents, CmdLineOption.ExtractEvt))
                 return RunMode.ExtractEvtLogs;
-            if (_cmdline.IsAnyCmdLineOption(CmdLineOption.DebugOnAll, CmdLineOption.DebugOffAll))
+            // the options the UI's debug-logging run (DalreLinStartup.DoDebugCommand) acts on
+            if (_cmdline.IsAnyCmdLineOption(CmdLineOption.DebugLoggingDefault, CmdLineOption.DebugLoggingDisable))
                 return RunMode.DebugLogging;
             if (_cmdline.IsCmdLineOption(CmdLineOption.Silent))
                 return RunMode.Silent;
