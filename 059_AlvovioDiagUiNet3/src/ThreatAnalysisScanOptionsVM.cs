@@ -1139,6 +1139,12 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private bool AuthenticateUser(string username, SdSecureString password, out SmrUserToken token)
         {
+            return AuthenticateUser(username, password, _LoggedOnSid, UsersList, out token);
+        }
+
+        /// <summary>The check of AuthenticateUser for a user list of its own (the profiles page's too).</summary>
+        internal static bool AuthenticateUser(string username, SdSecureString password, string loggedOnSid, ObservableCollection<SmrUserToken> usersList, out SmrUserToken token)
+        {
             token = null;
 
             // Valid username checks 
@@ -1168,7 +1174,7 @@ namespace Alvovio.Diag.Ui.Net3
 
                 // The logged-on user's own profile is refused here; only other users' profiles can
                 // be added to the specific-profiles list.
-                if (sid == _LoggedOnSid)
+                if (sid == loggedOnSid)
                 {
                     Process.CloseHandle(token_handle);
                     LtMessageBox.Show("ScanUserProfiles_IsCurrentUser_LT", (string)null, MessageBoxButtons.OK);
@@ -1177,7 +1183,7 @@ namespace Alvovio.Diag.Ui.Net3
 
                 // Duplicates are matched by SID rather than by username, so two spellings of the
                 // same account (for example with and without a domain) are still caught.
-                if (this.UsersList.Exists(t => sid == t.SID))
+                if (usersList.Exists(t => sid == t.SID))
                 {
                     Process.CloseHandle(token_handle);
                     LtMessageBox.Show("ScanUserProfiles_DuplicateUser_LT", (string)null, MessageBoxButtons.OK);
