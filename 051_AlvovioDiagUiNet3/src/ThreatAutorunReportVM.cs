@@ -37,9 +37,7 @@ namespace Alvovio.Diag.Ui.Net3
 
             // Setup the command
             CopyReportToClipBoardCmd = new RelayCommand(o => CopyReportToClipboard());
-            // A user control raises no Created (ViewModel hooks only Loaded and Unloaded there), so
-            // the list is built here, once.
-            ThreatAutorunReportVM_Created(this, null);
+            Created += new ViewModelEventHandler(ThreatAutorunReportVM_Created);
         }
 
         #region report functions

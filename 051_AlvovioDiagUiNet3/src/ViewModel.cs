@@ -34,12 +34,17 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// A UserControl forwards only Loaded and Unloaded. A Window also forwards Initialized and
+        /// A UserControl forwards Loaded and Unloaded. A Window also forwards Initialized and
         /// Closing, and Closing passes its CancelEventArgs on so the handler can cancel the close.
+        /// A view built in its constructor has raised Initialized already: Created is raised for it
+        /// once the view model's constructors are done.
         /// </summary>
         protected void HookEvents()
         {
             Alvovio.Help.UiProperties.Current.IsoChanged += ViewModel_IsoChanged;
+            var element = (FrameworkElement)Control;
+            if (element.IsInitialized)
+                element.Dispatcher.BeginInvoke(new Action(() => ControlInitialized(element, EventArgs.Empty)));
             if (typeof(UserControl).IsAssignableFrom(Control.GetType()))
             {
                 (Control as UserControl).Loaded += ViewModel_Loaded;
