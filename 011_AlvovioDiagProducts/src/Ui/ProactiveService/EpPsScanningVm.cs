@@ -27,11 +27,11 @@ namespace Alvovio.Diag.Products.Ui.ProactiveService
             {
                 case ScanStatus.NO_RESULTS_AVAILBLE:
                 case ScanStatus.ANALYZING:
-                    goto_button = AppUi.Button.GOTO_NEXT.ToString();
+                    goto_button = AppUi.Button.Next.ToString();
                     break;
                 case ScanStatus.COLLECT_ERROR:
                     LtMessageBox.Show(SEPAnalyzerScan.Current.ScanStatusData.Message);
-                    goto_button = AppUi.Button.GOTO_NEXT.ToString();
+                    goto_button = AppUi.Button.Next.ToString();
                     break;
                 case ScanStatus.COMPLETE:
                     using (Framework.Db db = App.Current.Sdb.OpenDb())
