@@ -20,9 +20,25 @@ namespace Alvovio.Diag.Ui.Net3
                 if (App.Current.ProductPlugins.TryGetValue(name, out plugin))
                     ScanProducts.Add(new ProductItem(plugin) { IsChecked = true });
             }
+            // these are scanned for their health checks, not for the proactive service
+            foreach (var name in HealthChecks)
+            {
+                IProductPlugin plugin;
+                if (App.Current.ProductPlugins.TryGetValue(name, out plugin))
+                {
+                    ScanProducts.Add(new ProductItem(plugin) { IsChecked = true });
+                    FilterOutScan(name, Alvovio.Diag.Database.ProdScan.CategoryType.ProactiveServices);
+                }
+            }
         }
 
         /// <summary>The short names of the products scanned.</summary>
         protected abstract IEnumerable<string> ProactiveServiceAndHealthChecks { get; }
+
+        /// <summary>The short names of the products scanned for their health checks only.</summary>
+        protected virtual IEnumerable<string> HealthChecks
+        {
+            get { return new string[0]; }
+        }
     }
 }
