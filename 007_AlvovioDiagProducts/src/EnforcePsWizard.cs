@@ -64,7 +64,7 @@ namespace Alvovio.Diag.Products
       }
 
       public ScanOverlayForEnforce()
-         : base( Mode.ProactiveService, false )
+         : base( Mode.Default, false )
       {
       }
 
