@@ -147,6 +147,7 @@ namespace Alvovio.Diag.Ui.Net3
                 sdb.Settings.Read(db);
             }
             UserSdb.Current.Sdb = sdb;
+            App.Current.ArchivePath = files7z;
         }
 
         /// <summary>An opened report shows its pages from the home page on.</summary>
@@ -156,6 +157,8 @@ namespace Alvovio.Diag.Ui.Net3
             AddPage(new HomePage());
             AddPage(new ReportPage());
             AddThreatAnalysisPage();
+            if (new Smr.LpaStatus().Status != Smr.LpaStatus.StatusType.NotRun) AddPage(new LpaPage());
+            if (new Smr.SpeStatus().IsReportSaved) AddPage(new SpePage());
             NavigateFirst();
         }
 

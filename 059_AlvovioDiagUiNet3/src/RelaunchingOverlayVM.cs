@@ -28,6 +28,7 @@ namespace Alvovio.Diag.Ui.Net3
             // The home page is added before any overlay is queued or report shown, so they have a
             // page beneath them.
             BrileRoUi3.Current.AddPage(new HomePage());
+            BrileRoUi3.Current.AddPage(new ReportPage());
             BrileRoUi3.Current.OnRelaunched();
 
             // Other reboot states only land on the home page.

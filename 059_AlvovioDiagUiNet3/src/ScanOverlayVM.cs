@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Ui.Net3
     /// </summary>
     public class ScanOverlayVM : WizardOverlayVM
     {
-        public enum Mode { Default, AutoDetect, CommonIssues, CustomFilesOnly, DataCollection, ThreatScan, WizProd }
+        public enum Mode { Default, AutoDetect, CommonIssues, CustomFilesOnly, DataCollection, ThreatScan, WizProd, ProactiveService }
 
         private readonly List<ProductItem> _ScanProducts = new List<ProductItem>();
         private readonly CheckableCollection<ProductItem> _DebuggableProducts = new CheckableCollection<ProductItem>();
@@ -251,12 +251,13 @@ namespace Alvovio.Diag.Ui.Net3
             return true;
         }
 
-        /// <summary>After the scan: the report can be saved.</summary>
+        /// <summary>After the scan: the report can be saved and is shown.</summary>
         public void OnScanComplete()
         {
             BrileRoUi3.Current.OpenReportFileStatus = OpenReportFileStatus.Done;
             FileMenu.EnableSaveMenu();
             BrileRoUi3.Current.AddSavePage();
+            BrileRoUi3.Current.AddPage(new ReportPage());
         }
     }
 }
