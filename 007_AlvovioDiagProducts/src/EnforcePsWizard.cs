@@ -64,7 +64,7 @@ namespace Alvovio.Diag.Products
       }
 
       public ScanOverlayForEnforce()
-         : base( Mode.Default, false )
+         : base( Mode.ProactiveService, false )
       {
       }
 
