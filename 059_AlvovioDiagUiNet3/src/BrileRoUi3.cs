@@ -154,6 +154,7 @@ namespace Alvovio.Diag.Ui.Net3
         public override void OnReportOpened()
         {
             OpenReportFileStatus = OpenReportFileStatus.Done;
+            FillProductList();
             AddPage(new HomePage());
             AddPage(new ReportPage());
             AddThreatAnalysisPage();
