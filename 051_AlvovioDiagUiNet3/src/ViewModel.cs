@@ -37,7 +37,8 @@ namespace Alvovio.Diag.Ui.Net3
         /// A UserControl forwards Loaded and Unloaded. A Window also forwards Initialized and
         /// Closing, and Closing passes its CancelEventArgs on so the handler can cancel the close.
         /// A view built in its constructor has raised Initialized already: Created is raised for it
-        /// once the view model's constructors are done.
+        /// once the view model's constructors are done; a user control still being built by its
+        /// parent's markup raises it when done.
         /// </summary>
         protected void HookEvents()
         {
@@ -45,6 +46,8 @@ namespace Alvovio.Diag.Ui.Net3
             var element = (FrameworkElement)Control;
             if (element.IsInitialized)
                 element.Dispatcher.BeginInvoke(new Action(() => ControlInitialized(element, EventArgs.Empty)));
+            else if (element is UserControl)
+                element.Initialized += ViewModel_Initialized;
             if (typeof(UserControl).IsAssignableFrom(Control.GetType()))
             {
                 (Control as UserControl).Loaded += ViewModel_Loaded;
