@@ -25,24 +25,7 @@ namespace Alvovio.Tests
 
         public EPClientTests()
         {
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            Directory.CreateDirectory(_Dir);
-            string template = Path.Combine(_Dir, "ValreFen.SdDb");
-            SdMessageBox.IsDisplayedByConsole = true;
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
-            ICopyDatabase copy = new CopyDatabase { Source = template, Destination = Path.Combine(_Dir, "Session.SdDb") };
-            copy.Copy();
-            _Sdb = new DbFile();
-            _Sdb.Write(copy.Destination);
-            UserSdb.Current.Sdb = _Sdb;
-            string lang = Path.Combine(_Dir, "SdLang.SdDb");
-            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
-            {
-                db.Open(lang);
-                new CreateDb(db).TableCreate(new LangStrTbl());
-            }
-            var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
-            new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
+            _Sdb = TestSession.Start(_Dir);
         }
 
         public void Dispose()

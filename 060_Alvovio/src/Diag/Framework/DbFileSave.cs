@@ -13,9 +13,9 @@ namespace Alvovio.Diag.Framework
     {
         public const string ReportVersion = "2.1";
 
-        public static void Save(string dbFileName, string saveFileName, ProgressCallbackFn fn = null)
+        public static void Save(string dbFileName, string saveFileName)
         {
-            Save(dbFileName, null, saveFileName, fn);
+            Save(dbFileName, null, saveFileName, null);
         }
 
         /// <summary>
