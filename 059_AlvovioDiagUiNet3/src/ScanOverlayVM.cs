@@ -190,10 +190,11 @@ namespace Alvovio.Diag.Ui.Net3
                         categories.Add(CategoryType.HealthCheck);
                         break;
                     }
-                    categories.Add(CategoryType.ForSupport);
-                    if (_DataCollectionType == ProductDataCollectionType.LogsOnly)
-                        categories[0] = CategoryType.BasicLogs;
-                    else if (_DataCollectionType == ProductDataCollectionType.AllData)
+                    // the basic logs in every data collection; logs only is no more than them
+                    categories.Add(CategoryType.BasicLogs);
+                    if (_DataCollectionType != ProductDataCollectionType.LogsOnly)
+                        categories.Add(CategoryType.ForSupport);
+                    if (_DataCollectionType == ProductDataCollectionType.AllData)
                         categories.Add(CategoryType.ExtendedForSupport);
                     if (IsDebugConfigured)
                         categories.Add(CategoryType.DebugLogs);
