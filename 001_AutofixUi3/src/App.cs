@@ -47,8 +47,14 @@ namespace AutofixUi3
             SFra.SdBackgroundWorker.Do(
                 delegate
                 {
-                    new SU.ServiceInstaller.BrileRoSvc().Uninstall(true);
-                    _TurningOffSvc.Set();
+                    try
+                    {
+                        new SU.ServiceInstaller.BrileRoSvc().Uninstall(true);
+                    }
+                    finally
+                    {
+                        _TurningOffSvc.Set();
+                    }
                 },
                 null
             );
@@ -83,8 +89,8 @@ namespace AutofixUi3
                 string dbFileName = SH.Globals.UserSdb.Current.Sdb.FileNameInTemp;
                 SH.Globals.UserSdb.Current.Sdb.Detach();
 
-                // Blocks exit until the background uninstall signals completion, so the reboot
-                // below never starts while the helper service is still being removed.
+                // Blocks exit until the background uninstall has ended (done or failed), so the
+                // reboot below never starts while the helper service is still being removed.
                 _TurningOffSvc.WaitOne();
 
                 // WPF exit handling finishes before any reboot attempt.

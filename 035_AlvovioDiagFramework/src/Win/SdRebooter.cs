@@ -6,10 +6,13 @@ namespace Alvovio.Diag.Framework.Win
     /// <summary>Restart of the tool across a Windows reboot.</summary>
     public static partial class SdRebooter
     {
-        /// <summary>True in the run that the reboot started again: its command line holds symreboot.</summary>
+        /// <summary>
+        /// True in the run that the reboot started again: its command line names the session to reopen
+        /// (relaunch or symreboot, the options SdbFile.OpenFromRelaunch reads).
+        /// </summary>
         public static bool HasRebooted
         {
-            get { return BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.symreboot); }
+            get { return BrileRoProperties.Current.InstanceCmdLine.IsAnyCmdLineOption(CmdLineOption.relaunch, CmdLineOption.symreboot); }
         }
 
         /// <summary>Restarts Windows now.</summary>
@@ -30,11 +33,20 @@ namespace Alvovio.Diag.Framework.Win
             IsRebooting = false;
         }
 
-        /// <summary>In the run the reboot started again: the reboot is over.</summary>
+        /// <summary>
+        /// In the run the reboot started again, once its session is reopened: the reboot is over, and
+        /// the session's log records the return from it.
+        /// </summary>
         public static void ExecutePostRebootTasks()
         {
             if (HasRebooted)
+            {
                 IsRebooting = false;
+                using (Db db = UserSdb.Current.OpenDb())
+                {
+                    DbLog.Entry(db, DbLog.EntryType.ReturnFromReboot, new ObjectName(), "Returned from reboot");
+                }
+            }
         }
     }
 }

@@ -227,8 +227,10 @@ namespace Alvovio.Diag.Os.ServiceInstaller
         public void Uninstall(bool disableSafeBoot)
         {
             // stop and remove service...
+            string svcFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrileRoSvc.exe");
+            // Without the helper service's program beside this one there is no service to remove.
+            if (File.Exists(svcFile))
             {
-                string svcFile = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrileRoSvc.exe");
                 Process.LaunchFlags processFlags = Process.LaunchFlags.CreateNoWindow;
                 var unInstCommand = new string[] {"-uninstall"};
                 // The uninstall output is captured but not inspected, so safe boot is still

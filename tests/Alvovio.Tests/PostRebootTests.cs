@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Win;
+using Alvovio.Diag.Os.ServiceInstaller;
+using Alvovio.Diag.Os.Startup;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
+using Xunit;
+
+namespace Alvovio.Tests
+{
+    /// <summary>
+    /// What runs after a reboot: the post-reboot autofix program's start (001 App: the session named
+    /// on its command line reopened, the post-reboot tasks run), its helper service's removal, and the
+    /// architecture the start records (059 WelcomeViewModel starts the reboot toast on x64 only).
+    /// </summary>
+    public class PostRebootTests : IDisposable
+    {
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-reboot-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            UserSdb.Current.Sdb = null;
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            ProductBaseTests.Started.ClearRegistrations();
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        private static long ReturnsFromReboot()
+        {
+            using (Db db = UserSdb.Current.OpenDb())
+            {
+                return Sql.ExecuteScalar<long>(db, "SELECT COUNT(*) FROM SdCmdLogTbl WHERE EntryTypeI = " + (int)DbLog.EntryType.ReturnFromReboot);
+            }
+        }
+
+        /// <summary>
+        /// As App.StartupFramework starts the program after the reboot (its session on the command
+        /// line), then the post-reboot clean-up it registers: the session is the one named, and its
+        /// log records the return from the reboot. A run the reboot did not start records none.
+        /// </summary>
+        [Fact]
+        public void AfterTheReboot_TheReopenedSessionRecordsTheReturn()
+        {
+            string session = TestSession.Start(_Dir).FileNameInTemp;
+            UiProperties.Current.Dispose();
+            ProductBaseTests.Started.ClearRegistrations();
+
+            var c = new Alvovio.Diag.Framework.CmdLine(new[] { "-relaunch", session });
+            var sh = new StartupBrileRo(c);
+            sh.Initialize(new UiProperties("Alvovio Diagnostic Tool", c, UiDotNet.v35), RunMode.Compact);
+            sh.DetectInstalledProducts();
+            sh.DoReOpenSdb();
+
+            Assert.Equal(session, UserSdb.Current.Sdb.FileNameInTemp);
+            SdRebooter.IsRebooting = true;
+            SdRebooter.ExecutePostRebootTasks();
+            Assert.False(SdRebooter.IsRebooting);
+            Assert.Equal(1, ReturnsFromReboot());
+
+            BrileRoProperties.Current.InstanceCmdLine = new Alvovio.Diag.Framework.CmdLine(new string[0]);
+            SdRebooter.ExecutePostRebootTasks();
+            Assert.Equal(1, ReturnsFromReboot());
+        }
+
+        /// <summary>
+        /// App's worker removes the helper service before the program may end: without BrileRoSvc.exe
+        /// beside the program (no part builds it) the removal ends and does not throw.
+        /// </summary>
+        [Fact]
+        public void WithoutTheHelperService_ItsRemovalEnds()
+        {
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrileRoSvc.exe")));
+            new BrileRoSvc().Uninstall(false);
+        }
+
+        /// <summary>A 64-bit process runs on 64-bit Windows: the start records x64.</summary>
+        [Fact]
+        public void A64BitProcessRecordsX64()
+        {
+            Assert.True(Environment.Is64BitProcess);
+            var before = BrileRoProperties.Current.Architecture;
+            try
+            {
+                new StartupForWinOs().BackgroundInit();
+                Assert.Equal(Alvovio.Diag.Framework.SdOs.OsArchitecture.x64, BrileRoProperties.Current.Architecture);
+            }
+            finally
+            {
+                BrileRoProperties.Current.Architecture = before;
+            }
+        }
+    }
+}
