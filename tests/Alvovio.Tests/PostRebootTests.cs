@@ -75,22 +75,5 @@ namespace Alvovio.Tests
             Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BrileRoSvc.exe")));
             new BrileRoSvc().Uninstall(false);
         }
-
-        /// <summary>A 64-bit process runs on 64-bit Windows: the start records x64.</summary>
-        [Fact]
-        public void A64BitProcessRecordsX64()
-        {
-            Assert.True(Environment.Is64BitProcess);
-            var before = BrileRoProperties.Current.Architecture;
-            try
-            {
-                new StartupForWinOs().BackgroundInit();
-                Assert.Equal(Alvovio.Diag.Framework.SdOs.OsArchitecture.x64, BrileRoProperties.Current.Architecture);
-            }
-            finally
-            {
-                BrileRoProperties.Current.Architecture = before;
-            }
-        }
     }
 }

@@ -25,9 +25,9 @@ namespace Alvovio.Diag.Os.Startup
 			Process proc = null;
 
 
-			// A 64-bit process runs on 64-bit Windows; a 32-bit one does when it runs under WOW64
-			// (IsWow64Process of a null process asks about this one).
-			if (System.Environment.Is64BitProcess || WinApi.Process.IsWow64Process(proc))
+			// proc is always null here, so the result rests entirely on how IsWow64Process treats
+			// a null process.
+			if (WinApi.Process.IsWow64Process(proc))
 			{
 				BrileRoProperties.Current.Architecture = Alvovio.Diag.Framework.SdOs.OsArchitecture.x64;
 			}
