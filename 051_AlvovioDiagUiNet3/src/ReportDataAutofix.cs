@@ -179,10 +179,10 @@ namespace Alvovio.Diag.Ui.Net3 {
                 // Only this result type reruns automatically in the next session; every other
                 // reboot result asks the user.
                 var rebootMode = result.Result == AutofixResult.Type.SafeMode ? AppUi.RebootType.ReportBasedTakeaction : AppUi.RebootType.AskUser;
-                AppUi.Current.EnableReboot(rebootMode, result.IsReRun);
                 // Shutdown comes after EnableReboot so the reboot mode and rerun flag are set
-                // before the app exits.
-                AppUi.Current.Shutdown();
+                // before the app exits; a user who answers No stays in the report.
+                if (AppUi.Current.EnableReboot(rebootMode, result.IsReRun))
+                    AppUi.Current.Shutdown();
             }
         }
 

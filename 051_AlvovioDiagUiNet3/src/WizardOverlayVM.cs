@@ -55,6 +55,8 @@ namespace Alvovio.Diag.Ui.Net3
                 // change see the right page. Throws if value or its Step is null.
                 value.Step.SelectedPage = value;
                 Steps.SelectedItem = value.Step;
+                // a page of the same step raises no change of step
+                OnPropertyChanged("SelectedPage");
             }
         }
 
@@ -189,7 +191,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 foreach (WizardStep step in Steps)
                 {
-                    var page = step.NextVisiblePage;
+                    var page = step.FirstVisiblePage;
                     if (page != null)
                         return page;
                 }

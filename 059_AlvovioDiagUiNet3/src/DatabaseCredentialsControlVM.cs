@@ -30,6 +30,12 @@ namespace Alvovio.Diag.Ui.Net3
             get { return _DbCredModel.IsVisible; }
         }
 
+        /// <summary>The shared view's introduction: an options page has none above its fields.</summary>
+        public FrameworkElement TopSection
+        {
+            get { return null; }
+        }
+
         public DatabaseCredentialsControlVM(DbCredentialsControlModel dbCredModel)
         {
             _DbCredModel = dbCredModel;

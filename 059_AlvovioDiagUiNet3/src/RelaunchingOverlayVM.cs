@@ -43,6 +43,9 @@ namespace Alvovio.Diag.Ui.Net3
                      break;
 
                  case AppUi.RebootType.CleanupCompleted:
+                 // a fix that needed the reboot: its report, where it is run again or shows its result
+                 case AppUi.RebootType.ReportBasedTakeaction:
+                 case AppUi.RebootType.AskUser:
                      BrileRoUi3.Current.Navigate("Report_LT", null);
                      break;
             }

@@ -21,6 +21,7 @@ namespace Alvovio.Diag.Ui.Net3
         private readonly CheckableCollection<ProductItem> _DebuggableProducts = new CheckableCollection<ProductItem>();
         private readonly Dictionary<string, Set<CategoryType>> _Filters = new Dictionary<string, Set<CategoryType>>();
         private SelectProductStep _SelectProductStep;
+        private AdditionalOptionsStep _AdditionalOptionsStep;
         private ProductDataCollectionType _DataCollectionType;
         private bool _ChooseAdditionalFiles;
         private bool _EnableNextButton = true;
@@ -131,16 +132,16 @@ namespace Alvovio.Diag.Ui.Net3
                     break;
                 case Mode.CustomFilesOnly:
                     ChooseAdditionalFiles = true;
-                    Steps.Add(new AdditionalOptionsStep(this));
+                    Steps.Add(_AdditionalOptionsStep = new AdditionalOptionsStep(this));
                     break;
                 case Mode.CommonIssues:
                     Steps.Add(_SelectProductStep = new SelectProductStep(this));
-                    Steps.Add(new AdditionalOptionsStep(this));
+                    Steps.Add(_AdditionalOptionsStep = new AdditionalOptionsStep(this));
                     break;
                 default:
                     Steps.Add(_SelectProductStep = new SelectProductStep(this));
                     Steps.Add(new SelectDataStep(this));
-                    Steps.Add(new AdditionalOptionsStep(this));
+                    Steps.Add(_AdditionalOptionsStep = new AdditionalOptionsStep(this));
                     Steps.Add(new ReproduceStep(this));
                     break;
             }
@@ -230,11 +231,14 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Enables in the session the checked products' scans of the chosen categories, less the
-        /// filtered ones; true once done.
+        /// Applies the options pages' choices (products' options, additional files), then enables in
+        /// the session the checked products' scans of the chosen categories, less the filtered ones;
+        /// true once done.
         /// </summary>
         public bool ConfigureScan(BackgroundWorker bw)
         {
+            if (_AdditionalOptionsStep != null)
+                _AdditionalOptionsStep.Apply();
             var products = new List<string>();
             foreach (var product in _ScanProducts)
             {

@@ -1,3 +1,4 @@
+using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Xunit;
@@ -41,6 +42,37 @@ namespace Alvovio.Tests
             Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvents", "report.sdbz"));
             // the options the debug-logging run acts on
             Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugLoggingDisable"));
+        }
+
+        /// <summary>
+        /// A relaunch after a reboot (DoReOpenSdb: SdbFile.OpenFromRelaunch) goes on as the session its
+        /// file was made in, so the report's fixes (IsSameSession) are offered again.
+        /// </summary>
+        [Fact]
+        public void RelaunchGoesOnAsTheSessionOfItsFile()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "alvovio-relaunch-" + System.Guid.NewGuid().ToString("N"));
+            try
+            {
+                var before = TestSession.Start(dir);
+                before.Settings.Write(before);
+                string session = before.Settings.SessionId;
+                before.Dispose();
+
+                // the new run: a session id of its own, the file named on its command line
+                PingSingleton.Current.SessionId = SdGuid.Guid();
+                BrileRoProperties.Current.InstanceCmdLine = new Alvovio.Help.DC.Nix.CmdLine(new[] { "-relaunch", before.FileNameInTemp });
+                var after = new Alvovio.Help.DC.SdbFile().OpenFromRelaunch();
+                after.Dispose();
+
+                Assert.Equal(before.FileNameInTemp, after.FileNameInTemp);
+                Assert.Equal(session, after.Settings.SessionId);
+                Assert.Equal(session, PingSingleton.Current.SessionId);
+            }
+            finally
+            {
+                try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+            }
         }
     }
 }

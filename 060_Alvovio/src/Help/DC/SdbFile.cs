@@ -162,7 +162,8 @@ namespace Alvovio.Help.DC
       {
         // The run id goes first so any later telemetry from this session keeps the earlier session
         // id. The command line is restored before the debuglog check below, so that check sees the
-        // pre-restart options.
+        // pre-restart options. The settings name the session the file was made in.
+        Settings.Read(db);
         ReloadRunGuid(db);
         ReloadPrivateTempDir(db);
         ReloadWorkingDir(db);
@@ -184,9 +185,9 @@ namespace Alvovio.Help.DC
     {
       try
       {
-        // The current session id is the fallback, so a missing value keeps this run's id. Any read
-        // error is swallowed.
-        PingSingleton.Current.SessionId = DbVar.Get<string>( db, "Telemetry.SessionId.Sd", PingSingleton.Current.SessionId);
+        // The session the file was made in is the fallback (this run's id only when the file names
+        // none), so the relaunched run goes on as that session. Any read error is swallowed.
+        PingSingleton.Current.SessionId = DbVar.Get<string>( db, "Telemetry.SessionId.Sd", Settings.SessionId ?? PingSingleton.Current.SessionId);
         Ping.PingSeq = DbVar.Get<int>( db, "Telemetry.PingSeq.Sd", 0);
       }
       catch {}
