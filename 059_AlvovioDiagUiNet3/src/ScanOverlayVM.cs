@@ -250,7 +250,8 @@ namespace Alvovio.Diag.Ui.Net3
                 foreach (var category in GetScanCategories())
                 {
                     if (bw != null) bw.CheckForCancel();
-                    SdProdScan.EnableProductScans(db, category, products, _Filters);
+                    // a wizard that lists no products (threat scan, custom files) runs every product's scans of the category
+                    SdProdScan.EnableProductScans(db, category, _ScanProducts.Count == 0 ? null : products, _Filters);
                 }
             }
             return true;
