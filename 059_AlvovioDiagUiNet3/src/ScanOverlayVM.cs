@@ -257,13 +257,14 @@ namespace Alvovio.Diag.Ui.Net3
             return true;
         }
 
-        /// <summary>After the scan: the report can be saved and is shown.</summary>
+        /// <summary>After the scan: the report can be saved and is shown (under the wizard's last steps).</summary>
         public void OnScanComplete()
         {
             BrileRoUi3.Current.OpenReportFileStatus = OpenReportFileStatus.Done;
             FileMenu.EnableSaveMenu();
             BrileRoUi3.Current.AddSavePage();
             BrileRoUi3.Current.AddPage(new ReportPage());
+            BrileRoUi3.Current.Navigate(ReportPage.Name);
         }
     }
 }
