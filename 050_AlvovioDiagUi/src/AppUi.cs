@@ -26,7 +26,6 @@ namespace Alvovio.Diag.Ui
             DataCollection,
             BetweenHealthChecks,
             CleanupCompleted,
-            PublishReportOnStartup,
             RebootCommandAfterFix,
             ReportBasedTakeaction,
             WizProdReboot,
@@ -35,10 +34,14 @@ namespace Alvovio.Diag.Ui
             AfterRootKit,
             AfterSafeModeFail,
             RebootForSmr,
-            SmrThreatListRemoval,
             ThreatAnalysis,
             ThreatScan,
             ThreatsDetected,
+            // The reboot a page asks for under the name the page that resumes knows it by: the
+            // threat scan's rootkit reboot is the one the configuration page resumes (Scan), the
+            // threat removal's reboot the one after which the relaunch scans again (ThreatsDetected).
+            PublishReportOnStartup = Scan,
+            SmrThreatListRemoval = ThreatsDetected,
         }
 
         /// <summary>The buttons of the menu, named as the menu looks them up.</summary>

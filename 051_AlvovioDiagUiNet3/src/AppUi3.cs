@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Selects the page of that name; false when there is none.
+        /// Selects the page of that name (an overlay page opens its overlay); false when there is none.
         /// </summary>
         public override bool Navigate(string pageName)
         {
@@ -123,7 +123,8 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 if (page.Name == pageName)
                 {
-                    if (_Window != null) _Window.SelectedPage = page;
+                    if (page is NavBarOverlayPage) ((NavBarOverlayPage)page).DisplayOverlay();
+                    else if (_Window != null) _Window.SelectedPage = page;
                     return true;
                 }
             }
@@ -131,10 +132,19 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Selects the page of that name and hands it the sub command, when one is given.
+        /// Selects the page of that name and hands it the sub command, when one is given; an
+        /// overlay page opens its overlay for the sub command instead.
         /// </summary>
         public override bool Navigate(string pageName, string subCommand)
         {
+            foreach (var page in _Pages)
+            {
+                if (page.Name == pageName && page is NavBarOverlayPage && subCommand != null)
+                {
+                    page.ExecuteSubcommand(subCommand);
+                    return true;
+                }
+            }
             if (!Navigate(pageName)) return false;
             if (subCommand != null)
             {

@@ -97,6 +97,12 @@ namespace Alvovio.Diag.Ui.Net3
                         {
                             return;  // Application said no. Get out, and stay on current page.
                         }
+                        // An overlay page (Save) opens its overlay over the page shown.
+                        if (page is NavBarOverlayPage)
+                        {
+                            ((NavBarOverlayPage)page).DisplayOverlay();
+                            return;
+                        }
                     }
                     // A null or non-page parameter skips the check and clears the selection.
                     SelectedPage = page;

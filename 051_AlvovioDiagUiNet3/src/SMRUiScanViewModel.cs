@@ -26,6 +26,9 @@ namespace Alvovio.Diag.Ui.Net3 {
         [Localize]
         public ObservableCollection<SmrItem> SmrItemList { get; private set; }
         public virtual bool IsDisplayedDefintions { get { return true; } }
+        // the scan window shows the definitions and its Done button; the report pages' view models do not
+        public bool IsVisibleDefinitions { get { return true; } }
+        public bool IsVisibleCancelButton { get { return true; } }
         public virtual bool IsVisibleCopyButton { get { return true; } }
 
         public LtString RemoveButtonText { get; set; }

@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 return new RelayCommand(o =>
                 {
-                    AppUi.Current.Navigate(AppUi.Button.ERsScripts.ToString(), null);
+                    AppUi.Current.Navigate("SaveReport_LT", null);
                 });
             }
         }

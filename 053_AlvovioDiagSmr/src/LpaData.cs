@@ -290,7 +290,7 @@ namespace Alvovio.Diag.Smr
 			this.AddInsightGrid(db, InsightFilterType.Missing, "ThreatAnalysis_LT\\Files_LT\\MissingInaccessible_LT");
 			this.AddInsightGrid(db, InsightFilterType.Unsigned, "ThreatAnalysis_LT\\Files_LT\\WithoutValidSignature_LT");
 
-			new ScUserControlView(new ObjectName(), "ThreatAnalysis_LT\\Processes_LT", "SharedUi3.dll", "Alvovio.Diag.Ui.Net3.ThreatProcessesView").Write(db);
+			new ScUserControlView(new ObjectName(), "ThreatAnalysis_LT\\Processes_LT", "SharedUi3.dll", "Alvovio.Diag.Ui.Net3.ThreatProcessesPanel").Write(db);
 
 			ViewFileList files = new ViewTextFileList() { Format = FormatType.CompressedText, Groups = new List<string> { "LpaAutorun" }, Path = "ThreatAnalysis_LT\\AutorunFiles_LT", Source = new ObjectName() };
 			files.Write(db);

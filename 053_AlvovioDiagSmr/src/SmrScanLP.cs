@@ -713,7 +713,7 @@ namespace Alvovio.Diag.Smr
                     new ObjectName(),
                     "LoadPoint_LT\\Processes_LT",
                     "SharedUi3.dll",
-                    "Alvovio.Diag.Ui.Net3.LpaProcess").Write(db);
+                    "Alvovio.Diag.Ui.Net3.ThreatProcessesPanel").Write(db);
 
                 new ViewTextFileList()
                 {

@@ -154,6 +154,8 @@ namespace Alvovio.Diag.Ui.Net3
         public override void OnReportOpened()
         {
             OpenReportFileStatus = OpenReportFileStatus.Done;
+            using (Db db = App.Current.Sdb.OpenDb())
+                Smr.ThreatScanSettings.Read(db);
             FillProductList();
             AddPage(new HomePage());
             AddPage(new ReportPage());

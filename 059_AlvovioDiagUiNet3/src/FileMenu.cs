@@ -86,7 +86,11 @@ namespace Alvovio.Diag.Ui.Net3
 
         private static void UploadReport()
         {
-            var ul = new SfdcUploadWindowVM(App.Current.Sdb.FileNameOriginal, null, true);
+            // An opened report is sent as it is; a live session is saved first, where the save page
+            // saves it, and that file is sent.
+            string report = App.Current.Sdb.FileNameOriginal;
+            var ul = report != null ? new SfdcUploadWindowVM(report, null, true)
+                : new SfdcUploadWindowVM(System.IO.Path.Combine(BrileRo.DefaultSaveFolder, App.Current.GetSaveFilename()), null);
             ul.ShowDialog();
         }
 

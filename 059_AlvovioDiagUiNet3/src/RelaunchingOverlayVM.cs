@@ -38,6 +38,7 @@ namespace Alvovio.Diag.Ui.Net3
                      BrileRoUi3.Current.QueueOverlay(new ScanOverlayVM(ScanOverlayVM.Mode.DataCollection, false), false);
                      break;
 
+                 case AppUi.RebootType.Scan:
                  case AppUi.RebootType.ThreatsDetected:
                      BrileRoUi3.Current.QueueOverlay(new ScanOverlayVM(ScanOverlayVM.Mode.ThreatScan, false), false);
                      break;

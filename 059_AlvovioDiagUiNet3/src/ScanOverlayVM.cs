@@ -252,11 +252,13 @@ namespace Alvovio.Diag.Ui.Net3
             return true;
         }
 
-        /// <summary>After the scan: the report can be saved and is shown.</summary>
+        /// <summary>After the scan: the report can be saved and is shown; a threat scan adds its threat analysis.</summary>
         public void OnScanComplete()
         {
             BrileRoUi3.Current.OpenReportFileStatus = OpenReportFileStatus.Done;
             FileMenu.EnableSaveMenu();
+            if (ScanMode == Mode.ThreatScan)
+                BrileRoUi3.Current.AddThreatAnalysisPage();
             BrileRoUi3.Current.AddSavePage();
             BrileRoUi3.Current.AddPage(new ReportPage());
         }

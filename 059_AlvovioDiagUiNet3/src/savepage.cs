@@ -27,8 +27,10 @@ namespace Alvovio.Diag.Ui.Net3
             switch(command)
             {
             case "UpdateCase":
-                  // Works on a freshly created view model, not one already shown.
-                  CreateOverlayPage().UpdateCase();
+                  // The overlay is shown and goes on to the case.
+                  var overlay = CreateOverlayPage();
+                  AppUi3.Current.QueueOverlay(overlay);
+                  overlay.UpdateCase();
                   break;
 
             default:

@@ -69,6 +69,8 @@ namespace Alvovio.Diag.Ui
             _Application.ShutdownMode = ShutdownMode.OnExplicitShutdown;
 
             SdFactory.Register<IPostRebootCleanup, WindowsRebootCleanup>(TranslationContext.Minimal);
+            SdFactory.Register<Alvovio.Help.Factory.TCustomMessageBox, CustomMessageBox>();
+            SdFactory.Register<Alvovio.Help.Factory.TCustomMessageProgressBox, CustomMessageProgressBox>();
 
             var start = new StartupBrileRo(commandLine);
             BrileRoUi3.Current.Startup = start;
