@@ -2,6 +2,7 @@ using System;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Ui;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -43,6 +44,23 @@ namespace Alvovio.Tests
             var ex = Assert.Throws<SmrException>(() => ((SmrReturnCode)timeout).Check());
             Assert.Equal(timeout, ex.Code);
             Assert.Equal(SmrReturnCode.S_False, SmrReturnCode.S_False.Check());
+        }
+
+        [Fact]
+        public void ThreatRebootsResumeAfterTheRelaunch()
+        {
+            // The session keeps the reboot by name (RebootTypeStr) and the relaunch reads it back: the
+            // threat scan's rootkit reboot must be the one the configuration page resumes on (Scan), the
+            // removal's reboot the one after which the relaunch scans again (ThreatsDetected).
+            Assert.Equal(AppUi.RebootType.Scan, ReadBack(AppUi.RebootType.PublishReportOnStartup));
+            Assert.Equal(AppUi.RebootType.ThreatsDetected, ReadBack(AppUi.RebootType.SmrThreatListRemoval));
+        }
+
+        private static AppUi.RebootType ReadBack(AppUi.RebootType written)
+        {
+            AppUi.RebootType read;
+            Assert.True(Enum.TryParse(written.ToString(), out read));
+            return read;
         }
     }
 }

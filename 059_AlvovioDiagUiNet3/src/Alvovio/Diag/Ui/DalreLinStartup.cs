@@ -225,7 +225,7 @@ namespace Alvovio.Diag.Ui
                         // The debug wizard turns off the "was this helpful" prompt at exit.
                         BrileRoUi3.Current.SuppressWasHelpfulDlg = true;
                     }
-                    else if (App.Current.CmdLine.IsAnyScanCmd())
+                    else if (App.Current.CmdLine.IsAnyScanCmd() || App.Current.CmdLine.IsCmdLineOption(CmdLineOption.ThreatScan))
                     {
                         BrileRoUi3.Current.QueueOverlay(new ScanOverlayVM(ScanOverlayVM.Mode.AutoDetect));
                     }
@@ -235,6 +235,26 @@ namespace Alvovio.Diag.Ui
             BrileRoUi3.Current.NavigateFirst();
             _Application.MainWindow.Show();
             _Application.ShutdownMode = ShutdownMode.OnLastWindowClose;
+
+            // -LPA and -SPE open the load-point or PowerEraser window once the session's data is in.
+            if (App.Current.CmdLine.IsAnyCmdLineOption(CmdLineOption.LPA, CmdLineOption.SPE))
+                BrileRoUi3.Current.Startup.InitialDataCollectionCompleted.Subscribe((s, e) => ShowThreatTool());
+        }
+
+        /// <summary>
+        /// The threat analysis tool the command line names, in its window; a scan that asked for a
+        /// reboot ends the program, else the session with its results can be saved.
+        /// </summary>
+        private static void ShowThreatTool()
+        {
+            ToolModel tool = App.Current.CmdLine.IsCmdLineOption(CmdLineOption.LPA)
+                ? new ToolModel("LoadPointAnalysis_LT", "LoadPointAnalysisDescription_LT", typeof(LPAUiViewModel), () => App.HasLpaRun != null && App.HasLpaRun(), null)
+                : new SPEToolModel(null);
+            tool.Display();
+            if (SdRebooter.IsRebooting)
+                AppUi.Current.Shutdown();
+            else
+                FileMenu.EnableSaveMenu();
         }
 
         /// <summary>
