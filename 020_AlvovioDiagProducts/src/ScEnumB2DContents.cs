@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Products
     /// Finds the disk-storage folders listed in the catalogue database, then collects their
     /// directory listings and their two config files under separate groups.
     /// </summary>
-    class ScEnumB2DContents : Collector
+    public class ScEnumB2DContents : Collector
     {
         public Framework.CollectType CollectType { get; set; }
 

@@ -67,20 +67,8 @@ namespace Alvovio.Diag.Products
                     string ViewSiteSchedulePath = "DataByApplication_LT\\Alvovio_LT\\EV_LT\\EVSchedules_LT\\" + sitename + "\\SiteSchedules_LT";
                     EVUtils.AddFlowDocCreateClassView(Db, "EVSiteScheduleInfo." + index, "Alvovio.Diag.Framework.EVSiteScheduleInfo", "Alvovio.Diag.Products.ViewDocs.DominoDesktopPolicy.xaml", ViewSiteSchedulePath);
 
-                    EVTaskScheduleInfo evTaskScheduleInfo = new EVTaskScheduleInfo();
-
-                    // The task schedule document is built from the whole database, not from this
-                    // site, and is written once per site.
-                    string FileNameWithPath = EVUtils.WriteHTML(evTaskScheduleInfo.CreateDoc(Db), "EVTASK");
-
-                    ScHtmlCollector scHtmlCollector = new ScHtmlCollector
-                    {
-                        Name = "EVTask" + index,
-                        FileNameWithPath = FileNameWithPath,
-                        ViewPath = "DataByApplication_LT\\Alvovio_LT\\EV_LT\\EVSchedules_LT\\" + sitename + "\\TaskSchedules_LT",
-                    };
-                    // The HTML view is registered under this site's schedule path.
-                    scHtmlCollector.DirectCmd(new ObjectName(), null);
+                    // The task schedule document (EVUi3's EVTaskScheduleInfo) is registered under this site's schedule path.
+                    EVUtils.AddFlowDocCreateClassView(Db, "EVTaskScheduleInfo." + index, "Alvovio.Diag.Framework.EVTaskScheduleInfo", "Alvovio.Diag.Products.ViewDocs.DominoDesktopPolicy.xaml", "DataByApplication_LT\\Alvovio_LT\\EV_LT\\EVSchedules_LT\\" + sitename + "\\TaskSchedules_LT");
 
                     // This runs on every loop pass. See the note in the method on repeated alerts.
                     CheckTaskScheduleAlerts();

@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Products
     /// Collector that records the intranet zone site mappings and the intranet logon policy in a
     /// text file.
     /// </summary>
-    class ScTrustedSites: Collector
+    public class ScTrustedSites: Collector
     {
         #region Public Properties
         public override string ProgressOperation

@@ -341,6 +341,13 @@ namespace Alvovio.Diag.Framework
             logEntry.Write(Db);
         }
 
+        /// <summary>Logs the entry; with prependError its text begins with "Error: ".</summary>
+        public void Log(CmdLogEntry logEntry, bool prependError)
+        {
+            if (prependError) logEntry.Entry = "Error: " + logEntry.Entry;
+            Log(logEntry);
+        }
+
         public void Log(Exception ex, bool reportToAlvovio, string info)
         {
             if (reportToAlvovio) ex.ReportToAlvovio(info);

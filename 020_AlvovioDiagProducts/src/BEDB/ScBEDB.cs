@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Products.BEDB {
     /// property.
     /// </summary>
     [System.Windows.Markup.ContentProperty("BEDB_Commands")]
-    class ScBEDB : Collector {
+    public class ScBEDB : Collector {
 
         private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Idle;
 

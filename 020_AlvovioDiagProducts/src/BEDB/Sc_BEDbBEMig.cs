@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// <summary>
     /// Summary description for Sc_BEDbBEMig.
     /// </summary>
-    internal class Sc_BEDbBEMig : BEDbCmd    
+    public class Sc_BEDbBEMig : BEDbCmd    
     {
         #region Enums and Structs
         /// <summary>

@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Collects disk-backup devices attached to the local server from the backup database, stores
     /// one row per device folder and publishes them as grid views.
     /// </summary>
-    class Sc_BEDbBtoD : BEDbCmd
+    public class Sc_BEDbBtoD : BEDbCmd
     {
         /// <summary>
         /// {0} is the device type of the disk devices, {1} the server name and {2} the device type

@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Copies every data partition row from the backup database. The query has no server filter, so
     /// all partitions are included.
     /// </summary>
-    class Sc_BEDbDataPartition : BEDbCmd
+    public class Sc_BEDbDataPartition : BEDbCmd
     {
         const string BEDBQuery = @"SELECT DataPartition.PartitionID, DataPartition.PartitionName, DataPartition.PartitionGUID from DataPartition";
         /// <summary>

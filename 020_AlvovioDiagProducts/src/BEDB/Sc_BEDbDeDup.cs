@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Collects deduplication storage settings for the local server, together with the account name
     /// of the credential attached to the OST server device.
     /// </summary>
-    class Sc_BEDbDeDup : BEDbCmd
+    public class Sc_BEDbDeDup : BEDbCmd
     {
         /// <summary>
         /// The left join keeps configurations that have no credential. AccountName is then DBNull,

@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Records the SQL Server version, edition and catalogue data file for the named product or
     /// database, then shows a grid without the file columns.
     /// </summary>
-    class Sc_BEDbInstanceVersion : BEDbCmd
+    public class Sc_BEDbInstanceVersion : BEDbCmd
     {
         const string BEDBInstanceVersionQuery = @"SELECT @@version";
         const string BEDBInstanceEditionQuery = @"SELECT SERVERPROPERTY ('edition')";

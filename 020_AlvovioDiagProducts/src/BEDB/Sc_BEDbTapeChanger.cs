@@ -6,7 +6,7 @@ using Alvovio.Diag.Tables;
 
 namespace Alvovio.Diag.Products.BEDB
 {
-    internal class Sc_BEDbTapeChanger : BEDbCmd
+    public class Sc_BEDbTapeChanger : BEDbCmd
     {
         #region Queries
         /// <summary>

@@ -10,7 +10,7 @@ namespace Alvovio.Diag.Products.BEDB
     /// Reads the catalogue database's Version table into the local table and publishes a grid view
     /// over it.
     /// </summary>
-    class Sc_BEDbVersion : BEDbCmd
+    public class Sc_BEDbVersion : BEDbCmd
     {
         /// <summary>
         /// Column order here fixes the ordinal indexes below; reordering the SELECT requires
