@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Products
     /// <summary>
     /// Warns when the catalog database log grows past a fixed size.
     /// </summary>
-    class RptNBDBLogFileStatus : Reporter
+    public class RptNBDBLogFileStatus : Reporter
     {
         private string _Title = "NBDBLogFile_LT";
 

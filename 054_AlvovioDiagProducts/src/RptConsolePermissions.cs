@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Products
     /// <summary>
     /// defines a report to test console persmission
     /// </summary>
-    class RptConsolePermissions : Reporter
+    public class RptConsolePermissions : Reporter
     {
         string _Title = "PELVEZOConsolePermissions_LT";
 

@@ -1,10 +1,15 @@
 using System;
+using System.Data;
+using System.IO;
 using System.Linq;
 using System.Xaml;
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -38,21 +43,50 @@ namespace Alvovio.Tests
         [Fact]
         public void SsrXmlGivesItsInstallationRequirementsScan()
         {
-            Assert.True(ScansAre(new SSRProduct(), "InstallationRequirements"));
+            Assert.True(ScansAre(new SSRProduct(), "PreInstallation"));
         }
 
+        /// <summary>
+        /// A common-issues scan (health checks and best practices) of the media server runs its checks'
+        /// scripts with the collectors they read, and no data-collection scan.
+        /// </summary>
         [Fact]
-        public void BackupExecMediaServerAndRemoteAgentXmlsGiveTheirScans()
+        public void ACommonIssuesScanOfTheMediaServerRunsItsChecksWithTheCatalogueCollectors()
         {
-            Assert.True(ScansAre(new BE_MEDIA_SERVER(), "InstallReq", "BackupandRestore", "RogueHunter", "Installation", "EventLog", "Error", "Backup", "SecurityAndTools", "Config", "Install", "ProductFunctionality"));
-            Assert.True(ScansAre(new BE_REMOTE_AGENT(), "InstallReq"));
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-be-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                var ran = TestSession.RunScans(sdb, new BE_MEDIA_SERVER(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
+                Assert.Equal(new[] { "HealthCheck_LT", "BestPractice_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
+                using (Db db = sdb.OpenDb())
+                {
+                    var cmds = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToList();
+                    // the catalogue collector ran once (the best practices' named copy is a duplicate), and the checks that read its tables
+                    Assert.Single(cmds, c => c.EndsWith("ScBEDB.BEDB"));
+                    Assert.Contains(cmds, c => c.Contains("RHC_MisMatchedDevices"));
+                    Assert.Contains(cmds, c => c.Contains("RBP_DedupOnUSB"));
+                    // no server DBVersion value was collected here: RHC_BEDBSchema reports that it could not compare (Alert)
+                    var report = new Sql<SdRptTbl>(db);
+                    report.AddField(SdRptTbl.StatusI);
+                    report.Where.And(SdRptTbl.Source, SqlWhere.Operator.Like, "%RHC_BEDBSchema%");
+                    Assert.Equal((int)SdRptTbl.StatusType.Alert, report.ExecuteScalar<int>());
+                }
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
+                UiProperties.Current.Dispose();
+                sdb.Dispose();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
         }
 
         [Fact]
         public void NbuMasterAndMediaServerXmlsGiveTheirScans()
         {
-            Assert.True(ScansAre(new MasterServer(), "Install", "Product", "RHC"));
-            Assert.True(ScansAre(new MediaServer(), "Installation", "RHC"));
+            Assert.True(ScansAre(new MasterServer(), "ForSupport", "HealthCheck", "PreInstallation"));
+            Assert.True(ScansAre(new MediaServer(), "HealthCheck", "PreInstallation"));
         }
     }
 }

@@ -50,22 +50,31 @@ namespace Alvovio.Tests
             return product.ScanList.Select(s => s.Category).ToArray();
         }
 
+        /// <summary>
+        /// A standard data collection (basic logs and support data) of the server runs its log and support
+        /// scans (the configuration collectors' too) and no check; the site collector runs in it.
+        /// </summary>
         [Fact]
-        public void EVsProductXmlGivesItsScansWithScriptsOfItsClasses()
+        public void AStandardDataCollectionOfTheServerRunsItsLogAndSupportScans()
         {
-            Assert.Equal(new[] { ProdScan.CategoryType.ConfigurationProblemDetector, ProdScan.CategoryType.Basic, ProdScan.CategoryType.VaultStorageOffline }, ScanCategoriesWithScriptsOfTheProduct(new EV()));
+            ScanCategoriesWithScriptsOfTheProduct(new EV());
+            _Sdb = TestSession.Start(_Dir);
+            var ran = TestSession.RunScans(_Sdb, new EV(), ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport);
+            Assert.Equal(new[] { "ConfigurationProblemDetector_LT", "BasicLogs_LT", "ForSupport_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
+            using (var db = _Sdb.OpenDb())
+                Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>(), r => r[0].ToString().Contains("ScEVSiteInfo"));
         }
 
         [Fact]
         public void CAsProductXmlGivesItsScansWithScriptsOfItsClasses()
         {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.Basic }, ScanCategoriesWithScriptsOfTheProduct(new CA()));
+            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new CA()));
         }
 
         [Fact]
         public void DAsProductXmlGivesItsScansWithScriptsOfItsClasses()
         {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.Basic }, ScanCategoriesWithScriptsOfTheProduct(new DA()));
+            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new DA()));
         }
 
         [Fact]

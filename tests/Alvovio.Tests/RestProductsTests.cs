@@ -59,9 +59,9 @@ namespace Alvovio.Tests
             try
             {
                 var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
-                    Category.Prerequisites, Category.Configuration, Category.ManSchedScanner, Category.CategoryAccessPermission, Category.Performance, Category.Settings);
-                Assert.Equal(new[] { "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[0]);
-                Assert.Equal(new[] { "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam" }, scans[2]);
+                    Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
+                Assert.Equal(new[] { "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
+                Assert.Equal(new[] { "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
             }
             finally
             {
@@ -95,8 +95,9 @@ namespace Alvovio.Tests
         {
             var product = new Syvenor::Alvovio.Diag.Products.Syvenor();
             product.Init(new ObjectName("RestProductsTests"));
-            var scans = Scans(product, "Syvenor.dll", Category.ProductStatus, Category.Virus_Sig, Category.Licensing, Category.ProdIssues, Category.System);
-            Assert.Equal(new[] { "ScLiveUpdateParser", "ScLatestVersion", "RHC_LatestVersion", "RHC_SecurityAdvisories" }, scans[0]);
+            var scans = Scans(product, "Syvenor.dll", Category.ForSupport, Category.HealthCheck, Category.ProactiveServices);
+            Assert.Equal(new[] { "ScLiveUpdateParser", "ScLatestVersion", "GetAlphaNumericVersion" }, scans[0]);
+            Assert.Equal(new[] { "ScLiveUpdateParser", "ScLatestVersion", "RHC_LatestVersion", "RHC_SecurityAdvisories", "RptDefs", "RptLicenseState", "SYVENOR_DebugOn" }, scans[1]);
         }
 
         /// <summary>
@@ -112,18 +113,40 @@ namespace Alvovio.Tests
             Assert.Equal("InvalidVIPFile_LT", status.Result);
         }
 
+        /// <summary>
+        /// A common-issues scan (health checks and best practices) of VIP Access runs its health check,
+        /// whose services collector stores what its report reads, and not its pre-installation scan.
+        /// </summary>
         [Fact]
-        public void VipAccesssXmlGivesItsScans()
+        public void ACommonIssuesScanOfVipAccessRunsItsServicesCheck()
         {
-            var scans = Scans(new VipAccess::Alvovio.Diag.Products.VipAccess { Status = ProductStatus.Installed }, "VipAccess.dll", Category.OsCheck, Category.Products);
-            Assert.Equal(new[] { new[] { "RptInstallReq" }, new[] { "RptVipServices" } }, scans);
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                var ran = TestSession.RunScans(sdb, new VipAccess::Alvovio.Diag.Products.VipAccess(), Category.HealthCheck, Category.BestPractice);
+                Assert.Equal(new[] { false, true }, ran.Values);
+                using (Db db = sdb.OpenDb())
+                {
+                    var cmds = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
+                    Assert.Contains(cmds, c => c.Contains("GetVipServices"));
+                    Assert.Contains(cmds, c => c.Contains("RptVipServices"));
+                }
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
+                UiProperties.Current.Dispose();
+                sdb.Dispose();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
         }
 
         [Fact]
         public void MsftExchangesXmlGivesItsBackupScan()
         {
-            var scans = Scans(new Alvovio.Diag.Products.MsftExchange { Status = ProductStatus.Installed }, "MsftExchange.dll", Category.CT_NONE);
-            Assert.Equal(new[] { "RBP_RecentBackup", "RBP_AdminToolVersion", "RBP_BackupInProgress", "RBP_MountState", "RBP_BackupRights" }, scans.Single());
+            var scans = Scans(new Alvovio.Diag.Products.MsftExchange { Status = ProductStatus.Installed }, "MsftExchange.dll", Category.ForSupport, Category.BestPractice);
+            Assert.Equal(new[] { "ScExchangeCmds", "RBP_RecentBackup", "RBP_AdminToolVersion", "RBP_BackupInProgress", "RBP_MountState", "RBP_BackupRights" }, scans[1]);
         }
     }
 }

@@ -70,9 +70,10 @@ namespace Alvovio.Tests
             plugin.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SEE.dll"), "Init");
             Assert.Equal(new[] { "SeeClient", "SeeConsole", "SeeServer" }, plugin.PluginList.Select(p => p.ShortName).OrderBy(n => n));
             var product = (ProductWrite)plugin.PluginList.Single(p => p.ShortName == "SeeServer");
-            var script = Scripts(product, "SEE.dll", "Central_Management_Server").Single();
-            Assert.Equal(new[] { "ScServerServices", "SeeServerInfo" }, script.Collectors.Select(c => c.GetType().Name));
-            Assert.Equal("RptServerServices", script.Reporters.Single().GetType().Name);
+            var scripts = Scripts(product, "SEE.dll", "ForSupport", "HealthCheck");
+            Assert.Equal(new[] { "ScServerServices", "SeeServerInfo" }, scripts[0].Collectors.Select(c => c.GetType().Name));
+            Assert.Equal("ScServerServices", scripts[1].Collectors.Single().GetType().Name);
+            Assert.Equal("RptServerServices", scripts[1].Reporters.Single().GetType().Name);
         }
 
         /// <summary>

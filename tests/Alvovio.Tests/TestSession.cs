@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
@@ -38,6 +42,37 @@ namespace Alvovio.Tests
             var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
             new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
             return sdb;
+        }
+
+        /// <summary>
+        /// A scan of the product as the program runs one: its row and ProductFromXml's scans written as
+        /// ProductWrite.Write writes them, the categories the scan wizard's mode enables set to run
+        /// (SdProdScan.EnableProductScans), then the script engine; gives each scan's title and whether it ran.
+        /// </summary>
+        internal static Dictionary<string, bool> RunScans(DbFile sdb, ProductWrite product, params ProdScan.CategoryType[] mode)
+        {
+            // the engine loads each script from the product's assembly in the program's folder
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, _BinDir);
+            product.Status = ProductStatus.Installed;
+            ProductFromXml.Parse(product);
+            using (Db db = sdb.OpenDb())
+            {
+                var prod = new SdProd { Name = product.ShortName, ShortName = product.ShortName, Status = ProductStatus.Installed, IsDisplayed = true, Source = new ObjectName(product.ShortName) };
+                prod.Write(db);
+                foreach (var scan in product.ScanList)
+                    scan.Write(db, prod.RowId, product.ShortName);
+                foreach (var category in mode)
+                    SdProdScan.EnableProductScans(db, category, new[] { product.ShortName });
+            }
+            ScriptEngine.Current.Start(false);
+            using (Db db = sdb.OpenDb())
+                return Enumerable.ToDictionary(product.ScanList, s => s.Title, s =>
+                {
+                    var status = new Sql<SdProdScanTbl>(db);
+                    status.AddField(SdProdScanTbl.StatusI);
+                    status.Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.Equal, s.RowId);
+                    return status.ExecuteScalar<int>() == (int)SdProdScanTbl.StatusType.HasRun;
+                });
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Alvovio.Diag.Products.SEE.Client
     using Framework;
     using Os;
 
-    internal class RptClientServices : RptServices
+    public class RptClientServices : RptServices
     {
         public RptClientServices()
             : base(ClientServices.List)

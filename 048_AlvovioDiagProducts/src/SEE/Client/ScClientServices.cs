@@ -3,7 +3,7 @@ namespace Alvovio.Diag.Products.SEE.Client
     using System.Collections.Generic;
     using Os;
 
-    internal class ScClientServices : ScProductServices
+    public class ScClientServices : ScProductServices
     {
         protected override List<ScService> Services
         {

@@ -18,7 +18,7 @@ namespace Alvovio.Diag.Products.SEE.Server
         };
     }
 
-    internal class ScServerServices : ScProductServices
+    public class ScServerServices : ScProductServices
     {
         protected override List<ScService> Services
         {
@@ -26,7 +26,7 @@ namespace Alvovio.Diag.Products.SEE.Server
         }
     }
 
-    internal class RptServerServices : RptServices
+    public class RptServerServices : RptServices
     {
         private const string TitleStr = "Are the Endpoint Encryption Management Server services running?";
         public override string TitleForReporting
