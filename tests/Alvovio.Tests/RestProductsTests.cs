@@ -36,7 +36,9 @@ namespace Alvovio.Tests
                 Assert.Equal(dll, file.ResourceFile);
                 var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
                 var items = script.Collectors.Cast<object>().Concat(script.DataFormatters).Concat(script.Reporters).ToList();
-                Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
+                // the product's classes, or a collector of a product it references whose data its checks read
+                Assert.All(items, item => Assert.Contains(item.GetType().Assembly.GetName().Name,
+                    product.Assembly.GetReferencedAssemblies().Select(r => r.Name).Concat(new[] { product.Assembly.GetName().Name })));
                 return items.Select(item => item.GetType().Name).ToArray();
             }).ToArray();
         }
@@ -60,8 +62,8 @@ namespace Alvovio.Tests
             {
                 var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
                     Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
-                Assert.Equal(new[] { "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
-                Assert.Equal(new[] { "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
+                Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
+                Assert.Equal(new[] { "ScExchangeCmds", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
             }
             finally
             {
