@@ -53,6 +53,8 @@ namespace Alvovio.Tests
         [Fact]
         public void ACommonIssuesScanOfTheMediaServerRunsItsChecksWithTheCatalogueCollectors()
         {
+            Assert.True(ScansAre(new BE_MEDIA_SERVER(), "BasicLogs", "ForSupport", "HealthCheck", "BestPractice", "PreInstallation"));
+            Assert.True(ScansAre(new BE_REMOTE_AGENT(), "PreInstallation"));
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-be-" + Guid.NewGuid().ToString("N"));
             DbFile sdb = TestSession.Start(dir);
             try
