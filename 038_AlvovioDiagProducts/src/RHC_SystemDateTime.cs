@@ -298,7 +298,7 @@ namespace Alvovio.Diag.Products
         private void AddTests(SdRptTbl.StatusType status, double seconds_off, double actual_seconds_off)
         {
             var dt = DateTime.Now;
-            var timezone = DbVar.Get(Db, "TimeZone.Sd", "Unknown_LT");
+            var timezone = DbVar.Get(Db, "Sd.TimeZone", "Unknown_LT");
             var secondsOffset = DbVar.Get(Db, "LocalTimeSecondsOffsetFromUtc", 0L);
             double hrsOffset = (double)secondsOffset/3600;
             // The positive sign is added by hand because doubles print only the minus. For

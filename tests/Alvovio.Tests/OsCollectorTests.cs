@@ -1,5 +1,9 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
@@ -150,6 +154,72 @@ namespace Alvovio.Tests
         {
             Assert.Equal("corp.example", DomainUser.ResolveDomainFromUPN("jane.doe@corp.example"));
             Assert.Equal(string.Empty, DomainUser.ResolveDomainFromUPN("jane.doe"));
+        }
+
+        /// <summary>
+        /// MsftOs, loaded as the program loads a product (its XML read by ProductFromXml), has a scan per
+        /// category; a data collection of logs only (the wizard's BasicLogs) runs the OS's basic-logs scan
+        /// alone, whose event log collectors run and write the event viewer's views, and no other scan.
+        /// </summary>
+        [Fact]
+        public void LogsOnlyRunsTheOsProductsBasicLogsScanAlone()
+        {
+            using (new ProductBaseTests.Started())
+            {
+                var os = new MsftOs();
+                os.Init(new ObjectName());
+                os.Load(new ObjectName());
+                Assert.Equal(new[] { "BasicLogs", "ForSupport", "ExtendedForSupport", "HealthCheck", "BestPractice", "PreInstallation" },
+                    os.ScanList.Select(s => s.Category.ToString()));
+                using (var db = UserSdb.Current.OpenDb())
+                    SdProdScan.EnableProductScans(db, ProdScan.CategoryType.BasicLogs, new[] { os.ShortName });
+                ScriptEngine.Current.Start(false);
+
+                using (var db = UserSdb.Current.OpenDb())
+                {
+                    var scans = new Sql<SdProdScanTbl>(db);
+                    scans.AddFields(SdProdScanTbl.CategoryI, SdProdScanTbl.StatusI);
+                    scans.Where.And(SdProdScanTbl.ProdRowIdFK, SqlWhere.Operator.Equal, os.RowId);
+                    var status = scans.ExecuteRows().Rows.Cast<DataRow>().ToDictionary(r => (ProdScan.CategoryType)Convert.ToInt32(r[0]), r => (SdProdScanTbl.StatusType)Convert.ToInt32(r[1]));
+                    Assert.Equal(SdProdScanTbl.StatusType.HasRun, status[ProdScan.CategoryType.BasicLogs]);
+                    Assert.All(status.Where(s => s.Key != ProdScan.CategoryType.BasicLogs), s => Assert.NotEqual(SdProdScanTbl.StatusType.HasRun, s.Value));
+                    // the System and Application logs' collectors ran (Mono keeps no Windows event log entry to copy)
+                    var ran = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where RunStatusI = " + (int)SdCmdTbl.Status.RanOk).Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToList();
+                    Assert.Contains("Alvovio.Diag.Os.ScEventLog.System", ran);
+                    Assert.Contains("Alvovio.Diag.Os.ScEventLog.Application", ran);
+                    Assert.DoesNotContain(ran, r => r.Contains("SystemForSupport"));
+                    var views = new Sql<SdViewPathTbl>(db);
+                    views.AddFields(SdViewPathTbl.Path);
+                    Assert.Contains(@"Os_LT\EventViewer_LT\Reports_LT\Errors_LT", views.ExecuteRows().Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+                }
+            }
+        }
+
+        /// <summary>
+        /// RHC_SystemDateTime's time zone line names the zone the system collector stored at the start
+        /// (Sd.TimeZone), not Unknown.
+        /// </summary>
+        [Fact]
+        public void SystemDateTimeCheckShowsTheTimeZoneTheSystemCollectorStored()
+        {
+            using (new ProductBaseTests.Started())
+            {
+                string zone;
+                using (var db = UserSdb.Current.OpenDb())
+                {
+                    zone = DbVar.Get(db, "Sd.TimeZone", string.Empty);
+                    // the clock's offset, as ScDateTimeAccuracy stores it
+                    DbVar.Set(db, "TimeOffBySeconds", 30d, new ObjectName());
+                }
+                Assert.Equal(TimeZone.CurrentTimeZone.StandardName, zone);
+
+                var check = new RHC_SystemDateTime { Name = "Os", ErrorThreshold = 8, WarningThreshold = 2 };
+                check.DirectCmd(new ObjectName());
+                var tests = (System.Collections.Generic.List<RptTest>)typeof(Reporter).GetField("RptTestList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(check);
+                string line = ((RptTestSingleCol)tests.Single(t => t.Id == "TimeZone")).Col1.ToString();
+                Assert.Contains(zone, line);
+                Assert.DoesNotContain("Unknown_LT", line);
+            }
         }
     }
 }
