@@ -17,6 +17,8 @@ namespace Alvovio.Diag.Os
             CultureInfo culture = CultureInfo.CurrentCulture;
             _Culture.EnglishCulture = culture.EnglishName;
             _Culture.IsoLang = culture.TwoLetterISOLanguageName;
+            OsInfo.Current.OsEnglishName = _Culture.EnglishCulture;
+            OsInfo.Current.OsIsoLang = _Culture.IsoLang;
         }
 
         public override SdCmdTbl.Status Run()

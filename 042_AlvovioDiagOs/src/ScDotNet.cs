@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
+using Alvovio.Help.DC;
 using Microsoft.Win32;
 
 namespace Alvovio.Diag.Os
@@ -35,6 +36,9 @@ namespace Alvovio.Diag.Os
                 }
             }
             dotNet.IsInstalled = dotNet.VersionList.Count > 0;
+            OsInfo.Current.DotNet = string.Join(",", dotNet.VersionList);
+            OsInfo.Current.DotNetMax = dotNet.MaxVersion;
+            OsInfo.Current.DotNetClr = System.Environment.Version.ToString();
             Sql.TransactionBegin(Db);
             dotNet.Write(Db);
             Sql.TransactionEnd(Db);

@@ -210,6 +210,7 @@ namespace Alvovio.Diag.Os
             OsInfo.Current.OsType = sdSystem1.OsType.ToString();
             OsInfo.Current.OsPlatformType = sdSystem1.PlatformType.ToString();
             OsInfo.Current.OsArch = sdSystem1.Architecture.ToString();
+            OsInfo.Current.OsServicePack = sdSystem1.ServicePack;
             DbVar.Set<int>(db, "Architecture.Os", (int)sdSystem1.Architecture, onThis);
             DbVar.Set<int>(db, "Architecture.Os", (int)sdSystem1.Architecture, onThis);
             DbVar dbVar = new DbVar(db);
