@@ -158,8 +158,9 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// MsftOs, loaded as the program loads a product (its XML read by ProductFromXml), has a scan per
-        /// category; a data collection of logs only (the wizard's BasicLogs) runs the OS's basic-logs scan
-        /// alone, whose event log collectors run and write the event viewer's views, and no other scan.
+        /// category, each with its script; a data collection of logs only (the wizard's BasicLogs) runs
+        /// the OS's basic-logs scan alone, whose event log collectors run and write the event viewer's
+        /// views, and no other scan.
         /// </summary>
         [Fact]
         public void LogsOnlyRunsTheOsProductsBasicLogsScanAlone()
@@ -171,6 +172,9 @@ namespace Alvovio.Tests
                 os.Load(new ObjectName());
                 Assert.Equal(new[] { "BasicLogs", "ForSupport", "ExtendedForSupport", "HealthCheck", "BestPractice", "PreInstallation" },
                     os.ScanList.Select(s => s.Category.ToString()));
+                // each scan's script loads as the script loader loads it from MsftOs.dll
+                foreach (var file in os.ScanList.SelectMany(s => s.ScriptFileList))
+                    Assert.NotEmpty(((Script)System.Xaml.XamlServices.Load(os.Assembly.GetManifestResourceStream(file.ResourceName))).Collectors);
                 using (var db = UserSdb.Current.OpenDb())
                     SdProdScan.EnableProductScans(db, ProdScan.CategoryType.BasicLogs, new[] { os.ShortName });
                 ScriptEngine.Current.Start(false);
@@ -183,7 +187,7 @@ namespace Alvovio.Tests
                     var status = scans.ExecuteRows().Rows.Cast<DataRow>().ToDictionary(r => (ProdScan.CategoryType)Convert.ToInt32(r[0]), r => (SdProdScanTbl.StatusType)Convert.ToInt32(r[1]));
                     Assert.Equal(SdProdScanTbl.StatusType.HasRun, status[ProdScan.CategoryType.BasicLogs]);
                     Assert.All(status.Where(s => s.Key != ProdScan.CategoryType.BasicLogs), s => Assert.NotEqual(SdProdScanTbl.StatusType.HasRun, s.Value));
-                    // the System and Application logs' collectors ran (Mono keeps no Windows event log entry to copy)
+                    // the System and Application logs' collectors ran
                     var ran = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where RunStatusI = " + (int)SdCmdTbl.Status.RanOk).Rows.Cast<DataRow>().Select(r => r[0].ToString()).ToList();
                     Assert.Contains("Alvovio.Diag.Os.ScEventLog.System", ran);
                     Assert.Contains("Alvovio.Diag.Os.ScEventLog.Application", ran);
