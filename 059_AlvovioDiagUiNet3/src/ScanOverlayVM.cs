@@ -245,6 +245,8 @@ namespace Alvovio.Diag.Ui.Net3
                 if (product.IsChecked == true)
                     products.Add(product.ShortName);
             }
+            // the OS product is not listed: its scans run with the chosen products'
+            products.Add("MsftOs");
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 foreach (var category in GetScanCategories())
