@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Products
     /// <summary>
     /// Lets the Enforce reporters run only when the stored Oracle credential is present and valid.
     /// </summary>
-    class IsPsReportRun : IfReporter
+    public class IsPsReportRun : IfReporter
     {
         public override string ShortName { get { return "Enforce"; } }
 

@@ -90,6 +90,47 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void TheProactiveServiceScanOfAnEnforceServerRunsPsEnforceWhichEndsWithoutItsDatabaseCredential()
+        {
+            const string root = "/opt/AlvovioDLP";
+            bool made = !Directory.Exists(root);
+            Directory.CreateDirectory(Path.Combine(root, "Protect"));
+            File.WriteAllText(Path.Combine(root, "Protect/manager.ver"), "14.5.0.24034\n");
+            SdFactory.ClearInstance<ProxyProperties>(null);
+            try
+            {
+                using (new ProductBaseTests.Started())
+                {
+                    IProductPlugin enforce = PelnoFenucts.Current.Plugins["Enforce"];
+                    Assert.True(enforce.IsInstalled);
+                    // as the proactive-service wizard enables its categories (ScanOverlayVM.GetScanCategories)
+                    using (var db = UserSdb.Current.OpenDb())
+                    {
+                        SdProdScan.EnableProductScans(db, Alvovio.Diag.Database.ProdScan.CategoryType.ProactiveServices, new[] { "Enforce" });
+                        SdProdScan.EnableProductScans(db, Alvovio.Diag.Database.ProdScan.CategoryType.HealthCheck, new[] { "Enforce" });
+                    }
+                    ScriptEngine.Current.Start(false);
+
+                    using (var db = UserSdb.Current.OpenDb())
+                    {
+                        // no Oracle credential was given: PsEnforce ends in its own failure path, and the reports it gates do not run
+                        Assert.Equal((long)SdCmdTbl.Status.CredentialInvalid, Convert.ToInt64(Sql.ExecuteRows(db,
+                            "select RunStatusI from SdCmdTbl where Source_LTH like '%.PsEnforce%'").Rows[0][0]));
+                        Assert.Equal((long)SdCmdTbl.Status.RanOk, Convert.ToInt64(Sql.ExecuteRows(db,
+                            "select RunStatusI from SdCmdTbl where Source_LTH like '%.IsPsReportRun%'").Rows[0][0]));
+                        Assert.Equal(0, Sql.ExecuteRows(db, "select * from SdCmdTbl where Source_LTH like '%.RPS_%'").Rows.Count);
+                    }
+                }
+            }
+            finally
+            {
+                SdFactory.ClearInstance<ProxyProperties>(null);
+                if (made)
+                    Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void ADetectionServerVersionGivesTheBuildIdOfItsMajorMinor()
         {
             var detection = new Detection { Version = "12.0.1.01064" };
