@@ -73,4 +73,20 @@ namespace Alvovio.Diag.Ui.Net3
             throw new NotSupportedException();
         }
     }
+
+    /// <summary>
+    /// Collapsed when the bound value is true, else visible.
+    /// </summary>
+    public class BoolToVisibilityCollapsedConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is bool && (bool)value ? Visibility.Collapsed : Visibility.Visible;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+    }
 }

@@ -34,6 +34,23 @@ namespace Alvovio.Diag.Ui.Net4
       }
     }
 
+    private string _Mesg;
+    /// <summary>
+    /// Why the document could not be made, shown above the message.
+    /// </summary>
+    public string Mesg
+    {
+      get
+      {
+        return _Mesg;
+      }
+      set
+      {
+        _Mesg = value;
+        OnPropertyChanged("Mesg");
+      }
+    }
+
     private int _ProgressValue;
     public int ProgressValue
     {
@@ -124,6 +141,7 @@ namespace Alvovio.Diag.Ui.Net4
       if (_PsWordDocResult == null || _PsWordDocResult.Status != PsResult.StatusType.PASS)
       {
         string status = _PsWordDocResult == null ? "An unknown error occured while trying to create the Word document." : _PsWordDocResult.Mesg;
+        Mesg = status;
         SdMessageBox.Show(status);
         return;
       }
@@ -195,6 +213,21 @@ namespace Alvovio.Diag.Ui.Net4
         SdMessageBox.Show("An error occured while trying to copy the file.");
 
         return false;
+      }
+    }
+
+    #endregion
+
+    #region Edit Command
+
+    /// <summary>
+    /// Opens the document made, in its temporary folder, in the program that edits it.
+    /// </summary>
+    public ICommand EditWordCmd
+    {
+      get
+      {
+        return new RelayCommand(o => Process.LaunchFileOrURL(_PsWordDocResult.File, SystemView.Normal));
       }
     }
 

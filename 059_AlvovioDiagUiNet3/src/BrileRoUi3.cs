@@ -160,6 +160,9 @@ namespace Alvovio.Diag.Ui.Net3
             AddThreatAnalysisPage();
             if (new Smr.LpaStatus().Status != Smr.LpaStatus.StatusType.NotRun) AddPage(new LpaPage());
             if (new Smr.SpeStatus().IsReportSaved) AddPage(new SpePage());
+            // the products' proactive-service reports of the opened report, and the tabs of its services
+            foreach (var plugin in App.Current.ProductPlugins.Values) plugin.OnSavedReportOpened();
+            ProactiveServiceTabs.Add(this, true);
             NavigateFirst();
         }
 

@@ -259,6 +259,7 @@ namespace Alvovio.Diag.Ui.Net3
             FileMenu.EnableSaveMenu();
             BrileRoUi3.Current.AddSavePage();
             BrileRoUi3.Current.AddPage(new ReportPage());
+            ProactiveServiceTabs.Add(BrileRoUi3.Current, false);
         }
     }
 }

@@ -58,11 +58,22 @@ namespace Alvovio.Help
             _ClassName = className;
         }
 
+        /// <summary>
+        /// A class the assembly does not hold (or an action that fails) is reported, as the products
+        /// report a UI extension they cannot load, and the click does nothing more.
+        /// </summary>
         public override void RunAction(string id)
         {
-            var item = Find(MenuItems, id);
-            var action = ObjectFactory.CreateFromFile<IAction<CustomMenuItem>>(Path.Combine(BrileRoProperties.Current.ExecutionDir, _Dll), _ClassName);
-            action.Run(item);
+            try
+            {
+                var item = Find(MenuItems, id);
+                var action = ObjectFactory.CreateFromFile<IAction<CustomMenuItem>>(Path.Combine(BrileRoProperties.Current.ExecutionDir, _Dll), _ClassName);
+                action.Run(item);
+            }
+            catch (System.Exception ex)
+            {
+                ex.ReportToAlvovio();
+            }
         }
     }
 }

@@ -77,6 +77,11 @@ namespace Alvovio.Diag.Ui
             start.DetectInstalledProducts();
             BrileRoUi3.Current.FillProductList();
 
+            // The proactive services' Word export: SharedUi4's WordDoc, loaded by name as CreateWordDocVM loads it.
+            var wordDocDll = System.IO.Path.Combine(BrileRoProperties.Current.ExecutionDir, "SharedUi4.dll");
+            if (System.IO.File.Exists(wordDocDll))
+                BrileRoUi3.Current.PsWordDoc = Alvovio.Help.Factory.ObjectFactory.CreateFromFile<IPsWordDoc>(wordDocDll, "Alvovio.Diag.Ui.Net4.WordDoc");
+
             // The brand set here is read later by InitMenu, CreateMainUi and
             // ShowExitFeedbackDialog, so it must be set before the run-mode switch.
             if (ApplicationSettings.IsConsumerMode())
