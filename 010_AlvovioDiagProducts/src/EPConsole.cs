@@ -364,6 +364,14 @@ namespace Alvovio.Diag.Products
 															"Alvovio.Diag.Products.EPConsoleAdvDebugOptsVM");
         }
 
+        public override bool HasDebugLogging
+        {
+            get
+            {
+                return this.IsInstalled;
+            }
+        }
+
         public override bool HasAdvancedDebugOptions
         {
             get

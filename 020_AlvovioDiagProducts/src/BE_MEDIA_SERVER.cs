@@ -248,6 +248,11 @@ namespace Alvovio.Diag.Products
             get { return IsInstalled; }
         }
 
+        public override Help.IAdvancedDebugOptionsUi CreateAdvancedDebugOptionsUi()
+        {
+            return CreateUi<Help.IAdvancedDebugOptionsUi>("BackupExecUi3.dll", "Alvovio.Diag.Products.BE_DebugViewModel");
+        }
+
         public override Help.DebugModel CurrentDebugSettings
         {
             get {

@@ -49,6 +49,27 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void AnInstalledConsoleIsListedForDebugLoggingAsItOffersItsDebugOptions()
+        {
+            // the scan wizard lists a product for debug logging, and -DebugLogging* sets it, only when it says HasDebugLogging
+            IProductPlugin installed = new EPConsole { Status = ProductStatus.Installed, Version = "14.3.558.0000" };
+            Assert.True(installed.HasAdvancedDebugOptions);
+            Assert.True(installed.HasDebugLogging);
+            IProductPlugin absent = new EPConsole { Status = ProductStatus.NotInstalled, Version = "14.3.558.0000" };
+            Assert.False(absent.HasDebugLogging);
+        }
+
+        [Fact]
+        public void AClickOnTheConsolesProactiveServiceEntryEndsInItsFailurePath()
+        {
+            new ConsoleUiProperties();
+            // the entry EpConsoleToolsMenu adds to the Proactive Service menu; EPConsoleUi3.dll holds no EpConsolePsMenuItem
+            var entry = new Ui3MenuItem(EPConsole.ProductShortName, "EPConsoleUi3.dll", "Alvovio.Diag.Products.EpConsolePsMenuItem",
+                new CustomMenuItem { LTID = EPConsole.ProductName });
+            entry.RunAction(EPConsole.ProductName);
+        }
+
+        [Fact]
         public void ProductXmlGivesItsScansAndEachScriptLoadsTheProductsReports()
         {
             var product = new EPConsole { Status = ProductStatus.Installed };

@@ -18,7 +18,7 @@ namespace Alvovio.Diag.Products
     }
 
     [Localize]
-    public class BE_DebugViewModel : UserControlViewModel<BE_DebugDlg>, IDebugUi
+    public class BE_DebugViewModel : UserControlViewModel<BE_DebugDlg>, IDebugUi, IAdvancedDebugOptionsUi
     {
         public DebugModel DebugConfig
         {
@@ -60,5 +60,24 @@ namespace Alvovio.Diag.Products
         {
             return this.BEDebugModel.ToString();
         }
+
+        #region IAdvancedDebugOptionsUi Members (the media server's advanced debug options, BE_MEDIA_SERVER.CreateAdvancedDebugOptionsUi)
+
+        public void LoadFrom(DebugModel model)
+        {
+            DebugConfig = model == null ? null : model.Clone();
+        }
+
+        public bool IsForProduct(string prod)
+        {
+            return prod == BE_MEDIA_SERVER.ProductShortName;
+        }
+
+        public DebugModel DebugSettings
+        {
+            get { return BEDebugModel == null ? null : BEDebugModel.Clone(); }
+        }
+
+        #endregion
     }
 }
