@@ -268,6 +268,7 @@ namespace Alvovio.Diag.Ui.Net3
                 BrileRoUi3.Current.AddThreatAnalysisPage();
             BrileRoUi3.Current.AddSavePage();
             BrileRoUi3.Current.AddPage(new ReportPage());
+            ProactiveServiceTabs.Add(BrileRoUi3.Current, false);
             BrileRoUi3.Current.Navigate(ReportPage.Name);
         }
     }
