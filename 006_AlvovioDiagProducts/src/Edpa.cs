@@ -17,7 +17,7 @@ using DiagRsrcStr = Alvovio.Diag.Framework.SdResource;
 
 namespace Alvovio.Diag.Products
 {
-	public class EDPA : ProductWrite, ISfdcProduct
+	public class EDPA : ProductWrite, ISfdcProduct, Alvovio.Help.IAutofixProductPlugin
 	{
 		public const string ProductName = "EDPA_LT";
 		public const string ProductShortName = "EDPA";

@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Products
     /// Warns when any of the three BackupRestore keys the installer expects is absent; skipped for
     /// release 14.
     /// </summary>
-    class EPClient_RPI_MissingRegistryKeys : Alvovio.Diag.Framework.Reporter
+    public class EPClient_RPI_MissingRegistryKeys : Alvovio.Diag.Framework.Reporter
     {
         public override string TitleForReporting
         {

@@ -73,7 +73,7 @@ namespace Alvovio.Diag.Products
     /// Preset variant that always collects registry keys. It reports Complete whatever status the
     /// base run returns.
     /// </summary>
-    class ScSepServicesRegistry : ScSepServices
+    public class ScSepServicesRegistry : ScSepServices
     {
         public ScSepServicesRegistry() { Type = ServicesType.AllSepWithRegKeys; }
         public override Tables.SdCmdTbl.Status  Run()

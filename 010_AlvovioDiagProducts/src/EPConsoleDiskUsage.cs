@@ -4,6 +4,7 @@ using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
 using System;
 using System.IO;
+using Alvovio.Help;
 
 namespace Alvovio.Diag.Products
 {
@@ -29,7 +30,7 @@ namespace Alvovio.Diag.Products
             string scriptItemName,
             bool hidden = false
             )
-            : base(reporter, targetName, scriptItemName, hidden, RptDiskUsage.DataType.FileInfo)
+            : base(reporter, targetName, scriptItemName, hidden, RptDiskUsage.DataType.File)
         {
 
 
@@ -37,7 +38,7 @@ namespace Alvovio.Diag.Products
             // the ping run either way.
             if (this.FilePresent())
             {
-                this.FileSize(1449551462);
+                this.FileSize(1449551462, 0);
 
                 this.FileFreeSpaceRatio();
                 // Must run after FileSize so that _FileInfo.Size holds the file's size for the
@@ -159,7 +160,7 @@ namespace Alvovio.Diag.Products
             string scriptItemName,
             bool hidden
         )
-            : base(reporter, directoryName, scriptItemName, hidden, RptDiskUsage.DataType.FileInfo)
+            : base(reporter, directoryName, scriptItemName, hidden, RptDiskUsage.DataType.File)
         {
 
 
@@ -167,7 +168,7 @@ namespace Alvovio.Diag.Products
             {
                 // Same pattern as the other file checks, plus a free-space test with 1073741824
                 // bytes, which is 1 GiB.
-                this.FileSize(282452557824);
+                this.FileSize(282452557824, 0);
 
                 this.FileFreeSpaceRatio();
                 this.NecessaryFreeSpace(1073741824);
@@ -200,13 +201,13 @@ namespace Alvovio.Diag.Products
             string scriptItemName,
             bool hidden = false
             )
-            : base(reporter, targetName, scriptItemName, hidden, RptDiskUsage.DataType.FileInfo)
+            : base(reporter, targetName, scriptItemName, hidden, RptDiskUsage.DataType.File)
         {
 
             // Same flow as DU_ScmServer0Log, but with this class's own string keys and ping name.
             if (this.FilePresent())
             {
-                this.FileSize(1449551462);
+                this.FileSize(1449551462, 0);
 
                 this.FileFreeSpaceRatio();
 
@@ -325,7 +326,7 @@ namespace Alvovio.Diag.Products
             string directoryName,
             string scriptItemName,
             bool hidden = false)
-            : base(reporter, directoryName, scriptItemName, hidden, RptDiskUsage.DataType.DirectoryInfo)
+            : base(reporter, directoryName, scriptItemName, hidden, RptDiskUsage.DataType.Directory)
         {
             if (this.DirectoryPresent())
             {

@@ -1,3 +1,4 @@
+using System;
 using Alvovio.Diag.Framework;
 using static Alvovio.Diag.POScore;
 using Alvovio.Diag.Tables;

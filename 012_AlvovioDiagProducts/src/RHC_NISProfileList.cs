@@ -88,11 +88,12 @@ namespace Alvovio.Diag.Products
             get { return this.Status == Tables.SdRptTbl.StatusType.Error || this.Status == Tables.SdRptTbl.StatusType.Warning; }
         }
 
-        public override string AutofixId { get { return _AutofixId;  } }
+        // the fix is this product's (EPMP's LookupFix), found under the scanned product's short name
+        public override string AutofixId { get { return ForProduct + "|RHC_NISProfileList";  } }
 
 
         /// <summary>
-        /// Also forms the database flag name "Autofix_NIS|RHC_NISProfileList" read by IsCompleted
+        /// Forms the database flag name "Autofix_NIS|RHC_NISProfileList" read by IsCompleted
         /// and set by DoFix, so changing it hides earlier completed fixes.
         /// </summary>
         private const string _AutofixId = "NIS|RHC_NISProfileList";

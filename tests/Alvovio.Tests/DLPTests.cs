@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xaml;
 using Alvovio.Diag;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
@@ -23,7 +24,7 @@ namespace Alvovio.Tests
         {
             var product = new Detection();
             ProductFromXml.Parse(product);
-            Assert.Equal(new[] { "Product", "Daemons", "OsConfiguration" }, product.ScanList.Select(s => s.Category.ToString()));
+            Assert.Equal(new[] { "ForSupport", "HealthCheck" }, product.ScanList.Select(s => s.Category.ToString()));
             foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
             {
                 Assert.Equal("DLP.dll", file.ResourceFile);
@@ -57,10 +58,14 @@ namespace Alvovio.Tests
                     Assert.True(detection.IsInstalled);
                     Assert.Equal("14.5.0.24034", detection.InstalledVersion.ToString());
 
-                    using (var db = UserSdb.Current.OpenDb())
-                        foreach (var scan in ((ProductWrite)detection).ScanList)
-                            SdProdScan.EnableProductScans(db, scan.Category, new[] { "Detection" });
-                    ScriptEngine.Current.Start(false);
+                    // a standard data collection, then common issues, as the scan wizard enables their categories
+                    foreach (var mode in new[] { new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport }, new[] { ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice } })
+                    {
+                        using (var db = UserSdb.Current.OpenDb())
+                            foreach (var category in mode)
+                                SdProdScan.EnableProductScans(db, category, new[] { "Detection" });
+                        ScriptEngine.Current.Start(false);
+                    }
 
                     using (var db = UserSdb.Current.OpenDb())
                     {
@@ -68,7 +73,7 @@ namespace Alvovio.Tests
                         Assert.Equal(update, SdProdVar.Get<string>(db, "Detection.UpdatePath", "Detection"));
                         var scan = new Sql<SdProdScanTbl>(db);
                         scan.AddField(SdProdScanTbl.StatusI);
-                        scan.Where.And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equal, (int)((ProductWrite)detection).FindScan("Product_LT").Category);
+                        scan.Where.And(SdProdScanTbl.CategoryI, SqlWhere.Operator.Equal, (int)((ProductWrite)detection).FindScan("ForSupport_LT").Category);
                         Assert.Equal((int)SdProdScanTbl.StatusType.HasRun, scan.ExecuteScalar<int>());
                         // the report of its services ran (none of them is on this machine), the clock's wrote its result
                         Assert.Equal((long)SdCmdTbl.Status.RanOk, Convert.ToInt64(Sql.ExecuteRows(db,
@@ -86,6 +91,34 @@ namespace Alvovio.Tests
                     Directory.Delete(root, true);
                 if (madeLogs)
                     Directory.Delete(logs, true);
+            }
+        }
+
+        /// <summary>
+        /// The endpoint agent: a standard data collection runs its log and support data and no check; common issues
+        /// runs its health checks, whose clock report offers the fix that the agent's plug-in gives for its id.
+        /// </summary>
+        [Fact]
+        public void EdpasScansRunInTheirModesAndItsClockReportsFixIsTheAgentsOwn()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-edpa-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                var product = new EDPA();
+                Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport }, TestSession.Scan(sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport));
+                Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport, ProdScan.CategoryType.HealthCheck }, TestSession.Scan(sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice));
+                using (var db = sdb.OpenDb())
+                    Assert.Equal(SdRptTbl.StatusType.Ok, TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EDPA").Status);
+                // as the report page finds a fix: "EDPA|RHC_SystemDateTime" asks the EDPA plug-in for it
+                Assert.IsType<RHC_SystemDateTime.Autofix>(Assert.IsAssignableFrom<IAutofixProductPlugin>(product).LookupFix("RHC_SystemDateTime"));
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
+                UiProperties.Current.Dispose();
+                sdb.Dispose();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
             }
         }
 

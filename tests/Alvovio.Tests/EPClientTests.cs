@@ -56,34 +56,21 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// The product's XML, read by ProductFromXml as ProductWrite.Write does for an installed client,
-        /// gives its scans; each scan's script is in EPClient.dll and loads into the product's reports.
+        /// A data collection runs the client's logs and support data, no check; common issues runs its health
+        /// checks and best practices, and the malware best practice finds the real-time scan settings wrong when
+        /// none of them was collected.
         /// </summary>
         [Fact]
-        public void EPClientsXmlGivesItsScansAndTheirScriptsLoadItsReports()
+        public void EachModeRunsItsScansAndCommonIssuesFindsTheMissingRealTimeScanSettings()
         {
-            var product = new EPClient { Status = ProductStatus.Installed };
-            ProductFromXml.Parse(product);
-            Assert.Equal(new[] { "ConfigurationValidation", "ProdConfigurations", "Reporter", "Problem", "Install", "HIGH", "EpClientCheckup", "EndpointProtection", "Uninstall", "ProductStatus", "OsConfiguration" },
-                product.ScanList.Select(s => s.Category.ToString()));
-            foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
-            {
-                Assert.Equal("EPClient.dll", file.ResourceFile);
-                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
-                Assert.NotEmpty(script.Reporters);
-                Assert.All(script.Reporters.Cast<object>(), r => Assert.Same(product.Assembly, r.GetType().Assembly));
-            }
-        }
+            var product = new EPClient();
+            Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport },
+                TestSession.Scan(_Sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport));
+            using (var db = _Sdb.OpenDb())
+                Assert.Empty(TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()));
 
-        /// <summary>
-        /// The malware best-practice report (the real-time scan settings check) finds the settings
-        /// wrong when none of them was collected.
-        /// </summary>
-        [Fact]
-        public void MalwareBestPracticeIsAnErrorWhenTheRealTimeScanSettingsAreMissing()
-        {
-            RunScript("Alvovio.Diag.Products.Scripts.EPClient_HIGH.xaml");
-
+            Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice },
+                TestSession.Scan(_Sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice));
             using (var db = _Sdb.OpenDb())
             {
                 var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title == "EpApSettingsError_LT");
@@ -106,7 +93,7 @@ namespace Alvovio.Tests
                 row.Insert();
             }
 
-            RunScript("Alvovio.Diag.Products.Scripts.EPClient_Reporter.xaml");
+            RunScript("Alvovio.Diag.Products.Scripts.EPClient_PreInstallation.xaml");
 
             using (var db = _Sdb.OpenDb())
             {

@@ -29,6 +29,7 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
+            UserSdb.Current.Sdb = null;
             if (_Sdb != null)
                 _Sdb.Dispose();
             if (UiProperties.Current != null)
@@ -48,33 +49,20 @@ namespace Alvovio.Tests
             return session;
         }
 
+        /// <summary>
+        /// A standard data collection runs the console's support data and no check; common issues runs its health
+        /// checks (no installation check), and the console services report is critical where its services are missing.
+        /// </summary>
         [Fact]
-        public void ProductXmlGivesItsScansAndEachScriptLoadsTheProductsReports()
+        public void EachModeRunsItsScansAndCommonIssuesChecksTheConsolesServices()
         {
-            var product = new EPConsole { Status = ProductStatus.Installed };
-            ProductFromXml.Parse(product);
-
-            Assert.Equal(new[] { ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.Config, ProdScan.CategoryType.Health, ProdScan.CategoryType.OPERATING_SYSTEMS,
-                    ProdScan.CategoryType.OsConfiguration, ProdScan.CategoryType.PPlan, ProdScan.CategoryType.Preinstall, ProdScan.CategoryType.ProductStatus, ProdScan.CategoryType.UsageProblem },
-                product.ScanList.Select(s => s.Category).OrderBy(c => (int)c).ToArray());
-            var files = product.ScanList.SelectMany(s => s.ScriptFileList).ToList();
-            Assert.Equal(9, files.Count);
-
-            // the reports are made during a scan, with the App and its session open
-            SdMessageBox.IsDisplayedByConsole = true;
-            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
-                new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
-            new MinimalApp();
-            _Sdb = new DbFile();
-            _Sdb.Write(NewSession());
-            UserSdb.Current.Sdb = _Sdb;
-            foreach (var file in files)
-            {
-                Assert.Equal("EPConsole.dll", file.ResourceFile);
-                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
-                Assert.NotEmpty(script.Reporters);
-                Assert.All(script.Reporters, r => Assert.Same(product.Assembly, r.GetType().Assembly));
-            }
+            _Sdb = TestSession.Start(_Dir);
+            var product = new EPConsole();
+            Assert.Equal(new[] { ProdScan.CategoryType.ForSupport }, TestSession.Scan(_Sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport));
+            Assert.Equal(new[] { ProdScan.CategoryType.ForSupport, ProdScan.CategoryType.HealthCheck }, TestSession.Scan(_Sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice));
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Critical, TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere())
+                    .Single(r => r.Title.Contains("EPConsole_Report_ConsoleServices_Title_Error_LT")).Status);
         }
 
         /// <summary>

@@ -1,62 +1,62 @@
 using System;
+using System.IO;
 using System.Linq;
-using System.Xaml;
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
-using Alvovio.Diag.Os;
 using Alvovio.Diag.Products;
+using Alvovio.Diag.Tables;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
+using Category = Alvovio.Diag.Database.ProdScan.CategoryType;
 
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The EPMP (EPMP.dll) and Selsarex (Selsarex.dll: NIS, N360) plug-ins: each product's XML read by
-    /// ProductFromXml gives its scans, and their scripts load from the assembly into the product's classes.
+    /// The EPMP (EPMP.dll) and Selsarex (Selsarex.dll: NIS, N360) plug-ins: each product's scans run in the mode of
+    /// their kind, and a check reads what its scan collected.
     /// </summary>
-    public class EPMPSelsarexTests
+    public class EPMPSelsarexTests : IDisposable
     {
-        /// <summary>
-        /// Parses the product's XML as ProductWrite.Write does for an installed product, checks each
-        /// script file is in the product's assembly, and loads one as the script engine's loader does.
-        /// </summary>
-        static Script Scans(ProductWrite product, string dll, string[] categories, string scan)
+        private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-epmp-" + Guid.NewGuid().ToString("N"));
+        private readonly DbFile _Sdb;
+
+        public EPMPSelsarexTests()
         {
-            product.Status = ProductStatus.Installed;
-            ProductFromXml.Parse(product);
-            Assert.Equal(categories, product.ScanList.Select(s => s.Category.ToString()));
-            foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
-            {
-                Assert.Equal(dll, file.ResourceFile);
-                Assert.NotNull(product.Assembly.GetManifestResourceInfo(file.ResourceName));
-            }
-            return (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(product.FindScan(scan).ScriptFileList.Single().ResourceName));
+            _Sdb = TestSession.Start(_Dir);
+        }
+
+        public void Dispose()
+        {
+            UserSdb.Current.Sdb = null;
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            _Sdb.Dispose();
+            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>Scans in standard data collection, then in common issues, and gives the reports written.</summary>
+        private SdRpt[] ScanBothModes(ProductWrite product)
+        {
+            Assert.Equal(new[] { Category.ForSupport }, TestSession.Scan(_Sdb, product, Category.BasicLogs, Category.ForSupport));
+            Assert.Equal(new[] { Category.ForSupport, Category.HealthCheck }, TestSession.Scan(_Sdb, product, Category.HealthCheck, Category.BestPractice));
+            using (var db = _Sdb.OpenDb())
+                return TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).ToArray();
         }
 
         [Fact]
-        public void EPMPsXmlGivesItsScansAndTheirScriptsLoadItsCollectorsAndReports()
+        public void EPMPsHealthChecksRunInCommonIssuesAndTheBfeCheckReadsItsCollectedService()
         {
-            var script = Scans(new EPMP(), "EPMP.dll", new[] { "ROOTKIT", "SYSTEM", "Other", "Updates", "ForSupport" }, "Other_LT");
-            Assert.IsType<ScBfe>(script.Collectors.Single());
-            Assert.IsType<RHC_Bfe>(script.Reporters.Single());
+            var report = ScanBothModes(new EPMP()).Single(r => r.Title.StartsWith("BFE_"));
+            Assert.Equal("SCS", report.ShortName);
         }
 
         [Fact]
-        public void NISsXmlGivesItsScansAndTheProfileListScriptCollectsTheKeyItsReportReads()
+        public void NISsHealthChecksRunInCommonIssuesAndTheToolbarCheckIsOk()
         {
-            var script = Scans(new NIS(), "Selsarex.dll", new[] { "Installation", "Uninstallation", "OsConfiguration", "NetworkInternet", "Tools" }, "Uninstallation_LT");
-            var key = Assert.IsType<ScRegKeys>(script.Collectors.Single()).Keys.Single();
-            Assert.Equal(@"HKLM\Software\Microsoft\Windows NT\CurrentVersion\ProfileList", key.Key);
-            Assert.Equal(Alvovio.Diag.Framework.SystemView.Both, key.SystemView);
-            // Selsarex's own report of that name (EPMP.dll has another)
-            Assert.Equal(typeof(NIS).Assembly.GetType("Alvovio.Diag.Products.RHC_NISProfileList"), script.Reporters.Single().GetType());
-        }
-
-        [Fact]
-        public void N360sXmlGivesItsScans()
-        {
-            var script = Scans(new N360(), "Selsarex.dll", new[] { "Troubleshooting", "Uninstallation", "OsConfiguration", "NetworkInternet" }, "OsConfiguration_LT");
-            Assert.IsType<RHC_SelsarexSystemDateTime>(script.Reporters.Single());
+            var report = ScanBothModes(new NIS()).Single(r => r.Title.StartsWith("RHC_NISToolBar"));
+            Assert.Equal(SdRptTbl.StatusType.Ok, report.Status);
         }
     }
 }

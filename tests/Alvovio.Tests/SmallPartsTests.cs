@@ -6,13 +6,15 @@ using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
+using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, SEE.dll, Selsarex.dll's NIS tools) and the shared UI's saved-report check: each product's XML read by ProductFromXml
+    /// The small plug-ins (DCSServer.dll, MsftSQLNC.dll, SEE.dll) and the shared UI's saved-report check: each product's XML read by ProductFromXml
     /// gives its scans, and each script loads from the assembly into the product's classes.
     /// </summary>
     public class SmallPartsTests
@@ -30,25 +32,30 @@ namespace Alvovio.Tests
             }).ToArray();
         }
 
+        /// <summary>
+        /// A standard data collection runs the DCS server's support data and no check; common issues runs its
+        /// health check, whose services report is critical on a machine without the server's services.
+        /// </summary>
         [Fact]
-        public void DcsServersXmlGivesItsScansAndTheServicesCollectorRunsBeforeItsReport()
+        public void DcsServersScansRunInTheirModesAndItsServicesCheckReadsTheCollectedServices()
         {
-            var scripts = Scripts(new DCSServer(), "DCSServer.dll", "TargetAnalyzer", "Systemhealth", "EnterpriseDeviceControl");
-            Assert.IsType<ScDCSServerServices>(scripts[0].Collectors.Single());
-            Assert.IsType<RHC_DCSServerServices>(scripts[0].Reporters.Single());
-            Assert.Equal(new[] { typeof(DCSServer).Assembly.GetType("Alvovio.Diag.Products.RPI_SQLServerStatus", true), typeof(RPT_DCSServerInstallReq) }, scripts[1].Reporters.Select(r => r.GetType()));
-            Assert.IsType<ScDCSAPIInfo>(scripts[2].Collectors.Single());
-        }
-
-        [Fact]
-        public void NisToolsScanRunsItsToolbarReport()
-        {
-            var product = new NIS { Status = ProductStatus.Installed };
-            ProductFromXml.Parse(product);
-            var file = product.FindScan("Tools_LT").ScriptFileList.Single();
-            Assert.Equal(ProdScan.CategoryType.Tools, product.FindScan("Tools_LT").Category);
-            var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
-            Assert.Equal(typeof(NIS).Assembly.GetType("Alvovio.Diag.Products.RHC_NISToolBar"), script.Reporters.Single().GetType());
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-dcs-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                var product = new DCSServer();
+                Assert.Equal(new[] { ProdScan.CategoryType.ForSupport }, TestSession.Scan(sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport));
+                Assert.Equal(new[] { ProdScan.CategoryType.ForSupport, ProdScan.CategoryType.HealthCheck }, TestSession.Scan(sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice));
+                using (var db = sdb.OpenDb())
+                    Assert.Equal(SdRptTbl.StatusType.Critical, TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title == "RHC_DCSServerServices_Title_LT").Status);
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
+                UiProperties.Current.Dispose();
+                sdb.Dispose();
+                try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
         }
 
         [Fact]

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
@@ -38,6 +41,36 @@ namespace Alvovio.Tests
             var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
             new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
             return sdb;
+        }
+
+        /// <summary>
+        /// Scans an installed product as the program does: ProductWrite.Write's ProductFromXml stores its scans, the
+        /// scan wizard enables the categories of its mode (ScanOverlayVM.GetScanCategories) and the script engine
+        /// runs what is enabled, its scripts found beside the program. Gives the categories of the scans that have run.
+        /// </summary>
+        internal static ProdScan.CategoryType[] Scan(DbFile sdb, ProductWrite product, params ProdScan.CategoryType[] mode)
+        {
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, _BinDir);
+            // the checks' pings fail here, as the console's config makes them fail: no outside address is reached
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("127.0.0.1", 9);
+            using (var db = sdb.OpenDb())
+            {
+                if (product.ScanList.Count == 0) // stored once, as the start-up writes it
+                {
+                    product.Status = ProductStatus.Installed;
+                    ProductFromXml.Parse(product);
+                    var prod = new SdProd { ShortName = product.ShortName, Name = product.ShortName, Status = product.Status };
+                    prod.Write(db);
+                    foreach (ProductScan scan in product.ScanList)
+                        scan.Write(db, prod.RowId, product.ShortName);
+                }
+                foreach (var category in mode)
+                    SdProdScan.EnableProductScans(db, category, new[] { product.ShortName });
+            }
+            ScriptEngine.Current.Start(false);
+            using (var db = sdb.OpenDb())
+                return TableRow<ProductScan, SdProdScanTbl>.LookupList(db, new SqlWhere())
+                    .Where(s => s.Status == SdProdScanTbl.StatusType.HasRun).Select(s => s.Category).Distinct().ToArray();
         }
     }
 }

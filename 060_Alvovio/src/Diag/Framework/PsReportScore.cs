@@ -11,7 +11,8 @@ namespace Alvovio.Diag.Framework
 	/// </summary>
 	public class PsReportScore 
 	{
-		public enum AggregationType { WeightedAverage, Scale }
+		// Scores: a report's own score, taken into the weighted average (the name the console's reports use)
+		public enum AggregationType { WeightedAverage, Scale, Scores = WeightedAverage }
 
 		private List<NameValuePair<long>> _AdditionalData = new List<NameValuePair<long>>();
 

@@ -28,7 +28,7 @@ public class JbcCmd {
             }
             try (Connection connection = DriverManager.getConnection(url, user, password);
                  Statement statement = connection.createStatement();
-                 ResultSet rows = statement.executeQuery(sql.toString().trim())) {
+                 ResultSet rows = statement.executeQuery(statement(sql.toString()))) {
                 int columns = rows.getMetaData().getColumnCount();
                 if ("scalar".equals(mode)) {
                     out.print(rows.next() ? escape(rows.getString(1)) : "\\N");
@@ -50,6 +50,15 @@ public class JbcCmd {
             System.exit(1);
         }
         out.flush();
+    }
+
+    /** One statement as the driver takes it: the callers' SQL may end in ';', which Oracle's driver rejects. */
+    static String statement(String sql) {
+        String statement = sql.trim();
+        while (statement.endsWith(";")) {
+            statement = statement.substring(0, statement.length() - 1).trim();
+        }
+        return statement;
     }
 
     static String escape(String value) {
