@@ -45,26 +45,11 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// A scan of the product as the program runs one: its row and ProductFromXml's scans written as
-        /// ProductWrite.Write writes them, the categories the scan wizard's mode enables set to run
-        /// (SdProdScan.EnableProductScans), then the script engine; gives each scan's title and whether it ran.
+        /// A scan of the product as Scan runs one; gives each scan's title and whether it ran.
         /// </summary>
         internal static Dictionary<string, bool> RunScans(DbFile sdb, ProductWrite product, params ProdScan.CategoryType[] mode)
         {
-            // the engine loads each script from the product's assembly in the program's folder
-            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, _BinDir);
-            product.Status = ProductStatus.Installed;
-            ProductFromXml.Parse(product);
-            using (Db db = sdb.OpenDb())
-            {
-                var prod = new SdProd { Name = product.ShortName, ShortName = product.ShortName, Status = ProductStatus.Installed, IsDisplayed = true, Source = new ObjectName(product.ShortName) };
-                prod.Write(db);
-                foreach (var scan in product.ScanList)
-                    scan.Write(db, prod.RowId, product.ShortName);
-                foreach (var category in mode)
-                    SdProdScan.EnableProductScans(db, category, new[] { product.ShortName });
-            }
-            ScriptEngine.Current.Start(false);
+            Scan(sdb, product, mode);
             using (Db db = sdb.OpenDb())
                 return Enumerable.ToDictionary(product.ScanList, s => s.Title, s =>
                 {
@@ -73,6 +58,36 @@ namespace Alvovio.Tests
                     status.Where.And(SdProdScanTbl.RowId, SqlWhere.Operator.Equal, s.RowId);
                     return status.ExecuteScalar<int>() == (int)SdProdScanTbl.StatusType.HasRun;
                 });
+        }
+
+        /// <summary>
+        /// Scans an installed product as the program does: ProductWrite.Write's ProductFromXml stores its scans, the
+        /// scan wizard enables the categories of its mode (ScanOverlayVM.GetScanCategories) and the script engine
+        /// runs what is enabled, its scripts found beside the program. Gives the categories of the scans that have run.
+        /// </summary>
+        internal static ProdScan.CategoryType[] Scan(DbFile sdb, ProductWrite product, params ProdScan.CategoryType[] mode)
+        {
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, _BinDir);
+            // the checks' pings fail here, as the console's config makes them fail: no outside address is reached
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("127.0.0.1", 9);
+            using (var db = sdb.OpenDb())
+            {
+                if (product.ScanList.Count == 0) // stored once, as the start-up writes it
+                {
+                    product.Status = ProductStatus.Installed;
+                    ProductFromXml.Parse(product);
+                    var prod = new SdProd { ShortName = product.ShortName, Name = product.ShortName, Status = product.Status };
+                    prod.Write(db);
+                    foreach (ProductScan scan in product.ScanList)
+                        scan.Write(db, prod.RowId, product.ShortName);
+                }
+                foreach (var category in mode)
+                    SdProdScan.EnableProductScans(db, category, new[] { product.ShortName });
+            }
+            ScriptEngine.Current.Start(false);
+            using (var db = sdb.OpenDb())
+                return TableRow<ProductScan, SdProdScanTbl>.LookupList(db, new SqlWhere())
+                    .Where(s => s.Status == SdProdScanTbl.StatusType.HasRun).Select(s => s.Category).Distinct().ToArray();
         }
     }
 }
