@@ -29,11 +29,7 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
-            UserSdb.Current.Sdb = null;
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
-            _Sdb.Dispose();
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            TestSession.End(_Sdb, _Dir);
         }
 
         /// <summary>Scans in standard data collection, then in common issues, and gives the reports written.</summary>

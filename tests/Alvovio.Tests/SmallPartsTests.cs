@@ -51,10 +51,7 @@ namespace Alvovio.Tests
             }
             finally
             {
-                UserSdb.Current.Sdb = null;
-                UiProperties.Current.Dispose();
-                sdb.Dispose();
-                try { Directory.Delete(dir, true); } catch (IOException) { }
+                TestSession.End(sdb, dir);
             }
         }
 

@@ -44,6 +44,16 @@ namespace Alvovio.Tests
             return sdb;
         }
 
+        /// <summary>Ends the session Start made: no user's session, no program properties, dir removed.</summary>
+        internal static void End(DbFile sdb, string dir)
+        {
+            UserSdb.Current.Sdb = null;
+            if (UiProperties.Current != null)
+                UiProperties.Current.Dispose();
+            sdb.Dispose();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
         /// <summary>
         /// A scan of the product as Scan runs one; gives each scan's title and whether it ran.
         /// </summary>
