@@ -55,7 +55,7 @@ namespace Alvovio.Diag.Products
         /// <summary>
         /// Static and shared. Only this category offers advanced scan options for this product.
         /// </summary>
-        static CategoryType[] AdvScanCategories = new[] { CategoryType.ConfigurationProblemDetector };
+        static CategoryType[] AdvScanCategories = new[] { CategoryType.ForSupport };
         public override IEnumerable<CategoryType> CategoriesWithAdvancedScanOptions { get { return AdvScanCategories; } }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Alvovio.Diag.Products
 
         /// <summary>
         /// Chooses which UI extensions from EVUi3.dll to load. The support health-check extension
-        /// loads only when the server is installed and Basic or VaultStorageOffline is requested.
+        /// loads only when the server is installed and its logs (BasicLogs) or vault-store scans (ExtendedForSupport) are requested.
         /// Every other requested case loads just the configuration extension.
         /// </summary>
         public override void DisplayUiExt(UiDotNetType dotNet, IEnumerable<CategoryType> categories)
@@ -195,11 +195,11 @@ namespace Alvovio.Diag.Products
                         bool includesConfigProblemDetector = false;
                         foreach (CategoryType category in categories)
                         {
-                            // Basic takes precedence over ConfigurationProblemDetector when both
+                            // The logs and vault-store scans take precedence over the configuration problem detector's (ForSupport) when both
                             // are present, because of the if/else chain below.
-                            if (category == CategoryType.Basic || category == CategoryType.VaultStorageOffline)
+                            if (category == CategoryType.BasicLogs || category == CategoryType.ExtendedForSupport)
                                 includesSupportEVHealthCheck = true;
-                            else if (category == CategoryType.ConfigurationProblemDetector)
+                            else if (category == CategoryType.ForSupport)
                                 includesConfigProblemDetector = true;
                         }
 

@@ -32,7 +32,7 @@ namespace Alvovio.Tests
                 var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
                 var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
                 Assert.NotEmpty(items);
-                Assert.All(items, item => Assert.Same(product.Assembly, item.GetType().Assembly));
+                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly })); // the OS collectors its checks read
             }
         }
 

@@ -72,7 +72,8 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// A standard data collection runs the console's support data and no check; common issues runs its health
-        /// checks (no installation check), and the console services report is critical where its services are missing.
+        /// checks (no installation check) with the web server collector its IIS checks read, and the console services
+        /// report is critical where its services are missing.
         /// </summary>
         [Fact]
         public void EachModeRunsItsScansAndCommonIssuesChecksTheConsolesServices()
@@ -84,6 +85,8 @@ namespace Alvovio.Tests
             using (var db = _Sdb.OpenDb())
                 Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Critical, TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere())
                     .Single(r => r.Title.Contains("EPConsole_Report_ConsoleServices_Title_Error_LT")).Status);
+            using (var db = _Sdb.OpenDb()) // its three scripts run it once
+                Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScIIS'").Rows.Cast<DataRow>());
         }
 
         /// <summary>

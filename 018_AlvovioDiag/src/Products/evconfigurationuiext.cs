@@ -64,10 +64,10 @@ namespace Alvovio.Diag.Products
                 // view model stays null, and the registry read below then throws into the catch.
                 foreach (Alvovio.Help.Database.ProdScan.CategoryType category in UiCategories)
                 {
-                    if (category == Alvovio.Help.Database.ProdScan.CategoryType.Threats
-                        || category == Alvovio.Help.Database.ProdScan.CategoryType.PatternLockup)
+                    if (category == Alvovio.Help.Database.ProdScan.CategoryType.BasicLogs
+                        || category == Alvovio.Help.Database.ProdScan.CategoryType.ExtendedForSupport)
                         viewModel = new EVConfigurationViewModel(true);
-                    else if (category == Alvovio.Help.Database.ProdScan.CategoryType.RequiredFiles)
+                    else if (category == Alvovio.Help.Database.ProdScan.CategoryType.ForSupport)
                         viewModel = new EVConfigurationViewModel(false);
                 }
                 UiViewModel = viewModel;
