@@ -37,7 +37,9 @@ namespace Alvovio.Diag.Tables
 
             try
             {
-                return SdConvert.ChangeType<ProductStatus>(sql.ExecuteScalar<int>());
+                int? status = sql.ExecuteScalar<int?>();
+                if (status.HasValue)
+                    return SdConvert.ChangeType<ProductStatus>(status.Value);
             }
             catch (Exception)
             { }

@@ -86,6 +86,18 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>A product the session holds no row for is not installed (the collectors of an absent product do not run).</summary>
+        [Fact]
+        public void OnlyAProductStoredAsInstalledIsInstalled()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                new SdProd { ShortName = "EPClient", Name = "EPClient", Status = Alvovio.Diag.Database.ProductStatus.Installed }.Write(db);
+                Assert.True(SdProd.IsInstalled(db, "EPClient"));
+                Assert.False(SdProd.IsInstalled(db, "MsftIIS"));
+            }
+        }
+
         [Fact]
         public void WhereOperatorsSelectTheRightRows()
         {
