@@ -83,12 +83,12 @@ namespace Alvovio.Diag.Ui.Net3
         /// Translates this view model's [Localize] properties into the UI language: an LtString
         /// is translated (from the session database when marked LocalizeFromCollected, else from
         /// the program's texts) and announced; the items of a collection are translated the same
-        /// way.
+        /// way. Before a session is open (a report still loading, a relaunch) the collected texts are left as they are.
         /// </summary>
         protected void UpdateIsoText()
         {
             using (var local = Framework.App.Current.OpenDbLang(Framework.TranslationContext.Local))
-            using (var sdb = Framework.App.Current.OpenDbLang(Framework.TranslationContext.Sdb))
+            using (var sdb = Alvovio.Help.Globals.UserSdb.Current.IsPresent ? Framework.App.Current.OpenDbLang(Framework.TranslationContext.Sdb) : null)
             {
                 Translate(this, Alvovio.Help.UiProperties.Current.Iso, local, sdb, 0);
             }
@@ -101,6 +101,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 if (!property.IsDefined(typeof(Framework.Language.Localize), true) || property.GetIndexParameters().Length > 0) continue;
                 var dbLang = property.IsDefined(typeof(Framework.Language.LocalizeFromCollected), true) ? sdb : local;
+                if (dbLang == null) continue;
                 var value = property.GetValue(o, null);
                 var lt = value as Framework.LtString;
                 if (lt != null)

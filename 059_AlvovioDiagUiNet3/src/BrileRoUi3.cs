@@ -153,8 +153,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// <summary>An opened report shows its pages from the home page on.</summary>
         public override void OnReportOpened()
         {
-            OpenReportFileStatus = OpenReportFileStatus.Done;
-            FillProductList();
+            OpenReportFileStatus = OpenReportFileStatus.File;
             AddPage(new HomePage());
             AddPage(new ReportPage());
             AddThreatAnalysisPage();

@@ -45,7 +45,10 @@ namespace Alvovio.Diag.Ui.Net3
                 System.Windows.Application.Current.Shutdown();
                 return;
             }
-    
+
+            // The session exists now (collected, reopened after a relaunch or opened from a file).
+            BrileRoUi3.Current.FillProductList();
+            DalreLinStartup.ConfigureInitalProductList();
             _Ui.Refresh();
         }
 

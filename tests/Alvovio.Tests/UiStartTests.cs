@@ -41,6 +41,51 @@ namespace Alvovio.Tests
             Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvents", "report.sdbz"));
             // the options the debug-logging run acts on
             Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugLoggingDisable"));
+            // the short form of the events extraction is the option the extraction reads
+            Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvt", "report.sdbz"));
+            Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { "-ExtractEvt", "report.sdbz" }).GetCmdOption<string>(CmdLineOption.ExtractEvents));
+        }
+
+        /// <summary>The launcher (046 LaunchGui) hands on its whole command line, its own path and switches first.</summary>
+        [Fact]
+        public void RunModeComesFromTheCommandLineTheLauncherHandsOn()
+        {
+            const string launcher = @"C:\Users\me\AppData\Local\Temp\stsfx01ab\RunSymDiag.exe";
+            Assert.Equal(RunMode.None, RunModeOf(launcher));
+            Assert.Equal(RunMode.None, RunModeOf(launcher, "-net4"));
+            Assert.Equal(RunMode.Relaunch, RunModeOf(launcher, "-relaunch", @"C:\Temp\x.SdDb"));
+            Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { launcher, "-NET3", "report.sdbz" }).OpenFilename);
+        }
+
+        /// <summary>The main window opens the scan wizard for a scan asked for on the command line (CreateMainUi).</summary>
+        [Fact]
+        public void AThreatScanIsAScanCommand()
+        {
+            Assert.True(new Alvovio.Diag.Framework.CmdLine(new[] { "-threatscan" }).IsAnyScanCmd());
+            Assert.False(new Alvovio.Diag.Framework.CmdLine(new[] { "-iso:fr" }).IsAnyScanCmd());
+        }
+
+        /// <summary>
+        /// A menu entry shows when the open report's state shares a flag with the states it is
+        /// shown for (SdMenuItem.UpdateVisibility).
+        /// </summary>
+        static bool Shows(OpenReportFileStatus status, OpenReportFileStatus visibleFor)
+        {
+            return (status & visibleFor) != 0;
+        }
+
+        [Fact]
+        public void MenuEntriesShowInTheStatesTheyAreMeantFor()
+        {
+            // this machine's session (the start, a relaunch, a scan done): the tools on this machine, save and upload
+            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.OpenNotAllowed));
+            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportScanned));
+            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportSaved));
+            Assert.False(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.File));
+            // an opened report file: no tools on this machine, the report-file entries, upload
+            Assert.False(Shows(OpenReportFileStatus.File, OpenReportFileStatus.OpenNotAllowed));
+            Assert.True(Shows(OpenReportFileStatus.File, OpenReportFileStatus.File));
+            Assert.True(Shows(OpenReportFileStatus.File, OpenReportFileStatus.ReportSaved));
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Alvovio.Help
         AdvDebug, AllData, AutoDebug, AutoProductSelect, AutoScan, AutomaticallyFixRegistry, Brand, Config,
         ConsumerCritical, CorruptDefs, DbPassword, DbgCmd, DbgFileCmd, DebugLoggingDefault, DebugLoggingDisable,
         DebugOffAll, DebugOnAll, Destination, DumpSdbStats, EnableDefaultDebug, EnableSmrWpp, ExportRegistry,
-        ExportRegistrySafe, Extract, ExtractEvents, ExtractEvt, ExtractFiles, FullScan, Hc, HealthCheckOnly, Install,
+        ExportRegistrySafe, Extract, ExtractEvents, ExtractFiles, FullScan, Hc, HealthCheckOnly, Install,
         IsAbnormalShutdown, LPA, LogsOnlyScan, MotWorkSafe, NoFlat, NoRun, NoSystemFiles, NoUpdate, NonProdTelemetry,
         Perf, ProdName, Prods, ProductList, QuickDialog, RatScanAndUi, RebootData, Reload, ReportForLicensingOnlyMode,
         ResetDebug, ResetProducts, RtsLnchRatscanOption, RtsVirusScanOption, SPE, SafeModeAndQuick, Scan,
@@ -20,7 +20,9 @@ namespace Alvovio.Help
         clcleanhistused, clcmdlineasm, clcollect4support, clhelp, cllocalhelp, clohdataonly, clpreinstall, clscan,
         clsilentscan, debuglog, iso, relaunch, symreboot, teldebug,
         /// <summary>The same option as relaunch.</summary>
-        Relaunch = relaunch
+        Relaunch = relaunch,
+        /// <summary>The same option as ExtractEvents (the events extraction reads ExtractEvents).</summary>
+        ExtractEvt = ExtractEvents
     }
 
     public abstract partial class CmdLine
@@ -107,7 +109,7 @@ namespace Alvovio.Help
         public bool IsAnyScanCmd()
         {
             return IsAnyCmdLineOption(CmdLineOption.Scan, CmdLineOption.AutoScan, CmdLineOption.AllData, CmdLineOption.Hc, CmdLineOption.Install,
-                                      CmdLineOption.Support, CmdLineOption.Perf, CmdLineOption.RebootData, CmdLineOption.ExportRegistry, CmdLineOption.ExportRegistrySafe);
+                                      CmdLineOption.Support, CmdLineOption.Perf, CmdLineOption.RebootData, CmdLineOption.ExportRegistry, CmdLineOption.ExportRegistrySafe, CmdLineOption.ThreatScan);
         }
 
         public abstract string QuoteForCommandLine(params string[] args);

@@ -27,11 +27,13 @@ namespace Alvovio.Help
         NotOpened = ~Opened,
         NotClosed = ~Closed,
         NotCollecting = ~Collecting,
+        // a report file is opened
         File = Opened,
-        Done = Opened,
-        // a scanned report and a saved (or opened) report both leave the status at Opened (Done)
-        ReportScanned = Opened,
-        ReportSaved = Opened,
+        // this machine's session is shown (collected here, or reopened after a relaunch)
+        Done = Collecting,
+        // this machine's session and an opened report can both be saved and uploaded
+        ReportScanned = Collecting | Opened,
+        ReportSaved = Collecting | Opened,
         // the tools that work on this machine: shown while no report file is opened
         OpenNotAllowed = NotOpened,
     }

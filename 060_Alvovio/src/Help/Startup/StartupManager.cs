@@ -73,7 +73,7 @@ namespace Alvovio.Help
                 return RunMode.Relaunch;
             if (_cmdline.IsCmdLineOption(CmdLineOption.ExtractFiles))
                 return RunMode.ExtractFiles;
-            if (_cmdline.IsAnyCmdLineOption(CmdLineOption.ExtractEvents, CmdLineOption.ExtractEvt))
+            if (_cmdline.IsCmdLineOption(CmdLineOption.ExtractEvents))
                 return RunMode.ExtractEvtLogs;
             // the options the UI's debug-logging run (DalreLinStartup.DoDebugCommand) acts on
             if (_cmdline.IsAnyCmdLineOption(CmdLineOption.DebugLoggingDefault, CmdLineOption.DebugLoggingDisable))

@@ -75,7 +75,6 @@ namespace Alvovio.Diag.Ui
 
             start.Initialize(new UiProperties("Alvovio Diagnostic Tool", commandLine, uiDotNet));
             start.DetectInstalledProducts();
-            BrileRoUi3.Current.FillProductList();
 
             // The brand set here is read later by InitMenu, CreateMainUi and
             // ShowExitFeedbackDialog, so it must be set before the run-mode switch.
