@@ -80,13 +80,14 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Binds the main window to the menus, pages and overlay held here.
+        /// Binds the main window to the menus, pages and overlay held here; the status bar shows the tool and its version.
         /// </summary>
         public void SetBindings(BrileRoAppWindow window)
         {
             _Window = window;
             _Window.Menus = _Menus;
             _Window.Pages = _Pages;
+            _Window.StatusBarText = App.Current.TitleWithMajorVersion;
             ShowOverlay();
         }
 

@@ -205,6 +205,8 @@ namespace Alvovio.Diag.Ui.Net3
 		private void Init()
 		{
 			TitleStr = Alvovio.Help.UiNames.ThisApp;
+			Question1Str = "WasToolHelpful_LT";
+			_AskIfPrevent.QuestionStr = "DidToolPreventSupportCall_LT";
 			IsMoreDisplayed = false;
 			// Setting BrileRo here subscribes the click handler, which reaches into the view, so
 			// the parameterless constructor path depends on View being available.
@@ -214,8 +216,8 @@ namespace Alvovio.Diag.Ui.Net3
 
 		internal void SendPing(bool dialog_accepted)
 		{
-			// When cancelling is allowed no ping is sent at all, regardless of dialog_accepted.
-			if (IsCancelAllowed)
+			// When cancelling is allowed, a dialog closed without OK sends no ping.
+			if (IsCancelAllowed && !dialog_accepted)
 			{
 				return;
 			}

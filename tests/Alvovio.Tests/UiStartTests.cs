@@ -65,6 +65,24 @@ namespace Alvovio.Tests
             Assert.False(new Alvovio.Diag.Framework.CmdLine(new[] { "-iso:fr" }).IsAnyScanCmd());
         }
 
+        /// <summary>The Lang menu's check marks (LanguageMenuItem binds UiProperties.Iso) follow the language chosen.</summary>
+        [Fact]
+        public void ChoosingALanguageAnnouncesIt()
+        {
+            var uiProperties = new UiProperties("Alvovio Diagnostic Tool", new Alvovio.Diag.Framework.CmdLine(new string[0]), UiDotNet.DotNet4);
+            try
+            {
+                string changed = null;
+                uiProperties.PropertyChanged += (s, e) => changed = e.PropertyName;
+                uiProperties.Iso = "fr";
+                Assert.Equal("Iso", changed);
+            }
+            finally
+            {
+                uiProperties.Dispose();
+            }
+        }
+
         /// <summary>
         /// A menu entry shows when the open report's state shares a flag with the states it is
         /// shown for (SdMenuItem.UpdateVisibility).

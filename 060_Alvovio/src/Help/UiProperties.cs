@@ -36,6 +36,8 @@ namespace Alvovio.Help {
 				// SetIso call from the CmdLine setter.
 				if (IsoChanged != null)
 					IsoChanged (_Iso);
+				// the Lang menu's check marks are bound to it
+				OnPropertyChanged("Iso");
 			}
 		}
 		// ---------------------------------------------------------------
