@@ -113,10 +113,9 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
         // including unknown ones, counts as supported.
         switch (_SdSystem.OsType)
         {
-          case SdOs.OsType.WinServer2003:
-          case SdOs.OsType.Win2K:
-          case SdOs.OsType.WinXpHome:
-          case SdOs.OsType.WinXpPro:
+          case SdOs.OsType.Win2003:
+          case SdOs.OsType.NT2000:
+          case SdOs.OsType.WinXP:
             return false;
           default:
             return true;
