@@ -111,9 +111,10 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Records the reboot in the session (the relaunch reads RebootTypeStr back) and marks the
-        /// tool as rebooting, so it exits with the code the launcher reboots on. Blocking asks the
-        /// user first, and a "No" leaves no reboot set.
+        /// Records the reboot in the session (the relaunch reads RebootTypeStr back), schedules the
+        /// start after the reboot and marks the tool as rebooting, so it exits with the code the
+        /// launcher reboots on (DalreLinStartup.OnExit). Blocking asks the user first, and a "No"
+        /// leaves no reboot set; false too when the relaunch cannot be scheduled.
         /// </summary>
         public override bool EnableReboot(RebootType rebootType, bool blocking)
         {
@@ -123,9 +124,33 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 DbVar.Set(db, "RebootTypeStr", rebootType.ToString(), new ObjectName(this));
             }
+            if (!ScheduleRelaunch())
+                return false;
             RebootState = rebootType;
             Alvovio.Diag.Framework.Win.SdRebooter.IsRebooting = true;
             return true;
+        }
+
+        /// <summary>
+        /// Windows starts the launcher once at the next logon in its relaunch mode (046 Program.Main:
+        /// -relaunch and the session file): it starts this interface on the session, waits for it
+        /// and reboots again or cleans up by its exit code.
+        /// </summary>
+        private static bool ScheduleRelaunch()
+        {
+            try
+            {
+                string launcher = System.IO.Path.Combine(BrileRoProperties.Current.ExecutionDir, "RunSymDiag.exe");
+                using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\RunOnce"))
+                {
+                    key.SetValue(UiNames.ThisApp, "\"" + launcher + "\" -relaunch \"" + App.Current.Sdb.FileNameInTemp + "\"");
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>Detaches the open report, so another can be opened.</summary>

@@ -470,14 +470,21 @@ namespace Alvovio.Diag.Ui
         #region Run
 
         /// <summary>
-        /// While rebooting, only the reboot exit code is set; flushing, pings and reboot cleanup
-        /// are skipped, but the resource release below still runs.
+        /// While rebooting, the reboot exit code is set (and the reboot started unless a launcher
+        /// waits for the code); flushing, pings and reboot cleanup are skipped, but the resource
+        /// release below still runs.
         /// </summary>
         public void OnExit(ExitEventArgs e)
         {
             if (SdRebooter.IsRebooting)
             {
                 e.ApplicationExitCode = SdRebooter.MagicExitCode;
+                // The launcher waits for this code only in its relaunch mode; after a normal launch
+                // it has returned, so the interface reboots itself.
+                if (!App.Current.CmdLine.IsCmdLineOption(CmdLineOption.relaunch))
+                {
+                    SdRebooter.ExitWindows();
+                }
             }
             else
             {
