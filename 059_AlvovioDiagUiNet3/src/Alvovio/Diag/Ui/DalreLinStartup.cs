@@ -190,7 +190,9 @@ namespace Alvovio.Diag.Ui
                 new App.InitMenuFunction(InitMenu),
                 new string[] { });
 
-            Alvovio.Diag.BrileRo.Current.InitMenu();
+            // The Tools and Proactive Service menus take the products' entries when first built,
+            // so the menus are built once the products are loaded (at once for a report file).
+            BrileRoUi3.Current.Startup.InitialDataCollectionCompleted.Subscribe((s, a) => Alvovio.Diag.BrileRo.Current.InitMenu());
 
             switch (BrileRoUi3.Current.Startup.RunMode)
             {
@@ -481,7 +483,7 @@ namespace Alvovio.Diag.Ui
                 e.ApplicationExitCode = SdRebooter.MagicExitCode;
                 // The launcher waits for this code only in its relaunch mode; after a normal launch
                 // it has returned, so the interface reboots itself.
-                if (!App.Current.CmdLine.IsCmdLineOption(CmdLineOption.relaunch))
+                if (!BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.relaunch))
                 {
                     SdRebooter.ExitWindows();
                 }
