@@ -77,7 +77,6 @@ namespace Alvovio.Diag.Ui
 
             start.Initialize(new UiProperties("Alvovio Diagnostic Tool", commandLine, uiDotNet));
             start.DetectInstalledProducts();
-            BrileRoUi3.Current.FillProductList();
 
             // The proactive services' Word export: SharedUi4's WordDoc, loaded by name as CreateWordDocVM loads it.
             var wordDocDll = System.IO.Path.Combine(BrileRoProperties.Current.ExecutionDir, "SharedUi4.dll");
@@ -198,7 +197,9 @@ namespace Alvovio.Diag.Ui
                 new App.InitMenuFunction(InitMenu),
                 new string[] { });
 
-            Alvovio.Diag.BrileRo.Current.InitMenu();
+            // The Tools and Proactive Service menus take the products' entries when first built,
+            // so the menus are built once the products are loaded (at once for a report file).
+            BrileRoUi3.Current.Startup.InitialDataCollectionCompleted.Subscribe((s, a) => Alvovio.Diag.BrileRo.Current.InitMenu());
 
             switch (BrileRoUi3.Current.Startup.RunMode)
             {
@@ -498,14 +499,21 @@ namespace Alvovio.Diag.Ui
         #region Run
 
         /// <summary>
-        /// While rebooting, only the reboot exit code is set; flushing, pings and reboot cleanup
-        /// are skipped, but the resource release below still runs.
+        /// While rebooting, the reboot exit code is set (and the reboot started unless a launcher
+        /// waits for the code); flushing, pings and reboot cleanup are skipped, but the resource
+        /// release below still runs.
         /// </summary>
         public void OnExit(ExitEventArgs e)
         {
             if (SdRebooter.IsRebooting)
             {
                 e.ApplicationExitCode = SdRebooter.MagicExitCode;
+                // The launcher waits for this code only in its relaunch mode; after a normal launch
+                // it has returned, so the interface reboots itself.
+                if (!BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.relaunch))
+                {
+                    SdRebooter.ExitWindows();
+                }
             }
             else
             {
