@@ -108,6 +108,31 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// DLP's Enforce proactive-service entry (EnforcePsMenuItem starts its scan on this machine)
+        /// shows in this machine's session, not for an opened report.
+        /// </summary>
+        [Fact]
+        public void TheEnforceProactiveServiceEntryShowsInThisMachinesSession()
+        {
+            ProductBaseTests.Started.ClearRegistrations();
+            var uiProperties = new UiProperties("Alvovio Diagnostic Tool", new Alvovio.Diag.Framework.CmdLine(new string[0]), UiDotNet.DotNet4);
+            try
+            {
+                Alvovio.Diag.SdFactory.RegisterAllInterfaces(uiProperties);
+                var create = typeof(Alvovio.Diag.Products.EnforceWin).Assembly.GetType("Alvovio.Diag.Products.EnforceProactiveServiceMenu")
+                    .GetMethod("Create", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                var mode = ((CustomMenuItems)create.Invoke(null, new object[] { true })).MenuItems[0].Mode;
+                Assert.True(Shows(OpenReportFileStatus.Done, mode));
+                Assert.False(Shows(OpenReportFileStatus.File, mode));
+            }
+            finally
+            {
+                uiProperties.Dispose();
+                ProductBaseTests.Started.ClearRegistrations();
+            }
+        }
+
+        /// <summary>
         /// A relaunch after a reboot (DoReOpenSdb: SdbFile.OpenFromRelaunch) goes on as the session its
         /// file was made in, so the report's fixes (IsSameSession) are offered again.
         /// </summary>
