@@ -30,8 +30,8 @@ namespace Alvovio.Diag.Ui.Net3
             BrileRoUi3.Current.AddPage(new HomePage());
             BrileRoUi3.Current.AddPage(new ReportPage());
             BrileRoUi3.Current.OnRelaunched();
-            // The clean-up left over until after the reboot (DalreLinStartup registers it).
-            SdFactory.Create<IPostRebootCleanup>().PostRebootCleanup();
+            // The clean-up left over until after the reboot (DalreLinStartup registers it for the Minimal context).
+            SdFactory.Create<IPostRebootCleanup>(TranslationContext.Minimal).PostRebootCleanup();
 
             // Other reboot states only land on the home page.
             switch (BrileRoUi3.Current.RebootState)
