@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Products {
         new Ui3MenuItem("Enforce", "DLPUiExt3.dll", "Alvovio.Diag.Products.EnforcePsMenuItem", new CustomMenuItem() {
           LTID = "Enforce_LT",   
           Brand = ProductBrand.Enforce,
-          Mode = OpenReportFileStatus.Done,
+          Mode = OpenReportFileStatus.File,
           IsEnabled = isInstalled
         }
       );
