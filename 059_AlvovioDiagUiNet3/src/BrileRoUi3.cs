@@ -178,7 +178,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// <summary>An opened report shows its pages from the home page on.</summary>
         public override void OnReportOpened()
         {
-            OpenReportFileStatus = OpenReportFileStatus.File;
+            OpenReportFileStatus = OpenReportFileStatus.Opened;
             using (Db db = App.Current.Sdb.OpenDb())
                 Smr.ThreatScanSettings.Read(db);
             AddPage(new HomePage());

@@ -96,15 +96,15 @@ namespace Alvovio.Tests
         [Fact]
         public void MenuEntriesShowInTheStatesTheyAreMeantFor()
         {
-            // this machine's session (the start, a relaunch, a scan done): the tools on this machine, save and upload
+            // this machine's session (the start, a relaunch, a scan done): the tools on this machine, the proactive-service scans, save and upload
             Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.OpenNotAllowed));
             Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportScanned));
             Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportSaved));
-            Assert.False(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.File));
-            // an opened report file: no tools on this machine, the report-file entries, upload
-            Assert.False(Shows(OpenReportFileStatus.File, OpenReportFileStatus.OpenNotAllowed));
-            Assert.True(Shows(OpenReportFileStatus.File, OpenReportFileStatus.File));
-            Assert.True(Shows(OpenReportFileStatus.File, OpenReportFileStatus.ReportSaved));
+            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.File));
+            // an opened report file (BrileRoUi3.OnReportOpened): no tools nor scans on this machine, save and upload
+            Assert.False(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.OpenNotAllowed));
+            Assert.False(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.File));
+            Assert.True(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.ReportSaved));
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace Alvovio.Help
         NotOpened = ~Opened,
         NotClosed = ~Closed,
         NotCollecting = ~Collecting,
-        // a report file is opened
-        File = Opened,
+        // the proactive-service scans' menu entries (Enforce): they scan this machine into its session
+        File = Collecting,
         // this machine's session is shown (collected here, or reopened after a relaunch)
         Done = Collecting,
         // this machine's session and an opened report can both be saved and uploaded
