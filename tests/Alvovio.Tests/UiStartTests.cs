@@ -123,7 +123,7 @@ namespace Alvovio.Tests
                     .GetMethod("Create", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
                 var mode = ((CustomMenuItems)create.Invoke(null, new object[] { true })).MenuItems[0].Mode;
                 Assert.True(Shows(OpenReportFileStatus.Done, mode));
-                Assert.False(Shows(OpenReportFileStatus.File, mode));
+                Assert.False(Shows(OpenReportFileStatus.Opened, mode));
             }
             finally
             {
