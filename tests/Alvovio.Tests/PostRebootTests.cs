@@ -3,7 +3,6 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win;
 using Alvovio.Diag.Os.ServiceInstaller;
-using Alvovio.Diag.Os.Startup;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
 using Xunit;
@@ -12,8 +11,7 @@ namespace Alvovio.Tests
 {
     /// <summary>
     /// What runs after a reboot: the post-reboot autofix program's start (001 App: the session named
-    /// on its command line reopened, the post-reboot tasks run), its helper service's removal, and the
-    /// architecture the start records (059 WelcomeViewModel starts the reboot toast on x64 only).
+    /// on its command line reopened, the post-reboot tasks run) and its helper service's removal.
     /// </summary>
     public class PostRebootTests : IDisposable
     {

@@ -231,7 +231,7 @@ namespace Alvovio.Diag.Ui
                         // The debug wizard turns off the "was this helpful" prompt at exit.
                         BrileRoUi3.Current.SuppressWasHelpfulDlg = true;
                     }
-                    else if (App.Current.CmdLine.IsAnyScanCmd() || App.Current.CmdLine.IsCmdLineOption(CmdLineOption.ThreatScan))
+                    else if (App.Current.CmdLine.IsAnyScanCmd())
                     {
                         BrileRoUi3.Current.QueueOverlay(new ScanOverlayVM(ScanOverlayVM.Mode.AutoDetect));
                     }
