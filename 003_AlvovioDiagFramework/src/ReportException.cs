@@ -73,7 +73,8 @@ namespace Alvovio
     {
         /// <summary>
         /// Writes the exception (after info, if any) as an Exception entry into the session
-        /// database's log; without a database it goes to the trace listeners.
+        /// database's log; without a database it goes to the trace listeners. The User target
+        /// (named, not as part of All) also shows info and the exception's message to the user.
         /// </summary>
         public static void ReportTo(this Exception e, ReportException.To to, Db Db = null, string info = null)
         {
@@ -84,6 +85,8 @@ namespace Alvovio
                 DbLog.Entry(Db, DbLog.EntryType.Exception, new ObjectName(e.GetType().FullName), message);
             else
                 System.Diagnostics.Trace.TraceError(message);
+            if (to != ReportException.To.All && (to & ReportException.To.User) != 0)
+                SdMessageBox.Show(string.IsNullOrEmpty(info) ? e.Message : info + "\n" + e.Message);
         }
 
         public static void ReportTo(this Exception e, ReportException.To to, string info)
@@ -111,9 +114,12 @@ namespace Alvovio
             e.ReportTo(ReportException.To.Alvovio, null, string.IsNullOrEmpty(source) ? info : source + ": " + info);
         }
 
+        /// <summary>
+        /// Shows the report to the user, unless silent: then it is only logged.
+        /// </summary>
         public static void ReportToUser(this Exception e, string message = null, bool silent = false)
         {
-            e.ReportTo(ReportException.To.User, null, message);
+            e.ReportTo(silent ? ReportException.To.Log : ReportException.To.User, null, message);
         }
 
         /// <summary>

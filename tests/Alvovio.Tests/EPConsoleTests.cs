@@ -61,13 +61,19 @@ namespace Alvovio.Tests
         }
 
         [Fact]
-        public void AClickOnTheConsolesProactiveServiceEntryEndsInItsFailurePath()
+        public void AClickOnTheConsolesProactiveServiceEntryShowsItsFailureToTheUser()
         {
             new ConsoleUiProperties();
             // the entry EpConsoleToolsMenu adds to the Proactive Service menu; EPConsoleUi3.dll holds no EpConsolePsMenuItem
             var entry = new Ui3MenuItem(EPConsole.ProductShortName, "EPConsoleUi3.dll", "Alvovio.Diag.Products.EpConsolePsMenuItem",
                 new CustomMenuItem { LTID = EPConsole.ProductName });
-            entry.RunAction(EPConsole.ProductName);
+            SdMessageBox.IsDisplayedByConsole = true; // the user's message box, written to the console
+            var shown = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(shown);
+            try { entry.RunAction(EPConsole.ProductName); }
+            finally { Console.SetOut(console); }
+            Assert.NotEqual("", shown.ToString().Trim());
         }
 
         /// <summary>

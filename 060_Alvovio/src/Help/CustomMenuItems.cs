@@ -59,8 +59,8 @@ namespace Alvovio.Help
         }
 
         /// <summary>
-        /// A class the assembly does not hold (or an action that fails) is reported, as the products
-        /// report a UI extension they cannot load, and the click does nothing more.
+        /// A class the assembly does not hold (or an action that fails) is reported to the user, and
+        /// the click does nothing more.
         /// </summary>
         public override void RunAction(string id)
         {
@@ -72,7 +72,7 @@ namespace Alvovio.Help
             }
             catch (System.Exception ex)
             {
-                ex.ReportToAlvovio();
+                ex.ReportToUser();
             }
         }
     }
