@@ -41,8 +41,13 @@ namespace Alvovio.Diag.Framework {
             return db.SqlDataSet(sql, null, true);
         }
 
+        /// <summary>
+        /// No row throws for a value type, as a lookup that finds nothing does (callers catch it); T? gives null.
+        /// </summary>
         public static T ExecuteScalar<T>(CommonDb db, string sql) {
-            return SdConvert.ChangeType<T>(db.ExecuteScalar(sql, true));
+            string value = db.ExecuteScalar(sql, true);
+            if (value == null && default(T) != null) throw new NullReferenceException("No row for: " + sql);
+            return SdConvert.ChangeType<T>(value);
         }
 
         public static bool IsValidTable(CommonDb db, string table) {

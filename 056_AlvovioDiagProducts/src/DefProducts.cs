@@ -46,7 +46,6 @@ namespace Alvovio.Diag.Products {
                 throw ex;
             }
 
-            // A uid of 0, the starting value, is passed through if the query yields nothing.
             UsageDefDir = DirectoryInfo.Lookup(db, dirUid, null);
         }
 

@@ -200,6 +200,45 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// A file the user picks (the wizard's additional-files page, in custom-files-only mode or a data
+        /// collection's, applies the pending list, then CustomFileItem.EnableCollector) is collected by the run
+        /// that follows: the OS product's CustomFile scan, made for it, runs ScCustomFiles, which files it in the
+        /// CustomFiles group.
+        /// </summary>
+        [Fact]
+        public void APickedFileIsCollectedInTheCustomFileScan()
+        {
+            using (new ProductBaseTests.Started())
+            {
+                var os = new MsftOs();
+                os.Init(new ObjectName());
+                os.Load(new ObjectName());
+                string picked = Path.Combine(Path.GetDirectoryName(UserSdb.Current.Sdb.FileNameInTemp), "picked-" + Guid.NewGuid().ToString("N") + ".log");
+                File.WriteAllText(picked, "picked");
+                try
+                {
+                    using (var db = UserSdb.Current.OpenDb())
+                        DbVar.Set(db, "CustomFiles.Pending", picked);
+                    CustomFileItem.EnableCollector();
+                    ScriptEngine.Current.Start(false);
+
+                    using (var db = UserSdb.Current.OpenDb())
+                    {
+                        var grouped = new Sql<SdGroupsTbl>(db);
+                        grouped.AddFields(SdGroupsTbl.ItemUID_LTH);
+                        grouped.Where.And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.Equal, "CustomFiles");
+                        var uids = grouped.ExecuteRows().Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0]));
+                        Assert.Contains(picked, uids.Select(uid => Alvovio.Diag.Os.FileInfo.Lookup(db, uid).NativePath));
+                    }
+                }
+                finally
+                {
+                    File.Delete(picked);
+                }
+            }
+        }
+
+        /// <summary>
         /// RHC_SystemDateTime's time zone line names the zone the system collector stored at the start
         /// (Sd.TimeZone), not Unknown.
         /// </summary>
