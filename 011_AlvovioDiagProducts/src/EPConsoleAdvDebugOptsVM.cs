@@ -11,19 +11,19 @@ using Alvovio.Help;
 namespace Alvovio.Diag.Products
 {
     /// <summary>
-    /// View model for the console's advanced debug-logging options; it owns its own copy of the
-    /// debug model and hands out clones.
+    /// View model for the console's advanced debug-logging options: the console's own debug model
+    /// (EPConsoleDebugModel, its log level); it owns its own copy and hands out clones.
     /// </summary>
     [Localize]
     public class EPConsoleAdvDebugOptsVM : UserControlViewModel<EPConsoleAdvDebugOpts>, IAdvancedDebugOptionsUi
     {
-        private EpDebugModel2 _DebugModel;
+        private EPConsoleDebugModel _DebugModel;
 
         public EPConsoleAdvDebugOptsVM() 
         {
             // The new model starts from the default debug set, with everything else disabled
             // first.
-            var m = new EpDebugModel2();
+            var m = new EPConsoleDebugModel();
             m.DisableDebug();
             m.EnableDefaultDebug();
             DebugModel = m;
@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Products
         }
         #endregion
 
-        public EpDebugModel2 DebugModel
+        public EPConsoleDebugModel DebugModel
         {
             get { return _DebugModel; }
             private set
@@ -60,13 +60,19 @@ namespace Alvovio.Diag.Products
         public bool CMEnable
         {
             // Reads as false unless the display value is a non-zero UInt32.
-            get { return ToBool(DebugModel.EpSMCModel.RegValue_DebugLogOn); }
+            get { return ToBool(LogLevel); }
             set
             {
-                // Written as 1 or 0 so that ToBool reads it back as the same flag.
-                DebugModel.EpSMCModel.RegValue_DebugLogOn.DisplayValue = value ? 1 : 0;
+                // Ticked: the level the model's debug logging sets (a UInt32, as ToBool reads it);
+                // unticked: its disabled value.
+                if (value) LogLevel.SetDefaultEnabledValue(); else LogLevel.SetDisabledValue();
                 OnPropertyChanged("CMEnable");
             } 
+        }
+
+        private DebugRegValue LogLevel
+        {
+            get { return (DebugRegValue)DebugModel.LogLevel.Controls[0]; }
         }
 
         /// <summary>
@@ -85,8 +91,8 @@ namespace Alvovio.Diag.Products
         public void LoadFrom(DebugModel model)
         {
             // The model is cloned so edits here leave the caller's model unchanged; a model that
-            // is not an EpDebugModel2 is ignored and the current one is kept.
-            var m = model.Clone() as EpDebugModel2;
+            // is not the console's is ignored and the current one is kept.
+            var m = model.Clone() as EPConsoleDebugModel;
             if (m != null)
             {
                 DebugModel = m;
