@@ -73,9 +73,7 @@ namespace Alvovio.Diag.Products
             }
             set
             {
-                // Written as an int, so ToBool reads this back as false unless something later
-                // stores it as a uint.
-                DebugModel.MSMSEDebugLoggingModel.RegValue_DebugLogOn.DisplayValue = value?1:0;
+                DebugModel.MSMSEDebugLoggingModel.RegValue_DebugLogOn.DisplayValue = value?1u:0u;
                 OnPropertyChanged("EnableDebugLogging");
             }
         }
