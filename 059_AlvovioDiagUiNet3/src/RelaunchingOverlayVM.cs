@@ -46,7 +46,8 @@ namespace Alvovio.Diag.Ui.Net3
                      break;
 
                  case AppUi.RebootType.CleanupCompleted:
-                 // a fix that needed the reboot: its report, where it is run again or shows its result
+                 // a fix that asked for the reboot (AskUser; ReportBasedTakeaction is a SafeMode result's, which no fix
+                 // returns): the report page is shown; nothing runs the fix again
                  case AppUi.RebootType.ReportBasedTakeaction:
                  case AppUi.RebootType.AskUser:
                      BrileRoUi3.Current.Navigate("Report_LT", null);
