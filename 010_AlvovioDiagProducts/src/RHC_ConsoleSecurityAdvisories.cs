@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Products
                 }
                 catch { }
 
-                if (regValue == null)
+                if (!StRegValue.IsPresent(regValue))
                 {
                     try
                     {
@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Products
                     }
                     catch { }
                 }
-                if (regValue != null)
+                if (StRegValue.IsPresent(regValue))
                 {
                     return new List<RptTest>() { new RptTestSingleCol("AMS", StatusIfVulnerable, 
                         "| RHC_ConsoleSecurityAdvisories_AMS2Installed_LT|" + advisory.AdvisoryId + "|" + advisory.AdvisoryId + "_LT")};

@@ -35,7 +35,7 @@ namespace Alvovio.Tests
                 var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
                 var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
                 Assert.NotEmpty(items);
-                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly })); // the OS collectors its checks read
+                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly, typeof(Alvovio.Diag.Os.ScRegValues).Assembly })); // the OS and registry collectors its checks read
             }
             return product.ScanList.Select(s => s.Category).ToArray();
         }
@@ -59,6 +59,9 @@ namespace Alvovio.Tests
             DbFile sdb = TestSession.Start(dir);
             try
             {
+                // the server's schema version, as a server's registry holds it (this machine has none to collect)
+                using (Db db = sdb.OpenDb())
+                    TestSession.CollectedRegValue(db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Server", "DBVersion", "14.0.1798");
                 var ran = TestSession.RunScans(sdb, new BE_MEDIA_SERVER(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
                 Assert.Equal(new[] { "HealthCheck_LT", "BestPractice_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
                 using (Db db = sdb.OpenDb())
@@ -68,11 +71,14 @@ namespace Alvovio.Tests
                     Assert.Single(cmds, c => c.EndsWith("ScBEDB.BEDB"));
                     Assert.Contains(cmds, c => c.Contains("RHC_MisMatchedDevices"));
                     Assert.Contains(cmds, c => c.Contains("RBP_DedupOnUSB"));
-                    // no server DBVersion value was collected here: RHC_BEDBSchema reports that it could not compare (Alert)
+                    // the registry values the checks read are collected by their scripts
+                    Assert.Contains("Alvovio.Diag.Os.ScRegValues.BE_HealthCheck", cmds);
+                    Assert.Contains("Alvovio.Diag.Os.ScRegValues.BE_BestPractice", cmds);
+                    // RHC_BEDBSchema compares the collected DBVersion with the catalogue, which holds no such version here (Fail)
                     var report = new Sql<SdRptTbl>(db);
                     report.AddField(SdRptTbl.StatusI);
                     report.Where.And(SdRptTbl.Source, SqlWhere.Operator.Like, "%RHC_BEDBSchema%");
-                    Assert.Equal((int)SdRptTbl.StatusType.Alert, report.ExecuteScalar<int>());
+                    Assert.Equal((int)SdRptTbl.StatusType.Fail, report.ExecuteScalar<int>());
                 }
             }
             finally
@@ -86,6 +92,24 @@ namespace Alvovio.Tests
         {
             Assert.True(ScansAre(new MasterServer(), "ForSupport", "HealthCheck", "PreInstallation"));
             Assert.True(ScansAre(new MediaServer(), "HealthCheck", "PreInstallation"));
+        }
+
+        /// <summary>A common-issues scan of the master server collects the TCP chimney value RptMasterServerStatus reads.</summary>
+        [Fact]
+        public void ACommonIssuesScanOfTheMasterServerCollectsTheValueItsStatusCheckReads()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-nbu-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                TestSession.Scan(sdb, new MasterServer(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
+                using (Db db = sdb.OpenDb())
+                    Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<DataRow>(), r => r[0].ToString() == "Alvovio.Diag.Os.ScRegValues.MasterServer_HealthCheck");
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
         }
     }
 }

@@ -87,6 +87,9 @@ namespace Alvovio.Tests
                     .Single(r => r.Title.Contains("EPConsole_Report_ConsoleServices_Title_Error_LT")).Status);
             using (var db = _Sdb.OpenDb()) // its three scripts run it once
                 Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScIIS'").Rows.Cast<DataRow>());
+            using (var db = _Sdb.OpenDb()) // the registry values RHC_IEESC and RHC_ConsoleSecurityAdvisories read
+                Assert.Equal(new[] { "Alvovio.Diag.Os.ScRegValues.EPConsole_Health", "Alvovio.Diag.Os.ScRegValues.EPConsole_ProductStatus" },
+                    Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' order by Source_LTH").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
         }
 
         /// <summary>

@@ -49,10 +49,24 @@ namespace Alvovio.Tests
         }
 
         [Fact]
-        public void NISsHealthChecksRunInCommonIssuesAndTheToolbarCheckIsOk()
+        public void NISsHealthChecksRunInCommonIssuesAndTheToolbarCheckReadsTheCollectedToolbarEntries()
         {
+            // the toolbar's entry and the browser's version, as a machine with the toolbar holds them (this one has no registry)
+            using (var db = _Sdb.OpenDb())
+            {
+                TestSession.CollectedRegValue(db, @"HKEY_LOCAL_MACHINE\Software\Microsoft\Internet Explorer\Toolbar", "{7FEBEFE3-6B19-4349-98D2-FFB09D4B49CA}", "Selsarex ToolBar");
+                TestSession.CollectedRegValue(db, @"HKEY_LOCAL_MACHINE\Software\Microsoft\Internet Explorer", "Version", "11.0.9600.18860");
+            }
             var report = ScanBothModes(new NIS()).Single(r => r.Title.StartsWith("RHC_NISToolBar"));
-            Assert.Equal(SdRptTbl.StatusType.Ok, report.Status);
+            using (var db = _Sdb.OpenDb())
+            {
+                var cmds = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
+                Assert.Contains("Alvovio.Diag.Os.ScRegKeys.NIS_Tools", cmds);
+                Assert.Contains("Alvovio.Diag.Os.ScRegValues.NIS_Tools", cmds);
+            }
+            // the check finds the toolbar in the collected entries and then reads its per-user settings from the live
+            // registry, which this machine lacks: it reports that it could not collect them (Error), not the toolbar absent (Ok)
+            Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace Alvovio.Tests
                 var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
                 var items = script.Collectors.Cast<object>().Concat(script.DataFormatters).Concat(script.Reporters).ToList();
                 Assert.NotEmpty(items);
-                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly })); // the OS collectors its checks read
+                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly, typeof(Alvovio.Diag.Os.ScRegValues).Assembly })); // the OS and registry collectors its checks read
             }
             return product.ScanList.Select(s => s.Category).ToArray();
         }
@@ -63,6 +63,20 @@ namespace Alvovio.Tests
             Assert.Equal(new[] { "ConfigurationProblemDetector_LT", "BasicLogs_LT", "ForSupport_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
             using (var db = _Sdb.OpenDb())
                 Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>(), r => r[0].ToString().Contains("ScEVSiteInfo"));
+        }
+
+        /// <summary>A common-issues scan of the server collects the registry key and values its alerts check reads.</summary>
+        [Fact]
+        public void ACommonIssuesScanOfTheServerCollectsTheRegistryItemsOfItsAlertsCheck()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            TestSession.Scan(_Sdb, new EV(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
+            using (var db = _Sdb.OpenDb())
+            {
+                var cmds = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
+                Assert.Contains("Alvovio.Diag.Os.ScRegKeys.EV_HealthCheck", cmds);
+                Assert.Contains("Alvovio.Diag.Os.ScRegValues.EV_HealthCheck", cmds);
+            }
         }
 
         [Fact]

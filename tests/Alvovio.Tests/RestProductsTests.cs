@@ -63,7 +63,7 @@ namespace Alvovio.Tests
                 var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
                     Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
                 Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
-                Assert.Equal(new[] { "ScExchangeCmds", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
+                Assert.Equal(new[] { "ScExchangeCmds", "ScRegValues", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
             }
             finally
             {
@@ -71,6 +71,27 @@ namespace Alvovio.Tests
                 typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
                 sdb.Dispose();
                 try { Directory.Delete(dir, true); } catch (IOException) { }
+            }
+        }
+
+        /// <summary>
+        /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read.
+        /// </summary>
+        [Fact]
+        public void ACommonIssuesScanOfPelvezoCollectsTheRegistryValuesOfItsChecks()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                TestSession.Scan(sdb, new PELVEZO::Alvovio.Diag.Products.PELVEZO(), Category.HealthCheck, Category.BestPractice);
+                using (Db db = sdb.OpenDb())
+                    Assert.Equal(new[] { "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
+                        Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
             }
         }
 

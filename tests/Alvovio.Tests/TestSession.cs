@@ -99,5 +99,34 @@ namespace Alvovio.Tests
                 return TableRow<ProductScan, SdProdScanTbl>.LookupList(db, new SqlWhere())
                     .Where(s => s.Status == SdProdScanTbl.StatusType.HasRun).Select(s => s.Category).Distinct().ToArray();
         }
+
+        /// <summary>
+        /// Stores a text value of the native view as the registry collector stores what it reads (key row by hive and
+        /// path, value row under it): a machine's collected value, where this one has no registry to read.
+        /// </summary>
+        internal static void CollectedRegValue(Db db, string key, string name, string value)
+        {
+            var path = new Alvovio.Diag.Framework.Win.RegPath(key);
+            long uid = Math.Abs((long)path.FullPath.ToLowerInvariant().GetHashCode()) + 1;
+            if (Alvovio.Diag.Os.StRegKey.LookupByPath(db, path, SystemView.Native) == null)
+            {
+                var k = new Sql<RegistryKeyTbl>(db);
+                k.AddField(RegistryKeyTbl.UID_LTH, uid);
+                k.AddField(RegistryKeyTbl.Hive_LTH, (int)path.Hive);
+                k.AddField(RegistryKeyTbl.Path_LTH, path.KeyPath);
+                k.AddField(RegistryKeyTbl.Name_LTH, path.KeyName);
+                k.AddField(RegistryKeyTbl.Exists_LTHD, true);
+                k.Insert();
+            }
+            var v = new Sql<RegistryValueTbl>(db);
+            v.AddField(RegistryValueTbl.UID_LTH, uid ^ name.GetHashCode());
+            v.AddField(RegistryValueTbl.ParentKey_LTH, uid);
+            v.AddField(RegistryValueTbl.Name_LTH, name);
+            v.AddField(RegistryValueTbl.Type_LTH, (int)Alvovio.Diag.Framework.Win.RegValueKind.String);
+            v.AddField(RegistryValueTbl.Value_LTH, value);
+            v.AddField(RegistryValueTbl.Exists_LTHD, true);
+            v.AddField(RegistryValueTbl.Data_LTH, System.Text.Encoding.Unicode.GetBytes(value + "\0"));
+            v.Insert();
+        }
     }
 }
