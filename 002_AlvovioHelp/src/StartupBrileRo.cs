@@ -123,7 +123,7 @@ namespace Alvovio.Help
             if (null == UserSdb.Current.Sdb)
                 return false;
 
-            RegisterTypes.BackgroundRegister();
+            RegisterTypes.BackgroundRegister(true);
             return true;
         }
 
@@ -176,7 +176,7 @@ namespace Alvovio.Help
                 // registered.
                 bw.ReportProgress(50, false);
             }
-            RegisterTypes.BackgroundRegister();
+            RegisterTypes.BackgroundRegister(true);
             if (null != bw)
                 bw.CheckForCancel();
 
@@ -198,6 +198,8 @@ namespace Alvovio.Help
 
         public override void BeginOpenSdb()
         {
+            // the types an opened report's files and views are read through (App.OpenFiles7z: IArchive)
+            RegisterTypes.BackgroundRegister(true);
             // This path does no background collection, so waiters are released immediately.
             InitialDataCollectionCompleted.Fire(this, null);
             UserSdb.Current.Sdb = new SdbFile();

@@ -69,7 +69,7 @@ namespace Alvovio.Tests
             {
                 SdFactory.ClearTypes(TranslationContext.Sdb);
                 SdFactory.ClearTypes(TranslationContext.Local);
-                foreach (Type type in typeof(UiProperties).GetInterfaces().Concat(new[] { typeof(PelnoFenucts), typeof(ProxyProperties) }))
+                foreach (Type type in typeof(UiProperties).GetInterfaces().Concat(new[] { typeof(PelnoFenucts), typeof(ProxyProperties), typeof(UiSdb) }))
                     typeof(SdFactory).GetMethod(nameof(SdFactory.ClearInstance), new[] { typeof(string) }).MakeGenericMethod(type).Invoke(null, new object[] { null });
             }
         }

@@ -1,3 +1,4 @@
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.Globals;
@@ -127,6 +128,51 @@ namespace Alvovio.Tests
             }
             finally
             {
+                uiProperties.Dispose();
+                ProductBaseTests.Started.ClearRegistrations();
+            }
+        }
+
+        /// <summary>
+        /// After the start (StartupBrileRo: Initialize, DetectInstalledProducts, the initial collection) the
+        /// screens' text ids resolve through App.OpenDbLang in the local context (ViewModel.UpdateIsoText:
+        /// the language database the start registers as UiSdb), and the collected files go into and come
+        /// out of the session's archive, which App.OpenFiles7z asks for in that context.
+        /// </summary>
+        [Fact]
+        public void AfterTheStartTextIdsAndCollectedFilesAreReadInTheLocalContext()
+        {
+            using (new ProductBaseTests.Started())
+            {
+                using (DbLang lang = App.Current.OpenDbLang(TranslationContext.Local))
+                    Assert.Equal("Open_LT / 3", lang.Text(LtString.Format("{1} / {2}", "Open_LT", 3)));
+
+                // the private temp folder, which an earlier test's program properties may have deleted
+                string file = System.IO.Path.Combine(System.IO.Directory.CreateDirectory(App.Current.PrivateTempDir).FullName, "collected.txt");
+                System.IO.File.WriteAllText(file, "collected");
+                Assert.True(App.Current.OpenFiles7z().AddFile(file, "collected.txt"));
+                Assert.True(App.Current.OpenFiles7z().ExtractFile("collected.txt", file + ".out"));
+                Assert.Equal("collected", System.IO.File.ReadAllText(file + ".out"));
+            }
+        }
+
+        /// <summary>A report file on the command line (BeginOpenSdb): its collected files are read through the archive.</summary>
+        [Fact]
+        public void AReportFilesArchiveIsOpenedAfterItsStart()
+        {
+            ProductBaseTests.Started.ClearRegistrations();
+            var commandLine = new Alvovio.Diag.Framework.CmdLine(new[] { "report.sdbz" });
+            var start = new StartupBrileRo(commandLine);
+            var uiProperties = new UiProperties("Alvovio Diagnostic Tool", commandLine, UiDotNet.DotNet4);
+            try
+            {
+                start.Initialize(uiProperties);
+                start.BeginOpenSdb();
+                Assert.NotNull(BrileRo.Current.OpenFiles7z());
+            }
+            finally
+            {
+                UserSdb.Current.Sdb = null;
                 uiProperties.Dispose();
                 ProductBaseTests.Started.ClearRegistrations();
             }

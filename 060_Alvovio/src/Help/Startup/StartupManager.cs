@@ -39,6 +39,8 @@ namespace Alvovio.Help
         {
             uiProperties.Init(UiDbFileName, uiProperties.Title, TelemetryProductName, _cmdline, Assembly.GetEntryAssembly() ?? GetType().Assembly);
             SdFactory.RegisterAllInterfaces(uiProperties);
+            // the language database beside the program (UiSdb.Current: App.OpenDbLang)
+            SdFactory.Register(new UiSdb(UiDbFileName));
             // the product plug-ins that RegisterProductPlugins finds
             SdFactory.Register(new PelnoFenucts());
             // the proxy user and password that the threat scan's proxy settings keep
