@@ -10,13 +10,14 @@ namespace Alvovio.Diag.Framework
 
         /// <summary>
         /// The launcher (046 Program.LaunchGui) hands on its whole command line: its own path
-        /// first, then its arguments, with its switches -net2, -net3 and -net4 (which pick the
-        /// interface build). The interface reads the arguments without them.
+        /// first, as it was typed (with or without .exe), then its arguments, with its switches
+        /// -net2, -net3 and -net4 (which pick the interface build). The interface reads the
+        /// arguments without them.
         /// </summary>
         static String[] AsHandedOn(String[] commandLine)
         {
             var args = new System.Collections.Generic.List<String>(commandLine ?? new String[0]);
-            if (args.Count > 0 && args[0].EndsWith(".exe", StringComparison.OrdinalIgnoreCase))
+            if (args.Count > 0 && (args[0].EndsWith(".exe", StringComparison.OrdinalIgnoreCase) || args[0].EndsWith("RunSymDiag", StringComparison.OrdinalIgnoreCase)))
                 args.RemoveAt(0);
             args.RemoveAll(a => a.Equals("-net2", StringComparison.OrdinalIgnoreCase) || a.Equals("-net3", StringComparison.OrdinalIgnoreCase) || a.Equals("-net4", StringComparison.OrdinalIgnoreCase));
             return args.ToArray();

@@ -55,6 +55,8 @@ namespace Alvovio.Tests
             const string launcher = @"C:\Users\me\AppData\Local\Temp\stsfx01ab\RunSymDiag.exe";
             Assert.Equal(RunMode.None, RunModeOf(launcher));
             Assert.Equal(RunMode.None, RunModeOf(launcher, "-net4"));
+            // typed at a prompt without its extension
+            Assert.Equal(RunMode.None, RunModeOf("RunSymDiag"));
             Assert.Equal(RunMode.Relaunch, RunModeOf(launcher, "-relaunch", @"C:\Temp\x.SdDb"));
             Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { launcher, "-NET3", "report.sdbz" }).OpenFilename);
         }
