@@ -469,8 +469,7 @@ namespace Alvovio.Help {
                         done.Set();
                     }
                 });
-                // If the calling thread is the UI thread itself, this wait cannot finish while the
-                // queued call waits for that same thread.
+                // The host's invoker runs fn before it returns (on the UI thread itself too).
                 done.WaitOne();
             }else{
                 invoker.Invoke(new SdAction(fn));

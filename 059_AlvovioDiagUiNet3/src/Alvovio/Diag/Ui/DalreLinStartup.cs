@@ -71,6 +71,7 @@ namespace Alvovio.Diag.Ui
             SdFactory.Register<IPostRebootCleanup, WindowsRebootCleanup>(TranslationContext.Minimal);
             SdFactory.Register<Alvovio.Help.Factory.TCustomMessageBox, CustomMessageBox>();
             SdFactory.Register<Alvovio.Help.Factory.TCustomMessageProgressBox, CustomMessageProgressBox>();
+            BrileRoFactory.Register(typeof(Alvovio.Help.Factory.TUiThreadInvoker), typeof(UiThreadInvoker));
 
             var start = new StartupBrileRo(commandLine);
             BrileRoUi3.Current.Startup = start;
@@ -585,6 +586,17 @@ namespace Alvovio.Diag.Ui
             public void PostRebootCleanup()
             {
                 SdRebooter.ExecutePostRebootTasks();
+            }
+        }
+        #endregion
+
+        #region UiThreadInvoker Class
+        /// <summary>Runs the work on the UI thread (UiProperties.InvokeUiThread) and returns when it has run.</summary>
+        private class UiThreadInvoker : Alvovio.Help.Factory.TUiThreadInvoker
+        {
+            public void Invoke(Alvovio.Help.SdAction fn)
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(fn));
             }
         }
         #endregion
