@@ -111,7 +111,8 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// Records the reboot in the session (the relaunch reads RebootTypeStr back), schedules the
+        /// Records the reboot in the session (the relaunch reads RebootTypeStr back, takes over the
+        /// files of this process's private temp folder and its working folder), schedules the
         /// start after the reboot and marks the tool as rebooting, so it exits with the code the
         /// launcher reboots on (DalreLinStartup.OnExit). Blocking asks the user first, and a "No"
         /// leaves no reboot set; false too when the relaunch cannot be scheduled.
@@ -123,6 +124,8 @@ namespace Alvovio.Diag.Ui.Net3
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 DbVar.Set(db, "RebootTypeStr", rebootType.ToString(), new ObjectName(this));
+                DbVar.Set(db, "BrileRo.TempPid", System.Diagnostics.Process.GetCurrentProcess().Id, new ObjectName(this));
+                DbVar.Set(db, "BrileRo.WorkingDir", System.IO.Directory.GetCurrentDirectory(), new ObjectName(this));
             }
             if (!ScheduleRelaunch())
                 return false;

@@ -509,6 +509,8 @@ namespace Alvovio.Diag.Ui
             if (SdRebooter.IsRebooting)
             {
                 e.ApplicationExitCode = SdRebooter.MagicExitCode;
+                // the files collected before the reboot stay for the relaunch (SdbFile.ReloadPrivateTempDir)
+                UiProperties.Current.DetachPrivateTempFolder();
                 // The launcher waits for this code only in its relaunch mode; after a normal launch
                 // it has returned, so the interface reboots itself.
                 if (!BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.relaunch))
