@@ -198,9 +198,7 @@ namespace Alvovio.Diag.Ui
                 new App.InitMenuFunction(InitMenu),
                 new string[] { });
 
-            // The Tools and Proactive Service menus take the products' entries when first built,
-            // so the menus are built once the products are loaded (at once for a report file).
-            BrileRoUi3.Current.Startup.InitialDataCollectionCompleted.Subscribe((s, a) => Alvovio.Diag.BrileRo.Current.InitMenu());
+            Alvovio.Diag.BrileRo.Current.InitMenu();
 
             switch (BrileRoUi3.Current.Startup.RunMode)
             {
