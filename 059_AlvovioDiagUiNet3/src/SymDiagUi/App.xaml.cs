@@ -1,5 +1,6 @@
 using System.Windows;
 using Alvovio.Diag.Ui;
+using Alvovio.Help;
 using Alvovio.Help.Globals;
 
 namespace SymDiagUi
@@ -11,6 +12,7 @@ namespace SymDiagUi
     public partial class App : Application
     {
         private readonly DalreLinStartup _Startup;
+        private bool _DllsValid = true;
 
         public App()
         {
@@ -19,6 +21,19 @@ namespace SymDiagUi
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // As AutofixUi3's App: the DLLs are verified first; a failure is shown and the program
+            // ends without its start, and its exit releases nothing.
+            try
+            {
+                DllVerify.VerifyAll();
+            }
+            catch (DllVerifyException ex)
+            {
+                _DllsValid = false;
+                Alvovio.Diag.Ui.Net3.SdMessageBox.Show(ex.GetAlertString());
+                Shutdown();
+                return;
+            }
 #if SYMDIAGUI3
             _Startup.AppStartup(sender, e, UiDotNet.DotNet3);
 #else
@@ -28,7 +43,8 @@ namespace SymDiagUi
 
         private void Application_Exit(object sender, ExitEventArgs e)
         {
-            _Startup.OnExit(e);
+            if (_DllsValid)
+                _Startup.OnExit(e);
         }
     }
 }
