@@ -14,9 +14,20 @@ namespace Alvovio.Diag.Ui.Net3
             Brand = Alvovio.Help.ProductBrand.Consumer;
         }
 
+        /// <summary>
+        /// A tool assembly that is missing (no part builds ValmebexUi3.dll) is reported, as the
+        /// products' UI assemblies loaded by name are, and the click does nothing more.
+        /// </summary>
         public override void Clicked(string arg)
         {
-            new ProductTool("ValmebexCertTest_LT", "ValmebexCertTestDescription_LT", "ValmebexUi3.dll", "Alvovio.Diag.Products.TestCertUi3VM", null).Display();
+            try
+            {
+                new ProductTool("ValmebexCertTest_LT", "ValmebexCertTestDescription_LT", "ValmebexUi3.dll", "Alvovio.Diag.Products.TestCertUi3VM", null).Display();
+            }
+            catch (System.Exception ex)
+            {
+                ex.ReportToAlvovio();
+            }
         }
     }
 }
