@@ -301,8 +301,8 @@ namespace Alvovio.Help.DC
 						fsDrive.TotalSizeI = GetTotalSize(drive);
 						fsDrive.TotalSizeStr = SdConvert.FormatSize(fsDrive.TotalSizeI);
 
-						// TryCreate skips any interface that has no implementation. The branch for
-						// drives that are not ready uses Create instead.
+						// TryCreate skips any interface that has no implementation (Linux has none
+						// for IFSExtended and IFSGeometry), in both branches.
 						Set<IDriveExtended>(fsDrive);
 						Set<IFSExtended>(fsDrive);
 						Set<IFSGeometry>(fsDrive);
@@ -323,8 +323,8 @@ namespace Alvovio.Help.DC
 						fsDrive.TotalSizeStr = "0";
 
 						SdFactory.Create<IDriveExtended>().Set(fsDrive);
-						SdFactory.Create<IFSExtended>().Set(fsDrive);
-						SdFactory.Create<IFSGeometry>().Set(fsDrive);
+						Set<IFSExtended>(fsDrive);
+						Set<IFSGeometry>(fsDrive);
 					}
 				}
 
