@@ -71,6 +71,7 @@ namespace Alvovio.Diag.Ui
             SdFactory.Register<IPostRebootCleanup, WindowsRebootCleanup>(TranslationContext.Minimal);
             SdFactory.Register<Alvovio.Help.Factory.TCustomMessageBox, CustomMessageBox>();
             SdFactory.Register<Alvovio.Help.Factory.TCustomMessageProgressBox, CustomMessageProgressBox>();
+            BrileRoFactory.Register(typeof(Alvovio.Help.Factory.TUiThreadInvoker), typeof(UiThreadInvoker));
 
             var start = new StartupBrileRo(commandLine);
             BrileRoUi3.Current.Startup = start;
@@ -197,9 +198,7 @@ namespace Alvovio.Diag.Ui
                 new App.InitMenuFunction(InitMenu),
                 new string[] { });
 
-            // The Tools and Proactive Service menus take the products' entries when first built,
-            // so the menus are built once the products are loaded (at once for a report file).
-            BrileRoUi3.Current.Startup.InitialDataCollectionCompleted.Subscribe((s, a) => Alvovio.Diag.BrileRo.Current.InitMenu());
+            Alvovio.Diag.BrileRo.Current.InitMenu();
 
             switch (BrileRoUi3.Current.Startup.RunMode)
             {
@@ -508,6 +507,8 @@ namespace Alvovio.Diag.Ui
             if (SdRebooter.IsRebooting)
             {
                 e.ApplicationExitCode = SdRebooter.MagicExitCode;
+                // the files collected before the reboot stay for the relaunch (SdbFile.ReloadPrivateTempDir)
+                UiProperties.Current.DetachPrivateTempFolder();
                 // The launcher waits for this code only in its relaunch mode; after a normal launch
                 // it has returned, so the interface reboots itself.
                 if (!BrileRoProperties.Current.InstanceCmdLine.IsCmdLineOption(CmdLineOption.relaunch))
@@ -585,6 +586,17 @@ namespace Alvovio.Diag.Ui
             public void PostRebootCleanup()
             {
                 SdRebooter.ExecutePostRebootTasks();
+            }
+        }
+        #endregion
+
+        #region UiThreadInvoker Class
+        /// <summary>Runs the work on the UI thread (UiProperties.InvokeUiThread) and returns when it has run.</summary>
+        private class UiThreadInvoker : Alvovio.Help.Factory.TUiThreadInvoker
+        {
+            public void Invoke(Alvovio.Help.SdAction fn)
+            {
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(fn));
             }
         }
         #endregion
