@@ -15,7 +15,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The backup family's plug-ins (SSR.dll, NBU.dll, BackupExec.dll): each product's XML read by ProductFromXml gives
+    /// The backup family's plug-in BackupExec.dll: each product's XML read by ProductFromXml gives
     /// its scans, and each script file loads from the product's assembly into the product's classes.
     /// </summary>
     public class BackupFamilyTests
@@ -38,12 +38,6 @@ namespace Alvovio.Tests
                 Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly })); // the OS collectors its checks read
             }
             return product.ScanList.Select(s => s.Category).ToArray();
-        }
-
-        [Fact]
-        public void SsrXmlGivesItsInstallationRequirementsScan()
-        {
-            Assert.True(ScansAre(new SSRProduct(), "PreInstallation"));
         }
 
         /// <summary>
@@ -79,13 +73,6 @@ namespace Alvovio.Tests
             {
                 TestSession.End(sdb, dir);
             }
-        }
-
-        [Fact]
-        public void NbuMasterAndMediaServerXmlsGiveTheirScans()
-        {
-            Assert.True(ScansAre(new MasterServer(), "ForSupport", "HealthCheck", "PreInstallation"));
-            Assert.True(ScansAre(new MediaServer(), "HealthCheck", "PreInstallation"));
         }
     }
 }

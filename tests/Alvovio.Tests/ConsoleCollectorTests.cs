@@ -7,7 +7,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.DC;
-using LangStrTbl = Alvovio.Diag.Tables.LangStrTbl;
 using Alvovio.Help.Globals;
 using Xunit;
 
@@ -19,11 +18,6 @@ namespace Alvovio.Tests
     /// </summary>
     public class ConsoleCollectorTests
     {
-        class ConsoleUiProperties : UiProperties
-        {
-            public ConsoleUiProperties() { Current = this; }
-        }
-
         static string RunConsole(string toolsDir, out string output)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
@@ -132,22 +126,9 @@ namespace Alvovio.Tests
                 "CPU MHz:               2394.454\n");
             Tool(dir, "rpm", "bash#5.1.8#6.el9#7738634#Mon 01 Jan 2024 10:00:00 AM UTC\n");
 
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            string sdb = Path.Combine(dir, "Session.SdDb");
-            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
-            SdMessageBox.IsDisplayedByConsole = true;
             // the console's start-up: its UiProperties (progress texts are translated through its language database)
-            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
-            {
-                db.Open(Path.Combine(dir, "SdLang.SdDb"));
-                new CreateDb(db).TableCreate(new LangStrTbl());
-            }
-            new ConsoleUiProperties().Init(Path.Combine(dir, "SdLang.SdDb"), "Alvovio Help", "supporttool", new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "ValreFen.SdDb")).New());
-            new CopyDatabase { Source = Path.Combine(dir, "ValreFen.SdDb"), Destination = sdb }.Copy();
-            var file = new DbFile();
-            file.Write(sdb);
-            SdFactory.Register(new UserSdb(file));
+            var file = TestSession.Start(dir);
+            string sdb = file.FileNameInTemp;
 
             var collectors = new[] { typeof(ScMemory), typeof(ScLinuxProcesses), typeof(ScKernelRoute), typeof(ScInstalledPackages),
                                      typeof(ScMemory).Assembly.GetType("Alvovio.Help.DC.ScCpu") }
@@ -163,7 +144,6 @@ namespace Alvovio.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", path);
                 file.Dispose();
-                UiProperties.Current.Dispose();
             }
 
             string memory = string.Join("", Rows(sdb, "SELECT XmlObject FROM SdVarClassTbl WHERE Source LIKE '%Memory%'").Select(r => r[0].ToString()));
@@ -188,6 +168,7 @@ namespace Alvovio.Tests
             var package = Rows(sdb, "SELECT PkgName_LTH, PkgVersion_LTH, PkgRelease_LTH, PkgSize_LTH FROM NixInstalledPkg").Single();
             Assert.Equal("bash", package[0]);
             Assert.Equal(7738634L, Convert.ToInt64(package[3]));
+            TestSession.End(file, dir);
         }
     }
 }

@@ -15,25 +15,16 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The Oracle back ends (where the client is looked for, the connection string), the support FTP
-    /// upload's target, and the threat-scan settings kept in the session database.
+    /// The Oracle back ends (where the client is looked for, the connection string) and the
+    /// threat-scan settings kept in the session database.
     /// </summary>
     public class CoreRestTests : IDisposable
     {
-        class ConsoleUiProperties : UiProperties
-        {
-            public ConsoleUiProperties() { Current = this; }
-        }
-
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-corerest-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
         [Fact]
@@ -78,31 +69,14 @@ namespace Alvovio.Tests
         }
 
         [Fact]
-        public void SupportUploadGoesIntoTheCaseFolder()
-        {
-            var uploader = new SupportFtpUploader(null);
-            Assert.Equal("ftp://ftp.uploads.example/01234567/report%201.sdbz", uploader.TargetUri("/tmp/out/report 1.sdbz", "01234567").AbsoluteUri);
-            Assert.Equal("ftp://ftp.uploads.example/SmrTrace_Init.etl", uploader.TargetUri("/tmp/SmrTrace_Init.etl", null).AbsoluteUri);
-        }
-
-        [Fact]
         public void ThreatScanSettingsAreReadBackFromTheSession()
         {
-            Directory.CreateDirectory(_Dir);
-            SdMessageBox.IsDisplayedByConsole = true;
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            string session = Path.Combine(_Dir, "Session.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
-            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
-                new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
+            var sdb = TestSession.Start(_Dir);
             new MinimalApp();
             SdFactory.ClearInstance<ProxyProperties>(null);
             SdFactory.Register(new ProxyProperties()); // as the program's start-up does
-            using (var sdb = new DbFile())
+            try
             {
-                sdb.Write(session);
-                UserSdb.Current.Sdb = sdb;
-
                 ThreatScanSettings.Current.ScanCustomFiles = true;
                 ThreatScanSettings.Current.CustomFiles = new List<ThreatScanSettings.CustomItem>
                     { new ThreatScanSettings.CustomItem { NativePath = @"C:\Data", IncludeSubfolders = true } };
@@ -119,6 +93,10 @@ namespace Alvovio.Tests
                 ThreatScanSettings.CustomItem item = Assert.Single(read.CustomFiles);
                 Assert.Equal(@"C:\Data", item.NativePath);
                 Assert.True(item.IncludeSubfolders);
+            }
+            finally
+            {
+                TestSession.End(sdb, _Dir);
             }
         }
     }

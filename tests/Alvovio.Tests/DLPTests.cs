@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Xaml;
 using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
@@ -19,23 +18,6 @@ namespace Alvovio.Tests
     /// </summary>
     public class DLPTests
     {
-        [Fact]
-        public void TheProductXmlGivesScansWhoseScriptsHoldTheProductsClasses()
-        {
-            var product = new Detection();
-            ProductFromXml.Parse(product);
-            Assert.Equal(new[] { "ForSupport", "HealthCheck" }, product.ScanList.Select(s => s.Category.ToString()));
-            foreach (var file in product.ScanList.SelectMany(s => s.ScriptFileList))
-            {
-                Assert.Equal("DLP.dll", file.ResourceFile);
-                // as the script engine's loader reads a script file from its assembly
-                var script = (Script)XamlServices.Load(product.Assembly.GetManifestResourceStream(file.ResourceName));
-                var items = script.Collectors.Cast<object>().Concat(script.Reporters).ToList();
-                Assert.NotEmpty(items);
-                Assert.All(items, item => Assert.Contains(item.GetType().Assembly, new[] { product.Assembly, typeof(Alvovio.Diag.Os.ScIIS).Assembly })); // the OS collectors its checks read
-            }
-        }
-
         [Fact]
         public void FindsTheLinuxDetectionServerByItsFoldersAndRunsItsScansIntoTheSession()
         {

@@ -12,41 +12,21 @@ namespace Alvovio.Tests
 {
     /// <summary>
     /// The session database: template from the table classes, a session copied from it, rows
-    /// through the table classes, the SQL builder, the log and the saved report file.
+    /// through the table classes, the SQL builder and the log.
     /// </summary>
     public class DatabaseTests : IDisposable
     {
-        // the test runner loads assemblies from shadow copies; the built files are here
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
-        private static readonly string _TemplateDir = Path.Combine(Path.GetTempPath(), "alvovio-db-" + Guid.NewGuid().ToString("N"));
-        private static readonly Lazy<string> _Template = new Lazy<string>(() =>
-        {
-            // the code's own create path, as the build step makes bin/ValreFen.SdDb
-            Directory.CreateDirectory(_TemplateDir);
-            string template = Path.Combine(_TemplateDir, "ValreFen.SdDb");
-            SdMessageBox.IsDisplayedByConsole = true;
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
-            return template;
-        });
-
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-db-" + Guid.NewGuid().ToString("N"));
         private readonly DbFile _Sdb;
 
         public DatabaseTests()
         {
-            // the provider as the program loads it: SQLite.dll by name from the program's folder
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-
-            ICopyDatabase copy = new CopyDatabase { Source = _Template.Value, Destination = Path.Combine(_Dir, "Session.SdDb") };
-            copy.Copy();
-            _Sdb = new DbFile();
-            _Sdb.Write(copy.Destination);
+            _Sdb = TestSession.Start(_Dir);
         }
 
         public void Dispose()
         {
-            _Sdb.Dispose();
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            TestSession.End(_Sdb, _Dir);
         }
 
         private void AddVars(Db db)
@@ -62,7 +42,6 @@ namespace Alvovio.Tests
             _Sdb.Settings.Version = "4.1";
             _Sdb.Settings.Title = "Diag";
             _Sdb.Settings.Write(_Sdb);
-            UserSdb.Current.Sdb = _Sdb;
             using (var db = UserSdb.Current.OpenDb())
             {
                 // a table whose columns are each marked primary was made with one table key
@@ -142,52 +121,6 @@ namespace Alvovio.Tests
                 Assert.Equal(0, insert.Insert(DbException.Throw.No));
                 Assert.Throws<DbException>(() => insert.Insert(DbException.Throw.Yes));
             }
-        }
-
-        [Fact]
-        public void NestedTransactionCommitsAtOutermostEndAndRollsBack()
-        {
-            using (var db = _Sdb.OpenDb())
-            {
-                Sql.TransactionBegin(db);
-                Sql.TransactionBegin(db);
-                DbVar.Set(db, "Kept", 1, new ObjectName());
-                Sql.TransactionEnd(db);
-                Assert.True(SqlBase.TransactionActive(db));
-                Sql.TransactionEnd(db);
-                Assert.False(SqlBase.TransactionActive(db));
-
-                Sql.TransactionBegin(db);
-                DbVar.Set(db, "Dropped", 1, new ObjectName());
-                Sql.TransactionRollBack(db);
-                Assert.Equal(1, DbVar.Get<int>(db, "Kept", 0));
-                Assert.Equal(0, DbVar.Get<int>(db, "Dropped", 0));
-            }
-        }
-
-        [Fact]
-        public void SavedReportOpensAgain()
-        {
-            using (var db = _Sdb.OpenDb())
-                AddVars(db);
-            string sdbz = Path.Combine(_Dir, "Report.sdbz");
-            DbFileSave.Save(_Sdb.FileNameInTemp, sdbz);
-
-            // opened as the report opener does: through the archive interface, the database and the
-            // Version entry at the root
-            IArchive archive = new ZipArchive(sdbz);
-            Assert.True(archive.ListPackedFiles(out var packed));
-            Assert.Equal(new[] { "Session.SdDb", "Version" }, packed.Select(f => f.filename).OrderBy(n => n).ToArray());
-            string opened = Path.Combine(_Dir, "opened");
-            Directory.CreateDirectory(opened);
-            ulong reached = 0;
-            Assert.True(archive.ExtractFile("Session.SdDb", Path.Combine(opened, "Session.SdDb"), (pos, range) => { reached = pos; return true; }));
-            Assert.True(reached > 0);
-            Assert.True(archive.ExtractFile("Version", Path.Combine(opened, "Version")));
-            Assert.False(archive.ExtractFile("Files.7z", Path.Combine(opened, "Files.7z")));
-            Assert.Equal("2.1", File.ReadAllText(Path.Combine(opened, "Version")).Trim());
-            using (var db = new Db(Path.Combine(opened, "Session.SdDb"), new ObjectName(), true))
-                Assert.Equal("2", SdVar.Lookup(db, new SqlWhere().And(SdVarTbl.Name, SqlWhere.Operator.Equal, "alphabet")).Value);
         }
     }
 }

@@ -29,24 +29,11 @@ namespace Alvovio.Tests
 
         public void Dispose()
         {
-            UserSdb.Current.Sdb = null;
             if (_Sdb != null)
-                _Sdb.Dispose();
-            if (UiProperties.Current != null)
+                TestSession.End(_Sdb, _Dir);
+            else if (UiProperties.Current != null)
                 UiProperties.Current.Dispose();
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
-        }
-
-        /// <summary>A new session database made from the template tables, as the program makes one.</summary>
-        private string NewSession()
-        {
-            Directory.CreateDirectory(_Dir);
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
-            string session = Path.Combine(_Dir, "Session.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), session).New());
-            return session;
         }
 
         [Fact]
@@ -123,7 +110,8 @@ namespace Alvovio.Tests
             var list = new DbQueryList();
             list.Queries.Add(query);
             var source = new ManagerDb();
-            using (var db = new Db(NewSession(), new ObjectName()))
+            _Sdb = TestSession.Start(_Dir);
+            using (var db = _Sdb.OpenDb())
             {
                 list.RunQueries(source, db);
                 list.RunQueries(source, db); // a second run replaces the rows

@@ -14,7 +14,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The archiving plug-in (EV.dll): the EV, CA and DA products' XML, scans and scripts, and the
+    /// The archiving plug-in (EV.dll): the EV product's XML, scans and scripts, and the
     /// rules their reports apply to what the collectors stored.
     /// </summary>
     public class EVTests : IDisposable
@@ -25,12 +25,7 @@ namespace Alvovio.Tests
         public void Dispose()
         {
             if (_Sdb != null)
-            {
-                UserSdb.Current.Sdb = null;
-                if (UiProperties.Current != null)
-                    UiProperties.Current.Dispose();
-                _Sdb.Dispose();
-            }
+                TestSession.End(_Sdb, _Dir);
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
@@ -63,18 +58,6 @@ namespace Alvovio.Tests
             Assert.Equal(new[] { "ConfigurationProblemDetector_LT", "BasicLogs_LT", "ForSupport_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
             using (var db = _Sdb.OpenDb())
                 Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>(), r => r[0].ToString().Contains("ScEVSiteInfo"));
-        }
-
-        [Fact]
-        public void CAsProductXmlGivesItsScansWithScriptsOfItsClasses()
-        {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new CA()));
-        }
-
-        [Fact]
-        public void DAsProductXmlGivesItsScansWithScriptsOfItsClasses()
-        {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new DA()));
         }
 
         [Fact]

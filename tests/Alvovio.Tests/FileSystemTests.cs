@@ -19,14 +19,11 @@ namespace Alvovio.Tests
     /// </summary>
     public class FileSystemTests : IDisposable
     {
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-fs-" + Guid.NewGuid().ToString("N"));
 
         public FileSystemTests()
         {
             Directory.CreateDirectory(_Dir);
-            SdMessageBox.IsDisplayedByConsole = true;
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
         }
 
         public void Dispose()
@@ -45,12 +42,8 @@ namespace Alvovio.Tests
         [Fact]
         public void FileInfoIsReadStoredAndLookedUp()
         {
-            string session = Path.Combine(_Dir, "Session.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
-            var sdb = new DbFile();
-            sdb.Write(session);
+            var sdb = TestSession.Start(_Dir);
             sdb.Settings.Write(sdb);
-            UserSdb.Current.Sdb = sdb;
             // the types RegisterLinuxTypes names for IFileInfo and IDirectoryInfo
             SdFactory.Register<IFileInfo, UnixFileInfoSd>();
             SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
@@ -86,7 +79,7 @@ namespace Alvovio.Tests
                 Assert.Equal(modified, read.GetDate(FileDateType.LastModified));
                 Assert.Null(FileUtils.Lookup(db, 9));
             }
-            sdb.Dispose();
+            TestSession.End(sdb, _Dir);
         }
 
         [Fact]

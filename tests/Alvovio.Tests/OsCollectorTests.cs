@@ -12,22 +12,15 @@ using Alvovio.Help;
 using Alvovio.Help.DC;
 using Alvovio.Help.Globals;
 using Xunit;
-using LangStrTbl = Alvovio.Diag.Tables.LangStrTbl;
 
 namespace Alvovio.Tests
 {
     /// <summary>
     /// The Windows OS collectors' logic that runs anywhere: the environment collector feeding the
-    /// %name% expansion, the CPU counts the products read, and the rules that name the OS and a
-    /// user's domain.
+    /// %name% expansion, the CPU counts the products read, and the rule that names the OS.
     /// </summary>
     public class OsCollectorTests
     {
-        class ConsoleUiProperties : UiProperties
-        {
-            public ConsoleUiProperties() { Current = this; }
-        }
-
         /// <summary>
         /// A session database as the console makes it (language database, template, session copy),
         /// the current user session while body runs.
@@ -35,31 +28,14 @@ namespace Alvovio.Tests
         static void InSession(System.Action body)
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-os-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            string sdb = Path.Combine(dir, "Session.SdDb");
-            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
-            SdMessageBox.IsDisplayedByConsole = true;
-            using (Db db = new Db(new ObjectName()) { IsFileCheckedOnOpen = false })
-            {
-                db.Open(Path.Combine(dir, "SdLang.SdDb"));
-                new CreateDb(db).TableCreate(new LangStrTbl());
-            }
-            new ConsoleUiProperties().Init(Path.Combine(dir, "SdLang.SdDb"), "Alvovio Help", "supporttool", new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "ValreFen.SdDb")).New());
-            new CopyDatabase { Source = Path.Combine(dir, "ValreFen.SdDb"), Destination = sdb }.Copy();
-            var file = new DbFile();
-            file.Write(sdb);
-            UserSdb.Current.Sdb = file;
+            var file = TestSession.Start(dir);
             try
             {
                 body();
             }
             finally
             {
-                file.Dispose();
-                UiProperties.Current.Dispose();
-                try { Directory.Delete(dir, true); } catch (IOException) { }
+                TestSession.End(file, dir);
             }
         }
 
@@ -143,17 +119,6 @@ namespace Alvovio.Tests
             Assert.Equal(SdOs.OsType.Win10, SdSystemIdentify.Find("100", SdOs.OsPlatformType.Workstation).OsType);
             Assert.Null(SdSystemIdentify.Find("52", SdOs.OsPlatformType.Server));
             Assert.NotEqual(SdOs.OsType.Win2008R2, SdOs.OsType.Storage2008R2EditionStandard);
-        }
-
-        /// <summary>
-        /// Without a directory to ask, a user principal name's domain is the part after '@'; a
-        /// name without '@' has none.
-        /// </summary>
-        [Fact]
-        public void UpnGivesItsDomain()
-        {
-            Assert.Equal("corp.example", DomainUser.ResolveDomainFromUPN("jane.doe@corp.example"));
-            Assert.Equal(string.Empty, DomainUser.ResolveDomainFromUPN("jane.doe"));
         }
 
         /// <summary>

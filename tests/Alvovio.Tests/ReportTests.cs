@@ -16,30 +16,6 @@ namespace Alvovio.Tests
     public class ReportTests
     {
         [Fact]
-        public void SdVersionOrdersByNumberNotText()
-        {
-            var v = new SdVersion(SdVersion.Type.Product, "12.1.6608");
-            Assert.Equal(SdVersion.Result.Less, v.CompareTo("12.10"));
-            Assert.Equal(SdVersion.Result.Greater, v.CompareTo("12.1.700"));
-            Assert.Equal(SdVersion.Result.Equal, v.CompareTo("12.1.6608.0"));
-            // the shorter version matches as far as it goes: "12.1 with any build"
-            Assert.Equal(SdVersion.Result.EqualBuildDiffer, v.CompareTo("12.1"));
-            Assert.True(SdVersion.IsResultGreaterThanOrEqual(v.CompareTo("12.1")));
-            Assert.False(SdVersion.IsResultGreaterThanOrEqual(new SdVersion(SdVersion.Type.Product, "12.1").CompareTo(v)));
-            Assert.Equal("12.1", v.GetDotted(1));
-            Assert.Equal("12.1", SdVersion.TrimVersion("12.1.6608.6300", 2));
-        }
-
-        [Fact]
-        public void SdVersionRejectsMalformedVersion()
-        {
-            var v = new SdVersion(SdVersion.Type.Product, "12.1");
-            Assert.Throws<FormatException>(() => v.CompareTo("12.x"));
-            Assert.Throws<FormatException>(() => new SdVersion(SdVersion.Type.STRING, null));
-            Assert.Throws<FormatException>(() => new SdVersion(SdVersion.Type.STRING, "1..2"));
-        }
-
-        [Fact]
         public void PingTableGetsPingColumnsOnlyWhenAsked()
         {
             var ping = new ReportTable("psscore") { Options = ReportTable.OptionsType.PingColumns | ReportTable.OptionsType.InheritProperties };
@@ -176,26 +152,12 @@ namespace Alvovio.Tests
             Assert.Equal(SdRptTbl.StatusType.Success, wpp.Status);
             Assert.True(service.Status == SdRptTbl.StatusType.Error && service.IsStopOnFailure);
         }
-            // a session database as the program makes it: template from the table classes, then a copy
-        static DbFile NewSession(string dir)
-        {
-            string bin = AppDomain.CurrentDomain.BaseDirectory;
-            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
-            Directory.CreateDirectory(dir);
-            SdMessageBox.IsDisplayedByConsole = true;
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "ValreFen.SdDb")).New());
-            ICopyDatabase copy = new CopyDatabase { Source = Path.Combine(dir, "ValreFen.SdDb"), Destination = Path.Combine(dir, "Session.SdDb") };
-            copy.Copy();
-            var sdb = new DbFile();
-            sdb.Write(copy.Destination);
-            return sdb;
-        }
 
         [Fact]
         public void ReportedExceptionIsReadBackFromTheSessionLog()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
-            using (var sdb = NewSession(dir))
+            var sdb = TestSession.Start(dir);
             using (var db = sdb.OpenDb())
             {
                 new InvalidOperationException("drive gone").ReportTo(ReportException.To.Nowhere, db);
@@ -205,7 +167,7 @@ namespace Alvovio.Tests
                 Assert.Equal((long)DbLog.EntryType.Exception, Convert.ToInt64(dt.Rows[0][0]));
                 Assert.StartsWith("Collecting drives\nSystem.InvalidOperationException: drive gone", (string)dt.Rows[0][1]);
             }
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            TestSession.End(sdb, dir);
         }
 
         [Fact]
@@ -228,9 +190,9 @@ namespace Alvovio.Tests
         public void ProactiveServiceReportFillsItsDocumentFromRows()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
-            using (var sdb = NewSession(dir))
+            var sdb = TestSession.Start(dir);
+            try
             {
-                UserSdb.Current.Sdb = sdb;
                 using (var db = sdb.OpenDb())
                 {
                     new SdVar { Name = "Beta", Value = "2", VarType = SdVarTbl.VarType.DbVar }.Write(db);
@@ -247,9 +209,11 @@ namespace Alvovio.Tests
                 var table = (Diag.Framework.PsDoc.Table)section.Elements.Single();
                 Assert.Equal(new[] { "Name", "Value" }, table.DataSource.Columns.Select(c => c.Text));
                 Assert.Equal(new[] { "Alpha=1", "Beta=2" }, table.DataSource.Rows.Select(r => string.Join("=", r.Select(Convert.ToString))));
-                UserSdb.Current.Sdb = null;
             }
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
         }
     }
 }

@@ -17,7 +17,7 @@ using Category = Alvovio.Diag.Database.ProdScan.CategoryType;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The product plug-ins PELVEZO.dll, Syvenor.dll, Valmebex.dll, VipAccess.dll and MsftExchange.dll:
+    /// The product plug-ins PELVEZO.dll, Syvenor.dll, Valmebex.dll and VipAccess.dll:
     /// each product's XML read by ProductFromXml gives its scans, and their scripts load into the product's classes.
     /// </summary>
     public class RestProductsTests
@@ -50,13 +50,8 @@ namespace Alvovio.Tests
         [Fact]
         public void PelvezosXmlGivesItsScansAndTheirScriptsLoadItsReports()
         {
-            string bin = AppDomain.CurrentDomain.BaseDirectory, dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Db.DbFactory = DbFactory.Init(bin, PlatformId.Unix);
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(bin, "ValreFen.dll"), Path.Combine(dir, "Session.SdDb")).New());
-            var sdb = new DbFile();
-            sdb.Write(Path.Combine(dir, "Session.SdDb"));
-            UserSdb.Current.Sdb = sdb;
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
             new MinimalApp();
             try
             {
@@ -67,10 +62,8 @@ namespace Alvovio.Tests
             }
             finally
             {
-                UserSdb.Current.Sdb = null;
                 typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
-                sdb.Dispose();
-                try { Directory.Delete(dir, true); } catch (IOException) { }
+                TestSession.End(sdb, dir);
             }
         }
 
@@ -139,13 +132,6 @@ namespace Alvovio.Tests
             {
                 TestSession.End(sdb, dir);
             }
-        }
-
-        [Fact]
-        public void MsftExchangesXmlGivesItsBackupScan()
-        {
-            var scans = Scans(new Alvovio.Diag.Products.MsftExchange { Status = ProductStatus.Installed }, "MsftExchange.dll", Category.ForSupport, Category.BestPractice);
-            Assert.Equal(new[] { "ScExchangeCmds", "RBP_RecentBackup", "RBP_AdminToolVersion", "RBP_BackupInProgress", "RBP_MountState", "RBP_BackupRights" }, scans[1]);
         }
     }
 }

@@ -16,21 +16,12 @@ namespace Alvovio.Tests
     /// </summary>
     public class ScriptEngineTests : IDisposable
     {
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-se-" + Guid.NewGuid().ToString("N"));
         private readonly DbFile _Sdb;
 
         public ScriptEngineTests()
         {
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            Directory.CreateDirectory(_Dir);
-            string template = Path.Combine(_Dir, "ValreFen.SdDb");
-            SdMessageBox.IsDisplayedByConsole = true;
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), template).New());
-            ICopyDatabase copy = new CopyDatabase { Source = template, Destination = Path.Combine(_Dir, "Session.SdDb") };
-            copy.Copy();
-            _Sdb = new DbFile();
-            _Sdb.Write(copy.Destination);
+            _Sdb = TestSession.Start(_Dir);
         }
 
         public void Dispose()
@@ -80,16 +71,6 @@ namespace Alvovio.Tests
             File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine""><Script.Collectors>
   <ScSqlViewsDc><ScSqlView Path=""Test_LT\Log_LT"" ViewSource=""Test"" SqlTable=""SdCmdLogTbl"" SqlSelectFields=""Time_LTH,Entry_LTH"" SqlWhere=""EntryTypeI = 1"" /></ScSqlViewsDc>
 </Script.Collectors></Script>");
-            UserSdb.Current.Sdb = _Sdb;
-            // the program's properties, as the console sets them before a scan, with an empty language database
-            string lang = Path.Combine(_Dir, "SdLang.SdDb");
-            using (Db db = new Db(new ObjectName(this)) { IsFileCheckedOnOpen = false })
-            {
-                db.Open(lang);
-                new CreateDb(db).TableCreate(new LangStrTbl());
-            }
-            var cmdLine = new Alvovio.Help.DC.Nix.CmdLine(new string[0]);
-            new UiProperties("Alvovio Help", cmdLine, UiDotNet.None).Init(lang, "Alvovio Help", "supporttool", cmdLine, typeof(UiProperties).Assembly);
             long scan;
             using (var db = _Sdb.OpenDb())
             {

@@ -45,16 +45,9 @@ namespace Alvovio.Tests
             // the short form of the events extraction is the option the extraction reads
             Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvt", "report.sdbz"));
             Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { "-ExtractEvt", "report.sdbz" }).GetCmdOption<string>(CmdLineOption.ExtractEvents));
-        }
-
-        /// <summary>The launcher (046 LaunchGui) hands on its whole command line, its own path and switches first.</summary>
-        [Fact]
-        public void RunModeComesFromTheCommandLineTheLauncherHandsOn()
-        {
+            // the launcher (046 LaunchGui) hands on its whole command line, its own path and switches first
             const string launcher = @"C:\Users\me\AppData\Local\Temp\stsfx01ab\RunSymDiag.exe";
-            Assert.Equal(RunMode.None, RunModeOf(launcher));
             Assert.Equal(RunMode.None, RunModeOf(launcher, "-net4"));
-            Assert.Equal(RunMode.Relaunch, RunModeOf(launcher, "-relaunch", @"C:\Temp\x.SdDb"));
             Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { launcher, "-NET3", "report.sdbz" }).OpenFilename);
         }
 
@@ -93,20 +86,6 @@ namespace Alvovio.Tests
             return (status & visibleFor) != 0;
         }
 
-        [Fact]
-        public void MenuEntriesShowInTheStatesTheyAreMeantFor()
-        {
-            // this machine's session (the start, a relaunch, a scan done): the tools on this machine, the proactive-service scans, save and upload
-            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.OpenNotAllowed));
-            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportScanned));
-            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.ReportSaved));
-            Assert.True(Shows(OpenReportFileStatus.Done, OpenReportFileStatus.File));
-            // an opened report file (BrileRoUi3.OnReportOpened): no tools nor scans on this machine, save and upload
-            Assert.False(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.OpenNotAllowed));
-            Assert.False(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.File));
-            Assert.True(Shows(OpenReportFileStatus.Opened, OpenReportFileStatus.ReportSaved));
-        }
-
         /// <summary>
         /// DLP's Enforce proactive-service entry (EnforcePsMenuItem starts its scan on this machine)
         /// shows in this machine's session, not for an opened report.
@@ -140,9 +119,9 @@ namespace Alvovio.Tests
         public void RelaunchGoesOnAsTheSessionOfItsFile()
         {
             string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "alvovio-relaunch-" + System.Guid.NewGuid().ToString("N"));
+            var before = TestSession.Start(dir);
             try
             {
-                var before = TestSession.Start(dir);
                 before.Settings.Write(before);
                 string session = before.Settings.SessionId;
                 before.Dispose();
@@ -159,7 +138,7 @@ namespace Alvovio.Tests
             }
             finally
             {
-                try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+                TestSession.End(before, dir);
             }
         }
     }

@@ -19,40 +19,21 @@ namespace Alvovio.Tests
     /// </summary>
     public class WordExportTests : IDisposable
     {
-        class ConsoleUiProperties : UiProperties
-        {
-            public ConsoleUiProperties() { Current = this; }
-        }
-
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-word-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
 
         public void Dispose()
         {
             // the program's state is set only in the export's own domain (Exporter)
             if (_InExportDomain)
             {
-                if (UiProperties.Current != null)
-                    UiProperties.Current.Dispose();
-                UserSdb.Current.Sdb = null;
+                TestSession.End(_Sdb, _Dir);
                 typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
             }
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
         private static readonly string _Bin = AppDomain.CurrentDomain.BaseDirectory;
-
-        // a session database as the program makes it, and the App and UI properties the export reads
-        private void NewSession()
-        {
-            Db.DbFactory = DbFactory.Init(_Bin, PlatformId.Unix);
-            Directory.CreateDirectory(_Dir);
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_Bin, "ValreFen.dll"), Path.Combine(_Dir, "Session.SdDb")).New());
-            var sdb = new DbFile();
-            sdb.Write(Path.Combine(_Dir, "Session.SdDb"));
-            UserSdb.Current.Sdb = sdb;
-            new MinimalApp();
-            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool", new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
-        }
 
         /// <summary>
         /// Runs the export in its own application domain: SharedUi4.dll holds WPF types, and a
@@ -75,7 +56,9 @@ namespace Alvovio.Tests
 
         private void Export(string file)
         {
-            NewSession();
+            // a session database as the program makes it, and the App and UI properties the export reads
+            _Sdb = TestSession.Start(_Dir);
+            new MinimalApp();
 
             var overview = new PsReport_TextOnly { Title = "Overview" };
             overview.AddParagraph("All checks ran.", Translate.No);
