@@ -22,26 +22,22 @@ namespace Alvovio.Tests
             public ConsoleUiProperties() { Current = this; }
         }
 
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-app-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
 
         public void Dispose()
         {
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            TestSession.End(_Sdb, _Dir);
         }
 
         [Fact]
         public void ExtractEventsWritesTheReportsEventLogAsAnEvtFile()
         {
-            Directory.CreateDirectory(_Dir);
-            SdMessageBox.IsDisplayedByConsole = true;
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            string session = Path.Combine(_Dir, "HOST_20240131_235959_4321.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
-            using (var db = new Db(session, new ObjectName()))
+            _Sdb = TestSession.Start(_Dir);
+            UiProperties.Current.Dispose(); // the extraction's own are made below, with its command line
+            string session = _Sdb.FileNameInTemp;
+            using (var db = _Sdb.OpenDb())
             {
                 foreach (int index in new[] { 8, 7 })
                     new EventLogEntry

@@ -16,14 +16,13 @@ namespace Alvovio.Tests
     public class PostRebootTests : IDisposable
     {
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-reboot-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
 
         public void Dispose()
         {
-            UserSdb.Current.Sdb = null;
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
+            if (_Sdb != null)
+                TestSession.End(_Sdb, _Dir);
             ProductBaseTests.Started.ClearRegistrations();
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
         private static long ReturnsFromReboot()
@@ -42,7 +41,8 @@ namespace Alvovio.Tests
         [Fact]
         public void AfterTheReboot_TheReopenedSessionRecordsTheReturn()
         {
-            string session = TestSession.Start(_Dir).FileNameInTemp;
+            _Sdb = TestSession.Start(_Dir);
+            string session = _Sdb.FileNameInTemp;
             UiProperties.Current.Dispose();
             ProductBaseTests.Started.ClearRegistrations();
 

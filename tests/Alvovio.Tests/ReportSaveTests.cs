@@ -16,11 +16,6 @@ namespace Alvovio.Tests
     /// </summary>
     public class ReportSaveTests : IDisposable
     {
-        class ConsoleUiProperties : UiProperties
-        {
-            public ConsoleUiProperties() { Current = this; }
-        }
-
         /// <summary>The UI host; the save asks nothing of its pages.</summary>
         internal class HostUi : AppUi
         {
@@ -35,31 +30,24 @@ namespace Alvovio.Tests
             public override void Shutdown() { throw new NotSupportedException(); }
         }
 
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-save-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
 
         public void Dispose()
         {
-            if (UiProperties.Current != null)
-                UiProperties.Current.Dispose();
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            TestSession.End(_Sdb, _Dir);
         }
 
         [Fact]
         public void SavedSessionOpensAgainWithItsCollectedFiles()
         {
-            Directory.CreateDirectory(_Dir);
-            SdMessageBox.IsDisplayedByConsole = true;
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            string session = Path.Combine(_Dir, "HOST_20240131_235959_4321.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
-            using (var db = new Db(session, new ObjectName()))
+            _Sdb = TestSession.Start(_Dir);
+            string session = _Sdb.FileNameInTemp;
+            using (var db = _Sdb.OpenDb())
                 DbVar.Set(db, "Version.Sd", "2.1.7");
             string files = Path.Combine(_Dir, "Files.7z");
             File.WriteAllText(files, "collected");
-            new ConsoleUiProperties().Init("SdLang.SdDb", "Alvovio Help", "supporttool",
-                new Alvovio.Help.DC.Nix.CmdLine(new string[0]), typeof(UiProperties).Assembly);
             new MinimalApp { ArchivePath = files };
 
             string report = Path.Combine(_Dir, "HOST.sdbz");

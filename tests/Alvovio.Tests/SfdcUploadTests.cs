@@ -14,22 +14,20 @@ namespace Alvovio.Tests
     /// </summary>
     public class SfdcUploadTests : IDisposable
     {
-        private static readonly string _BinDir = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _Dir = Path.Combine(Path.GetTempPath(), "alvovio-sfdc-" + Guid.NewGuid().ToString("N"));
+        private DbFile _Sdb;
 
         public void Dispose()
         {
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
-            try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            TestSession.End(_Sdb, _Dir);
         }
 
         [Fact]
         public void CancelledUploadWritesNoReport()
         {
-            Directory.CreateDirectory(_Dir);
-            Db.DbFactory = DbFactory.Init(_BinDir, PlatformId.Unix);
-            string session = Path.Combine(_Dir, "Session.SdDb");
-            Assert.Equal(CreateDb.Status.Ok, new CreateDb(Path.Combine(_BinDir, "ValreFen.dll"), session).New());
+            _Sdb = TestSession.Start(_Dir);
+            string session = _Sdb.FileNameInTemp;
             new MinimalApp { ArchivePath = Path.Combine(_Dir, "Files.7z") };
 
             string report = Path.Combine(_Dir, "Report.sdbz");
