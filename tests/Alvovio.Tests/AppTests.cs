@@ -6,7 +6,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests

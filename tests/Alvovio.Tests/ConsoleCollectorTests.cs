@@ -7,7 +7,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
 using Alvovio.Help.DC;
-using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests

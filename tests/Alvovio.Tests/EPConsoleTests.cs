@@ -9,7 +9,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Help;
-using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests

@@ -7,7 +7,6 @@ using Alvovio.Help;
 using Alvovio.Help.DataCollector.FileSys;
 using Alvovio.Help.DC;
 using Alvovio.Help.DC.LinuxFileSystem;
-using Alvovio.Help.Globals;
 using Mono.Unix;
 using Xunit;
 

@@ -4,7 +4,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
 using Alvovio.Help;
-using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests

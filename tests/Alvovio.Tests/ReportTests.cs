@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Alvovio.Diag.Framework.PsDoc;
-using Alvovio.Help.Globals;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
 using Alvovio.Diag.Framework;

@@ -10,7 +10,6 @@ using Alvovio.Diag;
 using Alvovio.Diag.Database;
 using Alvovio.Diag.Framework;
 using Alvovio.Help;
-using Alvovio.Help.Globals;
 using Xunit;
 using Category = Alvovio.Diag.Database.ProdScan.CategoryType;
 

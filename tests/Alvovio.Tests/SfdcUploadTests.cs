@@ -3,7 +3,6 @@ using System.IO;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
-using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests

@@ -7,7 +7,6 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.PsDoc;
 using Alvovio.Help;
 using Alvovio.Help.Factory;
-using Alvovio.Help.Globals;
 using Xunit;
 using PsDoc = Alvovio.Diag.Framework.PsDoc;
 
