@@ -14,7 +14,7 @@ using Xunit;
 namespace Alvovio.Tests
 {
     /// <summary>
-    /// The archiving plug-in (EV.dll): the EV, CA and DA products' XML, scans and scripts, and the
+    /// The archiving plug-in (EV.dll): the EV product's XML, scans and scripts, and the
     /// rules their reports apply to what the collectors stored.
     /// </summary>
     public class EVTests : IDisposable
@@ -25,12 +25,7 @@ namespace Alvovio.Tests
         public void Dispose()
         {
             if (_Sdb != null)
-            {
-                UserSdb.Current.Sdb = null;
-                if (UiProperties.Current != null)
-                    UiProperties.Current.Dispose();
-                _Sdb.Dispose();
-            }
+                TestSession.End(_Sdb, _Dir);
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
         }
 
@@ -77,18 +72,6 @@ namespace Alvovio.Tests
                 Assert.Contains("Alvovio.Diag.Os.ScRegKeys.EV_HealthCheck", cmds);
                 Assert.Contains("Alvovio.Diag.Os.ScRegValues.EV_HealthCheck", cmds);
             }
-        }
-
-        [Fact]
-        public void CAsProductXmlGivesItsScansWithScriptsOfItsClasses()
-        {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new CA()));
-        }
-
-        [Fact]
-        public void DAsProductXmlGivesItsScansWithScriptsOfItsClasses()
-        {
-            Assert.Equal(new[] { ProdScan.CategoryType.PreInstallation, ProdScan.CategoryType.ForSupport }, ScanCategoriesWithScriptsOfTheProduct(new DA()));
         }
 
         [Fact]
