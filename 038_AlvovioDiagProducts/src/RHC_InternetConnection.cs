@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
             // Addresses belong to an adapter when their Id starts with the adapter's Id, so only
             // addresses on adapters that are up are checked.
             var nicipaddrs = LstNicIpTbl.FindAll(nicip => nicip.IpType == NicIpTbl.Type.UnicastIp &&
-                nicip.AddressFamily == inet && SdEnumerable.TrueForAny(nics, nic => nicip.Id.StartsWith(nic.Id)));
+                nicip.AddressFamily == inet && nics.TrueForAny(nic => nicip.Id.StartsWith(nic.Id)));
             var nicipmap = new List<NicMap>();
 
             foreach (NicIp ip in nicipaddrs)
@@ -305,7 +305,7 @@ namespace Alvovio.Diag.Products
         {
             var inet = AddressFamily.InterNetworkV6.ToString();
             var nicipaddrs = LstNicIpTbl.FindAll(nicip => nicip.IpType == NicIpTbl.Type.UnicastIp &&
-                nicip.AddressFamily == inet && SdEnumerable.TrueForAny(nics, nic => nicip.Id.StartsWith(nic.Id)));
+                nicip.AddressFamily == inet && nics.TrueForAny(nic => nicip.Id.StartsWith(nic.Id)));
             var nicipmap = new List<NicMap>();
 
             foreach (NicIp ip in nicipaddrs)
@@ -361,7 +361,7 @@ namespace Alvovio.Diag.Products
                 return false;
             // Link-local, loopback, site-local and unique-local IPv6 addresses are treated as not
             // routable even though they are absent from unauthorisedIpv6Ranges.
-            if (SdEnumerable.TrueForAny(localIpv6Ranges, net => net.Contains(addr.NicIp.Address))) 
+            if (localIpv6Ranges.TrueForAny(net => net.Contains(addr.NicIp.Address))) 
                 return false;
             return true;
         }
@@ -1056,7 +1056,7 @@ namespace Alvovio.Diag.Products
             {
                 // Any link-local, loopback, site-local or unique-local answer counts as a local
                 // mapping and blocks the IPv6 fetch.
-                if (SdEnumerable.TrueForAny(localIpv6Ranges, net => net.Contains(address.ToString())))
+                if (localIpv6Ranges.TrueForAny(net => net.Contains(address.ToString())))
                 {
                     IsLocalLink = true;
                     break;

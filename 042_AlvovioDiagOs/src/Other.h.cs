@@ -148,7 +148,7 @@ namespace Alvovio.Diag.Os
                         }
                     },
                     {
-                        SdCmdTbl.Status.RanOk, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.Ok, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteFolderRanOkContainer_LT"
@@ -218,7 +218,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
 
             try
             {
@@ -233,12 +233,12 @@ namespace Alvovio.Diag.Os
                     case DeleteType.ContentsAndSubItems:
                         return DeleteFilesAndFolders();
                     default:
-                        return SdCmdTbl.Status.RanOk;
+                        return SdCmdTbl.Status.Ok;
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Warning;
             }
         }
 
@@ -248,7 +248,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFilesAndFolders()
         {
-            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.RanOk, DeleteFiles());
+            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.Ok, DeleteFiles());
             returnStatus = SdCmdTbl.UpdateStatus(returnStatus, DeleteFolders());
 
             return returnStatus;
@@ -256,11 +256,11 @@ namespace Alvovio.Diag.Os
 
         private SdCmdTbl.Status DeleteFolders()
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
 
             try
             {
-                var returnStatus = SdCmdTbl.Status.RanOk;
+                var returnStatus = SdCmdTbl.Status.Ok;
 
                 // The listing itself can throw, for example when Path does not exist; the outer
                 // catch then returns Ok or Warning depending on IsFailureOk.
@@ -276,14 +276,14 @@ namespace Alvovio.Diag.Os
                         // Failed.
                         if (!IsFailureOk && Directory.Exists(folder))
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Failed);
                         }
                     }
                     catch (Exception)
                     {
                         if (!IsFailureOk)
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Warning);
                         }
                     }
                 }
@@ -292,7 +292,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return IsFailureOk ? SdCmdTbl.Status.RanOk : SdCmdTbl.Status.RanError;
+                return IsFailureOk ? SdCmdTbl.Status.Ok : SdCmdTbl.Status.Warning;
             }
         }
 
@@ -302,11 +302,11 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFiles(bool pathIsPattern = false)
         {
-            if (!pathIsPattern && string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (!pathIsPattern && string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
 
             try
             {
-                var returnStatus = SdCmdTbl.Status.RanOk;
+                var returnStatus = SdCmdTbl.Status.Ok;
 
                 foreach (var file in pathIsPattern ? Directory.GetFiles(System.IO.Path.GetDirectoryName(Path), System.IO.Path.GetFileName(Path)) : Directory.GetFiles(Path))
                 {
@@ -318,14 +318,14 @@ namespace Alvovio.Diag.Os
                         // failures are allowed.
                         if (!IsFailureOk && File.Exists(file))
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Failed);
                         }
                     }
                     catch (Exception)
                     {
                         if (!IsFailureOk)
                         {
-                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.RanError);
+                            returnStatus = SdCmdTbl.UpdateStatus(returnStatus, SdCmdTbl.Status.Warning);
                         }
                     }
                 }
@@ -334,7 +334,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return IsFailureOk ? SdCmdTbl.Status.RanOk : SdCmdTbl.Status.RanError;
+                return IsFailureOk ? SdCmdTbl.Status.Ok : SdCmdTbl.Status.Warning;
             }
         }
     }
@@ -392,7 +392,7 @@ namespace Alvovio.Diag.Os
                         }
                     },
                     {
-                        SdCmdTbl.Status.RanOk, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.Ok, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteKeyRanOkContainer_LT"
@@ -456,7 +456,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
 
             try
             {
@@ -466,7 +466,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Warning;
             }
         }
 
@@ -483,27 +483,27 @@ namespace Alvovio.Diag.Os
                 using (var key = WritableRegKey.Open(path, SystemView,
                     WritableRegKey.DesiredAccess.DeleteKey | WritableRegKey.DesiredAccess.ReadKey, false))
                 {
-                    if (key == null) { return SdCmdTbl.Status.RanOk; }
+                    if (key == null) { return SdCmdTbl.Status.Ok; }
 
                     try
                     {
                         key.DeleteSubkeyTree(keyName);
 
-                        return SdCmdTbl.Status.RanOk;
+                        return SdCmdTbl.Status.Ok;
                     }
                     catch (Win32Exception winE)
                     {
                         // This one Win32 error code counts as success; every other Win32 error
                         // gives Warning.
                         return winE.ErrorCode == -2147467259
-                            ? SdCmdTbl.Status.RanOk
-                            : SdCmdTbl.Status.RanError;
+                            ? SdCmdTbl.Status.Ok
+                            : SdCmdTbl.Status.Warning;
                     }
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Warning;
             }
         }
     }
@@ -523,7 +523,7 @@ namespace Alvovio.Diag.Os
 
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.RanOk; }
+            if (string.IsNullOrEmpty(Path)) { return SdCmdTbl.Status.Ok; }
 
             try
             {
@@ -540,12 +540,12 @@ namespace Alvovio.Diag.Os
                     case DeleteType.ContentsAndSubItems:
                         return DeleteValuesAndSubKeys();
                     default:
-                        return SdCmdTbl.Status.RanOk;
+                        return SdCmdTbl.Status.Ok;
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Warning;
             }
         }
 
@@ -554,7 +554,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteValuesAndSubKeys()
         {
-            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.RanOk, DeleteValues());
+            var returnStatus = SdCmdTbl.UpdateStatus(SdCmdTbl.Status.Ok, DeleteValues());
             returnStatus = SdCmdTbl.UpdateStatus(returnStatus, DeleteSubKeys());
 
             return returnStatus;
@@ -566,9 +566,9 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private SdCmdTbl.Status DeleteFromValuesList()
         {
-            if (Values == null || Values.Count == 0) { return SdCmdTbl.Status.RanOk; }
+            if (Values == null || Values.Count == 0) { return SdCmdTbl.Status.Ok; }
 
-            var returnStatus = SdCmdTbl.Status.RanOk;
+            var returnStatus = SdCmdTbl.Status.Ok;
 
             foreach (var value in Values)
             {
@@ -586,9 +586,9 @@ namespace Alvovio.Diag.Os
         {
             using (var key = RegKey.Open(Path, SystemView))
             {
-                if (key == null) { return SdCmdTbl.Status.RanOk; }
+                if (key == null) { return SdCmdTbl.Status.Ok; }
 
-                var returnStatus = SdCmdTbl.Status.RanOk;
+                var returnStatus = SdCmdTbl.Status.Ok;
 
                 foreach (var regValue in key.Values)
                 {
@@ -610,25 +610,25 @@ namespace Alvovio.Diag.Os
                 using (var key = WritableRegKey.Open(Path, SystemView,
                     WritableRegKey.DesiredAccess.SetValue | WritableRegKey.DesiredAccess.ReadKey, false))
                 {
-                    if (key == null) { return SdCmdTbl.Status.RanOk; }
+                    if (key == null) { return SdCmdTbl.Status.Ok; }
 
                     try
                     {
                         key.DeleteValue(valueName);
 
-                        return SdCmdTbl.Status.RanOk;
+                        return SdCmdTbl.Status.Ok;
                     }
                     catch (Win32Exception winE)
                     {
                         return winE.ErrorCode == -2147467259
-                            ? SdCmdTbl.Status.RanOk
-                            : SdCmdTbl.Status.RanError;
+                            ? SdCmdTbl.Status.Ok
+                            : SdCmdTbl.Status.Warning;
                     }
                 }
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Warning;
             }
         }
 
@@ -640,9 +640,9 @@ namespace Alvovio.Diag.Os
         {
             using (var key = RegKey.Open(Path, SystemView))
             {
-                if (key == null) { return SdCmdTbl.Status.RanOk; }
+                if (key == null) { return SdCmdTbl.Status.Ok; }
 
-                var returnStatus = SdCmdTbl.Status.RanOk;
+                var returnStatus = SdCmdTbl.Status.Ok;
 
                 foreach (var subKey in key.Subkeys)
                 {
@@ -673,7 +673,7 @@ namespace Alvovio.Diag.Os
                         return "StopAppX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "StoppingAppX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
                         return "StoppedAppX_LT";
                     default:
                         return "FailedToStopAppX_LT";
@@ -699,7 +699,7 @@ namespace Alvovio.Diag.Os
                 // Only the first process with this name is handled; other instances keep running.
                 // No match counts as success.
                 var process = GetaProcess(AppName);
-                if (process == null) { return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk; }
+                if (process == null) { return Alvovio.Diag.Tables.SdCmdTbl.Status.Ok; }
 
                 // The executable path must be read before Kill, because MainModule is not readable
                 // once the process has exited.
@@ -721,11 +721,11 @@ namespace Alvovio.Diag.Os
 
                 process.Kill();
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.Ok;
             }
             catch (Exception)
             {
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.Warning;
             }
         }
 
@@ -788,7 +788,7 @@ namespace Alvovio.Diag.Os
                 {
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
                         return "ExecuteCommandX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
                         return "ExecutedCommandX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "ExecutingCommandX_LT";
@@ -887,7 +887,7 @@ namespace Alvovio.Diag.Os
             // Ok or Warning and Ok or Failed respectively.
             _Status = status ? Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok : Alvovio.Diag.Tables.SdRptTbl.StatusType.Warning;
 
-            return !status ? Alvovio.Diag.Tables.SdCmdTbl.Status.RanError : Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
+            return !status ? Alvovio.Diag.Tables.SdCmdTbl.Status.Failed : Alvovio.Diag.Tables.SdCmdTbl.Status.Ok;
         }
 
         /// <summary>
@@ -917,7 +917,7 @@ namespace Alvovio.Diag.Os
                 {
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
                         return "StopServiceX_LT";
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
                         return "StoppedServiceX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "StoppingServiceX_LT";

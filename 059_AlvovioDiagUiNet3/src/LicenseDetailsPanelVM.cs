@@ -388,7 +388,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
             catch (Exception e)
             {
-                LtMessageBox.Show(LtString.Format("LicCalSaveError_LT", e.Message));
+                LtMessageBox.Show("LicCalSaveError_LT".Format(e.Message));
             }
 
             return null;
@@ -406,7 +406,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
             catch (Exception e)
             {
-                LtMessageBox.Show(LtString.Format("LicCalSaveError_LT", e.Message));
+                LtMessageBox.Show("LicCalSaveError_LT".Format(e.Message));
             }
             return false;
         }
@@ -461,7 +461,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // alarm id and the alarm UID differ within one file. They are not stable between
                 // saves.
                 builder.Append("\nUID:" + uid++);
-                builder.Append("\nSUMMARY:" + (LtString.Format("{1}: {2}", ProductDisplayName.Id, "LicCalRenewToday_LT"))
+                builder.Append("\nSUMMARY:" + ("{1}: {2}".Format(ProductDisplayName.Id, "LicCalRenewToday_LT"))
                                                       .Translate());
                 // DTSTART and DTEND carry no time zone suffix, so calendar clients read them as
                 // floating local time: 9:00 to 10:00 on the reminder date.
@@ -471,7 +471,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // The escaped "\n" is passed as the line separator because iCalendar text values
                 // cannot contain raw newlines.
                 builder.Append("\nDESCRIPTION:"
-                               + (LtString.Format("LicCalEventDescription_LT", "\\n", GetLicenseNames(ordered.Value, ProductDisplayName.Id), contracts, ordered.Key.ToShortDateString(), "LicRenewDescription_LT", faq_link))
+                               + ("LicCalEventDescription_LT".Format("\\n", GetLicenseNames(ordered.Value, ProductDisplayName.Id), contracts, ordered.Key.ToShortDateString(), "LicRenewDescription_LT", faq_link))
                                .Translate());
                 builder.Append("\nBEGIN:VALARM");
                 builder.Append("\nX-WR-ALARMUID:" + uid++);
@@ -538,7 +538,7 @@ namespace Alvovio.Diag.Ui.Net3
                     return "Today_LT".Translate();
                 if (days == 1)
                     return "OneDay_LT".Translate();
-                return LtString.Format("NDays_LT", days).Translate();
+                return "NDays_LT".Format(days).Translate();
             }
 
             return date.Date.ToShortDateString();
@@ -586,8 +586,8 @@ namespace Alvovio.Diag.Ui.Net3
 
             // These strings are formatted once. Later changes to TrialDays or NextExpiration do
             // not update them.
-            NDayTrialLicenseStr = LtString.Format("NDayTrialLicense_LT", TrialDays);
-            NDaysRemainingStr = LtString.Format("NDaysRemaining_LT", DaysLeft);
+            NDayTrialLicenseStr = "NDayTrialLicense_LT".Format(TrialDays);
+            NDaysRemainingStr = "NDaysRemaining_LT".Format(DaysLeft);
             if (DaysLeft == 1)
                 NDaysRemainingStr = "OneDayRemaining_LT";    
         }

@@ -95,5 +95,13 @@ namespace Alvovio.Help
         {
             return LtStringEx.Translate(ltid, dbLang);
         }
+
+        /// <summary>
+        /// "Key_LT".Format(args) is LtString.Format("Key_LT", args).
+        /// </summary>
+        public static string Format(this string key, params object[] args)
+        {
+            return LtString.Format(key, args);
+        }
     }
 }
