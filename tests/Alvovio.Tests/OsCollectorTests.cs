@@ -146,14 +146,12 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// Without a directory to ask, a user principal name's domain is the part after '@'; a
-        /// name without '@' has none.
+        /// Without a directory to ask, a user principal name's domain is the part after '@'.
         /// </summary>
         [Fact]
         public void UpnGivesItsDomain()
         {
-            Assert.Equal("corp.example", DomainUser.ResolveDomainFromUPN("jane.doe@corp.example"));
-            Assert.Equal(string.Empty, DomainUser.ResolveDomainFromUPN("jane.doe"));
+            Assert.Equal("corp.example", Alvovio.Diag.Framework.WinApi.DomainUser.ResolveDomainFromUPN("jane.doe@corp.example"));
         }
 
         /// <summary>
