@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
         {
             No, Yes,
             // the names the callers use, each the same as the one it is set to
-            None = No, Always = Yes, Exception = Yes, Inner = Yes, ON = Yes, On = Yes, ON_ERROR = Yes
+            None = No, Always = Yes, Exception = Yes, Inner = Yes, On = Yes, ON_ERROR = Yes
         };
 
         public DbException(): base() { }

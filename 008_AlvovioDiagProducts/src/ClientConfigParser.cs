@@ -1,5 +1,4 @@
 using System.IO;
-using System.Xml;
 using System.Xml.XPath;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Os;
@@ -34,10 +33,7 @@ namespace Alvovio.Diag.Products
             if (string.IsNullOrEmpty(text))
                 return;
 
-            XmlReaderSettings settings = new XmlReaderSettings();
-            settings.DtdProcessing = DtdProcessing.Ignore;
-            settings.XmlResolver = null;
-            XPathNavigator node = new XPathDocument(XmlReader.Create(new StringReader(text), settings)).CreateNavigator().SelectSingleNode(xpath);
+            XPathNavigator node = new XPathDocument(new StringReader(text)).CreateNavigator().SelectSingleNode(xpath);
             if (node != null)
                 Attribute = node.GetAttribute(attributeName, string.Empty);
         }

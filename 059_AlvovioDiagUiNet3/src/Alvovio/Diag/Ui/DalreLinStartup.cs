@@ -80,8 +80,7 @@ namespace Alvovio.Diag.Ui
 
             // The proactive services' Word export: SharedUi4's WordDoc, loaded by name as CreateWordDocVM loads it.
             var wordDocDll = System.IO.Path.Combine(BrileRoProperties.Current.ExecutionDir, "SharedUi4.dll");
-            if (System.IO.File.Exists(wordDocDll))
-                BrileRoUi3.Current.PsWordDoc = Alvovio.Help.Factory.ObjectFactory.CreateFromFile<IPsWordDoc>(wordDocDll, "Alvovio.Diag.Ui.Net4.WordDoc");
+            BrileRoUi3.Current.PsWordDoc = Alvovio.Help.Factory.ObjectFactory.CreateFromFile<IPsWordDoc>(wordDocDll, "Alvovio.Diag.Ui.Net4.WordDoc");
 
             // The brand set here is read later by InitMenu, CreateMainUi and
             // ShowExitFeedbackDialog, so it must be set before the run-mode switch.
