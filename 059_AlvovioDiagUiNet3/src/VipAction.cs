@@ -15,8 +15,9 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         /// <summary>
-        /// A tool assembly that is missing (no part builds ValmebexUi3.dll) is reported, as the
-        /// products' UI assemblies loaded by name are, and the click does nothing more.
+        /// A tool assembly that is missing (no part builds ValmebexUi3.dll) is reported to the user,
+        /// as a menu entry's class that cannot be made is (Ui3MenuItem.RunAction), and the click
+        /// does nothing more.
         /// </summary>
         public override void Clicked(string arg)
         {
@@ -26,7 +27,7 @@ namespace Alvovio.Diag.Ui.Net3
             }
             catch (System.Exception ex)
             {
-                ex.ReportToAlvovio();
+                ex.ReportToUser();
             }
         }
     }
