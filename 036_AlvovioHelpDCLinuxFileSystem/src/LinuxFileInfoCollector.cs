@@ -1685,15 +1685,14 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             stats.SubdirCount += dirs.Count;
             stats.FileCount += Directory.GetFiles(path, "*").Length;
             UnixDirectoryInfo dirinfo = new UnixDirectoryInfo(path);
-            foreach (UnixFileSystemInfo fileinfo in dirinfo.GetFileSystemEntries("*"))
+            foreach (UnixFileSystemInfo fileinfo in dirinfo.GetFileSystemEntries())
             {
                 if (fileinfo.IsRegularFile)
                 {
                     stats.LargestFileSize = Math.Max(fileinfo.Length, stats.LargestFileSize);
                     stats.TotalFileSize += fileinfo.Length;
-                    // Each regular file subtracts one, so this field holds the negated file count
-                    // rather than a byte total.
-                    stats.TotalSizeOnDisk += -1;
+                    // the blocks allocated, in 512-byte units (stat's st_blocks)
+                    stats.TotalSizeOnDisk += fileinfo.BlocksAllocated * 512;
                 }
             }
             return dirs;

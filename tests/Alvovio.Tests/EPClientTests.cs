@@ -8,6 +8,7 @@ using Alvovio.Diag.Products;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.DC;
 using Alvovio.Help.Globals;
 using Xunit;
 
@@ -72,6 +73,36 @@ namespace Alvovio.Tests
                 var report = TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title == "EpApSettingsError_LT");
                 Assert.Equal(SdRptTbl.StatusType.Critical, report.Status);
             }
+        }
+
+        /// <summary>
+        /// Common issues collects the statistics of the three folders the disk-usage check sizes (the client's user and
+        /// machine antivirus logs, its virus definitions), as the client maps them; here through the Linux file collector.
+        /// </summary>
+        [Fact]
+        public void CommonIssuesCollectsTheStatisticsOfTheFoldersTheDiskUsageCheckSizes()
+        {
+            new RegisterLinuxTypes().BackgroundRegister(); // as StartupBrileRo registers this OS's collectors
+            var folders = new[] { "AVUserLogDir", "AVLogDir", "CommonVirusDefsDir" };
+            var uids = new long[folders.Length];
+            using (var db = _Sdb.OpenDb())
+                for (int i = 0; i < folders.Length; i++)
+                {
+                    string dir = Path.Combine(_Dir, folders[i]);
+                    Directory.CreateDirectory(dir);
+                    File.WriteAllText(Path.Combine(dir, "a.log"), new string('x', 1000 * (i + 1)));
+                    uids[i] = SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Database, db).CollectDirectoryInfo(dir, SystemView.WOW);
+                    new FsRegMap("EPClient.Folder." + folders[i], uids[i], FsRegMapTbl.LinkType.FileInfo, SystemView.WOW, "EPClient").Write(db); // as ProductWrite.MapDir
+                }
+
+            TestSession.Scan(_Sdb, new EPClient(), ProdScan.CategoryType.HealthCheck);
+            using (var db = _Sdb.OpenDb())
+                for (int i = 0; i < folders.Length; i++)
+                {
+                    FsDirectoryStats stats = FsDirectoryStats.Lookup(db, uids[i], true);
+                    Assert.Equal(1000 * (i + 1), stats.TotalFileSize);
+                    Assert.True(stats.TotalSizeOnDisk > 0, folders[i]);
+                }
         }
 
         [Fact]
