@@ -87,6 +87,8 @@ namespace Alvovio.Tests
                     .Single(r => r.Title.Contains("EPConsole_Report_ConsoleServices_Title_Error_LT")).Status);
             using (var db = _Sdb.OpenDb()) // its three scripts run it once
                 Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScIIS'").Rows.Cast<DataRow>());
+            using (var db = _Sdb.OpenDb()) // the service permissions check's file items
+                Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScFilePermissions.EPConsole_Health'").Rows.Cast<DataRow>());
         }
 
         /// <summary>
