@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Os
 
 	public class ScParseFilesForWPPLogs : ScFiles
 	{
-		protected override void PostCollect(FileInfoCollector collector)
+		protected override void PostCollect(Alvovio.Help.DC.IFileInfoCollector collector)
 		{
 			// Base collection runs first so ItemUIDs reflects the files just gathered.
 			base.PostCollect(collector);
