@@ -82,6 +82,8 @@ namespace Alvovio.Tests
             using (var db = _Sdb.OpenDb()) // the registry values RHC_IEESC and RHC_ConsoleSecurityAdvisories read
                 Assert.Equal(new[] { "Alvovio.Diag.Os.ScRegValues.EPConsole_Health", "Alvovio.Diag.Os.ScRegValues.EPConsole_ProductStatus" },
                     Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' order by Source_LTH").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
+            using (var db = _Sdb.OpenDb()) // the service permissions check's file items
+                Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScFilePermissions.EPConsole_Health'").Rows.Cast<DataRow>());
         }
 
         /// <summary>
