@@ -57,7 +57,7 @@ namespace Alvovio.Tests
                 var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
                     Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
                 Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
-                Assert.Equal(new[] { "ScExchangeCmds", "ScRegValues", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
+                Assert.Equal(new[] { "ScExchangeCmds", "ScRegValues", "ScRegKeysPerm", "ScDirsPermission", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
             }
             finally
             {
@@ -67,7 +67,8 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read.
+        /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read,
+        /// and the permissions of the CMAF key and folder its user-groups check reads.
         /// </summary>
         [Fact]
         public void ACommonIssuesScanOfPelvezoCollectsTheRegistryValuesOfItsChecks()
@@ -78,8 +79,9 @@ namespace Alvovio.Tests
             {
                 TestSession.Scan(sdb, new PELVEZO::Alvovio.Diag.Products.PELVEZO(), Category.HealthCheck, Category.BestPractice);
                 using (Db db = sdb.OpenDb())
-                    Assert.Equal(new[] { "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
-                        Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+                    Assert.Equal(new[] { "Alvovio.Diag.Os.ScDirsPermission.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegKeysPerm.PELVEZO_HealthCheck",
+                        "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
+                        Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' or Source_LTH like '%Perm%.PELVEZO_%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
             }
             finally
             {
