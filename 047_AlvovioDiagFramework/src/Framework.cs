@@ -413,7 +413,7 @@ namespace Alvovio.Diag.Framework
         /// <summary>
         /// This is sealed so every reporter runs InitReport first, before the auto-error check. In
         /// auto-error mode each script item flagged IsDcAutoError gets a no-data test from this
-        /// reporter and KB urls are still built. Returning SKIPPED then makes Done set the status
+        /// reporter and KB urls are still built. Returning CantRun then makes Done set the status
         /// to NA.
         /// </summary>
         protected sealed override SdCmdTbl.Status Init()
@@ -451,15 +451,16 @@ namespace Alvovio.Diag.Framework
             foreach (var rptKb in RptKbList)
             {
                 // Every KB link shares the same id, built from ShortName and the last
-                // dot-separated part of RptSource, and differs only by its sub guid. For example,
-                // ShortName "Disk" and RptSource "a.b.Space" give "Disk.Space".
+                // dot-separated part of RptSource (a coded reporter has none: its Source's name),
+                // and differs only by its sub guid. For example, ShortName "Disk" and RptSource
+                // "a.b.Space" give "Disk.Space".
                 rptKb.Url = CED.UrlForCedKb(kbid, rptKb.ReportSubGuid);
             }
         }
 
         private string CreateKbId()
         {
-            var rptSplit = RptSource.Split('.');
+            var rptSplit = (RptSource ?? Source.Name).Split('.');
             var source = rptSplit.Length == 0 ? rptSplit[0] : rptSplit[rptSplit.Length - 1];
             return ShortName + "." + source;
         }

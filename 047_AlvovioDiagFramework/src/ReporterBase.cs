@@ -116,10 +116,11 @@ namespace Alvovio.Diag.Framework
                 using (this.Db = ScGlobal.Sdb.OpenDb())
                 {
                     // If init is sucessfull, execute report.
-                    if (Init() == SdCmdTbl.Status.RanOk)
+                    var initStatus = Init();
+                    if (initStatus == SdCmdTbl.Status.RanOk)
                     {
-                        // Runs the derived report only when Init succeeds; otherwise the command
-                        // is marked as missing information.
+                        // Runs the derived report only when Init succeeds; otherwise Done gets
+                        // Init's status (CantRun: a script item is missing, the report is NA).
                         var ret = base.OnExecute();
 
                         // Info, Fix and Context results are informational, so only Pass, Fail,
@@ -146,7 +147,7 @@ namespace Alvovio.Diag.Framework
                         {
                             try
                             {
-                                Done(SdCmdTbl.Status.RanErrorNotEnoughInfo);
+                                Done(initStatus);
                             }
                             catch (Exception)
                             {  

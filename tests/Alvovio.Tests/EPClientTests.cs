@@ -32,6 +32,7 @@ namespace Alvovio.Tests
         public void Dispose()
         {
             TestSession.End(_Sdb, _Dir);
+            SdFactory.ClearTypes(TranslationContext.Sdb); // the next test starts without the collectors a test registered
         }
 
         /// <summary>
@@ -103,6 +104,19 @@ namespace Alvovio.Tests
                     Assert.Equal(1000 * (i + 1), stats.TotalFileSize);
                     Assert.True(stats.TotalSizeOnDisk > 0, folders[i]);
                 }
+        }
+
+        /// <summary>
+        /// A best-practice scan of a client without its policy files (serdef.dat, cltdef.dat, items of the script
+        /// in auto-error mode) gives the script's checks their no-data result: the IPS status check is NA.
+        /// </summary>
+        [Fact]
+        public void ABestPracticeScanWithoutThePolicyFilesReportsItsIpsCheckNotApplicable()
+        {
+            new RegisterLinuxTypes().BackgroundRegister(); // as StartupBrileRo registers this OS's collectors
+            TestSession.Scan(_Sdb, new EPClient(), ProdScan.CategoryType.BestPractice);
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal(SdRptTbl.StatusType.NA, TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title.StartsWith("EPClient_RBP_StatusIPS_")).Status);
         }
 
         [Fact]
