@@ -108,8 +108,7 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// Creates the DLPAgentStatusTbl table in the local database. It returns true only when
-        /// CreateTable reports at least one entry in FnList.
+        /// Creates the DLPAgentStatusTbl table and its indexes in the local database.
         /// </summary>
         public override bool CreateSDBZTable()
         {
@@ -121,9 +120,9 @@ namespace Alvovio.Diag.Products
                 Sql.ExecuteNonScalar(_SDBB, str);
                 foreach (string Fn in FnList)
                 {
-                    Sql.ExecuteNonScalar(_SDBB, str);
-                    return true;
+                    Sql.ExecuteNonScalar(_SDBB, Fn);
                 }
+                return true;
             }
             catch (Exception Ex)
             {

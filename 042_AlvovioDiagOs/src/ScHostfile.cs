@@ -112,9 +112,9 @@ namespace Alvovio.Diag.Os
                 Sql.ExecuteNonScalar(_db, sql);
                 foreach ( string iname in fieldNames)
                 {
-                    Sql.ExecuteNonScalar(_db, sql);
-                    return true;
+                    Sql.ExecuteNonScalar(_db, iname);
                 }
+                return true;
             }
             catch (Exception)
             {

@@ -7,6 +7,7 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Tables;
 using Alvovio.Help;
+using Alvovio.Help.DC;
 using Alvovio.Help.Globals;
 using Xunit;
 
@@ -85,10 +86,20 @@ namespace Alvovio.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-edpa-" + Guid.NewGuid().ToString("N"));
             var sdb = TestSession.Start(dir);
+            string cwd = Directory.GetCurrentDirectory(); // ScDecryptEDPALog leaves the agent's folder current when its native call fails
             try
             {
                 var product = new EDPA();
+                new RegisterLinuxTypes().BackgroundRegister(); // as StartupBrileRo registers this OS's collectors
+                using (var db = sdb.OpenDb()) // the agent's folder with its status log, as ProductWrite.MapDir maps it
+                {
+                    Directory.CreateDirectory(Path.Combine(dir, "agent"));
+                    File.WriteAllText(Path.Combine(dir, "agent", "edpa0.log"), "12/14/2026 10:00:00|1000|INFO|SystemEventLogger|Category:a.Policy,Subcategory:b.Update,Value:c.Applied\n");
+                    new FsRegMap("EDPA.InstallPath", SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Database, db).CollectDirectoryInfo(Path.Combine(dir, "agent"), SystemView.WOW), FsRegMapTbl.LinkType.FileInfo, SystemView.WOW, "EDPA").Write(db);
+                }
                 Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport }, TestSession.Scan(sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport));
+                using (var db = sdb.OpenDb()) // the status log's record, parsed into the agent status table
+                    Assert.Equal("SystemEventLogger", Sql.ExecuteScalar<string>(db, "select Module_LTH from DLPAgentStatusTbl"));
                 Assert.Equal(new[] { ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport, ProdScan.CategoryType.HealthCheck }, TestSession.Scan(sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice));
                 using (var db = sdb.OpenDb())
                     Assert.Equal(SdRptTbl.StatusType.Ok, TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EDPA").Status);
@@ -97,7 +108,9 @@ namespace Alvovio.Tests
             }
             finally
             {
+                Directory.SetCurrentDirectory(cwd);
                 TestSession.End(sdb, dir);
+                SdFactory.ClearTypes(TranslationContext.Sdb);
             }
         }
 
