@@ -36,21 +36,11 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// Queues one script of EPClient.dll in a scan, as a product scan stores it, and runs the engine
-        /// (the assembly by its full path: the engine looks beside the test host otherwise).
+        /// Runs one script of EPClient.dll in a scan, as a product scan stores it.
         /// </summary>
         private void RunScript(string resourceName)
         {
-            using (var db = _Sdb.OpenDb())
-            {
-                var scan = new Sql<SdProdScanTbl>(db);
-                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
-                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Reporter);
-                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
-                long scanId = scan.Insert();
-                new SdProdScriptFile(Path.Combine(_BinDir, "EPClient.dll"), resourceName, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
-            }
-            ScriptEngine.Current.Start(false);
+            TestSession.RunScript(_Sdb, Path.Combine(_BinDir, "EPClient.dll"), resourceName, ProdScan.CategoryType.Reporter);
         }
 
         /// <summary>

@@ -98,20 +98,12 @@ namespace Alvovio.Tests
         private SdRpt RunReport(DbFile sdb, string reporter, Action<Db> rows)
         {
             Directory.CreateDirectory(_Dir);
+            string script = Path.Combine(_Dir, "EV_Report.xaml");
+            File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
+                + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Reporters><p:" + reporter + " /></Script.Reporters></Script>");
             using (var db = sdb.OpenDb())
-            {
                 rows(db);
-                string script = Path.Combine(_Dir, "EV_Report.xaml");
-                File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
-                    + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Reporters><p:" + reporter + " /></Script.Reporters></Script>");
-                var scan = new Sql<SdProdScanTbl>(db);
-                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
-                scan.AddField(SdProdScanTbl.CategoryI, (int)ProdScan.CategoryType.Basic);
-                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
-                long scanId = scan.Insert();
-                new SdProdScriptFile(Path.Combine(_Dir, "EV.dll"), script, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
-            }
-            ScriptEngine.Current.Start(false);
+            TestSession.RunScript(sdb, Path.Combine(_Dir, "EV.dll"), script, ProdScan.CategoryType.Basic);
 
             using (var db = sdb.OpenDb())
                 return TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EV");

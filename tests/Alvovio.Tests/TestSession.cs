@@ -101,6 +101,24 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// Queues one script in a scan of the given category, as a product scan stores it, and runs the engine (the
+        /// assembly by its full path: the engine looks beside the test host otherwise).
+        /// </summary>
+        internal static void RunScript(DbFile sdb, string assembly, string resourceName, ProdScan.CategoryType category)
+        {
+            using (var db = sdb.OpenDb())
+            {
+                var scan = new Sql<SdProdScanTbl>(db);
+                scan.AddField(SdProdScanTbl.ProdRowIdFK, 1L);
+                scan.AddField(SdProdScanTbl.CategoryI, (int)category);
+                scan.AddField(SdProdScanTbl.StatusI, (int)SdProdScanTbl.StatusType.ToRun);
+                long scanId = scan.Insert();
+                new SdProdScriptFile(assembly, resourceName, (int)SdExecute.ExecLevel.Normal, SdProdScanTbl.StatusType.ToRun, 1, scanId).Write(db);
+            }
+            ScriptEngine.Current.Start(false);
+        }
+
+        /// <summary>
         /// Stores a text value of the native view as the registry collector stores what it reads (key row by hive and
         /// path, value row under it): a machine's collected value, where this one has no registry to read.
         /// </summary>
