@@ -84,6 +84,8 @@ namespace Alvovio.Tests
                     Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' order by Source_LTH").Rows.Cast<DataRow>().Select(r => r[0].ToString()));
             using (var db = _Sdb.OpenDb()) // the service permissions check's file items
                 Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScFilePermissions.EPConsole_Health'").Rows.Cast<DataRow>());
+            using (var db = _Sdb.OpenDb()) // the accounts holding each right, which RHC_ServicePermissions and RHC_IISStatus read
+                Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScLsaUserRights'").Rows.Cast<DataRow>());
         }
 
         /// <summary>
