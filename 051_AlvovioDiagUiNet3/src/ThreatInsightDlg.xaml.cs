@@ -398,8 +398,8 @@ namespace Alvovio.Diag.Ui.Net3
         void UpdateUI(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             // DoGetReputation sets Result only when every hashed item got an answer. Otherwise
-            // Result stays null and the dialog shows offline.
-            _IsOnline = (e.Result != null);
+            // Result stays null and the dialog shows offline, as it does when the worker failed.
+            _IsOnline = (e.Error == null && e.Result != null);
             if (IsRepComplete)
             {
                 UpdateIsoText();
