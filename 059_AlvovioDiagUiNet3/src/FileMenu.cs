@@ -89,7 +89,7 @@ namespace Alvovio.Diag.Ui.Net3
             // An opened report is sent as it is; a live session is saved first, where the save page
             // saves it, and that file is sent.
             string report = App.Current.Sdb.FileNameOriginal;
-            var ul = report != null ? new SfdcUploadWindowVM(report, null, true)
+            var ul = !string.IsNullOrEmpty(report) ? new SfdcUploadWindowVM(report, null, true)
                 : new SfdcUploadWindowVM(System.IO.Path.Combine(BrileRo.DefaultSaveFolder, App.Current.GetSaveFilename()), null);
             ul.ShowDialog();
         }
