@@ -169,7 +169,7 @@ namespace Alvovio.Diag.Ui.Net3
         public override void OpenReport(string filename, BackgroundWorker bw)
         {
             string files7z;
-            var sdb = new DbFile() { FileNameInTemp = App.Current.ExtractSdbFromSdbz(filename, out files7z), FileNameOriginal = filename, IsReadOnly = true };
+            var sdb = new DbFile() { FileNameInTemp = App.Current.ExtractSdbFromSdbz(filename, out files7z), FileNameOriginal = filename };
             using (Db db = sdb.OpenDb())
             {
                 sdb.Settings.Read(db);
