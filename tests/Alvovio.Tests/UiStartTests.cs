@@ -54,6 +54,23 @@ namespace Alvovio.Tests
             Assert.Equal("report.sdbz", new Alvovio.Diag.Framework.CmdLine(new[] { launcher, "-NET3", "report.sdbz" }).OpenFilename);
         }
 
+        /// <summary>
+        /// A -silent run holds for no box: a report to the user (SEPAnalyzerScan's, BasicMetadata's catch) is
+        /// logged and written to the console.
+        /// </summary>
+        [Fact]
+        public void ASilentRunShowsNoBox()
+        {
+            SdMessageBox.IsDisplayedByConsole = false;
+            RunModeOf("-silent");
+            var shown = new System.IO.StringWriter();
+            var console = System.Console.Out;
+            System.Console.SetOut(shown);
+            try { new System.Exception("no engine").ReportTo(ReportException.To.User); }
+            finally { System.Console.SetOut(console); }
+            Assert.Contains("no engine", shown.ToString());
+        }
+
         /// <summary>The main window opens the scan wizard for a scan asked for on the command line (CreateMainUi).</summary>
         [Fact]
         public void AThreatScanIsAScanCommand()

@@ -48,6 +48,8 @@ namespace Alvovio.Help
             RegisterTypes = OsApi.Create<RegisterTypes>(true);
             RegisterTypes.InitialRegister(true);
             RunMode = runMode != RunMode.None ? runMode : RunModeFromCmdLine();
+            // a silent run asks nothing of the user: a report to the user is logged, and its box goes to the console
+            if (RunMode == RunMode.Silent) Alvovio.Diag.Framework.SdMessageBox.IsDisplayedByConsole = true;
         }
 
         public void DetectInstalledProducts()
