@@ -41,6 +41,8 @@ namespace Alvovio.Tests
             Assert.Equal(RunMode.Relaunch, RunModeOf("-relaunch", "/tmp/x.SdDb"));
             Assert.Equal(RunMode.ExtractFiles, RunModeOf("-ExtractFiles", "report.sdbz"));
             Assert.Equal(RunMode.ExtractEvtLogs, RunModeOf("-ExtractEvents", "report.sdbz"));
+            // a value the code reads is no data: the files extraction's report stays its first data, "fr" and "d" no report or filter
+            Assert.Equal(new[] { "report.sdbz" }, new Alvovio.Diag.Framework.CmdLine(new[] { "-iso", "fr", "-ExtractFiles", "report.sdbz", "-Destination", "d" }).CommandData);
             // the options the debug-logging run acts on
             Assert.Equal(RunMode.DebugLogging, RunModeOf("-DebugLoggingDisable"));
             // the short form of the events extraction is the option the extraction reads

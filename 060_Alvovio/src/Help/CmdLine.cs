@@ -29,6 +29,9 @@ namespace Alvovio.Help
     {
         readonly Dictionary<CmdLineOption, string> _Options = new Dictionary<CmdLineOption, string>();
         readonly List<string> _Data = new List<string>();
+        /// <summary>The options whose value the code reads (GetCmdOption); the files extraction reads its report as data (CommandData[0]).</summary>
+        static readonly CmdLineOption[] _ValueRead = { CmdLineOption.Brand, CmdLineOption.DbPassword, CmdLineOption.Destination, CmdLineOption.DumpSdbStats,
+            CmdLineOption.ExtractEvents, CmdLineOption.iso, CmdLineOption.ProdName, CmdLineOption.Prods, CmdLineOption.ProductList, CmdLineOption.relaunch, CmdLineOption.symreboot };
 
         public CmdLine(string[] args)
         {
@@ -44,13 +47,15 @@ namespace Alvovio.Help
                     safe.Add(option == CmdLineOption.DbPassword ? "-DbPassword" : arg);
                     continue;
                 }
-                // A bare argument is data; the first one after an option without value is its value.
+                // A bare argument is data; the first one after an option without value is its value,
+                // and no data when the code reads that option's value.
                 if (last.HasValue)
                     _Options[last.Value] = arg;
                 if (last != CmdLineOption.DbPassword)
                     safe.Add(arg);
+                if (!last.HasValue || Array.IndexOf(_ValueRead, last.Value) < 0)
+                    _Data.Add(arg);
                 last = null;
-                _Data.Add(arg);
             }
             SafeCommandLine = string.Join(" ", safe);
         }
@@ -75,10 +80,10 @@ namespace Alvovio.Help
         /// <summary>The command line with the DbPassword value left out.</summary>
         public string SafeCommandLine { get; private set; }
 
-        /// <summary>Arguments that are not options, in order.</summary>
+        /// <summary>Arguments that are not options, nor the value of an option the code reads, in order.</summary>
         public string[] CommandData { get { return _Data.ToArray(); } }
 
-        /// <summary>The file to open: the first argument that is not an option.</summary>
+        /// <summary>The file to open: the first of CommandData.</summary>
         public string OpenFilename { get { return _Data.Count > 0 ? _Data[0] : null; } }
 
         public bool IsCmdLineOption(CmdLineOption option)
