@@ -178,7 +178,7 @@ namespace Alvovio.Diag.Os
                     {
                         if (collector.SdCmdLog != null)
                             collector.SdCmdLog.Write(db);
-                        new SdCmdLog(ns, SdCmdLogTbl.EntryType.CmdInfo,
+                        new SdCmdLog(ns, SdCmdLogTbl.EntryType.Progress,
                                      String.Format("Collector {0}'s PreCollect() completed in {1} seconds", collector.GetType().Name, collector.GetSecondsRan())).
                             Write(db);
                         collector.State = MultiThreadCollector.StateType.Reported;

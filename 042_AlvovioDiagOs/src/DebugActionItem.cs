@@ -21,7 +21,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public SdCmdTbl.Status TakeAction()
         {
-            Status = SdCmdTbl.Status.RanOk;
+            Status = SdCmdTbl.Status.success;
             try
             {
                 Status = OnTakeAction();
@@ -37,7 +37,7 @@ namespace Alvovio.Diag.Os
 
         public DebugActionItem()
         {
-            Status = SdCmdTbl.Status.RanOk;
+            Status = SdCmdTbl.Status.success;
         }
     }
 }

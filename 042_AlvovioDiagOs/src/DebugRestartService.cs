@@ -20,9 +20,9 @@ namespace Alvovio.Diag.Os
             {                
                 switch (RunStatus)
                 {
-                    case SdCmdTbl.Status.HasNotRun: return "RestartServiceX_LT";
-                    case SdCmdTbl.Status.RanOk: return "RestartedServiceX_LT";
-                    case SdCmdTbl.Status.Running: return "RestartingServiceX_LT";
+                    case SdCmdTbl.Status.Ready: return "RestartServiceX_LT";
+                    case SdCmdTbl.Status.Success: return "RestartedServiceX_LT";
+                    case SdCmdTbl.Status.InProgress: return "RestartingServiceX_LT";
                     default:
                         // _StoppedService tells which half failed: false means the stop never
                         // completed, so the start was not reached.

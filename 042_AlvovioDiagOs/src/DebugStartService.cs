@@ -23,9 +23,9 @@ namespace Alvovio.Diag.Os
                 {
                     // These strings are localisation keys; renaming one breaks its lookup in the
                     // translation tables.
-                    case SdCmdTbl.Status.HasNotRun: return "StartServiceX_LT";
-                    case SdCmdTbl.Status.RanOk: return "StartedServiceX_LT";
-                    case SdCmdTbl.Status.Running: return "StartingServiceX_LT";
+                    case SdCmdTbl.Status.Ready: return "StartServiceX_LT";
+                    case SdCmdTbl.Status.Success: return "StartedServiceX_LT";
+                    case SdCmdTbl.Status.InProgress: return "StartingServiceX_LT";
                     default: return "FailedToStartServiceX_LT";
                 }
             }

@@ -23,9 +23,9 @@ namespace Alvovio.Diag.Os
                 {
                     // Success shares the StartedServiceX_LT key with DebugStartService, so the two
                     // actions report the same finished text.
-                    case SdCmdTbl.Status.HasNotRun: return "WaitForStartingServiceX_LT";
-                    case SdCmdTbl.Status.RanOk: return "StartedServiceX_LT";
-                    case SdCmdTbl.Status.Running: return "WaitingForStartingServiceX_LT";
+                    case SdCmdTbl.Status.Ready: return "WaitForStartingServiceX_LT";
+                    case SdCmdTbl.Status.Success: return "StartedServiceX_LT";
+                    case SdCmdTbl.Status.InProgress: return "WaitingForStartingServiceX_LT";
                     default: return "FailedToWaitForStartingServiceX_LT";
                 }
             }

@@ -23,9 +23,9 @@ namespace Alvovio.Diag.Os
                 {
                     // Each value is a localisation key, not display text; the X marks where the
                     // service name is filled in.
-                    case SdCmdTbl.Status.HasNotRun: return "WaitForStoppedServiceX_LT";
-                    case SdCmdTbl.Status.RanOk: return "StoppedServiceX_LT";
-                    case SdCmdTbl.Status.Running: return "WaitingForStoppingServiceX_LT";
+                    case SdCmdTbl.Status.Ready: return "WaitForStoppedServiceX_LT";
+                    case SdCmdTbl.Status.Success: return "StoppedServiceX_LT";
+                    case SdCmdTbl.Status.InProgress: return "WaitingForStoppingServiceX_LT";
                     default: return "FailedToWaitForStoppingServiceX_LT";
                 }
             }

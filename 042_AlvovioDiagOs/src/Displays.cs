@@ -234,7 +234,7 @@ namespace Alvovio.Diag.Os
 			for (var i = 0; i < screens.Length; i++) {
 				new DisplayInfo(screens[i], i).Write(Db, source);
 			}
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Done;
 		}
 	}
 }

@@ -856,10 +856,10 @@ namespace Alvovio.Diag.Os
             {
                 ex.ReportTo(Help.ReportException.To.Db, Db);
                 DebugLog.Current.Write(DebugLog.EntryType.ExceptionError, ex.Message);
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.EndError;
             }
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.EndOk;
         }
 
         private void WriteView()

@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Os
                 return new Dictionary<SdCmdTbl.Status, Dictionary<DeleteType, string>>
                 {
                     {
-                        SdCmdTbl.Status.CantRun, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.Inactive, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteFolderHasNotRunContainer_LT"
@@ -352,7 +352,7 @@ namespace Alvovio.Diag.Os
                 return new Dictionary<SdCmdTbl.Status, Dictionary<DeleteType, string>>
                 {
                     {
-                        SdCmdTbl.Status.CantRun, new Dictionary<DeleteType, string>
+                        SdCmdTbl.Status.Inactive, new Dictionary<DeleteType, string>
                         {
                             {
                                 DeleteType.Container, "DeleteKeyHasNotRunContainer_LT: "
@@ -669,7 +669,7 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
                         return "StopAppX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Running:
                         return "StoppingAppX_LT";
@@ -786,7 +786,7 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
                         return "ExecuteCommandX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
                         return "ExecutedCommandX_LT";
@@ -915,7 +915,7 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case Alvovio.Diag.Tables.SdCmdTbl.Status.CantRun:
+                    case Alvovio.Diag.Tables.SdCmdTbl.Status.Inactive:
                         return "StopServiceX_LT";
                     case Alvovio.Diag.Tables.SdCmdTbl.Status.Ok:
                         return "StoppedServiceX_LT";

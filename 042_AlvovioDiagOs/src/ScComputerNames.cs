@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Os
             Sql.TransactionBegin(Db);
             AddComputerNames();
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Okay;
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace Alvovio.Diag.Os
                     #pragma warning restore
                 }
                 Sql.TransactionEnd(Db);
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Completed;
             }
             catch (System.OperationCanceledException) {
                 Sql.TransactionRollBack(Db);
@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Os
             catch(System.Exception ex) {
                 Sql.TransactionRollBack(Db);
                 ex.ReportTo(Alvovio.Help.ReportException.To.Database, this.Db);
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Failed;
             }
         }
         private void AddGroup(IdentityReference group)

@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Os
             // This update runs after the rows are written, because it changes them by AppID.
             this.UpdateDCOMProperties();
             Sql.TransactionEnd(this.Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace Alvovio.Diag.Os
 
                 // Reached only when both sources answered and parsed; otherwise nothing is stored
                 // and the catch below logs a warning.
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Success;
 
             }
             catch(Exception e)
@@ -95,7 +95,7 @@ namespace Alvovio.Diag.Os
                 (new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, e.Message)).Write(Db);
                 // Any failure from either source ends up here, so one unreachable source fails the
                 // whole check.
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Failed;
             }
         }
 

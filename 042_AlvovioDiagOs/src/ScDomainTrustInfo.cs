@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Os
                 new ScGridView(query1, new ObjectName(this), "Os_LT\\User_LT\\DomainTrustInfo_LT").Write(Db);
 
                 Sql.TransactionEnd(Db);
-                return Tables.SdCmdTbl.Status.RanOk;
+                return Tables.SdCmdTbl.Status.Success;
             }
             catch (Exception ex)
             {
@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Os
                 // locally and in the report.
                 Sql.TransactionRollBack(Db);
                 ex.ReportTo(Help.ReportException.To.Local | Help.ReportException.To.Report, Db);
-                return Tables.SdCmdTbl.Status.RanError;
+                return Tables.SdCmdTbl.Status.Error;
             }
         }
     }

@@ -36,13 +36,13 @@ namespace Alvovio.Diag.Os
             // Fails before any transaction is started.
             if (LogName == null) {
                 string message = "No event log specified.";
-                Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, message));
-                return SdCmdTbl.Status.RanError;
+                Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, message));
+                return SdCmdTbl.Status.Failed;
             }
             string exceptionMessage;
             SdCmdTbl.Status status = Collect(out exceptionMessage);
-            if (status == SdCmdTbl.Status.RanError) {
-                Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, exceptionMessage));
+            if (status == SdCmdTbl.Status.Failed) {
+                Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, exceptionMessage));
             }
 
             // The views are written whether or not collection succeeded.
@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Os
             try {
                 Collect();
                 Sql.TransactionEnd(this.Db);
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Completed;
             }
             catch (System.OperationCanceledException) {
                 // Cancellation is passed on to the caller.
@@ -71,7 +71,7 @@ namespace Alvovio.Diag.Os
                 Sql.TransactionRollBack(this.Db);
                 exceptMessage = ex.Message;
             }
-            return SdCmdTbl.Status.RanError;
+            return SdCmdTbl.Status.Failed;
         }
 
         internal static void WriteViews(Db db)
@@ -159,7 +159,7 @@ namespace Alvovio.Diag.Os
         {
             if (!EventLog.Exists(LogName)) {
                 string message = "The event log \"" + LogName + "\" doesn't exist.";
-                Log(new CmdLogEntry(new ObjectName(this, LogName), SdCmdLogTbl.EntryType.CmdError, message));
+                Log(new CmdLogEntry(new ObjectName(this, LogName), SdCmdLogTbl.EntryType.Error, message));
                 throw new Exception(message);
             }
 
@@ -333,7 +333,7 @@ namespace Alvovio.Diag.Os
                 new ScEventLog { LogName = log.Log, MaxEntries = MaxEntries, MaxHours = MaxHours }.DirectCmd(new ObjectName(this, log.Log), log.Log, null);
                 CheckForCancel();
             }
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Completed;
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Os
                 }
                 catch {}
             }
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Completed;
         }
 
         void WriteOpenedFileInfo(Db db, OpenedObjectInfo objInfo)

@@ -43,7 +43,7 @@ namespace Alvovio.Diag.Os
                     // Text has no further fallback, so its failure ends the run.
                     if(string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
                     {
-                        return SdCmdTbl.Status.RanError;
+                        return SdCmdTbl.Status.Failed;
                     }
                     break;
                 case OutputOption.Xml:
@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Os
                     }
                     if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
                     {
-                        return SdCmdTbl.Status.RanError;
+                        return SdCmdTbl.Status.Failed;
                     }
                     break;
                 default:
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
                     }
                     if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath)) 
                     {
-                        return SdCmdTbl.Status.RanError;
+                        return SdCmdTbl.Status.Failed;
                     }
                     break;
             }
@@ -161,7 +161,7 @@ namespace Alvovio.Diag.Os
                 result.Write(Db);
             }
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
     }
 }

@@ -9,7 +9,7 @@ namespace Alvovio.Diag.Os {
 	public class ScGroupUserName : Framework.ScriptItem {
 		public string UserName { get; set; }
 
-		public SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Running;
+		public SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Loading;
 
 		private GroupFunctions GroupFuncs;
 
@@ -35,10 +35,10 @@ namespace Alvovio.Diag.Os {
 				}
 				catch (Exception ex) {
 					ex.ReportToAlvovio(_scriptCmd.Db);
-					_CmdStatus = SdCmdTbl.Status.RanError;
+					_CmdStatus = SdCmdTbl.Status.Error;
 				}
 			}
-			_CmdStatus = SdCmdTbl.Status.RanOk;
+			_CmdStatus = SdCmdTbl.Status.OK;
 		}
 
 		private Collector _scriptCmd;

@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Os
 		{
 		    // The status stays Transient unless the hosts file exists and its rows and grid view
 		    // are written.
-		    SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.RanError;
+		    SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.CompletedButRepliedTransient;
 		    try
 		    {
 		        // Parsed rows and the grid view are written inside this one transaction.
@@ -29,11 +29,11 @@ namespace Alvovio.Diag.Os
 		            // The grid view shows only the address and host name columns.
 		            hostFileSql.AddFields(HostFileTbl.IPAddress_LTH.ToString(), HostFileTbl.HostName_LTH.ToString());
 		            (new ScGridView(hostFileSql, new ObjectName(this), "Os_LT\\HostEntry_LT")).Write(Db);
-		            CmdStatus = SdCmdTbl.Status.RanOk;
+		            CmdStatus = SdCmdTbl.Status.CompletedButRepliedSuccess;
 		        }                                                           
 		        else
 		        {
-		            CmdStatus = SdCmdTbl.Status.RanError;
+		            CmdStatus = SdCmdTbl.Status.CompletedButRepliedTransient;
 		        }
 
 		        Sql.TransactionEnd(Db);
@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Os
 		    catch (Exception ex)
 		    {
 		        ex.ReportTo(ReportException.To.Both, Db);
-		        return SdCmdTbl.Status.RanErrorExceptionReported;
+		        return SdCmdTbl.Status.CompletedButRepliedException;
 		    }
 		}
 	}

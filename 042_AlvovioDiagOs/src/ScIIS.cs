@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Os
                 if (!Alvovio.Diag.Tables.SdProd.IsInstalled(Db, "MsftIIS"))
                 {
                     DiagFramework.Sql.TransactionEnd(Db);
-                    return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
+                    return Alvovio.Diag.Tables.SdCmdTbl.Status.Completed;
                 }
 
                 IIISCollector IisCollector = null;
@@ -70,14 +70,14 @@ namespace Alvovio.Diag.Os
 
                 DiagFramework.Sql.TransactionEnd(Db);
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError; // all done
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.WithIssues; // all done
             }
             catch (Exception e)
             {
                 DiagFramework.Sql.TransactionReset(Db);
                 e.ReportToAlvovio();
 
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.Failed;
             }
         }
         internal void WriteView(ObjectName source)

@@ -36,13 +36,13 @@ namespace Alvovio.Diag.Os
                 // Without a site name there is nothing to match, so the result is Incomplete.
                 if (string.IsNullOrEmpty(WebSiteName))
                 {
-                    return SdCmdTbl.Status.RanError;    
+                    return SdCmdTbl.Status.CompletedButRepliedIncomplete;    
                 }
 
                 // A machine without IIS counts as success with nothing collected.
                 if (!SdProd.IsInstalled(Db, "MsftIIS"))
                 {
-                    return SdCmdTbl.Status.RanOk;    
+                    return SdCmdTbl.Status.CompletedButRepliedSuccess;    
                 }
                 
                 SdVersion CurVer = new SdVersion(SdVersion.Type.FourPart, SdProd.GetVersion(Db, "MsftIIS"));
@@ -61,14 +61,14 @@ namespace Alvovio.Diag.Os
 
                 // Success is returned even when no log directory was found, because
                 // CollectIISLogFiles skips an empty path.
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.CompletedButRepliedSuccess;
             }
             catch (Exception ex)
             {
                 ex.ReportTo(ReportException.To.Both, Db);    
             }
 
-            return SdCmdTbl.Status.RanError;
+            return SdCmdTbl.Status.CompletedButRepliedError;
         }
 
         /// <summary>

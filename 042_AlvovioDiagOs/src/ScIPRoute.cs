@@ -32,14 +32,14 @@ namespace Alvovio.Diag.Os
                 GetIPv6RouteOutput();
                 WriteViews(Db);
                 Sql.TransactionEnd(Db);
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.CompletedButRepliedSuccess;
             }
             catch (Exception e)
             {
                 // Rolls back every row from this run, including IPv4 rows already written, if
                 // either step fails.
                 Sql.TransactionRollBack(Db);
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.CompletedButRepliedTransient;
             }
         }
         
@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Os
             }
             catch (Exception e)
             {
-                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdError, "Exception in GetIPv6RouteOutput function in SdIpRoute").Write(Db);
+                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Error, "Exception in GetIPv6RouteOutput function in SdIpRoute").Write(Db);
                 DebugLog.Current.Write(DebugLog.EntryType.Error, e.Message);
                 // Rethrown so Run rolls back the transaction.
                 throw;
@@ -326,7 +326,7 @@ namespace Alvovio.Diag.Os
             }
              catch (Exception ex)
             {
-                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdError, "Exception in GetIPv4RouteOutput function in SdIpRoute").Write(Db);
+                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Error, "Exception in GetIPv4RouteOutput function in SdIpRoute").Write(Db);
                 DebugLog.Current.Write(DebugLog.EntryType.Error, ex.Message);
                 throw;
             }

@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Os
 		public bool SendToETS { get; set; }
 
 		internal string ExeOptions;
-		public SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.RanError;
+		public SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.ERR_UNKNOWN;
 		internal Collector sCmd;
 		internal string ExePath = @"%windir%\System32\";
 		internal string ExeName = "LogMan.exe";
@@ -178,7 +178,7 @@ namespace Alvovio.Diag.Os
 			{
 				using (Db db = App.Current.Sdb.OpenDb())
 				{
-					new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, "Exception Caught during XmlIn.Read(): " + ex.ToString()).Write(db);
+					new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.ERROR, "Exception Caught during XmlIn.Read(): " + ex.ToString()).Write(db);
 				}
 			}
 
@@ -206,7 +206,7 @@ namespace Alvovio.Diag.Os
 				{
 					using (Db db = App.Current.Sdb.OpenDb())
 					{
-						new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, "Exception Caught during XmlOut.Write(): " + ex.ToString()).Write(db);
+						new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.ERROR, "Exception Caught during XmlOut.Write(): " + ex.ToString()).Write(db);
 					}
 				}
 			}
@@ -257,7 +257,7 @@ namespace Alvovio.Diag.Os
 			Commands = new List<ScLogmanCmdItem>();
 		}
 
-		private Tables.SdCmdTbl.Status _CmdStatus = Tables.SdCmdTbl.Status.RanError;
+		private Tables.SdCmdTbl.Status _CmdStatus = Tables.SdCmdTbl.Status.ERR_UNKNOWN;
 
 		[System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, UnmanagedCode = true)]
 		public override Tables.SdCmdTbl.Status Run()
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Os
 				}
 				catch (Exception ex)
 				{
-					Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, "Exception Caught: " + ex.ToString()));
+					Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.ERROR, "Exception Caught: " + ex.ToString()));
 				}
 			}
 

@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Os
             // The views get written after collection, so they only show rows that made it into the
             // table.
             WriteViews(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Okay;
         }
 
         #endregion
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
 
             // Log about it.
             Log(new CmdLogEntry(new ObjectName(this),
-                SdCmdLogTbl.EntryType.CmdSetToNotRun, string.Format("ScMiniFilterInformation is not supported on os type: {0}", osinfo.OsType)));
+                SdCmdLogTbl.EntryType.Skip, string.Format("ScMiniFilterInformation is not supported on os type: {0}", osinfo.OsType)));
 
             return true;
         }

@@ -35,9 +35,9 @@ namespace Alvovio.Diag.Os
                 Sql.TransactionEnd(Db);
 
                 if (m_bCollectStatus == false)
-                    return SdCmdTbl.Status.RanError;
+                    return SdCmdTbl.Status.Error;
                 else
-                    return SdCmdTbl.Status.RanOk;
+                    return SdCmdTbl.Status.Okay;
             }
             catch (System.Exception e)
             {
@@ -47,7 +47,7 @@ namespace Alvovio.Diag.Os
                 e.ReportTo(ReportException.To.App, Db);
             }
 
-            return SdCmdTbl.Status.RanError;
+            return SdCmdTbl.Status.Error;
         }
 
 

@@ -30,7 +30,7 @@ namespace Alvovio.Diag.Os
             }
             // Views are written only after the commit, outside the transaction.
             WriteViews();
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Ok;
         }//end Run
 
         private void WriteViews()

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Os
             WriteView();
             Sql.TransactionEnd(Db);
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Okay;
         }
 
         #endregion

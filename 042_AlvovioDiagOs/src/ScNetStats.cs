@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Os
 
             // end the transaction
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Done;
         }
 
         #region Private_Methods

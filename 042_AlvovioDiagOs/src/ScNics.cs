@@ -61,7 +61,7 @@ namespace Alvovio.Diag.Os
 
                 Sql.TransactionEnd (Db);
 
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Completed;
                 }
 
             catch (Exception e)
@@ -71,7 +71,7 @@ namespace Alvovio.Diag.Os
                 Sql.TransactionReset (Db);
                 e.ReportToAlvovio ();
 
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Error;
                 }
             }
 

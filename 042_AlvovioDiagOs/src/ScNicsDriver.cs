@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Os
             WriteNicInfo();
 			Sql.TransactionEnd (Db);
 
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Completed;
 			}
 
         /// <summary>

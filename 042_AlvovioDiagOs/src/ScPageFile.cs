@@ -82,7 +82,7 @@ namespace Alvovio.Diag.Os
                 }
             }
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Complete;
         }
 
         void Write(Db db, PageFile pagefile)

@@ -28,7 +28,7 @@ namespace Alvovio.Diag.Os
 
                 WriteView();
                 Framework.Sql.TransactionEnd(Db);
-                return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
+                return Alvovio.Diag.Tables.SdCmdTbl.Status.Success;
             }
             catch
             {
@@ -36,7 +36,7 @@ namespace Alvovio.Diag.Os
                 // and the method falls through to report Failure.
                 Framework.Sql.TransactionRollBack(Db);
             }
-            return Alvovio.Diag.Tables.SdCmdTbl.Status.RanError;
+            return Alvovio.Diag.Tables.SdCmdTbl.Status.Failure;
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Alvovio.Diag.Os
             CollectAndPopulatePerfCounters();
             AddView();
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Os
             CollectnPingStatistics();
 
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         /// <summary>

@@ -186,7 +186,7 @@ namespace Alvovio.Diag.Os
             DbVar.Set<long>(Db, "LocalTimeSecondsOffsetFromUtc", localTimeSecondsOffsetFromUtc, new ObjectName());
             
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.OK;
         }
 
         private void CorrectIfSmallBusiness2011(SdSystem sdSystem1)

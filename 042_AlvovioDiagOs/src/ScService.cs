@@ -182,7 +182,7 @@ namespace Alvovio.Diag.Os
 			cmd.getUserGroups = GetUserGroups;
 			cmd.GetServiceList = Services;
 			cmd.DirectCmd(new ObjectName(), Name, this);
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Success;
 		}
 	}
 
@@ -205,7 +205,7 @@ namespace Alvovio.Diag.Os
 				// Success is not returned.
 				service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Success;
 		}
 	}
 
@@ -226,7 +226,7 @@ namespace Alvovio.Diag.Os
 				// If the service is not running when the wait ends, WaitForStatus throws.
 				service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Success;
 		}
 	}
 
@@ -251,7 +251,7 @@ namespace Alvovio.Diag.Os
 				service.Start();
 				service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromMilliseconds(TimeoutMS));
             }
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Success;
 		}
 	}
 
@@ -288,7 +288,7 @@ namespace Alvovio.Diag.Os
 			}
 			WriteView();
 			Sql.TransactionEnd(Db);
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Success;
 		}
 
 		private void WriteView() {

@@ -79,12 +79,12 @@ namespace Alvovio.Diag.Os {
 					GroupCmd.DirectCmd(new ObjectName(this), this.Name, null);
 				}
 
-				return SdCmdTbl.Status.RanOk;
+				return SdCmdTbl.Status.OK;
 			}
 			catch (Exception ex) {
 				ex.ReportToAlvovio(Db);
 				Alvovio.Diag.Framework.Sql.TransactionRollBack(Db);
-				return SdCmdTbl.Status.RanError;
+				return SdCmdTbl.Status.Error;
 			}
 		}
 	}

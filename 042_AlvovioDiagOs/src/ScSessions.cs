@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Os
             // escapes Run.
             Sql.TransactionEnd(Db);
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Okay;
         }
 
         #endregion

@@ -21,7 +21,7 @@ namespace Alvovio.Diag.Os
             CreateView();
             Alvovio.Diag.Framework.Sql.TransactionEnd(Db);
 
-            return Alvovio.Diag.Tables.SdCmdTbl.Status.RanOk;
+            return Alvovio.Diag.Tables.SdCmdTbl.Status.Success;
         }
 
         private void CollectSystemRestorePoint()

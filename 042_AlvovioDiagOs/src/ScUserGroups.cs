@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Os {
 		/// </summary>
 		public List<ScGroupUserName> UserNames { get; private set; }
 
-		private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Running;
+		private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Loading;
 
 		public ScUserGroups() {
 			UserNames = new List<ScGroupUserName>();
@@ -33,12 +33,12 @@ namespace Alvovio.Diag.Os {
 				}
 				catch (Exception ex) {
 					ex.ReportToAlvovio(Db);
-					_CmdStatus = SdCmdTbl.Status.RanError;
+					_CmdStatus = SdCmdTbl.Status.Error;
 				}
 			}
 			// Loading is left only when UserNames is empty; in that case the run counts as OK.
-			if (_CmdStatus == SdCmdTbl.Status.Running)
-				_CmdStatus = SdCmdTbl.Status.RanOk;
+			if (_CmdStatus == SdCmdTbl.Status.Loading)
+				_CmdStatus = SdCmdTbl.Status.OK;
 
 			return _CmdStatus;
         }

@@ -26,7 +26,7 @@ namespace Alvovio.Diag.Os {
                 nex.ReportTo(ReportException.To.Exception, Db);
             }
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.OK;
         }
 
         private void AddUserSid() {
@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Os {
                 DbVar.Set(Db, "IsUserLocalAdmin", bIsAdmin, Source);
             }
             else {
-                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdError, "ScUserInfoBasic: Function CheckTokenMembership failed").Write(Db);
+                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Error, "ScUserInfoBasic: Function CheckTokenMembership failed").Write(Db);
             }
         }
     }

@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Os
             Sql.TransactionBegin(Db);
             AddUserNames();
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
         }
 
         private void AddUserNames()

@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Os
                 throw new ArgumentException("Session ID is not specified.");
 
             WppLogController.StopTrace(ShortName, SessionID);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.SUCCESS;
         }
     }
 

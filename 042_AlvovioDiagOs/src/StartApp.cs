@@ -61,9 +61,9 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case SdCmdTbl.Status.HasNotRun: return IsRestart ? "RestartAppX_LT" : "StartAppX_LT";
-                    case SdCmdTbl.Status.Running: return IsRestart ? "RestartingAppX_LT" : "StartingAppX_LT";
-                    case SdCmdTbl.Status.RanOk: return IsRestart ? "RestartedAppX_LT" : "StartedAppX_LT";
+                    case SdCmdTbl.Status.Ready: return IsRestart ? "RestartAppX_LT" : "StartAppX_LT";
+                    case SdCmdTbl.Status.InProgress: return IsRestart ? "RestartingAppX_LT" : "StartingAppX_LT";
+                    case SdCmdTbl.Status.Success: return IsRestart ? "RestartedAppX_LT" : "StartedAppX_LT";
                     // The restart failure key carries a trailing colon and space that the start
                     // key lacks.
                     default: return IsRestart ? "FailedToRestartAppX_LT: " : "FailedToStartAppX_LT";
@@ -96,18 +96,18 @@ namespace Alvovio.Diag.Os
         {
             // No file to launch counts as success, not failure.
             if (string.IsNullOrEmpty(FileName))
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Success;
 
             try
             {
                 // Process.Start goes through the shell, so a document path opens in its associated
                 // application; any launch error maps to Error.
                 Process.Start(FileName);
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Success;
             }
             catch (Exception)
             {
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.Error;
             }
         }
 

@@ -23,7 +23,7 @@ namespace Alvovio.Diag.Os
             (new ScTerminalServices()).DirectCmd(source, this);
             (new DcScheduledTasks()).DirectCmd(source, this);
             (new ScNetStats()).DirectCmd(source, this);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
         }
     }
 }

@@ -105,14 +105,14 @@ namespace Alvovio.Diag.Os
 
                 Sql.TransactionEnd(Db);
 
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
             }
             catch (Exception)
             {
                 Sql.TransactionRollBack(Db);
             }
 
-            return SdCmdTbl.Status.RanError;
+            return SdCmdTbl.Status.TRACE_SCRIPT_ERROR;
         }
     }
 }

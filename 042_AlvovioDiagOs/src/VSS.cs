@@ -19,7 +19,7 @@ namespace Alvovio.Diag.Os
         /// INIT marks that no outcome has been set yet; only then is success assigned after the
         /// writers are stored.
         /// </summary>
-        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.HasNotRun;
+        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.INIT;
 
         public override SdCmdTbl.Status Run()
         {
@@ -45,11 +45,11 @@ namespace Alvovio.Diag.Os
                         // A failed query leaves nothing to store and blocks the view, because the
                         // status is no longer INIT.
                         vssWriterList = null;
-                        _CmdStatus = SdCmdTbl.Status.RanError;
+                        _CmdStatus = SdCmdTbl.Status.EXEC_NATIVECMD_ERROR;
 
                         Log(new CmdLogEntry(
                             new ObjectName(this),
-                            SdCmdLogTbl.EntryType.CmdError,
+                            SdCmdLogTbl.EntryType.ERROR,
                             "Exception Caught: " + e.ToString() + '\n' + e.StackTrace));
                     }
 
@@ -61,36 +61,36 @@ namespace Alvovio.Diag.Os
                         }
                     }
 
-                    if (_CmdStatus == SdCmdTbl.Status.HasNotRun)
+                    if (_CmdStatus == SdCmdTbl.Status.INIT)
                     {
-                        _CmdStatus = SdCmdTbl.Status.RanOk;
+                        _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
                     }
                 }
                 catch (Exception e)
                 {
                     e.ReportToAlvovio();
 
-                    _CmdStatus = SdCmdTbl.Status.RanError;
+                    _CmdStatus = SdCmdTbl.Status.EXEC_NATIVECMD_ERROR;
 
                     Log(new CmdLogEntry(
                         new ObjectName(this),
-                        SdCmdLogTbl.EntryType.CmdError,
+                        SdCmdLogTbl.EntryType.ERROR,
                         "Exception Caught: " + e.ToString() + '\n' + e.StackTrace));
                 }
             }
             else
             {
-                _CmdStatus = SdCmdTbl.Status.RanOk;
+                _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
 
                 Log(new CmdLogEntry(
                     new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdError,
+                    SdCmdLogTbl.EntryType.ERROR,
                     "User Not Logged in as Administrator."));
             }
 
             // The grid view is created only on success, so a failed query leaves no empty writer
             // view.
-            if (_CmdStatus == SdCmdTbl.Status.RanOk)
+            if (_CmdStatus == SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS)
             {
                 CreateWriterView();
             }
@@ -127,7 +127,7 @@ namespace Alvovio.Diag.Os
             {
                 Log(new CmdLogEntry(
                     new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdError,
+                    SdCmdLogTbl.EntryType.ERROR,
                     "Exception Caught: " + e.ToString() + '\n' +
                     e.StackTrace));
             }
@@ -154,7 +154,7 @@ namespace Alvovio.Diag.Os
     /// </summary>
     public class ScVSSProviders : Collector
     {
-        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.HasNotRun;
+        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.INIT;
 
         public override SdCmdTbl.Status Run()
         {
@@ -174,7 +174,7 @@ namespace Alvovio.Diag.Os
                     {
                         e.ReportTo(ReportException.To.NATIVE_ERROR | ReportException.To.LOG_FILE, this.Db);
                         vssProviderList = null;
-                        _CmdStatus = SdCmdTbl.Status.RanError;
+                        _CmdStatus = SdCmdTbl.Status.EXEC_NATIVECMD_ERROR;
                     }
 
                     if (vssProviderList != null)
@@ -186,25 +186,25 @@ namespace Alvovio.Diag.Os
                     }
                     // Set without checking the earlier result, so a failed provider query still
                     // ends as success and a provider view is created.
-                    _CmdStatus = SdCmdTbl.Status.RanOk;
+                    _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
                 }
                 catch (Exception e)
                 {
                     e.ReportToAlvovio(Db);
-                    _CmdStatus = SdCmdTbl.Status.RanError;
+                    _CmdStatus = SdCmdTbl.Status.EXEC_NATIVECMD_ERROR;
                 }
             }
             else
             {
-                _CmdStatus = SdCmdTbl.Status.RanOk;
+                _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
 
                 Log(new CmdLogEntry(
                     new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdError,
+                    SdCmdLogTbl.EntryType.ERROR,
                     "User Not Logged in as Administrator."));
             }
 
-            if (_CmdStatus == SdCmdTbl.Status.RanOk)
+            if (_CmdStatus == SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS)
             {
                 CreateProviderView();
             }
@@ -234,7 +234,7 @@ namespace Alvovio.Diag.Os
             {
                 Log(new CmdLogEntry(
                     new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdError,
+                    SdCmdLogTbl.EntryType.ERROR,
                     "Exception Caught: " + e.ToString() + '\n' +
                     e.StackTrace));
             }

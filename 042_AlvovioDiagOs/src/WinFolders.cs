@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
             OsDosEnvironment.WriteView(this.Db, new ObjectName(this));
             
             Sql.TransactionEnd(Db);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.OK;
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Alvovio.Diag.Os
                 // An empty result with no exception logs a trace error; an exception is reported
                 // to the database instead.
                 if (exception == null && this.list.Count == 0)
-                    this.SdCmdLog = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, "PreCollect error: No win folders");
+                    this.SdCmdLog = new SdCmdLog(new ObjectName(this), SdCmdLogTbl.EntryType.TraceError, "PreCollect error: No win folders");
                 else if (exception != null)
                     exception.ReportToDb(this.Db, "PreCollect Exception: ");
             }

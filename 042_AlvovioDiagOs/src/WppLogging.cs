@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Os
             SessionInfo settings = new SessionInfo(this);
             WppLogController.StartTrace(session_id, settings, traceLevel);
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.SUCCESS;
         }
 
         /// <summary>

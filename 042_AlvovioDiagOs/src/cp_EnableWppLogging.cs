@@ -30,9 +30,9 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case SdCmdTbl.Status.HasNotRun: 
-                    case SdCmdTbl.Status.Running: return "EnableWppLoggingFor_LT";
-                    case SdCmdTbl.Status.RanOk: return "EnabledWppLoggingFor_LT";
+                    case SdCmdTbl.Status.Ready: 
+                    case SdCmdTbl.Status.InProgress: return "EnableWppLoggingFor_LT";
+                    case SdCmdTbl.Status.Success: return "EnabledWppLoggingFor_LT";
                     default: return "FailedEnableWppLoggingFor_LT";
                 }
             }
@@ -62,7 +62,7 @@ namespace Alvovio.Diag.Os
             logger.Item = _CreateFn();
             logger.Item.Enable();
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         Fn<WppLogger> _CreateFn;
@@ -91,9 +91,9 @@ namespace Alvovio.Diag.Os
             {
                 switch (RunStatus)
                 {
-                    case SdCmdTbl.Status.HasNotRun: 
-                    case SdCmdTbl.Status.Running: return "DisableWppLoggingFor_LT";
-                    case SdCmdTbl.Status.RanOk: return "DisabledWppLoggingFor_LT";
+                    case SdCmdTbl.Status.Ready: 
+                    case SdCmdTbl.Status.InProgress: return "DisableWppLoggingFor_LT";
+                    case SdCmdTbl.Status.Success: return "DisabledWppLoggingFor_LT";
                     default: return "FailedDisableWppLoggingFor_LT";
                 }
             }
@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Os
                 logger.Item = null;
             }
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         Wrapper logger;

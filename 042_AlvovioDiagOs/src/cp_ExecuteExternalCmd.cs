@@ -31,7 +31,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public SdCmdTbl.Status RunCommand(ScExternalCmd CommandInfo, bool CollectOutputFiles = false)
         {
-            SdCmdTbl.Status RetVal = SdCmdTbl.Status.HasNotRun;
+            SdCmdTbl.Status RetVal = SdCmdTbl.Status.Ready;
             
             using (Db _DB = App.Current.Sdb.OpenDb())
             {
@@ -60,11 +60,11 @@ namespace Alvovio.Diag.Os
                     if (CollectOutputFiles == true)
                         CollectFiles(CommandInfo);
 
-                    RetVal = SdCmdTbl.Status.RanOk;
+                    RetVal = SdCmdTbl.Status.Success;
                 }
                 else
                 {
-                    RetVal = SdCmdTbl.Status.RanError;
+                    RetVal = SdCmdTbl.Status.Failed;
                 }
             }
 

@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Os
             // UserList is cleared so the accounts found by this run are not carried into the next
             // one.
             UserList.Clear();
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Ok;
         }
         #endregion
 

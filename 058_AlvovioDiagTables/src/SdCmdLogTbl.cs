@@ -84,6 +84,8 @@ namespace Alvovio.Diag.Tables
             AppErrMsg = CmdError, Err = CmdError,
             // 059's debug-actions window logs a failed action with this
             Failed = CmdError,
+            // 042's collectors: a progress note, a skipped check, a traced error
+            Progress = CmdInfo, Skip = CmdSetToNotRun, TraceError = CmdError,
 
         };
         private const string _tableName = "SdCmdLogTbl";

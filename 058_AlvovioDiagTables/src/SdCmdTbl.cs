@@ -214,6 +214,8 @@ namespace Alvovio.Diag.Tables
             // the EPClient debug actions' names: not yet run, running
             NotStarted = HasNotRun,
             Started = Running,
+            // 042's collectors and delete actions: a run that went well, one that failed, one loading, an inactive delete
+            EndOk = RanOk, Okay = RanOk, EndError = RanError, WithIssues = RanError, CompletedButRepliedIncomplete = RanError, CompletedButRepliedError = RanError, ERR_UNKNOWN = RanError, TRACE_SCRIPT_ERROR = RanError, Loading = Running, Inactive = CantRun,
         };
 
         /// <summary>

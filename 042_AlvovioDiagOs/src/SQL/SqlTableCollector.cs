@@ -144,7 +144,7 @@ namespace Alvovio.Diag.Os.SQL
 				if (DB != null)
 				{
 					new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(),
-						SdCmdLogTbl.EntryType.CmdError,
+						SdCmdLogTbl.EntryType.Error,
 						e.Message).Write(DB);
 				}
 			}
@@ -182,7 +182,7 @@ namespace Alvovio.Diag.Os.SQL
 			catch (System.Exception e)
 			{
 				new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(this),
-					SdCmdLogTbl.EntryType.CmdError,
+					SdCmdLogTbl.EntryType.Error,
 					e.Message + " " + e.InnerException).Write(DB);
 			}
 		}

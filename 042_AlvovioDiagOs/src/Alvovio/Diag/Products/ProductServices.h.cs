@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Products
             // command always gets a non-null label.
             scServices.DirectCmd(new Alvovio.Diag.Framework.ObjectName(this), Name ?? GetType().Name, null);
 
-            return Diag.Tables.SdCmdTbl.Status.RanOk;
+            return Diag.Tables.SdCmdTbl.Status.Ok;
         }
     }
 }
