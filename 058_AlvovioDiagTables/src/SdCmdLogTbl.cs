@@ -86,6 +86,8 @@ namespace Alvovio.Diag.Tables
             Failed = CmdError,
             // 042's collectors: a progress note, a skipped check, a traced error
             Progress = CmdInfo, Skip = CmdSetToNotRun, TraceError = CmdError,
+            // 002's data collection notes a collector's progress with this
+            Collector = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";

@@ -170,7 +170,7 @@ namespace Alvovio.Help.DC
 
 						var log = new SdCmdLog(
 							objectName,
-							SdCmdLogTbl.EntryType.CmdInfo,
+							SdCmdLogTbl.EntryType.Collector,
 							String.Format(
 								"Collector {0}'s PreCollect() completed in {1} seconds",
 								collector.GetType().Name,
