@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Os
                     SetIsDcAutoErrorTrue(scriptCmd, error, Path);
                     _CmdStatus = SdCmdTbl.Status.CMDERROR;
                 }
-                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + " File: " + Path));
+                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + " File: " + Path));
             }
 
             foreach (long uid in ItemUIDs)
@@ -142,7 +142,7 @@ namespace Alvovio.Diag.Os
                         SetIsDcAutoErrorTrue(scriptCmd, error, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDERROR;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + " File: " + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + " File: " + fileInfo.NativePath));
                     // A missing file skips the later checks and is never deleted.
                     continue;
                 }
@@ -155,7 +155,7 @@ namespace Alvovio.Diag.Os
                         SetIsDcAutoErrorTrue(scriptCmd, es, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, es + ". File: " + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, es + ". File: " + fileInfo.NativePath));
                     continue;
                 }
 
@@ -168,7 +168,7 @@ namespace Alvovio.Diag.Os
                         SetIsDcAutoErrorTrue(scriptCmd, error, fileInfo.NativePath);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + fileInfo.NativePath));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + fileInfo.NativePath));
                     continue;
                 }
 

@@ -73,7 +73,7 @@ namespace Alvovio.Diag.Os
         public String DirInArchive { get; set; }
 
         public List<String> Groups { get; set; }
-        public SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.HasNotRun;
+        public SdCmdTbl.Status CmdStatus = SdCmdTbl.Status.NotRan;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ScExternalCmd"/> class.
@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Os
                 {
                     //failed.
                     DebugLog.Current.Write(DebugLog.EntryType.Message, "Error with RunExternalCmd.ExecuteApp()");
-                    CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                    CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                         string.Format("Error with RunExternalCmd.ExecuteApp(): {0} {1}",
                         this.ExePathExpanded, this.ExeOptions));
                     this._ScriptCmd.Log(log);
@@ -125,7 +125,7 @@ namespace Alvovio.Diag.Os
                 {
                     ExCmdRanOk = true;
                     DebugLog.Current.Write(DebugLog.EntryType.Message, "Success with RunExternalCmd.ExecuteApp()");
-                    this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                    this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                         string.Format("Success with RunExternalCmd.ExecuteApp(): {0} {1}",
                             this.ExePathExpanded, this.ExeOptions)));
 
@@ -135,7 +135,7 @@ namespace Alvovio.Diag.Os
             else if (!RunExternalCmd.ExecuteApp_S(this.ExePathExpanded, this.OutFilePath, this.ExeOptions, this.SystemView, this.ProcessTimeOut))
             {
                 //failed.
-                CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                         string.Format("Error with RunExternalCmd.ExecuteApp_S(): {0} {1}",
                             this.ExePathExpanded, this.ExeOptions));
                 this._ScriptCmd.Log(log);
@@ -146,7 +146,7 @@ namespace Alvovio.Diag.Os
             {
                 ExCmdRanOk = true;
                 DebugLog.Current.Write(DebugLog.EntryType.Message, "Success with RunExternalCmd.ExecuteApp_S()");
-                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                      string.Format("Success with RunExternalCmd.ExecuteApp_S(): {0} {1}",
                            this.ExePathExpanded, this.ExeOptions)));
 
@@ -166,7 +166,7 @@ namespace Alvovio.Diag.Os
                 }
 
                 // Logging file path
-                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                                 "OutFilePath: " + this.OutFilePath));
 
                 //Depending on destination type (SDB, SDBZ), make downstream calls to collect Files
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Os
             
             #region 09/05/2013 - Debug code
             DebugLog.Current.Write(DebugLog.EntryType.Message, "Collect() - exepath: " + this.ExePath + " | sCmdLine: " + this.ExeOptions + " | Dump Path: " + this.OutputFilename);
-            this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+            this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                                                 "Collect() - exepath: " + this.ExePath + " | sCmdLine: " + this.ExeOptions + " | Dump Path: " + this.OutputFilename));
             #endregion
 
@@ -301,7 +301,7 @@ namespace Alvovio.Diag.Os
             #endregion
             
             // Logging path
-            this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+            this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                             "OutFilePath : " + this.OutFilePath));
             
             // Uppercases the whole option string, so any case-sensitive arguments come out
@@ -319,7 +319,7 @@ namespace Alvovio.Diag.Os
                 #region DEBUG
                 DebugLog.Current.Write(DebugLog.EntryType.Message, "ExePathExpand failed." + this.ExePathExpanded);
                 #endregion
-                CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                CmdLogEntry log = new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                     "ExePathExpand Failed: " + this.ExePathExpanded);
                 this._ScriptCmd.Log(log);
                 CmdStatus = SdCmdTbl.Status.RanError;
@@ -354,14 +354,14 @@ namespace Alvovio.Diag.Os
                 this.ExePathExpanded = ExpandFromReg.Value(this._ScriptCmd.Db, this.ExpandBy, this.ExePath,
                     this._ScriptCmd.RowId, new ObjectName(this));
 
-                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                     "(ExpandBy == Expand.By.NativeRegValue || ExpandBy == Expand.By.Wow64RegValue) - ExePath : " +
                     this.ExePath));
             }
             else
             {
                 DebugLog.Current.Write(DebugLog.EntryType.Message, "ELSE - ExePath : " + this.ExePath);
-                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                     "ELSE - ExePath : " + this.ExePath));
                 this.ExePathExpanded = Expand.Value(this._ScriptCmd.Db, this.ExpandBy, this.ExePath, this._ScriptCmd.RowId,
                     new ObjectName(this));
@@ -372,7 +372,7 @@ namespace Alvovio.Diag.Os
         {
             if (this.Register(this._ScriptCmd, new ObjectName(this), CmdStatus) == SdCmdTbl.Status.RanError)
             {
-                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo,
+                this._ScriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.DetailedInfo,
                     "this.Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.RanError)"));
                 #region Debug
                 DebugLog.Current.Write(DebugLog.EntryType.Message, "this.Register(scriptCmd, new ObjectName(this), _CmdStatus) == SdCmdTbl.Status.RanError)");

@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Os
     {
         public List<ScExternalCmd> Commands { get; private set; }
 
-        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.HasNotRun;
+        private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.NOT_RUN;
         protected override bool AddNameToSource { get { return true; } }
 
         public ScExternalCmds()
@@ -41,13 +41,13 @@ namespace Alvovio.Diag.Os
                 }
                 catch (Exception e)
                 {
-                    var entry = new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdExceptionNotReported,
+                    var entry = new Alvovio.Diag.Tables.CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.EXCEPTIONMSG,
                                                     "Exception Caught: " + e);
                     Log(entry);
                 }
             }
             // If no command finished, including when the list is empty, the result is NS.
-            if (_CmdStatus == SdCmdTbl.Status.HasNotRun)
+            if (_CmdStatus == SdCmdTbl.Status.NOT_RUN)
                 _CmdStatus = SdCmdTbl.Status.NS;
             return _CmdStatus;
         }

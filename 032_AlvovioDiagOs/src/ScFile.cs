@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Os
                         _CmdStatus = SdCmdTbl.Status.CMDERROR;
                     }
                     // There is no separator here, so the message runs straight into the path.
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, error + native_path));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, error + native_path));
                     continue;
                 }
 
@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Os
                         SetIsDcAutoErrorTrue(scriptCmd, es, native_path);
                         _CmdStatus = SdCmdTbl.Status.CMDFAIL;
                     }
-                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdError, es + ". File: " + native_path));
+                    scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.INTERNAL_ERRORMSG, es + ". File: " + native_path));
                     continue;
                 }
             }

@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Os
             else if (inConfigItem.FileDestination == ScExternalCmd.CollectionDestType.SDB)
                 return CollectAsText(logFile, inConfigItem);
             else
-                return SdCmdTbl.Status.RanError;
+                return SdCmdTbl.Status.ERROR;
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace Alvovio.Diag.Os
             catch (Exception e)
             {
                 e.ReportTo(Help.ReportException.To.BOTH, this.Db);
-                status = SdCmdTbl.Status.RanErrorExceptionReported;
+                status = SdCmdTbl.Status.EXCEPTION;
             }
 
             return status;
@@ -161,7 +161,7 @@ namespace Alvovio.Diag.Os
             catch (Exception e)
             {
                 e.ReportTo(Help.ReportException.To.BOTH, this.Db);
-                status = SdCmdTbl.Status.RanErrorExceptionReported;
+                status = SdCmdTbl.Status.EXCEPTION;
             }
 
             return status;

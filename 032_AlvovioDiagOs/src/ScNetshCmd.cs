@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Os
             externalCmdCollector.RunUnrestricted = true;
             externalCmdCollector.ViewPath = GetViewPath();  // Required regardless of whether the results are written to SDB or a file
             externalCmdCollector.Collect(this);
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Collected;
         }
 
         private string GetViewPath()

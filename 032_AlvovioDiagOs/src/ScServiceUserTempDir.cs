@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdInfo,
+                    SdCmdLogTbl.EntryType.Other,
                     "Unable to find the user account name from the service name: " + ServiceName));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Os
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdInfo,
+                    SdCmdLogTbl.EntryType.Other,
                     "Unable to find the user SID from the user (domain/)name: " + userAccount));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -135,7 +135,7 @@ namespace Alvovio.Diag.Os
             catch
             {
                 ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                    SdCmdLogTbl.EntryType.CmdInfo,
+                    SdCmdLogTbl.EntryType.Other,
                     "Unable to find the ProfileImagePath for the user SID: " + theSID));
                 _CmdStatus = SdCmdTbl.Status.Error;
             }
@@ -157,7 +157,7 @@ namespace Alvovio.Diag.Os
                 catch
                 {
                     ScriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                        SdCmdLogTbl.EntryType.CmdInfo,
+                        SdCmdLogTbl.EntryType.Other,
                         "Unable to find the TEMP directory path for the user SID: " + theSID));
                     _CmdStatus = SdCmdTbl.Status.Error;
                 }

@@ -166,13 +166,13 @@ namespace Alvovio.Diag.Os
                     if (AutoError == ErrorHandling.ErrorNotPresent)
                     {
                         SetIsDcAutoErrorTrue(scriptCmd, errorMsg, Path);
-                        _CmdStatus = SdCmdTbl.Status.RanErrorNotPresent;
+                        _CmdStatus = SdCmdTbl.Status.NoResult;
                     }
 
                     exceptionLocation = "ResultCheck 1b";
 
                     scriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                        SdCmdLogTbl.EntryType.CmdInfo,
+                        SdCmdLogTbl.EntryType.Other,
                         errorMsg + " File: " + Path));
                 }
 
@@ -192,11 +192,11 @@ namespace Alvovio.Diag.Os
                         if (AutoError == ErrorHandling.ErrorNotPresent)
                         {
                             SetIsDcAutoErrorTrue(scriptCmd, errorMsg, info.NativePath);
-                            _CmdStatus = SdCmdTbl.Status.RanErrorNotPresent;
+                            _CmdStatus = SdCmdTbl.Status.NoResult;
                         }
                         exceptionLocation = "ResultCheck 2aa";
 
-                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, errorMsg));
+                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Other, errorMsg));
                     }
                     else if (info.IsError)
                     {
@@ -213,7 +213,7 @@ namespace Alvovio.Diag.Os
                         exceptionLocation = "ResultCheck 2ba";
 
                         scriptCmd.Log(new CmdLogEntry(new ObjectName(this),
-                            SdCmdLogTbl.EntryType.CmdInfo,
+                            SdCmdLogTbl.EntryType.Other,
                             errorMsg + ". File: " + info.NativePath));
                     }
                     else if (!info.AreContentsCollected)
@@ -229,7 +229,7 @@ namespace Alvovio.Diag.Os
                             _CmdStatus = SdCmdTbl.Status.Error;
                         }
                         exceptionLocation = "ResultCheck 2ca";
-                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, errorMsg + info.NativePath));
+                        scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Other, errorMsg + info.NativePath));
                     }
                     else
                     {

@@ -79,7 +79,7 @@ namespace Alvovio.Diag.Os
                     if (string.IsNullOrEmpty(value))
                     {
                         scriptCmd.Log(new CmdLogEntry(new ObjectName(),
-                            SdCmdLogTbl.EntryType.CmdInfo,
+                            SdCmdLogTbl.EntryType.Other,
                             "Could not expand config file property " + tokens[i] + " from " + ConfigFile.Path));
                         // One property that is missing or empty stops the whole file, and Path is
                         // left unexpanded.

@@ -88,6 +88,8 @@ namespace Alvovio.Diag.Tables
             Progress = CmdInfo, Skip = CmdSetToNotRun, TraceError = CmdError,
             // 002's data collection notes a collector's progress with this
             Collector = CmdInfo,
+            // 032's file and command collectors: an internal error, a detailed or other note, an exception
+            INTERNAL_ERRORMSG = CmdError, DetailedInfo = CmdInfo, Other = CmdInfo, EXCEPTIONMSG = CmdExceptionNotReported,
 
         };
         private const string _tableName = "SdCmdLogTbl";

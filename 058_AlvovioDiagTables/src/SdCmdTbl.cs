@@ -216,6 +216,8 @@ namespace Alvovio.Diag.Tables
             Started = Running,
             // 042's collectors and delete actions: a run that went well, one that failed, one loading, an inactive delete
             EndOk = RanOk, Okay = RanOk, EndError = RanError, WithIssues = RanError, CompletedButRepliedIncomplete = RanError, CompletedButRepliedError = RanError, ERR_UNKNOWN = RanError, TRACE_SCRIPT_ERROR = RanError, Loading = Running, Inactive = CantRun,
+            // 032's file and command collectors: not run yet, an exception, a file with no result
+            NotRan = HasNotRun, NOT_RUN = HasNotRun, EXCEPTION = RanErrorExceptionReported, NoResult = RanErrorNotPresent,
         };
 
         /// <summary>
