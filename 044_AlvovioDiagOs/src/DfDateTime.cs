@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Os
 			catch(Exception)
 			{ }
 			// Reported as finished even when no setting was written.
-			return Tables.SdCmdTbl.Status.RanOk;
+			return Tables.SdCmdTbl.Status.Finished;
 		}
 	}
 }

@@ -118,7 +118,7 @@ namespace Alvovio.Diag.Os
 			// An empty input string also expands to empty, so it is logged as a failure too.
 			if (string.IsNullOrEmpty(strRtn))
 			{
-				new SdCmdLog(cmdIdFk, source, SdCmdLogTbl.EntryType.CmdError, "Unable to expand type " + expandBy.ToString() + " value: " + strValue).Write(db);
+				new SdCmdLog(cmdIdFk, source, SdCmdLogTbl.EntryType.CommandError, "Unable to expand type " + expandBy.ToString() + " value: " + strValue).Write(db);
 			}
 			return strRtn;
 		}

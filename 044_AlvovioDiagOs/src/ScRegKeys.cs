@@ -33,7 +33,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public List<ViewRegKeyList> Views { get; set; } // 3), F
 
-        Status _CmdStatus = Status.HasNotRun;
+        Status _CmdStatus = Status.Prepared;
 
         #region constructors
 
@@ -76,14 +76,14 @@ namespace Alvovio.Diag.Os
 
             Sql.TransactionEnd(Db);
 
-            if (_CmdStatus == Status.HasNotRun)
+            if (_CmdStatus == Status.Prepared)
             {
-                _CmdStatus = Status.RanOk;
+                _CmdStatus = Status.Completed_OK;
             }
 
             // Always reports Completed_OK; failures in single keys are swallowed in ScRegKey and
             // never reach this status.
-            return Status.RanOk;
+            return Status.Completed_OK;
         }
     }
 

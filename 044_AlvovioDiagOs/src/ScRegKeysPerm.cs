@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Os
             private set; 
         } // 1), D / required
         
-        Status _CmdStatus = Status.HasNotRun;
+        Status _CmdStatus = Status.Prepared;
 
         #region constructors
 
@@ -57,12 +57,12 @@ namespace Alvovio.Diag.Os
 
             Sql.TransactionEnd(Db);
 
-            if (_CmdStatus == Status.HasNotRun)
+            if (_CmdStatus == Status.Prepared)
             {
-                _CmdStatus = Status.RanOk;
+                _CmdStatus = Status.Completed_OK;
             }
 
-            return Status.RanOk;
+            return Status.Completed_OK;
         }
     }
     #endregion

@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Os
         public List<string> Groups { get; set; } // 4), B
 
 
-        Status _CmdStatus = Status.HasNotRun;
+        Status _CmdStatus = Status.Prepared;
 
         #endregion
 
@@ -189,10 +189,10 @@ namespace Alvovio.Diag.Os
                 if (base.AutoError == ScriptItem.ErrorHandling.Auto)
                 {
                     base.SetIsDcAutoErrorTrue(scriptCmd, statusMsg, ExpandedValue);
-                    _CmdStatus = Status.RanErrorNotPresent;
+                    _CmdStatus = Status.NotFound;
                 }
 
-                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdInfo, statusMsg + ExpandedValue));
+                scriptCmd.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Info, statusMsg + ExpandedValue));
             }
             else if (si.Error != WinError.ERROR_SUCCESS)
             {
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Os
                 }
                 
                 scriptCmd.Log(new CmdLogEntry(new ObjectName(this), 
-                                SdCmdLogTbl.EntryType.CmdInfo, statusMsg + ". Value: " + ExpandedValue));
+                                SdCmdLogTbl.EntryType.Info, statusMsg + ". Value: " + ExpandedValue));
             }
         }
 
@@ -252,7 +252,7 @@ namespace Alvovio.Diag.Os
             
             // placed this after AddValueGroups()
             // similar to CollectValue()
-            base.Register(parent, new ObjectName(this), Status.RanOk);
+            base.Register(parent, new ObjectName(this), Status.DataCollected);
         }
 
         private void AddValueGroups(Db db)

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         public List<ViewRegKeyList> Views { get; set; } // 3), F
 
-        Status _CmdStatus = Status.HasNotRun;
+        Status _CmdStatus = Status.Prepared;
 
         #region constructors
 
@@ -79,14 +79,14 @@ namespace Alvovio.Diag.Os
 
             Sql.TransactionEnd(Db);
 
-            if (_CmdStatus == Status.HasNotRun)
+            if (_CmdStatus == Status.Prepared)
             {
-                _CmdStatus = Status.RanOk;
+                _CmdStatus = Status.Completed_OK;
             }
 
             // Always reports Completed_OK; single-value outcomes are recorded per item through
             // Register and the log.
-            return Status.RanOk;
+            return Status.Completed_OK;
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Alvovio.Diag.Os
                 }
             }
             Sql.TransactionEnd(Db);
-            return Status.RanOk;
+            return Status.Completed_OK;
         }
     }
 }
