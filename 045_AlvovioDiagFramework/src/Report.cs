@@ -138,7 +138,7 @@ namespace Alvovio.Diag.Framework {
 
             // OK is returned even when tests find problems; outcomes are carried by the report
             // status, not by this value.
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.OK;
         }
         public override void InitReport() {
             // Before Run, the title shown is the one listed for Pass.
