@@ -25,7 +25,7 @@ namespace Alvovio.Diag.Framework
         {
             if(!SetSdProdScriptFile(this)) return false; // logging handled in this method
             
-            WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileLoad, "Deleting database data from Resource Name: " + GetResourceName() + Environment.NewLine + 
+            WriteLogEntry(SdCmdLogTbl.EntryType.StartScriptFile, "Deleting database data from Resource Name: " + GetResourceName() + Environment.NewLine + 
                                                 "Resource: " + SdProdScriptFile.ResourceName + Environment.NewLine + 
                                                 "File: " + Path.GetFileName(SdProdScriptFile.ResourceFile));
             try
@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Framework
                     script.DeleteFromDb(worker, SdProdScriptFile.ResourceName, string.Empty,
                         SdProdScriptFile.ForProduct, scanGuid);
                 }
-                else if (script != null) WriteLogEntry(SdCmdLogTbl.EntryType.ScanCanceled, "CanRun=false");
+                else if (script != null) WriteLogEntry(SdCmdLogTbl.EntryType.ScriptCancelled, "CanRun=false");
             }
             catch (OperationCanceledException)
             {
@@ -64,7 +64,7 @@ namespace Alvovio.Diag.Framework
             catch(Exception e)
             {
                 WriteLogEntry(SdCmdLogTbl.EntryType.CmdExceptionNotReported, e.ToString());
-                ScanCmdError.SendPing(SdCmdTbl.Status.RanOk, scanGuid, "Load_Xaml_Exception", Path.GetFileName(SdProdScriptFile.ResourceName), e);
+                ScanCmdError.SendPing(SdCmdTbl.Status.SuccessCompleted, scanGuid, "Load_Xaml_Exception", Path.GetFileName(SdProdScriptFile.ResourceName), e);
             }
 
             // Reached after both success and a logged exception, so the row's status is updated
@@ -73,7 +73,7 @@ namespace Alvovio.Diag.Framework
             {
                 SdProdScriptFile.UpdateStatus(db, SdProdScanTbl.StatusType.Started);
             }
-            WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileDone, "Completed deleting data from database for: " + GetLoggingName());
+            WriteLogEntry(SdCmdLogTbl.EntryType.EndScriptFile, "Completed deleting data from database for: " + GetLoggingName());
             return true;
         }
     }

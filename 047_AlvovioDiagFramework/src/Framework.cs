@@ -216,7 +216,7 @@ namespace Alvovio.Diag.Framework
 
         public override SdCmdTbl.Status Run()
         {
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.TEST;
         }
 
         public void AddToScriptFile(ScriptFileLoader scriptFileLoader, Script script, string scanGuid, string sourceFile)
@@ -346,13 +346,13 @@ namespace Alvovio.Diag.Framework
         protected override void Done(SdCmdTbl.Status status)
         {
             // a multireport can not return a positive result status but individual reports can
-            if (status == SdCmdTbl.Status.CantRun)
+            if (status == SdCmdTbl.Status.SKIPPED)
                 Status = SdRptTbl.StatusType.NA;
             else if (Status == SdRptTbl.StatusType.FILTER || Status == SdRptTbl.StatusType.DISABLE)
                 Status = SdRptTbl.StatusType.COMPLETED;
 
             if (Status == SdRptTbl.StatusType.SKIP)
-                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, DecoratedSource.ToString()));
+                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.REASON, DecoratedSource.ToString()));
 
             // don't write text sections, they will included in the final report
             else if (!_IsRptTextSection)
@@ -433,13 +433,13 @@ namespace Alvovio.Diag.Framework
                         }
                     }
                     CreateKbUrls();
-                    return SdCmdTbl.Status.CantRun;
+                    return SdCmdTbl.Status.SKIPPED;
                 }
             }
             catch (NodeNotFoundException)
             {
             }
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.TEST;
         }
 
         public virtual void InitReport()
@@ -674,7 +674,7 @@ namespace Alvovio.Diag.Framework
 
         protected override SdCmdTbl.Status Init()
         {
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.TEST;
         }
 
         /// <summary>
@@ -687,7 +687,7 @@ namespace Alvovio.Diag.Framework
             if (PsReport != null)
                 PsReport.Display = Display;
             RunSubReports();
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.TEST;
         }
 
         protected abstract PsReport RunReport();
@@ -706,13 +706,13 @@ namespace Alvovio.Diag.Framework
         protected override void Done(SdCmdTbl.Status status)
         {
             // a multireport can not return a positive result status but individual reports can
-            if (status == SdCmdTbl.Status.CantRun)
+            if (status == SdCmdTbl.Status.SKIPPED)
                 Status = SdRptTbl.StatusType.NA;
             else if (Status == SdRptTbl.StatusType.FILTER || Status == SdRptTbl.StatusType.DISABLE)
                 Status = SdRptTbl.StatusType.COMPLETED;
 
             if (Status == SdRptTbl.StatusType.SKIP)
-                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, DecoratedSource.ToString()));
+                Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.REASON, DecoratedSource.ToString()));
 
             if (PsReport != null)
             {
@@ -988,7 +988,7 @@ namespace Alvovio.Diag.Framework
                 PsReporter.SetParent(GetParent());
                 PsReporter.DirectCmd(new ObjectName(), this);
             }
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.TEST;
         }
         #endregion
 

@@ -105,7 +105,7 @@ namespace Alvovio.Diag.Framework
             // Ignore if object name (id) is required but not present.
             if (NameRequired && string.IsNullOrEmpty(Name))
             {
-                Done(SdCmdTbl.Status.CantRunNoName);
+                Done(SdCmdTbl.Status.IllegalArgument);
                 return null;
             }
 
@@ -175,7 +175,7 @@ namespace Alvovio.Diag.Framework
             {
                 // Any collector that did not finish with Success counts as a failure, and a lookup
                 // error is treated the same way.
-                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.RanOk))
+                if (GetScriptRoot().Collectors.Any(c => c.CmdStatus != SdCmdTbl.Status.Success))
                 {
                     return false;
                 }

@@ -46,7 +46,7 @@ namespace Alvovio.Diag.Framework
 						
 			// Runs after the document write, since the view needs the returned row id.
 			new FlowDocView (source, this.Path, rowId).Write (Db);
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Done;
 		}  
     }
 }

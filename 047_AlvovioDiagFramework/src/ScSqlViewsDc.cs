@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Framework
                 // The source comes from each entry's ViewSource, not from this command.
                 new ScGridView(sql, new ObjectName(scSqlView.ViewSource), scSqlView.Path).Write(this.Db);
             }  
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Done;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Framework
 			{
 				view.Write(this.Db);
 			}
-			return SdCmdTbl.Status.RanOk;
+			return SdCmdTbl.Status.Done;
         }
     }
 }

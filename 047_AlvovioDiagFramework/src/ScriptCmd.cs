@@ -51,8 +51,8 @@ namespace Alvovio.Diag.Framework
 
                 if (!CanRun)
                 {
-                    _CmdStatus = SdCmdTbl.Status.CantRun;
-                    new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.CmdSetToNotRun, string.Empty).Write(Db);
+                    _CmdStatus = SdCmdTbl.Status.ScopeScriptNotRun;
+                    new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptNotRun, string.Empty).Write(Db);
                     return _CmdStatus;
                 }
 
@@ -60,8 +60,8 @@ namespace Alvovio.Diag.Framework
                 // platform's bit must be set.
                 if (OS != 0 && (OS & OsProperties.Current.CodePlatform) != OsProperties.Current.CodePlatform)
                 {
-                    _CmdStatus = SdCmdTbl.Status.CantRunByOs;
-                    new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.CmdNotRunByOs, string.Empty).Write(Db);
+                    _CmdStatus = SdCmdTbl.Status.ScopeScriptNotSupported;
+                    new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptNotSupported, string.Empty).Write(Db);
                     return _CmdStatus;
                 }
 
@@ -86,8 +86,8 @@ namespace Alvovio.Diag.Framework
                     // Any earlier row for this command id counts, not only a running one. That
                     // includes completed runs, but not terminated or deleted ones.
                     sql.Where.And<string>(SdCmdTbl.Source_LTH, SqlWhere.Operator.Equal, GetCmdId().Name);
-                    sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.RunningCanceled);
-                    sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.Deleted);
+                    sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.ScopeScriptTerminated);
+                    sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.ScopeScriptDeleted);
                     bool isScriptCmdRunning = sql.IsRowsReturned();
 
                     // The transaction wraps only the insert or the duplicate log. The query above
@@ -101,11 +101,11 @@ namespace Alvovio.Diag.Framework
                     }
                     else
                     {
-                        _CmdStatus = SdCmdTbl.Status.DuplicateCmd;
+                        _CmdStatus = SdCmdTbl.Status.ScopeScriptDuplicateCall;
                         string data = (_IsDirectCmd)
                                             ? "Direct Command from: " + _DirectCmdSource.Name
                                             : GetScriptRoot().Source.Name + "." + Source.Name;
-                        new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.CmdDup, data).Write(Db);
+                        new SdCmdLog(GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptDuplicateCall, data).Write(Db);
                     }
                     sql.TransactionEnd(DbException.Throw.Yes);
                     }
@@ -252,7 +252,7 @@ namespace Alvovio.Diag.Framework
                             // The row is marked Terminated before cancellation is rethrown. That
                             // status lets a later run of the same command pass the duplicate
                             // check.
-                            Done(SdCmdTbl.Status.RunningCanceled);
+                            Done(SdCmdTbl.Status.ScopeScriptTerminated);
                             throw;
                         }
                         catch (Exception exc)
@@ -261,13 +261,13 @@ namespace Alvovio.Diag.Framework
                             // failure is logged, so the log and status writes are not rolled back
                             // with it.
                             Sql.TransactionReset(Db);
-                            new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.CmdExceptionReported, exc.ToString()).Write(Db);
-                            ScanCmdError.SendPing(SdCmdTbl.Status.RanErrorExceptionReported, "", "Exception caught in ScriptCmdBase.OnExecute", Source.Name, exc, ForProduct);
-                            Done(SdCmdTbl.Status.RanErrorExceptionReported);
+                            new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptUnhandledException, exc.ToString()).Write(Db);
+                            ScanCmdError.SendPing(SdCmdTbl.Status.UnhandledFailure, "", "Exception caught in ScriptCmdBase.OnExecute", Source.Name, exc, ForProduct);
+                            Done(SdCmdTbl.Status.UnhandledFailure);
                         }
 
                     }
-                    else if (cmdStatus == SdCmdTbl.Status.DuplicateCmd)
+                    else if (cmdStatus == SdCmdTbl.Status.ScopeScriptDuplicateCall)
                     {
                         try
                         {
@@ -296,21 +296,21 @@ namespace Alvovio.Diag.Framework
                     {
                         SetRowId();
                         ObjectName cmdId = GetCmdId();
-                        new SdCmdLog(RowId, cmdId, SdCmdLogTbl.EntryType.CmdStart, string.Format("Starting delete for script cmd {0}", cmdId.Name)).Write(Db);
+                        new SdCmdLog(RowId, cmdId, SdCmdLogTbl.EntryType.ScopeScriptStarting, string.Format("Starting delete for script cmd {0}", cmdId.Name)).Write(Db);
 
                         DeleteDone(OnDeleteFromDb());
                     }
                     catch (OperationCanceledException)
                     {
-                        DeleteDone(SdCmdTbl.Status.RunningCanceled);
+                        DeleteDone(SdCmdTbl.Status.ScopeScriptTerminated);
                         throw;
                     }
                     catch (Exception exc)
                     {
                         Sql.TransactionReset(Db);
-                        new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.CmdExceptionReported, exc.ToString()).Write(Db);
-                        ScanCmdError.SendPing(SdCmdTbl.Status.RanErrorExceptionReported, "", "Exception caught in ScriptCmdBase.OnExecuteDeleteFromDb", Source.Name, exc, ForProduct);
-                        Done(SdCmdTbl.Status.RanErrorExceptionReported);
+                        new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptUnhandledException, exc.ToString()).Write(Db);
+                        ScanCmdError.SendPing(SdCmdTbl.Status.UnhandledFailure, "", "Exception caught in ScriptCmdBase.OnExecuteDeleteFromDb", Source.Name, exc, ForProduct);
+                        Done(SdCmdTbl.Status.UnhandledFailure);
                     }
                 }
             }
@@ -323,14 +323,14 @@ namespace Alvovio.Diag.Framework
         {
             Sql<SdCmdTbl> sql = new Sql<SdCmdTbl>(Db);
             sql.Where.And<string>(SdCmdTbl.Source_LTH, SqlWhere.Operator.Equal, GetCmdId().Name);
-            sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.Deleted);
+            sql.Where.And<int>(SdCmdTbl.RunStatusI, SqlWhere.Operator.NotEqual, (int)SdCmdTbl.Status.ScopeScriptDeleted);
             sql.AddField(SdCmdTbl.RowId);
             // RowId is taken from the first non-deleted row for this command id. That row is the
             // one marked deleted in DeleteDone.
             RowId = sql.ExecuteScalar<long>();
         }
 
-        public virtual SdCmdTbl.Status OnDeleteFromDb() { return SdCmdTbl.Status.RanOk; }
+        public virtual SdCmdTbl.Status OnDeleteFromDb() { return SdCmdTbl.Status.Completed; }
 
         protected virtual void OnDuplicateCmd(Db db) {}
 
@@ -351,8 +351,8 @@ namespace Alvovio.Diag.Framework
         public void Log(Exception ex, bool reportToAlvovio, string info)
         {
             if (reportToAlvovio) ex.ReportToAlvovio(info);
-            SdCmdLogTbl.EntryType type = reportToAlvovio ? SdCmdLogTbl.EntryType.CmdExceptionReported
-                : SdCmdLogTbl.EntryType.CmdExceptionNotReported;
+            SdCmdLogTbl.EntryType type = reportToAlvovio ? SdCmdLogTbl.EntryType.ScopeScriptException
+                : SdCmdLogTbl.EntryType.ScopeScriptExceptionNotReportedToAlvovio;
             Log(new CmdLogEntry(new ObjectName(this), type, ex.ToString()));
         }
 
@@ -400,7 +400,7 @@ namespace Alvovio.Diag.Framework
             // A command that returns Running has finished normally, so it is stored as Completed.
             if (status == SdCmdTbl.Status.Running)
             {    
-                status = SdCmdTbl.Status.RanOk;
+                status = SdCmdTbl.Status.Completed;
             }
 
             _CmdStatus = status;
@@ -420,7 +420,7 @@ namespace Alvovio.Diag.Framework
                 sql.AddField(SdCmdTbl.RunStatusI, (int)status);
                 sql.Where.And<long>(SdCmdTbl.RowId, SqlWhere.Operator.Equal, RowId);
                 sql.Update(DbException.Throw.Yes);
-                new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.CmdDone, "Status: " + status.ToString()).Write(Db);
+                new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptDone, "Status: " + status.ToString()).Write(Db);
 
                 Sql.TransactionEnd(Db);
             }
@@ -444,7 +444,7 @@ namespace Alvovio.Diag.Framework
             }
             catch (Exception) { }
 
-            new SdCmdLog(RowId, cmdId, SdCmdLogTbl.EntryType.CmdStart, "Starting script cmd " + cmdId.Name).Write(Db);
+            new SdCmdLog(RowId, cmdId, SdCmdLogTbl.EntryType.ScopeScriptStarting, "Starting script cmd " + cmdId.Name).Write(Db);
         }
 
         protected void CheckForCancel()
@@ -457,7 +457,7 @@ namespace Alvovio.Diag.Framework
         {
             if (status == SdCmdTbl.Status.Running)
             {    
-                status = SdCmdTbl.Status.RanOk;
+                status = SdCmdTbl.Status.Completed;
             }
 
             _CmdStatus = status;
@@ -471,11 +471,11 @@ namespace Alvovio.Diag.Framework
                 Sql<SdCmdTbl> sql = new Sql<SdCmdTbl>(Db);
                 // The row is not removed. It is set to Deleted, which takes it out of the
                 // duplicate check and out of later SetRowId lookups.
-                sql.AddField(SdCmdTbl.RunStatus_LTH, SdCmdTbl.Status.Deleted.Append());
-                sql.AddField(SdCmdTbl.RunStatusI, (int)SdCmdTbl.Status.Deleted);
+                sql.AddField(SdCmdTbl.RunStatus_LTH, SdCmdTbl.Status.ScopeScriptDeleted.Append());
+                sql.AddField(SdCmdTbl.RunStatusI, (int)SdCmdTbl.Status.ScopeScriptDeleted);
                 sql.Where.And<long>(SdCmdTbl.RowId, SqlWhere.Operator.Equal, RowId);
                 sql.Update(DbException.Throw.Yes);
-                new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.CmdDone, string.Format("Deleted data from database with a status: {0}", status)).Write(Db);
+                new SdCmdLog(RowId, GetCmdId(), SdCmdLogTbl.EntryType.ScopeScriptDone, string.Format("Deleted data from database with a status: {0}", status)).Write(Db);
 
 
                 Sql.TransactionEnd(Db);

@@ -212,7 +212,7 @@ namespace Alvovio.Diag.Framework
                             catch( OperationCanceledException )
                             {
                                 // stop all executions
-                                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.CmdInfo, "Scan canceled by user").Write(db);
+                                new SdCmdLog(new ObjectName(), SdCmdLogTbl.EntryType.Information, "Scan canceled by user").Write(db);
                                 // e is null when run on the caller's thread, in which case
                                 // cancellation is signalled only by the break.
                                 if(e != null) e.Cancel = true;

@@ -54,8 +54,8 @@ namespace Alvovio.Diag.Framework
                       "File: " + Path.GetFileName(file) + Environment.NewLine +
                       "Source: " + source;
             }
-            WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileNotLoaded, dbg);
-            ScanCmdError.SendPing(SdCmdTbl.Status.RanError, scanGuid,
+            WriteLogEntry(SdCmdLogTbl.EntryType.WriteError, dbg);
+            ScanCmdError.SendPing(SdCmdTbl.Status.StoppedByError, scanGuid,
                                                 "Cant_Load_Xaml", source,
                                                 dbg);
             return null;
@@ -111,7 +111,7 @@ namespace Alvovio.Diag.Framework
                 }
                 catch (Exception)
                 {
-                    WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileNotLoaded, string.Format(
+                    WriteLogEntry(SdCmdLogTbl.EntryType.WriteError, string.Format(
                         "Unable to find file '{0}', resource '{1}' in SdProdScriptFileTbl",
                         deleteScriptFile.File, deleteScriptFile.Name));
                     return false;

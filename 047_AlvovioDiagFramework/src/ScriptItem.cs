@@ -111,8 +111,8 @@ namespace Alvovio.Diag.Framework
             }
             catch
             {
-                new SdCmdLog(source, SdCmdLogTbl.EntryType.CmdError, "Duplicate StatementItem Name: " + Name).Write(scriptCmd.Db);
-                return SdCmdTbl.Status.RanError;
+                new SdCmdLog(source, SdCmdLogTbl.EntryType.Err, "Duplicate StatementItem Name: " + Name).Write(scriptCmd.Db);
+                return SdCmdTbl.Status.BadScript;
             }
             return inStatus;
         }

@@ -61,12 +61,12 @@ namespace Alvovio.Diag.Framework
             // status is still set to Completed below.
             if (dup_within_file)
             {
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileDup, "Resource Name: " + GetResourceName() + Environment.NewLine + 
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeDuplicateScriptResource, "Resource Name: " + GetResourceName() + Environment.NewLine + 
                               "Resource: " + SdProdScriptFile.ResourceName  + Environment.NewLine + "File: " + System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
             }
             else
             {
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileLoad, "Resource Name: " + GetResourceName() + Environment.NewLine + 
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeRunningScriptResource, "Resource Name: " + GetResourceName() + Environment.NewLine + 
                               "Resource: " + SdProdScriptFile.ResourceName + Environment.NewLine + "File: " +  System.IO.Path.GetFileName(SdProdScriptFile.ResourceFile));
 
                 // all exceptions here are outside of any scripts and therefore any failures here should be treated severely
@@ -103,16 +103,16 @@ namespace Alvovio.Diag.Framework
                         script.Run(worker, SdProdScriptFile.ResourceName, _ProductShortName, SdProdScriptFile.ForProduct, scanGuid, dup_file);
                     }
                     else if (script != null)
-                        WriteLogEntry(SdCmdLogTbl.EntryType.CmdSetToNotRun, "CanRun=false");
+                        WriteLogEntry(SdCmdLogTbl.EntryType.ScopeScriptCanRunFalse, "CanRun=false");
                 }
                 catch (OperationCanceledException) { throw; }
                 catch (Exception e2) 
                 {
-                    WriteLogEntry(SdCmdLogTbl.EntryType.CmdExceptionReported, e2.ToString());
-                    ScanCmdError.SendPing(SdCmdTbl.Status.RanErrorExceptionReported, scanGuid, "Load_Xaml_Exception",
+                    WriteLogEntry(SdCmdLogTbl.EntryType.ScopeScriptException, e2.ToString());
+                    ScanCmdError.SendPing(SdCmdTbl.Status.UnhandledFailure, scanGuid, "Load_Xaml_Exception",
                                           System.IO.Path.GetFileName(SdProdScriptFile.ResourceName), e2);
                 }
-                WriteLogEntry(SdCmdLogTbl.EntryType.ScriptFileDone, GetLoggingName());
+                WriteLogEntry(SdCmdLogTbl.EntryType.ScopeRunningScriptResourceFinished, GetLoggingName());
             }
 
             // The status is set to Completed in every path that returns normally, including

@@ -90,6 +90,10 @@ namespace Alvovio.Diag.Tables
             Collector = CmdInfo,
             // 032's file and command collectors: an internal error, a detailed or other note, an exception
             INTERNAL_ERRORMSG = CmdError, DetailedInfo = CmdInfo, Other = CmdInfo, EXCEPTIONMSG = CmdExceptionNotReported,
+            // 047's script engine: a script starting, done, not run or not for this OS, a duplicate call, its exceptions
+            ScopeScriptStarting = CmdStart, ScopeScriptDone = CmdDone, ScopeScriptNotRun = CmdSetToNotRun, ScopeScriptCanRunFalse = CmdSetToNotRun, ScopeScriptNotSupported = CmdNotRunByOs, ScopeScriptDuplicateCall = CmdDup, ScopeScriptException = CmdExceptionReported, ScopeScriptUnhandledException = CmdExceptionReported, ScopeScriptExceptionNotReportedToAlvovio = CmdExceptionNotReported,
+            // 047's script files: one loading, done, a duplicate, one not loaded, a cancelled scan, a reason noted
+            ScopeRunningScriptResource = ScriptFileLoad, StartScriptFile = ScriptFileLoad, ScopeRunningScriptResourceFinished = ScriptFileDone, EndScriptFile = ScriptFileDone, ScopeDuplicateScriptResource = ScriptFileDup, WriteError = ScriptFileNotLoaded, ScriptCancelled = ScanCanceled, REASON = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";

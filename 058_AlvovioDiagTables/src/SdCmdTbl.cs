@@ -218,6 +218,10 @@ namespace Alvovio.Diag.Tables
             EndOk = RanOk, Okay = RanOk, EndError = RanError, WithIssues = RanError, CompletedButRepliedIncomplete = RanError, CompletedButRepliedError = RanError, ERR_UNKNOWN = RanError, TRACE_SCRIPT_ERROR = RanError, Loading = Running, Inactive = CantRun,
             // 032's file and command collectors: not run yet, an exception, a file with no result
             NotRan = HasNotRun, NOT_RUN = HasNotRun, EXCEPTION = RanErrorExceptionReported, NoResult = RanErrorNotPresent,
+            // 047's script engine: a script deleted, stopped, a duplicate call, an unhandled failure, not run or not for this OS, a bad or stopped script file
+            ScopeScriptDeleted = Deleted, ScopeScriptTerminated = RunningCanceled, ScopeScriptDuplicateCall = DuplicateCmd, UnhandledFailure = RanErrorExceptionReported, ScopeScriptNotRun = CantRun, ScopeScriptNotSupported = CantRunByOs, StoppedByError = RanError, BadScript = RanError,
+            // 047's framework and script-file delete: a test run, a skipped script, a script with no name, a delete completed
+            TEST = RanOk, SKIPPED = CantRun, IllegalArgument = CantRunNoName, SuccessCompleted = RanOk,
         };
 
         /// <summary>

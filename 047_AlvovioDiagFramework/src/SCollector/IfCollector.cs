@@ -44,7 +44,7 @@ namespace Alvovio.Diag.Framework.SCollector
                     collector.Execute();
                 }
             }
-            return Diag.Tables.SdCmdTbl.Status.RanOk;
+            return Diag.Tables.SdCmdTbl.Status.Completed;
         }
     }
 

@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Framework.SReporter
             // still Success, so the parent is not marked as failed.
             if (!AreReportersRun())
             {
-                return SdCmdTbl.Status.RanOk;
+                return SdCmdTbl.Status.Success;
             }
 
             foreach (ReporterBase reporter in Reporters)
@@ -80,7 +80,7 @@ namespace Alvovio.Diag.Framework.SReporter
                 reporter.Execute();
             }
 
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
 
         /// <summary>
@@ -88,7 +88,7 @@ namespace Alvovio.Diag.Framework.SReporter
         /// </summary>
         protected override SdCmdTbl.Status Init()
         {
-            return SdCmdTbl.Status.RanOk;
+            return SdCmdTbl.Status.Success;
         }
     }
 }
