@@ -29,7 +29,7 @@ namespace Alvovio.Diag.Os
 		/// Stays INPROGRESS unless something sets it otherwise; Run turns INPROGRESS into SUCCESS
 		/// at the end.
 		/// </summary>
-		private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.Running;
+		private SdCmdTbl.Status _CmdStatus = SdCmdTbl.Status.INPROGRESS;
 
 		/// <summary>
 		/// Run method - runs the script and gathers register keys, directory structure and files
@@ -70,8 +70,8 @@ namespace Alvovio.Diag.Os
 
 			Sql.TransactionEnd(Db);
 
-			if (_CmdStatus == SdCmdTbl.Status.Running)
-				_CmdStatus = SdCmdTbl.Status.RanOk;
+			if (_CmdStatus == SdCmdTbl.Status.INPROGRESS)
+				_CmdStatus = SdCmdTbl.Status.SUCCESS;
 
 			return _CmdStatus;
 		}

@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Os
 
 		private readonly Db _Db;
 		private HawkingDef _Def = null;
-		private SdCmdTbl.Status _Status = SdCmdTbl.Status.RanOk;
+		private SdCmdTbl.Status _Status = SdCmdTbl.Status.SUCCESS;
 
 		#endregion
 
@@ -45,13 +45,13 @@ namespace Alvovio.Diag.Os
 			// Returns without ending the transaction started above when no stored definition
 			// exists.
 			if (!this._Def.Read(_Db, defType))
-				return SdCmdTbl.Status.RanOk;  // Nothing to delete.
+				return SdCmdTbl.Status.SUCCESS;  // Nothing to delete.
 
 			var subDirList = new List<SyvenorDefDir>();
 			// Only subdirectories of the requested type are removed.
 			subDirList = this._Def.SubDirList.FindAll(p => p.DefType == defType);
 
-			new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDebug, "_Def.Dir for " + defType + " is " + this._Def.Dir.NativePath);
+			new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "_Def.Dir for " + defType + " is " + this._Def.Dir.NativePath);
 
 			if (subDirList.Count > 0)
 			{
@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Os
 				// With no matching subdirectories, registry rows for this type are deleted
 				// directly; the result is only logged.
 				bool foo1 = new Sql<SyvenorDefRegTbl>(_Db).TryDelete(new SqlWhere().And(SyvenorDefRegTbl.DefTypeIFK, SqlWhere.Operator.EQ, (int)this._Def.Type));
-				new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.CmdDebug, "Delete from SyvenorDefRegTbl for " + defType + "  " + foo1 + " ");
+				new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "Delete from SyvenorDefRegTbl for " + defType + "  " + foo1 + " ");
 			}
 
 			// Runs in both branches, so the folder tree and its SyvenorDefTbl row go whether or

@@ -93,7 +93,7 @@ namespace Alvovio.Diag.Os
             DeleteSyvenorDefDir();
             DeleteSymDefReg();
 
-            return Tables.SdCmdTbl.Status.Deleted;
+            return Tables.SdCmdTbl.Status.Delete;
         }
 
         private void DeleteDefDirAndFiles()

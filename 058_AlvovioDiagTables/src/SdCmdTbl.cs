@@ -222,6 +222,8 @@ namespace Alvovio.Diag.Tables
             ScopeScriptDeleted = Deleted, ScopeScriptTerminated = RunningCanceled, ScopeScriptDuplicateCall = DuplicateCmd, UnhandledFailure = RanErrorExceptionReported, ScopeScriptNotRun = CantRun, ScopeScriptNotSupported = CantRunByOs, StoppedByError = RanError, BadScript = RanError,
             // 047's framework and script-file delete: a test run, a skipped script, a script with no name, a delete completed
             TEST = RanOk, SKIPPED = CantRun, IllegalArgument = CantRunNoName, SuccessCompleted = RanOk,
+            // 055's definition collectors: a collection in progress, a folder to delete
+            INPROGRESS = Running, Delete = Deleted,
         };
 
         /// <summary>
