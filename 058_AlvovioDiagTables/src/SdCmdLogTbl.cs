@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Tables
             // the BackupExec collectors and reports log their failures and caught exceptions with these
             ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
-            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, Warnings = DataNotCollected, Summary = CmdInfo,
             ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
             // Syvenor's debug switch
             SD_FAILURE = CmdError,

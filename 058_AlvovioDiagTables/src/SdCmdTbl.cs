@@ -184,7 +184,7 @@ namespace Alvovio.Diag.Tables
             Passed = RanOk, normal = RanOk, warning = Warning, Failed = RanError, FailedAboveTheLine = RanError, SystemFailure = RanError, Retry = RanError, MinFlags = RanError,
             // names the EPClient commands and reports return
             Complete = RanOk, Completed = RanOk, Excluded = RanOk, ContinueScan = RanOk,
-            Failure = RanError, ExecutionError = RanError, RunWithProblems = RanError, ErrorScan = RanError,
+            Failure = RanError, ExecutionError = RanError, ErrorScan = RanError,
             Exception = RanErrorExceptionNotReported, NoData = RanErrorNotPresent, NotAvailable = RanErrorNotPresent,
             Unknown = RanErrorNotEnoughInfo, NotSupported = CantRunByOs,
             // the names the DLP collectors and reports use
@@ -200,7 +200,7 @@ namespace Alvovio.Diag.Tables
             Idle = HasNotRun, UnSet = HasNotRun, success = RanOk, COMP_NOT_INSTALLED = CantRun, BadResult = RanError, Warn = Warning,
             PassedWarning = Warning,
             // EPConsole's collector and reports
-            InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk, FINISHED = RanOk,
+            InsufficientPrivs = RanErrorNotEnoughInfo, NoError = RanOk, OKOutputCollected = RanOk,
             // the EV collectors' and reports' names: a run that went well, one that failed, one that could not run, one that timed out or was stopped
             Successful = RanOk, STATUS_EXECUTED = RanOk, DbNotFound = RanErrorNotPresent, NotApplicable = CantRun, NoTarget = CantRun, STATUS_NOT_EXECUTED = HasNotRun, AccessDenied = RanError, Corrupt = RanError, FailedOther = RanError, Fatal = RanError, FatalError = RanError, CollectionFailed = RanError, STATUS_INTERNAL_ERROR = RanError, UnexpectedError = RanErrorExceptionNotReported, STATUS_TIMEOUT = RanErrorTimeout, Aborted = RunningCanceled,
             // PELVEZO's formatters, debug actions and reports: a formatter's run, an action not started, running
