@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Tables
             // the BackupExec collectors and reports log their failures and caught exceptions with these
             ScriptFormatError = CmdError, ProgramFailure = CmdError, InternalException = CmdExceptionNotReported, InfoException = CmdInfo,
             // the EV collectors' names
-            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, ErrorExpected = DataNotCollected, Warnings = DataNotCollected, Summary = CmdInfo,
+            Errors = CmdError, Fatal = CmdError, UNEXPECTED = CmdExceptionNotReported, Warnings = DataNotCollected, Summary = CmdInfo,
             ExpectedOther = DataNotCollected, Output = CmdInfo, Debug = CmdDebug,
             // Syvenor's debug switch
             SD_FAILURE = CmdError,
@@ -84,6 +84,16 @@ namespace Alvovio.Diag.Tables
             AppErrMsg = CmdError, Err = CmdError,
             // 059's debug-actions window logs a failed action with this
             Failed = CmdError,
+            // 042's collectors: a progress note, a skipped check, a traced error
+            Progress = CmdInfo, Skip = CmdSetToNotRun, TraceError = CmdError,
+            // 002's data collection notes a collector's progress with this
+            Collector = CmdInfo,
+            // 032's file and command collectors: an internal error, a detailed or other note, an exception
+            INTERNAL_ERRORMSG = CmdError, DetailedInfo = CmdInfo, Other = CmdInfo, EXCEPTIONMSG = CmdExceptionNotReported,
+            // 047's script engine: a script starting, done, not run or not for this OS, a duplicate call, its exceptions
+            ScopeScriptStarting = CmdStart, ScopeScriptDone = CmdDone, ScopeScriptNotRun = CmdSetToNotRun, ScopeScriptCanRunFalse = CmdSetToNotRun, ScopeScriptNotSupported = CmdNotRunByOs, ScopeScriptDuplicateCall = CmdDup, ScopeScriptException = CmdExceptionReported, ScopeScriptUnhandledException = CmdExceptionReported, ScopeScriptExceptionNotReportedToAlvovio = CmdExceptionNotReported,
+            // 047's script files: one loading, done, a duplicate, one not loaded, a cancelled scan, a reason noted
+            ScopeRunningScriptResource = ScriptFileLoad, StartScriptFile = ScriptFileLoad, ScopeRunningScriptResourceFinished = ScriptFileDone, EndScriptFile = ScriptFileDone, ScopeDuplicateScriptResource = ScriptFileDup, WriteError = ScriptFileNotLoaded, ScriptCancelled = ScanCanceled, REASON = CmdInfo,
 
         };
         private const string _tableName = "SdCmdLogTbl";
