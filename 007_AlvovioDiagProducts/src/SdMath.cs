@@ -26,11 +26,5 @@ namespace Alvovio.Diag.Products
         {
             return Math.Round(bytes / BytesPerGiB, 1, MidpointRounding.AwayFromZero);
         }
-
-        /// <summary>A drive's byte count in GiB, rounded to a tenth.</summary>
-        public static double RoundToTenthGiB(long bytes)
-        {
-            return Math.Round(bytes / BytesPerGiB, 1, MidpointRounding.AwayFromZero);
-        }
     }
 }

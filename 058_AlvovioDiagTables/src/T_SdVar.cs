@@ -109,7 +109,6 @@ namespace Alvovio.Diag.Tables
             Env = SystemInformation, Global = DbVar, // EPConsole: the computer name; the site name its reports' SQL reads by name
             Standard = DbVar,
             Hid = SystemInformation, // the computer name the DLP detector reports read
-            SessionId = SystemInformation, // the computer name the console's report merge reads
         }
 
         public enum Fields
