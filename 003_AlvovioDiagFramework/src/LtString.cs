@@ -110,11 +110,6 @@ namespace Alvovio.Diag.Framework
             return Diag.Language.AppendLT(text);
         }
 
-        public static string SelectPlural(long count, string singularKey, string pluralKey)
-        {
-            return count == 1 ? singularKey : pluralKey;
-        }
-
         public static string BreakIntoTwoLines(LtString text)
         {
             return SdString.BreakIntoTwoLines(GetText(text));

@@ -61,10 +61,6 @@ namespace Alvovio.Diag.Framework {
             return ExecuteScalar<long>(db, sql) > 0;
         }
 
-        public static bool TransactionActive(CommonDb db) {
-            return db.IsTransactionInProgress;
-        }
-
         /// <summary>
         /// Nested begins are counted; only the outermost begin and end reach the database.
         /// </summary>
