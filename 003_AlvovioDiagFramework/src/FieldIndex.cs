@@ -11,7 +11,7 @@ namespace Alvovio.Diag.Framework
 
         // the names the table classes use, each the same index kind as the one it is set to
         NONE = None, NoIndex = None, Normal = None, Default = None, AllowDups = None, Duplicate = None,
-        Indexed = Index, IndexMin = Index, IndexMiddle = Index, IndexMax = Index, IndexOnly = Index, Secondary = Index, C = Index, NC = Index, Clustered = Index, IndexClustered = Index, Charting = Index, Lookup = Index, Medium = Index, NONUNIQUE = Index, EventType = Index, TSSessionID = Index, TargetPID = Index, TargetProcessFNnP = Index, TargetModuleFNnP = Index, ActorPID = Index, ActorFNnP = Index, ActionTaken = Index, ActionBlocked = Index, ForeignKey = Index, Unique = Index, UNIQUE = Index, UniqueIndex = Index, UniqueOnly = Index, UC = Index, NoDups = Index, NoDuplicate = Index, Yes = Index,
+        Indexed = Index, IndexMin = Index, IndexMiddle = Index, IndexMax = Index, IndexOnly = Index, Secondary = Index, NC = Index, Clustered = Index, IndexClustered = Index, Charting = Index, Lookup = Index, Medium = Index, NONUNIQUE = Index, ForeignKey = Index, Unique = Index, UNIQUE = Index, UniqueIndex = Index, UniqueOnly = Index, UC = Index, NoDups = Index, NoDuplicate = Index, Yes = Index,
         PK = Primary, PrimaryKey = Primary, PART = Primary,
     };
 }

@@ -13,7 +13,6 @@ namespace Alvovio.Help
         {
             Nowhere = 0,
             Log = 1L << 0,
-            LOG = Log,
             LOG_FILE = Log,
             Info = 1L << 1,
             Alvovio = 1L << 2,

@@ -50,7 +50,6 @@ namespace Alvovio.Diag.Framework {
             InnerJoin = Join,
             LeftOuter = Left, LeftJoin = Left,
             SourceTable = Join,
-            DEFAULT = Join
         }
 
         #endregion

@@ -28,7 +28,7 @@ namespace Alvovio.Diag.Framework {
             GreaterThanOrEqual = GreaterThanEqual, Gt = GreaterThan, GreaterThanPreferringNulls = GreaterThan, Le = LessThanEqual,
             IN = In, InList = In, ins_ = In,
             like = Like, Likes = Like, IsLike = Like, SubStr = Like, StartsWithCaseInsensitive = Like, IEqual = Like, EqualNoCase = Like, CaseInsensitiveEqualTo = Like, LCaseEq = Like,
-            IS = Is, IsNULL = IsNull, IsNotNull3 = IsNotNull
+            IsNULL = IsNull, IsNotNull3 = IsNotNull
         }
 
         private enum Condition {

@@ -50,8 +50,6 @@ namespace Alvovio.Diag.Products
 			// the names the reports compare against; SetMajorRelease sets none of the later ones
 			Unknown = -1,
 			Not_Specified = Unknown,
-			SEP_12_2 = SEP_14,
-			SEP_14_0 = SEP_14,
 			SEP_14_2 = 9,
 			SEP_14_5_0 = 10
 		}

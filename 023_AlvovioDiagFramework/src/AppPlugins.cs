@@ -37,9 +37,6 @@ namespace Alvovio.Diag.Framework
             /// Number of load steps done.
             /// </summary>
             Loaded,
-            // names callers use
-            NumberOfPluginsToLoad = Total,
-            DoneLoadingAPlugin = Loaded,
         }
         /// <summary>
         /// Reports the plugin load progress.

@@ -12,8 +12,6 @@ namespace Alvovio.Diag.Os
 		/// Any is IPv4|IPv6, i.e. 1|2 = 3.
 		/// </summary>
 		Any = 3,
-		// the EV install requirements' name for both
-		IPv4v6 = Any,
 	}
 
 }

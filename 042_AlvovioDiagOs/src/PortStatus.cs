@@ -10,8 +10,6 @@ namespace Alvovio.Diag.Os
 		/// </summary>
 		Closed = 0,
 		Open = 1,
-		Restricted = 2,
-		// the EV install requirements' name for a listening port
-		LISTENING = Open,
+		Restricted = 2
 	}
 }

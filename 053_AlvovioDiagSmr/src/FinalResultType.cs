@@ -46,7 +46,6 @@ namespace Alvovio.Diag.Smr
         ScanFailure = SmrException, // SmrScanBase: the scan threw
         Error = SmrException,
         CompletedWithError = SmrException,
-        InternalError = SmrException,
         ScanRebootRequired = RebootRootKit, // SmrScanBase: a rootkit scan needs a reboot
         RebootRequired = RebootRootKit,
         NeedsReboot = RebootRootKit,

@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Tables
       VtBool,
       VtString,
       // the IIS collectors' names (042)
-      Unknown = VtUnknown, NONETYPE = VtUnknown, SZ = VtString
+      Unknown = VtUnknown, SZ = VtString
     }; 
 
     /// <summary>

@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Tables
         FutureStartDate = 0x06,
         SomeAboutToExpire = 0x07,
         // the names the EV install requirements use
-        Valid = LicenseValid, GracePeriod = Grace, Expired = LicenseExpired,
+        GracePeriod = Grace, Expired = LicenseExpired,
         // PELVEZO's licence checks: valid, about to expire, expired within the grace period, expired
         Ok = LicenseValid, Licensed = LicenseValid, Warning = LicenseAboutToExpire, RecentlyExpired = Grace, LongExpired = LicenseExpired,
         // Syvenor's licence report

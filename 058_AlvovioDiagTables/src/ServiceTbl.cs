@@ -128,7 +128,7 @@ namespace Alvovio.Diag.Tables {
       // the BackupExec PDDE report's name for a service that is installed and not running
       INSTALLED = Stopped,
       // the EV reports' names (the Win32 SERVICE_* state names)
-      UNKNOWN = Unknown, RUNNING = Running, STATE_STOPPED = Stopped, STATE_STARTING = StartPending, STATE_STOPPING = StopPending, STATE_RUNNING = Running, STATE_CONTINUEING = ContinuePending, STATE_PAUSING = PausePending, STATE_PAUSED = Paused,
+      UNKNOWN = Unknown, STATE_STOPPED = Stopped, STATE_STARTING = StartPending, STATE_STOPPING = StopPending, STATE_RUNNING = Running, STATE_CONTINUEING = ContinuePending, STATE_PAUSING = PausePending, STATE_PAUSED = Paused,
     };
 
     /// <summary>

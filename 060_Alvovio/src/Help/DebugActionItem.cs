@@ -12,7 +12,6 @@ namespace Alvovio.Help
     public enum DebugActionRebootType
     {
         None,
-        Not_Specified = None,
         REBOOT_DISABLED = None,
         /// <summary>
         /// Works with or without a reboot.

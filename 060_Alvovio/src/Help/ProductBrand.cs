@@ -45,7 +45,6 @@ namespace Alvovio.Help
         kSelsarex = SelsarexConsumer,
         BusinessNA = AlvovioEnterprise,
         Endpoint = AlvovioEnterprise,
-        Undefined = None,
         kConsumer = SelsarexConsumer,
         SelsarexEnterprise = AlvovioEnterprise,
         // the consumer display mode the upload pages ask for; Extended: the enterprise products shown

@@ -11,7 +11,7 @@ namespace Alvovio.Help
         KilobyteProgress,
         Spinner,
         // names callers use for the modes above
-        Counter = ItemCount, Countup = ItemCount, Items = ItemCount, NumericalCount = ItemCount,
+        Counter = ItemCount, Items = ItemCount, NumericalCount = ItemCount,
         Numeric = ItemCount, Files = ItemCount, LP_item = ItemCount, Incremental = ItemCount, Run = ItemCount,
         Parse = ItemCount,
         Determinate = ItemProgress, Percent = ItemProgress, Percentage = ItemProgress,
@@ -19,7 +19,7 @@ namespace Alvovio.Help
         Linear = ItemProgress, Bar = ItemProgress, SpecificTotal = ItemProgress, Total = ItemProgress,
         Load = ItemProgress,
         Memory = KilobyteProgress,
-        Indeterminate = Spinner, INDETERMINATE = Spinner, BusySpinner = Spinner, SPINNER = Spinner,
+        Indeterminate = Spinner, INDETERMINATE = Spinner, SPINNER = Spinner,
         Marquee = Spinner, Unknown = Spinner, ShowDots = Spinner, Auto = Spinner, Static = Spinner,
         Visible = Spinner, Countup1 = ItemCount
     }

@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Database {
 			// the EV scans' categories
 			ConfigurationProblemDetector, VaultStorageOffline, ConfigurationManagement,
 			// names the EV reports give the categories above
-			Pre_Install = PreInstallation, Event = EventLog,
+			Event = EventLog,
 			// the BackupExec scans' categories, each a value of its own
 			backup_exec = 500, backup_exec2 = 501, backup_exec_11d = 502, debug_logging = 503, Storage = 504, FileCat = 505, SystemRecovery = 506,
 			BackupandRestore = 507, Error = 508, InstallReq = 509, Backup = 510, SecurityAndTools = 511,

@@ -105,8 +105,6 @@ namespace Alvovio.Diag.Framework {
 			Client32_Win8 = Win8Client, Client64_Win8 = Win8Client, Server32_2008 = Win2008, Server64_2008 = Win2008,
 			// names EPConsole's reports use
 			Windows2000 = NT2000, Windows2008R2 = Win2008R2, Xp = WinXP, Wi10_64 = Win10,
-			// names the EV install requirements use
-			WinXP_32bit = WinXP, Win2003_32bit = Win2003, Win2008_64bit = Win2008, Win2012_64bit = Win2012,
 			// PELVEZO's install requirements
 			WinServer2003 = Win2003, WinServer2008 = Win2008, WinServer2008R2 = Win2008R2, WinServer2012 = Win2012, WinServer2012R2 = Win2012R2, WinServer2016 = Win2016,
 			WinSrv2008 = Win2008, WinSrv2012 = Win2012, WinSrv2012R2 = Win2012R2,
@@ -115,10 +113,8 @@ namespace Alvovio.Diag.Framework {
 			Vista_SP1 = WinVista,
 			Vista_SP2 = WinVista,
 			Vista_SP3 = WinVista,
-			WinVista64 = WinVista,
 			Win7_SP1 = Win7,
 			Win7_64 = Win7,
-			Win764 = Win7,
 			Win7Server = Win2008R2,
 			Server2008_R2 = Win2008R2,
 			Server2008_R2_SP1 = Win2008R2,

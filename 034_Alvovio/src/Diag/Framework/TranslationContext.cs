@@ -39,7 +39,6 @@ namespace Alvovio.Diag.Framework
         Product = Local,
         ProductIso = Local,
         RunTime = Local,
-        Ui = Local,
         User = Local,
         WithDefaults = Local,
     }

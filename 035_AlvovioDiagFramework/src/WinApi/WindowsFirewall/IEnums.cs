@@ -12,8 +12,7 @@ namespace Alvovio.Diag.Framework.WinApi.WindowsFirewall
         Deny,
         Allow,
         DeferToApp,
-        DeferToUser,
-        Disabled = Deny
+        DeferToUser
     }
     /// <summary>
     /// Values are IP protocol numbers, so TCP is 6 and UDP is 17; Any uses 256, which lies outside

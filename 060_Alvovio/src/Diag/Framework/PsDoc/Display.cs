@@ -5,7 +5,7 @@ namespace Alvovio.Diag.Framework.PsDoc
     /// <summary>
     /// Where an element is shown: the flow document in the program's pages, the Word document, or
     /// the BCS Premiere Word document. A context passed to IsWordDoc names the document being made;
-    /// a merge page reloads its document as Png (Detectors for the DLP detectors).
+    /// a merge page reloads its document as Detectors (the DLP detectors).
     /// </summary>
     [Flags]
     public enum Display
@@ -13,12 +13,10 @@ namespace Alvovio.Diag.Framework.PsDoc
         None = 0,
         FlowDocument = 0x1,
         Page = FlowDocument,
-        Console = FlowDocument,
         WordDoc = 0x2,
         DxDiag = WordDoc,
         BCSPremierePage = 0x4,
-        Png = BCSPremierePage,
-        Detectors = Png,
+        Detectors = BCSPremierePage,
         Word = WordDoc | BCSPremierePage,
         Appendix = WordDoc | BCSPremierePage,
         All = FlowDocument | WordDoc | BCSPremierePage,

@@ -32,7 +32,7 @@ namespace Alvovio.Diag.Framework.Grid
             WrapNormal,
             Normal = WrapNormal,
             // the EV reports' names
-            NoWrapping = NoWrap, NoWrappingAndPadding = NoWrap, ForceNoWrap = NoWrap, Never = NoWrap, nowrap = NoWrap, wrap = Wrap, Add = Wrap, AfterPeriod = Wrap,
+            ForceNoWrap = NoWrap, Never = NoWrap, nowrap = NoWrap, wrap = Wrap, Add = Wrap, AfterPeriod = Wrap,
         }
 
         public WrapType TextWrapping { get; set; }
