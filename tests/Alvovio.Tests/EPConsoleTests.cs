@@ -9,6 +9,8 @@ using Alvovio.Diag.Framework;
 using Alvovio.Diag.Products;
 using Alvovio.Diag.Framework.WinApi;
 using Alvovio.Help;
+using Alvovio.Help.DC;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -33,6 +35,7 @@ namespace Alvovio.Tests
             else if (UiProperties.Current != null)
                 UiProperties.Current.Dispose();
             typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
+            SdFactory.ClearTypes(TranslationContext.Sdb); // nor the collectors a test registered
         }
 
         [Fact]
@@ -86,6 +89,38 @@ namespace Alvovio.Tests
                 Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScFilePermissions.EPConsole_Health'").Rows.Cast<DataRow>());
             using (var db = _Sdb.OpenDb()) // the accounts holding each right, which RHC_ServicePermissions and RHC_IISStatus read
                 Assert.Single(Sql.ExecuteRows(db, "select RunStatusI from SdCmdTbl where Source_LTH like '%.ScLsaUserRights'").Rows.Cast<DataRow>());
+        }
+
+        /// <summary>
+        /// The health script's service permissions check reads each installed service's image file item
+        /// (&lt;service&gt;_info) as a collected file and the accounts its permissions name: semsrv stored, with an image
+        /// file whose permissions do not name NT SERVICE\semsrv, gives its error result. The script is EPConsole.dll's
+        /// own, run from a file (as the engine reads a script the assembly lacks) with the image file named where
+        /// Windows reads it from the service's ImagePath in the registry.
+        /// </summary>
+        [Fact]
+        public void HealthScanJudgesTheAccountsOnAStoredServicesImageFile()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            _Sdb.Settings.Write(_Sdb); // as SdbFile.CreateNew stores a new session's platform
+            SdFactory.RegisterAllInterfaces(UiProperties.Current); // as the console's start
+            new RegisterLinuxTypes().BackgroundRegister();
+            new MinimalApp(); // the check reads the stored system from beside the program
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
+            string image = Path.Combine(_Dir, "semsvc.exe");
+            File.WriteAllText(image, "");
+            string script = Path.Combine(_Dir, "EPConsole_Health.xaml");
+            using (var resource = new StreamReader(typeof(EPConsole).Assembly.GetManifestResourceStream("Alvovio.Diag.Products.Scripts.EPConsole_Health.xaml")))
+                File.WriteAllText(script, resource.ReadToEnd().Replace(@"%HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\semsrv\ImagePath%"" ExpandBy=""RegForFile""", image + @""" ExpandBy=""None"""));
+            using (var db = _Sdb.OpenDb())
+            {
+                new Alvovio.Diag.Tables.Service { ServiceName = "semsrv" }.Write(db);
+                new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Wi10_64, Architecture = SdOs.OsArchitecture.x64 }.Write(db);
+            }
+            TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck);
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal("EPConsole_RHC_ServicePermissions_Title_Error_LT", TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere())
+                    .Single(r => r.Title.StartsWith("EPConsole_RHC_ServicePermissions_")).Title);
         }
 
         /// <summary>
