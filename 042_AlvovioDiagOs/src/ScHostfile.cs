@@ -105,6 +105,9 @@ namespace Alvovio.Diag.Os
         {
             try
             {
+                // HostFileTbl is one of the session's own tables: its rows go into the table there
+                if (_db.IsValidTable(HostFileTbl.ToString()))
+                    return true;
                 List<string> fieldNames = new List<string>();
                 HostFileTbl hostFileTbl = new HostFileTbl();
                 //Create Table

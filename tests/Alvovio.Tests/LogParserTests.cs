@@ -47,5 +47,30 @@ namespace Alvovio.Tests
                 TestSession.End(sdb, dir);
             }
         }
+
+        /// <summary>
+        /// MsftOs' HostFile collector parses the hosts file with HostFileParser into HostFileTbl, which every session
+        /// holds from the start and its HostFile grid shows: one row an entry.
+        /// </summary>
+        [Fact]
+        public void TheHostsFileParserStoresEachEntryInTheSessionsTable()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-hosts-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                string hosts = Path.Combine(dir, "hosts");
+                File.WriteAllLines(hosts, new[] { "# hosts", "127.0.0.1 localhost", "10.0.0.1 server1", "10.0.0.2 server2" });
+                using (Db db = sdb.OpenDb())
+                {
+                    new Alvovio.Diag.Os.HostFileParser(db, hosts).Execute();
+                    Assert.Equal(3, Sql.ExecuteRows(db, "select HostName_LTH from HostFileTbl").Rows.Count);
+                }
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
     }
 }
