@@ -96,9 +96,9 @@ namespace Alvovio.Diag.Products
         {
             // ExecuteScalar reads only the first value. If both types 50 and 51 are present, which
             // one comes back depends on the row order SQL Server returns.
-            int archtype = Sql.ExecuteScalar<int>(SqlDb, @"SELECT DISTINCT (Type) FROM tblCustomer WITH (NOLOCK) WHERE TYPE Between 50 AND 51");
-            // Only type 50 gets the vault listing; type 51 writes just a blank line (no row throws,
-            // which ends the check).
+            int? archtype = Sql.ExecuteScalar<int?>(SqlDb, @"SELECT DISTINCT (Type) FROM tblCustomer WITH (NOLOCK) WHERE TYPE Between 50 AND 51");
+            // Only type 50 gets the vault listing. Every other result, including no rows, writes
+            // just a blank line.
             if (archtype == 50) //CA
             {
                 SqlCollector.AppendToFile("Compliance Accelerator Customer and corresponding VaultID information");
