@@ -45,7 +45,7 @@ namespace Alvovio.Diag
             using (Db db = App.Current.Sdb.OpenDb())
             {
                 new Tables.ScriptFile(ScriptFile, ScriptName, 0, string.Empty, 1, true).Enable(db, ForProduct, ProdScan.CategoryType.CustomFile);
-                SdProdScan.EnableProductScans(db, ProdScan.CategoryType.CustomFile, ForProduct);
+                SdProdScan.EnableProductScanAlways(db, ProdScan.CategoryType.CustomFile, ForProduct);
             }
         }
 

@@ -165,27 +165,31 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// A file the user picks (the wizard's additional-files page, in custom-files-only mode or a data
+        /// Each file the user picks (the wizard's additional-files page, in custom-files-only mode or a data
         /// collection's, applies the pending list, then CustomFileItem.EnableCollector) is collected by the run
         /// that follows: the OS product's CustomFile scan, made for it, runs ScCustomFiles, which files it in the
-        /// CustomFiles group.
+        /// CustomFiles group; a second pick in the same session runs the scan, which has run, again.
         /// </summary>
         [Fact]
-        public void APickedFileIsCollectedInTheCustomFileScan()
+        public void EachPickedFileIsCollectedInTheCustomFileScan()
         {
             using (new ProductBaseTests.Started())
             {
                 var os = new MsftOs();
                 os.Init(new ObjectName());
                 os.Load(new ObjectName());
-                string picked = Path.Combine(Path.GetDirectoryName(UserSdb.Current.Sdb.FileNameInTemp), "picked-" + Guid.NewGuid().ToString("N") + ".log");
-                File.WriteAllText(picked, "picked");
+                string dir = Path.GetDirectoryName(UserSdb.Current.Sdb.FileNameInTemp);
+                var picked = new[] { "first", "second" }.Select(n => Path.Combine(dir, n + "-" + Guid.NewGuid().ToString("N") + ".log")).ToArray();
                 try
                 {
-                    using (var db = UserSdb.Current.OpenDb())
-                        DbVar.Set(db, "CustomFiles.Pending", picked);
-                    CustomFileItem.EnableCollector();
-                    ScriptEngine.Current.Start(false);
+                    foreach (string file in picked)
+                    {
+                        File.WriteAllText(file, "picked");
+                        using (var db = UserSdb.Current.OpenDb())
+                            DbVar.Set(db, "CustomFiles.Pending", file);
+                        CustomFileItem.EnableCollector();
+                        ScriptEngine.Current.Start(false);
+                    }
 
                     using (var db = UserSdb.Current.OpenDb())
                     {
@@ -193,12 +197,14 @@ namespace Alvovio.Tests
                         grouped.AddFields(SdGroupsTbl.ItemUID_LTH);
                         grouped.Where.And(SdGroupsTbl.Group_LTH, SqlWhere.Operator.Equal, "CustomFiles");
                         var uids = grouped.ExecuteRows().Rows.Cast<DataRow>().Select(r => Convert.ToInt64(r[0]));
-                        Assert.Contains(picked, uids.Select(uid => Alvovio.Diag.Os.FileInfo.Lookup(db, uid).NativePath));
+                        var paths = uids.Select(uid => Alvovio.Diag.Os.FileInfo.Lookup(db, uid).NativePath).ToList();
+                        Assert.All(picked, file => Assert.Contains(file, paths));
                     }
                 }
                 finally
                 {
-                    File.Delete(picked);
+                    foreach (string file in picked)
+                        File.Delete(file);
                 }
             }
         }
