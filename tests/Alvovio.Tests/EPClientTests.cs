@@ -133,5 +133,22 @@ namespace Alvovio.Tests
                 Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
             }
         }
+
+        /// <summary>
+        /// The advanced debug options open on the client's model with its default debug (AdvDebugOptsVM: DisableDebug,
+        /// EnableDefaultDebug, which set each submodel's values; here the SMC submodel's, as the whole model's Windows
+        /// autologger reads TEMP): the SMC switch holds the uint 1 that the panel's CMEnable (ToBool, in the WPF
+        /// EPClientUi3) reads as ticked, and the log-level box, which reads only a uint as well, shows the level 0 the
+        /// model sets.
+        /// </summary>
+        [Fact]
+        public void DefaultDebugOpensWithTheSmcLoggingOnAndItsLevel()
+        {
+            var smc = new EpSMCModel2();
+            smc.SetDisabledValue();
+            smc.SetDefaultEnabledValue();
+            Assert.Equal(1, ((Alvovio.Diag.Ui.RegValueComboBox)smc.RegValue_LogLevel).SelectedIndex);
+            Assert.Equal(1u, Assert.IsType<uint>(smc.RegValue_DebugLogOn.DisplayValue));
+        }
     }
 }

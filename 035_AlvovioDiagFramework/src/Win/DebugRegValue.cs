@@ -38,6 +38,15 @@ namespace Alvovio.Diag.Framework
             DefaultDebugEnabledValue = that.DefaultDebugEnabledValue;
         }
 
+        /// <summary>
+        /// A DWORD value given as an int (the models' and presets' numbers) is stored as the uint it reads back as.
+        /// </summary>
+        public override object Value
+        {
+            get { return base.Value; }
+            set { base.Value = ValueKind == RegValueKind.Dword && value is int ? (uint)(int)value : value; }
+        }
+
         public uint DisplayDwordValue
         {
             get { return DisplayValue == null ? 0 : Convert.ToUInt32(DisplayValue); }
