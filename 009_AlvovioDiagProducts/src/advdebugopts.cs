@@ -83,8 +83,8 @@ namespace Alvovio.Diag.Products
         public bool CMEnable
         {
             get { return ToBool(DebugModel.EpSMCModel.RegValue_DebugLogOn); }
-            // Stored as a uint 1 or 0, the type ToBool reads.
-            set { DebugModel.EpSMCModel.RegValue_DebugLogOn.DisplayValue = value ? 1u : 0u; OnPropertyChanged("CMEnable"); }
+            // Stored as 1 or 0 because ToBool only reads a uint display value as on.
+            set { DebugModel.EpSMCModel.RegValue_DebugLogOn.DisplayValue = value ? 1 : 0; OnPropertyChanged("CMEnable"); }
         }
         /// <summary>
         /// Anything that is not a uint, including null, counts as off; a uint counts as on when

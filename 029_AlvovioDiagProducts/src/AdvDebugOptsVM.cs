@@ -73,7 +73,8 @@ namespace Alvovio.Diag.Products
             }
             set
             {
-                DebugModel.MSMSEDebugLoggingModel.RegValue_DebugLogOn.DisplayValue = value?1u:0u;
+                // Written as an int, which the DWORD option stores as the uint ToBool reads.
+                DebugModel.MSMSEDebugLoggingModel.RegValue_DebugLogOn.DisplayValue = value?1:0;
                 OnPropertyChanged("EnableDebugLogging");
             }
         }
