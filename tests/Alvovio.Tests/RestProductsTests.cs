@@ -90,6 +90,43 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// PELVEZO's debug settings as the debug page switches them: the defaults turn its logging on; with counter
+        /// collection chosen its perfmon action runs before the debug reboot and stores its command, the debug-string
+        /// monitor after it (its kernel32 events throw here: an error); turned off, it is disabled.
+        /// </summary>
+        [Fact]
+        public void PelvezosDebugModelTurnsLoggingOnAndRunsItsActionsOnTheirSideOfTheReboot()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            new MinimalApp();
+            try
+            {
+                var model = new PELVEZO::Alvovio.Diag.Products.MSMSEDebugModel();
+                Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
+                model.EnableDefaultDebug();
+                Assert.Equal(DebugModel.DebugStatus.Default, model.Status);
+                model.MSMSEPerfmonModel.CounterCollectionComboBox.SelectedIndex = 1;
+                var actions = model.DebugActionsOn.Select(a => new DebugActionList.DebugActionListItem(a)).ToList();
+                var perfmon = actions.Single(a => !a.NeedsRunPostReboot);
+                var monitor = actions.Single(a => a.Item.RebootType == DebugActionRebootType.Either);
+                perfmon.Run(null);
+                monitor.Run(null);
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok, perfmon.Status);
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, monitor.Status);
+                using (Db db = sdb.OpenDb())
+                    Assert.Equal(1L, Sql.ExecuteRows(db, "select count(*) from SdCmdTbl where Source_LTH like '%.PELVEZO_PerfMonOn.%'").Rows[0][0]);
+                model.DisableDebug();
+                Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
+            }
+            finally
+            {
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>
         /// PELVEZO's key classes: a 10-day key and a trial key are evaluations, a not-for-resale key a
         /// demonstration key, neither counted as production; a plain key with a grace period is production.
         /// </summary>
