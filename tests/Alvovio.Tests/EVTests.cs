@@ -47,25 +47,20 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// A standard data collection (basic logs and support data) of the server runs its log and support
-        /// scans (the configuration collectors' too) and no check; the site collector runs in it.
+        /// scans (the configuration collectors' too) and no check; the site collector runs in it. A common-issues
+        /// scan then collects the registry key and values its alerts check reads.
         /// </summary>
         [Fact]
-        public void AStandardDataCollectionOfTheServerRunsItsLogAndSupportScans()
+        public void AStandardDataCollectionAndACommonIssuesScanOfTheServerRunTheirScans()
         {
             ScanCategoriesWithScriptsOfTheProduct(new EV());
             _Sdb = TestSession.Start(_Dir);
-            var ran = TestSession.RunScans(_Sdb, new EV(), ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport);
+            var product = new EV();
+            var ran = TestSession.RunScans(_Sdb, product, ProdScan.CategoryType.BasicLogs, ProdScan.CategoryType.ForSupport);
             Assert.Equal(new[] { "ConfigurationProblemDetector_LT", "BasicLogs_LT", "ForSupport_LT" }, ran.Where(s => s.Value).Select(s => s.Key));
             using (var db = _Sdb.OpenDb())
                 Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>(), r => r[0].ToString().Contains("ScEVSiteInfo"));
-        }
-
-        /// <summary>A common-issues scan of the server collects the registry key and values its alerts check reads.</summary>
-        [Fact]
-        public void ACommonIssuesScanOfTheServerCollectsTheRegistryItemsOfItsAlertsCheck()
-        {
-            _Sdb = TestSession.Start(_Dir);
-            TestSession.Scan(_Sdb, new EV(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
+            TestSession.Scan(_Sdb, product, ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
             using (var db = _Sdb.OpenDb())
             {
                 var cmds = Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()).ToList();
