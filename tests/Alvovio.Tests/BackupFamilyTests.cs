@@ -42,10 +42,11 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// A common-issues scan (health checks and best practices) of the media server runs its checks'
-        /// scripts with the collectors they read, and no data-collection scan.
+        /// scripts with the collectors they read, and no data-collection scan; the master server's collects the TCP
+        /// chimney value its status check (RptMasterServerStatus) reads.
         /// </summary>
         [Fact]
-        public void ACommonIssuesScanOfTheMediaServerRunsItsChecksWithTheCatalogueCollectors()
+        public void ACommonIssuesScanOfTheMediaAndMasterServersRunsTheirChecksWithTheCollectorsTheyRead()
         {
             Assert.True(ScansAre(new BE_MEDIA_SERVER(), "BasicLogs", "ForSupport", "HealthCheck", "BestPractice", "PreInstallation"));
             Assert.True(ScansAre(new BE_REMOTE_AGENT(), "PreInstallation"));
@@ -74,21 +75,6 @@ namespace Alvovio.Tests
                     report.Where.And(SdRptTbl.Source, SqlWhere.Operator.Like, "%RHC_BEDBSchema%");
                     Assert.Equal((int)SdRptTbl.StatusType.Fail, report.ExecuteScalar<int>());
                 }
-            }
-            finally
-            {
-                TestSession.End(sdb, dir);
-            }
-        }
-
-        /// <summary>A common-issues scan of the master server collects the TCP chimney value RptMasterServerStatus reads.</summary>
-        [Fact]
-        public void ACommonIssuesScanOfTheMasterServerCollectsTheValueItsStatusCheckReads()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "alvovio-nbu-" + Guid.NewGuid().ToString("N"));
-            DbFile sdb = TestSession.Start(dir);
-            try
-            {
                 TestSession.Scan(sdb, new MasterServer(), ProdScan.CategoryType.HealthCheck, ProdScan.CategoryType.BestPractice);
                 using (Db db = sdb.OpenDb())
                     Assert.Contains(Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl").Rows.Cast<DataRow>(), r => r[0].ToString() == "Alvovio.Diag.Os.ScRegValues.MasterServer_HealthCheck");
