@@ -43,35 +43,12 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// PELVEZO's install requirements report reads the session database when it is made, as in a
-        /// scan: the scripts load with a new session database open.
-        /// </summary>
-        [Fact]
-        public void PelvezosXmlGivesItsScansAndTheirScriptsLoadItsReports()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
-            var sdb = TestSession.Start(dir);
-            new MinimalApp();
-            try
-            {
-                var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
-                    Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
-                Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
-                Assert.Equal(new[] { "ScExchangeCmds", "ScRegValues", "ScRegKeysPerm", "ScDirsPermission", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
-            }
-            finally
-            {
-                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
-                TestSession.End(sdb, dir);
-            }
-        }
-
-        /// <summary>
         /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read,
-        /// and the permissions of the CMAF key and folder its user-groups check reads.
+        /// and the permissions of the CMAF key and folder its user-groups check reads. Its install requirements report
+        /// reads the session database when it is made, as in a scan: the scripts load with a session database open.
         /// </summary>
         [Fact]
-        public void ACommonIssuesScanOfPelvezoCollectsTheRegistryValuesOfItsChecks()
+        public void PelvezosXmlGivesItsScansAndACommonIssuesScanCollectsWhatItsChecksRead()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
             DbFile sdb = TestSession.Start(dir);
@@ -82,9 +59,15 @@ namespace Alvovio.Tests
                     Assert.Equal(new[] { "Alvovio.Diag.Os.ScDirsPermission.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegKeysPerm.PELVEZO_HealthCheck",
                         "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
                         Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' or Source_LTH like '%Perm%.PELVEZO_%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+                new MinimalApp();
+                var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
+                    Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
+                Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
+                Assert.Equal(new[] { "ScExchangeCmds", "ScRegValues", "ScRegKeysPerm", "ScDirsPermission", "RptLicenseState", "RptLicenseState", "ChkLic", "ChkDefDate", "ChkSep121", "ChkPremiumAntiSpam", "ChkUserGroups", "RHC_PELVEZO_DebuggingStatus", "RHC_TransportAgentPriority", "RptConsolePermissions" }, scans[0]);
             }
             finally
             {
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
                 TestSession.End(sdb, dir);
             }
         }
