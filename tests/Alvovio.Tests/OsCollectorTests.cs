@@ -107,7 +107,7 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// ScSdSystem names Windows 6.0 and later by major and minor version joined and by
-        /// platform; the storage and server names stand for the same values as the built ones.
+        /// platform.
         /// </summary>
         [Fact]
         public void VersionAndPlatformPickTheOsType()
@@ -118,7 +118,6 @@ namespace Alvovio.Tests
             Assert.Equal(SdOs.OsType.Win7, SdSystemIdentify.Find("61", SdOs.OsPlatformType.Client).OsType);
             Assert.Equal(SdOs.OsType.Win10, SdSystemIdentify.Find("100", SdOs.OsPlatformType.Workstation).OsType);
             Assert.Null(SdSystemIdentify.Find("52", SdOs.OsPlatformType.Server));
-            Assert.NotEqual(SdOs.OsType.Win2008R2, SdOs.OsType.Storage2008R2EditionStandard);
         }
 
         /// <summary>

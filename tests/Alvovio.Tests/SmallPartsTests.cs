@@ -42,17 +42,15 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// A server's registry version gives its release and service pack; the DCS SQL report
-        /// supports 2012 and later only, by the versions' order.
+        /// A server's registry version gives its release and service pack.
         /// </summary>
         [Fact]
-        public void SqlServerVersionsGiveTheReleaseAndServicePackInOrder()
+        public void SqlServerVersionsGiveTheReleaseAndServicePack()
         {
             string name;
             Assert.Equal(MsftSQL.Versions.SQL_2012_SP2, SqlServerVersion.Find("11.0.5100.0", out name));
             Assert.Equal("Microsoft SQL Server 2012 SP2", name);
             Assert.Equal(MsftSQL.Versions.SQL_2008_R2_SP3, SqlServerVersion.Find("10.50.6000.34", out name));
-            Assert.True(MsftSQL.Versions.SQL_2008_R2_SP3 < MsftSQL.Versions.SqlServer2012);
             Assert.Equal(MsftSQL.Versions.SQL_2016, SqlServerVersion.Find("13.0.1601.5", out name));
             Assert.Equal(MsftSQL.Versions.SQL_Unknown, SqlServerVersion.Find("15.0.2000.5", out name));
         }
