@@ -43,17 +43,23 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// PELVEZO's install requirements report reads the session database when it is made, as in a
-        /// scan: the scripts load with a new session database open.
+        /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read,
+        /// and the permissions of the CMAF key and folder its user-groups check reads. Its install requirements report
+        /// reads the session database when it is made, as in a scan: the scripts load with a session database open.
         /// </summary>
         [Fact]
-        public void PelvezosXmlGivesItsScansAndTheirScriptsLoadItsReports()
+        public void PelvezosXmlGivesItsScansAndACommonIssuesScanCollectsWhatItsChecksRead()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
-            var sdb = TestSession.Start(dir);
-            new MinimalApp();
+            DbFile sdb = TestSession.Start(dir);
             try
             {
+                TestSession.Scan(sdb, new PELVEZO::Alvovio.Diag.Products.PELVEZO(), Category.HealthCheck, Category.BestPractice);
+                using (Db db = sdb.OpenDb())
+                    Assert.Equal(new[] { "Alvovio.Diag.Os.ScDirsPermission.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegKeysPerm.PELVEZO_HealthCheck",
+                        "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
+                        Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' or Source_LTH like '%Perm%.PELVEZO_%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+                new MinimalApp();
                 var scans = Scans(new PELVEZO::Alvovio.Diag.Products.PELVEZO { Status = ProductStatus.Installed }, "PELVEZO.dll",
                     Category.HealthCheck, Category.BestPractice, Category.PreInstallation);
                 Assert.Equal(new[] { "ScRegValues", "PELVEZOSharedDir", "PELVEZOSummaryFormat", "RptInstallReq" }, scans[2]);
@@ -67,24 +73,38 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// A common-issues scan of PELVEZO collects the registry values its debugging and scan-thread checks read,
-        /// and the permissions of the CMAF key and folder its user-groups check reads.
+        /// PELVEZO's debug settings as the debug page switches them: the defaults turn its logging on; with counter
+        /// collection chosen its perfmon action runs before the debug reboot and stores its command, the debug-string
+        /// monitor after it (its kernel32 events throw here: an error); turned off, it is disabled.
         /// </summary>
         [Fact]
-        public void ACommonIssuesScanOfPelvezoCollectsTheRegistryValuesOfItsChecks()
+        public void PelvezosDebugModelTurnsLoggingOnAndRunsItsActionsOnTheirSideOfTheReboot()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
             DbFile sdb = TestSession.Start(dir);
+            new MinimalApp();
             try
             {
-                TestSession.Scan(sdb, new PELVEZO::Alvovio.Diag.Products.PELVEZO(), Category.HealthCheck, Category.BestPractice);
+                var model = new PELVEZO::Alvovio.Diag.Products.MSMSEDebugModel();
+                Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
+                model.EnableDefaultDebug();
+                Assert.Equal(DebugModel.DebugStatus.Default, model.Status);
+                model.MSMSEPerfmonModel.CounterCollectionComboBox.SelectedIndex = 1;
+                var actions = model.DebugActionsOn.Select(a => new DebugActionList.DebugActionListItem(a)).ToList();
+                var perfmon = actions.Single(a => !a.NeedsRunPostReboot);
+                var monitor = actions.Single(a => a.Item.RebootType == DebugActionRebootType.Either);
+                perfmon.Run(null);
+                monitor.Run(null);
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok, perfmon.Status);
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, monitor.Status);
                 using (Db db = sdb.OpenDb())
-                    Assert.Equal(new[] { "Alvovio.Diag.Os.ScDirsPermission.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegKeysPerm.PELVEZO_HealthCheck",
-                        "Alvovio.Diag.Os.ScRegValues.PELVEZO_HealthCheck", "Alvovio.Diag.Os.ScRegValues.PELVEZO_Performance" },
-                        Sql.ExecuteRows(db, "select Source_LTH from SdCmdTbl where Source_LTH like '%.ScRegValues.%' or Source_LTH like '%Perm%.PELVEZO_%' order by Source_LTH").Rows.Cast<System.Data.DataRow>().Select(r => r[0].ToString()));
+                    Assert.Equal(1L, Sql.ExecuteRows(db, "select count(*) from SdCmdTbl where Source_LTH like '%.PELVEZO_PerfMonOn.%'").Rows[0][0]);
+                model.DisableDebug();
+                Assert.Equal(DebugModel.DebugStatus.Disabled, model.Status);
             }
             finally
             {
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null); // the next test runs without this App
                 TestSession.End(sdb, dir);
             }
         }
