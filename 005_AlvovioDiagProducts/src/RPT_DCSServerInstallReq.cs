@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Products
         }
         void CheckCurrentUserPrivileges()
         {
-            OsVar userVar = OsVar.Lookup(Db, new SqlWhere("Name_LTH='USERNAME' AND Type_LTHD='Dos_Process_LT'"));
+            OsVar userVar = OsVar.Lookup(Db, new SqlWhere("Name_LTH='USERNAME'").And(OsVarTbl.TypeI, SqlWhere.Operator.Equal, (int)OsVarTbl.VarType.Dos_Process));
             // Throws if the USERNAME process variable cannot be found.
             UserName = userVar.Value;
 

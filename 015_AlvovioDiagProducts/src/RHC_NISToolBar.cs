@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Products {
 
             //get the current user SID 
             if (mainIEVer.Value <= 8) {
-                var varUID = OsVar.Lookup(Db, new SqlWhere("Name_LTH='USERNAME' AND Type_LTHD='Dos_Process_LT'"));
+                var varUID = OsVar.Lookup(Db, new SqlWhere("Name_LTH='USERNAME'").And(OsVarTbl.TypeI, SqlWhere.Operator.Equal, (int)OsVarTbl.VarType.Dos_Process));
                 var varDom = OsVar.Lookup(Db, new SqlWhere("Name_LTH='USERDOMAIN'"));
 
                 var q = new Sql<UserSids>(Db);

@@ -165,7 +165,7 @@ namespace Alvovio.Diag.Products
             // the list.
             Domainvar = string.Empty;
             ExchangeMachineName = string.Empty;
-            OsVar Username = TableRow<OsVar, OsVarTbl>.Lookup(Db, new SqlWhere("Name_LTH='USERNAME' AND Type_LTHD='Dos_Process_LT'"));
+            OsVar Username = TableRow<OsVar, OsVarTbl>.Lookup(Db, new SqlWhere("Name_LTH='USERNAME'").And(OsVarTbl.TypeI, SqlWhere.Operator.Equal, (int)OsVarTbl.VarType.Dos_Process));
             string[] Domainval = exchangeName.Split(new char[] { '.' });
             // The first label is the machine name, and the remaining labels joined with dots form
             // the domain; for example "mx1.corp.example.com" gives "mx1" and "corp.example.com".

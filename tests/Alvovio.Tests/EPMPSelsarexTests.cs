@@ -68,5 +68,21 @@ namespace Alvovio.Tests
             // registry, which this machine lacks: it reports that it could not collect them (Error), not the toolbar absent (Ok)
             Assert.Equal(SdRptTbl.StatusType.Error, report.Status);
         }
+
+        [Fact]
+        public void NISsToolbarCheckWithIE8FindsTheStoredUserNameProcessVariable()
+        {
+            // IE 8 and the toolbar's entry; the user's process variables as the environment collector stores them
+            using (var db = _Sdb.OpenDb())
+            {
+                TestSession.CollectedRegValue(db, @"HKEY_LOCAL_MACHINE\Software\Microsoft\Internet Explorer\Toolbar", "{7FEBEFE3-6B19-4349-98D2-FFB09D4B49CA}", "Selsarex ToolBar");
+                TestSession.CollectedRegValue(db, @"HKEY_LOCAL_MACHINE\Software\Microsoft\Internet Explorer", "Version", "8.0.6001.18702");
+                new OsVar { VarType = OsVarTbl.VarType.Dos_Process, SystemView = SystemView.Local, Name = "USERNAME", Value = "jdoe" }.Write(db);
+                new OsVar { VarType = OsVarTbl.VarType.Dos_Process, SystemView = SystemView.Local, Name = "USERDOMAIN", Value = "CORP" }.Write(db);
+            }
+            var report = ScanBothModes(new NIS()).Single(r => r.Title.StartsWith("RHC_NISToolBar"));
+            // the user is found and has no collected SID: IE reports the toolbar's settings not present (not Error: not found)
+            Assert.Equal(SdRptTbl.StatusType.Ok, report.Status);
+        }
     }
 }
