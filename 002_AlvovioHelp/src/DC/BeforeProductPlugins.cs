@@ -71,6 +71,11 @@ namespace Alvovio.Help.DC
 
 		void RunParallelTasks(ObjectName source)
 		{
+			lock (_Exceptions)
+			{
+				_Exceptions.Clear();
+			}
+
 			var taskMgr = new SymThreadPool(32);
 
 			foreach (var threadlocal_collector in _MultiThreadCollectors)
