@@ -387,6 +387,10 @@ namespace Alvovio.Diag.Framework {
                         }
                         if (utfCount > 0)
                             isUTF8 = false;
+                    } else if (b < 128) {          // Plain ASCII character
+                        // An ASCII byte inside an unfinished multibyte sequence rules out UTF-8.
+                        if (utfCount > 0)
+                            isUTF8 = false;
                     } else if (b > 127) {          // A non-ASCII character
                         isASCII = false;
                         if (isUTF8) {
@@ -449,7 +453,7 @@ namespace Alvovio.Diag.Framework {
 					if (nOddZeros < length / 200)
 						return EncodingType.Unicode;
 				} else if (nOddNuls > 10 && nOddNuls > length / 6) {
-					if (nEvenEvenNuls < length / 200)
+					if (nEvenEvenNuls * 200 < length)
 						return EncodingType.Unicode;
 				}
 			}
