@@ -87,8 +87,8 @@ namespace Alvovio.Diag.Framework
 
         /// <summary>
         /// The connection object is created once and then reused. The connection string is rebuilt
-        /// from the current properties on every call. A provider DbException closes the connection
-        /// and is rethrown.
+        /// from the current properties on every call and applied only when the connection is not
+        /// open. A provider DbException closes the connection and is rethrown.
         /// </summary>
         public virtual void Open(bool read_only = false, bool throwExceptionIfError = true)
         {
@@ -113,9 +113,9 @@ namespace Alvovio.Diag.Framework
                 }
 
                 string cs = _DbFactory.ConnectionString(DataSource, DbName, UserName, Password, read_only);
-                m_ConnDB.ConnectionString = cs;
                 if (m_ConnDB.State != ConnectionState.Open)
                 {
+                    m_ConnDB.ConnectionString = cs;
                     m_ConnDB.Open();
                 }
                 DebugLog.Current.Write("Db.Open", DebugLog.EntryType.Debugging, string.Format("Source: {0}, Database opened.", DbName));
@@ -173,8 +173,8 @@ namespace Alvovio.Diag.Framework
         }
 
         /// <summary>
-        /// The connection object is kept after disposal. ObjectDisposedException is swallowed so
-        /// that a second Close does not throw.
+        /// The connection object is released after disposal, so a later Open creates a fresh one.
+        /// ObjectDisposedException is swallowed so that a second Close does not throw.
         /// </summary>
         public void Close()
         {
@@ -188,6 +188,7 @@ namespace Alvovio.Diag.Framework
                 catch (ObjectDisposedException)
                 {
                 }
+                m_ConnDB = null;
             }
         }
 
