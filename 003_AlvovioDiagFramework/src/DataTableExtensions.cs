@@ -61,13 +61,13 @@ namespace Alvovio.Diag.Framework {
         }
 
         private static string GetType(DataColumn column) {
-            if (column.DataType == typeof(string)) return "VARCHAR(2)";
+            if (column.DataType == typeof(string)) return "TEXT";
             if (column.DataType == typeof(bool)) return "BOOL";
             // DATETIME columns get a fixed default when an insert omits them.
             if (column.DataType == typeof(DateTime)) return "DATETIME DEFAULT '1000-01-01 00:00:00'";
             if (column.DataType == typeof(int)) return "INT";
             if (column.DataType == typeof(long)) return "BIGINT";
-            return "VARCHAR(2)";
+            return "TEXT";
         }
 
         private static string Columns(DataTable dt) {
