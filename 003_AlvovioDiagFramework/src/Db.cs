@@ -125,12 +125,15 @@ namespace Alvovio.Diag.Framework
         {
             List<Db> dbList = new List<Db>();
             List<string> theCallers = new List<string>();
-            foreach (var pair in OpenConnections.Instance.DbList)
+            lock (OpenConnections.Instance.DbList)
             {
-                Db db = pair.Value;
-                if (db.FileName.Equals(fileName, System.StringComparison.OrdinalIgnoreCase))
+                foreach (var pair in OpenConnections.Instance.DbList)
                 {
-                    dbList.Add(db);
+                    Db db = pair.Value;
+                    if (db.FileName.Equals(fileName, System.StringComparison.OrdinalIgnoreCase))
+                    {
+                        dbList.Add(db);
+                    }
                 }
             }
             foreach (var db in dbList)
@@ -241,6 +244,11 @@ namespace Alvovio.Diag.Framework
                 // use the filename for a  connection string data source.
                 DataSource = FileName;
                 base.Open(read_only);
+                if (IsDisposed)
+                {
+                    IsDisposed = false;
+                    GC.ReRegisterForFinalize(this);
+                }
                 // An instance is registered only after a successful open, so failed opens never
                 // reach ForceClose.
                 OpenConnections.Instance.Add(this, _Guid);
