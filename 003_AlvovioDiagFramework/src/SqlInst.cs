@@ -187,9 +187,9 @@ namespace Alvovio.Diag.Framework {
                     return SelectStr;
 
                 if (JoinList.Count == 0) {
-                    return "SELECT " + distinct + Delimit(_Fields) + " FROM " + TableName + (string.IsNullOrEmpty(JoinCustomString) ? " " : JoinCustomString) + Where.ClauseWithWhere + " " + GetOrderBy() + " " + GroupBy.WithGroupBy;
+                    return "SELECT " + distinct + Delimit(_Fields) + " FROM " + TableName + (string.IsNullOrEmpty(JoinCustomString) ? " " : " " + JoinCustomString + " ") + Where.ClauseWithWhere + " " + GroupBy.WithGroupBy + " " + GetOrderBy();
                 }
-                return "SELECT " + distinct + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + (string.IsNullOrEmpty(JoinCustomString) ? " " : JoinCustomString)  + Where.ClauseWithWhere + " " + GetOrderBy()+ " " + GroupBy.WithGroupBy;
+                return "SELECT " + distinct + Delimit(_Fields) + " FROM " + TableName + " " + Delimit(JoinList, " ") + (string.IsNullOrEmpty(JoinCustomString) ? " " : JoinCustomString)  + Where.ClauseWithWhere + " " + GroupBy.WithGroupBy + " " + GetOrderBy();
             }
         }
 
