@@ -120,6 +120,7 @@ namespace Alvovio.Diag.Framework
                     ret.Add(t);
                 }
             } catch(DbException){
+                throw;
             }
             return ret;
         }
@@ -164,6 +165,7 @@ namespace Alvovio.Diag.Framework
                     LookupRow(dt.Rows[0], t);
                 }
             } catch(DbException) {
+                throw;
             }
 
             return t;
@@ -194,6 +196,7 @@ namespace Alvovio.Diag.Framework
                     LookupRow(dt.Rows[0], t);
                 }
             } catch(DbException) {
+                throw;
             }
 
             return t;
@@ -286,8 +289,9 @@ namespace Alvovio.Diag.Framework
             }
             catch (DbException) {
             }
-            // Unlike the Db overload, a missing row here still throws NullReferenceException to
-            // the caller.
+            catch (NullReferenceException) {
+            }
+            // As in the Db overload, a missing row returns the fallback value.
             return returnIfNotFound;
         }
 
