@@ -221,8 +221,10 @@ namespace Alvovio.Diag.Framework
             // field, including skipped ones.
             foreach(var fieldName in Sql.FieldList) {
                 try {
-                    if(!PiList.TryGetValue(fieldName, out fi))
+                    if(!PiList.TryGetValue(fieldName, out fi)) {
+                        i++;
                         continue;
+                    }
 
                     try {
 
