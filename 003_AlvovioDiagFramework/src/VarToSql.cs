@@ -65,7 +65,7 @@ namespace Alvovio.Diag.Framework
             foreach (KeyValuePair<string, string> item in _SqlFieldList)
             {
                 sb1.AppendDelimited(item.Key, ",");
-                sb2.AppendDelimited(item.Value, ",");
+                sb2.AppendDelimited(item.Value ?? "NULL", ",");
             }
             this._SqlInsert.AppendFormat("INSERT INTO {0} ({1}) VALUES ({2})", m_tableName, sb1.ToString(), sb2.ToString());
         }
@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Framework
             _SqlUpdate = new StringBuilder();
             StringBuilder sb = new StringBuilder();
             foreach (KeyValuePair<string, string> item in _SqlFieldList)
-                sb.AppendDelimited(item.Key + "=" + item.Value, ",");
+                sb.AppendDelimited(item.Key + "=" + (item.Value ?? "NULL"), ",");
 
             this._SqlUpdate.AppendFormat("UPDATE {0} SET {1}", m_tableName, sb.ToString());
         }
