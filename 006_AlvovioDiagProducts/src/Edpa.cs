@@ -120,7 +120,7 @@ namespace Alvovio.Diag.Products
 
 						// Save EDPA service name
 						new SdProdVar(ShortName, "EDPASERVICE", SdProdVarTbl.ValueType.Dynamic, _ServiceName).Write(Db);
-						DbVar.Set(Db, ShortName, _ServiceName, new ObjectName(this));
+						DbVar.Set(Db, "EDPASERVICE", _ServiceName, new ObjectName(this));
 					}
 				}
 			}
