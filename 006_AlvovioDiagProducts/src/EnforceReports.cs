@@ -583,9 +583,10 @@ namespace Alvovio.Diag.Products
             // Round to the nearest GB so that memory just below a full GB is not reported one GB short.
             Memory mem = DbVarClass<Memory>.Lookup(Db, App.Current.ExecutionDir);
             // Adding half a GB before the integer division rounds to the nearest whole GB. For
-            // example, 16.4 GB of physical memory gives 16, and 15.6 GB gives 16. This assumes the
-            // Memory lookup returned a row, because mem is dereferenced without a null check.
-            ram = (int)((mem.TotalPhys + (GB / 2)) / GB);
+            // example, 16.4 GB of physical memory gives 16, and 15.6 GB gives 16. When no Memory
+            // row is found, the RAM is reported as 0.
+            if (mem != null)
+                ram = (int)((mem.TotalPhys + (GB / 2)) / GB);
             return ram;
         }
     }
