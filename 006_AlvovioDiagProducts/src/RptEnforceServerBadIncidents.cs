@@ -89,9 +89,8 @@ namespace Alvovio.Diag.Products
 					}
 				}
 
-				// A folder with files but no ".bad" extension still returns WARNING, the same
-				// status as a missing or empty folder.
-				status = SdCmdTbl.Status.WARNING;
+				// A folder with files but no ".bad" extension returns PASSED.
+				status = SdCmdTbl.Status.PASSED;
 				_Title = "EnforceSvrNoBadIncidents_LT";
 			}
 			catch (Exception e)
