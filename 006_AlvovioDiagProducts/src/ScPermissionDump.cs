@@ -460,7 +460,7 @@ namespace Alvovio.Diag.Products
 
                 char[] splitter = new char[] { '.' };
 
-                DataTable dTable = oracle.ExecuteRows("select value, roleid, name from roleentity;");
+                DataTable dTable = oracle.ExecuteRows("select value, roleid, name from roleentity");
                 if (dTable != null)
                 {
                     RoleEntity re;
@@ -550,7 +550,8 @@ namespace Alvovio.Diag.Products
                         {
                             // Only the condition is translated here; the value is free text and is
                             // kept as it is.
-                            _Conditions.TryGetValue(re.Condition, out re.Condition);                            
+                            if (re.Condition != null)
+                                _Conditions.TryGetValue(re.Condition, out re.Condition);                            
                         }
                         else if (re.IncidentAttribute.StartsWith("endpoint.prevention.action"))
                         {
