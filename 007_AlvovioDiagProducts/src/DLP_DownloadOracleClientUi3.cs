@@ -54,6 +54,7 @@ namespace Alvovio.Diag.Products
 
       private BackgroundWorker _Bw;
       private bool _IsCanceled;
+      private bool _IsSucceeded;
       private bool _IsNextEnabled;
       private string _StatusStr;
 
@@ -90,6 +91,10 @@ namespace Alvovio.Diag.Products
          if (_IsCanceled)
          {
             Step.Wizard.Close(this);
+            return;
+         }
+         if (!_IsSucceeded)
+         {
             return;
          }
          _IsNextEnabled = true;
@@ -159,6 +164,9 @@ namespace Alvovio.Diag.Products
          // The extra byte keeps buffer[nbyte] in range when a read fills the whole chunk, i.e.
          // nbyte == chunkSize.
          byte[] buffer = new byte[chunkSize + 1];
+         bool complete = false;
+         try
+         {
          using (var fs = new FileStream(client, FileMode.Create))
          {
 
@@ -182,7 +190,16 @@ namespace Alvovio.Diag.Products
          }
 
          // A response with an empty body counts as a failure.
-         return bytesReceived > 0;
+         complete = bytesReceived > 0;
+         return complete;
+         }
+         finally
+         {
+            if (!complete)
+            {
+               File.Delete(client);
+            }
+         }
       }
 
       /// <summary>
@@ -219,11 +236,17 @@ namespace Alvovio.Diag.Products
       }
 
       /// <summary>
-      /// Never lets the wizard close directly; it only requests a cancel once. Repeated calls do
-      /// nothing until DownloadCompleted closes the wizard.
+      /// Never lets the wizard close directly; while the download runs it only requests a cancel once.
+      /// Repeated calls do nothing until DownloadCompleted closes the wizard; once done, it closes here.
       /// </summary>
       public override bool ConfirmCancel()
       {
+         if (IsDone)
+         {
+            Step.Wizard.Close(this);
+            return false;
+         }
+
          if (_IsCanceled)
          {
             return false;
@@ -298,7 +321,7 @@ namespace Alvovio.Diag.Products
                   return;
                }
             }
-            
+            _IsSucceeded = true;
          }
          catch (Exception e)
          {
