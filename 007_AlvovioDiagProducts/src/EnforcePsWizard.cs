@@ -72,6 +72,7 @@ namespace Alvovio.Diag.Products
       {
          WizardStepCollection wsc = Steps;
 
+         if( IsDlpInstalled )
          {
             // The database is required, and the step waits for plugins before it offers the Oracle
             // credentials.
@@ -85,6 +86,8 @@ namespace Alvovio.Diag.Products
                credentialsStep.TopSection = new Products.DLPIntroduction();
                wsc.Add( credentialsStep );
          }
+         else
+            AddStepsForDlpNotInstalled();
 
          // Scanning follows credentials, and analysis follows scanning, so the saved results come
          // from that scan.
