@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// The return value is true only when the system's OsType matches none of the listed
+        /// The return value is true only when the system's OsType matches one of the listed
         /// entries.
         /// </summary>
         private bool IsWin7OrLater()
@@ -151,7 +151,7 @@ namespace Alvovio.Diag.Products
             SdSystem    sd_sys      = DbVarClass<SdSystem>.Lookup(_Reporter.Db, App.Current.ExecutionDir);
             int         match       = valid_options.Where(os => sd_sys.OsType.Equals(os)).Count();
 
-            return match == 0;
+            return match > 0;
         }
     }
 }
