@@ -107,7 +107,7 @@ namespace Alvovio.Diag.Products
                             else
                             {
                                 // not found 0
-                                _Tests.AddTest(SdRptTbl.StatusType.AUDIT, LtString.Format("SetRegValueTo_LT", _HKLMRegValueName, "0xFF (255)", relevantRegValue));
+                                _Tests.AddTest(SdRptTbl.StatusType.AUDIT, LtString.Format("SetRegValueTo_LT", _HKLMRegValueName, _HighValue, relevantRegValue));
                             }
                             // Both inner paths end with the same Result and AUDIT status. Only the
                             // sub-test lines differ.
