@@ -82,9 +82,9 @@ namespace Alvovio.Diag.Products
         private bool IsKbInstalled(string kb)
         {
             int queryResult = MSIOsUpdates.LookupList(_Reporter.Db).Where(update => update.PatchID.Equals(kb)).Count();
-            // Requires exactly one matching record. If the same KB appears twice, this returns
-            // false.
-            return (queryResult == 1) ? true : false;
+            // Requires at least one matching record. If the same KB appears twice, this returns
+            // true.
+            return (queryResult >= 1) ? true : false;
         }
     }
 }
