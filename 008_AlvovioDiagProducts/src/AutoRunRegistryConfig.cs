@@ -488,9 +488,13 @@ namespace Alvovio.Diag.Products
                     sc = si as ScRegValue;
                     if (sc != null)
                     {
-                        // The TryLookup result is ignored, and st is used directly afterwards.
+                        // A missing record leaves the value as not collected.
                         StRegValue.TryLookup(reporter.Db, sc.Uid, out st);
-                        if (!st.IsPresent())
+                        if (st == null)
+                        {
+                            Status = StatusType.NotCollected;
+                        }
+                        else if (!st.IsPresent())
                         {
                             Status = StatusType.NotPresent;
                         }
@@ -526,7 +530,11 @@ namespace Alvovio.Diag.Products
                     {
                         StRegValue hst;
                         StRegValue.TryLookup(reporter.Db, hc.Uid, out hst);
-                        if (!hst.IsPresent())
+                        if (hst == null)
+                        {
+                            HKCUStatus = StatusType.NotCollected;
+                        }
+                        else if (!hst.IsPresent())
                         {
                             HKCUStatus = StatusType.NotPresent;
                         }
