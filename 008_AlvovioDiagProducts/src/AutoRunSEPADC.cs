@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Products
                 {
                     if (test.Status == SdRptTbl.StatusType.Warning_LT)
                     {
-                        test.Status = SdRptTbl.StatusType.UpdateFailed_LT;
+                        test.Status = SdRptTbl.StatusType.Correct_LT;
                         // Only the "create rule" advice is reworded to a "rule not present" note.
                         // Other warnings keep their text.
                         if (test.Text.Contains("AutoRunSEPADC_CreateADCDefaultAutorunRule_LT"))
