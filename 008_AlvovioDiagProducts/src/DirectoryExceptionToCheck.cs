@@ -66,10 +66,10 @@ namespace Alvovio.Diag.Products
                 if (isMatched == false && IsUserExcpetion == false) {
                     string strLocalPath = base.ExpandedValue;
                     int resultCount = 0;
-                    // The loop condition uses ||, so it stops only when no backslash remains; a
-                    // built-in match does not end the walk, and each level can add another row.
+                    // The walk stops when no backslash remains or once a built-in or user match
+                    // has been found at some level.
                     // Example: "C:\A\B" checks "C:\A", then "C:".
-                    while ((resultCount = strLocalPath.LastIndexOf(@"\")) != -1 && (isMatched == false || IsUserExcpetion == false)) {
+                    while ((resultCount = strLocalPath.LastIndexOf(@"\")) != -1 && (isMatched == false && IsUserExcpetion == false)) {
                         strLocalPath = strLocalPath.Remove(resultCount);
                         if (EPClientException.IsContainedMatch(rptExceptions.Db, strLocalPath, base.ExcType.ToString())) {
                             rptExceptions.AddTest(new RptTestSingleCol("IsSEPException", SdRptTbl.StatusType.Warning, LtString.Format("RptExceptions_Folder_ContainedMatch_LT", this.ExpandedValue)));
@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Products
                         }
                         // Compare non exact directory names 
                         // and check whether we need to check sub dirs or not.
-                        if (inPath.ToLower().IndexOf(item.DirectoryName.ToLower()) >= 0) {
+                        if (inPath.ToLower().StartsWith(item.DirectoryName.ToLower().TrimEnd('\\') + @"\", StringComparison.Ordinal)) {
                             if (SubDir) {
                                 if (item.ExcludeSubDirs) {
                                     addException = true;
