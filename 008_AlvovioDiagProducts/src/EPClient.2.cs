@@ -545,8 +545,8 @@ namespace Alvovio.Diag.Products
 				// later through Local.Read.
 				Local.Write(this);
 				SetSMCRegistryPath();
-				SetCurrentGroup();
 				SetSylinkRegistryPath();
+				SetCurrentGroup();
 				SetWizProdMode();
                 EpClientSummary.Write(Db);
 				SetRIdandRVersion();
@@ -583,6 +583,7 @@ namespace Alvovio.Diag.Products
 			SetLogDir();
 			SetAVLogDir();
 			SetLueDataDir();
+			SetAVUserLogDir();
 			SetInstallScriptsDir();
 			SetInstallDataDir();
 			SetAppDataDir();
