@@ -236,10 +236,11 @@ namespace Alvovio.Diag.Products
 					// non-ws character.
 
 					long next_pos = position;
-					// next_pos is captured before the CR/LF skip, so the entry length still counts
-					// from the first byte, including any skipped line breaks.
+					// next_pos is moved past the CR/LF skip, so the entry length counts from the
+					// first non-ws byte of the entry.
 					while( this.Peek( position ) == '\r' || this.Peek( position ) == '\n' )
 						++position;
+					next_pos = position;
 
 					uint length = this.ReadHexUint( ref position, position + 9 );
 					long limit_pos = next_pos + length;
