@@ -140,11 +140,13 @@ namespace Alvovio.Diag.Products
       : base(that)
     {
       _enable_wpp_now = that._enable_wpp_now;
+      max_filesize_value = that.max_filesize_value;
+      _log_tracelevel = that._log_tracelevel;
     }
 
     /// <summary>
-    /// WppOnly skips the registry write, so a pending value from an earlier choice is left
-    /// unwritten. Full and Disabled both write the current value.
+    /// WppOnly writes the cleared registry value, so a Full value from an earlier choice does not
+    /// stay in effect. Full and Disabled both write the current value.
     /// </summary>
     public override void Commit()
     {
@@ -154,7 +156,8 @@ namespace Alvovio.Diag.Products
           base.Commit();
           break;
         case AutoLogType.WppOnly:
-          // we don't need to perform any tasks on the registry for WppOnly
+          // WppOnly keeps the registry value cleared
+          base.Commit();
           break;
         default:
           base.Commit();
