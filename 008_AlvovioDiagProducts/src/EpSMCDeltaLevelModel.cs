@@ -75,8 +75,8 @@ namespace Alvovio.Diag.Products
                 path = System.IO.Path.Combine(path, "symdelta-" + ScEnableSepDebug.Timestamp() + ".log");
             }
 
-			// The path key has no Wow6432Node variant, unlike SmcPath.
-			_DeltaPath = new DebugRegValue("", @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Alvovio Endpoint Protection\SMC",
+			// The path is written under the same key as the level, SmcPath.
+			_DeltaPath = new DebugRegValue("", SmcPath,
                               "SymDeltaLogPath", RegValueKind.String,
                               Framework.SystemView.Host, null)
 			             {
