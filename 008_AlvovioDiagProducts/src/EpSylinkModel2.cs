@@ -158,8 +158,8 @@ namespace Alvovio.Diag.Products
                                "sylink-" + ScEnableSepDebug.Timestamp() + ".log");
       }
 
-      // This empty key is passed to the three text boxes as their registry key.
-      var DumpSylinkPath = string.Empty;
+      // The Sylink key is passed to the three text boxes as their registry key.
+      var DumpSylinkPath = SylinkKey;
 
       var controls = new List<DebugOption>
       {
@@ -314,7 +314,7 @@ namespace Alvovio.Diag.Products
         // The management client is restarted only when a level is actually being set.
         if (RegValue_SylinkLevel.Value != null && RegValue_SylinkLevel.Value != NoChange)
         {
-          string smcPath = EPClient.Local.Other32bitDirs["EPClient.Folder.SiloBaseDir"];  // will be C:\ProgramFiles\Alvovio\Alvovio Endpoint Protection\.SerSilos.0
+          string smcPath = GetSMCPath();
 
           // SymCorpUI will respawn if you stop smc so you have to stop it first.
           StartApp symcorpui = new StartApp("SymCorpUI", false);
@@ -354,7 +354,7 @@ namespace Alvovio.Diag.Products
 
         if (RegValue_SylinkLevel.Value != null && RegValue_SylinkLevel.Value != NoChange)
         {
-          string smcPath = EPClient.Local.Other32bitDirs["EPClient.Folder.SiloBaseDir"];  // will be C:\ProgramFiles\Alvovio\Alvovio Endpoint Protection\.SerSilos.0
+          string smcPath = GetSMCPath();
 
           // args here are the same as above because we just want to restart SMC
           retval.Add(new DebugExecCommand(new ScExternalCmd
