@@ -130,9 +130,9 @@ namespace Alvovio.Diag.Products
                         "GML_PriorityBlock_LT", address, httpPort, httpsPort,
                         httpsVerify, verifySig);
 
-                    // Duplicates are filtered by comparison against all rows already stored, but
-                    // the lookup uses this object's Db while the write uses scBase.Db.
-                    if (!EPClientManager.LookupAll(Db).Contains(manager))
+                    // Duplicates are filtered by comparison against all rows already stored in
+                    // the same database the write uses.
+                    if (!EPClientManager.LookupAll(scBase.Db).Contains(manager))
                     {
                         manager.Write(scBase.Db);
                     }
