@@ -118,10 +118,9 @@ namespace Alvovio.Diag.Products
                             if (nodes.Current.GetAttribute("Name", string.Empty).Contains(locat))
                             {
                                 elem = true;
-                                // Node2 is selected from the document root, not relative to the
-                                // matched node, so its first match is read; if Node2 matches
-                                // nothing, Current is not a matching node and the read fails.
-                                nodes = nav.Select(Node2);
+                                // Node2 is selected relative to the matched node (the part of
+                                // its path below Node1), and its first match is read.
+                                nodes = nodes.Current.Select(Node2.StartsWith(Node1) ? "." + Node2.Substring(Node1.Length) : Node2);
                                 nodes.MoveNext();
                                 value = nodes.Current.GetAttribute(AttributeName, string.Empty);
                             }
