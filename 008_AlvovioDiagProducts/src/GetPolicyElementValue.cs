@@ -115,9 +115,9 @@ namespace Alvovio.Diag.Products
                             if (nodes.Current.GetAttribute("Name", string.Empty).Contains(locat))
                             {
                                 elem = true;
-                                // Node2 is selected from the root, so the first Node2 in the
-                                // document is read, not one under the matched location.
-                                nodes = nav.Select(Node2);
+                                // Node2 is selected from the matched location (the part of its
+                                // path below Node1), so the value under that location is read.
+                                nodes = nodes.Current.Select(Node2.StartsWith(Node1) ? "." + Node2.Substring(Node1.Length) : Node2);
                                 nodes.MoveNext();
                                 value = nodes.Current.TypedValue.ToString();
                             }
