@@ -100,10 +100,10 @@ namespace Alvovio.Diag.Products
                 var fileVersion = new SdVersion(SdVersion.Type.FileVersion, fileInfo.Version.Version);
                 var ru5Version = new SdVersion(SdVersion.Type.FileVersion, "12.12.1.15");
 
-                // is current version newer than 12.12.1.15?
-                if (fileVersion.CompareTo(ru5Version) > 0)
+                // is current version 12.12.1.15 or newer?
+                if (fileVersion.CompareTo(ru5Version) >= 0)
                 {
-                    // the file is newer than expected
+                    // the file is the expected version or newer
                     return new List<RptTest>()
                     {
                         new RptTestSingleCol(
