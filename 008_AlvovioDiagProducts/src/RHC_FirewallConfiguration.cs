@@ -118,11 +118,12 @@ namespace Alvovio.Diag.Products
     {
       string testKey = "FirewallStatus";
 
-      WindowsFirewall1 fw = WindowsFirewall1.Lookup(Db);
+      WindowsFirewall1 fw;
       // A failed lookup is reported as disabled rather than as missing data, so _FirewallEnabled
       // stays false.
       try
       {
+        fw = WindowsFirewall1.Lookup(Db);
         if (fw.GetCurrentProfile().FirewallEnabled == true)
         {
           AddTest(new RptTestSingleCol(testKey, status: SdRptTbl.StatusType.Data, testTextKey: "EPClient_RHC_FirewallConfiguration_FirewallStatus_Enabled_LT"));
@@ -148,10 +149,11 @@ namespace Alvovio.Diag.Products
       // Stays the Unknown text when the profile type matches none of the three cases, and that
       // text is still reported.
       string Profile = "EPClient_RHC_FirewallConfiguration_FirewallProfile_Unknown_LT";
-      WindowsFirewall1 fw = WindowsFirewall1.Lookup(Db);
+      WindowsFirewall1 fw;
 
       try
       {
+        fw = WindowsFirewall1.Lookup(Db);
         switch (fw.GetCurrentProfile().Type)
         {
           case WindowsFirewall.NetFwProfileType.Domain:
