@@ -94,7 +94,7 @@ namespace Alvovio.Diag.Products
 
         public override bool IsDebugDisabled
         {
-            get { return !IsDefaultEnabled; }
+            get { return TraceLevelValue.Equals(InitialDisabledValue); }
         }
 
         public override bool RequiresReboot { get { return false; } }
