@@ -110,9 +110,14 @@ namespace Alvovio.Diag.Products
                 Sql SqlNetShare = new Sql(Db, NetworkShareTbl.ToString());
                 SqlNetShare.AddField(NetworkShareTbl.Name_LTH);
                 SqlNetShare.Where.And(NetworkShareTbl.Name_LTH, SqlWhere.Operator.Equal, ShareName);
-                // The scalar result is not inspected; the share counts as present whenever the
-                // query does not throw, and only an exception marks it missing.
+                // The share counts as present only when the query returns its name; an empty
+                // result or an exception marks it missing.
                 string oName = SqlNetShare.ExecuteScalar<string>();
+                if (string.IsNullOrEmpty(oName))
+                {
+                    test.AddTestRow(new TestRow(SdRptTbl.StatusType.BadStatus, ShareName, "NotPresent_LT"));
+                    return err;
+                }
 
                 test.AddTestRow(new TestRow(SdRptTbl.StatusType.GoodStatus, ShareName, "Present_LT"));
                 err = 0;
