@@ -97,7 +97,7 @@ namespace Alvovio.Diag.Products
             bool bIsOSPresent = IsUACOS();
 
             // Check Remote LAT and VP local group policy
-            if (bIsOSPresent == false)
+            if (bIsOSPresent)
             {
                 // Check Remote LAT and VP local group policy
                 DWordAsBoolType oReturn = CheckLATVPConfiguration();
@@ -278,9 +278,9 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception) //type not available
             {
-                // This catch reads IntValue again, so whatever failed in the try can throw again
-                // here and escape the method.
-                AddTest(new RptTestSingleCol("IsConsentPromptBehaviorAdminDefault", SdRptTbl.StatusType.NoData, LtString.Format("RPI_EPClientUACStatus_IsConsentPromptBehaviorAdminDefault_NoData_LT", ConsentPromptBehaviorAdmin.IntValue)));
+                // This catch does not read IntValue again, so the failure in the try is reported
+                // as NoData.
+                AddTest(new RptTestSingleCol("IsConsentPromptBehaviorAdminDefault", SdRptTbl.StatusType.NoData, LtString.Format("RPI_EPClientUACStatus_IsConsentPromptBehaviorAdminDefault_NoData_LT", "ConsentPromptBehaviorAdmin")));
             }
         }
     } //end rpi_EPClientUACStatus
