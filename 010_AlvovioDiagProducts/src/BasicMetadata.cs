@@ -143,8 +143,8 @@ namespace Alvovio.Diag.Products
             string objectType = (ObjectType ?? "").Replace("'", "''");
             // {1} adds the owner column only when CollectOwner is set, which moves xmlschema to
             // index 2 and owner to index 3.
-            string commandText = iEpSql.IsSqlServer ? string.Format("SELECT id, name, CONVERT(xml, CONVERT(VARBINARY(MAX), content)) xmlschema {1} FROM basic_metadata WHERE [type] = '{0}' AND DELETED = 1", objectType, owner) :
-                                                          string.Format("SELECT id, name, CONVERT(xml, CONVERT(LONG BINARY, content)) xmlschema {1} FROM basic_metadata WHERE [type] = '{0}' AND DELETED = 1", objectType, owner);
+            string commandText = iEpSql.IsSqlServer ? string.Format("SELECT id, name, CONVERT(xml, CONVERT(VARBINARY(MAX), content)) xmlschema {1} FROM basic_metadata WHERE [type] = '{0}' AND DELETED = 0", objectType, owner) :
+                                                          string.Format("SELECT id, name, CONVERT(xml, CONVERT(LONG BINARY, content)) xmlschema {1} FROM basic_metadata WHERE [type] = '{0}' AND DELETED = 0", objectType, owner);
             // The table is rebuilt on every call, so rows from a previous run are dropped.
             CreateDestTable();
 
@@ -222,10 +222,10 @@ namespace Alvovio.Diag.Products
                 int i = CollectOwner ? 3 : 2;
                 foreach (XmlDataColumn column in this.DataColumns)
                 {
-                    string default_value = null;
-                    row[i] = GetXmlData(column, xmldoc);
-                    // default_value is always null here, so any column with a LockedIf value adds
-                    // to the count whatever data was read.
+                    string default_value = GetXmlData(column, xmldoc);
+                    row[i] = default_value;
+                    // A column with a LockedIf value adds to the count when the data read differs
+                    // from that value.
                     if (column.LockedIf != null && default_value != column.LockedIf)
                         lockedCount++;
                     i++;
