@@ -256,8 +256,8 @@ namespace Alvovio.Diag.Products
             CollectProductInfo();
 			if (IsInstalled)
 			{
-                SetEdition();
                 SetMR();
+                SetEdition();
 				FindLocalProduct();
 				
 				// Must follow FindLocalProduct so the target and data folders are already filled
@@ -866,7 +866,8 @@ namespace Alvovio.Diag.Products
             {
                 Status = plugin.Status;
                 this.MajorRelease = (EPConsole.MajorRelease)DbVar.Get<int>(plugin.Db, "EPConsole.MajorRelease", (int)EPConsole.MajorRelease.SEP_12_1);
-                this.Edition = (EPConsole.Edition)DbVar.Get<int>(plugin.Db, "EPClient.Edition", (int)EPConsole.Edition.UNKNOWN);
+                string edition = DbVar.Get<string>(plugin.Db, "EPConsole.Edition", "");
+                this.Edition = edition == "EPConsole_SmallBusinessEdition_LT" ? EPConsole.Edition.SMALL_BUSINESS : (edition == "EPConsole_EnterpriseEdition_LT" ? EPConsole.Edition.ENTERPRISE : EPConsole.Edition.UNKNOWN);
                 TargetDir = ReadMappedDir(plugin, SystemView.X86ON64, "EPConsole.Folder.TargetDir");
                 DataDir = ReadMappedDir(plugin, SystemView.X86ON64, "EPConsole.Folder.DataDir");
             }
