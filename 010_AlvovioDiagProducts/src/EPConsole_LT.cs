@@ -696,11 +696,10 @@ namespace Alvovio.Diag.Products
                     // The database engine name must match "SQL Anywhere" exactly and
                     // case-sensitively. A missing setting defaults to the empty string, which
                     // never matches, so an unknown or different database yields an empty list.
-                    if (DbVar.Get(db, "EPConsole.DBUsed", string.Empty).Equals("SQL Anywhere"))
+                    if (EPConsole.Local != null && DbVar.Get(db, "EPConsole.DBUsed", string.Empty).Equals("SQL Anywhere"))
                     {
-                        // EPConsole.Local is dereferenced without the null guard that
-                        // ForThisSystem has. This property assumes the local console is already
-                        // known.
+                        // EPConsole.Local is checked for null in the condition above, as in
+                        // ForThisSystem, so the local console is known here.
                         switch (EPConsole.Local.MajorRelease)
                         {
                             case EPConsole.MajorRelease.SEP_12_1:
