@@ -103,9 +103,9 @@ namespace Alvovio.Diag.Products
                 List<EPConsoleConfigPort> configPorts = SEPM;
 
                 configPorts.Add(new EPConsoleConfigPort("scm.iis.http.port", "11.0", "IIS", "TCP", "LocalPort_LT", "Listen_LT", "System", 80, SEPMConfigPortsTbl.UseType.Used));
-                // The side and state values here ("Listen_LT", "Listen") differ from the other
-                // embedded database entries, which use "LocalPort_LT" and "Listen_LT".
-                configPorts.Add(new EPConsoleConfigPort("Sybase", "11.0", "EPCCP_SyvenorEmbeddedDb_LT", "TCP", "Listen_LT", "Listen", "dbsrv9.exe", 2638, SEPMConfigPortsTbl.UseType.Used));
+                // The side and state values here ("LocalPort_LT", "Listen_LT") match the other
+                // embedded database entries.
+                configPorts.Add(new EPConsoleConfigPort("Sybase", "11.0", "EPCCP_SyvenorEmbeddedDb_LT", "TCP", "LocalPort_LT", "Listen_LT", "dbsrv9.exe", 2638, SEPMConfigPortsTbl.UseType.Used));
                 configPorts.Add(new EPConsoleConfigPort("scm.shutdown.port", "11.0", "EPCCP_TomcatShutdown_LT", "TCP", "LocalPort_LT", "Listen_LT", "SemSvc.exe", 8005, SEPMConfigPortsTbl.UseType.Used));
                 configPorts.Add(new EPConsoleConfigPort("scm.RADIUS.port", "11.0", "EPCCP_RadiusComm_LT", "UDP", "LocalPort_LT", "Listen_LT", "w3wp.exe", 1812, SEPMConfigPortsTbl.UseType.NotUsed));
 
