@@ -211,18 +211,19 @@ namespace Alvovio.Diag.Products
         }
         void ChkConfigPort2000(SEPMConfigPort port)
         {
-            string sql = string.Format("SELECT count(*) from NetworkRowTbl WHERE Type='%s' AND %s='%s' AND State='%s'", port.PortType,   port.PortSide + "H",  port.Port, port.PortState);
+            string sql = string.Format("SELECT count(*) from NetworkRowTbl WHERE Protocol_LTH='{0}' AND {1}='{2}' AND State_LTHD='{3}'", EscapeSql(port.PortType),   port.PortSide + "H",  port.Port, EscapeSql(port.PortState));
             System.Data.DataTable data = Sql.ExecuteRows(Db, sql, DbException.Throw.On);
+            int count = (data == null || data.Rows.Count == 0) ? 0 : Convert.ToInt32(data.Rows[0][0]);
 
-            // count(*) always returns one row, so the branches here depend on row count rather
-            // than on the count value.
-            if(data == null || data.Rows.Count  == 0 )
+            // count(*) always returns one row, so the branches here depend on the count value
+            // rather than on the row count.
+            if(count == 0 )
             {
                 string info = "| " + "EPConsole_" + "RHC_ConfigPorts_Test2KNoApp_LT" + "|" + "|" + port.PortName + "|" + port.Port+ "|" + port.PortState;
                 AddTest(new RptTestSingleCol("ConfigPorts", SdRptTbl.StatusType.Error,info));
                 return;
             }       
-            if(data.Rows.Count == 1  )
+            if(count == 1  )
             {
                 string info = "| " + "EPConsole_" + "RHC_ConfigPorts_Test2KSingleApp_LT" + "|" + "|" + port.PortName + "|" + port.Port + "|" + port.PortState;
                 AddTest(new RptTestSingleCol("ConfigPorts", SdRptTbl.StatusType.Ok, info));
@@ -299,14 +300,14 @@ namespace Alvovio.Diag.Products
             {
                 IISDir dir = IISDir.LookupByRowId(Db, dirRowId);
                 IISProperty prop = dir.LookupProperty(Db, "ServerBindings", true);
-                // Bindings look like "80:" after the split, so the first segment is the port; a
-                // non-number throws and only logs.
+                // Bindings look like "80:" after the split, so the first segment is the port, or
+                // the second after an IP address; a non-number throws and only logs.
                 string[] segments = prop.Value.Split(new char[] { ':' }, System.StringSplitOptions.RemoveEmptyEntries);
                 int serverport = 0;
 
                 if (segments != null && segments.Length >= 1)
                 {
-                    serverport = int.Parse(segments[0]);
+                    serverport = int.Parse(segments.Length >= 2 && !int.TryParse(segments[0], out serverport) ? segments[1] : segments[0]);
                     if (serverport == port)
                         same = true;
                 }
@@ -343,7 +344,8 @@ namespace Alvovio.Diag.Products
                 string[] segments = prop.Value.Split(new char[] { ':' }, System.StringSplitOptions.RemoveEmptyEntries);
                 if (segments != null && segments.Length >= 1)
                 {
-                    int serverport = int.Parse(segments[0]);
+                    int serverport;
+                    serverport = int.Parse(segments.Length >= 2 && !int.TryParse(segments[0], out serverport) ? segments[1] : segments[0]);
                     if (serverport == port)
                     {
                         string test = "| " + "EPConsole_" + "RHC_ConfigPorts_TestIISSSL_LT" + "|" + dir.Path + "|" + serverport + "|";
