@@ -128,11 +128,12 @@ namespace Alvovio.Diag.Products
                     String[] strArray = IISProperty.Value.Split(new char[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
                     if (strArray != null && strArray.Length >= 1)   //changed from 2 to try catching port only vs ip:port
                     {
-                        // Only the text before the first ':' is parsed as the port, so "80" and
-                        // "80:host" both match, but an IP-first binding makes int.Parse throw and
-                        // the outer catch silently ends the whole site search, leaving no
-                        // IISWebsite test at all.
-                        int port = int.Parse(strArray[0]);
+                        // The first field is parsed as the port, so "80" and "80:host" both
+                        // match; for an IP-first binding the second field is used, and a binding
+                        // with no readable port is skipped.
+                        int port;
+                        if (!int.TryParse(strArray[0], out port) && !(strArray.Length >= 2 && int.TryParse(strArray[1], out port)))
+                            continue;
                         if (port == portConfig.Port)
                         {
                             bFound = true;
@@ -421,9 +422,9 @@ namespace Alvovio.Diag.Products
             SdSystem SdSys = DbVarClass<SdSystem>.Lookup(Db, App.Current.ExecutionDir);
             if (SdSys.OsType == SdOs.OsType.Linux)
                 return;
-            // Both calls check the same privilege name and differ only in the label shown.
+            // Checks the memory quota right and the process level token right.
             CheckPriv("SeIncreaseQuotaPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest1_LT");
-            CheckPriv("SeIncreaseQuotaPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest2_LT");
+            CheckPriv("SeAssignPrimaryTokenPrivilege", "EPConsole_RHC_IISStatus_LocalPrivTest2_LT");
         }
 
         /// <summary>
@@ -523,7 +524,7 @@ namespace Alvovio.Diag.Products
                             //anonymous allowed
                             IISProperty purename = iisVdir.LookupProperty(Db, "AnonymousUserName", false);
                             test.AddTestRow(new TestRow(SdRptTbl.StatusType.OK, strPath,
-                                "EPConsole_RHC_IISStatus_Enabled_LT", purename.Value));
+                                "EPConsole_RHC_IISStatus_Enabled_LT", purename != null ? purename.Value : ""));
                         }
                         else
                         {
@@ -662,9 +663,20 @@ namespace Alvovio.Diag.Products
                     }
 
                     IISDir iisVdir = IISDir.LookupByPath(Db, strPath);
-                    // A missing folder or ScriptMaps property makes these lines throw, and nothing
-                    // in this method catches it.
+                    // A missing folder or ScriptMaps property is reported as not found.
+                    if (iisVdir == null)
+                    {
+                        test.AddTestRow(new TestRow(SdRptTbl.StatusType.Warn, strPath,
+                            "EPConsole_RHC_IISStatus_NotFound_LT", Query));
+                        continue;
+                    }
                     IISProperty dirscriptmaps = iisVdir.LookupProperty(Db, "ScriptMaps", false);
+                    if (dirscriptmaps == null)
+                    {
+                        test.AddTestRow(new TestRow(SdRptTbl.StatusType.Warn, strPath,
+                            "EPConsole_RHC_IISStatus_NotFound_LT", Query));
+                        continue;
+                    }
                     string[] dbmaps = dirscriptmaps.GetValues();
                     bool bFound = false;
                     foreach (string val in dbmaps)
