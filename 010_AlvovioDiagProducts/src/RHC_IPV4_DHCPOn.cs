@@ -170,6 +170,7 @@ namespace Alvovio.Diag.Products
                 r.Cells.Add(new StatusCell(SdRptTbl.StatusType.NoData));
                 r.Cells.Add(new TextCell(RptInternalError));
                 RptResult.Rows.Add(r);
+                throw;
             }
 
             RptResult = testResult;
