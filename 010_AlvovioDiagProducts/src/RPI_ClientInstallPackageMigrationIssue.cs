@@ -73,6 +73,8 @@ namespace Alvovio.Diag.Products
                     foreach (long uid in configUIDs)
                     {
                         total++;
+                        try
+                        {
                         String file = TextFileCollector.GetFile(this.Db, uid, FormatType.Normal, TextFileTransform.Transform.ToUnix);
                         StringReader reader = new StringReader(file);
                         XmlReaderSettings settings = new XmlReaderSettings();
@@ -97,6 +99,9 @@ namespace Alvovio.Diag.Products
                                 count++;
                             }
                         }
+                        }
+                        catch (XmlException)
+                        { }
 
                     }
                 }
