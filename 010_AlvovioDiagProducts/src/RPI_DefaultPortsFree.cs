@@ -223,8 +223,8 @@ namespace Alvovio.Diag.Products
                     }
 
                     // When a port appears in the table more than once, each entry is compared
-                    // separately. In DefaultPortsAll, a socket on 2638 owned by dbsrv16 matches
-                    // one entry and adds Error tests for the other three.
+                    // separately. An Error is added only when no entry for that port names the
+                    // owning process.
                     foreach (PortStruct defaultPort in pArray)
                     {
                         if (defaultPort.portNumber == network.LocalPort)
@@ -257,7 +257,7 @@ namespace Alvovio.Diag.Products
                                     retVal = true;
                                 }
                             }
-                            else
+                            else if (!Array.Exists(pArray, p => p.portNumber == defaultPort.portNumber && pName.Equals(p.portApp)))
                             {
                                 AddTest(new RptTestSingleCol(
                                     "PortsFree",
