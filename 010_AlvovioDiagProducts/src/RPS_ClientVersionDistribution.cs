@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Products
                 AddScore(report, "SemSite_ServerClient.ClientVersionChart");
                 // The reason is picked from the status and the score; a score below 1.0 is treated
                 // as vulnerable.
-                if (report.Score.Status != POScore.StatusType.NoData)
+                if (report.Score.Status == POScore.StatusType.NoData)
                     report.Score.AddData(Db, "Client", new ScoreReason("Missing Data"));
                 else if (report.Score.Score < 1.0) // vulnerable
                     report.Score.AddData(Db, "Client", new ScoreReason("Vulnerable"));
