@@ -141,8 +141,8 @@ namespace Alvovio.Diag.Products
             databaseProductVersion = databaseProductVersion.Replace(".00.", ".0.");
 
             // Prefix match, so a short version like "10.0.4" matches "10.0.4000.0" (2008 Service
-            // Pack 2). An empty version matches the first entry, "2016 RTM".
-            result = _SqlServerMap.Find(p => p.Version.StartsWith(databaseProductVersion));
+            // Pack 2). An empty version matches no entry.
+            result = databaseProductVersion.Length == 0 ? null : _SqlServerMap.Find(p => p.Version.StartsWith(databaseProductVersion));
 
             if (result != null)
             {
