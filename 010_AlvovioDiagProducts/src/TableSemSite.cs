@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Products
             },
             new DbXmlPath
             {
-                XmlPath="/SemSite/SiteDBMaintenance/TransactionLogTaskSettings",
+                XmlPath="/SemSite/SiteDBMaintenance/TransactionLogTaskSettings/Schedule",
                 Attributes = new List<DbXmlAttribute>
                 {
                     new DbXmlAttribute("Enable") { PasName="DBTransSchedEnable" },
