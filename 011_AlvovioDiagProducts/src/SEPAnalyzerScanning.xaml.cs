@@ -59,6 +59,8 @@ namespace Alvovio.Diag.Products
 
         private void SEPAnalyzerScanComplete(ScanStatusData Result)
         {
+            SEPAnalyzerScan.Current.ScanComplete -= SEPAnalyzerScanComplete;
+            SEPAnalyzerScan.Current.ProgressChanged -= ScanProgressChanged;
             // ScanFinished is set before control returns to the host, which may close the window
             // straight away.
             ScanFinished = true;
