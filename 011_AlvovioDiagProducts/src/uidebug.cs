@@ -91,8 +91,7 @@ namespace Alvovio.Diag.Products
 			try
 			{
 				// An empty box leaves the registry value untouched. Text that does not fit a
-				// UInt32, such as a number above 4294967295, throws an exception other than
-				// Win32Exception, which is not caught here.
+				// UInt32, such as a number above 4294967295, is reported and not written.
 				if (string.IsNullOrEmpty(Display) == false)
 				{
 					WritableRegKey.SetValue(RegKeyStr, new RegDword(RegValueName, System.Convert.ToUInt32(Display)), _SystemView);
@@ -101,6 +100,11 @@ namespace Alvovio.Diag.Products
 			catch (System.ComponentModel.Win32Exception ex)
 			{
 				ShowError(ex);
+			}
+			catch (System.OverflowException ex)
+			{
+				System.Windows.MessageBox.Show(string.Format("Error setting registry value {0}\\{1}{2} : {3}"
+					, RegKeyStr, RegValueName, System.Environment.NewLine, ex.Message));
 			}
 		}
 
