@@ -602,13 +602,14 @@ namespace Alvovio.Diag.Products
                     }
                 }
                 // Changed on 07/12/2016 to cover TFS #741109
+                if (_AutoFixResult.Result == AutofixResult.Type.Succeeded)
                 try
                 {
                     // Autofix succeeded and set flag to done for this autofix
                     using (Db db = Globals.UserSdb.Current.OpenDb())
                     {
-                        // The done flag is written even after a cancel or an error, so IsCompleted
-                        // reads true after any run.
+                        // The done flag is written only after a successful run, so IsCompleted
+                        // reads true only then.
                         DbVar.Set(db, "Autofix_" + _AutofixId, true, new ObjectName());
                     }
                 }
