@@ -242,7 +242,7 @@ namespace Alvovio.Diag.Products
 
             DriverStats stats = GetDriverStats( tests );
 
-            if( stats.NotPresent == 0 && stats.Total == stats.Stopped && stats.Total == stats.ExitCodeIs1077)
+            if( stats.Total > 0 && stats.NotPresent == 0 && stats.Total == stats.Stopped && stats.Total == stats.ExitCodeIs1077)
             {
                result.Result = "UpdateFailure_ChkDrivers_AllStoppedAndExit1077_LT";
                result.Status = SdRptTbl.StatusType.Error;
