@@ -37,6 +37,7 @@ namespace Alvovio.Diag.Products {
             // Keys are stored lower-cased, so the lookup must lower-case as well.
             if (!paths.TryGetValue("BASEDIR".ToLowerInvariant(), out basedir))
                 return;
+            basedir = ExpandProductDir("BASEDIR", paths, new Dictionary<string, string>());
             var path = Path.Combine(basedir, "Engine");
             _Selsarex.MapDir(SystemView.Global, path, MakeKeyName(Engine));
             // The Engine64 folder is mapped only on 64-bit systems.
