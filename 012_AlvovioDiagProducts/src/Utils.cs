@@ -303,6 +303,7 @@ namespace Alvovio.Diag.Products
             sql.AddField(PupTbl.UUID_LTH, this.m_sUUID);
             sql.AddField(PupTbl.ProductName_LTH, this.m_sProductName);
             sql.AddField(PupTbl.DisplayVersion_LTH, this.m_sDisplayVersion);
+            sql.AddField(PupTbl.Kblink_LTH, this.m_sKbLink);
             sql.AddField(PupTbl.InstallDate_LTH, this.m_sInstallDate);
             sql.AddField(PupTbl.InstallLocation_LTH, this.m_sInstallLocation);
             sql.AddField(PupTbl.InstallSource_LTH, this.m_sInstallSource);
@@ -405,7 +406,7 @@ namespace Alvovio.Diag.Products
         /// </summary>
         public PupWebRequest()
         {
-            // One request object is created per instance, and every retry reuses it.
+            // One request object is created per instance; each retry replaces it with a fresh copy.
             this.m_webRequest = (HttpWebRequest)WebRequest.Create("https://apps.example/vrq/extensions/pups/");
             this.m_webRequest.ContentType = "application/json;charset=UTF-8";
             this.m_webRequest.Method = "GET";
@@ -423,6 +424,14 @@ namespace Alvovio.Diag.Products
             // The count goes up before the attempt, so with MAX_RETRIES = 2 there are two attempts
             // in all. After the first failure the count is 1 and ShouldRetry returns true; after
             // the second it is 2 and ShouldRetry returns false.
+            if (this.m_nRetryCount > 0)
+            {
+                HttpWebRequest prev = this.m_webRequest;
+                this.m_webRequest = (HttpWebRequest)WebRequest.Create(prev.RequestUri);
+                this.m_webRequest.ContentType = prev.ContentType;
+                this.m_webRequest.Method = prev.Method;
+                this.m_webRequest.Timeout = prev.Timeout;
+            }
             this.m_nRetryCount ++;
             try
             {
