@@ -211,13 +211,13 @@ namespace Alvovio.Diag.Products
 
         /// <summary>
         /// Compares after normalising to full paths; invalid paths count as no match. The
-        /// comparison is case-sensitive.
+        /// comparison ignores letter case.
         /// </summary>
         private bool DirsMatch(string dir1, string dir2)
         {
             try
             {
-                return Path.GetFullPath(dir1) == Path.GetFullPath(dir2);
+                return string.Equals(Path.GetFullPath(dir1), Path.GetFullPath(dir2), StringComparison.OrdinalIgnoreCase);
             }
             catch
             {
