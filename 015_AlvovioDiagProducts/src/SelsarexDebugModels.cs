@@ -122,8 +122,8 @@ namespace Alvovio.Diag.Products
 
         public override object DisplayValue
         {
-            // This shows "True" when Value is null, i.e. when logging is off.
-            get { return (Value == null).ToString(); }
+            // This shows "True" when Value is non-null, i.e. when logging is on.
+            get { return (Value != null).ToString(); }
             set { Value = value; }
         }
 
