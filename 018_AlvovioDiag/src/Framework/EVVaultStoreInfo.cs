@@ -62,11 +62,8 @@ namespace Alvovio.Diag.Framework
             {
                 //Get the partitions from the vault store id
                 var partitions = Sql.ExecuteRows(Db, string.Format("Select rowid, * from dbo_PartitionEntry where VaultStoreEntryId = '{0}'", vaultStoreEntryIdFromQry.Replace("'", "''")));
-                // A store with no partitions returns before the add below, so even its general
-                // table is left out of the document.
-                if(partitions == null || partitions.Rows.Count <= 0)
-                    return;
-
+                // A store with no partitions keeps its general table, without partition sections.
+                if(partitions != null && partitions.Rows.Count > 0)
                 foreach(DataRow row in partitions.Rows)
                 {
                     var partitionIndexToSelect = int.Parse(row["rowid"].ToString());
