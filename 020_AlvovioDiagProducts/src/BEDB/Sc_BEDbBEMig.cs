@@ -360,7 +360,7 @@ namespace Alvovio.Diag.Products.BEDB
 
             public const string QUERY_GetMediaIDfromPDIViewbyGUID_FMT = "SELECT MediaID from MediaPDI_View WHERE MediaType = 16 AND MediaGuid ='{0}'";
 
-            public const string QUERY_GetUnSupportedJobs_FMT = "SELECT DISTINCT Jobs.JobID FROM Jobs INNER JOIN [Resource] ON [Resource].ResourceTypeID IN ({0})";
+            public const string QUERY_GetUnSupportedJobs_FMT = "SELECT DISTINCT Jobs.JobID FROM Jobs INNER JOIN BackupScriptEntries ON BackupScriptEntries.ScriptID = Jobs.ScriptID INNER JOIN [Resource] ON [Resource].ResourceID = BackupScriptEntries.ResourceID AND [Resource].ResourceTypeID IN ({0})";
 
             /// <summary>
             /// isReportJobsWithBadReports function (used in combination with the other two UnsupportedReport queries
@@ -1129,6 +1129,7 @@ namespace Alvovio.Diag.Products.BEDB
                         {
                             // Find if same server name difference is because of sequence number..If so;
                             //update the sequence number to be the max of the existing sequence number 
+                            bool bFound = false;
                             for (int x = 0; x < mig_ServerScriptList.Count; x++)
                             {
                                 // The list stores structs, so the indexer returns a copy. A
@@ -1152,8 +1153,14 @@ namespace Alvovio.Diag.Products.BEDB
                                     }
                                     // Only the first entry matching this script and server is
                                     // considered.
+                                    bFound = true;
                                     break;
                                 }
+                            }
+                            if (!bFound)
+                            {
+                                mig_ServerScriptInfo.iCounts = 1;
+                                mig_ServerScriptList.Add(mig_ServerScriptInfo);
                             }
                         }
 
@@ -1162,10 +1169,10 @@ namespace Alvovio.Diag.Products.BEDB
                         // These will have different Resource IDs to split out but should not have a server split..
                         else
                         {
-                            // Only the first distributed resource seen in the whole run seeds
-                            // mig_DistRes. Later scripts can only update entries that match their
+                            // The first distributed resource of each type in a script seeds
+                            // mig_DistRes. Later ones only update the entry that matches their
                             // own script and type.
-                            if (mig_DistRes.Count == 0)
+                            if (!mig_DistRes.Exists(d => d.sScriptID == mig_ServerScriptInfo.sOldScriptId && d.iResourceTypeID == resourceId))
                             {
                                 string FarmID = string.Empty;
                                 if (mig_IsSharePointFarm(resourceId))
