@@ -173,9 +173,10 @@ namespace Alvovio.Diag.Products
                     if (diskSize > 5497558138880)
                     {
                         // Integer division floors to whole TiB. For example, 6 TiB used gives 6 *
-                        // 10 = 60 as the threshold, compared directly against mem in bytes.
-                        if (mem < Convert.ToUInt64(diskSize / 1099511627776) * 10)
+                        // 10 = 60 GiB as the threshold, converted to bytes before comparing with mem.
+                        if (mem < Convert.ToUInt64(diskSize / 1099511627776) * 10 * 1073741824)
                         {
+                            stat = StatusType.Fail;
                             row.Cells.AddRange(new Cell[]{new StatusCell(SdRptTbl.StatusType.Fail),
                                                           new TextCell(LtString.Format(RptDiskFail, 
                                                             D.Name,diskSize,(Convert.ToUInt64(diskSize / 1099511627776) * 10)))});
