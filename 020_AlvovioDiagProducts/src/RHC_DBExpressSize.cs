@@ -231,12 +231,12 @@ namespace Alvovio.Diag.Products
                     else
                     {
                         // 10737418240 bytes is 10 GiB; the warning fires from 536870912 bytes, 512
-                        // MiB, inclusive.
+                        // MiB, below that limit, inclusive.
                         if (fileInfo.Size < 10737418240L)
                         {
                             flag = true;
                         }
-                        if (fileInfo.Size >= 536870912)
+                        if (fileInfo.Size >= 10737418240L - 536870912)
                         {
                             AddTest(new RptTestSingleCol(RptGuid, SdRptTbl.StatusType.Warn, RptWarn_2k8R2));
                         }
