@@ -370,11 +370,11 @@ namespace Alvovio.Diag.Products
             }
             else
             {
-                // The name-matched cases come first. Later ifs overwrite earlier ones, so when
-                // both ID and GUID are flagged wrong, RPT_RESET_GUID is the one used.
+                // The name-matched cases come first. When both ID and GUID are flagged wrong,
+                // RPT_NAME_FOUND is the one used.
                 if (m_bServName == true)
                 {
-                    if ((m_bPartID == false) && (m_bPartGUID == false))
+                    if ((m_bPartID == true) && (m_bPartGUID == true))
                     {
                         rslt = new RptTestSingleCol(RptGuid, StatusType.Fail, RPT_NAME_FOUND);
                     }
