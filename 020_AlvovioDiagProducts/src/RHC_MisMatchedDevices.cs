@@ -150,8 +150,8 @@ namespace Alvovio.Diag.Products
                     t.Rows.Add(R);
                 }
 
-                // The changer result overwrites the tape result, so a tape warning followed by an
-                // empty changer list ends as NOINFORMATION, and the reverse ends as WARNING.
+                // The changer result overwrites the tape result, except that a tape warning is kept
+                // when the changer list is empty; an empty tape list followed by a changer warning ends as WARNING.
                 if (Changers.Count > 0)
                 {
                     t.Rows.AddRange(MatchChangerToBEDB(Changers, out ChangersFlag));
@@ -160,9 +160,10 @@ namespace Alvovio.Diag.Products
                 }
                 else
                 {
-                    rptStatus = SdRptTbl.StatusType.NOINFORMATION;
+                    if (rptStatus != SdRptTbl.StatusType.WARNING)
+                        rptStatus = SdRptTbl.StatusType.NOINFORMATION;
                     Row R = new Row();
-                    R.Cells.Add(new StatusCell(rptStatus));
+                    R.Cells.Add(new StatusCell(SdRptTbl.StatusType.NOINFORMATION));
                     R.Cells.Add(new TextCell(RptNoInfo));
                     t.Rows.Add(R);
                 }
