@@ -222,9 +222,9 @@ namespace Alvovio.Diag.Products
             {
                 SdRptTbl.StatusType status = SdRptTbl.StatusType.Ok;
                 string description = RptFmtOK;
-                // A device is flagged when its description does not contain "unknown" in any case;
-                // a device whose description includes it counts as OK.
-                if (!currentHardware.Description.ToLower().Contains("unknown".ToLower()))
+                // A device is flagged when its description contains "unknown" in any case;
+                // a device whose description lacks it counts as OK.
+                if (currentHardware.Description.ToLower().Contains("unknown".ToLower()))
                 {
                     status = SdRptTbl.StatusType.Warn;
                     description = RptFmtErr;
