@@ -308,9 +308,8 @@ namespace Alvovio.Diag.Products
                 }
                 else
                 {
-                    // This assignment replaces the updater text built above, so only the port
-                    // message is shown in this case.
-                    ResultText = LtStringEx.Translate("57802_TECH69603_Warn_Port3257_LT");
+                    // The port message is appended after the updater text built above.
+                    ResultText = ResultText + LtStringEx.Translate("57802_TECH69603_Warn_Port3257_LT");
                 }
 
                 if (CellStatus == SdRptTbl.StatusType.Ok)
@@ -360,9 +359,9 @@ namespace Alvovio.Diag.Products
             if (InErrorCounts.IE_FFFFFFFFFFFFFFFF_OBJ_A > 0)
             {
                 string resultsBuilder = string.Empty;
-                // When the method returns true the cell is rated Error, otherwise Warning. In both
+                // When the method returns false the cell is rated Error, otherwise Warning. In both
                 // cases the per-folder listing it built becomes the cell text.
-                if (this.AreBERegFilePathsValid(out resultsBuilder))
+                if (!this.AreBERegFilePathsValid(out resultsBuilder))
                     CellStatus = SdRptTbl.StatusType.Error;
                 else
                     CellStatus = SdRptTbl.StatusType.Warning;
@@ -389,8 +388,8 @@ namespace Alvovio.Diag.Products
                 if (this.BESecurityDisabled())
                 {
                     CellStatus = SdRptTbl.StatusType.Error;
-                    // ResultText is empty after the previous reset, so += yields just this key.
-                    ResultText += "57802_TECH204272_ERR_LT";
+                    // ResultText is empty after the previous reset, so += yields just this message.
+                    ResultText += LtStringEx.Translate("57802_TECH204272_ERR_LT");
                 }
                 else
                 {
@@ -398,7 +397,7 @@ namespace Alvovio.Diag.Products
                     // Info rather than Warning. The Ok-to-Warning step below then leaves it alone.
                     if (CellStatus == SdRptTbl.StatusType.Ok)
                         CellStatus = SdRptTbl.StatusType.Info;
-                    ResultText += "57802_TECH204272_Info_LT";
+                    ResultText += LtStringEx.Translate("57802_TECH204272_Info_LT");
                 }
 
                 if (CellStatus == SdRptTbl.StatusType.Ok)
@@ -440,11 +439,11 @@ namespace Alvovio.Diag.Products
                         bResults = false;
                         // Each folder adds one line to the listing, missing or present, and the
                         // last newline is trimmed off.
-                        ResultsBuilder += string.Format("AreBERegFilePathsValid_Missing_FMT_LT", Prop.Name, sExpVal);
+                        ResultsBuilder += LtStringEx.Translate(LtString.Format("AreBERegFilePathsValid_Missing_FMT_LT", new object[] { Prop.Name, sExpVal }));
                     }
                     else
                     {
-                        ResultsBuilder += string.Format("AreBERegFilePathsValid_OK_FMT_LT", Prop.Name, sExpVal);
+                        ResultsBuilder += LtStringEx.Translate(LtString.Format("AreBERegFilePathsValid_OK_FMT_LT", new object[] { Prop.Name, sExpVal }));
                     }
 
                     ResultsBuilder += "\n";
@@ -688,91 +687,91 @@ namespace Alvovio.Diag.Products
                 bool NO_MATCH = false;
 
                 // *INTERNAL ERROR: 0xFFFFFFFF80004005, object/Context 0x10
-                if (Entry.Message.LastIndexOf("16.") > Entry.Message.IndexOf("(-2147467259)"))
+                if (Entry.Message.IndexOf("(-2147467259)") >= 0 && Entry.Message.LastIndexOf("16.") > Entry.Message.IndexOf("(-2147467259)"))
                 {
                     Results.IE_FFFFFFFF80004005_OBJ_10 = Results.IE_FFFFFFFF80004005_OBJ_10 + 1;
                     NO_MATCH = true;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFE00081E2, object/Context 0xC
-                if (Entry.Message.IndexOf("(-536837662)") < Entry.Message.LastIndexOf("12."))
+                if (Entry.Message.IndexOf("(-536837662)") >= 0 && Entry.Message.IndexOf("(-536837662)") < Entry.Message.LastIndexOf("12."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFE00081E2_OBJ_C = Results.IE_FFFFFFFFE00081E2_OBJ_C + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFE000E1CC, object/Context 0x1
-                if (Entry.Message.IndexOf("(-536813108)") < Entry.Message.LastIndexOf("1."))
+                if (Entry.Message.IndexOf("(-536813108)") >= 0 && Entry.Message.IndexOf("(-536813108)") < Entry.Message.LastIndexOf(" 1."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFE000E1CC_OBJ_1 = Results.IE_FFFFFFFFE000E1CC_OBJ_1 + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFFFFFFFEA, object/Context 0xA
-                if (Entry.Message.IndexOf("(-22)") < Entry.Message.LastIndexOf("10."))
+                if (Entry.Message.IndexOf("(-22)") >= 0 && Entry.Message.IndexOf("(-22)") < Entry.Message.LastIndexOf("10."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFFFFFFFEA_OBJ_A = Results.IE_FFFFFFFFFFFFFFEA_OBJ_A + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFFFFFFFEA, object/Context 0xB
-                if (Entry.Message.IndexOf("(-22)") < Entry.Message.LastIndexOf("11."))
+                if (Entry.Message.IndexOf("(-22)") >= 0 && Entry.Message.IndexOf("(-22)") < Entry.Message.LastIndexOf("11."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFFFFFFFEA_OBJ_B = Results.IE_FFFFFFFFFFFFFFEA_OBJ_B + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFFFFFFFF2, object/Context 0xA
-                if (Entry.Message.IndexOf("(-14)") < Entry.Message.LastIndexOf("10."))
+                if (Entry.Message.IndexOf("(-14)") >= 0 && Entry.Message.IndexOf("(-14)") < Entry.Message.LastIndexOf("10."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFFFFFFFF2_OBJ_A = Results.IE_FFFFFFFFFFFFFFF2_OBJ_A + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFFFFFFFFF, object/Context 0xA
-                if (Entry.Message.IndexOf("(-1)") < Entry.Message.LastIndexOf("10."))
+                if (Entry.Message.IndexOf("(-1)") >= 0 && Entry.Message.IndexOf("(-1)") < Entry.Message.LastIndexOf("10."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFFFFFFFFF_OBJ_A = Results.IE_FFFFFFFFFFFFFFFF_OBJ_A + 1;
                 }
 
                 // *INTERNAL ERROR: 0xFFFFFFFFFFFFFFFF, object/Context 0x33
-                if (Entry.Message.IndexOf("(-1)") < Entry.Message.LastIndexOf("51."))
+                if (Entry.Message.IndexOf("(-1)") >= 0 && Entry.Message.IndexOf("(-1)") < Entry.Message.LastIndexOf("51."))
                 {
                     NO_MATCH = true;
                     Results.IE_FFFFFFFFFFFFFFFF_OBJ_33 = Results.IE_FFFFFFFFFFFFFFFF_OBJ_33 + 1;
                 }
 
                 // *INTERNAL ERROR: 0xA, object/Context 0xD
-                if (Entry.Message.IndexOf("(10)") < Entry.Message.LastIndexOf("13."))
+                if (Entry.Message.IndexOf("(10)") >= 0 && Entry.Message.IndexOf("(10)") < Entry.Message.LastIndexOf("13."))
                 {
                     NO_MATCH = true;
                     Results.IE_A_OBJ_D = Results.IE_A_OBJ_D + 1;
                 }
 
                 // *INTERNAL ERROR: 0xD, object/Context 0xE
-                if (Entry.Message.IndexOf("(13)") < Entry.Message.LastIndexOf(" 14."))
+                if (Entry.Message.IndexOf("(13)") >= 0 && Entry.Message.IndexOf("(13)") < Entry.Message.LastIndexOf(" 14."))
                 {
                     NO_MATCH = true;
                     Results.IE_D_OBJ_E = Results.IE_D_OBJ_E + 1;
                 }
 
                 // *INTERNAL ERROR: 0x10D9, object/Context 0xFFFFFFFFFFFFFFFF
-                if (Entry.Message.IndexOf("(4313)") < Entry.Message.LastIndexOf("-1."))
+                if (Entry.Message.IndexOf("(4313)") >= 0 && Entry.Message.IndexOf("(4313)") < Entry.Message.LastIndexOf("-1."))
                 {
                     NO_MATCH = true;
                     Results.IE_10D9_OBJ_FFFFFFFFFFFFFFFF = Results.IE_10D9_OBJ_FFFFFFFFFFFFFFFF + 1;
                 }
 
                 // *INTERNAL ERROR: 0x61040001, object/Context 0xFFFFFFFFFFFFFFF5
-                if (Entry.Message.IndexOf("(1627652097)") < Entry.Message.LastIndexOf("-11."))
+                if (Entry.Message.IndexOf("(1627652097)") >= 0 && Entry.Message.IndexOf("(1627652097)") < Entry.Message.LastIndexOf("-11."))
                 {
                     NO_MATCH = true;
                     Results.IE_61040001_OBJ_FFFFFFFFFFFFFFF5 = Results.IE_61040001_OBJ_FFFFFFFFFFFFFFF5 + 1;
                 }
 
                 // *INTERNAL ERROR: 0x61040001, object/Context 0xFFFFFFFFFFFFFFFF
-                if (Entry.Message.IndexOf("(1627652097)") < Entry.Message.LastIndexOf("-1."))
+                if (Entry.Message.IndexOf("(1627652097)") >= 0 && Entry.Message.IndexOf("(1627652097)") < Entry.Message.LastIndexOf("-1."))
                 {
                     NO_MATCH = true;
                     Results.IE_61040001_OBJ_FFFFFFFFFFFFFFFF = Results.IE_61040001_OBJ_FFFFFFFFFFFFFFFF + 1;
