@@ -103,8 +103,14 @@ namespace Alvovio.Diag.Products
 
                     // Row order sets display order: the preallocation result first, then the
                     // folder result.
+                    b2dCheckFailed = false;
                     t.Rows.Add(CheckB2DForAllocateMaxSize());
                     t.Rows.Add(ValidateB2DFolderPath());
+                    if (b2dCheckFailed)
+                    {
+                        retStatus = Tables.SdRptTbl.StatusType.Fail;
+                    }
+                    AddTest(new TestResult(RptGuid, retStatus, b2dCheckFailed ? RptError : RptOK, t));
 
                 }
                 else
@@ -124,7 +130,8 @@ namespace Alvovio.Diag.Products
 				retStatus = Tables.SdRptTbl.StatusType.Error;
 				rptTest = new RptTestSingleCol(RptGuid, retStatus, RptInternalError);
 			}
-			AddTest(rptTest);
+			if (rptTest != null)
+				AddTest(rptTest);
 
             base.Status = retStatus;
             // Only Error maps to a failed command. Pass, Warn and Info all return Success.
@@ -132,6 +139,7 @@ namespace Alvovio.Diag.Products
 		}
 
         internal List<BEDB_BtoD> B2DFolders;
+        private bool b2dCheckFailed;
         internal List<BEDB_BtoD> GetB2DFolders()
         {
             return new List<BEDB_BtoD>(Tables.BEDB_BtoD.LookupList(Db));
@@ -153,6 +161,7 @@ namespace Alvovio.Diag.Products
             if (lstAllocateMaxSize.Count > 0)
             {
                 status = Tables.SdRptTbl.StatusType.Fail;
+                b2dCheckFailed = true;
                 string strDevices = string.Empty;
                 foreach (BEDB_BtoD b2d in lstAllocateMaxSize)
                 {
@@ -194,6 +203,8 @@ namespace Alvovio.Diag.Products
             missingFolder = missingFolder.TrimEnd(new char[] { '\n' });
             if (!string.IsNullOrEmpty(missingFolder))
             {
+                status = Tables.SdRptTbl.StatusType.Fail;
+                b2dCheckFailed = true;
                 rslt = LtString.Format(RptB2DFolderMissing, missingFolder);
             }
             else
