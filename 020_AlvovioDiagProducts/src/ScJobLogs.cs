@@ -22,7 +22,7 @@ namespace Alvovio.Diag.Products
 
         /// <summary>
         /// After the base collection, looks up the collected display stylesheet and, if it has
-        /// text, advances progress once per collected item before writing the HTML list view.
+        /// text, transforms each collected item to HTML before writing the HTML list view.
         /// </summary>
         protected override void PostCollect(IFileInfoCollector collector)
         {
@@ -54,6 +54,7 @@ namespace Alvovio.Diag.Products
                             App.Current.ProgressSubItem.Reset(Help.ProgressModeType.Determinate, "ProcessingJobLogs_LT", (uint)ItemUIDs.Count);
                             foreach (var xmlId in ItemUIDs)
                             {
+                                AddFile(xmlId, transform);
                                 App.Current.ProgressSubItem.Increment();
                             }
                         }
