@@ -34,10 +34,9 @@ namespace Alvovio.Diag.Products
 
         protected override void OnCreated()
         {
-            // Queries are switched on whenever the page is created, and the flag is written to
-            // VarList at once, so a saved off value is replaced even if Apply never runs.
-            EnableUMCAPIQueries = true;
-            App.Current.VarList.Add("DCSServer.RunUMCAPIs", EnableUMCAPIQueries);
+            // Queries default to on when no setting has been saved yet; the flag is only
+            // written back to VarList when Apply runs.
+            EnableUMCAPIQueries = App.Current.VarList.Get<bool>("DCSServer.RunUMCAPIs", true);
 
             // A missing setting loads as an empty string, not null.
             UMCUsername = App.Current.VarList.Get<String>("DCSServer.UMCUsername", "");
