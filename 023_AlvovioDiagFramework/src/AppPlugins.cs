@@ -88,9 +88,9 @@ namespace Alvovio.Diag.Framework
                 try
                 {
                     doc.Load(Path.Combine(_App.ExecutionDir, "plugins.xml"));
-                    // Parsing adds to _PluginListLevels without clearing it, so running Preload
-                    // and then Load on the same instance parses the file twice and adds each level
-                    // again.
+                    // Parsing adds to _PluginListLevels, so the levels from an earlier Preload on
+                    // the same instance are cleared first.
+                    _PluginListLevels.Clear();
                     for (XmlNode node = doc.DocumentElement.FirstChild; node != null; node = node.NextSibling)
                     {
                         ParseXmlNode(node);
