@@ -113,7 +113,7 @@ namespace Alvovio.Diag.Framework {
 	            Version = (dataRowCollection[0].ItemArray[1] ?? "").ToString();
                 // A matching row without an SFDC entry still fills the labels but reports
                 // NoTableEntry.
-                return ((bool?)dataRowCollection[0].ItemArray[2] ?? false) ? SfdcProduct.Result.Ok : SfdcProduct.Result.NoTableEntry;
+                return ((dataRowCollection[0].ItemArray[2] as bool?) ?? false) ? SfdcProduct.Result.Ok : SfdcProduct.Result.NoTableEntry;
 			} catch (DbException) {
 			}
 			return ReturnNotMatched(true, true);
