@@ -160,6 +160,8 @@ namespace Alvovio.Diag.Framework
                 }
             }
 
+            catch (System.Security.SecurityException) { throw; }
+            catch (OperationCanceledException) { throw; }
             catch (Exception ex)
             {
                 if (getCases != null)
@@ -354,6 +356,8 @@ namespace Alvovio.Diag.Framework
                     return new EntitlementWithProducts[0];
                 }
             }
+            catch (System.Security.SecurityException) { throw; }
+            catch (OperationCanceledException) { throw; }
             catch (Exception ex)
             {
                 if (getEntitlements != null)
