@@ -117,10 +117,12 @@ namespace Alvovio.Diag.Products
             if (string.IsNullOrEmpty(installPath.Value) == false)
             {
                 string SMPath = installPath.Value;
-                // The subfolder is appended only when the path lacks a trailing backslash. A path
-                // like "C:\X\" is mapped as is, without the subfolder.
+                // The subfolder is always appended. A separator is added only when the path lacks
+                // a trailing backslash.
                 if (SMPath.EndsWith(@"\") == false)
                     SMPath += @"\Business Accelerator - Compliance";
+                else
+                    SMPath += @"Business Accelerator - Compliance";
                 MapDir(SystemView.Orig, SMPath, "CA.InstallPath");
             }
             if (this.Status == Diag.Database.ProductStatus.Ok)
