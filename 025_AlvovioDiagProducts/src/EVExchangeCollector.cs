@@ -89,8 +89,8 @@ namespace Alvovio.Diag.Products
         /// <returns>Collection status</returns>
         public override SdCmdTbl.Status Run()
         {
-            // The status starts as an internal error and is never set to success, so a run that
-            // processes servers still returns STATUS_INTERNAL_ERROR.
+            // The status starts as an internal error and is set to success once the configured
+            // servers have been processed.
             SdCmdTbl.Status returnStatus = SdCmdTbl.Status.STATUS_INTERNAL_ERROR;
 
             try
@@ -115,6 +115,7 @@ namespace Alvovio.Diag.Products
 
 
                     }
+                    returnStatus = SdCmdTbl.Status.STATUS_EXECUTED;
                 }
                 else
                 {
@@ -300,6 +301,7 @@ namespace Alvovio.Diag.Products
             string exchangeVersionvar = string.Empty;
             string exchangeSerialNumber = string.Empty;
             string exchangeServerRole = string.Empty;
+            exchType = ExchangeServerVersionType.ExchangeUnknown;
             DirectoryEntry entry = null, forestEntry = null;
             try
             {
@@ -450,8 +452,8 @@ namespace Alvovio.Diag.Products
                 EVEXCHVar.ExchangeVersion.ExchangeServerRole = exchangeServerRole;
                 EVEXCHVar.ExchangeVersion.ExchangeType = exchType;
             }
-            // exchType is a field, so its value carries over between servers when it is not set in
-            // this call.
+            // exchType is reset at the start of each call, so a server that is not identified
+            // reports ExchangeUnknown.
             return exchType;
         }
         #endregion
