@@ -104,23 +104,18 @@ namespace Alvovio.Diag.Products
                         {
                             if (lineValue.StartsWith("[") && lineValue.EndsWith("]"))
                             {
-                                // Only a section whose bracketed name equals the requested section
-                                // exactly (case-sensitive) is remembered, and Secval is never
-                                // reset. After the first match it stays set for the rest of the
-                                // file.
-                                if (lineValue.Substring(1, lineValue.Length - 2).Equals(section))
-                                {
-                                    Secval = lineValue.Substring(1, lineValue.Length - 2);
-                                }
+                                // Secval holds the bracketed name of the current section, and each
+                                // header replaces it. Section names are compared case-sensitively.
+                                Secval = lineValue.Substring(1, lineValue.Length - 2);
                             }
                             else
                             {
                                 // The split is limited to two parts, so a value that itself
                                 // contains '=' is kept whole. For "Path=a=b" the value is "a=b".
                                 keyValue = lineValue.Split(new Char[] { '=' }, 2);
-                                // Secval only records whether a wanted section header was seen. It
-                                // never restricts which lines are matched, so a key with the given
-                                // name in any section, or before any header, can supply the value.
+                                // Secval names the section the line belongs to. Lines before any
+                                // header count as section "default", and only keys in the
+                                // requested section can supply the value.
                                 if (Secval == null)
                                 {
                                     Secval = "default";
@@ -129,7 +124,7 @@ namespace Alvovio.Diag.Products
                                 // The key is compared exactly, with no trimming or case folding.
                                 // The last matching line in the file wins because val is
                                 // overwritten on every match.
-                                if (keyValue[0].Equals(keyName))
+                                if (keyValue[0].Equals(keyName) && Secval.Equals(section))
                                 {
                                     val = keyValue[1];
                                 }
