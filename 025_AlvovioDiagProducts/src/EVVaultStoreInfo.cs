@@ -87,8 +87,8 @@ namespace Alvovio.Diag.Products
             bool is8Above = true; 
             String curVer = VSRow["SchemaVersion"].ToString();
             SdVersion actual = new SdVersion(SdVersion.Type.Dotted, curVer);
-            // A schema below 9.0 takes the older partition path, which reads columns by position.
-            SdVersion.Result VerCompareResults = actual.CompareTo("9.0");
+            // A schema below 8.0 takes the older partition path, which reads columns by position.
+            SdVersion.Result VerCompareResults = actual.CompareTo("8.0");
             if (VerCompareResults == SdVersion.Result.Less)
                 is8Above = false;
 
@@ -389,6 +389,7 @@ namespace Alvovio.Diag.Products
             // Columns are read by position: 15 for the name, 11 for the storage type, 14 for the
             // status and 13 for the location.
             SdKeyValue NameKV = new SdKeyValue("EV", Indexstr, "Vault Store Partition Name", PERow[15].ToString(), SdKeyValueTbl.Status.Info);
+            NameKV.Write(Db);
 
             SdKeyValue IdKV = new SdKeyValue("EV", Indexstr, "ID", "N/A", SdKeyValueTbl.Status.Info);
             IdKV.Write(Db);
