@@ -42,8 +42,8 @@ namespace Alvovio.Diag.Products
         /// Numbers follow the application pool identity type values, so they must not be
         /// renumbered.
         /// </summary>
-        LocalService    = 0,
-        LocalSystem     = 1,
+        LocalService    = 1,
+        LocalSystem     = 0,
         NetworkSystem   = 2,
         SpecificUser    = 3
     }
