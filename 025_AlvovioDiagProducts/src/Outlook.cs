@@ -139,11 +139,10 @@ namespace Alvovio.Diag.Products
                 }
                 else 
                 {
-                    // No braces here, so only the Warning depends on the version range. The Error
-                    // below is added on every path through this else.
+                    // The Warning is added within the version range, and the Error outside it.
                     if (EVVersion >= EVVersionType.v7 && EVVersion < EVVersionType.v12)
-                    OutlookServicePackTest.AddTest(SdRptTbl.StatusType.Warning, "OUTLOOKSERVICEPACK3_LT", TextCell.WrapType.Never);
-                    OutlookServicePackTest.AddTest(SdRptTbl.StatusType.Error, "OUTLOOKSERVICEPACK3_LT", TextCell.WrapType.Never); 
+                    { OutlookServicePackTest.AddTest(SdRptTbl.StatusType.Warning, "OUTLOOKSERVICEPACK3_LT", TextCell.WrapType.Never); }
+                    else { OutlookServicePackTest.AddTest(SdRptTbl.StatusType.Error, "OUTLOOKSERVICEPACK3_LT", TextCell.WrapType.Never); }
                 }
             }
             else if (Outlook.GetDotted(0).CompareTo("12") == 0 && SdVersion.IsResultGreaterThanOrEqual(Outlook.CompareTo("12.0.6661")) && OutlookType >= MsftOutlook.OutlookVersionType.Outlook2010RTM)
