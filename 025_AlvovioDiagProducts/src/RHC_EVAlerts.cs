@@ -412,11 +412,18 @@ namespace Alvovio.Diag.Products
 				// EV iis properties
 				SqlWhere iissqlwhere;
 				ICollection<IISDir> iislistdir;
-				// The IN list holds only an empty string, so only directories whose stored name is
-				// empty are looked up.
+				// The IN list holds the vault web application names, so only those directories are
+				// looked up.
 				iissqlwhere = new SqlWhere(IISDirTbl.Name,
 					SqlWhere.Operator.In,
-					"");
+					"EnterpriseVault",
+					"EVAnon",
+					"EnterpriseVaultDomino",
+					"MonitoringWebApp",
+					"EVBAAdmin",
+					"EVBADiscovery",
+					"EVIndexing",
+					"FSAReporting");
 				iislistdir = IISDir.LookupList(Db,iissqlwhere);
 
 				if (iislistdir == null || iislistdir.Count <= 0)
