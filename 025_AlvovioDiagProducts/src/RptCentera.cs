@@ -50,13 +50,13 @@ namespace Alvovio.Diag.Products
                             if (!string.IsNullOrEmpty(cenSvr.CenteraServerResult))
                             {
                                 // A result containing "not accessible" gives a Warning naming the
-                                // server. Any other non-empty result is reported as an Error that
+                                // server. Any other non-empty result is reported as Information that
                                 // shows the result text.
                                 if (cenSvr.CenteraServerResult.Contains("not accessible"))
                                 {
                                     tests.AddTest(SdRptTbl.StatusType.Warning, LtString.Format("EMCNOACCESS_LT", cenSvr.CenteraServer), TextCell.WrapType.Never);
                                 }
-                                else { tests.AddTest(SdRptTbl.StatusType.Error, LtString.Format("EMCACCESS_LT", cenSvr.CenteraServerResult), TextCell.WrapType.Never); }
+                                else { tests.AddTest(SdRptTbl.StatusType.Information, LtString.Format("EMCACCESS_LT", cenSvr.CenteraServerResult), TextCell.WrapType.Never); }
                             }
                             else { tests.AddTest(SdRptTbl.StatusType.Warning, LtString.Format("EMCUNKNOWN_LT", cenSvr.CenteraServer), TextCell.WrapType.Never); }
                         }
