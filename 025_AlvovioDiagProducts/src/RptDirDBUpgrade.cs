@@ -99,6 +99,7 @@ namespace Alvovio.Diag.Products
                             {
                                 dataFilemessage += LtString.GetText("DBUPGRADEDataFileSpaceWarn_LT");
                                 this.tests.AddTest(SdRptTbl.StatusType.Warning, dataFilemessage, TextCell.WrapType.ForceNoWrap);
+                                this.tests.AddTest(SdRptTbl.StatusType.Fail, LtString.Format("DBUPGRADETRANSLOGFREESPACEINFO_LT", transactionLogVolume, FormatDiskSpace(transactionLogUpgradeRequiredSize), FormatDiskSpace(freeSpaceAtTransactionLogLocation)), TextCell.WrapType.ForceNoWrap);
                             }
                             else
                             {
@@ -107,20 +108,19 @@ namespace Alvovio.Diag.Products
                                 message += LtString.Format("DBUPGRADETRANSLOGFREESPACEINFO_LT",transactionLogVolume, FormatDiskSpace(transactionLogUpgradeRequiredSize),
                                             FormatDiskSpace(freeSpaceAtTransactionLogLocation));                            
                                                   
-                                // The data file is short here, so the log message is reported as
-                                // an error. Otherwise only the log is short, and the data file
-                                // message is reported as a failure.
+                                // A short data file reports the data file message as an error,
+                                // and a short log reports the log message as a failure.
                                 if (freeSpaceAtDataFileLocation < dataFileUpgradeRequiredSize)
                                 {
-                                    this.tests.AddTest(SdRptTbl.StatusType.Error, message, TextCell.WrapType.ForceNoWrap);
+                                    this.tests.AddTest(SdRptTbl.StatusType.Error, dataFilemessage, TextCell.WrapType.ForceNoWrap);
                                 }
-                                else
+                                if (freeSpaceAtTransactionLogLocation < transactionLogUpgradeRequiredSize)
                                 {
-                                    this.tests.AddTest(SdRptTbl.StatusType.Fail, dataFilemessage, TextCell.WrapType.ForceNoWrap);
+                                    this.tests.AddTest(SdRptTbl.StatusType.Fail, message, TextCell.WrapType.ForceNoWrap);
                                 }
 
                                 //DIRECTORY DATABASE WITH SIMPLE RECOVERY MODE NEEDS MORE SPACE
-                                if ((freeSpaceAtTransactionLogLocation < transactionLogUpgradeRequiredSize) && Convert.ToUInt32(RecoveryMode) == 1)
+                                if ((freeSpaceAtTransactionLogLocation < transactionLogUpgradeRequiredSize) && Convert.ToUInt32(RecoveryMode) == 3)
                                 {
                                     message += LtString.Format("DBUPGRADETRANSFILESPACE_LT", FormatDiskSpace(transactionLogUpgradeRequiredSizeForSimpleRecoveryMode));
                                     this.tests.AddTest(SdRptTbl.StatusType.Fail, message, TextCell.WrapType.ForceNoWrap);
@@ -240,10 +240,12 @@ namespace Alvovio.Diag.Products
             catch (ManagementException ex)
             {
                 new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "CheckServerDiskSpace" + ex.Message + ex.StackTrace).Write(this.Database);
+                throw;
             }
             catch (Exception ex2)
             {
                 new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, "CheckServerDiskSpace" + ex2.Message + ex2.StackTrace).Write(this.Database);
+                throw;
             }
             return result;
         }
@@ -265,7 +267,7 @@ namespace Alvovio.Diag.Products
             GetMountPointsNameAndFreeSpace(serverName, FileLocation.Trim().Substring(0, 2), out mapPointList);
 
             string longestMountPointOnPath = string.Empty;
-            // Drive-level free space is queried only when the drive has no mount points at all.
+            // Drive-level free space is queried when no mount point on the drive holds the file.
             if (mapPointList.Count > 0)
             { 
                 foreach (KeyValuePair<string, UInt64> item in mapPointList)
@@ -285,12 +287,17 @@ namespace Alvovio.Diag.Products
 
                     }
                 }
-                // If mount points exist but none is on the path, the result stays 0 and the volume
-                // stays empty.
+                // If mount points exist but none is on the path, the file lies on the drive itself
+                // and the drive-level free space is used.
                 if (!string.IsNullOrEmpty(longestMountPointOnPath))
                 {
                     volume = longestMountPointOnPath;
                     mapPointList.TryGetValue(longestMountPointOnPath, out result);
+                }
+                else
+                {
+                    volume = FileLocation.Trim().Substring(0, 2);
+                    result = ChkDBlogAnsDiskSpace(serverName, volume);
                 }
             }
             else
@@ -397,12 +404,12 @@ namespace Alvovio.Diag.Products
         /// <returns>Required free space in bytes</returns>
         private UInt64 GetRequiredFreeSpaceForTransactionLogUpgrade(int recoveryMode, UInt64 dataSizeByte)
         {
-            // Values 2 and 3 need twice the database size. Any other value needs four times, e.g.
+            // Values 1 and 2 need twice the database size. Any other value needs four times, e.g.
             // 10 GB needs 40 GB.
             switch (recoveryMode)
             {
-                case 3: //bulk logged
-                case 2: //full
+                case 1: //full
+                case 2: //bulk logged
                     return dataSizeByte * 2;
                 default://simple
                     return dataSizeByte * 4;
@@ -410,7 +417,7 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// This is the smaller figure reported alongside a failure when the recovery mode is 1.
+        /// This is the smaller figure reported alongside a failure when the recovery mode is 3.
         /// </summary>
         private UInt64 GetRequiredFreeSpaceForTransactionLogUpgradeWithSimpleRecoveryMode(UInt64 dataSizeBytes)
         {
@@ -448,8 +455,9 @@ namespace Alvovio.Diag.Products
             if (Mgn == 9)
                 return "Unknown";
             // The last division gives the figure in the unit of the final step, e.g. 5120 / 1024 =
-            // "5.00". Only the number is returned, without a unit.
-            dsk = (sz / (double)1024).ToString("f2");
+            // "5.00 GB". The unit of that step is appended to the number.
+            string[] units = new string[] { "KB", "MB", "GB", "TB", "PB", "EB", "ZB", "YB", "RB" };
+            dsk = (sz / (double)1024).ToString("f2") + " " + units[Mgn];
             return dsk;
         }
     }
