@@ -48,6 +48,7 @@ namespace Alvovio.Diag.Products
 
         public List<TestResult> RunTest()
         {
+            Counter = 0;
             try
             {
                 // With no mail server configured, both groups get the same NoKb note and are
@@ -250,8 +251,8 @@ namespace Alvovio.Diag.Products
                       LtString.Format("EXCHANGENOPERMISSION_LT", VSA, exchName), Grid.TextCell.WrapType.Wrap);
             }
 
-            // Counter is static, so the organisation check runs only once for the first server
-            // ever checked in the process. It does not reset per instance or per run.
+            // Counter is reset at the start of each run, so the organisation check runs only once
+            // per run, for the first server checked.
             if (Counter == 0)
             {
                 // Drops the first dot-separated label of the server name. For example,
