@@ -108,7 +108,7 @@ namespace Alvovio.Diag.Products
             {
                 //check for FSA clustering
                 WMIRegHelper WmiReg = new WMIRegHelper(FSServer, false);
-                if (!WmiReg.IsConnected)
+                if (WmiReg.IsConnected)
                 {
                     // A readable cluster software version value in the registry is taken as proof
                     // the software is installed. The version compare that follows does not change
@@ -503,11 +503,17 @@ namespace Alvovio.Diag.Products
                 bool bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
                 r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
 
-                // Newer installs keep Version under a Setup subkey (for example v4\Full), so that
-                // location is tried when the key itself has none.
+                // Newer installs keep Version under a Setup or Full subkey (for example v4\Full), so
+                // those locations are tried when the key itself has none.
                 if (bRes == false)
                 {
                     NDVersionSubPath = String.Format(@"{0}\{1}\Setup", actualregpath, str);
+                    bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
+                    r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
+                }
+                if (bRes == false)
+                {
+                    NDVersionSubPath = String.Format(@"{0}\{1}\Full", actualregpath, str);
                     bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
                     r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
                 }
@@ -604,14 +610,15 @@ namespace Alvovio.Diag.Products
                     IntPtr iter = ptrinfo;
                     for (int i = 0; i < entriesread; i++)
                     {
-                        info[i] = (LOCALGROUP_MEMBERS_INFO_2)Marshal.PtrToStructure(iter, typeof(LOCALGROUP_MEMBERS_INFO_2));
-                        // Moves to the next record by adding the struct size to the pointer.
-                        iter = (IntPtr)((int)iter + Marshal.SizeOf(typeof(LOCALGROUP_MEMBERS_INFO_2)));
+                        info[i].lgrmi2_sidusage = Marshal.ReadInt32(iter, IntPtr.Size);
+                        info[i].lgrmi2_domainandname = Marshal.PtrToStringUni(Marshal.ReadIntPtr(iter, 2 * IntPtr.Size));
+                        // Moves to the next record by adding the native record size to the pointer.
+                        iter = IntPtr.Add(iter, 3 * IntPtr.Size);
                         String str = info[i].lgrmi2_domainandname;
 
-                        // The match is exact and case-sensitive on "domain\name", so the user must
+                        // The match is exact apart from letter case on "domain\name", so the user must
                         // be passed in that form.
-                        if (str.CompareTo(Username) == 0)
+                        if (string.Equals(str, Username, StringComparison.OrdinalIgnoreCase))
                         {
                             FSAdmin = true;
                             break;
