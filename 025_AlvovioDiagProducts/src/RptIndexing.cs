@@ -49,9 +49,9 @@ namespace Alvovio.Diag.Products
                     , Tables.SdCmdLogTbl.EntryType.Error
                     , ((ex.InnerException ?? ex).ToString())).Write(Database);
             }
-            // The knowledge-base reference is attached only when the overall status is Pass.
+            // The knowledge-base reference is attached only when the overall status is not Pass.
             // Otherwise a plain result is returned.
-            if (tests.Status == Tables.SdRptTbl.StatusType.Pass)
+            if (tests.Status != Tables.SdRptTbl.StatusType.Pass)
             {
                 KBList = new List<RptKb>
                 {
