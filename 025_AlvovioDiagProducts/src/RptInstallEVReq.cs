@@ -1031,6 +1031,8 @@ namespace Alvovio.Diag.Products
                     {
                         //Lookup the value under Setup
                         StRegKey setupKey = StRegKey.LookupByPath(Db,@"HKEY_LOCAL_MACHINE\Software\Microsoft\NET Framework Setup\NDP\" + subkey.Name + "\\Setup", SystemView.Native);
+                        if (setupKey == null || !setupKey.Exists) // .NET 4 keeps it under Full
+                            setupKey = StRegKey.LookupByPath(Db,@"HKEY_LOCAL_MACHINE\Software\Microsoft\NET Framework Setup\NDP\" + subkey.Name + "\\Full", SystemView.Native);
                         
                         if (setupKey != null && setupKey.Exists)
                         {                            
@@ -1040,10 +1042,9 @@ namespace Alvovio.Diag.Products
                         
                     }
 
-                    // The check is for null only, so a value object that exists but reports
-                    // Exists=false still replaces an earlier good one. The method then returns
-                    // false.
-                    if (val != null)
+                    // Only a value that exists replaces an earlier one, so a subkey without a
+                    // version keeps the earlier good value.
+                    if (val != null && val.Exists)
                     {
                         
                         Version = val;
