@@ -99,7 +99,7 @@ using Alvovio.Diag.Framework.Win;
                         }
                         else
                         {
-                            this.AddTest(new RptTestSingleCol(sTestName, StatusType.Pass, LtString.Format("DAWinInstallerVer_LT", _msiInstall.Version.ProductVersion)));
+                            this.AddTest(new RptTestSingleCol(sTestName, StatusType.Fail, LtString.Format("DAWinInstallerVer_LT", _msiInstall.Version.ProductVersion)));
                         }
                     }
                     else
@@ -288,6 +288,8 @@ using Alvovio.Diag.Framework.Win;
                     if (regvalue_version == null || !regvalue_version.Exists)
                     {
                         StRegKey setupkey = StRegKey.LookupByPath(Db, string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\NET Framework Setup\NDP\{0}\Setup",r.Name), SystemView.x64);
+                        if (setupkey == null || !setupkey.Exists) // .NET 4 keeps it under Full
+                            setupkey = StRegKey.LookupByPath(Db, string.Format(@"HKEY_LOCAL_MACHINE\Software\Microsoft\NET Framework Setup\NDP\{0}\Full",r.Name), SystemView.x64);
                         if (setupkey != null && setupkey.Exists)
                         {
                             regvalue_version = setupkey.GetValue("Version");
@@ -295,7 +297,7 @@ using Alvovio.Diag.Framework.Win;
                         }
                     }
 
-                    if (regvalue_version != null)
+                    if (regvalue_version != null && regvalue_version.Exists)
                     {
                         outversion = regvalue_version;
                         outSP = regvalue_sp;
