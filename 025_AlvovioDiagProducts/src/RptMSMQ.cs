@@ -177,8 +177,8 @@ namespace Alvovio.Diag.Products
                 try
                 {
                     // Creating a private queue is how the user's right to create queues is probed.
-                    // Only AccessDenied (Warning) and QueueExists (Failure) change the status. Any
-                    // other queue error leaves it at Pass.
+                    // AccessDenied (Warning) and QueueExists (Failure) change the status. Any
+                    // other queue error also sets Warning, as nothing was verified.
                     MessageQueue.Create(@".\Private$\EnterpriseVaultPreReqChecker");
                 }
                 catch (MessageQueueException MSMQex)
@@ -190,6 +190,10 @@ namespace Alvovio.Diag.Products
                     else if (MSMQex.MessageQueueErrorCode == MessageQueueErrorCode.QueueExists)
                     {
                         status = SdRptTbl.StatusType.Failure;
+                    }
+                    else
+                    {
+                        status = SdRptTbl.StatusType.Warning;
                     }
                 }
 
