@@ -255,9 +255,7 @@ namespace Alvovio.Diag.Products
                 // 2014 support (13.0) is not added to SQL server 
                 // Script engine. For now we can assume (13.0) as a valid SQL server 
                 // version
-                if( ver == MsftSQL.Versions.SQLServer2005 ||
-                    ver == MsftSQL.Versions.SQLServer2008 ||
-                    ver >= MsftSQL.Versions.SQLServer2014 )
+                if( ver >= MsftSQL.Versions.SQLServer2008R2 )
                 {
                     this.SqlVersionTest.AddTest( SdRptTbl.StatusType.Info, LtString.Format( "SqlVersionPass_LT", SqlDb.DataSource, versionInfo, sqlVersion, edition ), Grid.TextCell.WrapType.wrap );
                 }
@@ -265,7 +263,8 @@ namespace Alvovio.Diag.Products
                 {
                     if( ver == MsftSQL.Versions.SQLv7 ||
                         ver == MsftSQL.Versions.SQLServer2000 ||
-                        ver == MsftSQL.Versions.SQLServer2008R2 )
+                        ver == MsftSQL.Versions.SQLServer2005 ||
+                        ver == MsftSQL.Versions.SQLServer2008 )
                     {
 
                         this.SqlVersionTest.AddTest( SdRptTbl.StatusType.FYI, "SqlVersionFail_LT", Grid.TextCell.WrapType.wrap );
@@ -635,7 +634,7 @@ namespace Alvovio.Diag.Products
                     }
 
                     string QueryString = string.Format("Select VERSION from CIM_DataFile where NAME='{0}'",
-                            M6FullPath);
+                            M6FullPath.Replace("\\", "\\\\"));
 
                     if (wmiHelper.RunQuery(QueryString))
                     {
