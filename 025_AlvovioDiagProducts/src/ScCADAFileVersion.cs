@@ -81,8 +81,8 @@ namespace Alvovio.Diag.Products
                     }
                 foreach (string file in FileList)
                     {
-                    // EndsWith is case sensitive here, so ".EXE" or ".DLL" files are not listed.
-                    if (file.EndsWith(".exe") || file.EndsWith(".dll"))
+                    // Extensions are matched regardless of case, so ".EXE" or ".DLL" files are listed too.
+                    if (file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) || file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
                         {
                         // The x64 flag lets the version lookup follow the running architecture.
                         Framework.WinApi.FileSystem.VersionInfo ver = Framework.WinApi.FileSystem.GetVersionInfo(file, (App.Current.Architecture == SdOs.OsArchitecture.x64) ? true : false);
