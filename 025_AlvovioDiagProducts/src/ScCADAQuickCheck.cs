@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Data.SqlClient;
 using System.Data;
+using System.Globalization;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Tables;
 
@@ -213,13 +214,13 @@ namespace Alvovio.Diag.Products
 
             if (!string.IsNullOrEmpty(tempVersion))
             {
-                // float.Parse uses the current culture and throws on anything that is not a single
-                // number, such as a dotted multi-part version. That exception reaches Run's catch
-                // and ends the report with an Error status.
-                float tempFloat = float.Parse(tempVersion);
+                // The version is read as a single invariant-culture number. Anything else, such as
+                // a dotted multi-part version, leaves out the HashType check.
+                float tempFloat;
+                bool parsed = float.TryParse(tempVersion, NumberStyles.Float, CultureInfo.InvariantCulture, out tempFloat);
 
                 // Open bounds: 9.04 and 10.02 qualify, while 9.030, 10.010 and 11.0 do not.
-                if ((tempFloat > 9.030 && tempFloat < 9.99999) || (tempFloat > 10.010 && tempFloat < 10.99999))
+                if (parsed && ((tempFloat > 9.030 && tempFloat < 9.99999) || (tempFloat > 10.010 && tempFloat < 10.99999)))
                 {
                     SqlCollector.AppendToFile("This is a check for any non-System tblCase entries that have NULL HashType values.\\nIf any entries are seen below, please consult Technote TECH196179/ETrack 2914521.\n If any entries are seen below, please consult Technote TECH196179/ETrack 2914521.");
                     string query9x = @"SELECT CaseID, Type, CreateDate, HashType FROM tblCase WITH (NOLOCK)
@@ -275,7 +276,8 @@ namespace Alvovio.Diag.Products
                     int currentLevel = 0;
                     bool doneSearch = false;
 
-                    // Walks the levels upward from 0 and stops at the first level with no entries.
+                    // Walks the levels upward from 0 and stops at the first level with no entries,
+                    // or after as many levels as there are entries (a parent cycle never empties).
                     // The depth reported afterwards is the value currentLevel has reached at that
                     // point.
                     do
@@ -288,9 +290,10 @@ namespace Alvovio.Diag.Products
 
                             if (currentLevel == 0)
                             {
-                                // At level 0 the entries just bumped to 1 are set back to 0.
+                                // At level 0 the entries whose parent is not a child case are set back to 0.
                                 foreach (TblTreeInfo info in filter)
-                                    TblTreeTable[info.index].Level = currentLevel;
+                                    if (TblTreeTable.Find(p => p.CaseID == info.ParentID) == null)
+                                        TblTreeTable[info.index].Level = currentLevel;
                             }
                             else
                             {
@@ -299,8 +302,8 @@ namespace Alvovio.Diag.Products
                                     // Looks up the parent among the child cases only, matching
                                     // ParentID against CaseID.
                                     TblTreeInfo parent = TblTreeTable.Find(p => p.CaseID == curinfo.ParentID);
-                                    if (parent.Level < currentLevel - 1)
-                                        TblTreeTable[curinfo.index].Level = currentLevel - 1;
+                                    if (parent.Level < currentLevel)
+                                        TblTreeTable[curinfo.index].Level = currentLevel;
                                 }
                             }
 
@@ -310,7 +313,7 @@ namespace Alvovio.Diag.Products
                         {
                             doneSearch = true;
                         }
-                    } while (!doneSearch);
+                    } while (!doneSearch && currentLevel <= TblTreeTable.Count);
 
                     SqlCollector.AppendToFile("Levels of nested Child CaseIDs: " + currentLevel);
 
@@ -428,9 +431,10 @@ namespace Alvovio.Diag.Products
                 {
                     foreach (DataRow row in tempLegalHoldErrorsInfo.Rows)
                     {
-                        // Int32.Parse throws when the extracted text is not a plain integer. The
-                        // exception is not caught here and ends the run in Run's catch.
-                        int legalErrorCode = Int32.Parse(row[1].ToString());
+                        // When the extracted text is not a plain integer the code is taken as 0,
+                        // which falls to the generic guidance below.
+                        int legalErrorCode;
+                        Int32.TryParse(row[1].ToString(), out legalErrorCode);
                         SqlCollector.AppendToFile(string.Format("Information for CaseID {0}, Legal Hold Error Code {1} :", row[0].ToString(), row[1].ToString()));
                         // Hex cases compare to the same decimal integer, so 0x300 matches a stored
                         // code of 768. Negative codes are matched by their signed decimal value.
@@ -694,11 +698,11 @@ DROP TABLE #Analytics";
 
             SqlCollector.AppendToFile("Determine if any items in tblIntDiscoveredItems are in such Archives");
             SqlCollector.AppendToFile("This may or may not return any results");
-            // Joined through tblVaultServers on VaultServerID.
+            // Left-joined to tblVaultServers on VaultServerID.
             SqlCollector.AppendTable(@"SELECT DISTINCT tidi.CaseID, tidi.SearchID, tidi.VaultID, tv.VaultServerID, tvs.VaultServer
                                 FROM tblIntDiscoveredItems tidi WITH (NOLOCK)
                                 JOIN tblVaults tv WITH (NOLOCK) ON tv.VaultID = tidi.VaultID
-                                JOIN tblVaultServers tvs WITH (NOLOCK) ON tvs.VaultServerID = tv.VaultServerID
+                                LEFT JOIN tblVaultServers tvs WITH (NOLOCK) ON tvs.VaultServerID = tv.VaultServerID
                                 WHERE tv.VaultServerID IS NULL");
 
             SqlCollector.AppendToFile("Check if any of these Archives have items in the Review Set");
@@ -708,7 +712,7 @@ DROP TABLE #Analytics";
             SqlCollector.AppendTable(@"SELECT DISTINCT tidi.CaseID, tidi.SearchID, tidi.VaultID, tv.VaultServerID, tvs.VaultServer
                                     FROM tblIntDiscoveredItems tidi WITH (NOLOCK)
                                     JOIN tblVaults tv WITH (NOLOCK) ON tv.VaultID = tidi.VaultID
-                                    JOIN tblVaultServers tvs WITH (NOLOCK) ON tvs.VaultServerID = tv.VaultServerID
+                                    LEFT JOIN tblVaultServers tvs WITH (NOLOCK) ON tvs.VaultServerID = tv.VaultServerID
                                     WHERE tv.VaultServerID IS NULL");
 
             SqlCollector.AppendToFile("Check tblSearchVault");
