@@ -503,7 +503,7 @@ namespace Alvovio.Diag.Products
 									}
 									else if (iSettingValue == 2)
 									{
-										StrSettingvalue = "Disable PST Import";
+										StrSettingvalue = "Re-enable silently";
 									}
 									else
 									{
