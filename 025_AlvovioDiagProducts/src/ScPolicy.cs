@@ -144,9 +144,9 @@ namespace Alvovio.Diag.Products {
             int extraValue = 0;
 
             // The value packs a character count above the thousands and flag bits in the low three
-            // digits, e.g. 200073 gives 200 characters and flags 73 (64+8+1). A value from 1000 to
-            // 1999 is not split, so its count and flags both stay 0.
-            if ((ShortcutDetail / 1000) > 1) {
+            // digits, e.g. 200073 gives 200 characters and flags 73 (64+8+1). A value of 0 or
+            // below is not split, so its count and flags both stay 0.
+            if (ShortcutDetail > 0) {
                 characterCount = ShortcutDetail / 1000;
                 extraValue = ShortcutDetail % 1000;
             }
