@@ -160,7 +160,7 @@ FROM JournalDelete jd
 JOIN Saveset ss ON ss.ArchivePointIdentity = jd.ArchivePointIdentity AND ss.IndexSeqNo = jd.ItemSeqNo
 LEFT JOIN HoldSaveset hss ON hss.SavesetIdentity = ss.SavesetIdentity
 WHERE jd.DeletionStatus = 0 AND hss.SavesetIdentity IS NULL
-AND CONVERT(nvarchar(10), jd.DeletionDate, 102) BETWEEN @DumpsterAge1 AND @DumpsterAge2
+AND CONVERT(nvarchar(10), jd.DeletionDate, 102) BETWEEN @DumpsterAge2 AND @DumpsterAge1
 SET @Delta1 = @Delta1 + 30
 SET @Delta2 = @Delta2 + 30
 IF @Delta1 >= 360 GOTO DONE1
