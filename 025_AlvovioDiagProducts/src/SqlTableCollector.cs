@@ -190,9 +190,9 @@ namespace Alvovio.Diag.Products
                                 i++;
                                 continue;
                             }
-                            // Database nulls arrive as DBNull rather than null, so they take the
-                            // quoted ToString path below.
-                            if (val == null)
+                            // Database nulls arrive as DBNull rather than null, so both are
+                            // written as an unquoted null.
+                            if (val == null || val == DBNull.Value)
                             {
                                 values.Add("null");
                                 i++;
