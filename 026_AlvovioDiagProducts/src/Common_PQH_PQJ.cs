@@ -81,10 +81,7 @@ namespace Alvovio.Diag.Products
                     WriteToFile("\n");
                     xdom.Load(ParseFileName);
                     //Start parsing for values and attributes.
-                    for (XmlNode CurrNode = xdom.FirstChild; CurrNode != null; CurrNode = CurrNode.NextSibling)
-                    {
-                        ParseNode(CurrNode);
-                    }
+                    ParseNode(xdom.FirstChild);
                     AddFileToArchive(FileToWriteTo);
                 }
             }
@@ -108,8 +105,7 @@ namespace Alvovio.Diag.Products
         {
             try
             {
-                // Walks this node and all its following siblings, recursing into children; the
-                // caller's loop over document children therefore revisits later siblings again.
+                // Walks this node and all its following siblings, recursing into children.
                 for (; CurrNode != null; CurrNode = CurrNode.NextSibling)
                 {
                     #region Node level Attributes
@@ -139,9 +135,9 @@ namespace Alvovio.Diag.Products
                                 {//if the node has 1 child, it means that the description is going to be directly under the node.
                                     if (VariantType == typeof(bool))
                                     {
-                                        // Boolean values print as True for any nonzero code and
+                                        // Boolean values print as True for any nonzero content and
                                         // False for zero; a value outside Int16 range throws.
-                                        str += Convert.ToBoolean(Convert.ToInt16((Int16)Convert.ToInt32(Attr.Value)));
+                                        str += Convert.ToBoolean(Convert.ToInt16(CurrNode.InnerText));
                                     }
                                     else
                                     {
