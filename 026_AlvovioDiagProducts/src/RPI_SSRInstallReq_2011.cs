@@ -22,7 +22,7 @@ namespace Alvovio.Diag.Products
 
         List<SupportedOsType> _SupportedOs = new List<SupportedOsType>()
             { 
-                new SupportedOsType(SdOs.OsType.Win7){MinServicePack=2},new SupportedOsType(SdOs.OsType.Win8), new SupportedOsType(SdOs.OsType.Win8_1),
+                new SupportedOsType(SdOs.OsType.Win7){MinServicePack=1},new SupportedOsType(SdOs.OsType.Win8), new SupportedOsType(SdOs.OsType.Win8_1),
                 new SupportedOsType(SdOs.OsType.Win10),new SupportedOsType(SdOs.OsType.Win2008),new SupportedOsType(SdOs.OsType.Win2008_2),
                 new SupportedOsType(SdOs.OsType.Win2012),new SupportedOsType(SdOs.OsType.Win2012_2),new SupportedOsType(SdOs.OsType.Win2016)
             };
