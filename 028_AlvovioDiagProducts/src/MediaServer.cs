@@ -184,8 +184,8 @@ namespace Alvovio.Diag.Products
                         //Complete version collection
                         var version = StRegValue.Lookup(Db, keyVer);
                         var versionValue = version.Value;
-                        if (versionValue.Split('.').Length < 4)
-                            versionValue += ".0.0";
+                        while (versionValue.Split('.').Length < 4)
+                            versionValue += ".0";
                         Version = versionValue;
                         // Installed is set only after every lookup above succeeded; any exception
                         // leaves NotInstalled because of the catch below.
