@@ -110,9 +110,13 @@ namespace Alvovio.Diag.Products
                 module = strval.Split(new string[] { "::" }, StringSplitOptions.RemoveEmptyEntries);
 
                 // A PM marker adds 12 hours, so 03:14:16.069 PM becomes 15:14:16.0690000.
-                if (AMPMStamp.ToUpper().Contains("PM"))
+                if (AMPMStamp.ToUpper().Contains("PM") && LogTime.Hours < 12)
                 {
                     LogTime = LogTime.Add(new System.TimeSpan(12, 0, 0));
+                }
+                else if (AMPMStamp.ToUpper().Contains("AM") && LogTime.Hours == 12)
+                {
+                    LogTime = LogTime.Subtract(new System.TimeSpan(12, 0, 0));
                 }
 
                 logline[0] = LogTime.ToString();
@@ -132,12 +136,11 @@ namespace Alvovio.Diag.Products
                 }
 
                 // Text before "::" is Module. After it, the first colon splits Category from
-                // Value, so any later colons cut Value short, e.g. only "localhost.localdomain" is
-                // kept.
+                // Value, and any later colons stay in Value, e.g. "localhost.localdomain: started".
                 if (module.Length > 1)
                 {
                     logline[4] = module[0].ToString().Trim();
-                    string[] modvals = module[1].Trim().Split(':');
+                    string[] modvals = module[1].Trim().Split(new char[] { ':' }, 2);
                     if (modvals.Length > 0)
                         logline[5] = modvals[0].Trim();
                     if (modvals.Length > 1)
