@@ -5,6 +5,7 @@ using Alvovio.Diag.Database;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Security.Principal;
 using System.Windows.Forms;
@@ -196,13 +197,21 @@ namespace Alvovio.Diag.Products
             }
 
             IPGlobalProperties ipGlobalProperties = IPGlobalProperties.GetIPGlobalProperties();
-            // Only active TCP connections are scanned, matched on local port; a port that is only
-            // listening without a connection is not seen here.
+            // Active TCP connections and TCP listeners are scanned, matched on local port.
             TcpConnectionInformation[] tcpConnInfoArray = ipGlobalProperties.GetActiveTcpConnections();
 
             foreach (TcpConnectionInformation tcpi in tcpConnInfoArray)
             {
                 if (tcpi.LocalEndPoint.Port == port)
+                {
+                    portAvailable = false;
+                    break;
+                }
+            }
+
+            foreach (IPEndPoint listener in ipGlobalProperties.GetActiveTcpListeners())
+            {
+                if (listener.Port == port)
                 {
                     portAvailable = false;
                     break;
@@ -413,13 +422,13 @@ namespace Alvovio.Diag.Products
                 // Only the major version before the first dot is compared. A missing value or a
                 // part that is not numeric throws and is reported as Unknown by the catch.
                 string[] structVer = keyValue.Value.Split('.');
-                // Every major version of 7 or more takes this first branch, so the middle branch
-                // (9 or more) can never be reached. Everything under 7 becomes Error.
-                if (int.Parse(structVer[0]) >= warningVersion)
+                // A major version of 9 or more is Ok, 7 or 8 is a Warning, and everything under 7
+                // becomes Error.
+                if (int.Parse(structVer[0]) >= errorVersion)
                 {
                     AddTest(new RptTestSingleCol("IEVer", StatusType.Ok, BuildLT("IEVerOk", new object[] { keyValue.Value.ToString() })));
                 }
-                else if (int.Parse(structVer[0]) >= errorVersion)
+                else if (int.Parse(structVer[0]) >= warningVersion)
                 {
                     AddTest(new RptTestSingleCol("IEVer", StatusType.Warning, BuildLT("IEVerWarning", new object[] { keyValue.Value.ToString(), warningVersion.ToString() })));
                 }
