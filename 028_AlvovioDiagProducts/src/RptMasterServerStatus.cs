@@ -134,23 +134,22 @@ namespace Alvovio.Diag.Products
                 }
                 catch (Exception e)
                 {
-                    // A failed lookup is logged and leaves bSNPInstalled false, so the chimney
-                    // check below reports Disabled with a warning.
+                    // A failed lookup is logged and leaves bSNPInstalled false.
                     Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Error, e.ToString()));
                 }
             }
 
             //check for TCPChimney decided to disable
             bTCPChimneyDisabled = false;
-            // The registry value is read only once the patch is found; without the patch the
-            // result below is always the Warning branch.
-            if (OSSupported && bSNPInstalled)
+            // The registry value is read whenever the OS is supported, whether or not the patch
+            // is found.
+            if (OSSupported)
             {
                 RegValue = StRegValue.LookupByPath(Db, "HKLM\\SYSTEM\\CurrentControlSet\\Services\\Tcpip\\Parameters", "EnableTCPChimney", SdSystem.StView);
                 // Only the exact string "1" counts; "0", other text or a missing value all take
                 // the Warning branch. The flag is named as disabled but is true when the value is
                 // 1, which is reported as Enabled.
-                bTCPChimneyDisabled = (RegValue.Value == "1") ? true : false;
+                bTCPChimneyDisabled = (RegValue != null && RegValue.Value == "1") ? true : false;
             }
            
 
