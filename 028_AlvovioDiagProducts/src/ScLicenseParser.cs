@@ -251,9 +251,17 @@ namespace Alvovio.Diag.Products
             foreach (Key key in xirObject.keys)
             {
                 // The end date is the last day of the hard end month, e.g. year 2030, month 2
-                // gives 28 Feb 2030. A month outside 1 to 12 or a year outside 1 to 9999 throws.
-                int daysInMonth = DateTime.DaysInMonth(key.hard_endyear, key.hard_endmonth);
-                curEndDate = new DateTime(key.hard_endyear, key.hard_endmonth, daysInMonth);
+                // gives 28 Feb 2030. A zero month or year marks a permanent key, which never ends.
+                // Any other month outside 1 to 12 or year outside 1 to 9999 throws.
+                if (key.hard_endyear == 0 || key.hard_endmonth == 0)
+                {
+                    curEndDate = DateTime.MaxValue;
+                }
+                else
+                {
+                    int daysInMonth = DateTime.DaysInMonth(key.hard_endyear, key.hard_endmonth);
+                    curEndDate = new DateTime(key.hard_endyear, key.hard_endmonth, daysInMonth);
+                }
 
                 if (key.hard_expired == 0)
                 {
