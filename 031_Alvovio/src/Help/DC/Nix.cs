@@ -66,8 +66,8 @@ namespace Alvovio.Help.DC
                     : new ProcessStartInfo(cmd, args);
 
                 pcsinfo.RedirectStandardOutput = true;
-                // Standard error is redirected but never read, so its text is left out of the
-                // result.
+                // Standard error is redirected and read only to be discarded, so its text is left
+                // out of the result.
                 pcsinfo.RedirectStandardError = true;
                 pcsinfo.WindowStyle = ProcessWindowStyle.Hidden;
                 // UseShellExecute must be false for the stream redirection to work; cmd is
@@ -77,6 +77,7 @@ namespace Alvovio.Help.DC
                 Process p = Process.Start(pcsinfo);
                 if (p != null)
                 {
+                    p.BeginErrorReadLine();
                     // ReadToEnd blocks until the process closes its output, and the process is not
                     // waited on or disposed here.
                     using (var output = p.StandardOutput)
@@ -127,6 +128,7 @@ namespace Alvovio.Help.DC
                 p.OutputDataReceived += OutputDataReceived;
                 p.Start();
                 p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
                 // WaitForExit with no timeout also waits for the asynchronous output to finish, so
                 // the buffer is complete before StringsOut reads it.
                 p.WaitForExit();
