@@ -31,7 +31,7 @@ namespace Alvovio.Help.DC
                 try
                 {
                     // Any failure while reading variables is swallowed and leaves the list null,
-                    // which makes the loop in Run throw.
+                    // which Run treats as no variables.
                     new GetLinuxVariables().Run(out list);
                 }
                 catch (Exception)
@@ -53,7 +53,7 @@ namespace Alvovio.Help.DC
 
             string info = "";
 
-            foreach (var item in list)
+            foreach (var item in list ?? new List<GetLinuxVariables.LinuxVarInfo>())
             {
                 tbl.Name = item.Name;
                 tbl.Value = item.Value;
