@@ -46,7 +46,7 @@ public class ScSdSystem : MultiThreadCollector
         Write();
         // This is the current local offset, including any daylight saving in effect. For UTC+2 it
         // gives 7200.
-        long offsetSeconds = (long)(DateTime.Now - DateTime.UtcNow).TotalSeconds;
+        long offsetSeconds = (long)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalSeconds;
         DbVar.Set<long>(Db, "LocalTimeSecondsOffsetFromUtc", offsetSeconds, new ObjectName());
         Sql.TransactionEnd(Db);
         return SdCmdTbl.Status.Done;
