@@ -116,7 +116,8 @@ namespace Alvovio.Diag.Os
                     while (reader.Peek() >= 0)
                     {
                         string liner = reader.ReadLine();
-                        if (liner != null && liner.StartsWith(PropertyName))
+                        if (liner != null && liner.StartsWith(PropertyName) && liner.IndexOf('=') >= 0
+                                          && liner.Substring(0, liner.IndexOf('=')).Trim().Equals(PropertyName))
                         {
                             int startpos = liner.IndexOf('=');
                             if (startpos > 0 || liner.Length < startpos + 1)
@@ -159,7 +160,7 @@ namespace Alvovio.Diag.Os
                 {
                     if (!string.IsNullOrEmpty(objLine) && objLine.StartsWith(PropertyName) && objLine.Contains("="))
                     {
-                      var  splitVariable = objLine.Split(new char[] { '=' });
+                      var  splitVariable = objLine.Split(new char[] { '=' }, 2);
                         if(splitVariable[0].Equals(PropertyName))
                         {
                             return splitVariable[1].Replace(@"\:", ":").Replace(@"\\", @"\");
@@ -210,8 +211,11 @@ namespace Alvovio.Diag.Os
                         {
                             if (!liner.StartsWith(CommectStartSequence) && liner.Contains("="))
                             {
-                                string[] splitVariable = liner.Split(new char[] { '=' });
-                                attributes.Add(splitVariable[0], splitVariable[1]);
+                                string[] splitVariable = liner.Split(new char[] { '=' }, 2);
+                                if (!attributes.ContainsKey(splitVariable[0]))
+                                {
+                                    attributes.Add(splitVariable[0], splitVariable[1]);
+                                }
 
                             }
                             
@@ -256,8 +260,11 @@ namespace Alvovio.Diag.Os
                 {
                     if (!string.IsNullOrEmpty(objLine) && !objLine.StartsWith(CommectStartSequence) && objLine.Contains("="))
                     {
-                        string[] splitVariable = objLine.Split(new char[] { '=' });
-                        attributes.Add(splitVariable[0], splitVariable[1]);
+                        string[] splitVariable = objLine.Split(new char[] { '=' }, 2);
+                        if (!attributes.ContainsKey(splitVariable[0]))
+                        {
+                            attributes.Add(splitVariable[0], splitVariable[1]);
+                        }
 
                     }
                 }
