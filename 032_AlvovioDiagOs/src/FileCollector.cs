@@ -100,7 +100,7 @@ public class FileSystem
 							continue;
 
 						// A null dir callback means subdirectories are skipped without stopping;
-						// unlike dir, the file callback has no null check here.
+						// a null file callback likewise skips files without stopping.
 						if (dir == null || dir.Invoke( path, fileInfo ))
 							continue;
 
@@ -109,7 +109,7 @@ public class FileSystem
 
 					// Directories never reach this call, because the branch above always either
 					// continues or breaks.
-					if (!file.Invoke( path, fileInfo ))
+					if (file != null && !file.Invoke( path, fileInfo ))
 						break;
 					} while (FileSystemApi.FindNextFile( hfind, out fileInfo, disable_wow64 ));
 				}
