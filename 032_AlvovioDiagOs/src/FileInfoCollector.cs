@@ -621,7 +621,11 @@ namespace Alvovio.Diag.Os
                 }
                 // The path is reserved in the map before archiving, so a later file cannot take
                 // the same name even if this add fails.
-                _Fs7zMap.Add(path_in_7z.ToLowerInvariant());
+                this._BuildFs7zMap();
+                if (null != _Fs7zMap)
+                {
+                    _Fs7zMap.Add(path_in_7z.ToLowerInvariant());
+                }
                 // Archive access is serialised across all collector instances by a static lock.
                 lock (files_zip_lock)
                 {
@@ -690,7 +694,11 @@ namespace Alvovio.Diag.Os
                         {
                             continue;
                         }
-                        _Fs7zMap.Add(path_in_7z.ToLowerInvariant());
+                        this._BuildFs7zMap();
+                        if (null != _Fs7zMap)
+                        {
+                            _Fs7zMap.Add(path_in_7z.ToLowerInvariant());
+                        }
 
                         uids.Add(f.Key);
                         native_paths.Add(native_path);
@@ -2087,12 +2095,12 @@ namespace Alvovio.Diag.Os
                 FsData dir_info;
                 path = GetCanonicalDirectoryPath(path, out dir_info, disable_wow64);
                 string native_path;
-                if (!GetNativePath(path, dir_info, out native_path))
+                if (disable_wow64 || !GetNativePath(path, dir_info, out native_path))
                 {
                     native_path = path;
                 }
                 
-                long uid = this.CollectCanonicalDirectoryInfo(path);
+                long uid = this.CollectCanonicalDirectoryInfo(native_path);
 
                 return uid;
             }
@@ -2198,11 +2206,11 @@ namespace Alvovio.Diag.Os
             FsData dir_info;
             string path = GetCanonicalDirectoryPath(orig_path, out dir_info, disable_wow64);
             string native_path;
-            if (!GetNativePath(path, dir_info, out native_path))
+            if (disable_wow64 || !GetNativePath(path, dir_info, out native_path))
             {
                 native_path = path;
             }
-            long dir_uid = CollectCanonicalDirectoryInfo(path);
+            long dir_uid = CollectCanonicalDirectoryInfo(native_path);
             FsDirectoryStats myStats = new FsDirectoryStats();
             myStats.DirectoryUID = dir_uid;
             // The same stats object is written twice. The first write holds only the top-level
