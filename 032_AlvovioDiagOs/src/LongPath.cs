@@ -1543,8 +1543,8 @@ namespace Alvovio.Diag.Os
 			// of a 32-bit application.
 			_AddWow64Redirect(_windir + @"\system32\", _windir + @"\syswow64\");
 			
-			// The sysnative alias is mapped to syswow64 as well.
-			_AddWow64Redirect(_windir + @"\sysnative\", _windir + @"\syswow64\");
+			// The sysnative alias is mapped to the native system32 folder.
+			_AddWow64Redirect(_windir + @"\sysnative\", _windir + @"\system32\");
 
 			// The same logic applies to _windir\lastgood\system32\ and
 			// _windir\lastgood\syswow64
