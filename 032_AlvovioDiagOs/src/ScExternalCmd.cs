@@ -253,9 +253,13 @@ namespace Alvovio.Diag.Os
                 a = a + @"\" + inFileName;
             }
             a = a + @"""";
-            // Collapses doubled backslashes, which also turns a leading UNC "\\\\" into a single
-            // backslash.
+            // Collapses doubled backslashes, keeping a leading UNC "\\\\" prefix intact.
+            bool isUnc = a.StartsWith(@"""\\");
             a = a.Replace(@"\\", @"\");
+            if (isUnc)
+            {
+                a = @"""\" + a.Substring(1);
+            }
             return a;
         }
         //Private Instance variables
