@@ -68,10 +68,10 @@ namespace Alvovio.Diag.Framework
         protected override void AddBeforeHeaders(System.Windows.Documents.TableRow row)
         {
             Columns.Add(CreateColumn());
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Status"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new Run("Status"))));
 
             Columns.Add(CreateColumn());
-            row.Cells.Add(new TableCell(new Paragraph(new Run("Message"))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new Run("Message"))));
         }
 
         protected override void AddBeforeValue(System.Windows.Documents.TableRow row, StRegValue value)
@@ -92,9 +92,9 @@ namespace Alvovio.Diag.Framework
                 // last value.
                 this.ElementStatus.SetColor(row);
 
-                row.Cells.Add(new TableCell(new Paragraph(new Run(this.ElementStatus.Status.ToString()))));
+                row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new Run(this.ElementStatus.Status.ToString()))));
 
-                Paragraph p = new Paragraph(new Run(msg));
+                System.Windows.Documents.Paragraph p = new System.Windows.Documents.Paragraph(new Run(msg));
                 p.TextAlignment = TextAlignment.Left;
                 row.Cells.Add(new TableCell(p));
             }
@@ -107,8 +107,8 @@ namespace Alvovio.Diag.Framework
 
         void AddEmpty(System.Windows.Documents.TableRow row)
         {
-            row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));
-            row.Cells.Add(new TableCell(new Paragraph(new Run(string.Empty))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new Run(string.Empty))));
+            row.Cells.Add(new TableCell(new System.Windows.Documents.Paragraph(new Run(string.Empty))));
         }
     }
 }
