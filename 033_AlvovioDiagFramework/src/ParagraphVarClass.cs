@@ -67,7 +67,7 @@ namespace Alvovio.Diag.Framework
                 try
                 {
                     // No list property named, so every public property of the object is listed; a
-                    // null value ends the fill silently.
+                    // null value is shown as empty text.
                     if (String.IsNullOrEmpty(this.PropertyList))
                     {
                         object varclass = SdVarClass.Lookup(d, new ObjectName(this.Source), App.Current.ExecutionDir);
@@ -76,7 +76,7 @@ namespace Alvovio.Diag.Framework
                         {
                             System.Windows.Documents.TableRow r = new System.Windows.Documents.TableRow();
                             r.Cells.Add(new TableCell(new Paragraph(new Run(pi.Name))));
-                            r.Cells.Add(new TableCell(new Paragraph(new Run(pi.GetValue(varclass, null).ToString()))));
+                            r.Cells.Add(new TableCell(new Paragraph(new Run(Convert.ToString(pi.GetValue(varclass, null))))));
                             this.RowGroups[0].Rows.Add(r);
                         }
                     }
@@ -146,10 +146,10 @@ namespace Alvovio.Diag.Framework
                             Paragraph p = new Paragraph(r);
 
                             // Handle Column Format
-                            if (this.Columns.Count > 0)
+                            if (counter < this.Columns.Count)
                             {
-                                // Alignment comes from the column at the same position; with fewer
-                                // columns than properties the index fails and the cell is skipped.
+                                // Alignment comes from the column at the same position; cells past
+                                // the last column keep the default alignment.
                                 TableColumn c = this.Columns[counter];
                                 List<DependencyProperty> listDepProp = this.GetDependencyProperties(c);
 
