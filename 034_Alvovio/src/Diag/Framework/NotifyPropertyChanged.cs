@@ -175,13 +175,14 @@ namespace Alvovio.Diag.Framework
         public void OnPropertyChanged(string propertyName)
         {
             // The dependency map is built lazily and only once there are subscribers.
-            if (_property_changed != null) // if no subscribers, then there is nothing to do!
+            PropertyChangedEventHandler handler = _property_changed;
+            if (handler != null) // if no subscribers, then there is nothing to do!
             {
                 // Build the dependency graph between properties the first time OnPropertyChanged is called
                 if (_dependencies == null)
                     MapDependencies();
 
-                _property_changed(this, new PropertyChangedEventArgs(propertyName));
+                handler(this, new PropertyChangedEventArgs(propertyName));
 
                 HashSet<string> properties;
                 // Each dependent is notified once, since the map is already transitive;
@@ -189,7 +190,7 @@ namespace Alvovio.Diag.Framework
                 if (_dependencies.TryGetValue(propertyName, out properties))
                 {
                     foreach (var prop in properties)
-                        _property_changed(this, new PropertyChangedEventArgs(prop));
+                        handler(this, new PropertyChangedEventArgs(prop));
                 }
             }
         }
