@@ -48,8 +48,8 @@ namespace Alvovio.Diag.Framework
                 filter = "**/" + filter;
             }
 
-            filter.ReplaceRecursive("//", "/");
-            filter.ReplaceRecursive("/**/**/", "/**/");
+            filter = filter.ReplaceRecursive("//", "/");
+            filter = filter.ReplaceRecursive("/**/**/", "/**/");
             if (filter.StartsWith("**/**/"))
                 filter = filter.Substring(3);
 
@@ -72,7 +72,7 @@ namespace Alvovio.Diag.Framework
 		/// <exception cref="NullReferenceException">If the specified string is null.</exception>
 		public bool Matches(string s) {
             s = s.Replace('\\', '/');
-            s.ReplaceRecursive("//", "/");
+            s = s.ReplaceRecursive("//", "/");
             s = s.ToLowerInvariant();
 
             string[] s_parts = s.Split('/');
