@@ -142,7 +142,11 @@ namespace Alvovio.Diag.Framework
             lock(_queue)
             {
                 if (_queue.Count == 0)
+                {
+                    int tid = Thread.CurrentThread.ManagedThreadId;
+                    _threads.RemoveAll(t => t.ManagedThreadId == tid);
                     return null;
+                }
                 return _queue.Dequeue();
             }
         }
