@@ -32,8 +32,8 @@ namespace Alvovio.Diag.Reporting
         {
             var parentData = _PropertyInfo.GetValue(obj, null);
             // For a nested chain, each level reads from the value of the level above, so a null
-            // parent value is passed on to the child's getter.
-            return Child == null ? parentData : Child.GetValue(parentData);
+            // parent value yields null without calling the child's getter.
+            return Child == null || parentData == null ? parentData : Child.GetValue(parentData);
         }
         public void SetValue(object obj, object value)
         {
