@@ -113,7 +113,7 @@ namespace Alvovio.Help
          SqlConnectionStringBuilder sqlSB = new SqlConnectionStringBuilder();
 
          sqlSB.DataSource = DataSource;
-         sqlSB.InitialCatalog = DBName;
+         sqlSB.InitialCatalog = DBName ?? string.Empty;
 
          // Integrated security is used only when both user and password are null. If only one of
          // them is given, SQL login is used, with the other left as null.
