@@ -256,10 +256,11 @@ namespace Alvovio.Help.Factory
                 try
                 {
                     allofType = GetTypeInfos(type);
-                    if (allofType == null)
+                    if (allofType == null || allofType.Count == 0)
                         ex = new InvalidOperationException
                             (string.Format("Cannot create mapped instance of {0} as concrete type not registered",
                                            type));
+                    else
                     try
                     {
                         ex = null;
@@ -290,10 +291,9 @@ namespace Alvovio.Help.Factory
             {
                 _Rwl.ReleaseReaderLock();
             }
-            // Every failure path reaches here, so callers get null for both obj and ex and cannot
-            // see why creation failed.
+            // Every failure path reaches here with ex already set, so callers get null for obj and
+            // can see why creation failed.
             obj = null;
-            ex = null;
             return false;
         }
 
