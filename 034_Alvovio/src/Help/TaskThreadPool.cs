@@ -61,8 +61,8 @@ namespace Alvovio.Help
 
 			lock (_WaitingForTasks)
 			{
-				// Pulse wakes only a thread already waiting; a worker about to wait can miss it
-				// and sleep until the next Enqueue.
+				// Pulse wakes only a thread already waiting; a worker about to wait rechecks the
+				// queue under this lock first.
 				Monitor.Pulse(_WaitingForTasks);
 			}
 		}
@@ -133,7 +133,13 @@ namespace Alvovio.Help
 				{
 					lock (_WaitingForTasks)
 					{
-						Monitor.Wait(_WaitingForTasks);
+						bool queueEmpty;
+						lock (_QueueLock)
+						{
+							queueEmpty = _Queue.Count == 0;
+						}
+						if (queueEmpty)
+							Monitor.Wait(_WaitingForTasks);
 					}
 				}
 			}
