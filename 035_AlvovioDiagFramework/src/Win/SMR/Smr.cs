@@ -66,7 +66,8 @@ namespace Alvovio.Diag.Framework.Win.SMR
             {
                 // Only S_RebootRequired sets the blocking flag. Any other non-failing code leaves
                 // the engine usable.
-                _needsReboot = _obj._vtbl.Initialize(Instance, cfg.Instance, InterfaceVersion.V4_3) == SmrReturnCode.S_RebootRequired;
+                SmrReturnCode ret = _obj._vtbl.Initialize(Instance, cfg.Instance, InterfaceVersion.V4_3).Check();
+                _needsReboot = ret == SmrReturnCode.S_RebootRequired;
                 RebootRequired = _needsReboot;
             }
         }
