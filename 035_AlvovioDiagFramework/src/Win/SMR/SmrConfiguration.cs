@@ -154,7 +154,8 @@ namespace Alvovio.Diag.Framework.Win.SMR
 
 			// The progress callback key is always set and is set again below when UserCallback
 			// exists; the second Set replaces the first value.
-			config.Set((int)Key.ProgressCallbacks, Invoke.CreateProgressCallback(progress_callback));
+			callback = new Invoke.ProgressFn(progress_callback);
+			config.Set((int)Key.ProgressCallbacks, Invoke.CreateProgressCallback(callback));
 			
 			if (ExcludedPaths.Count > 0)
 			{
@@ -261,6 +262,11 @@ namespace Alvovio.Diag.Framework.Win.SMR
 			if (TargetOS != null)
 			{
 				config.Set((int)Key.TargetOS, TargetOS);
+			}
+
+			if (CloudRepairServer != null)
+			{
+				config.Set((int)Key.CloudRepairServer, CloudRepairServer);
 			}
 
 			if (UserCallback != null)
