@@ -62,6 +62,14 @@ namespace Alvovio.Diag.Framework.Win.SMR
             return result;
         }
 
+        public static SmrReturnCode HResult<A, B, C, T>(IntPtr fn, IntPtr inst, A a, B b, C c, out T ret)
+        {
+            var args = new Arg[] { inst, Arg.Of(a), Arg.Of(b), Arg.Of(c), Arg.ByRef<T>() };
+            var result = (SmrReturnCode)CallArgs(fn, typeof(SmrReturnCode), args);
+            ret = (T)args[4].Value;
+            return result;
+        }
+
         public static SmrReturnCode HResult(IntPtr fn, IntPtr inst, ref Guid iid, out IntPtr ret)
         {
             var args = new Arg[] { inst, Arg.ByRef(iid), Arg.ByRef<IntPtr>() };

@@ -41,8 +41,8 @@ namespace Alvovio.Diag.Framework.Win.SMR
         {
             Smr.Log(inst, alg, buffer, n_bytes);
             IntPtr hash;
-            // This call passes the input bytes and length but not alg.
-            Invoke.HResult(_GetHashString, inst, buffer, n_bytes, out hash).Check();
+            // This call passes alg, the input bytes and length.
+            Invoke.HResult(_GetHashString, inst, (int)alg, buffer, n_bytes, out hash).Check();
             return hash;
         }        
     }
