@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Framework.Win.SMR
         {
             Smr.Log(inst);
             IntPtr ret;
-            Invoke.HResult(_GetFileSystemPath, inst, out ret);
+            Invoke.HResult(_GetFileSystemPath, inst, out ret).Check();
             return ret;
         }
     }
