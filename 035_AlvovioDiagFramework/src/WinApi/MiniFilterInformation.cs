@@ -329,13 +329,15 @@ namespace Alvovio.Diag.Framework.WinApi
                 {
                     nBufferSize = nBytesReturned;
                 }
-                // 16 bytes cover the four fields ending with the name offset at 12.
+                // 16 bytes cover the fields up to the name length at 12 and the first name
+                // character, which follows inline at 14.
                 if (nBufferSize >= 16)
                 {
                     MyMiniFilter.LegacyFilter = false;
                     MyMiniFilter.Frame = Marshal.ReadInt32((IntPtr)buffer, 4);
                     MyMiniFilter.InstanceCount = Marshal.ReadInt32((IntPtr)buffer, 8);
-                    MyMiniFilter.FilterName = buffer.ReadStringUniIndirect(12);
+                    int nNameLength = Math.Min(Marshal.ReadInt16((IntPtr)buffer, 12) & 0xFFFF, nBufferSize - 14);
+                    MyMiniFilter.FilterName = Marshal.PtrToStringUni(new IntPtr(((IntPtr)buffer).ToInt64() + 14), nNameLength / 2);
                 }
                 return MyMiniFilter;
             }
