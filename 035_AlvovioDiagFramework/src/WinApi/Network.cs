@@ -453,7 +453,7 @@ namespace Alvovio.Diag.Framework.WinApi
                         strLocation += Marshal.SizeOf(typeof(SESSION_INFO_502));
                     }
                 }
-                Marshal.FreeHGlobal(srvBuffer);
+                NetApiBufferFree(srvBuffer);
             } while (result == 234);
             // An empty array, never null, is returned when no sessions are read.
             return structArray; // avoids mixed use of arrays and generic lists (which would be overkill anyway)
@@ -859,7 +859,7 @@ namespace Alvovio.Diag.Framework.WinApi
         }
         public static IPEndPoint GetUdp4EndPoint(MIB_UDPROW_OWNER_PID tcpRow)
         {
-            Int32 port = ((tcpRow.localPort1 << 8) + tcpRow.localPort2 + (tcpRow.localPort3 << 24) + (tcpRow.localPort4 << 16));
+            Int32 port = ((tcpRow.localPort1 << 8) + tcpRow.localPort2);
             Int64 ipAddr = tcpRow.localAddr;
 
             return new IPEndPoint(ipAddr, port);
