@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Framework.WinApi.UrlSecurity
     }
     public enum UrlAction : int
     {
-        ActiveXScriptletRun = 0x00001201,
+        ActiveXScriptletRun = 0x00001209,
         DownloadUnsignedActiveX = 0x00001004,
         CredentialsUse = 0x00001A00
     }
