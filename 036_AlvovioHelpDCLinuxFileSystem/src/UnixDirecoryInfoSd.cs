@@ -65,6 +65,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         public UnixDirecoryInfoSd(long uid, string native_path)
             : base(new UnixDirectoryInfo(native_path))
         {
+            m_UID = uid;
             IsComplete = false;
         }
 
