@@ -286,7 +286,7 @@ namespace Alvovio.Diag.Os
 							// WALK THROUGH EACH CHILD OF THIS CHILD NODE, AND THIS CHILD NODE IS THE GUY
 							// THAT'S THE TOP OF THE STRING DATASET
 							// TRAVERSE THROUGH EACH CHILD UNTIL ALL THE STRING TAGGING IS COMPLETE
-							foreach (XmlNode child in objectPropertyFirstChild)
+							for (XmlNode child = objectPropertyFirstChild.NextSibling; child != null; child = child.NextSibling)
 							{
 								WriteToDb(Key, child.InnerText, iRowNumber, scriptCmd);
 							}
