@@ -75,6 +75,13 @@ namespace Alvovio.Diag.Products
                     Version = outlookFileVersion.Version;
                     string outlookName;
                     outlookType = GetOutlookType(Db, Version, out outlookName);
+                    if (outlookType >= OutlookVersionType.Outlook2007 && outlookType < OutlookVersionType.Outlook2010)
+                    {
+                        // The 2007 service pack is stored before the type is read again, so the
+                        // name and type reflect the current service pack.
+                        new SdProdVar(ProductShortName, "Outlook2007SP", SdProdVarTbl.ValueType.String, GetSPForOutlook2007()).Write(Db);
+                        outlookType = GetOutlookType(Db, Version, out outlookName);
+                    }
                     new SdProdVar(ProductShortName, "Outlook.Name", SdProdVarTbl.ValueType.String, outlookName).Write(Db);
                     // These checks depend on the enum order: every service pack value of a release
                     // sits between that release's base value and the next release's base value, so
@@ -91,10 +98,6 @@ namespace Alvovio.Diag.Products
                     else if (outlookType >= OutlookVersionType.Outlook2007)
                     {
                         new SdProdVar(ProductShortName, "Outlook.InPathVersion", SdProdVarTbl.ValueType.String, "12.0").Write(Db);
-                        // The 2007 service pack is stored here, yet GetOutlookType has already
-                        // read "Outlook2007SP" on the line above. So the first run on a machine,
-                        // before anything is stored, reports plain 2007.
-                        new SdProdVar(ProductShortName, "Outlook2007SP", SdProdVarTbl.ValueType.String, GetSPForOutlook2007()).Write(Db);
                     }
                     else if (outlookType >= OutlookVersionType.Outlook2003)
                     {
@@ -290,21 +293,21 @@ namespace Alvovio.Diag.Products
             StRegValue regStateVal14 = StRegValue.CollectValueOf(Db, OUTLOOK2010_REGKEY, "Path", view);
             StRegValue regStateVal12 = StRegValue.CollectValueOf(Db, OUTLOOK2007_REGKEY, "Path", view);
             StRegValue regStateVal11 = StRegValue.CollectValueOf(Db, OUTLOOK2003_REGKEY, "Path", view);
-            // The checks run from newest to oldest and each one overwrites the last. When several
-            // versions are registered, the oldest present path wins, so 2003 beats 2013.
+            // The checks run from newest to oldest and stop at the first present path. When several
+            // versions are registered, the newest present path wins, so 2013 beats 2003.
             if (regStateVal15.IsPresent())
             {
                 correctInstallLoc = regStateVal15.Value;
             }
-            if (regStateVal14.IsPresent())
+            else if (regStateVal14.IsPresent())
             {
                 correctInstallLoc = regStateVal14.Value;
             }
-            if (regStateVal12.IsPresent())
+            else if (regStateVal12.IsPresent())
             {
                 correctInstallLoc = regStateVal12.Value;
             }
-            if (regStateVal11.IsPresent())
+            else if (regStateVal11.IsPresent())
             {
                 correctInstallLoc = regStateVal11.Value;
             }
