@@ -175,6 +175,7 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 tmpRows.Clear();
+                AllResult = SdRptTbl.StatusType.Error;
                 var row = new Grid.Row();
                 row.Cells.Add(new Grid.StatusCell(SdRptTbl.StatusType.NoDataError)); row.Cells.Add(new Grid.TextCell("RBP_BackupRights_GroupError_LT"));
                 tmpRows.Add(row);
@@ -228,6 +229,7 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 hiddenRow = new Grid.Row();
+                AllResult = SdRptTbl.StatusType.Error;
                 hiddenRow.Cells.Add(new Grid.StatusCell(SdRptTbl.StatusType.NoDataError)); hiddenRow.Cells.Add(new Grid.TextCell("RBP_BackupRights_GAL_IntERR_LT"));
                 Log(new CmdLogEntry(new ObjectName(), TblCmdLog.EntryType.Error, e.Message + "\n" + e.StackTrace));
             }
@@ -279,6 +281,7 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 fiveRow = new Grid.Row();
+                AllResult = SdRptTbl.StatusType.Error;
                 fiveRow.Cells.Add(new Grid.StatusCell(SdRptTbl.StatusType.NoDataError)); fiveRow.Cells.Add(new Grid.TextCell("RBP_BackupRights_UserNameUnique_IntERR_LT"));
                 Log(new CmdLogEntry(new ObjectName(), TblCmdLog.EntryType.Error, e.Message + "\n" + e.StackTrace));
             }
@@ -330,6 +333,7 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 mailRow = new Grid.Row();
+                AllResult = SdRptTbl.StatusType.Error;
                 mailRow.Cells.Add(new Grid.StatusCell(SdRptTbl.StatusType.NoDataError)); mailRow.Cells.Add(new Grid.TextCell("RBP_BackupRights_HasMailbox_IntERR_LT"));
                 Log(new CmdLogEntry(new ObjectName(), TblCmdLog.EntryType.Error, e.Message + "\n" + e.StackTrace));
             }
