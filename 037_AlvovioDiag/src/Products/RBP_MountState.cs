@@ -198,6 +198,8 @@ namespace Alvovio.Diag.Products
                         serverName = String.Empty;
                         databaseName = String.Empty;
                         mountState = false;
+                        nodeNum = rowNodeNum;
+                        s = 0;
                     }
                     // nodeNum starts at zero and stays zero until the first row sets it, so the
                     // first node never triggers the reset above.
@@ -238,9 +240,10 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 // If a row cannot be read, the whole list is dropped rather than returned
-                // half-filled, so ChkMountState sees no databases at all.
+                // half-filled, and the exception is passed on to ChkMountState.
                 dbServers.Clear();
                 Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.Exception, e.StackTrace));
+                throw;
             }
             return dbServers;
         }
