@@ -365,6 +365,8 @@ namespace Alvovio.Diag.Products
                     // the new node is read.
                     if (OrderID != itemCounter && itemCounter != 0)
                     {
+                        itemCounter = OrderID;
+                        propCount = 0;
                         clearServerName = string.Empty;
                         clearDatabaseName = string.Empty;
                         lastFull = default(DateTime);
@@ -373,8 +375,8 @@ namespace Alvovio.Diag.Products
                         lastCopy = default(DateTime);
                     }
 
-                    // The first row seeds the node number being tracked; after that it only
-                    // advances when an entry is completed.
+                    // The first row seeds the node number being tracked; after that it
+                    // advances when a new node starts or an entry is completed.
                     if (itemCounter == 0)
                     {
                         itemCounter = Convert.ToInt32(results2Row[0]);
@@ -420,7 +422,7 @@ namespace Alvovio.Diag.Products
 
                     // An entry is emitted only once the server, the name and exactly the expected
                     // number of properties have been seen. A node missing any property never
-                    // produces an entry, and propCount is not reset for it.
+                    // produces an entry; propCount restarts when the next node begins.
                     if (!string.IsNullOrEmpty(clearServerName) && !string.IsNullOrEmpty(clearDatabaseName) && propCount == backupPropCount)
                     {
                         itemCounter = OrderID;
