@@ -308,6 +308,8 @@ namespace Alvovio.Diag.Products
                     {
                         Server      = string.Empty;
                         Version1    = string.Empty;
+                        LastServer  = NewServer;
+                        EntryCount  = 0;
                     }
 
                     // LastServer is zero only before the first complete pair has been added. A
@@ -334,9 +336,8 @@ namespace Alvovio.Diag.Products
                         !string.IsNullOrEmpty(Version1) && 
                         EntryCount == 2)
                     {
-                        // The counter restarts only when a pair is emitted. Any excess count from
-                        // an incomplete node carries into the next node, because the reset above
-                        // clears the strings but not EntryCount.
+                        // The counter restarts when a pair is emitted or a new node begins, so
+                        // an incomplete node does not carry its count into the next node.
                         LastServer = NewServer;
                         EntryCount = 0;
                         Version.Add(new MSEVersion(Server, MseVerToSdVersion(Version1)));
@@ -345,10 +346,11 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception e)
             {
-                // One bad row discards every server gathered so far. The caller then sees an empty
-                // list and reports PASS with no rows.
+                // One bad row discards every server gathered so far, and the exception is passed
+                // on to the caller, which reports an internal error.
                 Version.Clear();
                 Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.ERROR, e.StackTrace));
+                throw;
             }
             return Version;
         }
@@ -641,6 +643,8 @@ namespace Alvovio.Diag.Products
                         Server  = string.Empty;
                         Name    = string.Empty;
                         Backup  = false;
+                        LastServer = NewServer;
+                        EntryCount = 0;
                     }
 
                     if (LastServer == 0)
@@ -680,10 +684,11 @@ namespace Alvovio.Diag.Products
             }
             catch (Exception e)
             {
-                // On any error the partial list is discarded, and the check reports PASS with no
-                // rows.
+                // On any error the partial list is discarded, and the exception is passed on to
+                // the caller, which reports an internal error.
                 ProgressStates.Clear();
                 Log(new CmdLogEntry(new ObjectName(), SdCmdLogTbl.EntryType.ERROR, e.StackTrace));
+                throw;
             }
             return ProgressStates;
         }
