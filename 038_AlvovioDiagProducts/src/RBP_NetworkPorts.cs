@@ -388,9 +388,10 @@ namespace Alvovio.Diag.Products
                     break;
             }
 
-            // Rpt_Status is set only while it is still Healthy, so the first non-healthy level
+            // Rpt_Status is raised from Healthy, or from Degraded to Error, so the worst level
             // found is the one kept. Test_Status always takes the latest level.
-            if (Rpt_Status == SdRptTbl.StatusType.Healthy) { Rpt_Status = testLevel; }
+            if (Rpt_Status == SdRptTbl.StatusType.Healthy ||
+                (Rpt_Status == SdRptTbl.StatusType.Degraded && testLevel == SdRptTbl.StatusType.Error)) { Rpt_Status = testLevel; }
             Test_Status = testLevel;
 
             rowInfo.Cells.Add(new StatusCell(testLevel));
