@@ -101,7 +101,8 @@ namespace Alvovio.Diag.Products
             }
          
             // The added test is the provider table whether the provider was found or not. The
-            // Healthy or Error result is held only in rStatus here.
+            // Healthy or Error result is reported through Status.
+            Status = rStatus;
             AddTest(VSSErrorTest_RPT);
             return rStatus == (SdRptTbl.StatusType.Failed) ? SdCmdTbl.Status.MinFlags : SdCmdTbl.Status.Success;            
         }
