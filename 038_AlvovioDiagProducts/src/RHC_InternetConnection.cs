@@ -963,7 +963,10 @@ namespace Alvovio.Diag.Products
                 google6 = TestIpv6DnsResolution(hostInfoGoogle);
             }
             catch
-            { }
+            {
+                AddTest(new RptTestSingleCol("TestIpv4DnsResolution", SdRptTbl.StatusType.Failed,
+                    LtString.Format("Rpt_InternetConnection_NoIpv4_LT", "www.google.com")));
+            }
 
             try
             {
@@ -971,7 +974,10 @@ namespace Alvovio.Diag.Products
                 microsoft = TestIpv4DnsResolution(hostInfoMicrosoft);
             }
             catch
-            { }
+            {
+                AddTest(new RptTestSingleCol("TestIpv4DnsResolution", SdRptTbl.StatusType.Failed,
+                    LtString.Format("Rpt_InternetConnection_NoIpv4_LT", "www.microsoft.com")));
+            }
 
             try
             {
@@ -979,10 +985,13 @@ namespace Alvovio.Diag.Products
                 alvovio = TestIpv4DnsResolution(hostInfoAlvovio);
             }
             catch
-            { }
+            {
+                AddTest(new RptTestSingleCol("TestIpv4DnsResolution", SdRptTbl.StatusType.Failed,
+                    LtString.Format("Rpt_InternetConnection_NoIpv4_LT", "www.alvovio.com")));
+            }
 
             // The IPv4 DNS pass is written only when all three names resolve well; a host that
-            // throws while resolving adds no failed row of its own.
+            // throws while resolving adds a failed row naming that host.
             if (google4 && microsoft && alvovio)
             {
                 AddTest(new RptTestSingleCol("TestIpv4Dns", SdRptTbl.StatusType.Passed,
@@ -1096,10 +1105,10 @@ namespace Alvovio.Diag.Products
                     return true;
                 }
 
-                // For a url the proxy bypasses, GetProxy hands back the url itself, so the TCP
-                // connect goes straight to the web host on port 80.
+                // For a url the proxy bypasses, GetProxy hands back the url itself, so no proxy
+                // connect is tried and the connection is treated as direct.
                 var uri = proxy.GetProxy(new Uri(TestAdd));
-                if (uri == null)
+                if (uri == null || proxy.IsBypassed(new Uri(TestAdd)))
                 {
                     DebugLog.Current.Write(DebugLog.EntryType.Info, "WebProxy.GetDefaultProxy().Address is null");
                     return true;
