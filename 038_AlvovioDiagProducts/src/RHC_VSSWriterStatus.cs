@@ -55,8 +55,8 @@ namespace Alvovio.Diag.Products
 
         protected override string ReportName
         {
-            // This returns the event-errors report name, not this class's own name.
-            get { return "RHC_VSSEventErrors"; }
+            // This returns this class's own report name.
+            get { return "RHC_VSSWriterStatus"; }
         }
 
         public override string TitleForReporting
