@@ -554,7 +554,8 @@ namespace Alvovio.Diag.Products
 
                     if (_TheReport._UsingNumberOfFiles)
                     {
-                        this.ParameterList.Add(new Parameter("NumberOfLogs", _TheReport.DirStats.FileCount.ToString()));
+                        this.ParameterList.Add(_TheReport.DirStats == null ? new Parameter("NumberOfLogs", "NULL")
+                            : new Parameter("NumberOfLogs", _TheReport.DirStats.FileCount.ToString()));
                     }
 
                     if (!String.IsNullOrEmpty(_PingName))
@@ -645,8 +646,8 @@ namespace Alvovio.Diag.Products
                     && !_TheReport._UsingFileFreeSpaceRatio
                     && !_TheReport._UsingDirectoryFreeSpaceRatio)
                 {
-                    this.ParameterList.Add(new Parameter("AvailableFreeSpace",
-                        _TheReport._Drive.AvailFreeSpaceI.ToString()));
+                    this.ParameterList.Add(_TheReport._Drive == null ? new Parameter("AvailableFreeSpace", "NULL")
+                        : new Parameter("AvailableFreeSpace", _TheReport._Drive.AvailFreeSpaceI.ToString()));
                 }
             }
 
@@ -659,8 +660,8 @@ namespace Alvovio.Diag.Products
                 }
                 if (_TheReport._UsingFileFreeSpaceRatio)
                 {
-                    this.ParameterList.Add(new Parameter("AvailableFreeSpace",
-                       _TheReport._Drive.AvailFreeSpaceI.ToString()));
+                    this.ParameterList.Add(_TheReport._Drive == null ? new Parameter("AvailableFreeSpace", "NULL")
+                       : new Parameter("AvailableFreeSpace", _TheReport._Drive.AvailFreeSpaceI.ToString()));
                 }
             }
 
@@ -672,8 +673,8 @@ namespace Alvovio.Diag.Products
 
             private void PingLargestFileSize()
             {
-                this.ParameterList.Add(new Parameter("LargestFileSize",
-                    _TheReport.DirStats.LargestFileSize.ToString()));
+                this.ParameterList.Add(_TheReport.DirStats == null ? new Parameter("LargestFileSize", "NULL")
+                    : new Parameter("LargestFileSize", _TheReport.DirStats.LargestFileSize.ToString()));
             }
 
             private void PingDirectorySize()
