@@ -301,7 +301,7 @@ namespace Alvovio.Diag.Products
                 // architecture.
                 return os.Architecture;
             }
-            return null;
+            return os != null ? os.Architecture : (sd.Framework.SdOs.OsArchitecture?)null;
         }
 
         protected virtual void CheckDiskSpace ()
