@@ -254,7 +254,7 @@ namespace Alvovio.Diag.Os
             }
 
             // document properties
-            IAppHostElement docSection = tAppHostAdmin.GetAdminSection("system.webServer/defaultDocument", appPath);
+            IAppHostElement docSection = tAppHostAdmin.GetAdminSection("system.webServer/defaultDocument", fullPath);
             if (docSection != null)
             {
                 IAppHostElement files = docSection.GetElementByName("files");
