@@ -24,10 +24,10 @@ namespace Alvovio.Diag.Os
 
             x = GetPrivateProfileSection(strSectionName, pReturnedString, 32767, strIniFileName);
 
-            // The pointer is cast to a 32-bit int, so this walk assumes the address fits in 32
-            // bits.
-            int Int32ptr = pReturnedString.ToInt32();
-            int endPtr = Int32ptr + (int)x;
+            // The pointer is read as a 64-bit value, so this walk works in 32-bit and 64-bit
+            // processes.
+            long Int32ptr = pReturnedString.ToInt64();
+            long endPtr = Int32ptr + (long)x;
 
             while (Int32ptr < endPtr)
             {
