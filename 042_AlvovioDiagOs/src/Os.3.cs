@@ -129,7 +129,8 @@ namespace Alvovio.Diag.Os {
             m_action_id = row[1].ToString();
             // A null or unconvertible stored value becomes 0 and is cast to TaskActionType without
             // a range check.
-            m_action_type = (TaskActionType) SdConvert.ChangeType<int>(row[2], 0);
+            TaskActionType action_type;
+            m_action_type = Enum.TryParse(row[2].ToString(), out action_type) ? action_type : (TaskActionType) 0;
             m_target = row[3].ToString();
             m_arguments = row[4].ToString();
             m_working_directory = row[5].ToString();
