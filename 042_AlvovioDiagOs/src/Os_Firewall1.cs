@@ -418,8 +418,8 @@ namespace Alvovio.Diag.Os {
 		 */
 		private Fw1OpenPort(DataRow row)
 		{
-			// Indexes follow the columns array below, whose column 0 holds the Profile_LTHD value,
-			// not the ProfileI integer written alongside it.
+			// Indexes follow the columns array below, whose column 0 holds the ProfileI integer,
+			// not the Profile_LTHD value written alongside it.
 			this.ProfileType   = (WindowsFirewall.NetFwProfileType)SdConvert.ChangeType<int>(row[0], 0);
 			this.ServiceUID    = SdConvert.ChangeType<long>(row[1], 0);
 			this.BuiltIn       = SdConvert.ChangeType<bool>(row[2], false);
@@ -496,14 +496,14 @@ namespace Alvovio.Diag.Os {
 
 		private static Field[] columns =
 		{
-			WinFw1OpenPortsTbl.Profile_LTHD,
+			WinFw1OpenPortsTbl.ProfileI,
 			WinFw1OpenPortsTbl.ServiceId,
 			WinFw1OpenPortsTbl.BuiltIn,
 			WinFw1OpenPortsTbl.Enabled,
 			WinFw1OpenPortsTbl.IpVersionI,
 			WinFw1OpenPortsTbl.Name_LTH,
 			WinFw1OpenPortsTbl.Port,
-			WinFw1OpenPortsTbl.Protocol_LTHD,
+			WinFw1OpenPortsTbl.ProtocolI,
 			WinFw1OpenPortsTbl.RemoteAddresses_LTH,
 			WinFw1OpenPortsTbl.ScopeI,
 			WinFw1OpenPortsTbl.Scope_LTHD,
