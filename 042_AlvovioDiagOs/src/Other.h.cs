@@ -494,8 +494,8 @@ namespace Alvovio.Diag.Os
                     catch (Win32Exception winE)
                     {
                         // This one Win32 error code counts as success; every other Win32 error
-                        // gives Warning.
-                        return winE.ErrorCode == -2147467259
+                        // gives Warning. Code 2 is ERROR_FILE_NOT_FOUND: the key is already gone.
+                        return winE.NativeErrorCode == 2
                             ? SdCmdTbl.Status.Ok
                             : SdCmdTbl.Status.Warning;
                     }
@@ -620,7 +620,7 @@ namespace Alvovio.Diag.Os
                     }
                     catch (Win32Exception winE)
                     {
-                        return winE.ErrorCode == -2147467259
+                        return winE.NativeErrorCode == 2
                             ? SdCmdTbl.Status.Ok
                             : SdCmdTbl.Status.Warning;
                     }
