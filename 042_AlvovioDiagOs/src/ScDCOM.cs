@@ -39,12 +39,18 @@ namespace Alvovio.Diag.Os
             // 需要啟用交易模式，因為有做 Update(補資料)
             // 補資料目前無法透過一次 SQL 指令Update
             Sql.TransactionBegin(this.Db);
-            this.CollectDCOMProperties();
-            this.CreateView();
-            this.CollectApplicationPermission();
-            // This update runs after the rows are written, because it changes them by AppID.
-            this.UpdateDCOMProperties();
-            Sql.TransactionEnd(this.Db);
+            try
+            {
+                this.CollectDCOMProperties();
+                this.CreateView();
+                this.CollectApplicationPermission();
+                // This update runs after the rows are written, because it changes them by AppID.
+                this.UpdateDCOMProperties();
+            }
+            finally
+            {
+                Sql.TransactionEnd(this.Db);
+            }
             return SdCmdTbl.Status.Success;
         }
 
@@ -65,8 +71,8 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private void CollectDCOMProperties()
         {
-            // One DCOM row object is reused for every WMI result. A field that is null on a later
-            // object keeps the previous application's value.
+            // A fresh DCOM row object is created for every WMI result, so a field that is null
+            // stays empty for that application.
             var diagDcom = new Alvovio.Diag.Tables.DCOM();
 
             try
@@ -78,6 +84,8 @@ namespace Alvovio.Diag.Os
                 {
                     foreach (ManagementObject queryObj in collection)
                     {
+                        diagDcom = new Alvovio.Diag.Tables.DCOM();
+
                         // Set AppID
                         if (queryObj["AppID"] != null)
                         {
