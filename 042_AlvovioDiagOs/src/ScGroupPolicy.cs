@@ -78,7 +78,7 @@ namespace Alvovio.Diag.Os
             string filename = Path.Combine(App.Current.PrivateTempDir, "GPReport.html");
             WinApi.LaunchFlags flags = WinApi.LaunchFlags.WaitForProcessExit | WinApi.LaunchFlags.AllowCancel;
             string gpresult = "gpresult.exe";
-            string[] arg_list = { "/h", filename };
+            string[] arg_list = { "/h", filename, "/f" };
             // The HTML report is written by gpresult itself, so success is judged by the file, not
             // the captured output.
             WinApi.LaunchAndCaptureOutput(gpresult, arg_list, flags, null, SystemView.Sa, null, BackgroundWorker, true);
@@ -130,7 +130,7 @@ namespace Alvovio.Diag.Os
             string filename = Path.Combine(App.Current.PrivateTempDir, "GPReport.xml");
             WinApi.LaunchFlags flags = WinApi.LaunchFlags.WaitForProcessExit | WinApi.LaunchFlags.AllowCancel;
             string gpresult = "gpresult.exe";
-            string[] arg_list = { "/x", filename };
+            string[] arg_list = { "/x", filename, "/f" };
             string DataRet = WinApi.LaunchAndCaptureOutput(gpresult, arg_list, flags, null, SystemView.Sa, null, BackgroundWorker, true);
 
             CheckForCancel();
