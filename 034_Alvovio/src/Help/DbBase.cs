@@ -68,9 +68,9 @@ namespace Alvovio.Help
 
                 // The base builds the string from DbName and read_only alone. DbSql overrides Open
                 // to pass data source and credentials too.
-                DbConnection.ConnectionString = IDbFactory.ConnectionString(null, DbName, null, null, read_only);
                 if (DbConnection.State != ConnectionState.Open)
                 {
+                    DbConnection.ConnectionString = IDbFactory.ConnectionString(null, DbName, null, null, read_only);
                     DbConnection.Open();
                 }
                 DebugLog.Current.Write("Db.Open", DebugLog.EntryType.Info, String.Format("Source: {0}, Database opened.", DbName));
