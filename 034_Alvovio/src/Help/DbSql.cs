@@ -72,10 +72,11 @@ namespace Alvovio.Help
                     DbConnection = IDbFactory.CreateConnection();
 
                 String connStr = IDbFactory.ConnectionString(DataSource, DbName, UserName, Password, read_only);
-                DbConnection.ConnectionString = connStr;
-
                 if (DbConnection.State != ConnectionState.Open)
+                {
+                    DbConnection.ConnectionString = connStr;
                     DbConnection.Open();
+                }
                 DebugLog.Current.Write("Db.Open",
                     DebugLog.EntryType.Info,
                     String.Format("Source: {0}, Database opened.", DbName));
