@@ -73,6 +73,8 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private void RunParallelTasks(ObjectName source)
         {
+            lock (exceptions)
+                exceptions.Clear();
             var pool = new SymThreadPool(32);
 
             foreach (var collector in _MultiThreadCollectors)
