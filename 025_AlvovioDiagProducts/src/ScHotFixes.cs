@@ -107,8 +107,8 @@ namespace Alvovio.Diag.Products
                 foreach (string file in files)
                 {
                     // Catch all .exe, .dll only.
-                    if (file.EndsWith(".exe") 
-                        || file.EndsWith(".dll"))
+                    if (file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
+                        || file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
                     {
                         // Look in the ProdctName tag for EV/Enterprise Vault
                         FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(file);
@@ -145,8 +145,8 @@ namespace Alvovio.Diag.Products
                 foreach (string file in files)
                 {
                     // Catch all .exe, .dll only.
-                    if ( file.EndsWith(".exe") 
-                        || file.EndsWith(".dll"))
+                    if ( file.EndsWith(".exe", StringComparison.OrdinalIgnoreCase) 
+                        || file.EndsWith(".dll", StringComparison.OrdinalIgnoreCase))
                     {
                         // Every exe and dll under the install path is collected regardless of
                         // version info; the grid queries filter by product name later.
