@@ -594,20 +594,20 @@ namespace Alvovio.Diag.Products
 
                             // Defaults to true (see SEPMDB.CollectXMLSchemas). The settings
                             // objects are stored as binary content, converted here to xml, and
-                            // only rows with deleted = 1 are read.
+                            // only rows with deleted = 0 (live objects) are read.
                             if (collectXmlSchemas)
                             {
                                 List<SEPMTABLES> SqlServerXMLSchemasDbQueries = new List<SEPMTABLES>();
 
                                 SEPMTABLES SQLServerSchemaSystemState = new SEPMTABLES(
                                                                             "SYSTEM_STATE",
-                                                                            "select type, convert(xml, convert(varbinary(max), content)) xmlschema from system_state WHERE deleted =1;");
+                                                                            "select type, convert(xml, convert(varbinary(max), content)) xmlschema from system_state WHERE deleted =0;");
 
                                 SqlServerXMLSchemasDbQueries.Add(SQLServerSchemaSystemState);
 
                                 SEPMTABLES SQLServerSchemaBasicMetadata = new SEPMTABLES(
                                                                             "BASIC_METADATA",
-                                                                            "select type, convert(xml, convert(varbinary(max), content)) xmlschema from basic_metadata WHERE UPPER(type) <> 'SYSADMINISTRATORARRAY' and Upper(type) <> 'ADMINCONTEXT' and deleted=1;");
+                                                                            "select type, convert(xml, convert(varbinary(max), content)) xmlschema from basic_metadata WHERE UPPER(type) <> 'SYSADMINISTRATORARRAY' and Upper(type) <> 'ADMINCONTEXT' and deleted=0;");
 
                                 SqlServerXMLSchemasDbQueries.Add(SQLServerSchemaBasicMetadata);
 
@@ -901,11 +901,11 @@ namespace Alvovio.Diag.Products
 
                         SybaseDbXMLSchemaQueries.Add(
                             new SEPMTABLES("SYSTEM_STATE",
-                                "select type, convert(xml, convert(LONG BINARY, content)) from system_state where deleted=1"));
+                                "select type, convert(xml, convert(LONG BINARY, content)) from system_state where deleted=0"));
 
                         SybaseDbXMLSchemaQueries.Add(
                             new SEPMTABLES("BASIC_METADATA",
-                                "select type, convert(xml, convert(LONG BINARY, content)) from basic_metadata where upper(type) <> 'SYSADMINISTRATORARRAY' and upper(type) <> 'ADMINCONTEXT' and deleted=1"));
+                                "select type, convert(xml, convert(LONG BINARY, content)) from basic_metadata where upper(type) <> 'SYSADMINISTRATORARRAY' and upper(type) <> 'ADMINCONTEXT' and deleted=0"));
 
                         string ParentFolderName = @"DataByApplication_LT\Alvovio_LT\EPConsole_LT\AdditionalInfo_LT\";
                         string SchemaFolderName = LtString.Format("XmlSchemaObjects_LT", "(" + DateTime.Now.ToString() + ")");
