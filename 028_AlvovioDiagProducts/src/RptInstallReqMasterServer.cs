@@ -169,6 +169,14 @@ namespace Alvovio.Diag.Products
                     break;
                 }
             }
+            foreach (System.Net.IPEndPoint listener in ipGlobalProperties.GetActiveTcpListeners())
+            {
+                if (listener.Port == port)
+                {
+                    free = false;
+                    break;
+                }
+            }
 
             {
                 string description = String.Empty;
@@ -359,11 +367,11 @@ namespace Alvovio.Diag.Products
                 // Unknown.
                 int version = Int32.Parse(splitted[0]);
 
-                if (version >= minIE)
+                if (version >= maxIE)
                 {
                     AddTest(new RptTestSingleCol("IEVer", SdRptTbl.StatusType.Ok, BuildLT("IEVerOk", verIEString.Value.ToString())));
                 }
-                else if (version >= maxIE)
+                else if (version >= minIE)
                 {
                     AddTest(new RptTestSingleCol("IEVer", SdRptTbl.StatusType.Warning, BuildLT("IEVerWarning", verIEString.Value.ToString(), minIE.ToString())));
                 }
