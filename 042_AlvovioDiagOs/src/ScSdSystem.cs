@@ -179,10 +179,8 @@ namespace Alvovio.Diag.Os
 
             Write(Db, sdSystem);
 
-            // Offset in whole seconds, truncated toward zero; e.g. UTC+5:30 gives 19800, UTC-8
-            // gives -28800. Both clocks are read separately, so a fraction of a second may be
-            // lost.
-            long localTimeSecondsOffsetFromUtc = (long)(DateTime.Now - DateTime.UtcNow).TotalSeconds;
+            // Offset in whole seconds; e.g. UTC+5:30 gives 19800, UTC-8 gives -28800.
+            long localTimeSecondsOffsetFromUtc = (long)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalSeconds;
             DbVar.Set<long>(Db, "LocalTimeSecondsOffsetFromUtc", localTimeSecondsOffsetFromUtc, new ObjectName());
             
             Sql.TransactionEnd(Db);
