@@ -228,14 +228,14 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// Compares normalized full paths, so "C:\A\..\B" equals "C:\B". The comparison is
-        /// case-sensitive, and a null or invalid path counts as a mismatch.
+        /// Compares normalized full paths, so "C:\A\..\B" equals "C:\B". The comparison
+        /// ignores letter case, and a null or invalid path counts as a mismatch.
         /// </summary>
         bool DirsMatch(string dir1, string dir2)
         {
             try
             {
-                return Path.GetFullPath(dir1) == Path.GetFullPath(dir2);
+                return string.Equals(Path.GetFullPath(dir1), Path.GetFullPath(dir2), StringComparison.OrdinalIgnoreCase);
             }
             catch
             {
