@@ -91,6 +91,32 @@ namespace Alvovio.Tests
             Assert.True(Count(sdb, "TextFiles WHERE Groups_LTH = 'Network'") > 0, output);
         }
 
+        /// <summary>
+        /// The system collector stores the zone's offset from UTC in whole seconds: UTC+5:30 is 19800.
+        /// </summary>
+        [Fact]
+        public void StoresTheLocalOffsetFromUtc()
+        {
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+            string output, sdb;
+            try { sdb = RunConsole(null, out output); }
+            finally { Environment.SetEnvironmentVariable("TZ", zone); }
+            Assert.Equal("19800", Rows(sdb, "SELECT Value FROM SdVarTbl WHERE Name = 'LocalTimeSecondsOffsetFromUtc'").Single()[0].ToString());
+        }
+
+        /// <summary>
+        /// A tool that writes more to standard error than its pipe holds before its output still ends,
+        /// and its output is read.
+        /// </summary>
+        [Fact]
+        public void ReadsAToolsOutputPastAFullErrorStream()
+        {
+            var run = System.Threading.Tasks.Task.Run(() => NixCmd.StringsOut("sh", "-c \"head -c 200000 /dev/zero >&2; echo done\""));
+            Assert.True(run.Wait(60000), "the tool did not end");
+            Assert.Equal(new[] { "done" }, run.Result);
+        }
+
         static void Tool(string dir, string name, string text)
         {
             string path = Path.Combine(dir, name);

@@ -122,5 +122,50 @@ namespace Alvovio.Tests
                 Assert.Throws<DbException>(() => insert.Insert(DbException.Throw.Yes));
             }
         }
+
+        /// <summary>A select list with a column no property maps still fills each property from its own column.</summary>
+        [Fact]
+        public void LookupWithAnUnmappedColumnFillsTheRightProperties()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                AddVars(db);
+                var sql = new Sql(db, "SdVarTbl");
+                sql.AddField("rowid");
+                sql.Where.And(SdVarTbl.Name, SqlWhere.Operator.Equal, "Beta");
+                var row = TableRow<SdVar, SdVarTbl>.LookupList(sql).Single();
+                Assert.Equal("Beta", row.Name);
+                Assert.Equal("3", row.Value);
+            }
+        }
+
+        /// <summary>A Db closed (or closed by a failed open) opens again on the same instance and closes again.</summary>
+        [Fact]
+        public void ClosedDbOpensAgainAndClosesAgain()
+        {
+            var db = _Sdb.OpenDb();
+            string file = db.FileName;
+            int opens = Db.NumberOfMultipleOpens(file);
+            db.Close();
+            db.Open(file);
+            AddVars(db);
+            Assert.Equal(opens, Db.NumberOfMultipleOpens(file));
+            db.Close();
+            Assert.Equal(opens - 1, Db.NumberOfMultipleOpens(file));
+        }
+
+        /// <summary>Short UTF-16LE text is stored as Unicode; one accented ANSI byte before ASCII is not UTF-8.</summary>
+        [Fact]
+        public void BlobTextEncodingIsDetected()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                Blob.EncodingType encoding;
+                Blob.InsertBlob(db, System.Text.Encoding.Unicode.GetBytes("Service started normally"), out encoding);
+                Assert.Equal(Blob.EncodingType.Unicode, encoding);
+                Blob.InsertBlob(db, new byte[] { 0x63, 0x61, 0x66, 0xE9, 0x20, 0x61, 0x75, 0x20, 0x6C, 0x61, 0x69, 0x74 }, out encoding);
+                Assert.NotEqual(Blob.EncodingType.UTF8, encoding);
+            }
+        }
     }
 }

@@ -135,6 +135,27 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// The problem scan's network share check finds a missing administrative share: the share table holds C$ and
+        /// ADMIN$ but no IPC$, so IPC$ is not present and the check warns.
+        /// </summary>
+        [Fact]
+        public void NetworkSharesCheckWarnsOfAShareMissingFromTheShareTable()
+        {
+            using (var db = _Sdb.OpenDb())
+                foreach (string share in new[] { "C$", "ADMIN$" })
+                {
+                    var row = new Sql<NetworkShareTbl>(db);
+                    row.AddField(NetworkShareTbl.Name_LTH, share);
+                    row.Insert();
+                }
+
+            RunScript("Alvovio.Diag.Products.Scripts.EPClient_Problem.xaml");
+
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal(SdRptTbl.StatusType.Warning, TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title.Contains("RPI_ChkNetworkShares")).Status);
+        }
+
+        /// <summary>
         /// The advanced debug options open on the client's model with its default debug (AdvDebugOptsVM: DisableDebug,
         /// EnableDefaultDebug, which set each submodel's values; here the SMC submodel's, as the whole model's Windows
         /// autologger reads TEMP): the SMC switch holds the uint 1 that the panel's CMEnable (ToBool, in the WPF

@@ -145,15 +145,16 @@ namespace Alvovio.Tests
 
         /// <summary>
         /// The site metadata collection: its embedded query list loads, and a BasicMetadataQuery run by a
-        /// DbQueryList writes one row per object whose XML parses, with the columns its paths name.
+        /// DbQueryList writes one row per live object (DELETED = 0) whose XML parses, with the columns its paths
+        /// name and the count of columns that differ from their LockedIf value.
         /// </summary>
         [Fact]
         public void MetadataQueriesWriteEachObjectsXmlValuesIntoTheSession()
         {
             Assert.Empty(DbQueryList.LoadFromXaml("EPConsole", "Alvovio.Diag.Products.Scripts.PSQueries.EPConsolePS_SEPM_XmlObjects.xaml").Queries);
 
-            var query = new BasicMetadataQuery { ObjectType = "SemAgentPolicy", DestTableName = "SEPM_AgentPolicy" };
-            query.DataColumns.Add(new XmlDataColumn { Path = "/AgentPolicy/Settings", Attribute = "Enabled" });
+            var query = new BasicMetadataQuery { ObjectType = "SemAgentPolicy", DestTableName = "SEPM_AgentPolicy", AddUnlockCountColumn = "Unlocked" };
+            query.DataColumns.Add(new XmlDataColumn { Path = "/AgentPolicy/Settings", Attribute = "Enabled", LockedIf = "1" });
             var list = new DbQueryList();
             list.Queries.Add(query);
             var source = new ManagerDb();
@@ -165,8 +166,61 @@ namespace Alvovio.Tests
                 DataTable rows = Sql.ExecuteRows(db, "SELECT ID, Name, Enabled FROM SEPM_AgentPolicy");
                 DataRow row = Assert.Single(rows.Rows.Cast<DataRow>());
                 Assert.Equal(new object[] { "P1", "Default", "1" }, row.ItemArray);
+                // the one column holds its LockedIf value, so none is unlocked
+                Assert.Equal(0L, Convert.ToInt64(Sql.ExecuteRows(db, "SELECT Unlocked FROM SEPM_AgentPolicy").Rows[0][0]));
             }
             Assert.Contains("[type] = 'SemAgentPolicy'", source.Sql);
+            Assert.Contains("DELETED = 0", source.Sql); // the live objects
+        }
+
+        /// <summary>
+        /// A saved report of a 12.1 small business console opens with its edition, which picks the small business RId.
+        /// </summary>
+        [Fact]
+        public void ASavedSmallBusinessConsoleReopensWithItsEdition()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            try
+            {
+                using (var db = _Sdb.OpenDb())
+                {
+                    DbVar.Set<int>(db, "EPConsole.MajorRelease", (int)EPConsole.MajorRelease.SEP_12_1, new ObjectName());
+                    DbVar.Set<string>(db, "EPConsole.Edition", "EPConsole_SmallBusinessEdition_LT");
+                    EPConsole.Local.Read(new EPConsole { Db = db, Status = ProductStatus.Installed }); // as ReadProduct, before it picks the RId
+                    Assert.Equal(EPConsole.Edition.SMALL_BUSINESS, EPConsole.Local.Edition);
+                }
+            }
+            finally { EPConsole.Local = new EPConsole.EPConsoleInfo(); }
+        }
+
+        /// <summary>
+        /// On Windows 2000 the port check counts the sockets on each configured port: one listening on 8443 is right,
+        /// none on 9090 is an error.
+        /// </summary>
+        [Fact]
+        public void AWindows2000PortCheckCountsTheSocketsOnEachPort()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            SdFactory.Register<IUiProperties>(UiProperties.Current);
+            new MinimalApp();
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
+            string script = Path.Combine(_Dir, "EPConsole_Config.xaml");
+            File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine"" xmlns:p=""clr-namespace:Alvovio.Diag.Products;assembly=EPConsole"">
+  <Script.Reporters><p:RHC_ConfigPorts /></Script.Reporters></Script>");
+            using (var db = _Sdb.OpenDb())
+            {
+                new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Windows2000, Architecture = SdOs.OsArchitecture.x86 }.Write(db);
+                new Alvovio.Diag.Tables.SdProd { ShortName = "EPConsole", Name = "EPConsole", Version = "12.1.1000.157", Status = ProductStatus.Installed }.Write(db);
+                new Alvovio.Diag.Tables.NetworkRow { Protocol = Alvovio.Diag.Tables.NetworkRowTbl.NetworkProtocol.TCP, TcpState = System.Net.NetworkInformation.TcpState.Listen, LocalPort = 8443, ProcessId = 7 }.Write(db);
+                foreach (int port in new[] { 8443, 9090 })
+                    new Alvovio.Diag.Tables.SEPMConfigPort { Product = "SEPM", PortName = "EPCCP_Console" + port, PortType = "TCP", PortSide = "LocalPort_LT",
+                        PortState = "Listen_LT", OwningExe = "SemSvc.exe", Port = port }.Write(db);
+            }
+            try { TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck); }
+            finally { SdFactory.ClearInstance<IUiProperties>(null); }
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere())
+                    .Single(r => r.Title.Contains("RHC_ConfigPorts")).Status);
         }
 
         /// <summary>

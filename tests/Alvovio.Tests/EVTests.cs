@@ -104,6 +104,29 @@ namespace Alvovio.Tests
                 return TableRow<SdRpt, SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.ShortName == "EV");
         }
 
+        /// <summary>
+        /// The configuration collector of the Exchange servers the archiving server names: a run over the
+        /// configured servers ends well, whatever the directory gives of each (here none is reached).
+        /// </summary>
+        [Fact]
+        public void ExchangeCollectorRunOverTheConfiguredServersEndsWell()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            string script = Path.Combine(_Dir, "EV_Collect.xaml");
+            File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
+                + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Collectors><p:EVExchangeCollector /></Script.Collectors></Script>");
+            using (var db = _Sdb.OpenDb())
+            {
+                // the servers configured, and the user the OS collector stores
+                new SdProdVar("EV", "EVExchange", SdProdVarTbl.ValueType.Generic, "mx1.corp.invalid").Write(db);
+                new OsVar { Name = "USERNAME", Value = "evadmin", VarType = OsVarTbl.VarType.Dos_Process }.Write(db);
+            }
+            TestSession.RunScript(_Sdb, Path.Combine(_Dir, "EV.dll"), script, ProdScan.CategoryType.Basic);
+            using (var db = _Sdb.OpenDb())
+                Assert.Equal((long)SdCmdTbl.Status.RanOk, Convert.ToInt64(Sql.ExecuteRows(db,
+                    "select RunStatusI from SdCmdTbl where Source_LTH like '%.EVExchangeCollector%'").Rows[0][0]));
+        }
+
         [Fact]
         public void EventLogReportIsAnErrorForAnErrorOfTheServerInItsEventLog()
         {

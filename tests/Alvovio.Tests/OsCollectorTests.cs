@@ -121,6 +121,17 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// The network collector (Os.3 WriteUdpRow) stores a UDP row's port from its first two bytes;
+        /// the row's upper two port bytes are unused and may hold anything.
+        /// </summary>
+        [Fact]
+        public void UdpRowsGiveTheirTwoBytePort()
+        {
+            var row = new Alvovio.Diag.Framework.WinApi.Network.MIB_UDPROW_OWNER_PID { localAddr = 0x0100007F, localPort1 = 0x01, localPort2 = 0xBB, localPort3 = 0x12, localPort4 = 0x34 };
+            Assert.Equal(443, Alvovio.Diag.Framework.WinApi.Network.GetUdp4EndPoint(row).Port);
+        }
+
+        /// <summary>
         /// MsftOs, loaded as the program loads a product (its XML read by ProductFromXml), has a scan per
         /// category, each with its script; a data collection of logs only (the wizard's BasicLogs) runs
         /// the OS's basic-logs scan alone, whose event log collectors run and write the event viewer's

@@ -57,6 +57,18 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// The files extraction takes each further argument as a partial filter (CmdLineFileExtractor) on
+        /// the report's file paths: one from a folder's root or with a doubled separator still matches.
+        /// </summary>
+        [Fact]
+        public void ExtractFilesFiltersMatchTheReportsFilePaths()
+        {
+            string path = @"C:\ProgramData\Logs\setup.log";
+            Assert.True(new PathFilter(@"\ProgramData\Logs\*.log", true).Matches(path));
+            Assert.True(new PathFilter(@"Logs\\setup.log", true).Matches(path));
+        }
+
+        /// <summary>
         /// A -silent run holds for no box: a report to the user (SEPAnalyzerScan's, BasicMetadata's catch) is
         /// logged and written to the console.
         /// </summary>
