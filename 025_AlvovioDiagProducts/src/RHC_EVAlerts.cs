@@ -18,6 +18,9 @@ namespace Alvovio.Diag.Products
 	public class RHC_EVAlerts : Reporter
 	{
 		private bool		bNoTests;
+		// The vault web applications whose IIS directories both the IIS6 and the IIS7 checks read.
+		private static readonly object[] EvWebApplications = { "EnterpriseVault", "EVAnon", "EnterpriseVaultDomino",
+			"MonitoringWebApp", "EVBAAdmin", "EVBADiscovery", "EVIndexing", "FSAReporting" };
 		//------------------------------------------------------------------------
 		// ShortName
 		//------------------------------------------------------------------------
@@ -236,15 +239,7 @@ namespace Alvovio.Diag.Products
 				SqlWhere iissqlwhere;
 				ICollection<IISDir> iislistdir;
 				iissqlwhere = new SqlWhere(IISDirTbl.Name,
-					SqlWhere.Operator.In,
-					"EnterpriseVault",
-					"EVAnon",
-					"EnterpriseVaultDomino",
-					"MonitoringWebApp",
-					"EVBAAdmin",
-					"EVBADiscovery",
-					"EVIndexing",
-					"FSAReporting");
+					SqlWhere.Operator.In, EvWebApplications);
 				iislistdir = IISDir.LookupList(Db,iissqlwhere);
 				if (iislistdir == null || iislistdir.Count <= 0)
 					return;
@@ -415,15 +410,7 @@ namespace Alvovio.Diag.Products
 				// The IN list holds the vault web application names, so only those directories are
 				// looked up.
 				iissqlwhere = new SqlWhere(IISDirTbl.Name,
-					SqlWhere.Operator.In,
-					"EnterpriseVault",
-					"EVAnon",
-					"EnterpriseVaultDomino",
-					"MonitoringWebApp",
-					"EVBAAdmin",
-					"EVBADiscovery",
-					"EVIndexing",
-					"FSAReporting");
+					SqlWhere.Operator.In, EvWebApplications);
 				iislistdir = IISDir.LookupList(Db,iissqlwhere);
 
 				if (iislistdir == null || iislistdir.Count <= 0)
