@@ -307,7 +307,8 @@ namespace Alvovio.Diag.Products
 
                 if (segments != null && segments.Length >= 1)
                 {
-                    serverport = int.Parse(segments.Length >= 2 && !int.TryParse(segments[0], out serverport) ? segments[1] : segments[0]);
+                    if (!int.TryParse(segments[0], out serverport))
+                        serverport = int.Parse(segments[segments.Length >= 2 ? 1 : 0]);
                     if (serverport == port)
                         same = true;
                 }
@@ -345,7 +346,8 @@ namespace Alvovio.Diag.Products
                 if (segments != null && segments.Length >= 1)
                 {
                     int serverport;
-                    serverport = int.Parse(segments.Length >= 2 && !int.TryParse(segments[0], out serverport) ? segments[1] : segments[0]);
+                    if (!int.TryParse(segments[0], out serverport))
+                        serverport = int.Parse(segments[segments.Length >= 2 ? 1 : 0]);
                     if (serverport == port)
                     {
                         string test = "| " + "EPConsole_" + "RHC_ConfigPorts_TestIISSSL_LT" + "|" + dir.Path + "|" + serverport + "|";

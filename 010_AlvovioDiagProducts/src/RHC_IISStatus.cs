@@ -664,13 +664,7 @@ namespace Alvovio.Diag.Products
 
                     IISDir iisVdir = IISDir.LookupByPath(Db, strPath);
                     // A missing folder or ScriptMaps property is reported as not found.
-                    if (iisVdir == null)
-                    {
-                        test.AddTestRow(new TestRow(SdRptTbl.StatusType.Warn, strPath,
-                            "EPConsole_RHC_IISStatus_NotFound_LT", Query));
-                        continue;
-                    }
-                    IISProperty dirscriptmaps = iisVdir.LookupProperty(Db, "ScriptMaps", false);
+                    IISProperty dirscriptmaps = iisVdir == null ? null : iisVdir.LookupProperty(Db, "ScriptMaps", false);
                     if (dirscriptmaps == null)
                     {
                         test.AddTestRow(new TestRow(SdRptTbl.StatusType.Warn, strPath,
