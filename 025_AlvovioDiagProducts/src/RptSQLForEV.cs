@@ -261,10 +261,8 @@ namespace Alvovio.Diag.Products
                 }
                 else
                 {
-                    if( ver == MsftSQL.Versions.SQLv7 ||
-                        ver == MsftSQL.Versions.SQLServer2000 ||
-                        ver == MsftSQL.Versions.SQLServer2005 ||
-                        ver == MsftSQL.Versions.SQLServer2008 )
+                    // Every known release below 2008 R2, service packs included (SQL 7 to 2008 SP4).
+                    if( ver >= MsftSQL.Versions.SQLv7 )
                     {
 
                         this.SqlVersionTest.AddTest( SdRptTbl.StatusType.FYI, "SqlVersionFail_LT", Grid.TextCell.WrapType.wrap );
