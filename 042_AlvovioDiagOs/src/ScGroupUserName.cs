@@ -50,7 +50,7 @@ namespace Alvovio.Diag.Os {
 				if (string.IsNullOrEmpty(this.UserName))
 					this.UserName = Environment.GetEnvironmentVariable("UserName");
 				//Sometimes the Environment variable returns the user %User%
-				if (this.UserName.ToLower().Contains("user"))
+				if (this.UserName.StartsWith("%") && this.UserName.EndsWith("%"))
 					this.UserName = Environment.GetEnvironmentVariable("UserName");
 
 				string MachineName = Environment.GetEnvironmentVariable("ComputerName");
