@@ -218,7 +218,7 @@ namespace Alvovio.Diag.Os
                             IISProperty fileDir = iisDirectory.LookupProperty(Db, "logFile.directory", true);
                             if (fileDir != null && !string.IsNullOrEmpty(fileDir.Value))
                             {
-                                logFileDirectory = fileDir.Value;
+                                logFileDirectory = System.Environment.ExpandEnvironmentVariables(fileDir.Value);
                                 break;
                             }
                         }    
