@@ -23,6 +23,7 @@ namespace Alvovio.Diag.Os
 
         public override SdCmdTbl.Status Run()
         {
+            dictionary.Clear();
             Sql.TransactionBegin(Db);
             try
             {
