@@ -154,11 +154,11 @@ namespace Alvovio.Diag.Os
 
 			if (LogManCommand == LogManCommands.QUERY)
 			{
-				sOptions = sQuery;
+				sOptions = SendToETS ? sQuery.Replace(" >> ", " -ets >> ") : sQuery;
 			}
 
-			// This is added for every command type, QUERY included.
-			if (SendToETS)
+			// This is added for every other command type; QUERY places it before the redirection.
+			if (SendToETS && LogManCommand != LogManCommands.QUERY)
 				sOptions += " -ets";
 
 			return sOptions;
