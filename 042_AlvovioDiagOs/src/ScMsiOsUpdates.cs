@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using Alvovio.Diag;
 using Alvovio.Diag.Framework;
@@ -240,9 +241,9 @@ namespace Alvovio.Diag.Os
                 // Set the value first so that a failed parse leaves MinValue instead of an earlier
                 // date.
                 m_install_date = DateTime.MinValue;
-                // DateTime.Parse uses the current culture. For example, "3/4/2015" reads as March
-                // 4 under en-US.
-                try { m_install_date = DateTime.Parse(value); }
+                // DateTime.Parse uses the invariant culture. For example, "3/4/2015" reads as March
+                // 4.
+                try { m_install_date = DateTime.Parse(value, CultureInfo.InvariantCulture); }
                 catch { }
             }
         }
@@ -272,7 +273,8 @@ namespace Alvovio.Diag.Os
             m_Patch_ID = row[0].ToString();
             m_display_name = row[1].ToString();
             m_release_type = row[2].ToString();
-            m_install_date_string = row[3].ToString();
+            DateTime installDate;
+            m_install_date = DateTime.TryParseExact(row[3].ToString(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out installDate) ? installDate : DateTime.MinValue;
         }
 
         public OSUpdatesInfo()
