@@ -134,8 +134,9 @@ namespace Alvovio.Diag.Os
         }
 
         public virtual StatusType InterpretExitCode(int code) {
-            // 0x435 is 1077, the same code listed in ExitCodes.OkOrNeverRun.
-            if (code == 0 || code == 0x00000435) { // success or ERROR_SERVICE_NEVER_STARTED 
+            // Without configured codes, ExitCodes.OkOrNeverRun applies: success or
+            // ERROR_SERVICE_NEVER_STARTED (0x435, 1077).
+            if ((AcceptableExitCodes ?? ExitCodes.OkOrNeverRun).Contains(code)) {
                 return StatusType.Info;
             } 
 			return StatusIfExitCodeNotMatch;
