@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Os
             // escapes Run.
             Sql.TransactionEnd(Db);
 
-            return SdCmdTbl.Status.Okay;
+            return SdCmdTbl.Status.OK;
         }
 
         #endregion
