@@ -80,7 +80,7 @@ namespace Alvovio.Diag.Os
 
     public class ProviderSI : ScriptItem
     {
-        public string guid { get; private set; }
+        public string guid { get; set; }
         /// <summary>
         /// Throws if guid is null or not a valid GUID string.
         /// </summary>
