@@ -136,7 +136,7 @@ namespace Alvovio.Diag.Os
                         //process fails to unlock the target.
                     }
 
-                    if (bw != null)
+                    if (bw != null && bw.WorkerReportsProgress)
                     {
                         bw.ReportProgress(PercentFromQuarterSecond(NextPositionToSet));
                     }
