@@ -145,8 +145,8 @@ namespace Alvovio.Diag.Os.ServiceInstaller
             }
             else
             {
-                // The return value is true only when safe boot was requested and enabled. Without
-                // a safe boot request this returns false even though the install succeeded.
+                // The return value is false only when safe boot was requested and could not be
+                // enabled. Without a safe boot request this returns true since the install succeeded.
                 if (_Parameters.IsSafeBoot)
                 {
                     if (!EnableSafeBoot())
@@ -159,7 +159,7 @@ namespace Alvovio.Diag.Os.ServiceInstaller
                         return true;
                 }
                 else
-                    return false;
+                    return true;
             }
         }
 
