@@ -74,8 +74,8 @@ namespace Alvovio.Diag.Os
         public string AppName { get; set; }
 
         /// <summary>
-        /// With IsRestartInDb the getter reads the database, but the setter only writes the field,
-        /// so a set value is not seen back.
+        /// With IsRestartInDb the getter reads the database, and the setter writes both the field
+        /// and the database, so a set value is seen back.
         /// </summary>
         public string FileName
         {
@@ -89,7 +89,17 @@ namespace Alvovio.Diag.Os
                     return DbVar.Get<string>(_DB, "StartApp." + AppName + ".FileName", string.Empty);
                 }
             }
-            set { fileName = value; }
+            set
+            {
+                fileName = value;
+                if (IsRestartInDb)
+                {
+                    using (Db _DB = App.Current.Sdb.OpenDb())
+                    {
+                        DbVar.Set<string>(_DB, "StartApp." + AppName + ".FileName", value, new ObjectName(this));
+                    }
+                }
+            }
         }
 
         protected override SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
