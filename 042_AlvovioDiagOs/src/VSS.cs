@@ -184,9 +184,12 @@ namespace Alvovio.Diag.Os
                             ProviderToDB(Db, vssProviderItem);
                         }
                     }
-                    // Set without checking the earlier result, so a failed provider query still
-                    // ends as success and a provider view is created.
-                    _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
+                    // Set only when no earlier result exists, so a failed provider query keeps its
+                    // error status and no provider view is created.
+                    if (_CmdStatus == SdCmdTbl.Status.INIT)
+                    {
+                        _CmdStatus = SdCmdTbl.Status.EXECUTOR_COMPLETED_SUCCESS;
+                    }
                 }
                 catch (Exception e)
                 {
