@@ -52,11 +52,11 @@ namespace Alvovio.Diag.Os
             wf.System = OsVarTbl.Get<string>(db, OsVarTbl.VarType.SPECIAL_FOLDER, "System", string.Empty);
             wf.SystemX86 = OsVarTbl.Get<string>(db, OsVarTbl.VarType.SPECIAL_FOLDER, "SystemX86", string.Empty);
             // On 64-bit, when SystemX86 was not stored, it is derived from System, e.g.
-            // "C:\Windows\system32" gives "C:\Windows\system32\SysWOW64".
+            // "C:\Windows\system32" gives "C:\Windows\SysWOW64".
             if ((sdSystem.Architecture == Alvovio.Diag.Framework.SdOs.OsArchitecture.ArchitecturX64)
                 && (string.IsNullOrEmpty(wf.SystemX86)) && (!string.IsNullOrEmpty(wf.System)))
             {
-                wf.SystemX86 = Path.Combine(wf.System, "SysWOW64");
+                wf.SystemX86 = Path.Combine(Path.GetDirectoryName(wf.System.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)), "SysWOW64");
             }
 
             // Program Files paths come from the stored environment variables, not from special
