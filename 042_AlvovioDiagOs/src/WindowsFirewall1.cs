@@ -439,6 +439,12 @@ public class Fw1Profile {
 
 		DebugBox( debugString );
 
+		// A remote address of only one family is judged on that family alone.
+		if( version == IpVersion.Any && match6 == null && match4 != null )
+			return TranslateStatus( status4, status6, IpVersion.IPv4 );
+		if( version == IpVersion.Any && match4 == null && match6 != null )
+			return TranslateStatus( status4, status6, IpVersion.IPv6 );
+
 		return TranslateStatus( status4, status6, version );
 	}
 
