@@ -145,7 +145,7 @@ namespace Alvovio.Diag.Os
             pSql.AddField(ProtocolProvidersTbl.EntryID_LTH);
             pSql.AddField(ProtocolProvidersTbl.Description_LTH);
             pSql.AddField(ProtocolProvidersTbl.ProviderID_LTH);
-            pSql.AddField(ProtocolProvidersTbl.EntryID_LTH);
+            pSql.AddField(ProtocolProvidersTbl.EntryType_LTH);
             pSql.AddField(ProtocolProvidersTbl.Version_LTH);
             pSql.AddField(ProtocolProvidersTbl.AddressFamily_LTHD);
             pSql.AddField(ProtocolProvidersTbl.MaxLength_LTH);
