@@ -172,13 +172,13 @@ namespace Alvovio.Diag.Os
 			// SubKeys collects values too, so every key in a SubKeys walk gets its values.
 			if (collectType == ScRegKey.CollectType.KeyValues || collectType == ScRegKey.CollectType.SubKeys)
 			{
-				CollectValues(resolved_key, resolved_uid, view, null);
+				CollectValues(resolved_key, resolved_uid, SystemView.Native, null);
 			}
 			if (collectType == ScRegKey.CollectType.SubKeys)
 			{
 				// The subkeys-complete flag is set only when enumeration succeeded. If the key
 				// could not be opened or enumeration threw, the flag stays unset.
-				if (CollectSubkeys(resolved_key.FullPath, view, collectType, collect_Permission))
+				if (CollectSubkeys(resolved_key.FullPath, SystemView.Native, collectType, collect_Permission))
 				{
 					SetKeySubkeysComplete(resolved_uid);
 				}
@@ -289,6 +289,10 @@ namespace Alvovio.Diag.Os
 						Alvovio.Diag.Framework.Win.RegKey sub_reg_key = null;
 						try {
 							sub_reg_key = RegKey.Open(sub_key, SystemView.Native);
+							if (sub_reg_key == null) {
+								value_uids.Add(CollectValueError(sub_key_uid, value_name, WinError.PathNotFound));
+								continue;
+							}
 							RegValue value = sub_reg_key.GetValue(value_name);
 							if (value != null) {
 								long value_uid = CollectValueInfo(sub_key_uid, value);
