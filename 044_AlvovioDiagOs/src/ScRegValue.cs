@@ -171,16 +171,15 @@ namespace Alvovio.Diag.Os
             // Uids is a public property that Compliance Analysis uses 
             long uid = reg.CollectValue(Path.GetDirectoryName(ExpandedValue), Path.GetFileName(ExpandedValue), view);
 
-            // Groups are added for all Uids so far, before this uid is added, so the newest uid is
-            // tagged only on the next call.
-            AddValueGroups(reg.Db);
-
+            // Groups are added for all Uids so far, after this uid is added, so the newest uid is
+            // tagged as well.
             StRegValue si = StRegValue.Lookup(reg.Db, uid);
             if (si != null)
             {
                 long parent_uid = si.ParentUID;
                 Uids.Add(new RegUid(uid, parent_uid));
             }
+            AddValueGroups(reg.Db);
             // A missing value is logged as Info; with automatic error handling the item is marked
             // and its status becomes NotFound.
             if (StRegValueExtension.IsPresent(si) == false)
@@ -215,8 +214,8 @@ namespace Alvovio.Diag.Os
         internal void ReadAndRegister(Db db, ScriptCmd parent)
         {
             ExpandedValues = Expand.ValueSet(db, ExpandBy, Value, "%", "%");
-            // Unlike CollectValue, a null expansion result is not checked here.
-            foreach (string value in ExpandedValues)
+            // As in CollectValue, a null expansion result yields no values.
+            foreach (string value in ExpandedValues ?? new List<string>())
             {
                 try
                 {
