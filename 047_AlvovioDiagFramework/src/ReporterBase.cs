@@ -165,7 +165,8 @@ namespace Alvovio.Diag.Framework
             }
             catch (Exception)
             {
-            } // Ignore. Regenerate will not run for the ongoing script if we rethrow for now.
+                Status = SdRptTbl.StatusType.Error;
+            } // Not rethrown. Regenerate will not run for the ongoing script if we rethrow for now.
 
             return null;
         }
