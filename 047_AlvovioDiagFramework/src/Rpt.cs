@@ -37,6 +37,8 @@ namespace Alvovio.Diag.Framework
             // Every write below shares one transaction, so the delete and the rewrite are
             // committed together.
             Sql.TransactionBegin(_Db);
+            try
+            {
 
             // If can be updated, need to delete. Info, Fix, Context 
             if (_ReporterBase.CanBeUpdated == true)
@@ -65,7 +67,11 @@ namespace Alvovio.Diag.Framework
                     WriteRptTestList();
                 }
             }
-            Sql.TransactionEnd(_Db);
+            }
+            finally
+            {
+                Sql.TransactionEnd(_Db);
+            }
         }
 
         /// <summary>
