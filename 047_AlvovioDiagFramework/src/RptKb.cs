@@ -165,7 +165,7 @@ namespace Alvovio.Diag.Framework
             bool isUrlDynamic)
             : this(title, source, reportSubGuid, purpose, url)
         {
-            SdMessageBox.Show("Checking if isUrlDynamic");
+            System.Diagnostics.Debug.WriteLine("Checking if isUrlDynamic");
 
             // When false, the CED Url from the chained constructor stays and IsCedUrl stays true.
             if (isUrlDynamic)
@@ -173,13 +173,13 @@ namespace Alvovio.Diag.Framework
                 Url = url;
                 IsCedUrl = false;
 
-                SdMessageBox.Show("Source: " + source);
+                System.Diagnostics.Debug.WriteLine("Source: " + source);
 
                 // The product short name is the first dotted part of the Kb id, for example
                 // "VfdBaseDeiceTest" from "VfdBaseDeiceTest.DiskAndVolume".
                 string[] nameArray = CreateKbId(source).Split(new char[] { '.' });
                 ProductShortName = nameArray[0];
-                SdMessageBox.Show("ProductShortName: " + ProductShortName);
+                System.Diagnostics.Debug.WriteLine("ProductShortName: " + ProductShortName);
             }
 
         }
