@@ -60,9 +60,10 @@ namespace Alvovio.Diag.Framework
 
         public override void Translate(DbLang dbLang, string isoLang)
         {
-            // Title is only set by the title constructors, so a table built without one fails here
-            // with a null reference.
-            Title.SetTranslation(isoLang, dbLang);
+            // Title is only set by the title constructors, so a table built without one has no
+            // title to translate.
+            if (Title != null)
+                Title.SetTranslation(isoLang, dbLang);
             foreach (TestColHeader e in Headers)
                 e.Translate(dbLang, isoLang);
 
@@ -124,7 +125,7 @@ namespace Alvovio.Diag.Framework
 
             sb.AppendLine(spacer
                 + LtString.Format(Status).Translate(sdb) + "\t"
-                + Title.Id.Translate(sdb));
+                + (Title != null ? Title.Id.Translate(sdb) : string.Empty));
 
             sb.Append(spacer + "\t" + "Status_LT".Translate(local));
             foreach (TestColHeader v in Headers)
