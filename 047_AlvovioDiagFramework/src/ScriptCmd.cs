@@ -314,6 +314,10 @@ namespace Alvovio.Diag.Framework
                     }
                 }
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (Exception) {}
 
             return null;
