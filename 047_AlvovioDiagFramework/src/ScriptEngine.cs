@@ -162,7 +162,7 @@ namespace Alvovio.Diag.Framework
                 OnDone();
                 return;
             }
-            if (Type == ScanType.Reboot)
+            if (Type == ScanType.Reboot && !e.Cancelled && !m_bgWorker.CancellationPending)
             {
                 Type = ScanType.NonReboot;
                 m_bgWorker.RunWorkerAsync();
