@@ -68,7 +68,7 @@ namespace Alvovio.Diag.Framework
         {
             ///Control Id consistency
             ///User DB statusway
-            if (Status == Rdts.StatusType.None)
+            if (Status == Rdts.StatusType.None && this.Tests != null)
             {
                 Status = this.Tests.Status;
             }
