@@ -115,8 +115,8 @@ namespace Alvovio.Diag.Framework
             ExpanderCell expCell = new ExpanderCell();
             row.Cells.Add(expCell);
             row.Cells.Add(new StatusCell(testResult.Status));
-            // Kbs must not be null on a TestResultEx, or this check fails.
-            if (testResult is TestResultEx && (testResult as TestResultEx).Kbs.Count > 0)
+            // A TestResultEx without Kbs gets a plain text cell.
+            if (testResult is TestResultEx && (testResult as TestResultEx).Kbs != null && (testResult as TestResultEx).Kbs.Count > 0)
             {
                 row.Cells.Add(CreateTextUrl(testResult as TestResultEx));
             }
