@@ -117,17 +117,17 @@ namespace Alvovio.Diag.SEPAnalyazer
                 ServerConfFile = Path.Combine(TargetDir, "tomcat\\etc\\conf.properties");
                 Version = new SdVersion(SdVersion.Type.Full, SdProd.GetVersion(db, "EPConsole"));
                 // The checks run in order and only the first match counts: anything above
-                // 11.0.7000.975 takes the server.xml branch, so the "12.0" branch below can only
-                // catch versions the first test did not.
-                if (Version.CompareTo("11.0.7000.975") == SdVersion.Result.GREATER)
-                {
-                    IsVersion11 = true;
-                    ServerXmlConfFile = Path.Combine(TargetDir, "tomcat\\conf\\server.xml");
-                }
-                else if (Version.CompareTo("12.0") == SdVersion.Result.GREATER)
+                // 12.0 takes the Root.xml branch first, and only versions above 11.0.7000.975
+                // that are not above 12.0 take the server.xml branch.
+                if (Version.CompareTo("12.0") == SdVersion.Result.GREATER)
                 {
                     IsVersion11 = true;
                     ServerXmlConfFile = Path.Combine(TargetDir, "tomcat\\conf\\Catalina\\localhost\\Root.xml");
+                }
+                else if (Version.CompareTo("11.0.7000.975") == SdVersion.Result.GREATER)
+                {
+                    IsVersion11 = true;
+                    ServerXmlConfFile = Path.Combine(TargetDir, "tomcat\\conf\\server.xml");
                 }
                 else
                 {
