@@ -218,10 +218,14 @@ namespace Alvovio.Diag.SEPAnalyazer.ScriptCmds
                 {
                     sLine = sLine.Replace("'", "");
                     string[] sLines = Regex.Split(sLine, ",");
+                    if (sLines.Length < 2)
+                    {
+                        continue;
+                    }
                     string sModifiedFile = sLines[0] + ".xml";
                     sPolicyId = sLines[0];
-                    // Each index line needs at least "id,name"; a line with a single field throws
-                    // IndexOutOfRange, and nothing here catches it.
+                    // Each index line needs at least "id,name"; a line with fewer fields is
+                    // skipped.
                     sPolicyName = sLines[1];
                     sModifiedFile = sModifiedFile.Replace("'", "");
                     sModifiedFile = App.Current.PrivateTempDir + @"\" + sModifiedFile;
