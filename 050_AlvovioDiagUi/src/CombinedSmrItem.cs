@@ -519,9 +519,8 @@ namespace Alvovio.Diag.Ui
       {
          get
          {
-            // A FileId other than 0 with no FileInfo attached will throw here, because FileInfo is
-            // dereferenced without a null check.
-            if (_FileId != 0) 
+            // A FileId other than 0 with no FileInfo attached yields an empty path.
+            if (_FileId != 0 && FileInfo != null) 
                return FileInfo.NativePath;
 
             return "";
@@ -535,7 +534,7 @@ namespace Alvovio.Diag.Ui
       {
          get
          {
-            if (_FileId != 0)
+            if (_FileId != 0 && FileInfo != null)
                return FileInfo.MD5;
 
             return "";
@@ -549,7 +548,7 @@ namespace Alvovio.Diag.Ui
       {
          get
          {
-            if (_FileId != 0)
+            if (_FileId != 0 && FileInfo != null)
                return FileInfo.SHA256;
 
             return "";
