@@ -133,8 +133,8 @@ namespace Alvovio.Diag.Ui
         }
 
         /// <summary>
-        /// Rebuilds the info list from scratch on each call. Test rows are added only when no score
-        /// rows exist yet, so repeated calls don't duplicate them.
+        /// Rebuilds the info list from scratch on each call. Score rows are cleared along with the
+        /// info list, so repeated calls don't duplicate them.
         /// </summary>
         public override void FillInfoList()
         {
@@ -142,6 +142,7 @@ namespace Alvovio.Diag.Ui
             using (DbLang db = App.Current.OpenDbLang())
             {
                 FileInfoList.Clear();
+                FileScoreList.Clear();
 
                 DisplayStatus(db, iso);
 
