@@ -69,7 +69,7 @@ namespace Alvovio.Diag.Ui {
                     break;
                 case "IsEnabled":
                 case "IsChecked":
-                    OnPropertyChanged ("IsEnabledAndChecked");
+                    OnPropertyChanged ("IsCheckedAndEnabled");
                     break;
             }
         }
