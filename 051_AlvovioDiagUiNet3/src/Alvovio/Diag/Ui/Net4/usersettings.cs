@@ -20,7 +20,7 @@ namespace Alvovio.Diag.Ui.Net4
         /// The names are lower case because CreatePlugins lower-cases each file name before it
         /// checks this list.
         /// </summary>
-        private static List<string> GardetecRptFiles = new List<string>() { "be_adv_template.rpt", "be_caseForm.rpt", "serverummary.rpt"  };
+        private static List<string> GardetecRptFiles = new List<string>() { "be_adv_template.rpt", "be_caseform.rpt", "serverummary.rpt"  };
 
         [UserScopedSetting()]
         public List<ReportPlugin> ReportPlugins
@@ -99,6 +99,7 @@ namespace Alvovio.Diag.Ui.Net4
         private void CreateSettings()
         {
             // Add all the plugins
+            List<ReportPlugin> previous = ReportPlugins;
             ReportPlugins = new List<ReportPlugin>();
 
             // The shipped reports are copied into the profile first, so the scan that follows
@@ -110,6 +111,20 @@ namespace Alvovio.Diag.Ui.Net4
             SdFile.CopyFolderAll(Path.Combine(App.Current.ExecutionDir, FolderCustom), Path.Combine(UserDataFolder, FolderCustom));
 
             CreatePlugins(Path.Combine(UserDataFolder, FolderCustom), ReportPlugin.LocationType.Custom);
+
+            // Keep the enabled state saved for plugins that are still present.
+            if (previous != null)
+            {
+                for (int i = 0; i < ReportPlugins.Count; i++)
+                {
+                    ReportPlugin current = ReportPlugins[i];
+                    ReportPlugin found = previous.Find(p => p != null && p.File == current.File && p.Location == current.Location);
+                    if (found != null)
+                    {
+                        ReportPlugins[i] = new ReportPlugin(current.File, current.Location, found.IsEnabled);
+                    }
+                }
+            }
 
             // Create config based on plugins
             Save();
