@@ -108,7 +108,10 @@ namespace Alvovio.Diag.Ui.Net3 {
 		private void Window_Loaded(object sender, RoutedEventArgs e) {
 			// If the app starts up and is too tall to fit on the screen, copy the overall screen height to our overlay height.
 			//   Do the same thing with the width, by copying the current screen width to our overlay width
-			var win = new System.Drawing.Rectangle((int)Left, (int)Top, (int)ActualWidth, (int)ActualHeight);
+			var winSource = PresentationSource.FromVisual(this);
+			var devTopLeft = winSource.CompositionTarget.TransformToDevice.Transform(new System.Windows.Point(Left, Top));
+			var devBotRight = winSource.CompositionTarget.TransformToDevice.Transform(new System.Windows.Point(Left + ActualWidth, Top + ActualHeight));
+			var win = new System.Drawing.Rectangle((int)devTopLeft.X, (int)devTopLeft.Y, (int)(devBotRight.X - devTopLeft.X), (int)(devBotRight.Y - devTopLeft.Y));
 			DebugLog.Current.Write(DebugLog.EntryType.Dbg, "Starting window dimensions: " + win.ToString());
 			var scr = System.Windows.Forms.Screen.FromRectangle(win);
 			if (scr != null) {
