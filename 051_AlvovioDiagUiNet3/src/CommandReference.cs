@@ -7,7 +7,17 @@ namespace Alvovio.Diag.Ui.Net3
 	public class CommandReference : Freezable, ICommand
 	{
 		private EventHandler dg;
-		public CommandReference() { }
+		private readonly EventHandler targetCanExecuteChanged;
+		public CommandReference() { targetCanExecuteChanged = OnTargetCanExecuteChanged; }
+
+		private void OnTargetCanExecuteChanged(object sender, EventArgs e)
+		{
+			EventHandler handler = this.dg;
+			if (handler != null)
+			{
+				handler(sender, e);
+			}
+		}
 		public static readonly DependencyProperty CommandProperty =
 				 DependencyProperty.Register("Command", typeof(ICommand), typeof(CommandReference),
 						 new PropertyMetadata(new PropertyChangedCallback(OnCommandChanged)));
@@ -66,13 +76,13 @@ namespace Alvovio.Diag.Ui.Net3
 			var newCommand = e.NewValue as ICommand;
 			if (oldCommand != null)
 			{
-				// Hooks the target's CanExecuteChanged straight to dg's current delegate value, so
-				// handlers added to this reference after Command is set are not forwarded.
-				oldCommand.CanExecuteChanged -= commandReference.dg;
+				// Hooks the target's CanExecuteChanged to a stable forwarder that raises dg's
+				// handlers at the time the event fires.
+				oldCommand.CanExecuteChanged -= commandReference.targetCanExecuteChanged;
 			}
 			if (newCommand != null)
 			{
-				newCommand.CanExecuteChanged += commandReference.dg;
+				newCommand.CanExecuteChanged += commandReference.targetCanExecuteChanged;
 			}
 		}
 
