@@ -108,11 +108,11 @@ namespace Alvovio.Diag.Ui.Net3
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // In this direction the int parameter is added as an offset, while Convert uses the
-            // same parameter as the upper bound.
+            // The int parameter is the upper bound used by Convert, so no offset is added in
+            // this direction.
             if (parameter is int)
             {
-                return ConvertBack(value, (int)parameter);
+                return ConvertBack(value, 0);
             }
 
             return ConvertBack(value, 0);
