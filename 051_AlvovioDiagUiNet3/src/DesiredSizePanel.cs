@@ -61,11 +61,11 @@ namespace Alvovio.Diag.Ui.Net3
                 // the child.
                 size.Width = Math.Max(desiredSize.Width+1, size.Width);
                 // The width comes from the available size, but the height is measured again at the
-                // last arranged size. The panel therefore reports the height its children need at
+                // last arranged width. The panel therefore reports the height its children need at
                 // the width they actually receive.
-                if (availableSize != _LastArrangeSize)
+                if (availableSize != _LastArrangeSize && _LastArrangeSize.Width > 0)
                 {
-                    element.Measure(_LastArrangeSize);
+                    element.Measure(new Size(_LastArrangeSize.Width, availableSize.Height));
                 }
 
                 size.Height = Math.Max(element.DesiredSize.Height + 1, size.Height);
