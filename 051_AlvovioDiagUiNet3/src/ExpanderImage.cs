@@ -52,10 +52,10 @@ namespace Alvovio.Diag.Ui.Net3
         {
             IsClosed = true;
             IsVisible = false;
-            Closed = UriBase + "ExpandClosed.jpg";
-            ClosedMouseOver = UriBase + "ExpandClosedMouseOver.jpg";
-            Opened = UriBase + "ExpandOpen.jpg";
-            OpenedMouseOver = UriBase + "ExpandOpenMouseOver.jpg";
+            Closed = "ExpandClosed.jpg";
+            ClosedMouseOver = "ExpandClosedMouseOver.jpg";
+            Opened = "ExpandOpen.jpg";
+            OpenedMouseOver = "ExpandOpenMouseOver.jpg";
             this.MouseLeftButtonDown += ExpanderImage_MouseLeftButtonDown;
             this.IsMouseDirectlyOverChanged += ExpanderImage_IsMouseDirectlyOverChanged;
         }
@@ -80,8 +80,8 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 uri_name = (IsClosed ? Closed : Opened);
             }
-            // UriBase is prepended again here, while the constructor defaults already include it,
-            // so the names must be plain file names for this path to resolve.
+            // UriBase is prepended here, so the names (including the constructor defaults) must be
+            // plain file names for this path to resolve.
             Uri uri = new Uri(UriBase + uri_name, UriKind.Relative);
             BitmapImage image = new BitmapImage(uri);
             this.Source = image;
