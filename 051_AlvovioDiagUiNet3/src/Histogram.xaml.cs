@@ -105,6 +105,7 @@ namespace Alvovio.Diag.Ui.Net3
                     try
                     {
                         oldCollection.CollectionChanged -= histogram.Bars_CollectionChanged;
+                        oldCollection.MaximumCountsChanged -= histogram.Bars_MaximumCountsChanged;
                     }catch{}
                 }
                 if(newCollection!=null)
@@ -115,6 +116,7 @@ namespace Alvovio.Diag.Ui.Net3
                         // unhook the handler without reading the property.
                         histogram._Bars = newCollection;
                         newCollection.CollectionChanged += histogram.Bars_CollectionChanged;
+                        newCollection.MaximumCountsChanged += histogram.Bars_MaximumCountsChanged;
                     }
                     catch { }
                 }
@@ -160,6 +162,11 @@ namespace Alvovio.Diag.Ui.Net3
         }
 
         private void Bars_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            Refresh();
+        }
+
+        private void Bars_MaximumCountsChanged(object sender, EventArgs e)
         {
             Refresh();
         }
