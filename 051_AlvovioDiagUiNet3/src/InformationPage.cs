@@ -120,7 +120,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // The reports are still current only if they were built and the language has not
             // changed since. _RenderedIso records the language they were built for.
-            if (_Valid && App.Current.Iso == _RenderedIso)
+            if (_Valid && _Built && App.Current.Iso == _RenderedIso)
             {
                 return;
             }
@@ -142,6 +142,7 @@ namespace Alvovio.Diag.Ui.Net3
                     _SummaryReports = reports;
                     OnPropertyChanged("SummaryReports");
                     _Valid = true;
+                    _Built = true;
                     _RenderedIso = App.Current.Iso;
                 }
                 catch
@@ -230,6 +231,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         static bool _Valid = false;
         static string _RenderedIso = "";
+        bool _Built = false;
         #endregion
 
         public class SummaryReport : SelectableItem
