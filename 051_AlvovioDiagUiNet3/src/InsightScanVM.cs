@@ -92,6 +92,12 @@ namespace Alvovio.Diag.Ui.Net3
             // One table per result, each holding a title row, hash rows and reputation rows. Built
             // on the completion handler's thread.
             Info = new FlowDocument();
+            if (e.Error != null)
+            {
+                Info.Blocks.Add(new Paragraph(new Run(e.Error.Message)));
+                OnPropertyChanged("Info");
+                return;
+            }
 
             var iso = App.Current.Iso;
             using (var dbLang = App.Current.OpenDbLang(TranslationContext.WithDefaults))
