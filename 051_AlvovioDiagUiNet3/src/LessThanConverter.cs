@@ -20,14 +20,14 @@ namespace Alvovio.Diag.Ui.Net3
 
 
         /// <summary>
-        /// Only a boxed int converts; anything else, including a numeric string from XAML, becomes
+        /// A boxed number or a numeric string from XAML converts; anything else becomes
         /// 0.
         /// </summary>
         int ToInt(object obj)
         {
             try
             {
-                return ((int)obj);
+                return (System.Convert.ToInt32(obj, CultureInfo.InvariantCulture));
             }
             catch { return (0); }
         }
