@@ -36,12 +36,14 @@ namespace Alvovio.Diag.Ui.Net3.Obsolete { // old spe
                 ListSortDirection direction = SortDirection(headerClicked);
                 string clickedHeaderName;
                 // Without a map the column's display binding path is the sort property, so every
-                // sortable column needs a DisplayMemberBinding; with a map the header text is
-                // looked up instead.
+                // sortable column needs a DisplayMemberBinding; with a map the header text (a
+                // GridViewColumnLT's text id) is looked up instead.
                 if (_MapHeaderProperties == null)
                     clickedHeaderName = (headerClicked.Column.DisplayMemberBinding as Binding).Path.Path;
+                else if (headerClicked.Column is GridViewColumnLT)
+                    clickedHeaderName = ((GridViewColumnLT)headerClicked.Column).HeaderLT.Id;
                 else
-                    clickedHeaderName = headerClicked.Column.Header as string;
+                    clickedHeaderName = headerClicked.Column.Header is TextBlock ? ((TextBlock)headerClicked.Column.Header).Text : headerClicked.Column.Header as string;
                 Sort(clickedHeaderName, direction);
                 SetHeaderTemplate(headerClicked, direction);
                 RemoveArrowLastHeader(headerClicked); // remove last arrowed header
