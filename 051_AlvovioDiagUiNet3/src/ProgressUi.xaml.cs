@@ -45,10 +45,12 @@ namespace Alvovio.Diag.Ui.Net3
         internal ProgressUiViewModel(ProgressUi progressUi)
             : base(progressUi)
         {
-            // Reads Source in the constructor and subscribes to it at once, so a null Source
-            // throws here.
+            // Reads Source in the constructor and subscribes to it at once when it is set.
             _Source = progressUi.Source;
-            _Source.ProgressUpdated += _Source_ProgressUpdated;
+            if (null != _Source)
+            {
+                _Source.ProgressUpdated += _Source_ProgressUpdated;
+            }
         }
 
         public Framework.Progress _Source;
