@@ -140,6 +140,14 @@ namespace Alvovio.Diag.Ui.Net3
                     break;
             }
 
+            if (ordinal != null)
+            {
+                var ordinalRun = new Run(ordinal + " ") { FontWeight = FontWeights.Bold };
+                if (level < 2)
+                    ordinalRun.FontSize = 14;
+                para.Inlines.Add(ordinalRun);
+            }
+
             foreach (var e in PsFormatter.SpanToRuns(title, fontStyle))
             {
                 para.Inlines.Add(e);
