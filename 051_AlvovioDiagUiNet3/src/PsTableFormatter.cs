@@ -109,7 +109,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 // The table header goes above the column header row and spans every column but
                 // one, e.g. four columns give a span of three.
-                rows.Insert(0, CreateRow(CreateHeaderCell(table.Header, parent_style, t.Columns.Count - 1)));
+                rows.Insert(0, CreateRow(CreateHeaderCell(table.Header, parent_style, t.Columns.Count > 1 ? t.Columns.Count - 1 : 1)));
             }
 
             var rowgroup = new TableRowGroup();
