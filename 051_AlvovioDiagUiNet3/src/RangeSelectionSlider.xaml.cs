@@ -126,6 +126,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private void RangeSelectionSlider_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            this.Loaded -= new System.Windows.RoutedEventHandler(RangeSelectionSlider_Loaded);
             this.LowerSlider.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(LowerSlider_ValueChanged);
             this.UpperSlider.ValueChanged += new System.Windows.RoutedPropertyChangedEventHandler<double>(UpperSlider_ValueChanged);
         }
