@@ -261,7 +261,6 @@ namespace Alvovio.Diag.Ui.Net3 {
                     }
                     else {
                         selectionDidNotRequireReboot = true;
-                        (item as SpeSmrItem).SmrProgram.Action = SmrAction.Remove;
                     }
                 }
             }
@@ -285,7 +284,7 @@ namespace Alvovio.Diag.Ui.Net3 {
                 // Action to SaveUndoInfo on every selected item and would overwrite it.
                 SaveHistory();
                 int programCnt = 0;
-                // Only removable items get Remove again here; the others keep SaveUndoInfo from
+                // Only removable items get Remove here; the others keep SaveUndoInfo from
                 // SaveHistory.
                 foreach (SmrItem item in SmrItemList) {
                     if (item.IsSelected && (item as SpeSmrItem).SmrProgram.Disposition != ProgramDisposition.AvsCheck
