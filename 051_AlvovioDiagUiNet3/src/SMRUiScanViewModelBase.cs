@@ -124,10 +124,12 @@ namespace Alvovio.Diag.Ui.Net3{
 								if(System.IO.Directory.Exists(targetDir)==false){System.IO.Directory.CreateDirectory(targetDir);}
 							}
 							System.IO.File.Copy(item.FilePath,System.IO.Path.Combine(targetDir,item.Name));
-							// Counted before the copy succeeds, so a failed copy still takes a
-							// slot in its group.
-							if(groupCount%filesPerFolder==0){c++;}
-						}catch(System.Exception){}
+						}catch(System.Exception ex){
+							SdMessageBox.Show(ex.Message,Alvovio.Help.LtStringEx.Translate("CopyFiles_LT"));
+						}
+						// Counted before the copy succeeds, so a failed copy still takes a
+						// slot in its group.
+						if(groupCount%filesPerFolder==0){c++;}
 					}
 				}
 			}
