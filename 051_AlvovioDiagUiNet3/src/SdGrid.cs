@@ -91,6 +91,7 @@ namespace Alvovio.Diag.Ui.Net3
 					var rd = new ColumnDefinition();
 					// Each new column follows ColumnWidth through a binding, not a copied value.
 					rd.SetBinding(ColumnDefinition.WidthProperty, new Binding("ColumnWidth") { Source = grid });
+					if (grid.ColumnDefinitions.Count > 0) grid.ColumnDefinitions[grid.ColumnDefinitions.Count - 1].SetBinding(ColumnDefinition.WidthProperty, new Binding("ColumnWidth") { Source = grid });
 					grid.ColumnDefinitions.Add(rd);
 				}
 				var too_many = grid.ColumnDefinitions.Count - v;
