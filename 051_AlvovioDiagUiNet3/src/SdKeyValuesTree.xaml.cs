@@ -17,8 +17,8 @@ namespace Alvovio.Diag.Ui.Net3
     public partial class SdKeyValuesTree : UserControl
     {
         /// <summary>
-        /// This default list is one instance shared by every SdKeyValuesTree that never sets
-        /// MAINSECTIONS; adding to it through the getter changes all of them.
+        /// This default list is one shared instance, so the constructor gives every SdKeyValuesTree
+        /// its own MAINSECTIONS list to add to through the getter.
         /// </summary>
         public static readonly DependencyProperty MAINSECTIONSProperty =
                DependencyProperty.Register(
@@ -72,6 +72,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         public SdKeyValuesTree()
         {
+            SetValue(MAINSECTIONSProperty, new List<MainSection>());
             InitializeComponent();
             // Binding to this control's own properties such as MAINSECTIONS works through
             // LayoutRoot's DataContext, leaving the UserControl's DataContext to its parent.
