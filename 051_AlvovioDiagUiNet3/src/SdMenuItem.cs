@@ -438,6 +438,7 @@ namespace Alvovio.Diag.Ui.Net3
 				if (menu.SeparateFromOtherProducts)
 				{
 					blocksSeparate.Add(menu);
+					remainingProducts.Remove(menu.Product);
 				}
 				else if (ReadyToShow(menu, remainingProducts))
 				{
@@ -450,6 +451,10 @@ namespace Alvovio.Diag.Ui.Net3
 				}
 			}
 			AddBlocks(dest, blocksWithDependencies, remainingProducts);
+			foreach (var menu in blocksSeparate)
+			{
+				remainingProducts.Add(menu.Product);
+			}
 			AddBlocks(dest, blocksSeparate, remainingProducts);
 			return dest;
 		}
