@@ -62,9 +62,9 @@ namespace Alvovio.Diag.Ui.Net3
 
         public void UpdateToolTip(string iso, DbLang dbLang)
         {            
-            // Only the checked text is translated here, so the not-checked tooltip keeps its
-            // earlier language.
+            // Both the checked and the not-checked texts are translated here.
             ToolTipIsChecked.SetTranslation(iso, dbLang);
+            ToolTipIsNotChecked.SetTranslation(iso, dbLang);
             OnPropertyChanged("ToolTip");            
         }
 
