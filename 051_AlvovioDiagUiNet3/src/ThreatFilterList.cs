@@ -32,14 +32,7 @@ namespace Alvovio.Diag.Ui.Net3
                 root.SetValue(FrameworkElement.MarginProperty, new Thickness(5, 2, 5, 2));
 
                 // Column Definitions
-                FrameworkElementFactory colDef = new FrameworkElementFactory( typeof(System.Windows.Controls.ColumnDefinition) );
-                colDef.SetValue(ColumnDefinition.WidthProperty, GridLength.Auto);
-                colDef.SetValue(ColumnDefinition.SharedSizeGroupProperty, "FirstColumn");
-                root.AppendChild(colDef);
-
-                colDef = new FrameworkElementFactory( typeof(System.Windows.Controls.ColumnDefinition) );
-                colDef.SetValue(ColumnDefinition.WidthProperty, new GridLength( 1, GridUnitType.Star ) );
-                root.AppendChild(colDef);
+                root.AddHandler(FrameworkElement.LoadedEvent, new RoutedEventHandler(AddColumns));
 
                 // Display Name
                 FrameworkElementFactory checkBox = new FrameworkElementFactory( typeof(CheckBox) );
@@ -69,6 +62,24 @@ namespace Alvovio.Diag.Ui.Net3
                 _Template = template;
             }
             return _Template;
+        }
+
+        static void AddColumns(object sender, RoutedEventArgs e)
+        {
+            Grid grid = (Grid)sender;
+            if (grid.ColumnDefinitions.Count > 0)
+            {
+                return;
+            }
+
+            ColumnDefinition first = new ColumnDefinition();
+            first.Width = GridLength.Auto;
+            first.SharedSizeGroup = "FirstColumn";
+            grid.ColumnDefinitions.Add(first);
+
+            ColumnDefinition second = new ColumnDefinition();
+            second.Width = new GridLength( 1, GridUnitType.Star );
+            grid.ColumnDefinitions.Add(second);
         }
     }
 }
