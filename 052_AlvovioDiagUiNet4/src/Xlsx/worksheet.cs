@@ -4,6 +4,7 @@ using System.IO.Compression;
 using System.Xml;
 using System.Xml.Linq;
 using System.Data;
+using System.Globalization;
 
 namespace Alvovio.Diag.Ui.Net4.Xlsx
 {
@@ -110,7 +111,7 @@ namespace Alvovio.Diag.Ui.Net4.Xlsx
 				// Only these numeric types are written inline; every other value, including
 				// decimal and DateTime, goes in as shared-string text.
 				if (value is int || value is uint || value is long || value is ulong || value is float || value is double) {
-					Add(new Value(value.ToString()));
+					Add(new Value(Convert.ToString(value, CultureInfo.InvariantCulture)));
 				} else {
 					var valstr = value.ToString();
 					var n = ss.Register(valstr);
