@@ -244,7 +244,7 @@ namespace Alvovio.Diag.Smr
 				// present.
 				if (side.Target.StartsWith(LpaData.ServicesKey, StringComparison.CurrentCultureIgnoreCase) && file != null) {
 					string modifiedTarget = side.Target.Substring(LpaData.ServicesKey.Length);
-					modifiedTarget.TruncateAt('\\');
+					modifiedTarget = modifiedTarget.TruncateAt('\\');
 					// Lower-casing makes the lookup in Save case-insensitive only when the added
 					// service key names are lower case as well.
 					ServiceMap[modifiedTarget.ToLower()] = file.UID;
