@@ -506,7 +506,15 @@ namespace Alvovio.Diag.Smr
     {
       _Bw.DoWork -= SmrRemove;
 
-      Smr.RemovePrograms(SmrProgramList);
+      try
+      {
+        Smr.RemovePrograms(SmrProgramList);
+      }
+      catch (Exception er)
+      {
+        // report some fatal exception
+        e.Result = er;
+      }
     }
 
     #endregion
