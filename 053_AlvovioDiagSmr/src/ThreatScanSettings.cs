@@ -500,10 +500,10 @@ namespace Alvovio.Diag.Smr
          ScanUserProfiles = false;
          UseRootkitResults = false;
          UserTokens.Clear();
-         // Unlike the constructor, availability flags drop to false, so the next OnScanCompleted
-         // leaves them false.
-         WasRepDbAvailable = false;
-         WasRepDbAvailableDuringScan = false;
+         // As in the constructor, the reputation database flags return to true because
+         // OnScanCompleted only ANDs them down; WasSmrAvailable drops to false.
+         WasRepDbAvailable = true;
+         WasRepDbAvailableDuringScan = true;
          WasSmrAvailable = false;
          BootLogUID = 0;
       }
