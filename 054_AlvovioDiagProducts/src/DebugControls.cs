@@ -162,11 +162,21 @@ namespace Alvovio.Diag.Products
             // Every control is cast to DebugRegValue to build its key. A control that is not one
             // produces a null and throws here. Keys take the form "MSMSEDebug.<ValueName>".
             Controls.ForEach(c => value_list["MSMSEDebug." + (c as DebugRegValue).ValueName] = c.Value);
+            MSMSEManualControlModel manual = Controls[4] as MSMSEManualControlModel;
+            if (manual != null)
+            {
+                manual.SaveValues(value_list);
+            }
         }
 
         public override void LoadValues(Dictionary<string, object> value_list)
         {
             Controls.ForEach(c => c.LoadValue(value_list, "MSMSEDebug." + (c as DebugRegValue).ValueName));
+            MSMSEManualControlModel manual = Controls[4] as MSMSEManualControlModel;
+            if (manual != null)
+            {
+                manual.LoadValues(value_list);
+            }
         }
 
         public override void PreCommit()
