@@ -37,12 +37,14 @@ namespace Alvovio.Diag.Os
 		public SdCmdTbl.Status Delete(SyvenorDefTbl.Type defType)
 		{
 			Sql.TransactionBegin(_Db);
+			try
+			{
 
 			this._Def = HawkingDef.Create(defType);
 			this._Def.Db = _Db;
 			this._Def.Type = defType;
 
-			// Returns without ending the transaction started above when no stored definition
+			// Returns early when no stored definition
 			// exists.
 			if (!this._Def.Read(_Db, defType))
 				return SdCmdTbl.Status.SUCCESS;  // Nothing to delete.
@@ -72,9 +74,12 @@ namespace Alvovio.Diag.Os
 			// not subdirectories existed.
 			DeleteDefDir();
 
-      Sql.TransactionEnd(_Db);
-
 			return _Status;
+			}
+			finally
+			{
+				Sql.TransactionEnd(_Db);
+			}
 		}
 
 		private void DeleteDefDir()
