@@ -75,9 +75,8 @@ namespace Alvovio.Diag.Os
 				if (!string.IsNullOrEmpty(File.SHA1))
 				{
 					IFileInfo serverFile = FileInfo.Lookup(db, File.UID);
-					// Compares the stored record's hash with the in-memory file hash, not with the
-					// guard-file hash.
-					WriteShaStatus(sql, (serverFile.SHA1.CompareTo(File.SHA1) == 0) ? SyvenorDefFileTbl.Sha1Status.Matched : SyvenorDefFileTbl.Sha1Status.Mismatched);
+					// Compares the stored record's hash with the guard-file hash.
+					WriteShaStatus(sql, (serverFile.SHA1.CompareTo(this.Sha1) == 0) ? SyvenorDefFileTbl.Sha1Status.Matched : SyvenorDefFileTbl.Sha1Status.Mismatched);
 				}
 			}
 			else
