@@ -381,10 +381,14 @@ namespace Alvovio.Diag.Products
                 FullName = installed_product.Name;
 
                 // Version status, InstalledName and ReportStatus are filled only on the installed
-                // path. Otherwise VersionStatus stays at its default of Current, which is 0.
+                // path. Otherwise VersionStatus is set to NotInstalled.
                 if (IsInstalled)
                 {
                     CheckProductVersion();
+                }
+                else
+                {
+                    VersionStatus = RHC_LatestVersion.VersionStatus.NotInstalled;
                 }
                 GetLatestVersion();
 
@@ -402,7 +406,7 @@ namespace Alvovio.Diag.Products
                 SdProdVersionTbl.VersionStatus status =
                     GetVersionStatus(_InstalledProduct.Version, out is_newer);
 
-                // is_newer is true only when no table version is at or below the installed one, so
+                // is_newer is true only when no table version is at or above the installed one, so
                 // it overrides the status returned by the lookup.
                 VersionStatus = (RHC_LatestVersion.VersionStatus)status;
                 if (is_newer)
@@ -460,8 +464,8 @@ namespace Alvovio.Diag.Products
             private SdProdVersionTbl.VersionStatus GetVersionStatus(string installed_version, out bool is_newer)
             {
                 InstalledName = FullName;
-                // Starts out true and is cleared as soon as any table version is at or below the
-                // installed one. It stays true only when every version is higher, or the table is
+                // Starts out true and is cleared as soon as any table version is at or above the
+                // installed one. It stays true only when every version is lower, or the table is
                 // empty.
                 is_newer = true;
 
@@ -474,12 +478,14 @@ namespace Alvovio.Diag.Products
                     switch (installed_comp_version.CompareTo(version.VersionString))
                     {
                         case SdVersion.Result.Higher:
-                            is_newer = false;
                             break;
                         case SdVersion.Result.Same:
                             is_newer = false;
                             InstalledName = version.Name; // Install name may differ from product name if, for example, Alvovio Protection Suite, vs. Endpoint Protection
                             return version.Status;
+                        case SdVersion.Result.Lower:
+                            is_newer = false;
+                            break;
                         default:
                             break;
                     }
@@ -551,9 +557,8 @@ namespace Alvovio.Diag.Products
                 try
                 {
                     sfdcVersion = sqltbl.ExecuteScalar<string>();
-                    // A null result from ExecuteScalar is not caught by this check and is returned
-                    // as null.
-                    if (sfdcVersion == string.Empty)
+                    // A null or empty result from ExecuteScalar falls back to the dotted version.
+                    if (string.IsNullOrEmpty(sfdcVersion))
                     {
                         sfdcVersion = dottedVersion;
                     }
@@ -629,6 +634,7 @@ namespace Alvovio.Diag.Products
                     case RHC_LatestVersion.VersionStatus.Newer:
                     case RHC_LatestVersion.VersionStatus.Supported:
                     case RHC_LatestVersion.VersionStatus.EndOfLimitedSupport:
+                    case RHC_LatestVersion.VersionStatus.NotSupported:
                     case RHC_LatestVersion.VersionStatus.Unknown:
                         return SdRptTbl.StatusType.Error;
                     case RHC_LatestVersion.VersionStatus.NotInstalled:
