@@ -70,8 +70,9 @@ namespace Alvovio.Diag.Products
 				_AutofixActions.Add(deleteFolderContents);
 
 			var deleteRegistryContents = DeleteRegisteryContents();
-				// Not null-checked, unlike the folder action, so a null item is added when
-				// RegistryPath is empty.
+			// Null-checked like the folder action, so nothing is added when
+			// RegistryPath is empty.
+			if (deleteRegistryContents != null)
 				_AutofixActions.Add(deleteRegistryContents);
 
 		}
