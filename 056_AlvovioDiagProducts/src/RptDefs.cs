@@ -212,7 +212,7 @@ namespace Alvovio.Diag.Products
                     // A product counts as on the current set only when registry and usage point to
                     // the same directory and that directory is the current one; a null RegDefDir
                     // or any mismatch counts as not current.
-                    if (defProd.RegDefDir != null && defProd.UsageDefDir.UID == defProd.RegDefDir.UID)
+                    if (defProd.RegDefDir != null && defProd.UsageDefDir != null && defProd.UsageDefDir.UID == defProd.RegDefDir.UID)
                     {
                         if (defProd.UsageDefDir.UID == curDefDir.Dir.UID)
                         {
@@ -295,7 +295,7 @@ namespace Alvovio.Diag.Products
 
                     // A registry/usage disagreement is shown as both names together; otherwise
                     // only the registry name is shown.
-                    if(notUsingProd.RegDefDir.UID != notUsingProd.UsageDefDir.UID)
+                    if(notUsingProd.UsageDefDir != null && notUsingProd.RegDefDir.UID != notUsingProd.UsageDefDir.UID)
                     {
                         regDefName = BuildLT("RegUsageMismatch", notUsingProd.RegDefDir.Name, notUsingProd.UsageDefDir.Name);
 
@@ -414,7 +414,7 @@ namespace Alvovio.Diag.Products
             {
                 // A product with no registry directory, or one whose registry and usage
                 // directories differ, is a mismatch.
-                if (defProd.RegDefDir == null || defProd.RegDefDir.UID != defProd.UsageDefDir.UID)
+                if (defProd.RegDefDir == null || defProd.UsageDefDir == null || defProd.RegDefDir.UID != defProd.UsageDefDir.UID)
                 {
                     noMatch.Add(defProd);
                 }
