@@ -475,8 +475,7 @@ namespace Alvovio.Diag.Products {
                         {
                             bool CurProfile = false;
                             // If a rule is not for all profiles, it counts as active only if its
-                            // profile value equals every current profile type. With two active
-                            // profiles of different types, it is never active.
+                            // profile mask includes every current profile type.
                             if (rule.Profiles == NET_FW_PROFILE2.NET_FW_PROFILE2_ALL)
                             {
                                 CurProfile = true;
@@ -486,7 +485,7 @@ namespace Alvovio.Diag.Products {
                                 CurProfile = true;
                                 foreach (Fw2Profile profile in profiles)
                                 {
-                                    if (rule.Profiles != profile.ProfileType)
+                                    if ((rule.Profiles & profile.ProfileType) == 0)
                                     {
                                         CurProfile = false;
                                     }
