@@ -169,9 +169,8 @@ namespace Alvovio.Diag.Products
 
 					result = TestDebugStatus(oSYVENOR);      
 
-                    // Only the first non-OK item sets the overall status; later items never
-                    // replace it, even with a more severe status.
-                    if (result != SdRptTbl.StatusType.SD_OK && oStatus == SdRptTbl.StatusType.SD_OK)
+                    // The first non-OK item sets the overall status; a later error replaces it.
+                    if (result != SdRptTbl.StatusType.SD_OK && (oStatus == SdRptTbl.StatusType.SD_OK || result == SdRptTbl.StatusType.SD_ERROR))
                         oStatus = result;
 
                 }//End foreach (SYVENORDebugItem oSYVENOR in SYVENORDebugItems)
@@ -210,8 +209,7 @@ namespace Alvovio.Diag.Products
 				if(oSYVENOR.TestDebugOnValue)
 				{
 
-				// oDebug and scRes are overwritten by the level check below when both checks are
-				// enabled, so only the last check's row reaches the report.
+				// Each enabled check adds its own row to the report.
 				if (IsDebugEnabled(oSYVENOR, oPath, out oDebug, out scRes))
 				{
 					sResult = oSYVENOR.OnErrorStatus;
@@ -221,31 +219,33 @@ namespace Alvovio.Diag.Products
 				{
 					sRptTest = string.IsNullOrEmpty(oSYVENOR.DebugModule) ? LtString.Format(RptOK) : LtString.Format(RptOKFmt, oSYVENOR.DebugModule);
 				}
+				oResults.Rows.Add(CreateTestRow(oDebug, scRes));
 				
 				}
 
-				// When both checks run, this result replaces the debug-on result and message, so a
-				// debug-on finding is lost if the level matches its default.
+				// When both checks run, this result replaces the debug-on result and message only
+				// while the debug-on check found nothing.
 				if (oSYVENOR.TestDebugLevelNotDefault)
 				{
 					if(!IsDebugLevelDifferent(oSYVENOR, oPath, out oDebug, out scRes))
 					{
-						sRptTest = string.IsNullOrEmpty(oSYVENOR.DebugModule) ? LtString.Format(SYVENOR_DebugLevelOK) : LtString.Format(SYVENOR_DebugLevelOKFMT, oSYVENOR.DebugModule);
+						if (sResult == SdRptTbl.StatusType.SD_OK)
+							sRptTest = string.IsNullOrEmpty(oSYVENOR.DebugModule) ? LtString.Format(SYVENOR_DebugLevelOK) : LtString.Format(SYVENOR_DebugLevelOKFMT, oSYVENOR.DebugModule);
 					}
-					else
+					else if (sResult == SdRptTbl.StatusType.SD_OK)
 					{
 						sResult = oSYVENOR.DefaultDebugLevelErrStatus;	
 						sRptTest = string.IsNullOrEmpty(oSYVENOR.DebugModule) ? LtString.Format(SYVENOR_DebugLevelERR) : LtString.Format(SYVENOR_DebugLevelERRFMT, oSYVENOR.DebugModule);
 					}
+					oResults.Rows.Add(CreateTestRow(oDebug, scRes));
 				}
 				
 				// An empty scRes means neither check ran, so no row or test is added for this
 				// item.
 				if (!String.IsNullOrEmpty(scRes))
 				{
-					oResults.Rows.Add(CreateTestRow(oDebug, scRes));
 					oResults.Sort();
-					AddTest(new TestResult(RptGuid, oDebug, sRptTest, oResults));
+					AddTest(new TestResult(RptGuid, sResult, sRptTest, oResults));
 				}
 
 			}
