@@ -122,9 +122,9 @@ namespace Alvovio.Diag {
                                 enabledScanList.Add(CategoryType.ExportRegistrySafe); // only used with command line.  Not added to real scan list.
                             }
                         }
-                        // Only registry export and Scan count as crash-dump data; any other
+                        // Only registry export, reboot data and Scan count as crash-dump data; any other
                         // selected category lets non-installed products into _ProductList.
-                        if (item.Value != CategoryType.ExportRegistrySafe && item.Value != CategoryType.Scan) {
+                        if (item.Value != CategoryType.ExportRegistrySafe && item.Value != CategoryType.Scan && item.Value != CategoryType.RebootData) {
                             hasNonCrashDumpData = true;
                         }
                     }
