@@ -376,7 +376,7 @@ namespace Alvovio.Diag.Framework.Grid
                 foreach (Cell cell in Rows[0].Cells)
                 {
                     // Stops at the first match, so the returned index is the leftmost one.
-                    if (cell.GetType().IsAssignableFrom(typeof(StatusCell)))
+                    if (typeof(StatusCell).IsAssignableFrom(cell.GetType()))
                     {
                         return counter;
                     }
