@@ -162,7 +162,7 @@ namespace Alvovio.Diag
         {
             get
             {
-                return true;
+                return _IsEnabled;
             }
             set
             {
