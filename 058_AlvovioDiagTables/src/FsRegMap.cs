@@ -74,14 +74,15 @@ namespace Alvovio.Diag.Tables {
                // LinkTypeI. A value that does not convert becomes id 0 or LinkType.Dir.
                var uid = datatable.Rows[0].ItemArray[0].ToString().ChangeType<long>(0);
                var link_type = datatable.Rows[0].ItemArray[1].ToString().ChangeType<FsRegMapTbl.LinkType>(FsRegMapTbl.LinkType.Dir);
-               // Only Dir is resolved to a path. For any other link type sqlSelect still holds the
-               // first query, so the scalar returned is IdFK from that query and not a path.
+               // Only Dir is resolved to a path. Any other link type gives string.Empty.
                switch (link_type) {
                   case FsRegMapTbl.LinkType.Dir:
                      sqlSelect = new Sql(db, FsDirectories.ToString());
                      sqlSelect.AddField(FsDirectories.Path_LTH);
                      sqlSelect.Where.And(FsDirectories.UID, SqlWhere.Operator.IS_EQUAL_TO, uid);
                      break;
+                  default:
+                     return string.Empty;
                }
                // Runs the query left in sqlSelect by the switch, which is the path lookup on
                // FsDirectories only for Dir links.
