@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Tables
 			}
 			catch (NullReferenceException)
 			{
-				if (bSearchParents && (RowId > 0))
+				if (bSearchParents && (ParentId > 0))
 				{
 					IISDir p = LookupByRowId(db, ParentId);
 					property = p.LookupProperty(db, PropertyName, bSearchParents);
