@@ -94,9 +94,13 @@ namespace Alvovio.Diag.Tables {
                             else
                                 tempUser = tempUserArr[1];
                         }
-                        // Substring match ignoring case, so "bob" also matches an entry such as
-                        // "DOMAIN\bobby".
-                        if (user.ToLower().Contains(tempUser.ToLower())) {
+                        // Whole-name match ignoring case against the account part of each entry;
+                        // an empty name never matches.
+                        string entry = user.Trim();
+                        entry = entry.Substring(entry.LastIndexOf('\\') + 1);
+                        if (entry.Contains("@"))
+                            entry = entry.Split('@')[0];
+                        if (tempUser.Length > 0 && string.Equals(entry, tempUser, StringComparison.OrdinalIgnoreCase)) {
                             retVal = true;
                             break;
                         }
