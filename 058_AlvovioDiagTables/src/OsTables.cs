@@ -279,7 +279,7 @@ namespace Alvovio.Diag.Os
 
 			// Entries are expected to keep their 'v' prefix, since the built prefix starts with
 			// 'v'.
-			int idx = VersionList.FindIndex(s => s.StartsWith(ver));
+			int idx = VersionList.FindIndex(s => (s + ".").StartsWith(ver));
 
 			if (idx != -1)
 				return true;
