@@ -57,7 +57,8 @@ namespace Alvovio.Diag.Tables
 
         /// <summary>
         /// Resolves the product row and the scan row for the given category, creating the scan if
-        /// it cannot be read, then writes the row.
+        /// it cannot be read, then writes the row; when either row cannot be resolved nothing is
+        /// written.
         /// </summary>
         public void Write(Db db, string forProduct, ProdScan.CategoryType forScan)
         {
@@ -85,7 +86,7 @@ namespace Alvovio.Diag.Tables
                     this.ProdScanRowId = sql.ExecuteScalar<long>();
                 }
             }
-            catch { }
+            catch { return; }
 
             this.ForProduct = forProduct;
 
