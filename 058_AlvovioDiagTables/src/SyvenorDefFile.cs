@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Tables
         }
         public ICollection<SyvenorDefFile> LookupMissingDirXRefList(Db db)
         {
-            return FsDirectories.GetMissingDirXRefs<SyvenorDefFile, SyvenorDefFileTbl>(db, SyvenorDefFileTbl.FileUidFK);
+            return FsDirectories.GetMissingDirXRefs<SyvenorDefFile, SyvenorDefFileTbl>(db, SyvenorDefFileTbl.DirUidFK);
         }
     }
 }
