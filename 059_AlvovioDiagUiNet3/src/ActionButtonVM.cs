@@ -88,7 +88,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         /// <summary>
         /// Opens the menu about 100 ms later on completion. Calling this again while the worker is
-        /// busy throws, because RunWorkerAsync rejects a busy worker.
+        /// busy does nothing, as the pending open still completes.
         /// </summary>
         protected void ContextMenuOpen()
         {
@@ -98,7 +98,8 @@ namespace Alvovio.Diag.Ui.Net3
                 BwOpenContextMenu.DoWork += _Bw_DoWork;
                 BwOpenContextMenu.RunWorkerCompleted += _Bw_RunWorkerCompleted;
             }
-            BwOpenContextMenu.RunWorkerAsync();
+            if (!BwOpenContextMenu.IsBusy)
+                BwOpenContextMenu.RunWorkerAsync();
         }
 
         void _Bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
