@@ -148,6 +148,7 @@ namespace Alvovio.Diag.Ui.Net3
         internal void UpdateProductList()
         {
             DebugItemList.Clear();
+            RestartDebugActions.Clear();
             // After a reboot for debug the list is left empty and nothing gets queued, so the
             // worker has no products to run.
             if (View.Host.ViewModel.IsRebootedForDebug)
@@ -168,6 +169,7 @@ namespace Alvovio.Diag.Ui.Net3
                         // DisplayFailedActions both skip null entries.
                         RestartDebugActions.Add(mp.Key, mp.Value.DebugActionsOn);
 
+                        if (mp.Value.DebugActionsOn != null)
                         foreach (IDebugActionItem item in mp.Value.DebugActionsOn)
                         {
                             DebugItemList.Add(new LtString(item.Name));
@@ -177,6 +179,7 @@ namespace Alvovio.Diag.Ui.Net3
                     {
                         RestartDebugActions.Add(mp.Key, mp.Value.DebugActionsOff);
 
+                        if (mp.Value.DebugActionsOff != null)
                         foreach (IDebugActionItem item in mp.Value.DebugActionsOff)
                         {
                             DebugItemList.Add(new LtString(item.Name));
