@@ -60,6 +60,11 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         public void Done()
         {
+            // The window may already have been closed by a cancel during the run.
+            if (!IsVisible)
+            {
+                return;
+            }
             DialogResult = true;
             Close();
         }
