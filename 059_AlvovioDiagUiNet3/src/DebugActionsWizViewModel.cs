@@ -41,6 +41,7 @@ namespace Alvovio.Diag.Ui.Net3
         // Internal product variables
         internal Dictionary<string, DebugModel> _WorkingDebugSettings = new Dictionary<string,DebugModel>();
         private BackgroundWorker WorkerThread;
+        private DebugActionState CancelledResult;
         internal bool IsEnablingDebug { get; set; }
 
         //System global variables to be bound for progress displaying
@@ -192,7 +193,7 @@ namespace Alvovio.Diag.Ui.Net3
                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "thread cancelled");
                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "State = " + Enum.GetName(typeof(DebugActionState), State));
                 // A cancel before any action has run leaves State at NotRun rather than Cancelled.
-                if ((DebugActionState)e.Result != DebugActionState.NotRun)
+                if (CancelledResult != DebugActionState.NotRun)
                 {
                     State = DebugActionState.Cancelled;
                 }
@@ -250,6 +251,7 @@ namespace Alvovio.Diag.Ui.Net3
                             if (WorkerThread.CancellationPending == true)
                             {
                                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "returning due to cancel");
+                                CancelledResult = (DebugActionState)e.Result;
                                 e.Cancel = true;
                                 return;
                             }
@@ -259,6 +261,7 @@ namespace Alvovio.Diag.Ui.Net3
                     if (WorkerThread.CancellationPending == true)
                     {
                             DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "returning due to cancel");
+                            CancelledResult = (DebugActionState)e.Result;
                             e.Cancel = true;
                             return;
                     }
