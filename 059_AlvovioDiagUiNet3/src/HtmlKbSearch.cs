@@ -60,9 +60,10 @@ namespace Alvovio.Diag.Ui.Net3
             Kbs = new List<Kb>();
 
             _HtmlDoc = SearchWebBrowser.Document;
-            // RunWorkerAsync throws if the previous page's worker is still busy, so a second
-            // DocumentCompleted (for example from frames) during translation fails.
-            bw.RunWorkerAsync();
+            // The browser document may only be read on the thread that owns the browser, so the
+            // scrape runs here; each DocumentCompleted finishes before the next one starts.
+            TranslateKbs(bw, new DoWorkEventArgs(null));
+            TranslateKbsDone(bw, new RunWorkerCompletedEventArgs(null, null, false));
         }
 
         private void _WebBrowser_Navigated(object sender, WebBrowserNavigatedEventArgs e)
