@@ -26,8 +26,8 @@ namespace Alvovio.Diag.Ui.Net3
 
         private void KbBrowser_DocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
-            // Null when the page has no element with id "content"; TranslateKb then fails on the
-            // worker thread.
+            // Null when the page has no element with id "content"; the page is then shown
+            // untranslated.
             HtmlElement element = KbBrowser.Document.GetElementById("content");
             this.ViewModel.TranslateKb(element);
         }
@@ -85,8 +85,11 @@ namespace Alvovio.Diag.Ui.Net3
             StatusStr = LtStringEx.Translate("TranslatingKb_LT", null, null);
             OnPropertyChanged("StatusStr");
 
+            if (bw.IsBusy || _TranslatedKb != null)
+                return;
+
             _TranslateElement = element;
-            bw.RunWorkerAsync();
+            bw.RunWorkerAsync(element != null ? element.InnerHtml : null);
         }
         #endregion
 
@@ -94,9 +97,9 @@ namespace Alvovio.Diag.Ui.Net3
         private void TranslateKb(object sender, DoWorkEventArgs e)
         {
             Translations translations = new Translations();
-            // Runs on a worker thread but reads the HtmlElement that was captured on the UI
+            // Runs on a worker thread; the markup was read from the HtmlElement on the UI
             // thread.
-            _TranslatedKb = translations.GetText(_TranslateElement.InnerHtml, TargetLanguage);
+            _TranslatedKb = translations.GetText((string)e.Argument, TargetLanguage);
         }
 
         private void TranslateKbDone(object sender, RunWorkerCompletedEventArgs e)
@@ -108,8 +111,9 @@ namespace Alvovio.Diag.Ui.Net3
             OnPropertyChanged("WebPageVisibility");
 
             // Replacing the body is itself a document change, which may raise DocumentCompleted
-            // again and restart translation.
-            View.KbBrowser.Document.Body.InnerHtml = _TranslatedKb;
+            // again; that is ignored once a translation exists.
+            if (e.Error == null && _TranslatedKb != null)
+                View.KbBrowser.Document.Body.InnerHtml = _TranslatedKb;
         }
         #endregion
 
