@@ -180,7 +180,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 int selectedIndex = FindSelected(scan, this.AdditionalList as IList<ScanMore>);
                 if (selectedIndex != -1)
-                    selectedIndicies.Add(selectedIndex, selectedIndex);
+                    selectedIndicies[selectedIndex] = selectedIndex;
 
                 // The settings list is edited inside the loop, which is safe because the loop
                 // walks the list box selection, not this list.
