@@ -262,21 +262,23 @@ namespace Alvovio.Diag.Ui.Net3
                 _SelectedProduct = value;
                 if (value >= 0)
                 {
+                    ProductInfo product = _ProductList[value];
                     SdBackgroundWorker.WorkFn<BackgroundWorker, IEnumerable<ProductVersion>> work =
                         bw =>
                         {
-                            // The product is read when the worker runs, not when it is queued. If
-                            // the selection changes before then, the versions fetched belong to
-                            // the newer product.
-                            return Parent.SfdcSession.GetVersionsForProduct(_ProductList[SelectedProduct].Product, bw);
+                            // The product is taken when the lookup is queued, so a later change
+                            // of selection does not alter which versions are fetched.
+                            return Parent.SfdcSession.GetVersionsForProduct(product.Product, bw);
                         };
 
-                    // Runs once the background lookup ends. A cancelled lookup leaves the version
-                    // list empty and no version selected, so the case cannot be created until a
-                    // product is picked again.
+                    // Runs once the background lookup ends. A cancelled or failed lookup leaves the
+                    // version list empty and no version selected, so the case cannot be created
+                    // until a product is picked again. Results for a product that is no longer
+                    // selected are ignored.
                     Action<RunWorkerCompletedEventArgs> completed = e =>
                     {
-                        if (!e.Cancelled)
+                        if (!e.Cancelled && e.Error == null
+                            && _SelectedProduct >= 0 && _ProductList.IndexOf(product) == _SelectedProduct)
                         {
                             SelectedVersion = -1;
                             _VersionList.Clear();
