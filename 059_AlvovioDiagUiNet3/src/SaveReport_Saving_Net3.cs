@@ -158,9 +158,10 @@ namespace Alvovio.Diag.Ui.Net3
             catch (Exception ex)
             {
                 LtStringEx text = new LtStringEx("SaveException_LT", ex.Message);
-                // Exceptions are shown here instead of being rethrown, so e.Error stays null and
-                // completion treats a failed save as a success.
+                // Exceptions are shown here and then rethrown, so e.Error is set and completion
+                // does not treat a failed save as a success.
                 LtMessageBoxEx.Show(text);                        
+                throw;
             }
         }
 
