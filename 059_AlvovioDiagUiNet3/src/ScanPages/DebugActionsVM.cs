@@ -693,7 +693,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
             // Pretend the reproduce button was pressed.
             ScanDialog.ConfigureScan(null);
 
-            SaveCurrentDebugSettingsAsPrevious(SelectedDebugProducts);
+            SaveDebugSettingsToDb(SelectedDebugProducts);
         }
 
         void SendDebugRebootPing()
