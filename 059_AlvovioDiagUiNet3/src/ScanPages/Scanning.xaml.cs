@@ -138,8 +138,9 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 			if (e.Error != null)
 			{
 				e.Error.ReportToAlvovio("", "", ExceptionReportType.Auto, true);
-				// A configuration error is reported and the page stops here; neither scan nor
-				// collection starts.
+				// A configuration error is reported and the page closes as on a cancel; neither scan
+				// nor collection starts.
+				CloseScanDialog();
 				return;
 			}
 
@@ -236,14 +237,17 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 					{
 						LtMessageBox.Show(ex.Message);
 						ex.ReportToAlvovio();
+						OnScanComplete(new RunWorkerCompletedEventArgs(null, null, true));
 						return;
 					}
 					if (ex != null)
 					{
 						ex.ReportToAlvovio("", "ThreatScan", ExceptionReportType.Auto, true);
+						OnScanComplete(new RunWorkerCompletedEventArgs(null, null, true));
 						return;
 					}
-					break;
+					OnScanComplete(new RunWorkerCompletedEventArgs(null, null, true));
+					return;
 				case FinalResultType.RebootRequired:
 					if (AppUi.Current.EnableReboot(AppUi.RebootType.PublishReportOnStartup, true))
 					{
