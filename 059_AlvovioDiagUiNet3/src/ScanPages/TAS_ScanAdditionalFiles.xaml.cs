@@ -304,11 +304,10 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 			if (this.EnableScanInstalledPrograms)
                 ThreatScanSettings.Current.ScanProgramFiles = (ScanInstalledPrograms) ? ThreatScanSettings.State.On : ThreatScanSettings.State.Off;
 
-            // Settings are written only when custom files are checked and at least one item is
-            // listed; otherwise the stored custom settings stay as they were.
-            if (this.ScanCustomFiles && this.CustomItems.Count > 0)
+            // Custom scanning is stored as on only when custom files are checked and at least one
+            // item is listed; the listed items are always stored.
             {
-                ThreatScanSettings.Current.ScanCustomFiles = true;
+                ThreatScanSettings.Current.ScanCustomFiles = this.ScanCustomFiles && this.CustomItems.Count > 0;
 
                 ThreatScanSettings.Current.CustomFiles = new List<ThreatScanSettings.CustomItem>(this.CustomItems);
             }
