@@ -341,6 +341,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 					{
 						View.IsEnabled = false;
 						IsRepDbFailedAfterReboot = false;
+						ThreatScanSettings.Current.UseRootkitResults = false;
 						_RepDbTest.BeginRepDbTest();
 					} 
 				});
@@ -355,6 +356,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 				{
 					View.IsEnabled = false;
 					IsRepDbFailedAfterReboot = false;
+					ThreatScanSettings.Current.UseRootkitResults = false;
 					_RepDbTest.BeginRepDbTest();
 				});
 			}
