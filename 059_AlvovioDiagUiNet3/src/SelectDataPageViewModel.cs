@@ -189,8 +189,8 @@ namespace Alvovio.Diag.Ui.Net3 {
 					StandardDataScan = true;
 				}
 			}
-			// This repeats the call for the no-host case: the setters above skip UpdateButtonLabel
-			// and so skip the categories too.
+			// This repeats the call the setters above make; without a host, the categories are
+			// pushed once the page loads and a host exists.
 			SetScanCategories();
 		}
 
@@ -222,7 +222,9 @@ namespace Alvovio.Diag.Ui.Net3 {
 					types.Add(CategoryType.DebugScan);
 				}
 			}
-			View.Host.ViewModel.SetScanTypes(types.ToArray());
+			if (View.Host != null) {
+				View.Host.ViewModel.SetScanTypes(types.ToArray());
+			}
 		}
 	}
 }
