@@ -378,7 +378,7 @@ namespace Alvovio.Diag.Ui.Net3
                 _InstalledProduct [ comboBox.EditingControlRowIndex ].ShortName
             );
 
-            if ( scanUiExt != null )
+            if ( scanUiExt != null && scanUiExt.DebugUiExt != null )
             {
                 // The selected index is converted straight to StateType, so the combo order has to
                 // match the enum order.
