@@ -73,6 +73,7 @@ namespace Alvovio.Diag.Ui.Net3
 			Cases.Clear();
 			ErrorText = null;
 			CasesLoaded = false;
+			CaseLoadError = false;
 			LoadingCases = true;
 		}
 
