@@ -576,8 +576,12 @@ namespace Alvovio.Diag.Ui.Net3
             _MftLoginInProgress = false;
             if (!e.Cancelled && e.Error == null)
             {
-                // Cases from a failed or cancelled run are not stored, so an earlier list is kept.
+                // Cases from a failed or cancelled run are not stored, and an earlier list is dropped.
                 _MftCases = e.Result as List<CaseNumberInfo>;
+            }
+            else
+            {
+                _MftCases = null;
             }
 
             if (IsMftSelected)
