@@ -440,7 +440,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 // Evidence is saved, uploaded and attached only once the server has returned a new
                 // case; IsCaseCreated drives the failure labels in OnCompleted.
-                if (this.CreateCase(case_to_create, bw, company, product, version))
+                if (this.IsCaseCreated || this.CreateCase(case_to_create, bw, company, product, version))
                 {
                     this.IsCaseCreated = true;
                     this.SaveUploadAttach(bw);
