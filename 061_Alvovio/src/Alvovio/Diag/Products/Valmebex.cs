@@ -183,10 +183,12 @@ namespace Alvovio.Diag.Products
         public override SdCmdTbl.Status Run()
         {
             CreateTestResult();
+            List<VipCertStatus> earlier = _AllTestsList.FindAll(s => !_List.Contains(s));
             RunTests(_List);
-            RunTests(_AllTestsList);
-            _List.AddRange(_AllTestsList);
-            _AllTestsList = _List;
+            RunTests(earlier);
+            List<VipCertStatus> all = new List<VipCertStatus>(_List);
+            all.AddRange(earlier);
+            _AllTestsList = all;
             TestResult result = new TestResult("RptVipCertTestResult");
             // The grid status is worked out from the row cells added in RunTests, so this comes
             // after both RunTests calls.
