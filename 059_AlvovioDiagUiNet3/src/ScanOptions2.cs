@@ -537,11 +537,19 @@ namespace Alvovio.Diag.Ui.Net3
             w = Control as Window;
             if (w.Owner != null)
             {
-                System.Drawing.Rectangle center = new System.Drawing.Rectangle((int)w.Left, (int)w.Top, (int)w.ActualWidth, (int)w.ActualHeight);
+                // Screens are found and measured in device pixels, the window is placed in WPF units
+                // (a window not shown yet has no transform, so its units stay as they are).
+                var source = PresentationSource.FromVisual(w);
+                var toDevice = source != null ? source.CompositionTarget.TransformToDevice : System.Windows.Media.Matrix.Identity;
+                var devTopLeft = toDevice.Transform(new System.Windows.Point(w.Left, w.Top));
+                var devSize = toDevice.Transform(new System.Windows.Vector(w.ActualWidth, w.ActualHeight));
+                System.Drawing.Rectangle center = new System.Drawing.Rectangle((int)devTopLeft.X, (int)devTopLeft.Y, (int)devSize.X, (int)devSize.Y);
                 Screen s = Screen.FromRectangle(center);
 
                 if (s != null)
                 {
+                    toDevice.Invert();
+                    var workingArea = Rect.Transform(new Rect(s.WorkingArea.Left, s.WorkingArea.Top, s.WorkingArea.Width, s.WorkingArea.Height), toDevice);
                     double width = force ? new_width : Math.Max(w.ActualWidth, new_width);
                     double height = force ? new_height : Math.Max(w.ActualHeight, new_height);
                     double left_off = (w.ActualWidth - width) / 2;
@@ -552,8 +560,8 @@ namespace Alvovio.Diag.Ui.Net3
 
                     // Clamping happens after the offsets are computed, so a window taller than the
                     // screen is still recentred, then pushed inside the working area.
-                    width = Math.Min(width, s.WorkingArea.Width);
-                    height = Math.Min(height, s.WorkingArea.Height);
+                    width = Math.Min(width, workingArea.Width);
+                    height = Math.Min(height, workingArea.Height);
 
                     if (IsSkipProductPage)
                     {
@@ -561,11 +569,11 @@ namespace Alvovio.Diag.Ui.Net3
                         top = w.Owner.Top + ((w.Owner.ActualHeight - height) / 2);
                     }
 
-                    left = Math.Max(left, s.WorkingArea.Left);
-                    top = Math.Max(top, s.WorkingArea.Top);
+                    left = Math.Max(left, workingArea.Left);
+                    top = Math.Max(top, workingArea.Top);
 
-                    w.Left = Math.Min(left, s.WorkingArea.Right - width);
-                    w.Top = Math.Min(top, s.WorkingArea.Bottom - height);
+                    w.Left = Math.Min(left, workingArea.Right - width);
+                    w.Top = Math.Min(top, workingArea.Bottom - height);
 
                     w.Width = width;
                     w.Height = height;
