@@ -167,7 +167,10 @@ namespace Alvovio.Diag.Ui.Net3
                 // Separated blocks are always placed after all non-separated ones, even if they
                 // are ready earlier.
                 if (block.SeparateFromOtherProducts)
+                {
                     separated_list.Add(block);
+                    remaining_products.Remove(block.Product);
+                }
                 else if (ReadyToShow(block, remaining_products))
                 {
                     sorted.Add(block);
@@ -177,9 +180,11 @@ namespace Alvovio.Diag.Ui.Net3
                     waiting_list.Add(block);
             }
 
-            // Waiting blocks are resolved before separated ones. A non-separated block that waits
-            // on a separated block's product can never become ready, so it throws.
+            // Waiting blocks are resolved before separated ones, so a separated block's product
+            // does not hold them back; it is pending again while the separated blocks are placed.
             AddBlocks(sorted, waiting_list, remaining_products);
+            foreach (ICustomMenuItems block in separated_list)
+                remaining_products.Add(block.Product);
             AddBlocks(sorted, separated_list, remaining_products);
 
             return sorted;
