@@ -162,6 +162,7 @@ namespace Alvovio.Diag.Products
             // Every control is cast to DebugRegValue to build its key. A control that is not one
             // produces a null and throws here. Keys take the form "MSMSEDebug.<ValueName>".
             Controls.ForEach(c => value_list["MSMSEDebug." + (c as DebugRegValue).ValueName] = c.Value);
+            (Controls[2] as MSMSERealTimeControlModel).SaveValues(value_list);
             MSMSEManualControlModel manual = Controls[4] as MSMSEManualControlModel;
             if (manual != null)
             {
@@ -172,6 +173,7 @@ namespace Alvovio.Diag.Products
         public override void LoadValues(Dictionary<string, object> value_list)
         {
             Controls.ForEach(c => c.LoadValue(value_list, "MSMSEDebug." + (c as DebugRegValue).ValueName));
+            (Controls[2] as MSMSERealTimeControlModel).LoadValues(value_list);
             MSMSEManualControlModel manual = Controls[4] as MSMSEManualControlModel;
             if (manual != null)
             {
