@@ -129,6 +129,7 @@ namespace Alvovio.Diag.Ui.Net3
                                 // Add throws on a duplicate product key. The catch below logs it
                                 // and leaves the lists partly filled.
                                 RestartDebugActions.Add(Setting.Key, Setting.Value.DebugActionsOn);
+                                if (Setting.Value.DebugActionsOn != null)
                                 foreach (var DebugActionItem in Setting.Value.DebugActionsOn)
                                 {
                                     DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, DebugActionItem.Name);
@@ -138,6 +139,7 @@ namespace Alvovio.Diag.Ui.Net3
                             else
                             {
                                 RestartDebugActions.Add(Setting.Key, Setting.Value.DebugActionsOff);
+                                if (Setting.Value.DebugActionsOff != null)
                                 foreach (var DebugActionItem in Setting.Value.DebugActionsOff)
                                 {
                                     DebugItemList.Add(new LtString(DebugActionItem.Name));
