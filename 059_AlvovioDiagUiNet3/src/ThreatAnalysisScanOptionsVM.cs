@@ -1068,11 +1068,10 @@ namespace Alvovio.Diag.Ui.Net3
                 config.ScanProgramFiles = b ? ThreatScanSettings.State.Unscanned : ThreatScanSettings.State.Disabled;
             }
 
-            // Don't process custom files if the conditions are: no more custom files to scan, no custom files scanned by this process previously, no custom files in config file from prior processes
-            // This will avoid re-scanning previous custom items
-            if (this.ScanAdditionalFiles && this.ScanCustomFiles && this.CustomItems.Count > 0)
+            // Custom files are stored as on only when additional and custom files are checked and at
+            // least one item is listed; the listed items are always stored.
             {
-                config.ScanCustomFiles = true;
+                config.ScanCustomFiles = this.ScanAdditionalFiles && this.ScanCustomFiles && this.CustomItems.Count > 0;
                 // The list is copied, so later edits to CustomItems do not change the saved config
                 // until the next save.
                 config.CustomFiles = new List<ThreatScanSettings.CustomItem>(this.CustomItems);
