@@ -77,6 +77,30 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>A right's account list names whole accounts: a name inside a longer one, or an empty name, holds no right.</summary>
+        [Fact]
+        public void AUserHoldsARightOnlyWhenTheListNamesThatAccount()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                new LSAUserRights("SeServiceLogonRight", "", "Local", @"DOMAIN\bobby,NT AUTHORITY\NETWORK SERVICE").Write(db);
+                Assert.True(LSAUserRights.CheckUserPrivilege(db, @"NT AUTHORITY\Network Service", "SeServiceLogonRight"));
+                Assert.False(LSAUserRights.CheckUserPrivilege(db, "bob", "SeServiceLogonRight"));
+                Assert.False(LSAUserRights.CheckUserPrivilege(db, @"DOMAIN\", "SeServiceLogonRight"));
+            }
+        }
+
+        /// <summary>A top IIS directory (parent 0) without the property has none, also when its parents are searched.</summary>
+        [Fact]
+        public void ATopIISDirectoryWithoutThePropertyHasNone()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                new IISDir { Name = "MACHINE", Path = "MACHINE" }.Write(db);
+                Assert.Null(IISDir.LookupByPath(db, "MACHINE").LookupProperty(db, "LogFileDirectory", true));
+            }
+        }
+
         [Fact]
         public void WhereOperatorsSelectTheRightRows()
         {

@@ -106,6 +106,17 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// An exit code is good only when the service's item lists it: 1077 (never started) only
+        /// with OkOrNeverRun.
+        /// </summary>
+        [Fact]
+        public void ExitCodeIsJudgedByTheItemsCodes()
+        {
+            Assert.Equal(SdRptTbl.StatusType.Fatal, new ScService("W3SVC", ScService.StartMode.DemandStart, ScService.ExitCodes.Ok).InterpretExitCode(1077));
+            Assert.Equal(SdRptTbl.StatusType.Info, new ScService("HTTP", ScService.StartMode.ManualStart, ScService.ExitCodes.OkOrNeverRun).InterpretExitCode(1077));
+        }
+
+        /// <summary>
         /// ScSdSystem names Windows 6.0 and later by major and minor version joined and by
         /// platform.
         /// </summary>
@@ -244,6 +255,25 @@ namespace Alvovio.Tests
                 Assert.Contains(zone, line);
                 Assert.DoesNotContain("Unknown_LT", line);
             }
+        }
+
+        /// <summary>
+        /// Deleting a definition type the session holds none of ends the transaction it began: what the same
+        /// database writes next is kept.
+        /// </summary>
+        [Fact]
+        public void DeletingAnAbsentDefinitionTypeEndsItsTransaction()
+        {
+            InSession(() =>
+            {
+                using (var db = UserSdb.Current.OpenDb())
+                {
+                    Assert.Equal(SdCmdTbl.Status.SUCCESS, new SyvenorDefDelete(db).Delete(SyvenorDefTbl.Type.EPClientVirusDefs32));
+                    DbVar.Set(db, "AfterDefDelete", 1, new ObjectName());
+                }
+                using (var db = UserSdb.Current.OpenDb())
+                    Assert.Equal(1, DbVar.Get(db, "AfterDefDelete", 0));
+            });
         }
     }
 }

@@ -34,6 +34,19 @@ namespace Alvovio.Tests
         }
 
         [Fact]
+        public void ResultsWithoutKbsAndATableWithoutTitleStillShow()
+        {
+            var results = new TestResults();
+            results.Add(new TestResultEx("Defs", "EPClient") { Status = SdRptTbl.StatusType.Warning, Result = "Old definitions" });
+            results.FillGridWithResults();
+            Assert.Equal(1, results.Grid.Rows.Count);
+
+            var table = new RptTestMultipleCol("Components");
+            table.Translate(null, "en");
+            Assert.Null(table.Title);
+        }
+
+        [Fact]
         public void ReportedExceptionIsReadBackFromTheSessionLog()
         {
             string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));

@@ -138,6 +138,70 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// Syvenor's latest-version collector: an install older than every version listed is not Newer (no listed
+        /// version matches it: Unknown); one a build past a listed version is.
+        /// </summary>
+        [Fact]
+        public void SyvenorsLatestVersionCallsOnlyAnInstallPastTheListedVersionsNewer()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                foreach (var (version, status) in new[] { ("12.1.6", "Unknown"), ("14.0.2", "Newer") })
+                {
+                    using (Db db = sdb.OpenDb())
+                    {
+                        Sql.ExecuteNonScalar(db, "delete from SdProdTbl");
+                        new Alvovio.Diag.Tables.SdProd { ShortName = "Syvenor", Name = "Syvenor", Status = ProductStatus.Installed, Version = version }.Write(db);
+                        if (version == "12.1.6")
+                            new Alvovio.Diag.Tables.SdProdVersion("Syvenor", "14.0", "Syvenor 14", Alvovio.Diag.Tables.SdProdVersionTbl.VersionStatus.Current).Write(db);
+                    }
+                    var collector = new Syvenor::Alvovio.Diag.Products.ScLatestVersion { ShortName = "Syvenor" };
+                    collector.DirectCmd(new ObjectName("RestProductsTests"), "LatestVersion" + version);
+                    Assert.Equal(status, collector.ReportData.VersionStatus.ToString());
+                }
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>
+        /// Syvenor's debug check of an item that tests both the debug-on value and the level: with debug on and
+        /// the level at its default, the item's test keeps the debug-on error and both rows.
+        /// </summary>
+        [Fact]
+        public void SyvenorsDebugCheckKeepsTheDebugOnFindingWhenTheLevelIsDefault()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rest-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Syvenor\Debug";
+                using (Db db = sdb.OpenDb())
+                    TestSession.CollectedRegValue(db, key, "Level", "on");
+                var check = new Syvenor::Alvovio.Diag.Products.SYVENOR_DebugOn { Name = "SYVENOR_DebugOn" };
+                check.SYVENORDebugItems.Add(new Syvenor::Alvovio.Diag.Products.SYVENORDebugItem
+                {
+                    RegistryKey = key, RegistryValue = "Level", RegistryView = SystemView.Native, ExpandRegKeyBy = ExpandBy.Default,
+                    RegValueType = Alvovio.Diag.Framework.Win.RegValueKind.SZ, DebugOnValue = "on", TestDebugOnValue = true,
+                    OnErrorStatus = Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, TestDebugLevelNotDefault = true, DebugOffValue = "verbose",
+                });
+                check.DirectCmd(new ObjectName("RestProductsTests"));
+                var results = typeof(Reporter).GetField("RptTestResults", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(check);
+                var result = Assert.Single(((Alvovio.Diag.Framework.TestResults)results).TestResultList);
+                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, result.Status);
+                Assert.Equal(2, result.Tests.Rows.Count);
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>
         /// The VIP certificate test ends on the certificate file before any request: a missing file is
         /// reported by its text key, not by the exception's message.
         /// </summary>

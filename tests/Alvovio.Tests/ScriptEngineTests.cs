@@ -62,6 +62,20 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>As BeOption.Save enables a script for both BackupExec products: only the one the session has gets it, in its own scan.</summary>
+        [Fact]
+        public void AScriptFileIsWrittenOnlyForAProductTheSessionHas()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                new SdProd { ShortName = "BE_RA", Name = "BE_RA" }.Write(db);
+                var script = new ScriptFile("BackupExec.dll", "BE.xaml", 0, "", 0, true);
+                script.Enable(db, "BE_MS", ProdScan.CategoryType.All);
+                script.Enable(db, "BE_RA", ProdScan.CategoryType.All);
+                Assert.Equal(SdProd.Lookup(db, "BE_RA").RowId, SdProdScriptFile.LookupByResourceName(db, "BackupExec.dll", "BE.xaml").ProdRowId);
+            }
+        }
+
         [Fact]
         public void EngineRunsAQueuedScriptFileWhoseCollectorWritesAViewIntoTheSession()
         {

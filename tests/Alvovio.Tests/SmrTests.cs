@@ -1,7 +1,11 @@
 using System;
+using System.IO;
+using System.Linq;
+using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Ui;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -33,6 +37,41 @@ namespace Alvovio.Tests
             sql.Join(Alvovio.Diag.Framework.SqlInst.JoinType.LeftJoin, SmrRepTbl.FileIdFK, SmrLpFileTbl.FileIdFK);
             sql.Join(Alvovio.Diag.Framework.SqlInst.JoinType.JOIN, SmrLpServiceTbl.LpFileIdFK, SmrLpFileTbl.FileIdFK);
             Assert.Contains("FROM SmrLpFileTbl LEFT JOIN SmrRepTbl ON SmrRepTbl.FileIdFK = SmrLpFileTbl.FileIdFK JOIN SmrLpServiceTbl ON", sql.StatementSelect, StringComparison.OrdinalIgnoreCase);
+        }
+
+        class OtherSessionUi : ReportSaveTests.HostUi
+        {
+            public OtherSessionUi() { Current = this; }
+            public override bool IsSameSession() { return false; }
+        }
+
+        /// <summary>The threat list's item (CombinedSmrItem) of a load point whose file row was not stored has no path or hash.</summary>
+        [Fact]
+        public void LoadPointWithoutItsFileRowHasNoPath()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-smr-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                new MinimalApp();
+                new OtherSessionUi();
+                using (var db = sdb.OpenDb())
+                {
+                    var lp = new Sql<SmrLpFileTbl>(db);
+                    lp.AddField(SmrLpFileTbl.FileIdFK, 7L);
+                    lp.AddField(SmrLpFileTbl.FileName_LTH, "run.exe");
+                    lp.Insert();
+                    var item = CombinedSmrItem.LookupList(db).Single();
+                    Assert.Equal("", item.FilePath);
+                    Assert.Equal("", item.SHA256);
+                }
+            }
+            finally
+            {
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
+                typeof(AppUi).GetProperty(nameof(AppUi.Current)).SetValue(null, null);
+                TestSession.End(sdb, dir);
+            }
         }
     }
 }
