@@ -150,8 +150,7 @@ namespace Alvovio.Diag.Ui
 
                 DisplayReputation(db, iso);
 
-                if(FileScoreList.Count == 0 )
-                    DisplayTests(db, iso);
+                DisplayTests(db, iso);
             }
         }
 

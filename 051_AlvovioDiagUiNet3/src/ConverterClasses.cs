@@ -110,11 +110,6 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // The int parameter is the upper bound used by Convert, so no offset is added in
             // this direction.
-            if (parameter is int)
-            {
-                return ConvertBack(value, 0);
-            }
-
             return ConvertBack(value, 0);
         }
 

@@ -127,8 +127,8 @@ namespace Alvovio.Diag.Ui.Net3{
 						}catch(System.Exception ex){
 							SdMessageBox.Show(ex.Message,Alvovio.Help.LtStringEx.Translate("CopyFiles_LT"));
 						}
-						// Counted before the copy succeeds, so a failed copy still takes a
-						// slot in its group.
+						// Counted whether or not the copy succeeded, so a failed copy still
+						// takes a slot in its group.
 						if(groupCount%filesPerFolder==0){c++;}
 					}
 				}

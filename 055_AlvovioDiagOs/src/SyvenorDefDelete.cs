@@ -44,8 +44,7 @@ namespace Alvovio.Diag.Os
 			this._Def.Db = _Db;
 			this._Def.Type = defType;
 
-			// Returns early when no stored definition
-			// exists.
+			// Returns early when no stored definition exists.
 			if (!this._Def.Read(_Db, defType))
 				return SdCmdTbl.Status.SUCCESS;  // Nothing to delete.
 
