@@ -220,7 +220,7 @@ namespace Alvovio.Diag.Products
             if (manager.DNSErrorValue == 0 && manager.DNSIPAddress != "")
             {
                 if (manager.DNSIPAddress.Contains(":")) {
-                    // Unsupported IPv6 Address - STORM issue #86374
+                    // Unsupported IPv6 Address
                     status = SdRptTbl.StatusType.Unknown;
                 } else {
                     status = SdRptTbl.StatusType.Ok;
@@ -331,7 +331,7 @@ namespace Alvovio.Diag.Products
             if (test.result.Result == EPClientSecarsTestTbl.ResultType.Successful)
                 status = SdRptTbl.StatusType.Ok;
 
-            // Mark IPv6 Addresses as un-supported - STORM issue #86374
+            // Mark IPv6 Addresses as un-supported
             if (test.result.Address.Contains(":"))
             {
                 status = SdRptTbl.StatusType.Unknown;
