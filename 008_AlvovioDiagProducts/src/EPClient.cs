@@ -419,14 +419,14 @@ namespace Alvovio.Diag.Products
 				{
 					if (skey != null)
 					{
-						string strTempVar = skey.GetStringValue("ProductVersion", "");
-						if (strTempVar != "")
+						string productVersion = skey.GetStringValue("ProductVersion", "");
+						if (productVersion != "")
 						{
 							// Status is only ever raised to INSTALLED here. An empty or missing
 							// value leaves Status untouched, and only an exception sets ABSENT.
 							Status = ProductStatus.INSTALLED;
-							this.Version = strTempVar;
-							Local.ProductVersion = strTempVar;
+							this.Version = productVersion;
+							Local.ProductVersion = productVersion;
 						}
 					}
 				}
@@ -759,12 +759,12 @@ namespace Alvovio.Diag.Products
 				case MajorRelease.SEP_12_1_4:
 				case MajorRelease.SEP_12_1_5:
 					// First try to determine if it's the Cloud edition
-					string concede = CollectCloudEdition();
+					string cloudEdition = CollectCloudEdition();
 					// Only the exact substrings "cloud" or "CLOUD" in BASEDIR mark the Cloud
 					// edition. Mixed case does not match.
-					if (!string.IsNullOrEmpty(concede))
+					if (!string.IsNullOrEmpty(cloudEdition))
 					{
-						if (concede.Contains("cloud") || concede.Contains("CLOUD"))
+						if (cloudEdition.Contains("cloud") || cloudEdition.Contains("CLOUD"))
 						{
 							Local.Edition = Edition.CLOUD;
 							// Leaves the switch, so ProductType is never read for Cloud installs.
@@ -775,28 +775,28 @@ namespace Alvovio.Diag.Products
 					// Look for the product type indicating Enterprise vs SBE
 					RegistryCollector collect = new RegistryCollector(Db);
 					StRegValue value;
-					string temp = string.Empty;
+					string productType = string.Empty;
 					try
 					{
 						long regid = collect.CollectValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Alvovio\\Alvovio Endpoint Protection\\SMC\\Common", "ProductType", Local.SMCSystemView);
 						value = StRegValue.Lookup(Db, regid);
-						temp = value.Value;
+						productType = value.Value;
 					}
 					catch { }
 
 					// "sepe" is tested before "sepsb". Any other or empty ProductType gives
 					// UNKNOWN.
-					if (string.IsNullOrEmpty(temp)) { Local.Edition = Edition.UNKNOWN; }
-					else if (temp.Contains("sepe")) { Local.Edition = Edition.ENTERPRISE; }
-					else if (temp.Contains("sepsb")) { Local.Edition = Edition.SMALL_BUSINESS; }
+					if (string.IsNullOrEmpty(productType)) { Local.Edition = Edition.UNKNOWN; }
+					else if (productType.Contains("sepe")) { Local.Edition = Edition.ENTERPRISE; }
+					else if (productType.Contains("sepsb")) { Local.Edition = Edition.SMALL_BUSINESS; }
 					else { Local.Edition = Edition.UNKNOWN; }
 					break;
 				case MajorRelease.SEP_12_1_6:
 
-					string concede6 = CollectCloudEdition();
-					if (!string.IsNullOrEmpty(concede6))
+					string cloudEdition6 = CollectCloudEdition();
+					if (!string.IsNullOrEmpty(cloudEdition6))
 					{
-						if (concede6.Contains("cloud") || concede6.Contains("CLOUD"))
+						if (cloudEdition6.Contains("cloud") || cloudEdition6.Contains("CLOUD"))
 						{
 							Local.Edition = Edition.CLOUD;
 							break;
