@@ -215,7 +215,7 @@ namespace Alvovio.Diag.Products
         {
             // One formatter is reused for every feature, so each branch must reset every property
             // it depends on, as PolicyLink is cleared for plain attributes.
-            EPClientDataFormatter episcg = new EPClientDataFormatter(Db,
+            EPClientDataFormatter formatter = new EPClientDataFormatter(Db,
                 ScriptItemList);
             bool IsManaged = new ManagementMode(this).IsManaged;
 
@@ -251,12 +251,12 @@ namespace Alvovio.Diag.Products
                     case Feature.FindFeatureType.DatFileAttribute:
                         // Plain attribute read with no policy link: "1" gives Enabled, "0"
                         // Disabled, anything else or a missing value Unknown.
-                        episcg.AttributeValueVarName = feature.MSIName;
-                        episcg.AttributeValueNode1 = feature.Path1;
-                        episcg.AttributeValueNode2 = feature.Path2;
-                        episcg.AttributeName = feature.AttributeName;
-                        episcg.PolicyLink = string.Empty;
-                        string DFAfeature = episcg.AttributeValue;
+                        formatter.AttributeValueVarName = feature.MSIName;
+                        formatter.AttributeValueNode1 = feature.Path1;
+                        formatter.AttributeValueNode2 = feature.Path2;
+                        formatter.AttributeName = feature.AttributeName;
+                        formatter.PolicyLink = string.Empty;
+                        string DFAfeature = formatter.AttributeValue;
 
                         if (DFAfeature != null)
                         {
@@ -280,23 +280,23 @@ namespace Alvovio.Diag.Products
                         break;
 
                     case Feature.FindFeatureType.DatFileAttributePolicyLink:
-                        episcg.ElementValueVarName = feature.MSIName;
-                        episcg.ElementValueNode1 = feature.Path1;
-                        episcg.ElementValueNode2 = feature.Path2;
+                        formatter.ElementValueVarName = feature.MSIName;
+                        formatter.ElementValueNode1 = feature.Path1;
+                        formatter.ElementValueNode2 = feature.Path2;
 
                         // The "2" suffix keeps the attribute variable's name distinct from the
                         // element variable written under the same MSI name.
-                        episcg.AttributeValueVarName = feature.MSIName + "2";
-                        episcg.AttributeValueNode1 = feature.Path3;
-                        episcg.AttributeValueNode2 = feature.Path4;
-                        episcg.AttributeName = feature.AttributeName;
+                        formatter.AttributeValueVarName = feature.MSIName + "2";
+                        formatter.AttributeValueNode1 = feature.Path3;
+                        formatter.AttributeValueNode2 = feature.Path4;
+                        formatter.AttributeName = feature.AttributeName;
 
                         // The element value is read first because it names the policy group whose
                         // attribute is then read; changing the order would read against the
                         // previous feature's link.
-                        string policyLocation = episcg.ElementValue;
-                        episcg.PolicyLink = policyLocation;
-                        string DFAPLfeature = episcg.AttributeValue;
+                        string policyLocation = formatter.ElementValue;
+                        formatter.PolicyLink = policyLocation;
+                        string DFAPLfeature = formatter.AttributeValue;
 
                         // check the policy based version of the attribute value
 
@@ -322,10 +322,10 @@ namespace Alvovio.Diag.Products
                         break;
 
                     case Feature.FindFeatureType.DatFileElement:
-                        episcg.ElementValueVarName = feature.MSIName;
-                        episcg.ElementValueNode1 = feature.Path1;
-                        episcg.ElementValueNode2 = feature.Path2;
-                        string DFEfeature = episcg.ElementValue;
+                        formatter.ElementValueVarName = feature.MSIName;
+                        formatter.ElementValueNode1 = feature.Path1;
+                        formatter.ElementValueNode2 = feature.Path2;
+                        string DFEfeature = formatter.ElementValue;
 
                         // Only DCMain is interpreted here; an empty link element means disabled,
                         // any other text enabled. Other element features keep their state unset.
