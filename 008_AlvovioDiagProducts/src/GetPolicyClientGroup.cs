@@ -26,21 +26,21 @@ namespace Alvovio.Diag.Products
                 // CurrentGroup is tried first and PreferredGroup only when it is empty; the
                 // registry path comes from the EPClient.Sylink.PrimaryRegPath variable and is read
                 // in the 64-bit view.
-                StRegValue regpath = StRegValue.LookupByPath(Db,
+                StRegValue currentGroup = StRegValue.LookupByPath(Db,
                     SdVar.Get<string>(Db, "EPClient.Sylink.PrimaryRegPath",
                     SdVarTbl.VarType.Local), "CurrentGroup", SystemView.Forced64BitView);
-                if (regpath.Value != string.Empty)
+                if (currentGroup.Value != string.Empty)
                 {
-                    returnValue = regpath.Value;
+                    returnValue = currentGroup.Value;
                 }
                 else
                 {
-                    StRegValue regpath2 = StRegValue.LookupByPath(Db,
+                    StRegValue preferredGroup = StRegValue.LookupByPath(Db,
                         SdVar.Get<string>(Db, "EPClient.Sylink.PrimaryRegPath",
                         SdVarTbl.VarType.Local), "PreferredGroup", SystemView.Forced64BitView);
-                    if (regpath2.Value != string.Empty)
+                    if (preferredGroup.Value != string.Empty)
                     {
-                        returnValue = regpath2.Value;
+                        returnValue = preferredGroup.Value;
                     }
                 }
                 // If both values are empty an empty group is still stored.
