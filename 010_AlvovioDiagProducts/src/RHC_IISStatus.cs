@@ -434,13 +434,13 @@ namespace Alvovio.Diag.Products
         /// </summary>
         private void CheckPriv(string PrivName, string PrivFullName)
         {
-            bool priv1 = LSAUserRights.CheckUserPrivilege(Db, "LOCAL SERVICE", PrivName);
-            bool priv2 = LSAUserRights.CheckUserPrivilege(Db, "NETWORK SERVICE", PrivName);
+            bool localServicePriv = LSAUserRights.CheckUserPrivilege(Db, "LOCAL SERVICE", PrivName);
+            bool networkServicePriv = LSAUserRights.CheckUserPrivilege(Db, "NETWORK SERVICE", PrivName);
 
             //if both rights
-            if (priv1 == true)
+            if (localServicePriv == true)
             {
-                if (priv2 == true)
+                if (networkServicePriv == true)
                 {
                      string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|LOCAL SERVICE, NETWORK SERVICE|";
                      AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));
@@ -448,14 +448,14 @@ namespace Alvovio.Diag.Products
                 }
             }
             //if no rights
-            if (priv2 == false && priv1 == false)
+            if (networkServicePriv == false && localServicePriv == false)
             {
                  string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest4_LT|" + PrivFullName + "|LOCAL SERVICE, NETWORK SERVICE|" ;
                  AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.Warn, desc));
                  return;
             }
             //if local service has right
-            if (priv1 == true)
+            if (localServicePriv == true)
             {
                 string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|LOCAL SERVICE|";
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));
@@ -466,7 +466,7 @@ namespace Alvovio.Diag.Products
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.Warn, desc));
             }
             //if network service has right
-            if (priv2 == true)
+            if (networkServicePriv == true)
             {
                 string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|NETWORK SERVICE|";
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));
