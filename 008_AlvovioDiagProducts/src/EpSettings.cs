@@ -62,7 +62,7 @@ namespace Alvovio.Diag.Products
             String fullPath = _SepRegStart + setting.Path;
 
             StRegKey regKey = StRegKey.LookupByPath(_Report.Db, fullPath, view);
-            if (true == StRegKey.IsPresent(regKey))
+            if (StRegKey.IsPresent(regKey))
             {
                 regValue = StRegValue.LookupByPath(_Report.Db, fullPath, setting.ValueName, view);
                 if (regValue.IsPresent())

@@ -438,9 +438,9 @@ namespace Alvovio.Diag.Products
             bool networkServicePriv = LSAUserRights.CheckUserPrivilege(Db, "NETWORK SERVICE", PrivName);
 
             //if both rights
-            if (localServicePriv == true)
+            if (localServicePriv)
             {
-                if (networkServicePriv == true)
+                if (networkServicePriv)
                 {
                      string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|LOCAL SERVICE, NETWORK SERVICE|";
                      AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));
@@ -455,7 +455,7 @@ namespace Alvovio.Diag.Products
                  return;
             }
             //if local service has right
-            if (localServicePriv == true)
+            if (localServicePriv)
             {
                 string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|LOCAL SERVICE|";
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));
@@ -466,7 +466,7 @@ namespace Alvovio.Diag.Products
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.Warn, desc));
             }
             //if network service has right
-            if (networkServicePriv == true)
+            if (networkServicePriv)
             {
                 string desc = "| EPConsole_RHC_IISStatus_LocalPrivTest3_LT|" + PrivFullName + "|NETWORK SERVICE|";
                 AddTest(new Alvovio.Diag.Framework.RptTestSingleCol("LSAPolicy", SdRptTbl.StatusType.OK, desc));

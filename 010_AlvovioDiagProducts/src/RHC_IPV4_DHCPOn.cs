@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Products
                 foreach (Nic obj in result)
                 {
                     Row row = new Row();
-                    if (obj.ipV4DHCPOn == true)
+                    if (obj.ipV4DHCPOn)
                     {
                         // Only ever set to true, so a later adapter with DHCP off cannot clear an
                         // earlier warning.

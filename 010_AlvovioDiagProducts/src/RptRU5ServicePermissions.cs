@@ -70,7 +70,7 @@ namespace Alvovio.Diag.Products
             {
                 // Looks up the script item named "<service>_info". If it is missing, nothing is
                 // added and false is returned, so the rights checks are skipped.
-                if (_Reporter.ScriptItemList.TryGetValue(_Service + "_info", out filteItem) == true)
+                if (_Reporter.ScriptItemList.TryGetValue(_Service + "_info", out filteItem))
                 {
                     infoFile = filteItem as Os.ScFile;
                     // A FileUID of zero means no file data was collected, so no SID list can be
@@ -165,7 +165,7 @@ namespace Alvovio.Diag.Products
 
         private void IsInLogonAsAServiceRight()
         {
-            if (LSAUserRights.CheckUserPrivilege(_Reporter.Db, _UserName, "SeServiceLogonRight") == true)
+            if (LSAUserRights.CheckUserPrivilege(_Reporter.Db, _UserName, "SeServiceLogonRight"))
             {
                 _Tests.AddTest(SdRptTbl.StatusType.Okay, LtString.Format("RptRU5ServicePermissions_IsInLogonAsAServiceRight_Ok_LT", _Service), TextCell.WrapType.NoWrap);
             }
@@ -177,7 +177,7 @@ namespace Alvovio.Diag.Products
 
         private void IsDeniedServiceLogonRight()
         {
-            if (LSAUserRights.CheckUserPrivilege(_Reporter.Db, _UserName, "SeDenyServiceLogonRight") == true)
+            if (LSAUserRights.CheckUserPrivilege(_Reporter.Db, _UserName, "SeDenyServiceLogonRight"))
             {
                 // Here a true result is the failure case, so the Okay and Error statuses are
                 // reversed compared with IsInLogonAsAServiceRight.
@@ -200,7 +200,7 @@ namespace Alvovio.Diag.Products
             ServiceControllerPermission objPermission = new ServiceControllerPermission(ServiceControllerPermissionAccess.Browse, hostname, _Service);
             bool isUnrestricted = objPermission.IsUnrestricted();
 
-            if (isUnrestricted == true)
+            if (isUnrestricted)
             {
                 _Tests.AddTest(SdRptTbl.StatusType.Info, LtString.Format("RptRU5ServicePermissions_IsServiceUnrestricted_Info_Unrestricted_LT", _Service), TextCell.WrapType.NoWrap);
             }
