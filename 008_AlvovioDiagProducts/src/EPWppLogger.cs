@@ -48,11 +48,11 @@ public class EPWppLogger : WppLogger
     {
         get
         {
-            // Release 8 and above gets 27 providers. Older releases get 21: the same named
+            // SEP_14 and later releases get 27 providers. Older releases get 21: the same named
             // providers, without the six unlabeled GUIDs, and with GUIProcessTransport and
             // SEDTransport moved to the end. The release is checked on every read, and each read
             // returns a new list.
-            if((int)EPClient.Local.MajorRelease >= 8)
+            if(EPClient.Local.MajorRelease >= EPClient.MajorRelease.SEP_14)
             {
                 return new List<Provider>
                 {

@@ -223,7 +223,7 @@ namespace Alvovio.Diag.Products
                 {
                     DBVendor = "Microsoft SQL Server";
                     string[] dburl = DBURL.Split(new Char[] { ':', '/', ';' });
-                    if ((int)EPConsole.Local.MajorRelease <= 5)
+                    if (EPConsole.Local.MajorRelease <= EPConsole.MajorRelease.SEP_12_1_6)
                     {
                         server = dburl[5];
                         port = dburl[6];
