@@ -60,7 +60,7 @@ namespace Alvovio.Diag.Products
                     DateTime dateTimeFromLastAttemptedConnSeconds = epoch.AddSeconds(LastAttemptedConnSeconds_double);
                     // For example, now 1970-01-01 00:10:05.6 UTC against a stored 600 gives 5.6 s,
                     // rounded to 6.
-                    double TimeSinceLastAttemptedPULL = Math.Round((double)((currentUTCTime - dateTimeFromLastAttemptedConnSeconds).TotalSeconds));
+                    double TimeSinceLastAttemptedPULL = Math.Round((currentUTCTime - dateTimeFromLastAttemptedConnSeconds).TotalSeconds);
                     new DbVar(Db).Set<string>("EPClient.Comm.TimeSinceLastAttemptedPULL", TimeSinceLastAttemptedPULL.ToString(),Source);
                 }
                 else

@@ -22,7 +22,7 @@ namespace Alvovio.Diag.Products
             // The progress bar gets one step per collected file, and it advances before each parse
             // so the count matches even when a parse fails.
             int totalSteps = ItemUIDs.Count;
-            ResetProgress(Help.ProgressModeType.Bar, new Help.LtStringEx("ParseSepClientLogs_LT"), (long)totalSteps);
+            ResetProgress(Help.ProgressModeType.Bar, new Help.LtStringEx("ParseSepClientLogs_LT"), totalSteps);
 
             foreach (long uid in ItemUIDs)
             {
