@@ -603,7 +603,7 @@ namespace Alvovio.Diag.Products
         // Before running SetDataDir, TargetDir must be set
         private void SetTargetDir()
         {
-            string fstr = "";
+            string targetDir = "";
             try
             {
                 IDirectoryInfo dirinfo;
@@ -620,13 +620,13 @@ namespace Alvovio.Diag.Products
                                 @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Alvovio Endpoint Protection\SEPM",
                                 @"TargetDir", SystemView.X86ON64);
                 }
-                    fstr = dirinfo.NativePath;
-                MapDir(SystemView.X64, fstr, @"EPConsole.TargetDir");
+                    targetDir = dirinfo.NativePath;
+                MapDir(SystemView.X64, targetDir, @"EPConsole.TargetDir");
             }
             catch (Exception)
             {
             }
-            Local.TargetDir = fstr;
+            Local.TargetDir = targetDir;
         }
 
 
