@@ -522,9 +522,9 @@ namespace Alvovio.Diag.Products
                         if ((1 & (int)dirAuthFlag) == 1)
                         {
                             //anonymous allowed
-                            IISProperty purename = iisVdir.LookupProperty(Db, "AnonymousUserName", false);
+                            IISProperty anonymousUserName = iisVdir.LookupProperty(Db, "AnonymousUserName", false);
                             test.AddTestRow(new TestRow(SdRptTbl.StatusType.OK, strPath,
-                                "EPConsole_RHC_IISStatus_Enabled_LT", purename != null ? purename.Value : ""));
+                                "EPConsole_RHC_IISStatus_Enabled_LT", anonymousUserName != null ? anonymousUserName.Value : ""));
                         }
                         else
                         {
