@@ -159,17 +159,17 @@ namespace Alvovio.Diag.Products
                     port = dburl_version11[6];
                     database = dburl_version11[7];
 
-                    string tmpstring = dburl_version11[8];
+                    string instanceSegment = dburl_version11[8];
 
                     // A segment such as "instance=NAME" turns the server into "host\NAME". The
                     // connection string then drops the port (see the Instancename branches below),
                     // because the named instance is resolved instead of a fixed port.
-                    if (tmpstring.StartsWith("instance"))
+                    if (instanceSegment.StartsWith("instance"))
                     {
                         // A segment of just "instance" with no '=' leaves servertmp with one
                         // element. Reading servertmp[1] then throws, and the catch below aborts
                         // the whole collection after telling the user.
-                        string[] servertmp = tmpstring.Split(new Char[] { '=' });
+                        string[] servertmp = instanceSegment.Split(new Char[] { '=' });
                         try
                         {
                             server = server + @"\" + servertmp[1];
@@ -235,22 +235,22 @@ namespace Alvovio.Diag.Products
                         port = dburl[5];
                         database = dburl[7].StartAfter("=");
                     }
-                    string tmpstring;
+                    string instanceSegment;
                     // Index 8 is optional in this URL form, so a missing segment becomes "N/A".
                     // "N/A" never starts with "instance", which keeps the host,port form of the
                     // connection string.
                     try
                     {
-                        tmpstring = dburl[8];
+                        instanceSegment = dburl[8];
                     }
                     catch
                     {
-                        tmpstring = "N/A";
+                        instanceSegment = "N/A";
                     }
 
-                    if (tmpstring.StartsWith("instance"))
+                    if (instanceSegment.StartsWith("instance"))
                     {
-                        string[] servertmp = tmpstring.Split(new Char[] { '=' });
+                        string[] servertmp = instanceSegment.Split(new Char[] { '=' });
                         try
                         {
                             server = server + @"\" + servertmp[1];
