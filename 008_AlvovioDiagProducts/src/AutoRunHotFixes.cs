@@ -84,7 +84,7 @@ namespace Alvovio.Diag.Products
             int queryResult = MSIOsUpdates.LookupList(_Reporter.Db).Where(update => update.PatchID.Equals(kb)).Count();
             // Requires at least one matching record. If the same KB appears twice, this returns
             // true.
-            return (queryResult >= 1) ? true : false;
+            return queryResult >= 1;
         }
     }
 }

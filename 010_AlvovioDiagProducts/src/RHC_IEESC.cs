@@ -99,7 +99,7 @@ namespace Alvovio.Diag.Products
                         DBUsed = DbVar.Get<String>(database, "EPConsole.DBUsed");
                         // Only the exact string "SQL Anywhere" counts as embedded; any other
                         // value, or an empty one, goes on to the install check.
-                        EmbeddedDb = "SQL Anywhere".Equals(DBUsed) ? true : false;
+                        EmbeddedDb = "SQL Anywhere".Equals(DBUsed);
                         // With the embedded database or without the SEPMREM product, no test is
                         // added and the report is marked not applicable.
                         if (!EmbeddedDb && SdProd.IsInstalled(this.Db, SdProd.ProductShortName.SEPMREM.ToString()))
