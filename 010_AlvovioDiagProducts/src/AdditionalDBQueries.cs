@@ -842,11 +842,11 @@ namespace Alvovio.Diag.Products
                         {
                             continue;
                         }
-                        CollectFile(Db, App.Current.PrivateTempDir + "" + @"\" + LogFilePath);
+                        CollectFile(Db, App.Current.PrivateTempDir + @"\" + LogFilePath);
                         System.IO.StreamReader StreamReader;
                         try
                         {
-                            StreamReader = new System.IO.StreamReader(new System.IO.FileStream(App.Current.PrivateTempDir + "" + @"\" + query.TableName + ".csv", System.IO.FileMode.Open));
+                            StreamReader = new System.IO.StreamReader(new System.IO.FileStream(App.Current.PrivateTempDir + @"\" + query.TableName + ".csv", System.IO.FileMode.Open));
                         }
                         catch (Exception ex)
                         {
@@ -923,9 +923,9 @@ namespace Alvovio.Diag.Products
                             List<string> MultiRows = new List<string>();
                             // A tool run that reported success but produced no file is skipped
                             // silently.
-                            if (File.Exists(App.Current.PrivateTempDir + "" + @"\" + LogFilePath))
+                            if (File.Exists(App.Current.PrivateTempDir + @"\" + LogFilePath))
                             {
-                                string TrimmedText = System.IO.File.ReadAllText(App.Current.PrivateTempDir + "" + @"\" + LogFilePath);
+                                string TrimmedText = System.IO.File.ReadAllText(App.Current.PrivateTempDir + @"\" + LogFilePath);
 
 
                                 if (!string.IsNullOrEmpty(TrimmedText))
