@@ -29,7 +29,7 @@ namespace Alvovio.Diag.Products
             rprtProtectionOverview.SubReports.Add(RunIpsReport());
             rprtProtectionOverview.SubReports.Add(RunSonarReport());
             rprtProtectionOverview.SubReports.Add(RunDownloadInsightReport());
-            rprtProtectionOverview.SubReports.Add(RunRunTamperProtectionReport());
+            rprtProtectionOverview.SubReports.Add(RunTamperProtectionReport());
             return rprtProtectionOverview;
         }
         #endregion
@@ -96,7 +96,7 @@ namespace Alvovio.Diag.Products
             return rprtIps;
         }
 
-        private PsReport RunRunTamperProtectionReport()
+        private PsReport RunTamperProtectionReport()
         {
             string tpTitle = "TamperProtection_LT";
             string tpText = "TamperProtectionText_LT";
