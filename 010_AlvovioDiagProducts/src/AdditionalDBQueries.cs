@@ -159,17 +159,17 @@ namespace Alvovio.Diag.Products
                     port = dburl_version11[6];
                     database = dburl_version11[7];
 
-                    string tmpstring = dburl_version11[8];
+                    string instanceSegment = dburl_version11[8];
 
                     // A segment such as "instance=NAME" turns the server into "host\NAME". The
                     // connection string then drops the port (see the Instancename branches below),
                     // because the named instance is resolved instead of a fixed port.
-                    if (tmpstring.StartsWith("instance"))
+                    if (instanceSegment.StartsWith("instance"))
                     {
                         // A segment of just "instance" with no '=' leaves servertmp with one
                         // element. Reading servertmp[1] then throws, and the catch below aborts
                         // the whole collection after telling the user.
-                        string[] servertmp = tmpstring.Split(new Char[] { '=' });
+                        string[] servertmp = instanceSegment.Split(new Char[] { '=' });
                         try
                         {
                             server = server + @"\" + servertmp[1];
@@ -223,7 +223,7 @@ namespace Alvovio.Diag.Products
                 {
                     DBVendor = "Microsoft SQL Server";
                     string[] dburl = DBURL.Split(new Char[] { ':', '/', ';' });
-                    if ((int)EPConsole.Local.MajorRelease <= 5)
+                    if (EPConsole.Local.MajorRelease <= EPConsole.MajorRelease.SEP_12_1_6)
                     {
                         server = dburl[5];
                         port = dburl[6];
@@ -235,22 +235,22 @@ namespace Alvovio.Diag.Products
                         port = dburl[5];
                         database = dburl[7].StartAfter("=");
                     }
-                    string tmpstring;
+                    string instanceSegment;
                     // Index 8 is optional in this URL form, so a missing segment becomes "N/A".
                     // "N/A" never starts with "instance", which keeps the host,port form of the
                     // connection string.
                     try
                     {
-                        tmpstring = dburl[8];
+                        instanceSegment = dburl[8];
                     }
                     catch
                     {
-                        tmpstring = "N/A";
+                        instanceSegment = "N/A";
                     }
 
-                    if (tmpstring.StartsWith("instance"))
+                    if (instanceSegment.StartsWith("instance"))
                     {
-                        string[] servertmp = tmpstring.Split(new Char[] { '=' });
+                        string[] servertmp = instanceSegment.Split(new Char[] { '=' });
                         try
                         {
                             server = server + @"\" + servertmp[1];
@@ -842,11 +842,11 @@ namespace Alvovio.Diag.Products
                         {
                             continue;
                         }
-                        CollectFile(Db, App.Current.PrivateTempDir + "" + @"\" + LogFilePath);
+                        CollectFile(Db, App.Current.PrivateTempDir + @"\" + LogFilePath);
                         System.IO.StreamReader StreamReader;
                         try
                         {
-                            StreamReader = new System.IO.StreamReader(new System.IO.FileStream(App.Current.PrivateTempDir + "" + @"\" + query.TableName + ".csv", System.IO.FileMode.Open));
+                            StreamReader = new System.IO.StreamReader(new System.IO.FileStream(App.Current.PrivateTempDir + @"\" + query.TableName + ".csv", System.IO.FileMode.Open));
                         }
                         catch (Exception ex)
                         {
@@ -923,9 +923,9 @@ namespace Alvovio.Diag.Products
                             List<string> MultiRows = new List<string>();
                             // A tool run that reported success but produced no file is skipped
                             // silently.
-                            if (File.Exists(App.Current.PrivateTempDir + "" + @"\" + LogFilePath))
+                            if (File.Exists(App.Current.PrivateTempDir + @"\" + LogFilePath))
                             {
-                                string TrimmedText = System.IO.File.ReadAllText(App.Current.PrivateTempDir + "" + @"\" + LogFilePath);
+                                string TrimmedText = System.IO.File.ReadAllText(App.Current.PrivateTempDir + @"\" + LogFilePath);
 
 
                                 if (!string.IsNullOrEmpty(TrimmedText))
