@@ -12,11 +12,11 @@ namespace Alvovio.Diag.Products
     /// Shared detection logic for the server products. T is the product object whose Version, Db
     /// and directory mapping get filled in.
     /// </summary>
-    public abstract class Server1<T> where T : ProductWrite
+    public abstract class Server<T> where T : ProductWrite
     {
         protected T ProductWrite { get; private set; }
 
-        protected Server1(T productWrite)
+        protected Server(T productWrite)
         {
             ProductWrite = productWrite;
         }
@@ -42,7 +42,7 @@ namespace Alvovio.Diag.Products
         }
     }
 
-    public abstract class ServerLinux<T> : Server1<T> where T : ProductWrite
+    public abstract class ServerLinux<T> : Server<T> where T : ProductWrite
     {
         /// <summary>
         /// The version file sits under the Protect subdirectory, but the whole install root is the

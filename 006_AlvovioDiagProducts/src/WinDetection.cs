@@ -14,7 +14,7 @@ using static Alvovio.Help.UiProperties;
 
 namespace Alvovio.Diag.Products
 {
-	public abstract class ServerWin<T> : Server1<T> where T : ProductWrite
+	public abstract class ServerWin<T> : Server<T> where T : ProductWrite
 	{
 		protected ServerWin(T productWrite) : base(productWrite) { }
 		/// <summary>
