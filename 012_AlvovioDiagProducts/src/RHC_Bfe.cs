@@ -158,7 +158,6 @@ namespace Alvovio.Diag.Products
 
         #endregion #GitHubInstall
 
-        // TFS #738143
         public static RHC_BfeAutofix AutofixData = new RHC_BfeAutofix();
         #region Public Methods
 
@@ -192,7 +191,6 @@ namespace Alvovio.Diag.Products
                 retVal = SdCmdTbl.Status.Skip;
             }
 
-            // TFS #738143
             AutofixData.osArch = EPMPProductWrite.InstalledOS.Architecture;
             AutofixData.osType = EPMPProductWrite.InstalledOS.OsType;
             AutofixData.ProductSettings = ProductSettings;
@@ -207,7 +205,6 @@ namespace Alvovio.Diag.Products
         private void CheckService()
         {
             ScService svc;
-            //TFS#734189
             if (BFEService.CurrentServices.Count != 1)
             {
                 return;
@@ -232,7 +229,7 @@ namespace Alvovio.Diag.Products
 
             string resultText = string.Empty;
             // Info counts as good, so only Warning, Bad or NoData produce the bad summary text.
-            if (RptServiceStatus == SdRptTbl.StatusType.None || RptServiceStatus == SdRptTbl.StatusType.Info)   // TFS #738143
+            if (RptServiceStatus == SdRptTbl.StatusType.None || RptServiceStatus == SdRptTbl.StatusType.Info)
             {
                 resultText = LtString.Format("RptServices_StatusGood_LT", service.DisplayName);
             }
@@ -274,7 +271,6 @@ namespace Alvovio.Diag.Products
             SdRptTbl.StatusType status = svc.InterpretInstallStatus(installed);
             string result = (installed ? "RptServices_Installed__OK_LT" : "RptServices_Installed__ERR_LT");
 
-            // TFS #738143
             if (status  != SdRptTbl.StatusType.None)
             {
                 RptServiceStatus = status;
@@ -302,7 +298,6 @@ namespace Alvovio.Diag.Products
             // cell carries the verdict.
             string result = LtString.Format("RptServices_ExitCode_OK_LT", code);
 
-            // TFS #738143
             if (status != SdRptTbl.StatusType.None)
             {
                 RptServiceStatus = status;
@@ -350,7 +345,6 @@ namespace Alvovio.Diag.Products
                 }
             }
 
-            // TFS #738143
             if (RptServiceStatus ==  SdRptTbl.StatusType.None)
             {
                 RptServiceStatus = status;
@@ -387,7 +381,6 @@ namespace Alvovio.Diag.Products
             row.Cells.Add(new StatusCell(status));
             row.Cells.Add(new TextCell(result));
 
-            // TFS #738143
             if (status != SdRptTbl.StatusType.None)
             {
                 RptServiceStatus = status;
@@ -571,14 +564,14 @@ namespace Alvovio.Diag.Products
 
                 bool bContinueFix = true;
                 // The result starts as Error, so a path that sets nothing reports failure.
-                _AutoFixResult = new AutofixResult().Error();    // Changed on 07/12/2016 to cover TFS #741109
+                _AutoFixResult = new AutofixResult().Error();
 
-                // TFS #738143 - Query user for confirmation that they actually want the device changed
+                // Query user for confirmation that they actually want the device changed
                 DialogResult dr = LtMessageBox.Show("RHC_Bfe_Service_Fix_Confirmation_EPMP_LT", "RHC_Bfe_Service_Fix_ConfirmationCaption_LT", MessageBoxButtons.YesNo);
                 if (dr.Equals(DialogResult.No))
                 {
                     bContinueFix = false;
-                    _AutoFixResult = new AutofixResult().Canceled();    // Changed on 07/12/2016 to cover TFS #741109
+                    _AutoFixResult = new AutofixResult().Canceled();
                 }
 
                 // If user confirmed, run the fix
@@ -590,18 +583,16 @@ namespace Alvovio.Diag.Products
 
                     Cursor.Current = Cursors.Default;
 
-                    if (_AutoFixResult.IsRebootRequired)    // Changed on 07/12/2016 to cover TFS #741109
+                    if (_AutoFixResult.IsRebootRequired)
                     {
                         DialogResult result = LtMessageBox.Show("RHC_Bfe_Service_Continue_Reboot_LT", "RHC_Bfe_Service_Continue_RebootCaption_LT", MessageBoxButtons.YesNo);
                         // If the user declines the reboot, the result becomes plain success.
                         if (result.Equals(DialogResult.No))
                         {
-                            // Changed on 07/12/2016 to cover TFS #741109
                             _AutoFixResult = new AutofixResult().Succeeded();
                         }
                     }
                 }
-                // Changed on 07/12/2016 to cover TFS #741109
                 if (_AutoFixResult.Result == AutofixResult.Type.Succeeded)
                 try
                 {
