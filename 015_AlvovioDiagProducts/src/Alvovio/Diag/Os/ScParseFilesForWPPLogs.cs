@@ -2,7 +2,7 @@
 ScParseFilesForWPPLogs
 --------------------
 
-SPE-175: Handling WPP files in TSS : Setting viewBinary file for WppLogs location
+Handling WPP files in TSS : Setting viewBinary file for WppLogs location
 =============================================================================*/
 namespace Alvovio.Diag.Os
 {
