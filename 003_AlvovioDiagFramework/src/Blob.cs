@@ -269,7 +269,7 @@ namespace Alvovio.Diag.Framework {
 				AnsiEncoding = AnsiConversionEncoding.GetInstance(db);		// Get likely Ansi conversion instance
                 // A missing row makes Rows[0] throw; the handler shows the message and returns
                 // null.
-                return new Blob((byte[])dt.Rows[0].ItemArray[1], ParseEncoding((string)dt.Rows[0].ItemArray[0].ToString()));
+                return new Blob((byte[])dt.Rows[0].ItemArray[1], ParseEncoding(dt.Rows[0].ItemArray[0].ToString()));
 			} catch (Exception e) {
 				SdMessageBox.Show("Exception: " + e.Message + e.StackTrace);
 				return null;

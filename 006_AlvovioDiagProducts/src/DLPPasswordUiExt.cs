@@ -82,7 +82,7 @@ namespace Alvovio.Diag.Products
                 // stay as they were.
                 if (!oPassword.IsEmpty)
                 {
-                    ((Enforce)((object)this.ProductWrite)).Password = oPassword;
+                    ((Enforce)this.ProductWrite).Password = oPassword;
                     App.Current.VarList.Add("Enforce.Password", oPassword);
                     if (this.bCopyUserName)
                     {

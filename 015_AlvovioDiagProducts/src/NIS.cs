@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Products
 
         public override ObjectName Source
         {
-            get { return new ObjectName((object)this); }
+            get { return new ObjectName(this); }
             set { }
         }
 
