@@ -278,8 +278,7 @@ namespace Alvovio.Diag.Framework {
 					if (attributes == null)
 						break;
 					foreach (object attribute in attributes) {
-						FieldEnumAttribute fea = attribute as FieldEnumAttribute;
-						return fea;
+						return attribute as FieldEnumAttribute;
 					}
 					break;
 				}

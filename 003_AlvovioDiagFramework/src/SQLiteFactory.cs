@@ -49,8 +49,7 @@ namespace Alvovio.Diag.Framework
             // Single quotes are doubled so a name containing ' stays inside the string literal,
             // e.g. O'Hara becomes 'O''Hara'. A null name becomes an empty string, and the query
             // then matches no row.
-            string querystring = string.Format("SELECT name FROM sqlite_master WHERE name='{0}'", (tablename ?? string.Empty).Replace("'", "''"));
-            return querystring;
+            return string.Format("SELECT name FROM sqlite_master WHERE name='{0}'", (tablename ?? string.Empty).Replace("'", "''"));
         }
 
         public long GetLastInsertRowID(System.Data.Common.DbConnection conn)

@@ -38,8 +38,7 @@ namespace Alvovio.Diag.Products
         }
         protected override PsReport RunReport()
         {
-            PsReport_WithGraph report = RunBaseReport();
-            return report;
+            return RunBaseReport();
         }
     }
 } 

@@ -119,8 +119,7 @@ namespace Alvovio.Diag.Products
 
         private Sql GridViewSql(string tableName)
         {
-            var Sql = new Sql(Db ) { SelectStr = string.Format("Select * from {0}", tableName) };
-            return Sql;
+            return new Sql(Db ) { SelectStr = string.Format("Select * from {0}", tableName) };
         }
 
         private string ViewPath( string tableName)

@@ -93,8 +93,7 @@ namespace Alvovio.Diag.Products
 
             if (found)
             {
-                AssemblyName assemblyName = AssemblyName.GetAssemblyName(outPath);
-                return assemblyName;
+                return AssemblyName.GetAssemblyName(outPath);
             }
             return null;
         }

@@ -16,12 +16,8 @@ namespace Alvovio.Diag.Products
         /// called to know whether its installed or not
         /// </summary>
         internal bool Installed(out AlvovioSecurityProductSettings product) {
-            bool installedSCS = false;
-
             product = GetCurrentSCProductBuildSetting();
-            installedSCS =   product != null &&  product.IsInstalled;
-
-            return installedSCS;
+            return product != null &&  product.IsInstalled;
         }
 
         /// <summary>

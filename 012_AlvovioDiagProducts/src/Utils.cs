@@ -341,8 +341,7 @@ namespace Alvovio.Diag.Products
             DataTable table = sql.ExecuteRows();
             if (table.Rows.Count > 0)
             {
-                PupData pd = new PupData(table.Rows[0]);
-                return pd;
+                return new PupData(table.Rows[0]);
             }
             else
             {
