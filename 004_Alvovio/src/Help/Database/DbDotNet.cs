@@ -47,13 +47,13 @@ namespace Alvovio.Help.Database
 
             if (data == null)
             {
-                var data2 = result.Data as DataSet;
-                if (data2 == null)
+                var dataSet = result.Data as DataSet;
+                if (dataSet == null)
                     throw new Exception(string.Format("Did not return valid data.  Returned type: {0}", result.Data == null ? "NULL" : result.Data.GetType().ToString()));
                 // Only the first table of a DataSet is returned. An empty DataSet yields an empty
                 // DataTable rather than an error.
-                if (data2.Tables.Count > 0)
-                    return data2.Tables[0];
+                if (dataSet.Tables.Count > 0)
+                    return dataSet.Tables[0];
 
                 return new DataTable();
             }
