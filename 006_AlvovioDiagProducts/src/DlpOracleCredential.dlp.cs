@@ -137,12 +137,12 @@ namespace Alvovio.Diag.Products
       Database.Value = FindValue("sid=", ")");
       
       var port = FindValue("port=", ")");
-      int port2;
+      int portNumber;
       // A missing or non-numeric port leaves Port.Value as it was and unlocks the field so the
       // user can enter it.
-      if (!(port.IsNullOrEmpty() || !int.TryParse(port, out port2)))
+      if (!(port.IsNullOrEmpty() || !int.TryParse(port, out portNumber)))
       {
-        Port.Value = port2;
+        Port.Value = portNumber;
       }
       else
       {

@@ -43,12 +43,12 @@ namespace Alvovio.Diag.Products {
             if (list.Count > 0) {
                 Paragraph finding = new Paragraph();
                 bool is_first = true;
-                foreach (SpanBase b2 in list) {
+                foreach (SpanBase span in list) {
                     if (!is_first) {
                         finding.Spans.Add(" ");
                     }
                     is_first = false;
-                    finding.Spans.Add(b2);
+                    finding.Spans.Add(span);
                 }
                 yield return new PsReport_Findings { 
                     Finding = finding,

@@ -83,10 +83,10 @@ namespace Alvovio.Diag.Products {
         // Last year is completed (years) so, should provide full data.
         private PsReport RunTop10TableReport(string title, string table, int days)
         {
-            string subht1 = LtString.Format(title, days);
+            string subht = LtString.Format(title, days);
             // Integer division turns days into the AGE bound: 90 gives 3, 365 gives 12, then the 9
             // cap applies. Any days below 30 gives 0, and AGE < 0 selects nothing.
-            return base.RunSqlReport(GetTop10TableSql(table, days / 30), null, null, subht1, null);
+            return base.RunSqlReport(GetTop10TableSql(table, days / 30), null, null, subht, null);
         }
 
         private PsReport RunErrors()
@@ -444,8 +444,8 @@ namespace Alvovio.Diag.Products {
             report.AddParagraph("TextTop10PolicyViolators_LT");
             report.SubReports.Add(RunNetworkPolicyViolators());
             report.SubReports.Add(RunEndpointPolicyViolators());
-            report.SubReports.Add(RunDiscoverPolicyViolators1());
-            report.SubReports.Add(RunDiscoverPolicyViolators2());
+            report.SubReports.Add(RunDiscoverKnownOwnerPolicyViolators());
+            report.SubReports.Add(RunDiscoverUnknownOwnerPolicyViolators());
 
             return report;
         }
@@ -466,7 +466,7 @@ namespace Alvovio.Diag.Products {
                 subht, null, textHd, null, null);
         }
 
-        private PsReport RunDiscoverPolicyViolators1()
+        private PsReport RunDiscoverKnownOwnerPolicyViolators()
         {
             string subht = "SubHeaderTop10KnownFilePolicyViolators_LT";
             string textHd = "TextTop10KnownFilePolicyViolators_LT";
@@ -474,7 +474,7 @@ namespace Alvovio.Diag.Products {
                 subht, null, textHd, null, null);
         }
 
-        private PsReport RunDiscoverPolicyViolators2()
+        private PsReport RunDiscoverUnknownOwnerPolicyViolators()
         {
             string subht = "SubHeaderTop10UnknownFilePolicyViolators_LT";
             string textHd = "TextTop10UnknownFilePolicyViolators_LT";

@@ -79,8 +79,8 @@ namespace Alvovio.Diag.Products
                             DLPTargetTypes.WalkStartDate_LTH.ToString(),
                             DLPTargetTypes.TargetType_LTH.ToString());
 
-            ScGridView view1 = new ScGridView(sql, new ObjectName(this), "DataByApplication_LT\\Alvovio_LT\\EnforceView_LT\\Telemetry_LT\\TargetTypes_LT");
-            view1.Write(Db);
+            ScGridView targetTypesView = new ScGridView(sql, new ObjectName(this), "DataByApplication_LT\\Alvovio_LT\\EnforceView_LT\\Telemetry_LT\\TargetTypes_LT");
+            targetTypesView.Write(Db);
 
         }
 

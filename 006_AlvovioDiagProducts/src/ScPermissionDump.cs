@@ -47,7 +47,7 @@ namespace Alvovio.Diag.Products
         /// Keyed by columnindex rather than by definition id; used when an attribute reference
         /// carries the column index instead of the id.
         /// </summary>
-        private Dictionary<int, string> _CustomAttributes2;
+        private Dictionary<int, string> _CustomAttributesByColumn;
         private Dictionary<int, string> _PolicyGroups;
         private Dictionary<int, string> _ProtocolMap;
         private Dictionary<int, string> _ScanTragetMap;        
@@ -142,13 +142,13 @@ namespace Alvovio.Diag.Products
                 }
             }
 
-            _CustomAttributes2 = new Dictionary<int, string>();
+            _CustomAttributesByColumn = new Dictionary<int, string>();
             DataTable dtColumns = oracle.ExecuteRows("select name, columnindex from customattributedefinition");
             if (dtColumns != null)
             {
                 foreach (DataRow row in dtColumns.Rows)
                 {
-                    _CustomAttributes2.Add(int.Parse(row.ItemArray[1].ToString()), row.ItemArray[0].ToString());
+                    _CustomAttributesByColumn.Add(int.Parse(row.ItemArray[1].ToString()), row.ItemArray[0].ToString());
                 }
             }
         }
@@ -505,7 +505,7 @@ namespace Alvovio.Diag.Products
                                 }
                                 else
                                 {
-                                    _CustomAttributes2.TryGetValue(val, out re.IncidentAttribute);
+                                    _CustomAttributesByColumn.TryGetValue(val, out re.IncidentAttribute);
                                 }
 
                                 // Setting custom stops the later _IncidentAccessMap lookup from
@@ -521,10 +521,10 @@ namespace Alvovio.Diag.Products
                             {
                                 int val = int.Parse(results[2]);
                                 
-                                _CustomAttributes2.TryGetValue(val, out re.IncidentAttribute);
+                                _CustomAttributesByColumn.TryGetValue(val, out re.IncidentAttribute);
                                 // The values of this rule are also looked up by column index;
                                 // entries that are not numbers stay unchanged.
-                                re.Value = GetMultipleValues(re.Value, _CustomAttributes2);
+                                re.Value = GetMultipleValues(re.Value, _CustomAttributesByColumn);
                                 custom = true;
                             }
                         }
