@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Products
             {
                 // Counts an option only when it is both checked and enabled; an empty list gives
                 // false.
-                if (option.IsChecked == true && option.IsEnabled == true)
+                if (option.IsChecked && option.IsEnabled)
                 {
                     condition = true;
                     break;
@@ -74,7 +74,7 @@ namespace Alvovio.Diag.Products
             {
                 // Options that are not enabled and writable keep their state. isChecked must have
                 // a value, or .Value throws.
-                if (option.IsEnabledAndWritable == true)
+                if (option.IsEnabledAndWritable)
                 {
                     option.IsChecked = isChecked.Value;
                 }
@@ -124,7 +124,7 @@ namespace Alvovio.Diag.Products
         {
             // If any enabled option is already checked, the click acts as "clear all" whatever
             // state the box had.
-            if (ViewModel.AreAnyChecked() == true)
+            if (ViewModel.AreAnyChecked())
                 {
                     CheckAll.IsChecked = false;
                 }
