@@ -15,9 +15,7 @@ namespace Alvovio.Diag.Products {
             PsReport_WithGraph item = this.RunBaseReport(true);
             item.Graph.Title = LtString.Format("HeaderXServerHardware_LT", "Enforce");
             item.Table.Title = LtString.Format("{1}: {2}", "AnalysisForServer_LT", this.GetComputerName());
-            // The minimums quoted in this text are literals passed separately from the thresholds
-            // checked in RunFindings, so changing either one does not change the other.
-            item.AddParagraphBefore(LtString.Format("EnforceSystemEvalText_LT", "Enforce", 4.ToString(), 3d.ToString(), 16.ToString()), Translate.Default);
+            item.AddParagraphBefore(LtString.Format("EnforceSystemEvalText_LT", "Enforce", _RequiredCpuCores.ToString(), _RequiredCpuSpeedGhz.ToString(), _RequiredRAMGB.ToString()), Translate.Default);
             report.SubReports.Add(item);
             report.SubReports.AddRange(this.RunFindings());
             return report;
@@ -35,7 +33,7 @@ namespace Alvovio.Diag.Products {
             if (cpuSpeed < 2.7) {
                 list.Add(LtString.Format("DLPPsEnforceHardwareFindingCpuSpeed_LT", "Enforce"));
             }
-            if (cpuCount < 4) {
+            if (cpuCount < _RequiredCpuCores) {
                 list.Add(LtString.Format("DLPPsEnforceHardwareFindingCpuCount_LT", "Enforce"));
             }
             // Both CPU shortfalls share one finding, one impact and one recommendation. Their
@@ -56,8 +54,7 @@ namespace Alvovio.Diag.Products {
                     Recommendation = new Paragraph("DLPPsEnforceHardwareRecommendationCpu_LT", Translate.Default)
                 };
             }
-            // 0x10 is 16, in whatever unit GetTotalRam returns.
-            if (base.GetTotalRam() < 0x10) {
+            if (base.GetTotalRam() < _RequiredRAMGB) {
                 yield return new PsReport_Findings { 
                     Finding = new Paragraph(LtString.Format("DLPPsEnforceHardwareFindingRAM_LT", "Enforce"), Translate.Default),
                     PotentialImpacts = new Paragraph(LtString.Format("DLPPsEnforceHardwareImpactRAM_LT", "Enforce"), Translate.Default),
