@@ -576,7 +576,7 @@ public abstract class DirScriptItem<T> : FsScriptItem<T>
 
 	public override void WriteViews( Db db )
 		{
-		var dircache = new AutofillCache<long, IDirectoryInfo>( (long uid) => { return DirectoryInfo.Lookup( db, (long) uid ); } );
+		var dircache = new AutofillCache<long, IDirectoryInfo>( (long uid) => { return DirectoryInfo.Lookup( db, uid ); } );
 
 		foreach (T v in Views)
 			{
@@ -687,7 +687,7 @@ public abstract class FileScriptItem<T> : FsScriptItem<T>
 
 	public override void WriteViews( Db db )
 		{
-		var filecache = new AutofillCache<long, IFileInfo>( (long uid) => { return (IFileInfo) FileInfo.Lookup( db, (long) uid ); } );
+		var filecache = new AutofillCache<long, IFileInfo>( (long uid) => { return FileInfo.Lookup( db, uid ); } );
                                                             
 		foreach (T v in Views)
 			{
@@ -703,10 +703,10 @@ public abstract class FileScriptItem<T> : FsScriptItem<T>
 					{
 					if (uid != 0)
 						{
-						bool matched = viewSingleFile.Matches( filecache, (long) uid );
+						bool matched = viewSingleFile.Matches( filecache, uid );
 						if (matched)
 							{
-							viewSingleFile.FileId = (long) uid;
+							viewSingleFile.FileId = uid;
 							viewSingleFile.Write( db );
 							break;          // Don't continue processing the single-file views
 							}
