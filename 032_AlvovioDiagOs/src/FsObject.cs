@@ -38,7 +38,7 @@ namespace Alvovio.Diag.Os
             Exists            = true;
             Error             = 0;
             Attributes        = data.dwFileAttributes;
-            ReparseTag        = (uint)data.dwReserved0;
+            ReparseTag        = data.dwReserved0;
         }
 
         protected FsObject(string name, Framework.Win.WinError error, long uid, long parent_uid, long wow64parent_uid)
