@@ -226,7 +226,7 @@ namespace Alvovio.Diag.Framework.Win
         { get { return (long) m_value; } }
 
         public override ulong QwordValue
-        { get { return (ulong) m_value; } }
+        { get { return m_value; } }
 
         public override DateTime FiletimeValue
         {

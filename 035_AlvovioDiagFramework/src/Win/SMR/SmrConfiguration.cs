@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Framework.Win.SMR
 				string msg = messageText.ToInt64() == 0 ? null : Marshal.PtrToStringUni(messageText);
 				string param = messageParam.ToInt64() == 0 ? null : Marshal.PtrToStringUni(messageParam);
 
-				UserCallback((SmrStatusCode)code, msg, param, (int)result);
+				UserCallback(code, msg, param, (int)result);
 			}
 		}
 
