@@ -91,7 +91,7 @@ namespace Alvovio.Diag.Framework
 
             Os.NicGlobal nicGlobal = Os.NicGlobal.Lookup(Db, App.Current.ExecutionDir);
 
-            if ((object)nicGlobal != null)
+            if (nicGlobal != null)
 
             {
 

@@ -45,7 +45,7 @@ namespace Alvovio.Diag.Framework
             this.Inlines.Add(key);
 
             Span span = new Span { FontStyle = FontStyles.Italic, FontSize = 11 };
-            if ((object)this.RegKey == null)
+            if (this.RegKey == null)
             {
                 span.Inlines.Add(Environment.NewLine + "Registry key was not collected");
             }
