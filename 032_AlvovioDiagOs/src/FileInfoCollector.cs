@@ -226,8 +226,7 @@ namespace Alvovio.Diag.Os
             {
                 // An empty or null stored hash counts as not collected. A database error also
                 // returns false, so the hash is recomputed.
-                bool result = !string.IsNullOrEmpty(statement.ExecuteScalar<string>());
-                return result;
+                return !string.IsNullOrEmpty(statement.ExecuteScalar<string>());
             }
             catch (DbException)
             {
@@ -1927,8 +1926,7 @@ namespace Alvovio.Diag.Os
             statement.Where.And(FsFiles.UID, uid);
             foreach (DataRow row in statement.ExecuteRows(1).Rows)
             {
-                string path = string.Format(@"{0}\{1}", row.ItemArray[0], row.ItemArray[1]);
-                return path;
+                return string.Format(@"{0}\{1}", row.ItemArray[0], row.ItemArray[1]);
             }
             return string.Empty;
         }

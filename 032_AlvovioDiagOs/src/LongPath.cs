@@ -1163,8 +1163,7 @@ namespace Alvovio.Diag.Os
 			// well.
 			if (dirname.Length == 2 && _HasVolume(dirname))
 			{
-				var s = dirname + '\\';
-				return s;
+				return dirname + '\\';
 			}
 
 			return dirname;

@@ -331,10 +331,9 @@ namespace Alvovio.Diag.Os
             }
             else
             {
-                String temp = this.ExePathExpanded;
                 // ExePathExpanded becomes the quoted full path of the executable; ExecuteApp
                 // strips the quotes again.
-                this.ExePathExpanded = this.SetFilePath(temp, this.ExeName);
+                this.ExePathExpanded = this.SetFilePath(this.ExePathExpanded, this.ExeName);
             }
             #region DEBUG
             DebugLog.Current.Write(DebugLog.EntryType.Message, "ExePathExpanded with quotations & filename : " + this.ExePathExpanded);
