@@ -16,8 +16,7 @@ namespace Alvovio.Diag.Framework.WinApi
 
         public override string ToString()
         {
-            string res = InstanceCount + " | " + Frame + " | " + LegacyFilter + " | " + FilterName + " | " + Altitude;
-            return res;
+            return InstanceCount + " | " + Frame + " | " + LegacyFilter + " | " + FilterName + " | " + Altitude;
         }
     }
 
@@ -34,8 +33,7 @@ namespace Alvovio.Diag.Framework.WinApi
 
         public override string ToString()
         {
-            string res = Name + " | " + FilterName + " | " + VolumeName + " | " + DriveLetter + " | " + Status + " | " + Altitude;
-            return res;
+            return Name + " | " + FilterName + " | " + VolumeName + " | " + DriveLetter + " | " + Status + " | " + Altitude;
         }
     }
 
