@@ -689,7 +689,7 @@ namespace Alvovio.Diag.Os
                             path_in_7z = ResolveZipCollision(path_in_7z, out collision);
                         }
 
-                        if ((AllowMultipleArchivePaths == true) && (collision == true))
+                        if (AllowMultipleArchivePaths && collision)
                         {
                             continue;
                         }

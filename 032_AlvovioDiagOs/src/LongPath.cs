@@ -829,7 +829,7 @@ namespace Alvovio.Diag.Os
 							// the prefixed form becomes "\\?\UNC\server".
 							temp_path = @"\\?\UNC" + p.Substring(1);
 						}
-						else if ( uncPath == true )
+						else if ( uncPath )
 						{
 							uncPath = false;
 

@@ -141,7 +141,7 @@ namespace Alvovio.Diag.Os
                 this.SetExpandedPath();
             }
             
-            if (_IsExpandedPathValid == true)
+            if (_IsExpandedPathValid)
             {
                 // Every occurrence of Deliminator in the item path is replaced; when parsing
                 // failed, paths are left unexpanded.

@@ -154,7 +154,7 @@ namespace Alvovio.Diag.Os
             }
 
             // Output files are collected only after a successful run.
-            if (ExCmdRanOk == true)
+            if (ExCmdRanOk)
             {
                 DebugLog.Current.Write(DebugLog.EntryType.Message, "ExCmdRanOk==true");
 
