@@ -1629,7 +1629,7 @@ namespace Alvovio.Diag.Os
                 return;
             }
             // Stored as uppercase hex with no separators. Example: bytes 0A FF become "0AFF".
-            string hash_angstrom = BitConverter.ToString(hash).Replace("-", "");
+            string hash_hex = BitConverter.ToString(hash).Replace("-", "");
             try
             {
                 Sql<FsFiles> statement = new Sql<FsFiles>(this._db);
@@ -1637,13 +1637,13 @@ namespace Alvovio.Diag.Os
                 switch (hash_type)
                 {
                     case HashType.MD5:
-                        statement.AddField(FsFiles.MD5_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.MD5_LTH, hash_hex);
                         break;
                     case HashType.SHA1:
-                        statement.AddField(FsFiles.SHA1_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.SHA1_LTH, hash_hex);
                         break;
                     case HashType.SHA256:
-                        statement.AddField(FsFiles.SHA256_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.SHA256_LTH, hash_hex);
                         break;
                     default:
                         throw new ArgumentException("Invalid hash type", "hash_type");
