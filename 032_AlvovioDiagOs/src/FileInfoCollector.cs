@@ -1671,7 +1671,7 @@ namespace Alvovio.Diag.Os
             IFileInfo info = null;
             if (data != null)
             {
-                WinError error_code2 = data.Error;
+                WinError data_error = data.Error;
                 if (data.Exists && data.IsFile)
                 {
                     info = new FileInfo(data.Data, uid, parent_uid, wow64_parent_uid, blob_id, format, part,
@@ -1683,11 +1683,11 @@ namespace Alvovio.Diag.Os
                 {
                     // A directory with no error is stored as FILE_NOT_FOUND, because a file record
                     // was expected.
-                    if (!data.IsFile && error_code2 == WinError.SUCCESS)
+                    if (!data.IsFile && data_error == WinError.SUCCESS)
                     {
-                        error_code2 = WinError.FILE_NOT_FOUND;
+                        data_error = WinError.FILE_NOT_FOUND;
                     }
-                    info = new FileInfo(LongPath.GetFilename(path), error_code2, uid, parent_uid, wow64_parent_uid);
+                    info = new FileInfo(LongPath.GetFilename(path), data_error, uid, parent_uid, wow64_parent_uid);
                 }
             }
             if (info != null)
