@@ -193,13 +193,13 @@ namespace Alvovio.Diag.Framework
             try
             {
                 DataTable list = sql.ExecuteRows();
-                foreach (DataRow row1 in list.Rows)
+                foreach (DataRow row in list.Rows)
                 {
                     // A blank row goes before each address pair and one goes after the last, so
                     // the groups stand apart; with no rows nothing is added.
                     table.RowGroups[0].Rows.Add(NicDataRow("", ""));
-                    table.RowGroups[0].Rows.Add(NicDataRow("IP Address", row1.ItemArray[0].ToString()));
-                    table.RowGroups[0].Rows.Add(NicDataRow("Subnet Mask", row1.ItemArray[1].ToString()));
+                    table.RowGroups[0].Rows.Add(NicDataRow("IP Address", row.ItemArray[0].ToString()));
+                    table.RowGroups[0].Rows.Add(NicDataRow("Subnet Mask", row.ItemArray[1].ToString()));
                 }
                 if (list.Rows.Count > 0)
                 {
