@@ -52,17 +52,17 @@ namespace Alvovio.Diag.Framework
             row.FontWeight = System.Windows.FontWeights.Bold;
             Run run;
 
-            foreach (PsText psText1 in this.PsTextTable.Headers.Items)
+            foreach (PsText header in this.PsTextTable.Headers.Items)
             {
                 // LocalizeZero shows text as given; any other mode uses a RunLt that translates
                 // from the converted localize type.
                 if (this.PsTextTable.LocalizeFrom == PsElement.LocalizeType.LocalizeZero)
                 {
-                    run = new Run(psText1.Text);
+                    run = new Run(header.Text);
                 }
                 else
                 {
-                    run = new RunLt(psText1.Text) { LocalizeFrom = FlowDoc3.ConvertLocalizeType(this.PsTextTable.LocalizeFrom) };
+                    run = new RunLt(header.Text) { LocalizeFrom = FlowDoc3.ConvertLocalizeType(this.PsTextTable.LocalizeFrom) };
                 }
 
                 row.Cells.Add(new TableCell(new Paragraph(run)));
@@ -80,15 +80,15 @@ namespace Alvovio.Diag.Framework
             {
                 row = new System.Windows.Documents.TableRow();
 
-                foreach(PsText psText1 in textRow.Columns)
+                foreach(PsText column in textRow.Columns)
                 {
                     if(this.PsTextTable.LocalizeFrom == PsElement.LocalizeType.LocalizeZero)
                     {
-                        run = new Run(psText1.Text);
+                        run = new Run(column.Text);
                     }
                     else
                     {
-                        run = new RunLt(psText1.Text) { LocalizeFrom = FlowDoc3.ConvertLocalizeType(this.PsTextTable.LocalizeFrom) };
+                        run = new RunLt(column.Text) { LocalizeFrom = FlowDoc3.ConvertLocalizeType(this.PsTextTable.LocalizeFrom) };
                     }
 
                     row.Cells.Add(new TableCell(new Paragraph(run)));
