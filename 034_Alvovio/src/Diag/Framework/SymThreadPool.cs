@@ -85,10 +85,10 @@ namespace Alvovio.Diag.Framework
             return true;
         }
 
-        private bool lv;
+        private bool _is_canceled;
         public bool IsCanceled {
-            get => lv;
-            private set => lv = value;
+            get => _is_canceled;
+            private set => _is_canceled = value;
         }
 
         /// <summary>
