@@ -62,9 +62,9 @@ namespace Alvovio.Diag.Framework.WinApi
 
             public override string ToString()
             {
-                string sA = (IPAddress == null) ? "null" : IPAddress.ToString();
-                string sB = (MACAddress == null) ? "null" : MACAddress.ToString();
-                return sA + " => " + sB;
+                string ip = (IPAddress == null) ? "null" : IPAddress.ToString();
+                string mac = (MACAddress == null) ? "null" : MACAddress.ToString();
+                return ip + " => " + mac;
             }
 
             /// <summary>
