@@ -29,14 +29,14 @@ namespace Alvovio.Diag.Os
                 {
                     while (reader.Peek() >= 0)
                     {
-                        string liner = reader.ReadLine();
-                        if (liner != null && liner.StartsWith(lineStartChars + PropertyName)
-                                          && liner.Contains("="))
+                        string line = reader.ReadLine();
+                        if (line != null && line.StartsWith(lineStartChars + PropertyName)
+                                          && line.Contains("="))
                         {
-                            int startpos = liner.IndexOf('=');
-                            if (startpos > 0 || liner.Length < startpos + 1)
+                            int startpos = line.IndexOf('=');
+                            if (startpos > 0 || line.Length < startpos + 1)
                             {
-                                return liner.Substring(startpos + 1);
+                                return line.Substring(startpos + 1);
                             }
 
                             return null;
@@ -73,14 +73,14 @@ namespace Alvovio.Diag.Os
                 {
                     while (reader.Peek() >= 0)
                     {
-                        string liner = reader.ReadLine();
-                        if (liner != null && liner.StartsWith(lineStartChars + PropertyName)
-                                          && liner.Contains(breakChars))
+                        string line = reader.ReadLine();
+                        if (line != null && line.StartsWith(lineStartChars + PropertyName)
+                                          && line.Contains(breakChars))
                         {
-                            int startpos = liner.IndexOf(breakChars);
-                            if (startpos > 0 || liner.Length < startpos + 1)
+                            int startpos = line.IndexOf(breakChars);
+                            if (startpos > 0 || line.Length < startpos + 1)
                             {
-                                return liner.Substring(startpos + 1).Trim();
+                                return line.Substring(startpos + 1).Trim();
                             }
 
                             return null;
@@ -115,14 +115,14 @@ namespace Alvovio.Diag.Os
                 {
                     while (reader.Peek() >= 0)
                     {
-                        string liner = reader.ReadLine();
-                        if (liner != null && liner.StartsWith(PropertyName) && liner.IndexOf('=') >= 0
-                                          && liner.Substring(0, liner.IndexOf('=')).Trim().Equals(PropertyName))
+                        string line = reader.ReadLine();
+                        if (line != null && line.StartsWith(PropertyName) && line.IndexOf('=') >= 0
+                                          && line.Substring(0, line.IndexOf('=')).Trim().Equals(PropertyName))
                         {
-                            int startpos = liner.IndexOf('=');
-                            if (startpos > 0 || liner.Length < startpos + 1)
+                            int startpos = line.IndexOf('=');
+                            if (startpos > 0 || line.Length < startpos + 1)
                             {
-                                return liner.Substring(startpos + 1);
+                                return line.Substring(startpos + 1);
                             }
 
                             return null;
@@ -206,12 +206,12 @@ namespace Alvovio.Diag.Os
                 {                 
                     while (reader.Peek() >= 0)
                     {
-                        string liner = reader.ReadLine();
-                        if (liner != null)
+                        string line = reader.ReadLine();
+                        if (line != null)
                         {
-                            if (!liner.StartsWith(CommectStartSequence) && liner.Contains("="))
+                            if (!line.StartsWith(CommectStartSequence) && line.Contains("="))
                             {
-                                string[] splitVariable = liner.Split(new char[] { '=' }, 2);
+                                string[] splitVariable = line.Split(new char[] { '=' }, 2);
                                 if (!attributes.ContainsKey(splitVariable[0]))
                                 {
                                     attributes.Add(splitVariable[0], splitVariable[1]);
