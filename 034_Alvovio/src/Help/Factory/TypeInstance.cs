@@ -88,7 +88,7 @@ namespace Alvovio.Help.Factory
                 type.BaseType != null;
                 type = type.BaseType)
             {
-                if (Doregister(type, nameSpacesList))
+                if (ShouldRegister(type, nameSpacesList))
                 {
                     // The following does: RegisterForAllInterfaces<TBaseType>(instance);
                     MethodInfo miRegisterAllInterfaces = MiRegisterAllInterfaces.MakeGenericMethod(type);
@@ -111,7 +111,7 @@ namespace Alvovio.Help.Factory
             base.Deregister(instance, name);
         }
 
-        private bool Doregister(Type type, IEnumerable<string> inNameSpaces)
+        private bool ShouldRegister(Type type, IEnumerable<string> inNameSpaces)
         {
             foreach (var s in inNameSpaces)
             {
