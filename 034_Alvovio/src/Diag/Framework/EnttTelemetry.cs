@@ -352,7 +352,7 @@ namespace Alvovio.Diag.Framework
             // These are the RFC 3986 unreserved characters; every other byte is sent as %XX in
             // uppercase hex.
             bool skip_encoding = ((b >= 'A' && b <= 'Z') || (b >= 'a' && b <= 'z') || (b >= '0' && b <= '9') ||
-                b == (byte)'-' || b == (byte)'_' || b == (byte)'.' || b == (byte)'~');
+                b == '-' || b == '_' || b == '.' || b == '~');
             if (skip_encoding)
                 return "" + (char)b;
 
