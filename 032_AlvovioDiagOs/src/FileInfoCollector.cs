@@ -226,8 +226,7 @@ namespace Alvovio.Diag.Os
             {
                 // An empty or null stored hash counts as not collected. A database error also
                 // returns false, so the hash is recomputed.
-                bool result = !string.IsNullOrEmpty(statement.ExecuteScalar<string>());
-                return result;
+                return !string.IsNullOrEmpty(statement.ExecuteScalar<string>());
             }
             catch (DbException)
             {
@@ -690,7 +689,7 @@ namespace Alvovio.Diag.Os
                             path_in_7z = ResolveZipCollision(path_in_7z, out collision);
                         }
 
-                        if ((AllowMultipleArchivePaths == true) && (collision == true))
+                        if (AllowMultipleArchivePaths && collision)
                         {
                             continue;
                         }
@@ -1630,7 +1629,7 @@ namespace Alvovio.Diag.Os
                 return;
             }
             // Stored as uppercase hex with no separators. Example: bytes 0A FF become "0AFF".
-            string hash_angstrom = BitConverter.ToString(hash).Replace("-", "");
+            string hash_hex = BitConverter.ToString(hash).Replace("-", "");
             try
             {
                 Sql<FsFiles> statement = new Sql<FsFiles>(this._db);
@@ -1638,13 +1637,13 @@ namespace Alvovio.Diag.Os
                 switch (hash_type)
                 {
                     case HashType.MD5:
-                        statement.AddField(FsFiles.MD5_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.MD5_LTH, hash_hex);
                         break;
                     case HashType.SHA1:
-                        statement.AddField(FsFiles.SHA1_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.SHA1_LTH, hash_hex);
                         break;
                     case HashType.SHA256:
-                        statement.AddField(FsFiles.SHA256_LTH, hash_angstrom);
+                        statement.AddField(FsFiles.SHA256_LTH, hash_hex);
                         break;
                     default:
                         throw new ArgumentException("Invalid hash type", "hash_type");
@@ -1672,7 +1671,7 @@ namespace Alvovio.Diag.Os
             IFileInfo info = null;
             if (data != null)
             {
-                WinError error_code2 = data.Error;
+                WinError data_error = data.Error;
                 if (data.Exists && data.IsFile)
                 {
                     info = new FileInfo(data.Data, uid, parent_uid, wow64_parent_uid, blob_id, format, part,
@@ -1684,11 +1683,11 @@ namespace Alvovio.Diag.Os
                 {
                     // A directory with no error is stored as FILE_NOT_FOUND, because a file record
                     // was expected.
-                    if (!data.IsFile && error_code2 == WinError.SUCCESS)
+                    if (!data.IsFile && data_error == WinError.SUCCESS)
                     {
-                        error_code2 = WinError.FILE_NOT_FOUND;
+                        data_error = WinError.FILE_NOT_FOUND;
                     }
-                    info = new FileInfo(LongPath.GetFilename(path), error_code2, uid, parent_uid, wow64_parent_uid);
+                    info = new FileInfo(LongPath.GetFilename(path), data_error, uid, parent_uid, wow64_parent_uid);
                 }
             }
             if (info != null)
@@ -1927,8 +1926,7 @@ namespace Alvovio.Diag.Os
             statement.Where.And(FsFiles.UID, uid);
             foreach (DataRow row in statement.ExecuteRows(1).Rows)
             {
-                string path = string.Format(@"{0}\{1}", row.ItemArray[0], row.ItemArray[1]);
-                return path;
+                return string.Format(@"{0}\{1}", row.ItemArray[0], row.ItemArray[1]);
             }
             return string.Empty;
         }
