@@ -80,9 +80,9 @@ namespace Alvovio.Help
                             using (StreamReader reader = new StreamReader(stream))
                             {
                                 string[] strArray = reader.ReadToEnd().Split(new char[] { ';', '\n' });
-                                foreach (string str2 in strArray)
+                                foreach (string entry in strArray)
                                 {
-                                    string item = str2.Trim().ToLowerInvariant();
+                                    string item = entry.Trim().ToLowerInvariant();
                                     if (!string.IsNullOrEmpty(item))
                                     {
                                         list.Add(item);
@@ -124,11 +124,11 @@ namespace Alvovio.Help
         {
             try
             {
-                string fileName;
-                string b = AppDomain.CurrentDomain.BaseDirectory;
+                string processKey;
+                string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 Process currentProcess = Process.GetCurrentProcess();
                 string path = currentProcess.MainModule.FileName;
-                VerifyResult result = Verify(path, null, out fileName);
+                VerifyResult result = Verify(path, null, out processKey);
                 switch (result)
                 {
                     case VerifyResult.Valid:
@@ -139,16 +139,16 @@ namespace Alvovio.Help
                                 throw new Exception("Required list is empty");
                             }
                             dllManifest.Remove(Path.GetFileName(path).ToLowerInvariant());
-                            foreach (string str2 in Directory.GetFiles(b))
+                            foreach (string file in Directory.GetFiles(baseDirectory))
                             {
                                 string key;
-                                if (str2.EndsWith(".dll", StringComparison.InvariantCultureIgnoreCase) || str2.EndsWith(".exe", StringComparison.InvariantCultureIgnoreCase))
+                                if (file.EndsWith(".dll", StringComparison.InvariantCultureIgnoreCase) || file.EndsWith(".exe", StringComparison.InvariantCultureIgnoreCase))
                                 {
-                                    if (Verify(str2, fileName, out key) != VerifyResult.Valid)
+                                    if (Verify(file, processKey, out key) != VerifyResult.Valid)
                                     {
-                                        throw new DllVerifyException { DllName = Path.GetFileName(str2), PublicKey = key };
+                                        throw new DllVerifyException { DllName = Path.GetFileName(file), PublicKey = key };
                                     }
-                                    dllManifest.Remove(Path.GetFileName(str2).ToLowerInvariant());
+                                    dllManifest.Remove(Path.GetFileName(file).ToLowerInvariant());
                                 }
                             }
                             if (dllManifest.Count > 0)
@@ -158,7 +158,7 @@ namespace Alvovio.Help
                             break;
                         }
                     case VerifyResult.Invalid:
-                        throw new DllVerifyException { DllName = Path.GetFileName(path), PublicKey = fileName };
+                        throw new DllVerifyException { DllName = Path.GetFileName(path), PublicKey = processKey };
                 }
             }
             catch (DllVerifyException)
@@ -179,23 +179,23 @@ namespace Alvovio.Help
                 {
                     file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file);
                 }
-                string str;
+                string processKey;
                 Process currentProcess = Process.GetCurrentProcess();
                 string path = currentProcess.MainModule.FileName;
-                VerifyResult result = Verify(path, null, out str);
+                VerifyResult result = Verify(path, null, out processKey);
                 switch (result)
                 {
                     case VerifyResult.Valid:
                         {
-                            string str2;
-                            if ((!file.EndsWith(".dll", StringComparison.InvariantCultureIgnoreCase) && !file.EndsWith(".exe", StringComparison.InvariantCultureIgnoreCase)) || (Verify(file, str, out str2) == VerifyResult.Valid))
+                            string key;
+                            if ((!file.EndsWith(".dll", StringComparison.InvariantCultureIgnoreCase) && !file.EndsWith(".exe", StringComparison.InvariantCultureIgnoreCase)) || (Verify(file, processKey, out key) == VerifyResult.Valid))
                             {
                                 return;
                             }
-                            throw new DllVerifyException { DllName = Path.GetFileName(file), PublicKey = str2 };
+                            throw new DllVerifyException { DllName = Path.GetFileName(file), PublicKey = key };
                         }
                     case VerifyResult.Invalid:
-                        throw new DllVerifyException { DllName = Path.GetFileName(path), PublicKey = str };
+                        throw new DllVerifyException { DllName = Path.GetFileName(path), PublicKey = processKey };
                 }
             }
             catch (DllVerifyException)
@@ -376,12 +376,12 @@ namespace Alvovio.Help
         {
             try
             {
-                string str;
-                string str2;
+                string processKey;
+                string key;
                 string baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 Process currentProcess = Process.GetCurrentProcess();
                 string path = currentProcess.MainModule.FileName;
-                VerifyResult result = Verify(path, null, out str);
+                VerifyResult result = Verify(path, null, out processKey);
                 if (result == VerifyResult.Valid)
                 {
                     List<string> list = new List<string>();
@@ -393,11 +393,11 @@ namespace Alvovio.Help
                     list.Add("ValreFen.dll");
                     list.Add("BrileRoShared.dll");
                     List<string> list2 = list;
-                    foreach (string str4 in list2)
+                    foreach (string dll in list2)
                     {
-                        if (Verify(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, str4), str, out str2) != VerifyResult.Valid)
+                        if (Verify(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), processKey, out key) != VerifyResult.Valid)
                         {
-                            throw new DllVerifyException { DllName = Path.GetFileName(str4), PublicKey = str2 };
+                            throw new DllVerifyException { DllName = Path.GetFileName(dll), PublicKey = key };
                         }
                     }
                     return true;
