@@ -333,8 +333,7 @@ namespace Alvovio.Diag.Products
 
         List<NicMap> GetValidIPv4(List<NicMap> ips)
         {
-            var validips = ips.FindAll(IsRoutableIPv4);
-            return validips;
+            return ips.FindAll(IsRoutableIPv4);
         }
 
         /// <summary>
@@ -351,8 +350,7 @@ namespace Alvovio.Diag.Products
 
         List<NicMap> GetValidIPv6(List<NicMap> ips)
         {
-            var validips = ips.FindAll(IsRoutableIPv6);
-            return validips;
+            return ips.FindAll(IsRoutableIPv6);
         }
 
         bool IsRoutableIPv6(NicMap addr)

@@ -467,8 +467,7 @@ namespace Alvovio.Diag.Os
                 // a DbException and so is not caught.
                 if (dt.Rows.Count > 0)
                 {
-                    var newFeature = new MsiProductFeature(dt.Rows[0]);
-                    return newFeature;
+                    return new MsiProductFeature(dt.Rows[0]);
                 }
             }
             catch (DbException)
@@ -738,8 +737,7 @@ namespace Alvovio.Diag.Os
 
                 if (dt.Rows.Count > 0)
                 {
-                    var newPatch = new MsiProductPatch(dt.Rows[0]);
-                    return newPatch;
+                    return new MsiProductPatch(dt.Rows[0]);
                 }
             }
             catch (DbException)

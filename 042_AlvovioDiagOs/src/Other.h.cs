@@ -757,8 +757,7 @@ namespace Alvovio.Diag.Os
 
         protected override Alvovio.Diag.Tables.SdCmdTbl.Status OnTakeAction(BackgroundWorker bw)
         {
-            var isOk = new ExternalCmdControls().RunCommand(_ExternalCmdItem, _GetFiles);
-            return isOk;
+            return new ExternalCmdControls().RunCommand(_ExternalCmdItem, _GetFiles);
         }
 
         /// <summary>

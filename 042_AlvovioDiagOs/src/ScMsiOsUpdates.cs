@@ -198,8 +198,7 @@ namespace Alvovio.Diag.Os
             DataTable table = sql.ExecuteRows(0);
             if (table.Rows.Count > 0)
             {
-                OSUpdatesInfo retval = new OSUpdatesInfo(table.Rows[0]);
-                return retval;
+                return new OSUpdatesInfo(table.Rows[0]);
             }
             return null;
 

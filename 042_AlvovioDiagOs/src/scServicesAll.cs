@@ -679,8 +679,7 @@ namespace Alvovio.Diag.Os
                 // Each service name should match one row, so the scalar read returns that row's
                 // status. Any failure, such as an unknown name, gives Unknown.
                 svc_sql.Where.And(ServiceTbl.ServiceName_LTH, SqlWhere.Operator.Eq, serviceName); // use service name for unique row
-                ServiceTbl.ServiceStatus service_status = svc_sql.ExecuteScalar<ServiceTbl.ServiceStatus>();
-                return service_status;
+                return svc_sql.ExecuteScalar<ServiceTbl.ServiceStatus>();
             }
             catch (Exception) { }
             return ServiceTbl.ServiceStatus.Unknown;

@@ -392,8 +392,7 @@ namespace Alvovio.Help
                     list.Add("Os.dll");
                     list.Add("ValreFen.dll");
                     list.Add("BrileRoShared.dll");
-                    List<string> list2 = list;
-                    foreach (string dll in list2)
+                    foreach (string dll in list)
                     {
                         if (Verify(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), processKey, out key) != VerifyResult.Valid)
                         {
