@@ -183,10 +183,10 @@ namespace Alvovio.Diag.Os
 		/// the display information was not collected</returns>
 		public static DisplayInfo Lookup(Db db, int index)
 		{
-			var tmp = DbVar.Get<string>(db, "Screen." + index + ".Bounds", "");
+			var bounds = DbVar.Get<string>(db, "Screen." + index + ".Bounds", "");
 			// Bounds decides whether the screen exists; the other fields use defaults when they
 			// are missing.
-			if (string.IsNullOrEmpty(tmp))
+			if (string.IsNullOrEmpty(bounds))
 				return null;
 			else {
 				return new DisplayInfo {
@@ -194,7 +194,7 @@ namespace Alvovio.Diag.Os
 					Primary = DbVar.Get<int>(db, "Screen.Primary", 0) == index,
 					BitsPerPixel = DbVar.Get<int>(db, "Screen." + index + ".BitsPerPixel", 1),
 					DeviceName = DbVar.Get<string>(db, "Screen." + index + ".DeviceName", ""),
-					Bounds = new Rectangle(tmp),
+					Bounds = new Rectangle(bounds),
 					WorkArea = new Rectangle(DbVar.Get<string>(db, "Screen." + index + ".WorkArea", "0:0:0:0")),
 				};
 			}

@@ -44,22 +44,22 @@ namespace Alvovio.Diag.Os {
         /// is empty.
         /// </summary>
         private string ParseGroupNameFromLDAPString(string inGroupName) {
-            string tmp = "";
+            string groupName = "";
             try {
                 string t = inGroupName.Remove(0, 3);   //Cut "CN="
                 if (t.Contains(",OU")) {
-                    tmp = t.Substring(0, t.IndexOf(",OU"));    //Keep only "CN=..."
+                    groupName = t.Substring(0, t.IndexOf(",OU"));    //Keep only "CN=..."
                 }
                 // Checked after ",OU", so when both appear the earlier ",CN" wins, e.g. "CN=Domain
                 // Users,CN=Users,DC=x" gives "Domain Users".
                 if (t.Contains(",CN")) {
-                    tmp = t.Substring(0, t.IndexOf(",CN")); //Domain users group !
+                    groupName = t.Substring(0, t.IndexOf(",CN")); //Domain users group !
                 }
             }
             catch (Exception ex) {
                 ex.ReportTo(ReportException.To.Exception);
             }
-            return tmp;
+            return groupName;
         }
 
         /// <summary>

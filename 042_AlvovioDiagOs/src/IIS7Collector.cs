@@ -259,9 +259,9 @@ namespace Alvovio.Diag.Os
             {
                 IAppHostElement files = docSection.GetElementByName("files");
                 IAppHostElementCollection documents = files.Collection;
-                var l3 = documents.Count;
+                var docCount = documents.Count;
                 StringBuilder docsStr = new StringBuilder();
-                for (uint i = 0; i < l3; i++)
+                for (uint i = 0; i < docCount; i++)
                 {
                     var doc = documents[i];
                     var docPath = GetIIS7Property(doc, "value");

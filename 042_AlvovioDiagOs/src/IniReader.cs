@@ -19,31 +19,31 @@ namespace Alvovio.Diag.Os
 
             // 32767 bytes is the buffer limit. A larger section comes back truncated.
             pReturnedString = Marshal.AllocHGlobal(32767);
-            string[] MySections = new string[0];
+            string[] lines = new string[0];
             uint x;
 
             x = GetPrivateProfileSection(strSectionName, pReturnedString, 32767, strIniFileName);
 
             // The pointer is read as a 64-bit value, so this walk works in 32-bit and 64-bit
             // processes.
-            long Int32ptr = pReturnedString.ToInt64();
-            long endPtr = Int32ptr + (long)x;
+            long ptr = pReturnedString.ToInt64();
+            long endPtr = ptr + (long)x;
 
-            while (Int32ptr < endPtr)
+            while (ptr < endPtr)
             {
-                int Counter = MySections.Length;
-                Array.Resize<string>(ref MySections, Counter + 1);
-                string SectionName = Marshal.PtrToStringAnsi(new IntPtr(Int32ptr));
-                MySections[Counter] = SectionName;
+                int Counter = lines.Length;
+                Array.Resize<string>(ref lines, Counter + 1);
+                string line = Marshal.PtrToStringAnsi(new IntPtr(ptr));
+                lines[Counter] = line;
                 // Moves past the string and its NUL terminator. This works because ANSI characters
                 // here are one byte each.
-                Int32ptr += SectionName.Length + 1;
+                ptr += line.Length + 1;
             }
 
             Marshal.FreeHGlobal(pReturnedString);
             pReturnedString = IntPtr.Zero;
 
-            return MySections;
+            return lines;
         }
 
 

@@ -65,8 +65,8 @@ namespace Alvovio.Diag.Os
 			{
 				// With no matching subdirectories, registry rows for this type are deleted
 				// directly; the result is only logged.
-				bool foo1 = new Sql<SyvenorDefRegTbl>(_Db).TryDelete(new SqlWhere().And(SyvenorDefRegTbl.DefTypeIFK, SqlWhere.Operator.EQ, (int)this._Def.Type));
-				new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "Delete from SyvenorDefRegTbl for " + defType + "  " + foo1 + " ");
+				bool deleted = new Sql<SyvenorDefRegTbl>(_Db).TryDelete(new SqlWhere().And(SyvenorDefRegTbl.DefTypeIFK, SqlWhere.Operator.EQ, (int)this._Def.Type));
+				new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Debug, "Delete from SyvenorDefRegTbl for " + defType + "  " + deleted + " ");
 			}
 
 			// Runs in both branches, so the folder tree and its SyvenorDefTbl row go whether or
