@@ -897,7 +897,7 @@ namespace Alvovio.Diag.Products
             options.DontFragment = true;
             string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
             byte[] buffer = System.Text.Encoding.ASCII.GetBytes(data);
-            int pingRcvWnd = (int)(1 * 1000); // 1 seconds 
+            int pingRcvWnd = 1 * 1000; // 1 seconds 
 
             var stat = new PingStat();
             stat.Name = address;

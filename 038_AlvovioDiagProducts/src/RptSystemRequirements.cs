@@ -497,7 +497,7 @@ namespace Alvovio.Diag.Products
             {
                 int count = 0;
                 // Adds up the CPU count across all model entries.
-                cpuinfos.ForEach ( delegate ( sd.Os.CpuModelInfo cpuinfo ) { count += (int)cpuinfo.Count; } );
+                cpuinfos.ForEach ( delegate ( sd.Os.CpuModelInfo cpuinfo ) { count += cpuinfo.Count; } );
                 AddNumericTest ( count, NumCpusRequired, NumCpusRecommended, "CpuN" ); 
                 // Only the first entry's speed is checked, at 95% of the requirement.
                 AddFrequencyTest ( cpuinfos[0].MHz, CpuSpeedMHzRequired, CpuSpeedMHzRecommended, "Cpu", 95 );

@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Os
             // The pointer is read as a 64-bit value, so this walk works in 32-bit and 64-bit
             // processes.
             long ptr = pReturnedString.ToInt64();
-            long endPtr = ptr + (long)x;
+            long endPtr = ptr + x;
 
             while (ptr < endPtr)
             {

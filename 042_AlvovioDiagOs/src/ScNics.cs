@@ -481,7 +481,7 @@ namespace Alvovio.Diag.Os
 
                 // Turns a lifetime in seconds into an absolute time from now, e.g. 3600 gives one
                 // hour ahead.
-                DateTime ipDate = DateTime.Now + TimeSpan.FromSeconds((double)ipSeconds);
+                DateTime ipDate = DateTime.Now + TimeSpan.FromSeconds(ipSeconds);
 
                 sql.AddField (dateField, ipDate);
                 }

@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Os
             if (max_size_mb < 1)
                 max_size_mb = -1;
 
-            if (((object)ProviderList == null) || (ProviderList.Count == 0))
+            if ((ProviderList == null) || (ProviderList.Count == 0))
                 throw new ArgumentException("No providerSI GUIDs specified.");
         }
 

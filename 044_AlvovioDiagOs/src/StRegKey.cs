@@ -755,7 +755,7 @@ namespace Alvovio.Diag.Os
                 s.Where.And (SdGroupsTbl.TypeI_LTHD, SqlWhere.Operator.Equal, 2);
                 System.Text.StringBuilder Regs = new System.Text.StringBuilder ();
                 foreach (var grp in Groups)
-                    Regs.AppendFormat ("'{0}',", (object)(grp ?? "").Replace ("'", "''"));
+                    Regs.AppendFormat ("'{0}',", (grp ?? "").Replace ("'", "''"));
                 // The final empty entry closes the trailing comma. Groups {"a","b"} give
                 // 'a','b',''.
                 Regs.Append ( "''" );

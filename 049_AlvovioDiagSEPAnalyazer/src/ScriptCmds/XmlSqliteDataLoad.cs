@@ -288,7 +288,7 @@ namespace Alvovio.Diag.SEPAnalyazer.ScriptCmds
                                 {
                                     // Comment nodes in the config carry no attributes and would
                                     // otherwise reach the XmlPath lookup.
-                                    if (((object)xmlConfigNode.ChildNodes[nConfignode].NodeType).ToString().Equals("Comment"))
+                                    if (xmlConfigNode.ChildNodes[nConfignode].NodeType.ToString().Equals("Comment"))
                                     {
                                         continue;
                                     }
