@@ -419,9 +419,9 @@ namespace Alvovio.Diag.Products
             }
             whereStmt.And(NetworkRowTbl.Protocol_LTH, SqlWhere.Operator.Equals, inPortInfo.Protocol.ToString());
 
-            // The enum value 0 is treated as TCP. State 2 restricts results to listening sockets,
-            // while other protocols have no state filter.
-            if ((int)inPortInfo.Protocol == 0) // TCP only
+            // For TCP, state 2 restricts results to listening sockets, while other protocols have
+            // no state filter.
+            if (inPortInfo.Protocol == RBP_NetworkPortItem.ProtocolType.TCP) // TCP only
             {
                 whereStmt.And(NetworkRowTbl.StateI, SqlWhere.Operator.Equals, 2);
             }
