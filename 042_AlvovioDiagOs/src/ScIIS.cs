@@ -54,7 +54,7 @@ namespace Alvovio.Diag.Os
                     IisCollector = new Alvovio.Diag.Os.IIS6Collector(Db);
 
                 // When CollectAllSites is set, IISSites is ignored.
-                if (CollectAllSites == true)
+                if (CollectAllSites)
                 {
                     IisCollector.EnumerateAllWebsites();
                 }

@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Os
 
             // Without admin rights the run still counts as success, but only an error log entry is
             // written and no view is created.
-            if (Framework.WinApi.OsApi.IsUserAnAdmin() == true)
+            if (Framework.WinApi.OsApi.IsUserAnAdmin())
             {
                 try
                 {
@@ -160,7 +160,7 @@ namespace Alvovio.Diag.Os
         {
             Sql.TransactionBegin(Db);
 
-            if (Framework.WinApi.OsApi.IsUserAnAdmin() == true)
+            if (Framework.WinApi.OsApi.IsUserAnAdmin())
             {
                 try
                 {

@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Os
 
                 // RunUnrestricted picks ExecuteApp; otherwise the restricted ExecuteApp_S variant
                 // is used with the same arguments.
-                if (CommandInfo.RunUnrestricted == true)
+                if (CommandInfo.RunUnrestricted)
                 {
                     ExecResult = ExecuteUnRestricted(
                         SetExePath(ExpandExePath(CommandInfo, _DB), CommandInfo.ExeName),
@@ -54,10 +54,10 @@ namespace Alvovio.Diag.Os
                         CommandInfo.ExeOptions);
                 }
 
-                if (ExecResult == true)
+                if (ExecResult)
                 { 
                     // Output files are only collected after a successful run.
-                    if (CollectOutputFiles == true)
+                    if (CollectOutputFiles)
                         CollectFiles(CommandInfo);
 
                     RetVal = SdCmdTbl.Status.Success;
@@ -142,7 +142,7 @@ namespace Alvovio.Diag.Os
                 OutFilePath,
                 ExeOptions,
                 SystemView.Hidden,
-                300000) == true)
+                300000))
             {
                 RetVal = true;
             }
@@ -159,7 +159,7 @@ namespace Alvovio.Diag.Os
                 OutFilePath,
                 ExeOptions,
                 SystemView.Hidden,
-                300000) == true)
+                300000))
             {
                 RetVal = true;
             }

@@ -243,7 +243,7 @@ namespace Alvovio.Diag.Os.SQL
 							{
 								// Booleans are written as 1 or 0 and every other value as a quoted
 								// string, which leaves conversion to the store's column type.
-								if ((bool)val == true)
+								if ((bool)val)
 								{
 									itemArray.Add("1");
 								}

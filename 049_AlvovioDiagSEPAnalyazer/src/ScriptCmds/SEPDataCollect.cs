@@ -81,7 +81,7 @@ namespace Alvovio.Diag.SEPAnalyazer.ScriptCmds
                 FileStream fsXmlDoc;
                 XmlDocument xmlDoc;
 
-                if (File.Exists(_Config.ServerXmlConfFile) == true)
+                if (File.Exists(_Config.ServerXmlConfFile))
                 {
                     // B. for SEP 12.0 MP2 or later version dbProperties file 'sylink.xml' contents changed
                     // some XML content changed with <parameter name and <parameter> node
