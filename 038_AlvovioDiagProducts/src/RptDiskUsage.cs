@@ -417,32 +417,32 @@ namespace Alvovio.Diag.Products
             {
                 try
                 {
-                    string val1;
-                    string val2;
+                    string configText;
+                    string defaultText;
                     // Byte values go through FormatSize, which adds its own unit, so the "bytes"
                     // label is cleared to avoid printing the unit twice. Convert.ToInt64 throws
                     // for non-convertible T, which gives NoData.
                     if (units.Contains("bytes"))
                     {
-                        val1 = SdConvert.FormatSize(Convert.ToInt64(configValue));
-                        val2 = SdConvert.FormatSize(Convert.ToInt64(defaultValue));
+                        configText = SdConvert.FormatSize(Convert.ToInt64(configValue));
+                        defaultText = SdConvert.FormatSize(Convert.ToInt64(defaultValue));
                         units = "";
                     }
                     else
                     {
-                        val1 = configValue.ToString();
-                        val2 = defaultValue.ToString();
+                        configText = configValue.ToString();
+                        defaultText = defaultValue.ToString();
                     }
                     // Only a strictly larger configured value warns, so equal to default is OK.
                     if (configValue.CompareTo(defaultValue) > 0)
                     {
                         _Tests.AddTest(SdRptTbl.StatusType.Warning, LtString.Format("RHC_DiskUsage_GreaterThanDefaultConfiguration_Warning_LT",
-                            logName, val1, units, val2, units));
+                            logName, configText, units, defaultText, units));
                     }
                     else
                     {
                         _Tests.AddTest(SdRptTbl.StatusType.OK, LtString.Format("RHC_DiskUsage_GreaterThanDefaultConfiguration_Ok_LT",
-                            logName, val1, units, val2, units));
+                            logName, configText, units, defaultText, units));
                     }
                 }
                 catch (Exception)

@@ -80,7 +80,7 @@ namespace Alvovio.Diag.Os
             }
             catch { }
 
-            // The first call only primes the counter; after the next two, value1 and value2 hold
+            // The first call only primes the counter; after the next two, previousValue and currentValue hold
             // readings taken one second apart.
             percents.ForEach(counter => counter.NextValue());
             Thread.Sleep(1000);
@@ -120,24 +120,24 @@ namespace Alvovio.Diag.Os
             public string InstanceName;
             public PerformanceCounter Counter;
 
-            private double value1;
+            private double previousValue;
 
-            private double value2;
+            private double currentValue;
 
             /// <summary>
-            /// Shifts the previous reading into value1; a failed read stores 0 rather than aborting
+            /// Shifts the previous reading into previousValue; a failed read stores 0 rather than aborting
             /// the sampling.
             /// </summary>
             public void NextValue()
             {
-                value1 = value2;
+                previousValue = currentValue;
                 try
                 {
-                    value2 = Counter.NextValue();
+                    currentValue = Counter.NextValue();
                 }
                 catch
                 {
-                    value2 = 0;
+                    currentValue = 0;
                 }
             }
 
@@ -157,16 +157,16 @@ namespace Alvovio.Diag.Os
                             switch (Counter.CounterName)
                             {
                                 case "% Free Space":
-                                    return value2.ToString("f2");
+                                    return currentValue.ToString("f2");
                                 case "% Disk Time":
                                 case "% Disk Read Time":
                                 case "% Disk Write Time":
                                 case "% Idle Time":
                                 case "% Usage":
                                 case "% Usage Peak":
-                                    return ((value1 + value2) / 2.0).ToString("f2");
+                                    return ((previousValue + currentValue) / 2.0).ToString("f2");
                                 default:
-                                    return value2.ToString("f2");
+                                    return currentValue.ToString("f2");
                             }
                         }
                         return Counter.RawValue.ToString();
