@@ -57,15 +57,15 @@ namespace Alvovio.Diag.Os
         {
             try
             {
-                RegKeySecurityDescriptor desk = Lookup(db, item_uid);
-                if (desk != null)
-                    return desk;
+                RegKeySecurityDescriptor descriptor = Lookup(db, item_uid);
+                if (descriptor != null)
+                    return descriptor;
 
-                desk = new RegKeySecurityDescriptor(item_uid, key);
+                descriptor = new RegKeySecurityDescriptor(item_uid, key);
                 // Always true after a constructor; Store runs for every newly built descriptor.
-                if (desk != null)
-                    desk.Store(db);
-                return desk;
+                if (descriptor != null)
+                    descriptor.Store(db);
+                return descriptor;
             }
             catch (Exception) { }
             return null;
@@ -189,14 +189,14 @@ namespace Alvovio.Diag.Os
         public UserSid(SecurityIdentifier sid)
         {
             SID = sid.ToString();
-            string lb = null;
+            string name = null;
             string dom = null;
             Permissions.SID_NAME_USE snu = default(Permissions.SID_NAME_USE);
             // When the lookup fails, Name, Domain and AccountType keep their defaults (null, null,
             // default enum), and Store then writes only the SID and the default type.
-            if (Permissions.LookupAccountSid(sid, ref lb, ref dom, ref snu))
+            if (Permissions.LookupAccountSid(sid, ref name, ref dom, ref snu))
             {
-                Name = lb;
+                Name = name;
                 Domain = dom;
                 AccountType = snu;
             }
@@ -267,19 +267,19 @@ namespace Alvovio.Diag.Os
         /// </summary>
         private static UserSid CacheLookup(Db db, string sid)
         {
-            UserSid lb;
-            if (sid_list.TryGetValue(sid, out lb))
+            UserSid userSid;
+            if (sid_list.TryGetValue(sid, out userSid))
             {
-                return lb;
+                return userSid;
             }
 
-            lb = Lookup(db, sid);
-            if (lb != null)
+            userSid = Lookup(db, sid);
+            if (userSid != null)
             {
-                lb.CacheAdd();
+                userSid.CacheAdd();
             }
 
-            return lb;
+            return userSid;
         }
 
         private void CacheAdd()
