@@ -333,8 +333,7 @@ namespace Alvovio.Diag.Products
 
         List<NicMap> GetValidIPv4(List<NicMap> ips)
         {
-            var validips = ips.FindAll(IsRoutableIPv4);
-            return validips;
+            return ips.FindAll(IsRoutableIPv4);
         }
 
         /// <summary>
@@ -351,8 +350,7 @@ namespace Alvovio.Diag.Products
 
         List<NicMap> GetValidIPv6(List<NicMap> ips)
         {
-            var validips = ips.FindAll(IsRoutableIPv6);
-            return validips;
+            return ips.FindAll(IsRoutableIPv6);
         }
 
         bool IsRoutableIPv6(NicMap addr)
@@ -899,7 +897,7 @@ namespace Alvovio.Diag.Products
             options.DontFragment = true;
             string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
             byte[] buffer = System.Text.Encoding.ASCII.GetBytes(data);
-            int pingRcvWnd = (int)(1 * 1000); // 1 seconds 
+            int pingRcvWnd = 1 * 1000; // 1 seconds 
 
             var stat = new PingStat();
             stat.Name = address;
