@@ -346,7 +346,7 @@ namespace Alvovio.Diag.Products
 				for (uint siteIndex = valueCollection.Count, rootIndex = 0; rootIndex < siteIndex; rootIndex++)
 				{
 					IAppHostElement siteElement = valueCollection[rootIndex];
-					string str1 = ScIISLogs.GetIIS7Property(siteElement, "Name");
+					string siteName = ScIISLogs.GetIIS7Property(siteElement, "Name");
 					IAppHostElementCollection siteElementCollection = siteElement.Collection;
 					for (uint count = siteElementCollection.Count, index = 0; index < count; index++)
 					{
@@ -365,26 +365,26 @@ namespace Alvovio.Diag.Products
 								// The configuration path is built from the site name followed by
 								// the application path, which keeps its leading slash, giving for
 								// example ".../APPHOST/Default Web Site/EnterpriseVault".
-								string tmpPath = string.Format("MACHINE/WEBROOT/APPHOST/{0}{1}", str1, appPath);
+								string configPath = string.Format("MACHINE/WEBROOT/APPHOST/{0}{1}", siteName, appPath);
 								
 								var adminMan2 = new AppHostAdminManager();
 								IAppHostElement rootElement2 = adminMan2.GetAdminSection(
 									"system.webServer/handlers",
-									tmpPath);
+									configPath);
 
 								if ( rootElement2 != null)
 								{
-									string str2 = ScIISLogs.GetIIS7Property(rootElement2, "accessPolicy");
+									string accessPolicy = ScIISLogs.GetIIS7Property(rootElement2, "accessPolicy");
 									// if the property exist and it not contains "Read, Script"
-									if ( string.IsNullOrEmpty(str2) == false )
+									if ( string.IsNullOrEmpty(accessPolicy) == false )
 									{
 										// This is a plain substring test, so the flags must appear
 										// in exactly this order and spacing to pass.
-										if ( str2.Contains("Read, Script") == false )
+										if ( accessPolicy.Contains("Read, Script") == false )
 										{
 											AddTest(new RptTestSingleCol("EVIISAccessFlags",
 												SdRptTbl.StatusType.Error, 
-												LtString.Format("RHC_EVIISAccessFlags_LT", appName, (str2))));
+												LtString.Format("RHC_EVIISAccessFlags_LT", appName, (accessPolicy))));
 											bNoTests    = false;
 										}
 									}
