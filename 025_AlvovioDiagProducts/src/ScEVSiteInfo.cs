@@ -97,10 +97,10 @@ namespace Alvovio.Diag.Products
         {
             // Site-level records are grouped under "EVSiteGen" plus the site index, for example
             // "EVSiteGen0" for the first row.
-            string p3 = "EVSiteGen" + SiteIndex;
+            string GenIndex = "EVSiteGen" + SiteIndex;
             new SdKeyValue(
                 "EV",
-                p3,
+                GenIndex,
                 "Site Name",
                 row["SiteName"].ToString(),
                 SdKeyValueTbl.Status.Warning
@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Products
 
             new SdKeyValue(
                 "EV",
-                p3,
+                GenIndex,
                 "Enterprise Vault Site Web App Url",
                 DefaultWebAppUri,
                 SdKeyValueTbl.Status.Warning
@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "http (80)",
                     SdKeyValueTbl.Status.Warning
@@ -141,7 +141,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "https (443)",
                     SdKeyValueTbl.Status.Warning
@@ -151,7 +151,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "is non standard",
                     SdKeyValueTbl.Status.Warning
@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Products
             string SchemaVersion = GetSchema();
             new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Version Of EV Directory Database",
                     SchemaVersion,
                     SdKeyValueTbl.Status.Warning
@@ -196,7 +196,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3 ,
+                    GenIndex ,
                     "PST Holding folder",
                     row[36].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Products
 
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding Limit (in Gb)",
                     row[37].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -221,7 +221,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding folder",
                     row["PSTHoldingDirectory"].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -229,7 +229,7 @@ namespace Alvovio.Diag.Products
 
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding Limit (in Gb)",
                     row["PSTHoldingLimit"].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -398,30 +398,30 @@ namespace Alvovio.Diag.Products
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    string p2 = row[0].ToString();
+                    string settingName = row[0].ToString();
                     // This default is overwritten below, and the data-type check picks the numeric
                     // or the text column.
-                    string p3 = row[4].ToString();
-                    SdKeyValueTbl.Status p4 = Diag.Tables.SdKeyValueTbl.Status.Warning;
+                    string settingValue = row[4].ToString();
+                    SdKeyValueTbl.Status StatusType = Diag.Tables.SdKeyValueTbl.Status.Warning;
                     string GenIndex = "EVSiteInfoAdvIdx" + index;
 
                     // The cast assumes settingDataType is stored as a 32-bit integer. Any other
                     // stored type throws an InvalidCastException.
                     if ((int)row[1] == 0)
-                        p3 = row[3].ToString();
+                        settingValue = row[3].ToString();
                     else
-                        p3 = row[4].ToString();
+                        settingValue = row[4].ToString();
 
                     // An empty or DBNull value is shown as "Not Set" so the key is still written.
-                    if (string.IsNullOrEmpty(p3))
-                        p3 = "Not Set";
+                    if (string.IsNullOrEmpty(settingValue))
+                        settingValue = "Not Set";
 
                     new SdKeyValue(
                         "EV",
                         GenIndex,
-                        p2,
-                        p3,
-                        p4
+                        settingName,
+                        settingValue,
+                        StatusType
                         ).Write(Db);
                 }
             }
