@@ -23,38 +23,38 @@ namespace Alvovio.Help.DC
         {
             var lst = new List<LinuxVarInfo>();
 
-            var ef1 = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.User);
-            LinuxVarInfo temp1;
-            foreach (System.Collections.DictionaryEntry item1 in ef1)
+            var userVars = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.User);
+            LinuxVarInfo userVar;
+            foreach (System.Collections.DictionaryEntry item1 in userVars)
             {
-                temp1 = new LinuxVarInfo();
-                temp1.Name = item1.Key.ToString();
+                userVar = new LinuxVarInfo();
+                userVar.Name = item1.Key.ToString();
                 // Value.ToString() throws if a dictionary entry holds a null value.
-                temp1.Value = item1.Value.ToString();
-                temp1.Type = EnvironmentVariableTarget.User;
-                lst.Add(temp1);
+                userVar.Value = item1.Value.ToString();
+                userVar.Type = EnvironmentVariableTarget.User;
+                lst.Add(userVar);
             }
 
-            var ef2 = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Machine);
-            LinuxVarInfo temp2;
-            foreach (System.Collections.DictionaryEntry item2 in ef2)
+            var machineVars = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Machine);
+            LinuxVarInfo machineVar;
+            foreach (System.Collections.DictionaryEntry item2 in machineVars)
             {
-                temp2 = new LinuxVarInfo(); 
-                temp2.Name = item2.Key.ToString();
-                temp2.Value = item2.Value.ToString();
-                temp2.Type = EnvironmentVariableTarget.Machine;              
-                lst.Add(temp2);
+                machineVar = new LinuxVarInfo(); 
+                machineVar.Name = item2.Key.ToString();
+                machineVar.Value = item2.Value.ToString();
+                machineVar.Type = EnvironmentVariableTarget.Machine;              
+                lst.Add(machineVar);
             }
 
-            var ef3 = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Process);
-            LinuxVarInfo temp3;
-            foreach (System.Collections.DictionaryEntry item3 in ef3)
+            var processVars = Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Process);
+            LinuxVarInfo processVar;
+            foreach (System.Collections.DictionaryEntry item3 in processVars)
             {
-                temp3 = new LinuxVarInfo();
-                temp3.Name = item3.Key.ToString();
-                temp3.Value = item3.Value.ToString();
-                temp3.Type = EnvironmentVariableTarget.Process;
-                lst.Add(temp3);
+                processVar = new LinuxVarInfo();
+                processVar.Name = item3.Key.ToString();
+                processVar.Value = item3.Value.ToString();
+                processVar.Type = EnvironmentVariableTarget.Process;
+                lst.Add(processVar);
             }
 
             list = lst;
