@@ -136,34 +136,34 @@ namespace Alvovio.Diag.Products
                 var LocalAdmin = new Grid.Row();
                 var DomainAdmin = new Grid.Row();
                 var OrgManage = new Grid.Row();
-                var issueFoundLocalAdmin = false;
-                var issueFoundDomainAdmin = false;
-                var issueFoundOrgManage = false;
+                var inLocalAdmins = false;
+                var inDomainAdmins = false;
+                var inOrgManagement = false;
                 foreach (UserGroups group in tmpGroups)
                 {
                     if (group.GroupType.ToLower() == "Local_LT".ToLower() && group.GroupName.ToLower().Contains("administrators".ToLower()))
                     {
-                        issueFoundLocalAdmin = true;
+                        inLocalAdmins = true;
                     }
                     if (group.GroupType.ToLower() == "Domain_LT".ToLower())
                     {
                         if (group.GroupName.ToLower().Contains("domain admins".ToLower()))
                         {
-                            issueFoundDomainAdmin = true;
+                            inDomainAdmins = true;
                         }
                         if (group.GroupName.ToLower().Contains("organization management".ToLower()))
                         {
-                            issueFoundOrgManage = true;
+                            inOrgManagement = true;
                         }
                     }
                 }
-                LocalAdmin.Cells.Add(new Grid.StatusCell(issueFoundLocalAdmin ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
-                LocalAdmin.Cells.Add(new Grid.TextCell(issueFoundLocalAdmin ? LtString.Format("RBP_BackupRights_LocalAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_LocalAdminBad_LT", UserNameToTest)));
-                DomainAdmin.Cells.Add(new Grid.StatusCell(issueFoundDomainAdmin ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
-                DomainAdmin.Cells.Add(new Grid.TextCell(issueFoundDomainAdmin ? LtString.Format("RBP_BackupRights_DomAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_DomAdminBad_LT", UserNameToTest)));
-                OrgManage.Cells.Add(new Grid.StatusCell(issueFoundOrgManage ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
-                OrgManage.Cells.Add(new Grid.TextCell(issueFoundOrgManage ? LtString.Format("RBP_BackupRights_OrgAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_OrgAdminBad_LT", UserNameToTest)));
-                if (!issueFoundDomainAdmin || !issueFoundOrgManage || !issueFoundLocalAdmin)
+                LocalAdmin.Cells.Add(new Grid.StatusCell(inLocalAdmins ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
+                LocalAdmin.Cells.Add(new Grid.TextCell(inLocalAdmins ? LtString.Format("RBP_BackupRights_LocalAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_LocalAdminBad_LT", UserNameToTest)));
+                DomainAdmin.Cells.Add(new Grid.StatusCell(inDomainAdmins ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
+                DomainAdmin.Cells.Add(new Grid.TextCell(inDomainAdmins ? LtString.Format("RBP_BackupRights_DomAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_DomAdminBad_LT", UserNameToTest)));
+                OrgManage.Cells.Add(new Grid.StatusCell(inOrgManagement ? SdRptTbl.StatusType.Good : SdRptTbl.StatusType.Error));
+                OrgManage.Cells.Add(new Grid.TextCell(inOrgManagement ? LtString.Format("RBP_BackupRights_OrgAdminGood_LT", UserNameToTest) : LtString.Format("RBP_BackupRights_OrgAdminBad_LT", UserNameToTest)));
+                if (!inDomainAdmins || !inOrgManagement || !inLocalAdmins)
                 {
                     AllResult = SdRptTbl.StatusType.Error;
                 }
