@@ -119,10 +119,10 @@ namespace Alvovio.Diag.Products
                 {
                     TestsSingleCol failTests = new TestsSingleCol(false);
                     failTests.AddTest("EVENTLOGNOERROR_LT");
-                    TestResultEx t1 = new TestResultEx("EVErrors", "EV");
-                    t1.Status = SdRptTbl.StatusType.Ok;
-                    t1.Result = "EVENTLOGNOERROR_LT";
-                    AddTest(t1);
+                    TestResultEx result = new TestResultEx("EVErrors", "EV");
+                    result.Status = SdRptTbl.StatusType.Ok;
+                    result.Result = "EVENTLOGNOERROR_LT";
+                    AddTest(result);
                 }
                 // If entryList is null, this loop throws. The outer catch logs the error and the
                 // report keeps only the Ok result added above.
@@ -141,14 +141,14 @@ namespace Alvovio.Diag.Products
                         string url = GetEventUrl(entry.EventID);
                         // The test name is built from the EventID, so two distinct messages with
                         // the same ID produce results with the same name.
-                        TestResultEx t1 = new TestResultEx("EventID" + entry.EventID.ToString(), "EV");
-                        t1.Status = SdRptTbl.StatusType.Error;
-                        t1.Result = LtString.Format("EVENTLOG_EventID_LT", entry.EventID);
-                        t1.Kbs = new List<RptKb>{new 
-					        RptKb((string) t1.Result, Source, (int) entry.EventID, 
+                        TestResultEx result = new TestResultEx("EventID" + entry.EventID.ToString(), "EV");
+                        result.Status = SdRptTbl.StatusType.Error;
+                        result.Result = LtString.Format("EVENTLOG_EventID_LT", entry.EventID);
+                        result.Kbs = new List<RptKb>{new 
+					        RptKb((string) result.Result, Source, (int) entry.EventID, 
 					        "", url, Diag.Tables.SdProd.ProductShortName.EV.ToString())};
-                        t1.Tests = failTests;
-                        AddTest(t1);
+                        result.Tests = failTests;
+                        AddTest(result);
                     }
                 }
 
