@@ -482,9 +482,9 @@ namespace Alvovio.Diag.Products
 
             // Unlike the cluster probe, this helper is created with true, and the connection is
             // not checked before the keys are read.
-            WMIRegHelper r1 = new WMIRegHelper(FSServer, true);
+            WMIRegHelper regHelper = new WMIRegHelper(FSServer, true);
             string actualregpath = @"Software\Microsoft\NET Framework Setup\NDP";
-            string[] keys = r1.EnumKeys(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, actualregpath);
+            string[] keys = regHelper.EnumKeys(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, actualregpath);
             // With no NDP subkeys, or none readable, .NET is reported as missing and the version
             // text stays empty.
             if (keys == null || keys.Length <= 0)
@@ -500,22 +500,22 @@ namespace Alvovio.Diag.Products
                 long SPVersion;
                 // If the SP value is missing, SPVersion holds whatever the helper returns for a
                 // missing DWORD.
-                bool bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
-                r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
+                bool bRes = regHelper.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
+                regHelper.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
 
                 // Newer installs keep Version under a Setup or Full subkey (for example v4\Full), so
                 // those locations are tried when the key itself has none.
                 if (bRes == false)
                 {
                     NDVersionSubPath = String.Format(@"{0}\{1}\Setup", actualregpath, str);
-                    bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
-                    r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
+                    bRes = regHelper.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
+                    regHelper.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
                 }
                 if (bRes == false)
                 {
                     NDVersionSubPath = String.Format(@"{0}\{1}\Full", actualregpath, str);
-                    bRes = r1.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
-                    r1.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
+                    bRes = regHelper.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
+                    regHelper.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
                 }
                 if (bRes == true)
                 {
