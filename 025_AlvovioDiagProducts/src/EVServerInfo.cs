@@ -175,7 +175,7 @@ namespace Alvovio.Diag.Products
 				foreach (DataRow row in tblAdvidx.Rows)
                 {
                     variable = row[0].ToString();
-                    sValue = (string)row[4].ToString();
+                    sValue = row[4].ToString();
                     status = SdKeyValueTbl.Status.Gather;
                     lookup = svrAdvIndexLookup;
                     // settingDataType 0 takes the numeric column (index 3); any other type takes
@@ -183,11 +183,11 @@ namespace Alvovio.Diag.Products
                     // not a boxed int, which ends this method and is caught in Run.
                     if ((int)row[1] == 0)
                     {
-                        sValue = (string)row[3].ToString();
+                        sValue = row[3].ToString();
                     }
                     else
                     {
-                        sValue = (string)row[4].ToString();
+                        sValue = row[4].ToString();
                     }
 
                     if (string.IsNullOrEmpty(sValue))
