@@ -145,7 +145,7 @@ namespace Alvovio.Diag.Products
                         result.Status = SdRptTbl.StatusType.Error;
                         result.Result = LtString.Format("EVENTLOG_EventID_LT", entry.EventID);
                         result.Kbs = new List<RptKb>{new 
-					        RptKb((string) result.Result, Source, (int) entry.EventID, 
+					        RptKb(result.Result, Source, (int) entry.EventID, 
 					        "", url, Diag.Tables.SdProd.ProductShortName.EV.ToString())};
                         result.Tests = failTests;
                         AddTest(result);
