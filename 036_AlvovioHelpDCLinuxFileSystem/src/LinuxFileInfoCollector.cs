@@ -238,7 +238,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 update.AddField(FsFiles.MD5_LTH, md5);
                 update.AddField(FsFiles.SHA256_LTH, sha256);
                 update.AddField(FsFiles.SigStatusI, (int)sigStatus);
-                update.AddField(FsFiles.SigStatus_LTH, (string)sigStatus.ToString());
+                update.AddField(FsFiles.SigStatus_LTH, sigStatus.ToString());
                 update.Update(DbException.Throw.Yes);
             }
             catch (Alvovio.Diag.Framework.DbException) { }
@@ -1760,7 +1760,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             {
                 //Determine file length and desired portion
                 long flength = fileinfo.Length;
-                long read_this_many = (long)size_limit;
+                long read_this_many = size_limit;
                 // A limit at least the file length reads the whole file; otherwise only limit
                 // bytes are taken, from the head or, for StoreHeadTail, from the end.
                 if ((ulong)read_this_many >= (ulong)flength)
@@ -1788,7 +1788,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                     // With StoreHeadTail over the limit, this reads the last read_this_many bytes,
                     // not head plus tail.
                     if (extract_tail)
-                        fs.Seek(-(long)read_this_many, SeekOrigin.End);     // Seek to offset from end
+                        fs.Seek(-read_this_many, SeekOrigin.End);     // Seek to offset from end
                 }
 
                 fs.Read(content, 0, (int)read_this_many);
