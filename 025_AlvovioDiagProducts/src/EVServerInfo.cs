@@ -332,7 +332,7 @@ namespace Alvovio.Diag.Products
                         SdKeyValueTbl.Status.Log).Write(Db);
                 }
                 
-                if (isExchange == true)
+                if (isExchange)
                 {
                     GetNoOfPasses(lookup, rowTasks["Name"].ToString(),
                         rowTasks["TaskEntryId"].ToString());
@@ -371,7 +371,7 @@ namespace Alvovio.Diag.Products
                 // bool.Parse accepts only "True" or "False", so a numeric or null BackupMode
                 // throws and ends the reporting of this server.
                 bool iValue = bool.Parse(rowIndex["BackupMode"].ToString());
-                if (iValue == true)
+                if (iValue)
                 {
                     new SdKeyValue("EV", "EVAlerts", "EVTaskBackupMode", string.Format(@"Back up status for index Location {0} on {1} is read only",
                        rowIndex["IndexRootPath"].ToString(), CompID), SdKeyValueTbl.Status.ErrorWarn).Write(Db);
@@ -403,7 +403,7 @@ namespace Alvovio.Diag.Products
 
                 // A path starting with \\ is a UNC share rather than local disk, so it is raised
                 // as an alert.
-                if (shopRootPath.StartsWith(@"\\") == true)
+                if (shopRootPath.StartsWith(@"\\"))
                 {
                     new SdKeyValue("EV", "EVAlerts", "EVShoppingRootPath", string.Format(@"Shopping location {0} on {1} is not on local disk", 
                                             shopRootPath, CompID), SdKeyValueTbl.Status.ErrorWarn).Write(Db);

@@ -133,7 +133,7 @@ namespace Alvovio.Diag.Products
                 SafetyCopy = "Immediately";
             bool NoJournalResult = Boolean.Parse(VSRow["NoJournalBackup"].ToString());
             // NoJournalBackup overrides whatever BackupFlag produced.
-            if (NoJournalResult == true)
+            if (NoJournalResult)
                 SafetyCopy = "After Backup (immediately for Journaling)";
             SdKeyValue SafetyCopyKV = new SdKeyValue("EV", Indexstr, "Safety Copies", SafetyCopy, SdKeyValueTbl.Status.Info);
             SafetyCopyKV.Write(Db);

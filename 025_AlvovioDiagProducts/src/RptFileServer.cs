@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Products
                     {
                         VCSInstalled = true;
                         version = new SdVersion(SdVersion.Type.BuildNumber, versionStr);
-                        if (SdVersion.IsResultGreaterThanOrEqual(version.CompareTo("4.003")) == true || version.CompareTo("4") == SdVersion.Result.Equal)
+                        if (SdVersion.IsResultGreaterThanOrEqual(version.CompareTo("4.003")) || version.CompareTo("4") == SdVersion.Result.Equal)
                         {
                             VCSInstalled = true;
                         }
@@ -137,7 +137,7 @@ namespace Alvovio.Diag.Products
                     {
                         SdVersion version1 = new SdVersion(SdVersion.Type.BuildNumber, str);
                         FSFSAClusterSetUp = true;
-                        if (SdVersion.IsResultGreaterThanOrEqual(version1.CompareTo("5")) == true)
+                        if (SdVersion.IsResultGreaterThanOrEqual(version1.CompareTo("5")))
                         {
                             FSFSAClusterSetUp = true;
                         }
@@ -260,7 +260,7 @@ namespace Alvovio.Diag.Products
                 RptFileServer.IsServerCore(FSServer, out CoreServer, out CoreServer2K12);
                 String dotnetVersion = String.Empty;
                 Boolean bStatus = false;
-                if (CoreServer == true && CoreServer2K12 == false)
+                if (CoreServer && CoreServer2K12 == false)
                 {
                     // Server Core before 2012 passes with .NET 2.0 SP2 or later. Every other
                     // server needs 3.5 SP1 or later.
@@ -272,7 +272,7 @@ namespace Alvovio.Diag.Products
                     bStatus = RptFileServer.IsSupportedDotNetFrameworkPresent(FSServer, 3, 5, 1, out dotnetVersion);
                 }
 
-                if (bStatus == true)
+                if (bStatus)
                 {
                     FSDotNetTest.AddTest(SdRptTbl.StatusType.Ok, LtString.Format("FSDOTNETOk_LT", FSServer, dotnetVersion),
                         TextCell.WrapType.Add);
@@ -314,7 +314,7 @@ namespace Alvovio.Diag.Products
                     return;
                 }
                        
-                if (CoreServer == true)
+                if (CoreServer)
                 { 
                     // The feature counts as enabled when its ID appears in the server's installed
                     // features list.
@@ -517,7 +517,7 @@ namespace Alvovio.Diag.Products
                     bRes = regHelper.GetStringValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "Version", out currentVersion);
                     regHelper.GetDWORDValue(WMIRegHelper.RegHive.HKEY_LOCAL_MACHINE, NDVersionSubPath, "SP", out SPVersion);
                 }
-                if (bRes == true)
+                if (bRes)
                 {
                     // Each version string needs at least two numeric parts. Otherwise the parse
                     // throws and the caller reports a read error.
@@ -546,7 +546,7 @@ namespace Alvovio.Diag.Products
                 }
                 // Stops at the first key that meets the minimum. The reported text is that key's
                 // version, for example "3.5.30729 SP 1".
-                if (bstatus == true)
+                if (bstatus)
                 {
                     dotnetVersion = String.Format("{0} SP {1}", currentVersion, SPVersion.ToString());
                     break;

@@ -36,9 +36,9 @@ namespace Alvovio.Diag.Products
             ChkIIS();
             // Component, debug and service checks only run on IIS 7.5 or later. IISVer is set only
             // when IIS is installed, so this guard has to come first.
-            if (isIISInstalled == true)
+            if (isIISInstalled)
             {
-                if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("7.5")) == true)
+                if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("7.5")))
                 {
                     IsWSUSInstalled();
                     CheckIIS7Components();
@@ -59,7 +59,7 @@ namespace Alvovio.Diag.Products
             isIISInstalled = false;
 			try
 			{
-				if(SdProd.IsInstalled(Database, SdProd.ProductShortName.MsftIIS.ToString()) == true)
+				if(SdProd.IsInstalled(Database, SdProd.ProductShortName.MsftIIS.ToString()))
 				{
 					String sVersion = SdProd.GetVersion(Database, SdProd.ProductShortName.MsftIIS.ToString());
 					IISVer = new SdVersion(SdVersion.Type.BuildNumber,sVersion);
@@ -68,19 +68,19 @@ namespace Alvovio.Diag.Products
 	                // error for EV10 and later.
 	                if(EVVersion >= EVVersionType.EV10)
                     {
-                        if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("7.5")) == true)
+                        if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("7.5")))
                         {
                             isIISSupported = true;
                         }
 					}
 					else
 					{
-                        if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("6.0")) == true)
+                        if (SdVersion.IsResultGreaterThanOrEqual(IISVer.CompareTo("6.0")))
                         {
                             isIISSupported = true;
                         }
 					}
-					if (isIISSupported == true)
+					if (isIISSupported)
                     {
                         tests.AddTest(SdRptTbl.StatusType.Ok, "IISVer_LT", TextCell.WrapType.Add);
         	        }

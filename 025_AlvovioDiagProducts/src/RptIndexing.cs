@@ -109,12 +109,12 @@ namespace Alvovio.Diag.Products
                 Version = Os.StRegValue.CollectValueOf(Database, "HKEY_LOCAL_MACHINE\\SOFTWARE\\Veritas\\NetBackup\\CurrentVersion", "VERSION", systemView);
             }
 
-            if (Version != null && Version.Exists == true)
+            if (Version != null && Version.Exists)
             {
 
                 // Reads "Install Type" from whichever registry view the version was found in.
                 var Type = Os.StRegValue.CollectValueOf(Database, "HKEY_LOCAL_MACHINE\\SOFTWARE\\Veritas\\NetBackup\\CurrentVersion", "Install Type", systemView);
-                if (Type != null && Type.Exists == true)
+                if (Type != null && Type.Exists)
                     if (Type.Value.CompareTo("NetBackup Client") == 0)
                     {
                         var Result = new SdVersion(SdVersion.Type.Standard, Version.Value); //NetBackup newer than 7.0

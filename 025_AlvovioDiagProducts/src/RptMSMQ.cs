@@ -62,7 +62,7 @@ namespace Alvovio.Diag.Products
                  {
                      tests.AddTest(SdRptTbl.StatusType.Warning, "MSMQFail_LT");
                  }
-                else if (stateAD == true)
+                else if (stateAD)
                 {
                     tests.AddTest(SdRptTbl.StatusType.Failure, "MSMQADFail_LT");
                 }

@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
                 return ;
             }
             // Below EV12_0, a Workgroup edition gives only an FYI, whatever its version.
-            if( workGroup == true )  // If WorkGroup edition, then just a warning - it migth work, or it might not.
+            if( workGroup )  // If WorkGroup edition, then just a warning - it migth work, or it might not.
             {
                 this.SqlVersionTest.AddTest( SdRptTbl.StatusType.FYI, LtString.Format( "SqlVersionWorkgroup_LT", sqlVersion ), Grid.TextCell.WrapType.wrap );
             }
@@ -416,13 +416,13 @@ namespace Alvovio.Diag.Products
                         SQLServers.AddRange( EVUtils.GetServerListFromCSString( svr ) ) ;
                    
 
-                    if( SdProd.IsInstalled( Database, "EV" ) == true )
+                    if( SdProd.IsInstalled( Database, "EV" ) )
                     {
                         if( SQLServers == null || SQLServers.Count <= 0 )
                         {
                             StRegValue reg = StRegValue.LookupByPath( Database, @"HKEY_LOCAL_MACHINE\Software\KVS\Enterprise Vault\Directory\DirectoryService", "SQLServer Name", Alvovio.Diag.Framework.SystemView.LocalWOW64 ) ;
 
-                            if( reg != null && reg.Exists == true )
+                            if( reg != null && reg.Exists )
                             {
                                 svr = reg.Value ;
                                 // The name is added only when it is not already in the list, so a
@@ -458,7 +458,7 @@ namespace Alvovio.Diag.Products
                 }
 
                 bool IsRunning = IsReportingInstalled(serverNameOnly, out SQLReportingServiceVersion);
-                if( IsRunning == true )
+                if( IsRunning )
                 {
                     this.SqlReportingTest.AddTest( SdRptTbl.StatusType.Info, LtString.Format( "SQLSERVERREPORTINGSERVICE_LT", serverName, SQLReportingServiceVersion  ), Grid.TextCell.WrapType.wrap);
                 }
@@ -489,7 +489,7 @@ namespace Alvovio.Diag.Products
                 IsFIPSEnabled(serverNameOnly, out bEnabled);
                 // The FIPS state is reported only when Reporting Services was found, and only when
                 // FIPS is enabled. A disabled FIPS policy adds no line.
-                if (IsRunning == true)
+                if (IsRunning)
                 {
                     if (true == bEnabled)
                     {

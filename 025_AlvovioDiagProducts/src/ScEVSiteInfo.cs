@@ -259,7 +259,7 @@ namespace Alvovio.Diag.Products
             {
                 // Contains is used, not an exact match, so the run of "f" may appear anywhere
                 // after the prefix.
-                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
             {
                 // The "0f" form is checked against a much longer run of "f" than the "3c" form.
                 // The two forms need separate literals.
-                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -306,7 +306,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicFolderSchedule.StartsWith("3c"))
             {
-                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -320,7 +320,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicFolderSchedule.StartsWith("0f"))
             {
-                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -351,7 +351,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicExpirySchedule.StartsWith("3c"))
             {
-                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -365,7 +365,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicExpirySchedule.StartsWith("0f"))
             {
-                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(

@@ -36,7 +36,7 @@ namespace Alvovio.Diag.Products
 				if ((evArchiveType & EVArchiveType.ExchangeArch) == EVArchiveType.ExchangeArch)
 				{
 					// The view is written only after at least one policy has been recorded.
-					if (UpdateKeyValuePairs() == true)
+					if (UpdateKeyValuePairs())
 					{
 						new ScUserControlView(this.Source, "DataByApplication_LT\\Alvovio_LT\\EV_LT\\ExchArchiving_LT\\ExchDesktopPolicy_LT", PolicyViewAssembly, "Alvovio.Diag.Products.ExchDesktopPolicyView").Write(Db);
 						return SdCmdTbl.Status.Collected;

@@ -561,7 +561,7 @@ namespace Alvovio.Diag.Products
                         WinApi.IIS7.IAppHostProperty pProp = pAppPoolElement.GetPropertyByName("enable32BitAppOnWin64");
                         // The value must be a real bool set to true to print true. A missing or
                         // non-bool value prints false.
-                        if ((pProp != null) && (pProp.Value.GetType() == typeof(bool)) && ((bool)pProp.Value) == true)
+                        if ((pProp != null) && (pProp.Value.GetType() == typeof(bool)) && ((bool)pProp.Value))
                         {
                             fileCollector.AppendToFile(string.Format("Enable 32-Bit Applications: {0}", true));
                         }
