@@ -557,11 +557,11 @@ namespace Alvovio.Diag.Products
                 List<MSEProgressState> States = FillProgressArray();
                 foreach (MSEProgressState State in States)
                 {
-                    string Result = (State.ProgressState == true) ?
+                    string Result = (State.ProgressState) ?
                         LtString.Format(@"RBP_BackupInProgress_BAD_LT", State.DatabaseName, State.ServerName) :
                         LtString.Format(@"RBP_BackupInProgress_GOOD_LT", State.DatabaseName, State.ServerName);
 
-                    SdRptTbl.StatusType LocalStatus = (State.ProgressState == true) ?
+                    SdRptTbl.StatusType LocalStatus = (State.ProgressState) ?
                         SdRptTbl.StatusType.WARNING :
                         SdRptTbl.StatusType.PASS;
 
