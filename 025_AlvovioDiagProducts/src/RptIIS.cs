@@ -45,8 +45,7 @@ namespace Alvovio.Diag.Products
                 }
             }
 
-            TestResult restemp = new TestResult("chkIIS", this.tests.Status, "IISHEADER_LT", this.tests);
-            return restemp;
+            return new TestResult("chkIIS", this.tests.Status, "IISHEADER_LT", this.tests);
         }
 
         /// <summary>

@@ -630,9 +630,7 @@ namespace Alvovio.Diag.Products
 
                 // ExecuteScalar<int> is inside the try. Any failure, including no row, is turned
                 // into -1 by the catch below.
-                int IndexLevel = Sql.ExecuteScalar<int>(Db, GetIndexingLevel);
-
-                return IndexLevel;
+                return Sql.ExecuteScalar<int>(Db, GetIndexingLevel);
             }
             catch (Exception)
             {
@@ -652,8 +650,7 @@ namespace Alvovio.Diag.Products
             {                
                 // LIMIT 1 takes the first directory entry only, so a database with several entries
                 // reports just one version.
-                string Version = Sql.ExecuteScalar<string>(Db, "SELECT SchemaVersion from dbo_DirectoryEntry LIMIT 1;");
-                return Version;
+                return Sql.ExecuteScalar<string>(Db, "SELECT SchemaVersion from dbo_DirectoryEntry LIMIT 1;");
             }
             catch (Exception)
             {

@@ -169,8 +169,7 @@ namespace Alvovio.Diag.Products
             // returned true.
             if (MgtObjEnum.MoveNext())
             {
-                ManagementObject mgtObj = (ManagementObject)MgtObjEnum.Current;
-                return mgtObj;
+                return (ManagementObject)MgtObjEnum.Current;
             }
             // Null means the results have run out; there is no way to rewind, so the query must be
             // run again to repeat.
