@@ -246,8 +246,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 
         public long CollectFilePermissions(string file_path, SystemView view)
         {
-            long uid = this.CollectFileInfo(file_path, view);
-            return uid;
+            return this.CollectFileInfo(file_path, view);
 
         }
 
@@ -1133,9 +1132,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             if (string.IsNullOrEmpty(directory_path))
                 return 0;
 
-            long uid = this.CollectDirectoryInfo(directory_path, false);
-
-            return uid;
+            return this.CollectDirectoryInfo(directory_path, false);
         }
 
         public void CollectDirectoryStats(string directory_path, SystemView view,
