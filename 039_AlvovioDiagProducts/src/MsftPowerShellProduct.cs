@@ -89,10 +89,10 @@ namespace Alvovio.Diag.Products
                     Status = ProductStatus.Installed;
                     const String psEngRegPath = 
                                     "HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\PowerShell\\1\\PowerShellEngine";
-                    long enginePathId = 
+                    long engineVersionId = 
                                 regCollector.CollectValue(psEngRegPath, "PowerShellVersion", 
                                                             SystemView.Windows64BitView);
-                    StRegValue psVersion = StRegValue.Lookup(Db, enginePathId);
+                    StRegValue psVersion = StRegValue.Lookup(Db, engineVersionId);
                     if (psVersion.IsPresent())
                     {
                         // Version is assigned only when the engine value is present; otherwise it
