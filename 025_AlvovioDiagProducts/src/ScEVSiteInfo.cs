@@ -97,10 +97,10 @@ namespace Alvovio.Diag.Products
         {
             // Site-level records are grouped under "EVSiteGen" plus the site index, for example
             // "EVSiteGen0" for the first row.
-            string p3 = "EVSiteGen" + SiteIndex;
+            string GenIndex = "EVSiteGen" + SiteIndex;
             new SdKeyValue(
                 "EV",
-                p3,
+                GenIndex,
                 "Site Name",
                 row["SiteName"].ToString(),
                 SdKeyValueTbl.Status.Warning
@@ -119,7 +119,7 @@ namespace Alvovio.Diag.Products
 
             new SdKeyValue(
                 "EV",
-                p3,
+                GenIndex,
                 "Enterprise Vault Site Web App Url",
                 DefaultWebAppUri,
                 SdKeyValueTbl.Status.Warning
@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "http (80)",
                     SdKeyValueTbl.Status.Warning
@@ -141,7 +141,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "https (443)",
                     SdKeyValueTbl.Status.Warning
@@ -151,7 +151,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Enterprise Vault Site Web App Port",
                     "is non standard",
                     SdKeyValueTbl.Status.Warning
@@ -171,7 +171,7 @@ namespace Alvovio.Diag.Products
             string SchemaVersion = GetSchema();
             new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "Version Of EV Directory Database",
                     SchemaVersion,
                     SdKeyValueTbl.Status.Warning
@@ -196,7 +196,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3 ,
+                    GenIndex ,
                     "PST Holding folder",
                     row[36].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Products
 
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding Limit (in Gb)",
                     row[37].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -221,7 +221,7 @@ namespace Alvovio.Diag.Products
             {
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding folder",
                     row["PSTHoldingDirectory"].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -229,7 +229,7 @@ namespace Alvovio.Diag.Products
 
                 new SdKeyValue(
                     "EV",
-                    p3,
+                    GenIndex,
                     "PST Holding Limit (in Gb)",
                     row["PSTHoldingLimit"].ToString(),
                     SdKeyValueTbl.Status.Warning
@@ -259,7 +259,7 @@ namespace Alvovio.Diag.Products
             {
                 // Contains is used, not an exact match, so the run of "f" may appear anywhere
                 // after the prefix.
-                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -275,7 +275,7 @@ namespace Alvovio.Diag.Products
             {
                 // The "0f" form is checked against a much longer run of "f" than the "3c" form.
                 // The two forms need separate literals.
-                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (ArchiveSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -306,7 +306,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicFolderSchedule.StartsWith("3c"))
             {
-                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -320,7 +320,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicFolderSchedule.StartsWith("0f"))
             {
-                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicFolderSchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -351,7 +351,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicExpirySchedule.StartsWith("3c"))
             {
-                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -365,7 +365,7 @@ namespace Alvovio.Diag.Products
             }
             else if (PublicExpirySchedule.StartsWith("0f"))
             {
-                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff") == true)
+                if (PublicExpirySchedule.Contains("ffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffffff"))
                 {
 
                     new SdKeyValue(
@@ -398,30 +398,30 @@ namespace Alvovio.Diag.Products
             {
                 foreach (DataRow row in dt.Rows)
                 {
-                    string p2 = row[0].ToString();
+                    string settingName = row[0].ToString();
                     // This default is overwritten below, and the data-type check picks the numeric
                     // or the text column.
-                    string p3 = row[4].ToString();
-                    SdKeyValueTbl.Status p4 = Diag.Tables.SdKeyValueTbl.Status.Warning;
+                    string settingValue = row[4].ToString();
+                    SdKeyValueTbl.Status StatusType = Diag.Tables.SdKeyValueTbl.Status.Warning;
                     string GenIndex = "EVSiteInfoAdvIdx" + index;
 
                     // The cast assumes settingDataType is stored as a 32-bit integer. Any other
                     // stored type throws an InvalidCastException.
                     if ((int)row[1] == 0)
-                        p3 = row[3].ToString();
+                        settingValue = row[3].ToString();
                     else
-                        p3 = row[4].ToString();
+                        settingValue = row[4].ToString();
 
                     // An empty or DBNull value is shown as "Not Set" so the key is still written.
-                    if (string.IsNullOrEmpty(p3))
-                        p3 = "Not Set";
+                    if (string.IsNullOrEmpty(settingValue))
+                        settingValue = "Not Set";
 
                     new SdKeyValue(
                         "EV",
                         GenIndex,
-                        p2,
-                        p3,
-                        p4
+                        settingName,
+                        settingValue,
+                        StatusType
                         ).Write(Db);
                 }
             }
@@ -630,9 +630,7 @@ namespace Alvovio.Diag.Products
 
                 // ExecuteScalar<int> is inside the try. Any failure, including no row, is turned
                 // into -1 by the catch below.
-                int IndexLevel = Sql.ExecuteScalar<int>(Db, GetIndexingLevel);
-
-                return IndexLevel;
+                return Sql.ExecuteScalar<int>(Db, GetIndexingLevel);
             }
             catch (Exception)
             {
@@ -652,8 +650,7 @@ namespace Alvovio.Diag.Products
             {                
                 // LIMIT 1 takes the first directory entry only, so a database with several entries
                 // reports just one version.
-                string Version = Sql.ExecuteScalar<string>(Db, "SELECT SchemaVersion from dbo_DirectoryEntry LIMIT 1;");
-                return Version;
+                return Sql.ExecuteScalar<string>(Db, "SELECT SchemaVersion from dbo_DirectoryEntry LIMIT 1;");
             }
             catch (Exception)
             {
