@@ -91,8 +91,8 @@ namespace Alvovio.Diag {
                 Reboot = reboot;
                 // set the persisted value in the database
                 using (Db db = Sdb.OpenDb()) {
-                    var var = new DbVar(db);
-                    var.Set(_RebootStr, Reboot, new ObjectName(this));
+                    var dbVar = new DbVar(db);
+                    dbVar.Set(_RebootStr, Reboot, new ObjectName(this));
                 }
             }
         }
