@@ -22,10 +22,10 @@ namespace Alvovio.Diag.Framework {
                     // the option is absent or empty.
                     foreach (var cmd in cmdprodstr.Split(','))
                     {
-                        var cmdlower = cmd.Trim();
-                        if (cmdlower != "")
+                        var trimmed = cmd.Trim();
+                        if (trimmed != "")
                         {
-                            products.Add(cmdlower.ToLowerInvariant());
+                            products.Add(trimmed.ToLowerInvariant());
                         }
                     }
                 }
