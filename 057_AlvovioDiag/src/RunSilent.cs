@@ -80,9 +80,9 @@ namespace Alvovio.Diag {
                 List<SdProd> products = SdProd.LookupDisplayedProducts(db);
                 List<string> cmdlineproducts = new List<string>();
                 if (App.Current.CmdLine.IsCmdLineOption(CmdLineOption.Prods)) {
-                    var cmdsplit = App.Current.CmdLine.GetCmdOption<string>(CmdLineOption.Prods);
-                    if (!string.IsNullOrEmpty(cmdsplit)) {
-                        cmdlineproducts.AddRange(cmdsplit.Split(','));
+                    var prodsOption = App.Current.CmdLine.GetCmdOption<string>(CmdLineOption.Prods);
+                    if (!string.IsNullOrEmpty(prodsOption)) {
+                        cmdlineproducts.AddRange(prodsOption.Split(','));
                     }
                 }
                 // Names that match no displayed product are dropped first, so a list of only
