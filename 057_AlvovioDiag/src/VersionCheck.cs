@@ -26,10 +26,10 @@ namespace Alvovio.Diag
                 string node_version = xmlNodeVersion.Replace("+", "");
                 // A "*" inside a ranged version is read as 0, so "12.*+" is compared as "12.0".
                 node_version = node_version.Replace("*", "0");  // replace * with 0 so that comparison does not fail
-                SdVersion node_version_obj = new SdVersion(SdVersion.Type.Major_Minor_Build_py_Version, productVersion);
+                SdVersion product_version_obj = new SdVersion(SdVersion.Type.Major_Minor_Build_py_Version, productVersion);
 
                 // Compare the product version with version from xml node
-                SdVersion.Result comp_result = node_version_obj.CompareTo(node_version);
+                SdVersion.Result comp_result = product_version_obj.CompareTo(node_version);
                 if (comp_result == SdVersion.Result.Larger) will_parse = false; // this script file cannot parsed as the script version is
                 // more than the product version
             }
@@ -37,9 +37,9 @@ namespace Alvovio.Diag
             {
                 string node_version = xmlNodeVersion.Replace("-", "");
                 node_version = node_version.Replace("*", "0");  // replace * with 0 so that comparison does not fail
-                SdVersion node_version_obj = new SdVersion(SdVersion.Type.Major_Minor_Build_py_Version, productVersion);
+                SdVersion product_version_obj = new SdVersion(SdVersion.Type.Major_Minor_Build_py_Version, productVersion);
                 // Compare the product version with version from xml node
-                SdVersion.Result comp_result = node_version_obj.CompareTo(node_version);
+                SdVersion.Result comp_result = product_version_obj.CompareTo(node_version);
                 if (comp_result == SdVersion.Result.Larger ||
                     comp_result == SdVersion.Result.Equal) will_parse = true;
                 else will_parse = false; // this script file cannot parse
