@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
       set { SetValue(BreakScanTextIntoMultipleLinesProperty, value); }
     }
 
-    private SdSystem _SdSystem1;
+    private SdSystem _CachedSdSystem;
 
     /// <summary>
     /// Created on first use and cached, since the OS detection runs only when
@@ -48,7 +48,7 @@ namespace Alvovio.Diag.Ui.Net3.HomeWidgets
     /// </summary>
     private SdSystem _SdSystem
     {
-      get { return _SdSystem1 ?? (_SdSystem1 = new ScSdSystem().GetSdSystem()); }
+      get { return _CachedSdSystem ?? (_CachedSdSystem = new ScSdSystem().GetSdSystem()); }
     }
 
     public Scans()
