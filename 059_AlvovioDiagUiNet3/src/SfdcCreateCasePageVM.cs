@@ -579,16 +579,16 @@ namespace Alvovio.Diag.Ui.Net3
             AddVersions(preferred_versions, installed, product);
 
             // Propose a version beginning with a scanned or installed version if possible.
-            var index_ = FindFirstMin(versions, p => ShortestBeginsWith(preferred_versions, p.Name));
+            var prefix_index = FindFirstMin(versions, p => ShortestBeginsWith(preferred_versions, p.Name));
 
-            if (index_ == null)
+            if (prefix_index == null)
             { // Else propose the version with the longest initial match.
-                var index2 = FindFirstMax(versions, p => LongestInitialMatch(preferred_versions, p.Name, 1));
-                SelectedVersion = index2 ?? _VersionList.Count - 1;
+                var longest_match_index = FindFirstMax(versions, p => LongestInitialMatch(preferred_versions, p.Name, 1));
+                SelectedVersion = longest_match_index ?? _VersionList.Count - 1;
             }
             else
             {
-                SelectedVersion = index_.Value;
+                SelectedVersion = prefix_index.Value;
             }
         }
 
