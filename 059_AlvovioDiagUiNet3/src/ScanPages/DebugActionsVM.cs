@@ -740,14 +740,14 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
             }
             if (old_cfg.Count > 0)
             {
-                var old_cfg2 = new DebugValueCollection(old_cfg);
-                var new_cfg2 = new DebugValueCollection(new_cfg);
+                var old_debug_values = new DebugValueCollection(old_cfg);
+                var new_debug_values = new DebugValueCollection(new_cfg);
                 using (var db = App.Current.Sdb.OpenDb())
                 {
-                    old_cfg2.SaveToDb(db, "ProdDebug.PreviousSettings");
+                    old_debug_values.SaveToDb(db, "ProdDebug.PreviousSettings");
                     try
                     {
-                        new_cfg2.SaveToDb(db, "ProdDebug.AppliedSettings");
+                        new_debug_values.SaveToDb(db, "ProdDebug.AppliedSettings");
                     }
                     catch (Exception e)
                     {
