@@ -163,7 +163,7 @@ namespace Alvovio.Diag.Ui.Net3
             try
             {
                 // Only update this at 10hz, so it doesn't look jerky
-                double d_progress = d_update ?? (double)(_LastUpdateValue ?? 0); // if this update doesn't have a progress, use the most recent one
+                double d_progress = d_update ?? (_LastUpdateValue ?? 0); // if this update doesn't have a progress, use the most recent one
                 if (d_update != null)
                     _LastUpdateValue = d_update;
 
