@@ -190,7 +190,7 @@ namespace Alvovio.Diag.Ui.Net3
         /// </summary>
         private void workerThread_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (e.Cancelled == true)
+            if (e.Cancelled)
             {
                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "thread cancelled");
                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "State = " + Enum.GetName(typeof(DebugActionState), State));
@@ -250,7 +250,7 @@ namespace Alvovio.Diag.Ui.Net3
                             Diag.Framework.App.Current.ProgressSubItem.Increment();
                             // Cancellation is checked only after an action, so the action in
                             // progress always finishes first.
-                            if (WorkerThread.CancellationPending == true)
+                            if (WorkerThread.CancellationPending)
                             {
                                 DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "returning due to cancel");
                                 CancelledResult = (DebugActionState)e.Result;
@@ -260,7 +260,7 @@ namespace Alvovio.Diag.Ui.Net3
                         }
                     }
                     Diag.Framework.App.Current.ProgressOverall.Increment();
-                    if (WorkerThread.CancellationPending == true)
+                    if (WorkerThread.CancellationPending)
                     {
                             DebugLog.Current.WriteAlways(DebugLog.EntryType.Diag, "returning due to cancel");
                             CancelledResult = (DebugActionState)e.Result;

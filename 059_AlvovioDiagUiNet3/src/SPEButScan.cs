@@ -34,7 +34,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // The rootkit scan cannot be combined with scanning other user profiles, so
                 // turning it on asks the user first. Yes clears the profile choices; No leaves the
                 // rootkit scan off.
-                if (value == true)
+                if (value)
                 {
                     if (SmrScan.ScanAllUserProfiles ||
                         SmrScan.UserTokens.Count > 0)
@@ -191,7 +191,7 @@ namespace Alvovio.Diag.Ui.Net3
                     // Check if item is to be filtered
                     bool isDisplayed = SmrItemFilters.IsSmrProgramDisplayed(program.Type, stat);
 
-                    if (isDisplayed == true)
+                    if (isDisplayed)
                     {
                         list.Add(new SpeSmrItem(program));
                     }

@@ -150,7 +150,7 @@ namespace Alvovio.Diag.Ui.Net3
                 // The save may return normally after being told to stop. Cancellation is only
                 // marked when a cancel was requested, so completion skips the dirty reset and the
                 // size ping.
-                if (worker.CancellationPending == true)
+                if (worker.CancellationPending)
                 {
                     e.Cancel = true;
                 }

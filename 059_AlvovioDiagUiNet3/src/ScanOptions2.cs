@@ -488,7 +488,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // An unfinished scan only closes the window, with no product notification and no
             // navigation.
-            if (finished == true)
+            if (finished)
             {
                 NotifyProducts();
 
@@ -733,7 +733,7 @@ namespace Alvovio.Diag.Ui.Net3
             AdvDebugOpts window = new AdvDebugOpts(items);
             bool? result = window.ShowDialog();
 
-            if (result != null && result.Value == true)
+            if (result != null && result.Value)
             {
                 foreach (AdvDebugPage p in window.ViewModel.Pages)
                 {

@@ -326,7 +326,7 @@ namespace Alvovio.Diag.Ui.Net3
                 Canceled = true;
                 // If a cancel prompt is open, closing now would happen underneath it; the close is
                 // then left to CancelScan.
-                if (DialogOpen == true)
+                if (DialogOpen)
                 {
                     DelayedClose = true;
                 }

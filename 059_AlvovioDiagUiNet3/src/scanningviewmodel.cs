@@ -195,7 +195,7 @@ namespace Alvovio.Diag.Ui.Net3
                 Canceled = true;
                 // While the cancel prompt is open, the close is deferred to CancelScan to avoid
                 // closing underneath it.
-                if (DialogOpen == true)
+                if (DialogOpen)
                 {
                     DelayedClose = true;
                 }

@@ -101,7 +101,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 				return (this.ProfilesToScan == Profiles.All);
 			}
 			set {
-				if (value == true)
+				if (value)
                     this.ProfilesToScan = Profiles.All;
 			}
 		}
@@ -113,7 +113,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 				return (this.ProfilesToScan == Profiles.Specific);
 			}
 			set {
-				if (value == true)
+				if (value)
                     this.ProfilesToScan = Profiles.Specific;
 			}
 		}
