@@ -47,8 +47,7 @@ namespace Alvovio.Diag.Ui.Net3
         protected override object CreateDisplayInstance()
         {
             System.Runtime.Remoting.ObjectHandle vmHandle = Activator.CreateInstanceFrom(Path.Combine(App.Current.ExecutionDir, VmAssembly), VmTypeName);
-            object vm = vmHandle.Unwrap();
-            return vm;
+            return vmHandle.Unwrap();
         }
     }
 }
