@@ -15,10 +15,10 @@ namespace Alvovio.Diag.Ui.Net3
         {
             Button button = sender as Button;
             // Each view button carries its WizButton in Tag; a button without one does nothing.
-            WizButton wonkaButton = button.Tag as WizButton;
-            if (  wonkaButton != null )
+            WizButton wizButton = button.Tag as WizButton;
+            if (  wizButton != null )
             {
-                wonkaButton.ButtonClick ();
+                wizButton.ButtonClick ();
             }
         }
     }
