@@ -66,11 +66,11 @@ namespace Alvovio.Diag.Ui.Net3
                     shortname = "BE_RA";
             }
 
-            using (Db sqb = App.Current.Sdb.OpenDb())
+            using (Db db = App.Current.Sdb.OpenDb())
             {
                 try
                 {
-                    var prod = SdProd.Lookup(sqb, shortname);
+                    var prod = SdProd.Lookup(db, shortname);
                     if (prod != null)
                     {
                         var ps = new List<ProductShortName>();
