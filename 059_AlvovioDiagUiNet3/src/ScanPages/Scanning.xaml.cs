@@ -335,8 +335,7 @@ namespace Alvovio.Diag.Ui.Net3.ScanPages
 		/// </summary>
 		private void OnScanComplete(RunWorkerCompletedEventArgs e)
 		{
-			var sh = BrileRoUi3.Current;
-			sh.FireScanCompleted();
+			BrileRoUi3.Current.FireScanCompleted();
 			_TimedUiActivity.Stop();
 			if (e.Cancelled || canceled)
 			{
