@@ -78,7 +78,7 @@ namespace Alvovio.Diag.Ui.Net3
 		private void ChangeProductIsChecked()
 		{
 			bool notFound = true;
-			for (int i = 0; (i < AppUi.Current.ProductList.Count) && (notFound != false); i++)
+			for (int i = 0; (i < AppUi.Current.ProductList.Count) && notFound; i++)
 			{
 				if (ShortName == AppUi.Current.ProductList[i].ShortName)
 				{
