@@ -147,7 +147,7 @@ namespace Alvovio.Diag.Ui
         {
             // On the last page Previous and Next are hidden and Cancel becomes Finish, so the page
             // flags are ignored there.
-            if (IsOnLastPage == true)
+            if (IsOnLastPage)
             {
                 ButtonAction(WizButton.ButtonType.Previous, WizButton.Action.NotVisible);
                 ButtonAction(WizButton.ButtonType.Next, WizButton.Action.NotVisible);
@@ -194,7 +194,7 @@ namespace Alvovio.Diag.Ui
         public void CancelButton()
         {
             // Cancel is ignored while the current page refuses to move on.
-            if (PageList[CurrentIndex].IsNextPageOk == true)
+            if (PageList[CurrentIndex].IsNextPageOk)
             {
                 Exit();
             }
@@ -215,14 +215,14 @@ namespace Alvovio.Diag.Ui
 
                 // An exit page closes the application instead of advancing, without marking itself
                 // done or calling its Exit.
-                if (PageList[CurrentIndex].IsNextPageExit == true)
+                if (PageList[CurrentIndex].IsNextPageExit)
                 {
-                    if (PageList[CurrentIndex].IsNextPageOk == true)
+                    if (PageList[CurrentIndex].IsNextPageOk)
                     {
                         ShutAppDown();
                     }
                 }
-                else if (PageList[CurrentIndex].IsNextPageOk == true)
+                else if (PageList[CurrentIndex].IsNextPageOk)
                 {
                     PageList[CurrentIndex].IsPageDone = true;
                     PageList[CurrentIndex].IsCurrentPage = false;
@@ -236,7 +236,7 @@ namespace Alvovio.Diag.Ui
 
         public void BackButton()
         {
-            if (CurrentIndex > 0 && PageList[CurrentIndex].IsPrevPageOk == true)
+            if (CurrentIndex > 0 && PageList[CurrentIndex].IsPrevPageOk)
             {
                 PageList[CurrentIndex].IsCurrentPage = false;
                 // Both the page being left and the page returned to are marked not done, so done

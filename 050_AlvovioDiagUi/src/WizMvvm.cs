@@ -133,7 +133,7 @@ namespace Alvovio.Diag.Ui
         {
             // Unlike Previous, advancing requires the page to allow it, and the last page never
             // advances.
-            if (_PageIndex < PageList.Count - 1 && CurrentPage.IsNextPageOk == true)
+            if (_PageIndex < PageList.Count - 1 && CurrentPage.IsNextPageOk)
             {
                 // The page is told it is being left before the index changes.
                 CurrentPage.MovingFromPage(WizPageViewModel.Moving.ToNextPage);
