@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Ui
         public Wiz()
         {
             // T needs a public parameterless constructor, or Activator throws.
-            UiViewModel = (IWizViewModel)(T)Activator.CreateInstance(typeof(T));
+            UiViewModel = (T)Activator.CreateInstance(typeof(T));
             UiViewModel.Wiz = this;
 
             ButtonList = WizButton.CreateList();
