@@ -139,7 +139,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             if (value is bool)
             {
-                return ((bool)value == true) ? 1u : 0u;
+                return (bool)value ? 1u : 0u;
             }
             return 0;
         }

@@ -474,7 +474,7 @@ namespace Alvovio.Diag.Ui.Net3
 						report.AppendLine();
 					}
 				}
-				if ((AreAssociatedItemsPresent == true) && (ThreatItem != null) && (ThreatItem.SideEffects != null))
+				if (AreAssociatedItemsPresent && (ThreatItem != null) && (ThreatItem.SideEffects != null))
 				{
 					report.AppendLine(LtStringEx.Translate("AssociatedItems_LT", dblang));
 					foreach (SmrSideEffect associateditem in ThreatItem.SideEffects)

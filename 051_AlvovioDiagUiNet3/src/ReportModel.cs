@@ -385,7 +385,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             if (displayGrid != null)
             {
-                if (displayGrid.ShowHeaders == true)
+                if (displayGrid.ShowHeaders)
                 {
                     CopyGridHeaderToClipBoard(dbLang, displayGrid, addtab, clipBoardData);
                 }
@@ -398,7 +398,7 @@ namespace Alvovio.Diag.Ui.Net3
         internal static void CopyGridHeaderToClipBoard(DbLang dbLang, ShGrid displayGrid, bool addTab, StringBuilder clipboard)
         {
             // The header texts on one line, tab separated and indented like the rows below them.
-            if (addTab == true)
+            if (addTab)
                 clipboard.Append("\t");
             foreach (Header header in displayGrid.Headers)
             {
@@ -411,7 +411,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // Status cells are followed by a tab so the text after them lines up on the same line;
             // a text cell ends the line.
-            if (addTab == true)
+            if (addTab)
                 clipboard.Append("\t");
             foreach (Cell cell in row.Cells)
             {

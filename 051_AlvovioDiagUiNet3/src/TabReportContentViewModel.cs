@@ -192,7 +192,7 @@ namespace Alvovio.Diag.Ui.Net3
             if (model != null)
             {
                 bool refreshedReportBody = model.IsBodyRefreshed();
-                if (refreshedReportBody == true)
+                if (refreshedReportBody)
                 {
                     OnPropertyChanged("KbList");
                     OnPropertyChanged("LineList");
@@ -245,7 +245,7 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 if (model.Id != 0)
                 {
-                    if (_ExpandedDetails.ContainsKey(model.Id) == true)
+                    if (_ExpandedDetails.ContainsKey(model.Id))
                     {
                         _ExpandedDetails.Remove(model.Id);
                     }
