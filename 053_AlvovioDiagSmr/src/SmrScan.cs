@@ -169,7 +169,7 @@ namespace Alvovio.Diag.Smr
             IsNetv4Connected network = new IsNetv4Connected();
             // When the network check fails, the previous IsRepDbAvailable value is returned
             // unchanged.
-            if (network.Status == true)
+            if (network.Status)
             {
                 SmrReputationQuery smrReputationQuery = new SmrReputationQuery();
 
