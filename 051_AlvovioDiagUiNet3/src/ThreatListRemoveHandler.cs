@@ -204,14 +204,14 @@ namespace Alvovio.Diag.Ui.Net3
 
             List<KeyValuePair<string, string>> modelItems = new List<KeyValuePair<string, string>>();
             
-            string str1;
-            string str2;
-            string str3;
+            string inaccessibleText;
+            string osProtectedText;
+            string unrepairableText;
             using (var dbLang = App.Current.OpenDbLang(TranslationContext.Default))
             {
-                str1 = LtStringEx.Translate("FileInaccessibleOrNotFound_LT", dbLang);
-                str2 = LtStringEx.Translate("FileIsOsProtected_LT", dbLang);
-                str3 = LtStringEx.Translate("FileIsSmrUnrepairable_LT", dbLang);
+                inaccessibleText = LtStringEx.Translate("FileInaccessibleOrNotFound_LT", dbLang);
+                osProtectedText = LtStringEx.Translate("FileIsOsProtected_LT", dbLang);
+                unrepairableText = LtStringEx.Translate("FileIsSmrUnrepairable_LT", dbLang);
             }
 
             string target;
@@ -221,7 +221,7 @@ namespace Alvovio.Diag.Ui.Net3
                 if (string.IsNullOrEmpty(target))
                     target = item.Name;
 
-                modelItems.Add(new KeyValuePair<string, string>(target, str1));
+                modelItems.Add(new KeyValuePair<string, string>(target, inaccessibleText));
             }
 
             bool osWarning = false;
@@ -232,7 +232,7 @@ namespace Alvovio.Diag.Ui.Net3
                 if (string.IsNullOrEmpty(target))
                     target = item.Name;
 
-                str = item.IsProtected ? str2 : str3;
+                str = item.IsProtected ? osProtectedText : unrepairableText;
                 modelItems.Add(new KeyValuePair<string, string>(target, str));
 
                 osWarning |= item.IsProtected;
