@@ -266,7 +266,7 @@ namespace Alvovio.Diag.Ui.Net4
                 if (rPr != null)
                 {
                     rPr.RemoveElement("color");
-                    rPr.RemoveElement("rFonts");    // HQ 3485550
+                    rPr.RemoveElement("rFonts");
                     rPr.SetOrCreateElementAttribute("sz", "val", size);
                     // szCs is set as well so complex-script text gets the same size.
                     rPr.SetOrCreateElementAttribute("szCs", "val", size);
