@@ -191,11 +191,11 @@ namespace Alvovio.Diag.Smr
     [System.Security.Permissions.SecurityPermission(System.Security.Permissions.SecurityAction.Demand, UnmanagedCode = true)]
     protected static SmrFileInfo GetBrileRoSmrFileInfo()
     {
-      // Do NOT use App.Current.OpenDbLang(), because it gets called when opening a DbLang set, which hasn't been translated yet, leading to an infinite recursion. (defect 205228)
+      // Do NOT use App.Current.OpenDbLang(), because it gets called when opening a DbLang set, which hasn't been translated yet, leading to an infinite recursion.
 
       using (App.Current.Sdb.OpenDb())
       {
-        // SDCSS 2671953 checking SSL cert on hopak needs shasta SHA256 hash as the webserver is pinned to SHA256 certs. 
+        // Checking SSL cert on hopak needs shasta SHA256 hash as the webserver is pinned to SHA256 certs. 
         // To make ssl_cm work in offline mode we must always send both shasta and huron hashes.
         // shasta must be sent first for hopak web server to accept it.
 
@@ -278,7 +278,6 @@ namespace Alvovio.Diag.Smr
       try
       {
         UiActivityType ui_activity = SdConvert.GetEnumItem<UiActivityType>(ScanType);
-        // bug 132027, 106367, 106352
         // we use the discrete GhostbustEx.exe in virusremovaltool, shouldn't need to send this
         // virusremovaltool doesn't have interop , and it could invalidate legacy results from real shasta
         if (ui_activity != UiActivityType.SPE)

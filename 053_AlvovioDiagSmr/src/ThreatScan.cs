@@ -542,7 +542,7 @@ namespace Alvovio.Diag.Smr
 
         void CollectRegImgFileExecOpts()
         {
-			//3364: Add "Image File Execution Options" to the SMR report
+			//Add "Image File Execution Options" to the SMR report
             string  FORCING_KEY = @"HKLM\SOFTWARE\Microsoft\Windows NT\CurrentVersion\Image File Execution Options";
             ScRegKeys col = new ScRegKeys()
             {
