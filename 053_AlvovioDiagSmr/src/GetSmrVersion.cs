@@ -13,11 +13,11 @@ namespace Alvovio.Diag.Smr
         {
             // Reads the file version of SMRDll.dll beside the running executable; this call is
             // outside the try, so a missing file throws to the caller.
-            FileVersionInfo fileVersionInfo22 = FileVersionInfo.GetVersionInfo(Path.Combine(App.Current.ExecutionDir, "SMRDll.dll"));
+            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(Path.Combine(App.Current.ExecutionDir, "SMRDll.dll"));
             SdVar SmrDllVersion = new SdVar();
             SmrDllVersion.Name = "SMR.DllVersion";
             SmrDllVersion.Source = new ObjectName().ToString();
-            SmrDllVersion.Value = fileVersionInfo22.FileVersion;
+            SmrDllVersion.Value = fileVersionInfo.FileVersion;
             SmrDllVersion.VarType = SdVarTbl.VarType.Text;
             // A database failure is swallowed, so the version is simply not stored.
             try

@@ -557,12 +557,12 @@ namespace Alvovio.Diag.Smr
                {
                   // Splits off the last segment so "**" is inserted between the folder and the
                   // file name or pattern.
-                  string path1 = Path.GetDirectoryName(s);
+                  string folder = Path.GetDirectoryName(s);
                   string fName = Path.GetFileName(s);
 
                   // could be "**" or possibly "*.exe" which is handled
                   // by the smr service.
-                  return Path.Combine(Path.Combine(path1, "**"), fName);
+                  return Path.Combine(Path.Combine(folder, "**"), fName);
                }
 
                return s;
