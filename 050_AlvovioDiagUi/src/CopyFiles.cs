@@ -254,11 +254,11 @@ namespace Alvovio.Diag.Ui
                         continue;
                     }
 
-                    var group2 = new CopyItemGroup(item);
-                    groups.Add(group2);
+                    var newGroup = new CopyItemGroup(item);
+                    groups.Add(newGroup);
                     // groups is the open set searched for fits, and list is the result. Both hold
                     // the same group objects.
-                    list.Add(group2);
+                    list.Add(newGroup);
                     
                 }
 
@@ -399,12 +399,12 @@ namespace Alvovio.Diag.Ui
                             try
                             {
                                 using (BinaryReader reader = new BinaryReader(fstream))
-                                using (BinaryWriter writer2 = new BinaryWriter(writer))
+                                using (BinaryWriter binaryWriter = new BinaryWriter(writer))
                                 {
                                     byte[] buffer = new byte[1024];
                                     int count;
                                     while ((count = reader.Read(buffer, 0, 1024)) > 0)
-                                        writer2.Write(buffer, 0, count);
+                                        binaryWriter.Write(buffer, 0, count);
 
                                     CopyError = null;
                                 }
