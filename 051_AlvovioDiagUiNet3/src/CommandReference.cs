@@ -40,27 +40,27 @@ namespace Alvovio.Diag.Ui.Net3
 			// read and write.
 			add
 			{
-				EventHandler handler2;
+				EventHandler expected;
 				EventHandler comparand = this.dg;
 				do
 				{
-					handler2 = comparand;
-					EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, handler3, handler2);
+					expected = comparand;
+					EventHandler updated = (EventHandler)Delegate.Combine(expected, value);
+					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, updated, expected);
 				}
-				while (comparand != handler2);
+				while (comparand != expected);
 			}
 			remove
 			{
-				EventHandler handler2;
+				EventHandler expected;
 				EventHandler comparand = this.dg;
 				do
 				{
-					handler2 = comparand;
-					EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, handler3, handler2);
+					expected = comparand;
+					EventHandler updated = (EventHandler)Delegate.Remove(expected, value);
+					comparand = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.dg, updated, expected);
 				}
-				while (comparand != handler2);
+				while (comparand != expected);
 			}
 		}
 
