@@ -301,14 +301,14 @@ namespace Alvovio.Diag.Ui.Net3
                 return false;
             }
 
-            T item2 = _Collection[index];
+            T storedItem = _Collection[index];
             _Collection.RemoveAt(index);
             // Deselected while still hooked, so a selected item clears SelectedItem before its
             // handlers are removed.
-            item2.IsSelected = false;
-            item2.Selected -= item_Selected;
-            item2.Deselected -= item_Deselected;
-            OnItemRemoved(item2);
+            storedItem.IsSelected = false;
+            storedItem.Selected -= item_Selected;
+            storedItem.Deselected -= item_Deselected;
+            OnItemRemoved(storedItem);
             return true;
         }
         #endregion
