@@ -35,7 +35,7 @@ namespace Alvovio.Diag.Ui.Net3 {
 			var spinner = d as Spinner;
 			int size = (int)e.NewValue;
 			// The drawing is made at 32 units, so Size 16 scales it by 0.5 and Size 64 by 2.
-			double scale = (double)size / 32.0;
+			double scale = size / 32.0;
 			spinner.Frame.RenderTransform = new System.Windows.Media.ScaleTransform(scale, scale);
 			spinner.Width = spinner.Height = size;
 		}
