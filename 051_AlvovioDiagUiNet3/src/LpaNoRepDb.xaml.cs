@@ -131,8 +131,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // This is a fraction, not a percent: 30 of 120 files gives 0.25. With no files, float
             // division gives NaN or infinity instead of throwing.
-            float val = ((float)value) / (float)_LpaCnt;
-            return val;
+            return ((float)value) / (float)_LpaCnt;
         }
 
 

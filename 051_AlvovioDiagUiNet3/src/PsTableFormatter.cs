@@ -128,8 +128,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         TableCell CreateHeaderCell(SpanBase text, FontStyle parent_style, int columnspan = 1)
         {
-            var c = CreateCell(text, parent_style, columnspan);
-            return c;
+            return CreateCell(text, parent_style, columnspan);
         }
 
         TableCell CreateCell(SpanBase text, FontStyle parent_style, int columnspan = 1)

@@ -48,8 +48,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get
             {
-                Brush value = (Brush)GetValue(MainSectionHeaderBGColorProperty);
-                return value;
+                return (Brush)GetValue(MainSectionHeaderBGColorProperty);
             }
             set { SetValue(MainSectionHeaderBGColorProperty, value); }
         }
@@ -64,8 +63,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             get
             {
-                Brush value = (Brush)GetValue(SubSectionHeaderBGColorProperty);
-                return value;
+                return (Brush)GetValue(SubSectionHeaderBGColorProperty);
             }
             set { SetValue(SubSectionHeaderBGColorProperty, value); }
         }

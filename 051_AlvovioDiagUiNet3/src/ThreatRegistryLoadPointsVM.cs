@@ -149,8 +149,7 @@ namespace Alvovio.Diag.Ui.Net3
             try
             {
                 WinFolder winfolder = WinFolder.Lookup(_Db);
-                string path = Path.Combine(winfolder.System, "userinit.exe,");
-                return path;
+                return Path.Combine(winfolder.System, "userinit.exe,");
             }
             catch (Exception)
             {
