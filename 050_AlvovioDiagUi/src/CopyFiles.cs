@@ -440,7 +440,7 @@ namespace Alvovio.Diag.Ui
                     SmrFileTarget fileTarget = null;
                     try
                     {
-                        fileTarget = program.AsFileTarget() as SmrFileTarget;
+                        fileTarget = program.AsFileTarget();
                     }
                     catch { }
 
