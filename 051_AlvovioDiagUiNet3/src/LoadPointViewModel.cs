@@ -22,8 +22,8 @@ namespace Alvovio.Diag.Ui.Net3
             // When 'Wellness Check / Load Point ACE' UI is clicked, decides which sub-page(Wellness Check or LPE) to show based on LPA status
             IsLpaComplete = (new Alvovio.Diag.Smr.LpaStatus().Status == LpaStatus.StatusType.Complete);            
             OnPropertyChanged("IsLpaComplete");
-            (((Control as LoadPoint).SMRUiScan) as UserControl).Visibility = IsLpaComplete ? Visibility.Visible : Visibility.Hidden;
-            (((Control as LoadPoint).LpaNoRepDb) as UserControl).Visibility = IsLpaComplete ? Visibility.Hidden : Visibility.Visible;
+            ((Control as LoadPoint).SMRUiScan).Visibility = IsLpaComplete ? Visibility.Visible : Visibility.Hidden;
+            ((Control as LoadPoint).LpaNoRepDb).Visibility = IsLpaComplete ? Visibility.Hidden : Visibility.Visible;
         }
 
         /// <summary>
@@ -41,8 +41,8 @@ namespace Alvovio.Diag.Ui.Net3
 
         private void SubCommand(object sender, MenuButtonArgs e)        
         {            
-            (((Control as LoadPoint).SMRUiScan) as UserControl).Visibility = Visibility.Visible;
-            (((Control as LoadPoint).LpaNoRepDb) as UserControl).Visibility = Visibility.Hidden;
+            ((Control as LoadPoint).SMRUiScan).Visibility = Visibility.Visible;
+            ((Control as LoadPoint).LpaNoRepDb).Visibility = Visibility.Hidden;
             // Set IsLpaComplete as true when the ScanAllProducts button of wellness check page is clicked 
             // For the LPE Scan start and LPE result paging are spatially set as true, can't be set based on LpaStatus or a scan
             IsLpaComplete = true;

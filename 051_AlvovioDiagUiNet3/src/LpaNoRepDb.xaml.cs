@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // This is a fraction, not a percent: 30 of 120 files gives 0.25. With no files, float
             // division gives NaN or infinity instead of throwing.
-            return ((float)value) / (float)_LpaCnt;
+            return ((float)value) / _LpaCnt;
         }
 
 
@@ -170,7 +170,7 @@ namespace Alvovio.Diag.Ui.Net3
 
         float GetSignedPercent()
         {
-            return ((float)(_LpaCnt - _LpaUnSignedFileCnt)) / (float)_LpaCnt;
+            return ((float)(_LpaCnt - _LpaUnSignedFileCnt)) / _LpaCnt;
         }
 
         /// <summary>

@@ -206,7 +206,7 @@ namespace Alvovio.Diag.Ui.Net3
 				var paragraph = new System.Windows.Documents.Paragraph();
 				foreach( Inline inline in SpanToRuns( bullet_list.Title, parent_style ) )
 					paragraph.Inlines.Add( inline );
-				doc.Blocks.Add( (Block)paragraph );
+				doc.Blocks.Add( paragraph );
 			}
 
 			if( bullet_list.Items != null )
@@ -226,7 +226,7 @@ namespace Alvovio.Diag.Ui.Net3
 						list.ListItems.Add( list_item );
 					}
 				}
-				doc.Blocks.Add( (Block)list );
+				doc.Blocks.Add( list );
 			}
 		}
 	}

@@ -191,7 +191,7 @@ namespace Alvovio.Diag.Ui.Net3
 							PotentialRiskDetailsDlg dlg = new PotentialRiskDetailsDlg(module.File);
 							// The process dialog owns the module dialog, so the module dialog
 							// stays on top and is modal to it.
-							dlg.Owner = (Window)this.View;
+							dlg.Owner = this.View;
 							dlg.ShowDialog();
 						}
 				});

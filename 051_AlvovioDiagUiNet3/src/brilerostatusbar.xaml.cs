@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Ui.Net3
 
             // check if UiProperities available
             if (Alvovio.Help.UiProperties.Current != null)
-                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UiProperties.Current).PropertyChanged += this.UiBrandChanged;
+                Alvovio.Help.UiProperties.Current.PropertyChanged += this.UiBrandChanged;
             // get logo for partner
             UpdateBrandLogo();
         }
@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Ui.Net3
         {
             // check if UiProperities were available, if so remove notifier
             if (Alvovio.Help.UiProperties.Current != null)
-                ((Diag.Framework.NotifyPropertyChanged)Alvovio.Help.UiProperties.Current).PropertyChanged -= this.UiBrandChanged;
+                Alvovio.Help.UiProperties.Current.PropertyChanged -= this.UiBrandChanged;
         }
 
         public string StatusText

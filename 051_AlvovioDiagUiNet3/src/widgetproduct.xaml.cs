@@ -179,7 +179,7 @@ namespace Alvovio.Diag.Ui.Net3
             if (_Product.Status == Alvovio.Diag.Database.ProductStatus.Installed)
             {
                 IsInstalledOrScanned = true;
-                InstalledVersion = ((Product)_Product).Version;
+                InstalledVersion = _Product.Version;
             }
             else
             {

@@ -79,7 +79,7 @@ namespace Alvovio.Diag.Ui.Net3.ReportGrid {
                     // Every header is preceded by a tab, which leaves the first column empty in
                     // front of the headers.
                     builder.Append('\t');
-                    builder.Append(((ShText)header).Text.Translate(sdb));
+                    builder.Append(header.Text.Translate(sdb));
                 }
                 builder.AppendLine();
             }
