@@ -307,12 +307,12 @@ namespace Alvovio.Diag.Ui
             {
                 // The loaded entries replace the previous settings, and the working set is rebuilt
                 // from those keys only.
-                Dictionary<string, DebugModel> obsolete = collection.Load(PreviousDebugSettings);
-                if (obsolete != null)
+                Dictionary<string, DebugModel> loaded = collection.Load(PreviousDebugSettings);
+                if (loaded != null)
                 {
                     WorkingDebugSettings.Clear();
 
-                    foreach (KeyValuePair<string, DebugModel> kvp in obsolete)
+                    foreach (KeyValuePair<string, DebugModel> kvp in loaded)
                     {
                         DebugModel debugModel;
                         if (PreviousDebugSettings.TryGetValue(kvp.Key, out debugModel))
