@@ -559,7 +559,7 @@ namespace Alvovio.Diag.Smr
         /// <param name="file">File to checked</param>
         private Tables.SmrLpTest CheckFileSize(IFileInfo file)
         {
-            int score = 0;
+            int score = LP_FILE_SIZE_GOOD;
             string pass = LpTestNo;
             // Under 10000 bytes scores +100. From 10000 to 499999 scores -50 and is marked Yes.
             // 500000 bytes or more scores 0.
