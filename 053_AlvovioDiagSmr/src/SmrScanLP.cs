@@ -392,12 +392,12 @@ namespace Alvovio.Diag.Smr
         {
             var collector = new FileInfoCollector(db);
 
-            string collectKey1 = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services";
+            string servicesKey = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services";
 
             var stKeyIDListSub = new List<long>();
 
             //CollectValueForSubkeys: the root key is not collected into database
-            long stKeyIDRoot = reg.CollectValueForSubkeys(collectKey1, "ImagePath", view, out stKeyIDListSub);
+            long stKeyIDRoot = reg.CollectValueForSubkeys(servicesKey, "ImagePath", view, out stKeyIDListSub);
 
             StRegKey stRegRoot = StRegKey.Lookup(db, stKeyIDRoot);
 
