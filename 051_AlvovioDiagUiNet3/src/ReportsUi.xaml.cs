@@ -195,7 +195,6 @@ namespace Alvovio.Diag.Ui.Net3
         private void KB_ContextMenu_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             ContextMenu cm = sender as ContextMenu;
-            var originalSource = e.OriginalSource;
             bool? result = null;
             try
             {

@@ -45,7 +45,6 @@ namespace Alvovio.Diag.Ui.Net3
         private void KB_ContextMenu_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             ContextMenu contextMenu = sender as ContextMenu;
-            var originalSource = e.OriginalSource;
             {
                 try
                 {
