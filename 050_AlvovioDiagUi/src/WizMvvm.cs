@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Ui
         public Wiz()
         {
             // T needs a public parameterless constructor, or Activator throws.
-            UiViewModel = (IWizViewModel)(T)Activator.CreateInstance(typeof(T));
+            UiViewModel = (T)Activator.CreateInstance(typeof(T));
             UiViewModel.Wiz = this;
 
             ButtonList = WizButton.CreateList();
@@ -133,7 +133,7 @@ namespace Alvovio.Diag.Ui
         {
             // Unlike Previous, advancing requires the page to allow it, and the last page never
             // advances.
-            if (_PageIndex < PageList.Count - 1 && CurrentPage.IsNextPageOk == true)
+            if (_PageIndex < PageList.Count - 1 && CurrentPage.IsNextPageOk)
             {
                 // The page is told it is being left before the index changes.
                 CurrentPage.MovingFromPage(WizPageViewModel.Moving.ToNextPage);
