@@ -81,16 +81,16 @@ namespace Alvovio.Diag.Products.BEDB
                     Sql<BEDB_PDDEConfigTbl> sql = new Sql<BEDB_PDDEConfigTbl>(BrileRoDb);
                     // Indexes 0 to 9 follow the select list order directly. Each (int) cast throws
                     // on DBNull or any non-int type, which stops the remaining rows.
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_PDDEConfigurationID_LTH, (int)r[0]);
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_PDDEConfigurationGuid_LTH, r[1].ToString());
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_PDDEConfigurationID_LTH, (int)r[F_PDDEConfigurationID]);
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_PDDEConfigurationGuid_LTH, r[F_PDDEConfigurationGuid].ToString());
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_MediaServerID_LTH, (int)r[2]);
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_OSTServerID_LTH, (int)r[3]);
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_VirtualDiskID_LTH, (int)r[4]);
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_StoragePath_LTH, r[5].ToString());
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_DatabasePath_LTH, r[6].ToString());
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogPath_LTH, r[7].ToString());
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogRetentionDays_LTH, (int)r[8]);
-                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogLevel_LTH, (int)r[9]);
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_VirtualDiskID_LTH, (int)r[F_VirtualDiskID]);
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_StoragePath_LTH, r[F_StoragePath].ToString());
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_DatabasePath_LTH, r[F_DatabasePath].ToString());
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogPath_LTH, r[F_LogPath].ToString());
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogRetentionDays_LTH, (int)r[F_LogRetentionDays]);
+                    sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LogLevel_LTH, (int)r[F_LogLevel]);
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_WarningThreshold_LTH, (int)r[F_WarningThreshold]);
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_LowThreshold_LTH, (int)r[F_LowThreshold]);
                     sql.AddField(BEDB_PDDEConfigTbl.BEDB_PDDEConfig_VeryLowThreshold_LTH, (int)r[F_VeryLowThreshold]);
