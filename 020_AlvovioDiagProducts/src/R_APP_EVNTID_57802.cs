@@ -569,7 +569,7 @@ namespace Alvovio.Diag.Products
                     }
                     catch (Exception pEx)
                     {
-                        this.Log(new CmdLogEntry(new ObjectName((object)this), SdCmdLogTbl.EntryType.InfoException, pEx.StackTrace));
+                        this.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.InfoException, pEx.StackTrace));
                         bResults = false;
                         ResultsBuilder = string.Empty;
                     }
