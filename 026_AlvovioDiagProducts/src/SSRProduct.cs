@@ -238,7 +238,7 @@ namespace Alvovio.Diag.Products
                 // still mapped, with an empty path.
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
-                    new CmdLogEntry(new ObjectName((object)this), SdCmdLogTbl.EntryType.Stopped,
+                    new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.Stopped,
                         "Exception Caught: " + e.ToString()).Write(db);
                 }
             }
