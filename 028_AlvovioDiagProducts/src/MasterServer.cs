@@ -95,7 +95,7 @@ namespace Alvovio.Diag.Products
             {
                 var summaryNameSpace =assembly.GetManifestResourceNames();
                 assembly.GetManifestResourceStream("Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml");
-                new Alvovio.Diag.Tables.FlowDoc("NetBackup Master Server Summary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml"), new Alvovio.Diag.Framework.ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.NBU).ToString()).Write(Db);
+                new Alvovio.Diag.Tables.FlowDoc("NetBackup Master Server Summary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MasterServer.xaml"), new Alvovio.Diag.Framework.ObjectName(), Alvovio.Diag.Tables.SdProd.ProductShortName.NBU.ToString()).Write(Db);
             }
             new Alvovio.Diag.Tables.BrileRoLink(Alvovio.Diag.Tables.BrileRoLink.Key.Website, "NBU_LT", "NBU.0", (int)Brand).Write(Db);
         }

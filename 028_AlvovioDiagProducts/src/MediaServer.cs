@@ -87,7 +87,7 @@ namespace Alvovio.Diag.Products
                 var assembly = System.Reflection.Assembly.GetExecutingAssembly();
                 var summaryNameSpace =assembly.GetManifestResourceNames();
                 assembly.GetManifestResourceStream("Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml");
-                new Tables.FlowDoc("NBUMediaSummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml"), new ObjectName(), ((object)Alvovio.Diag.Tables.SdProd.ProductShortName.EMM).ToString()).Write(Db);
+                new Tables.FlowDoc("NBUMediaSummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(),"Alvovio.Diag.Products.Scripts.INFO_MediaServer.xaml"), new ObjectName(), Alvovio.Diag.Tables.SdProd.ProductShortName.EMM.ToString()).Write(Db);
             }
 
             // Uses ProductName after SetStatus, so the recorded value is the name chosen there, or
