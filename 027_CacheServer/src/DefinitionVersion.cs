@@ -55,8 +55,7 @@ namespace CacheServer
 
         public static explicit operator DefinitionVersion(long version)
         {
-            DefinitionVersion definitionVersion = new DefinitionVersion(version);
-            return definitionVersion;
+            return new DefinitionVersion(version);
         }
 
         public override bool Equals(object obj)
