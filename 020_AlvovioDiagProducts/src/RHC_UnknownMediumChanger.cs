@@ -149,7 +149,7 @@ namespace Alvovio.Diag.Products
                     DriveList.Clear();
 
                     // A single flagged device turns the whole report into Warn.
-                    if (FoundOne == true)
+                    if (FoundOne)
                         status = SdRptTbl.StatusType.Warn;
                 }
                 else

@@ -41,7 +41,7 @@ namespace Alvovio.Diag.Framework
             {
 
             // If can be updated, need to delete. Info, Fix, Context 
-            if (_ReporterBase.CanBeUpdated == true)
+            if (_ReporterBase.CanBeUpdated)
             {
                 // DeleteIfPresent uses _Reporter, so this path expects a Reporter rather than a
                 // PsReporter.
@@ -58,7 +58,7 @@ namespace Alvovio.Diag.Framework
             if (_Reporter != null)
             {
                 // The test section have different processing.
-                if (_Reporter.RptTestResults.HasResults == true)
+                if (_Reporter.RptTestResults.HasResults)
                 {
                     WriteRptTestResultsList();
                 }
@@ -131,7 +131,7 @@ namespace Alvovio.Diag.Framework
                 sdrpt.TitleForReporting = _Reporter.TitleForReporting;
 
                 // If the report title is missing, look it up from the list
-                if (String.IsNullOrEmpty(_SdRpt.Title) == true)
+                if (String.IsNullOrEmpty(_SdRpt.Title))
                 {
                     // A missing title is taken from the title entry that matches the status; Find
                     // throws if no entry matches.

@@ -40,7 +40,7 @@ namespace Alvovio.Diag.Framework
             FullReportPageName     = reporter.FullReportPageName;
 
             var autofix = reporter as IReporterWithAutofix;
-            if (autofix != null && autofix.CanFix == true)
+            if (autofix != null && autofix.CanFix)
             {
                 AutofixId  = autofix.AutofixId;
                 AutofixDll = autofix.AutofixDll;

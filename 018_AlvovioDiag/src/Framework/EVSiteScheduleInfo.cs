@@ -252,7 +252,7 @@ namespace Alvovio.Diag.Framework
 
             for (int i = 0; i < ColNames.Length; i++)
             {
-                if (newColumns == true)
+                if (newColumns)
                 {
                     //Add a column
                     TableColumn col = new TableColumn();

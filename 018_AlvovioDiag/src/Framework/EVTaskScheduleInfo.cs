@@ -470,7 +470,7 @@ namespace Alvovio.Diag.Framework
             trs.FontWeight = FontWeights.Bold;
             for (int j = 0; j < ColNames.Length; j++)
             {
-                if (newColumns == true)
+                if (newColumns)
                 {
                     TableColumn tc = new TableColumn();
                     if (j == 0)

@@ -713,7 +713,7 @@ namespace Alvovio.Diag.Products.BEDB
                     CurrDBScriptName = id[1].ToString();
 
                     // For each script check if split is needed
-                    if (IsScriptWithDistrResSplitNeeded(CurrDBScriptID) == true)
+                    if (IsScriptWithDistrResSplitNeeded(CurrDBScriptID))
                         mig_SplitAScriptWithDistRes(CurrDBScriptID);
                 }
             }
