@@ -1682,7 +1682,7 @@ namespace Alvovio.Diag.Products.BEDB
                     // if device is not a valid device like openstorage
                     if (deviceID != 0)
                     {
-                        if (deviceType == 5)
+                        if (deviceType == BEDB_Common.DEVICE_TYPE_BACKUP_TO_DISK)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_DeviceFlagsFromDevicebyDevID_FMT, deviceID);
                             iFlags = SqlQueryToInt(tempQuery);
@@ -1710,7 +1710,7 @@ namespace Alvovio.Diag.Products.BEDB
                                 }
                             }
                         }
-                        else if (deviceType == 2)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_DRIVE)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetMediaTypeFromDeviceByDevID_FMT, deviceID);
                             iMType = SqlQueryToInt(tempQuery);
@@ -1720,18 +1720,18 @@ namespace Alvovio.Diag.Products.BEDB
                             else
                                 iStorageType = 2;
                         }
-                        else if (deviceType == 3)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_CHANGER)
                         {
                             //get the count of the device with DeviceType=2 and DeviceParentID=deviceID
                             tempQuery = string.Format(MigQuery.QUERY_CountDevicesbyDeviceType_FMT, 
-                                                        2, deviceID);
+                                                        BEDB_Common.DEVICE_TYPE_DRIVE, deviceID);
                             iDeviceCount = SqlQueryToInt(tempQuery);
 
                             // if the device contains tape device(s)
                             if (iDeviceCount != 0)
                             {
                                 tempQuery = string.Format(MigQuery.QUERY_GetMediaTypeFromDevByTypeDevID_FMT,
-                                                            2, deviceID);
+                                                            BEDB_Common.DEVICE_TYPE_DRIVE, deviceID);
                                 iMType = SqlQueryToInt(tempQuery);
 
                                 if (iMType == 10)
@@ -1740,7 +1740,7 @@ namespace Alvovio.Diag.Products.BEDB
                                     iStorageType = 2;
                             }
                         }
-                        else if (deviceType == 6)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_DEVICE_POOL)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetDriveTypeFromDevByDevID_FMT, deviceID);
                             iDTType = SqlQueryToInt(tempQuery);
@@ -1753,7 +1753,7 @@ namespace Alvovio.Diag.Products.BEDB
                            else if (iDTType == 8)
                                iStorageType = 2;
                         }
-                        else if (deviceType == 1)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_MACHINE)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetDeviceFlagsFromDevbyDevID_FMT, deviceID);
                             iFlags = SqlQueryToInt(tempQuery);
