@@ -71,7 +71,7 @@ namespace Alvovio.Diag.Products
                 _DisplayName = new LtString(ProductWrite.Name);
 
                 //***See if we are version 11.0 to decide to show IMAP config section
-                bool show11 = false;
+                bool showImap = false;
                 using (Db db = App.Current.Sdb.OpenDb())
                 {
                     if (SdProd.IsInstalled(db, "EV"))
@@ -85,12 +85,12 @@ namespace Alvovio.Diag.Products
                             // IMAP option.
                             if (SdVersion.IsResultGreaterThanOrEqual(prodVer.CompareTo("11")))
                             {
-                                show11 = true;
+                                showImap = true;
                             }
                         }
                     }
                 }
-                UiViewModel = new EVForSupportViewModel(show11);
+                UiViewModel = new EVForSupportViewModel(showImap);
                 AppUi.Current.ScanUiExtList.Add(this);
             }
             catch (System.Exception e)
