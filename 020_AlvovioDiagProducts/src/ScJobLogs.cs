@@ -27,7 +27,7 @@ namespace Alvovio.Diag.Products
         protected override void PostCollect(IFileInfoCollector collector)
         {
             base.PostCollect(collector);
-            // Kept so WriteFile1 can attach the generated HTML files to this same collection.
+            // Kept so WriteHtmlFile can attach the generated HTML files to this same collection.
             _FileInfoCollector = collector;
 
             string outputDirectory = App.Current.PrivateTempDir;
@@ -94,7 +94,7 @@ namespace Alvovio.Diag.Products
                 {
                     transform.Xml = fileData;
                     transform.Transform();
-                    WriteFile1(fileInfo, transform.GetAsString());
+                    WriteHtmlFile(fileInfo, transform.GetAsString());
                 }
             }
             catch (System.Exception ex)
@@ -109,7 +109,7 @@ namespace Alvovio.Diag.Products
         /// Writes the HTML to the private temp folder, collects it into the HTML group, then
         /// deletes the temporary file.
         /// </summary>
-        void WriteFile1(Diag.Os.FileInfo fileInfo, string output)
+        void WriteHtmlFile(Diag.Os.FileInfo fileInfo, string output)
         {
             try
             {
