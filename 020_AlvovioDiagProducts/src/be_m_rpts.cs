@@ -358,15 +358,15 @@ namespace Alvovio.Diag.Products
         List<Win_Hardware> drivelist = GetTapeDrives();
         if (drivelist.Count > 0)
         {
-          bool foundoneweshould = false;
+          bool foundNonAlvovioDriver = false;
           // Every drive gets a row. The overall status becomes Warn if at least one driver is not
           // from the vendor. Example: three drives, one with a third-party driver, give three
           // rows, one of them Warn, and an overall Warn.
-          Report.Rows.AddRange (TestDrivers (drivelist, out foundoneweshould));
+          Report.Rows.AddRange (TestDrivers (drivelist, out foundNonAlvovioDriver));
           // The list is not used after its rows are built, so clearing it only releases the
           // entries.
           drivelist.Clear();
-          if (foundoneweshould)
+          if (foundNonAlvovioDriver)
           {
             _rptRptStatus = SdRptTbl.StatusType.Warn;
           }
