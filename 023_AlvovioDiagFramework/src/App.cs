@@ -185,7 +185,7 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         private bool ChkProxyAuthForHttp(bool isHttps)
         {
-            bool tempbool = false;
+            bool proxyAuthRequired = false;
             string protocol = isHttps ? "https://" : "http://";
             var httpWReq = (HttpWebRequest)WebRequest.Create(protocol+"proxycheck.example/probe");
             httpWReq.Timeout = 1000;
@@ -211,10 +211,10 @@ namespace Alvovio.Diag.Framework
                 // response, a timeout or any other error all give false.
                 if (e.Message.Contains("407"))
                 {
-                    tempbool = true;
+                    proxyAuthRequired = true;
                 }
             }
-            return tempbool;
+            return proxyAuthRequired;
         }
 
         public virtual void AfterInitApp()
