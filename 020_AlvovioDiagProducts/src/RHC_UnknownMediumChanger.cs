@@ -187,7 +187,6 @@ namespace Alvovio.Diag.Products
             // are used after it closes.
             using (Db db = App.Current.Sdb.OpenDb())
             {
-                List<Win_Hardware> DriveList2 = null;
                 try
                 {
                     SqlWhere hwWhere = new SqlWhere();
@@ -201,14 +200,12 @@ namespace Alvovio.Diag.Products
                     // exception is caught and an empty list is returned.
                     hwWhere.And(Win_HardwareTbl.HW_ClassGUID, SqlWhere.Operator.Like, Win_HWClass.Lookup(db, hwClassWhere).ClassGUID);
 
-                    DriveList2 = new List<Win_Hardware>(Win_Hardware.LookupList(db, hwWhere));
+                    DriveList = new List<Win_Hardware>(Win_Hardware.LookupList(db, hwWhere));
                 }
                 catch
                 {
-                    DriveList2 = new List<Win_Hardware>();
+                    DriveList = new List<Win_Hardware>();
                 }
-
-                DriveList = DriveList2;
             }
             return DriveList;
         }
