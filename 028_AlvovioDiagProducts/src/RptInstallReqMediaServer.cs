@@ -493,37 +493,37 @@ namespace Alvovio.Diag.Products
 
         private void ChkPostGreSQL()
         {
-            StRegValue keyValue2 = null;
+            StRegValue brandingValue = null;
 
 
             try
             {
-                StRegKey ServiceIDKey = StRegKey.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations", SystemView.Default);
+                StRegKey installationsKey = StRegKey.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations", SystemView.Default);
 
                 // A missing Installations key throws here, and the catch reports that as Ok,
                 // meaning no PostgreSQL was found.
-                ICollection<StRegKey> InstalledPostGreVersion01 = StRegKey.LookupSubkeys(Db, ServiceIDKey.UID, false);
+                ICollection<StRegKey> installedVersionKeys = StRegKey.LookupSubkeys(Db, installationsKey.UID, false);
 
-                foreach (StRegKey subKey in InstalledPostGreVersion01)
+                foreach (StRegKey subKey in installedVersionKeys)
                 {
                     // Only the Branding value of the last subkey is kept; the other two lookups
                     // are not stored.
-                    keyValue2 = StRegValue.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations\" + subKey.Name, "Branding", SystemView.Default);
+                    brandingValue = StRegValue.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations\" + subKey.Name, "Branding", SystemView.Default);
                     StRegValue.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations\" + subKey.Name, "Service ID", SystemView.Default);
                     StRegValue.LookupByPath(Db, @"HKLM\Software\PostgreSQL\Installations\" + subKey.Name, "Version", SystemView.Default);
 
                 }
 
 
-                // With no subkeys, keyValue2 stays null and the dereference throws into the catch,
+                // With no subkeys, brandingValue stays null and the dereference throws into the catch,
                 // which also gives the Ok result.
-                if (!(string.IsNullOrEmpty(keyValue2.Value)))
+                if (!(string.IsNullOrEmpty(brandingValue.Value)))
                 {
-                    AddTest(new RptTestSingleCol("PostGreSQL", StatusType.Error, BuildLT("PostGreSQLError", new object[] { keyValue2.Value.ToString() })));
+                    AddTest(new RptTestSingleCol("PostGreSQL", StatusType.Error, BuildLT("PostGreSQLError", new object[] { brandingValue.Value.ToString() })));
                 }
-                else if (string.IsNullOrEmpty(keyValue2.Value) || keyValue2.Value == " ")
+                else if (string.IsNullOrEmpty(brandingValue.Value) || brandingValue.Value == " ")
                 {
-                    AddTest(new RptTestSingleCol("PostGreSQL", StatusType.Unknown, BuildLT("PostGreSQLNoData", new object[] { keyValue2.Value.ToString() })));
+                    AddTest(new RptTestSingleCol("PostGreSQL", StatusType.Unknown, BuildLT("PostGreSQLNoData", new object[] { brandingValue.Value.ToString() })));
                 }
             }
             catch (Exception PostGreErr)
