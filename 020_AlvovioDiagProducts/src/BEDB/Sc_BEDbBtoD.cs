@@ -75,7 +75,7 @@ namespace Alvovio.Diag.Products.BEDB
                 // Device type 5 is used for the disk devices and 1 for the server entry. Single
                 // quotes are doubled so a name containing one stays inside the SQL literal, and a
                 // null name becomes an empty string.
-                string sql = string.Format(QUERY_BTOD_DEV, 5, (_BEDatabase._SystemName ?? string.Empty).Replace("'", "''"), 1);
+                string sql = string.Format(QUERY_BTOD_DEV, BEDB_Common.DEVICE_TYPE_BACKUP_TO_DISK, (_BEDatabase._SystemName ?? string.Empty).Replace("'", "''"), BEDB_Common.DEVICE_TYPE_MACHINE);
                 DataTable BEDBdt = Sql.ExecuteRows(_BEDatabase, sql, DbException.Throw.Yes);
 
                 foreach (DataRow r in BEDBdt.Rows)

@@ -261,7 +261,7 @@ namespace Alvovio.Diag.Products.BEDB
                 // string, not the text "null".
                 string systemName = (this._BEDatabase._SystemName ?? string.Empty).Replace("'", "''");
                 // In this call, 3 selects changers and 1 selects the machine row.
-                string query = string.Format(QUERY_BEDB_CHANGER, 3, systemName, 1);
+                string query = string.Format(QUERY_BEDB_CHANGER, BEDB_Common.DEVICE_TYPE_CHANGER, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
                 DataTable tabledata = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
                 // Math.Max has no effect here, because Count is never negative. An empty table
                 // simply leaves the changer list empty.
@@ -282,7 +282,7 @@ namespace Alvovio.Diag.Products.BEDB
 
                 // The drive query runs even when the changer step found nothing or failed. Drives
                 // are then stored with no changer link.
-                query = string.Format(QUERY_BEDB_TAPE, 2, systemName, 1);
+                query = string.Format(QUERY_BEDB_TAPE, BEDB_Common.DEVICE_TYPE_DRIVE, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
                 DataTable tabledata1 = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
                 rows = Math.Max(tabledata1.Rows.Count, 0);
                 bool found1 = rows > 0;
