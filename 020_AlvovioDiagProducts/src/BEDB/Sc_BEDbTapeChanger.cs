@@ -262,20 +262,20 @@ namespace Alvovio.Diag.Products.BEDB
                 string systemName = (this._BEDatabase._SystemName ?? string.Empty).Replace("'", "''");
                 // In this call, 3 selects changers and 1 selects the machine row.
                 string query = string.Format(QUERY_BEDB_CHANGER, BEDB_Common.DEVICE_TYPE_CHANGER, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
-                DataTable tabledata = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
+                DataTable changerTable = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
                 // Math.Max has no effect here, because Count is never negative. An empty table
                 // simply leaves the changer list empty.
-                int rows = Math.Max(tabledata.Rows.Count, 0);
-                bool found = rows > 0;
+                int rows = Math.Max(changerTable.Rows.Count, 0);
+                bool changersFound = rows > 0;
                 _TapeArray tapes = new _TapeArray();
                 _ChangerArray chgrs = new _ChangerArray();
-                if (found)
+                if (changersFound)
                 {
                     // If reading any row fails, the rows already added are dropped too. This keeps
                     // the stored changers all-or-nothing.
-                    if (GetChangerData(BrileRoDb, tabledata, chgrs) == false)
+                    if (GetChangerData(BrileRoDb, changerTable, chgrs) == false)
                     {
-                        found = false;
+                        changersFound = false;
                         chgrs.Clear();
                     }
                 }
@@ -283,14 +283,14 @@ namespace Alvovio.Diag.Products.BEDB
                 // The drive query runs even when the changer step found nothing or failed. Drives
                 // are then stored with no changer link.
                 query = string.Format(QUERY_BEDB_TAPE, BEDB_Common.DEVICE_TYPE_DRIVE, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
-                DataTable tabledata1 = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
-                rows = Math.Max(tabledata1.Rows.Count, 0);
-                bool found1 = rows > 0;
-                if (found1)
+                DataTable tapeTable = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
+                rows = Math.Max(tapeTable.Rows.Count, 0);
+                bool tapesFound = rows > 0;
+                if (tapesFound)
                 {
-                    if (GetTapeData(BrileRoDb, tabledata1, tapes) == false)
+                    if (GetTapeData(BrileRoDb, tapeTable, tapes) == false)
                     {
-                        found1 = false;
+                        tapesFound = false;
                         tapes.Clear();
                     }
                 }
