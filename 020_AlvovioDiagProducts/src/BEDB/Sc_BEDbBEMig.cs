@@ -887,31 +887,31 @@ namespace Alvovio.Diag.Products.BEDB
                                 else
                                 {
                                     // Each of these calls uses up a counter value even when the
-                                    // value is not used in a name. cntr2 is taken but never placed
+                                    // value is not used in a name. taskDefCounter is taken but never placed
                                     // in a name.
-                                    string cntr1 = mig_getCountForBEName(BENameCountType.NAMETYPE_PolicyCount);
-                                    string cntr2 = mig_getCountForBEName(BENameCountType.NAMETYPE_TaskDefCount);
-                                    string cntr3 = mig_getCountForBEName(BENameCountType.NAMETYPE_JobCount);
+                                    string policyCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_PolicyCount);
+                                    string taskDefCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_TaskDefCount);
+                                    string jobCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_JobCount);
 
                                     //Update Job Name (Policy Name hardcoded to indicate job type)
-                                    newPolicyName = mig_GetBEName(id.sServerName + "." + sJobName, "-Backup " + cntr1, BENameType.NAMEType_Policy).Replace("\\\\", string.Empty);
-                                    newJobName = mig_GetBEName(sJobName, "-Backup Job" + cntr3 + id.sServerName, BENameType.NAMETYPE_JobName);
+                                    newPolicyName = mig_GetBEName(id.sServerName + "." + sJobName, "-Backup " + policyCounter, BENameType.NAMEType_Policy).Replace("\\\\", string.Empty);
+                                    newJobName = mig_GetBEName(sJobName, "-Backup Job" + jobCounter + id.sServerName, BENameType.NAMETYPE_JobName);
 
 
                                     // Need to see if this is a delete or a save
                                     if (sScheduleID != "00000000-0000-0000-0000-000000000000")
                                     {
-                                        Int32 RowCount2 = 0;
+                                        Int32 jobRecordCount = 0;
 
                                         // Counts the records already present for this job. The
                                         // first record gets delete flag 1 and any repeat gets 0,
                                         // so each old job is flagged only once.
                                         foreach (Mig_SplitJobInfoType id2 in mig_SplitJobInfo)
                                         {
-                                            RowCount2 += (id2.sOldJobId == sJobID) ? 1 : 0;
+                                            jobRecordCount += (id2.sOldJobId == sJobID) ? 1 : 0;
                                         }
 
-                                        if (RowCount2 == 0)
+                                        if (jobRecordCount == 0)
                                             mig_SplitJobInfo.Add(new Mig_SplitJobInfoType(sJobID,
                                                                                             sJobName,
                                                                                             newJobName,
@@ -926,14 +926,14 @@ namespace Alvovio.Diag.Products.BEDB
                                     }
                                     else
                                     {
-                                        Int32 RowCount2 = 0;
+                                        Int32 jobRecordCount = 0;
 
                                         foreach (Mig_SplitJobInfoType id2 in mig_SplitJobInfo)
                                         {
-                                            RowCount2 += (id2.sOldJobId == sJobID) ? 1 : 0;
+                                            jobRecordCount += (id2.sOldJobId == sJobID) ? 1 : 0;
                                         }
 
-                                        if (RowCount2 == 0)
+                                        if (jobRecordCount == 0)
                                             mig_SplitJobInfo.Add(new Mig_SplitJobInfoType(sJobID,
                                                                                             sJobName,
                                                                                             newJobName,
