@@ -218,35 +218,35 @@ namespace Alvovio.Diag.Products
             string v_path = SdVersion.TrimVersion(Version, 1);
             new SdProdVar(ShortName, ShortName + ".InPathVersion", SdProdVarTbl.ValueType.String, v_path).Write(Db);
 
-            string pth1 = "";
-            string pth2 = "";
-            string pth3 = "";
-            string pth4 = "";
-            string pth5 = "";
-            string pth6 = "";
+            string installPath = "";
+            string debugPath = "";
+            string dataPath = "";
+            string catalogPath = "";
+            string jobLogsPath = "";
+            string pddePath = "";
             // All six lookups share one try. The first failure leaves that path and every later
             // one as "", and MapDir still runs for each.
             try
             {
                 {
                     DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v_path + @"\Install", "Path", SystemView.Native64On32);
-                    pth1 = di.NativePath;
+                    installPath = di.NativePath;
                 }
                 {
                     DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.Native64On32);
-                    pth2 = di.NativePath;
+                    debugPath = di.NativePath;
                 }
                 {
                     DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.Native64On32);
-                    pth3 = di.NativePath;
+                    dataPath = di.NativePath;
                 }
                 {
                     DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.Native64On32);
-                    pth4 = di.NativePath;
+                    catalogPath = di.NativePath;
                 }
                 {
                     DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.Native64On32);
-                    pth5 = di.NativePath;
+                    jobLogsPath = di.NativePath;
                 }
                 {
                     // Can't seem to find a key for BE so getting the PDDE path instead
@@ -254,7 +254,7 @@ namespace Alvovio.Diag.Products
                     // EtcPath points inside the PDDE tree, so its parent directory is what gets
                     // mapped.
                     string dd = Path.GetDirectoryName(di.NativePath);
-                    pth6 = dd;
+                    pddePath = dd;
                 }
             }
             catch (Exception)
@@ -262,13 +262,13 @@ namespace Alvovio.Diag.Products
             }
             // The install path is mapped twice: natively under BE_RA and in the 32-bit view under
             // the shared BE names that the reports read.
-            MapDir(SystemView.Native, pth1, "BE_RA.Folder.Install");
-            MapDir(SystemView.Backup32, pth1, "BE.Folder.Install");
-            MapDir(SystemView.Backup32, pth2, "BE.Folder.Debug");
-            MapDir(SystemView.Backup32, pth3, "BE.Folder.Data");
-            MapDir(SystemView.Backup32, pth4, "BE.Folder.Catalog");
-            MapDir(SystemView.Backup32, pth5, "BE.Folder.JobLogs");            
-            MapDir(SystemView.Backup32, pth6, "BE.Folder.PDDE");
+            MapDir(SystemView.Native, installPath, "BE_RA.Folder.Install");
+            MapDir(SystemView.Backup32, installPath, "BE.Folder.Install");
+            MapDir(SystemView.Backup32, debugPath, "BE.Folder.Debug");
+            MapDir(SystemView.Backup32, dataPath, "BE.Folder.Data");
+            MapDir(SystemView.Backup32, catalogPath, "BE.Folder.Catalog");
+            MapDir(SystemView.Backup32, jobLogsPath, "BE.Folder.JobLogs");            
+            MapDir(SystemView.Backup32, pddePath, "BE.Folder.PDDE");
         }
 
         /// <summary>
