@@ -129,21 +129,21 @@ namespace Alvovio.Diag.Products
 
                     foreach (var p in B2DPaths)
                     {
-                        var scFolder1 = new ScFile();
+                        var changerCfgFile = new ScFile();
                         // Both files are requested for every folder; ErrorHandling.Nothing keeps a
                         // folder missing one of them from raising an error.
-                        scFolder1.Path = p + @"\Changer.cfg";
-                        scFolder1.SystemView = SystemView.NoWow64Redirect;
-                        scFolder1.ExpandBy = Expand.By.None;
-                        scFolder1.AutoError = ScriptItem.ErrorHandling.Nothing;
-                        collect.Items.Add(scFolder1);
+                        changerCfgFile.Path = p + @"\Changer.cfg";
+                        changerCfgFile.SystemView = SystemView.NoWow64Redirect;
+                        changerCfgFile.ExpandBy = Expand.By.None;
+                        changerCfgFile.AutoError = ScriptItem.ErrorHandling.Nothing;
+                        collect.Items.Add(changerCfgFile);
 
-                        var scFolder2 = new ScFile();
-                        scFolder2.Path = p + @"\Folder.cfg";
-                        scFolder2.SystemView = SystemView.NoWow64Redirect;
-                        scFolder2.ExpandBy = Expand.By.None;
-                        scFolder2.AutoError = ScriptItem.ErrorHandling.Nothing;
-                        collect.Items.Add(scFolder2);
+                        var folderCfgFile = new ScFile();
+                        folderCfgFile.Path = p + @"\Folder.cfg";
+                        folderCfgFile.SystemView = SystemView.NoWow64Redirect;
+                        folderCfgFile.ExpandBy = Expand.By.None;
+                        folderCfgFile.AutoError = ScriptItem.ErrorHandling.Nothing;
+                        collect.Items.Add(folderCfgFile);
                     }
 
                     collect.DirectCmd(new ObjectName(), this.Name, null);
