@@ -144,7 +144,7 @@ namespace Alvovio.Diag.Framework
         {
             SdVersion EVVersion = null;
 
-            var ummQry = string.Empty;
+            var indexRootPathQuery = string.Empty;
             // If EV is not installed, EVVersion stays null and the older single-service query is
             // used.
             if(SdProd.IsInstalled(Db, "EV"))
@@ -154,7 +154,7 @@ namespace Alvovio.Diag.Framework
             // location column; DISTINCT removes duplicates from the join.
             if(EVVersion != null && SdVersion.IsResultGreaterThanOrEqual(EVVersion.CompareTo("10")))
             {
-                ummQry = string.Format("Select Distinct\r\n" +
+                indexRootPathQuery = string.Format("Select Distinct\r\n" +
                                        "    dbo_IndexRootPathEntry.IndexRootPath as Path, \r\n" +
                                        "    CASE When Cast(dbo_IndexRootPathEntry.IndexRootPathStatus As Integet) =0 Then 'Open'\r\n" +
                                        "    ELSE  'Close'\r\n" +
@@ -169,7 +169,7 @@ namespace Alvovio.Diag.Framework
             else
             {
                 // The subquery expects a single indexing service for the computer.
-                ummQry = string.Format("SELECT IndexRootPath as Path, \r\n" +
+                indexRootPathQuery = string.Format("SELECT IndexRootPath as Path, \r\n" +
                                        "    CASE When Cast(IndexRootPathStatus As Integet) =0 Then 'Open'\r\n" +
                                        "    ELSE  'Close'\r\n" +
                                        "    END as 'Index Status',\r\n" +
@@ -183,7 +183,7 @@ namespace Alvovio.Diag.Framework
             //Index info
             var tableSql = new TableSql();
             // The query text is stored on the TableSql block rather than run here.
-            tableSql.SqlStr = ummQry;
+            tableSql.SqlStr = indexRootPathQuery;
             tableSql.DisplayHeaders = true;
 
             // A single bordered cell holds the nested table so it spans the one-column main table.
