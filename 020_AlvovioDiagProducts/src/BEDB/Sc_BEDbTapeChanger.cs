@@ -262,7 +262,7 @@ namespace Alvovio.Diag.Products.BEDB
                 string systemName = (this._BEDatabase._SystemName ?? string.Empty).Replace("'", "''");
                 // In this call, 3 selects changers and 1 selects the machine row.
                 string query = string.Format(QUERY_BEDB_CHANGER, BEDB_Common.DEVICE_TYPE_CHANGER, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
-                DataTable changerTable = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
+                DataTable changerTable = Sql.ExecuteRows(this._BEDatabase, query, DbException.Throw.Yes);
                 // Math.Max has no effect here, because Count is never negative. An empty table
                 // simply leaves the changer list empty.
                 int rows = Math.Max(changerTable.Rows.Count, 0);
@@ -283,7 +283,7 @@ namespace Alvovio.Diag.Products.BEDB
                 // The drive query runs even when the changer step found nothing or failed. Drives
                 // are then stored with no changer link.
                 query = string.Format(QUERY_BEDB_TAPE, BEDB_Common.DEVICE_TYPE_DRIVE, systemName, BEDB_Common.DEVICE_TYPE_MACHINE);
-                DataTable tapeTable = Sql.ExecuteRows((CommonDb)this._BEDatabase, query, DbException.Throw.Yes);
+                DataTable tapeTable = Sql.ExecuteRows(this._BEDatabase, query, DbException.Throw.Yes);
                 rows = Math.Max(tapeTable.Rows.Count, 0);
                 bool tapesFound = rows > 0;
                 if (tapesFound)
