@@ -12,7 +12,7 @@ namespace Alvovio.Diag.Framework
         {
             // Policy type '12' selects the desktop policies; a count of zero or less adds no
             // section at all.
-            int DsktPolCount = Sql.ExecuteScalar<int>((CommonDb)base.Db, "Select count(*) from dbo_PolicyEntry where potype = '12' ");
+            int DsktPolCount = Sql.ExecuteScalar<int>(base.Db, "Select count(*) from dbo_PolicyEntry where potype = '12' ");
             if (DsktPolCount <= 0)
             {
                 return;

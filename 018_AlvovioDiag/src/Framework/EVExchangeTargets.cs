@@ -67,7 +67,7 @@ namespace Alvovio.Diag.Framework
         {
             // The third column is selected but never read; the version cell is always filled with
             // "N/A".
-            DataTable exchRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT DomainName, GCOverride, 'N/A' FROM dbo_Organization", DbException.Throw.Exception);
+            DataTable exchRows = Sql.ExecuteRows(base.Db, "SELECT DomainName, GCOverride, 'N/A' FROM dbo_Organization", DbException.Throw.Exception);
             if (exchRows != null && exchRows.Rows.Count > 0)
             {
                 foreach (DataRow rowObj in exchRows.Rows)
@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Framework
                 }
             }
 
-            DataTable ExchServerRows = Sql.ExecuteRows((CommonDb)base.Db, "SELECT ExchangeComputer, ExchangeServerGCOverride, ExchServerVersion FROM dbo_ExchangeServerEntry", DbException.Throw.Exception);
+            DataTable ExchServerRows = Sql.ExecuteRows(base.Db, "SELECT ExchangeComputer, ExchangeServerGCOverride, ExchServerVersion FROM dbo_ExchangeServerEntry", DbException.Throw.Exception);
             if (ExchServerRows != null && ExchServerRows.Rows.Count > 0)
             {
                 // get product detials;
@@ -183,7 +183,7 @@ namespace Alvovio.Diag.Framework
 
         void AddPublicFolderTbl(System.Windows.Documents.Table MainTable)
         {
-            DataTable PublicFolderEntry = Sql.ExecuteRows((CommonDb)base.Db, "SELECT PublicFolderTargetEntryId, RootPublicFolderPath FROM dbo_PublicFolderTarget", DbException.Throw.Exception);
+            DataTable PublicFolderEntry = Sql.ExecuteRows(base.Db, "SELECT PublicFolderTargetEntryId, RootPublicFolderPath FROM dbo_PublicFolderTarget", DbException.Throw.Exception);
             if (PublicFolderEntry != null && PublicFolderEntry.Rows.Count > 0)
             {
                 foreach (DataRow rowObj in PublicFolderEntry.Rows)
@@ -204,7 +204,7 @@ namespace Alvovio.Diag.Framework
 
         void AddJournalingTargetTbl(System.Windows.Documents.Table MainTable)
         {
-            DataTable Journaling = Sql.ExecuteRows((CommonDb)base.Db, "SELECT JournalingTargetEntryId, ExchangeMailboxEntryId, ArchiveEnabled FROM dbo_JournalingTarget", DbException.Throw.Exception);
+            DataTable Journaling = Sql.ExecuteRows(base.Db, "SELECT JournalingTargetEntryId, ExchangeMailboxEntryId, ArchiveEnabled FROM dbo_JournalingTarget", DbException.Throw.Exception);
 
             if (Journaling != null && Journaling.Rows.Count > 0)
             {
@@ -222,7 +222,7 @@ namespace Alvovio.Diag.Framework
                     string Name = rowObj["JournalingTargetEntryId"].ToString();
                     // Quotes are doubled so the id stays a single SQL string literal.
                     string stmt = string.Format("SELECT * FROM dbo_ExchangeMailboxEntry where ExchangeMailboxEntryId = '{0}'", rowObj["ExchangeMailboxEntryId"].ToString().Replace("'", "''"));
-                    DataTable Mailbox = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.Exception);
+                    DataTable Mailbox = Sql.ExecuteRows(base.Db, stmt, DbException.Throw.Exception);
                     if (Mailbox != null && Mailbox.Rows.Count > 0)
                     {
                         // The target id is shown only when no matching mailbox row is found;

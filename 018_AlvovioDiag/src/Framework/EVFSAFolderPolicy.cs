@@ -16,7 +16,7 @@ namespace Alvovio.Diag.Framework
         {
             // The same policy type '0' as the volume policy section is used, so both sections have
             // one table per such row.
-            DataTable folderPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
+            DataTable folderPolicies = Sql.ExecuteRows(base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
 
             if (folderPolicies == null || folderPolicies.Rows.Count <= 0)
             {
@@ -52,7 +52,7 @@ namespace Alvovio.Diag.Framework
 
                 // When no target value is stored, an empty id is used, so the targets table is
                 // simply empty.
-                string Entryid = Sql.ExecuteScalar<string>((CommonDb)base.Db, string.Format("SELECT Value from SdKeyValueTbl where Product = 'EV' and LookupName ='{0}' and Key = 'Target' ", key));
+                string Entryid = Sql.ExecuteScalar<string>(base.Db, string.Format("SELECT Value from SdKeyValueTbl where Product = 'EV' and LookupName ='{0}' and Key = 'Target' ", key));
                 // Joins folder, volume and server so each target shows server, share, volume and
                 // folder path; quotes are doubled so the id stays one literal.
                 string stmt = string.Format("SELECT FS.DnsName, FS.UncName, FSV.VolumeName, FSF.FolderPath FROM dbo_FileServerFolderEntry FSF JOIN dbo_FileServerVolumeEntry FSV on FSF.VolumeEntryId = FSV.VolumeEntryId " +

@@ -49,7 +49,7 @@ namespace Alvovio.Diag.Framework
                 string stmt = string.Format("SELECT FS.DnsName,  FSV.VolumeName, FS.FileServerType, FS.IsUsePassThroughRead,  FS.PassThroughDiskCacheLocation, FS.BackupMode, FS.Archive, FSV.Archive as VolArchive from dbo_FileServerVolumeEntry FSV JOIN dbo_FileServerEntry FS on FSV.FileServerEntryId = FS.FileServerEntryId ");
                 // NoThrow here, and no rows ends the section with nothing added and no alerts
                 // written.
-                DataTable volsnapTable = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.No);
+                DataTable volsnapTable = Sql.ExecuteRows(base.Db, stmt, DbException.Throw.No);
                 if (volsnapTable == null || volsnapTable.Rows.Count <= 0)
                 {
                     return;

@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
     {
         public override void CreateDoc()
         {
-            DataTable VolumePolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
+            DataTable VolumePolicies = Sql.ExecuteRows(base.Db, "Select * from dbo_PolicyEntry where potype = '0' ", DbException.Throw.Exception);
 
             if (VolumePolicies == null || VolumePolicies.Rows.Count <= 0)
             {
@@ -47,7 +47,7 @@ namespace Alvovio.Diag.Framework
                 key = "FSAVolumnPolicyTargets" + index;
                 // The stored target id comes from the collected key values for this policy
                 // position; when it is missing an empty id is used and no volumes match.
-                string VolumeEntryId = Sql.ExecuteScalar<string>((CommonDb)base.Db, string.Format("SELECT Value from SdKeyValueTbl where Product = 'EV' and LookupName ='{0}' and Key = 'Target' ", key));
+                string VolumeEntryId = Sql.ExecuteScalar<string>(base.Db, string.Format("SELECT Value from SdKeyValueTbl where Product = 'EV' and LookupName ='{0}' and Key = 'Target' ", key));
                 // Quotes are doubled so the id stays a single SQL string literal.
                 string stmt = string.Format("SELECT FS.DnsName, FS.UncName, FSV.VolumeName from dbo_FileServerVolumeEntry FSV JOIN dbo_FileServerEntry FS on FSV.FileServerEntryId = FS.FileServerEntryId where VolumePolicyEntryId = '{0}'", (VolumeEntryId ?? "").Replace("'", "''"));
                 policyTable.RowGroups[0].Rows.Add(EVFlowDocUtils.EVSqlTableRow(stmt, 3));

@@ -14,7 +14,7 @@ namespace Alvovio.Diag.Framework
     {
         public override void CreateDoc()
         {
-            DataTable SPPolicies = Sql.ExecuteRows((CommonDb)base.Db, "Select *  from dbo_PolicyEntry where potype = '2' ", DbException.Throw.Exception);
+            DataTable SPPolicies = Sql.ExecuteRows(base.Db, "Select *  from dbo_PolicyEntry where potype = '2' ", DbException.Throw.Exception);
 
             if (SPPolicies == null || SPPolicies.Rows.Count <= 0)
             {
@@ -56,7 +56,7 @@ namespace Alvovio.Diag.Framework
 
                 // Rules if any
                 string stmt = string.Format("SELECT rowid, * from dbo_SpPolicyRulesEntry where poPolicyEntryId = '{0}'  and ruEnabled = '1' order by ruRanking ", row[0].ToString().Replace("'", "''"));
-                DataTable Spinfo = Sql.ExecuteRows((CommonDb)base.Db, stmt, DbException.Throw.Exception);
+                DataTable Spinfo = Sql.ExecuteRows(base.Db, stmt, DbException.Throw.Exception);
                 if (Spinfo != null && Spinfo.Rows.Count > 0)
                 {
                     string datakey ="";
