@@ -90,7 +90,7 @@ namespace Alvovio.Diag.Products
                 RegValueCheckBox realTime = DebugModel.MSMSEDebugLoggingModel.RegValue_RealTime as RegValueCheckBox;
                 if (realTime != null)
                 {
-                    return ((RegValueCheckBox)realTime).Value == realTime.CheckedValue;      
+                    return realTime.Value == realTime.CheckedValue;      
                 }
                 else
                 {
@@ -104,7 +104,7 @@ namespace Alvovio.Diag.Products
                 RegValueCheckBox realTime = DebugModel.MSMSEDebugLoggingModel.RegValue_RealTime as RegValueCheckBox;
                 if (realTime != null)
                 {
-                   ((RegValueCheckBox)realTime).Value = value ? realTime.CheckedValue : realTime.UncheckedValue;
+                   realTime.Value = value ? realTime.CheckedValue : realTime.UncheckedValue;
                 }
             }
         }
