@@ -526,9 +526,7 @@ namespace Alvovio.Diag.Products
 
         internal bool ADTrustedDelegation()
         {
-            bool bResults = false;
-
-            return bResults;
+            return false;
         }
 
         /// <summary>
