@@ -43,9 +43,7 @@ namespace Alvovio.Diag.Products
             {
                 // The created object is not stored; the returned list is always empty.
                 new Alvovio.Diag.Framework.ObjectName(this, "EMM");
-                List<Alvovio.Diag.Framework.RptKb> kbList = new List<Alvovio.Diag.Framework.RptKb>();
-
-                return kbList;
+                return new List<Alvovio.Diag.Framework.RptKb>();
             }
         }
 
