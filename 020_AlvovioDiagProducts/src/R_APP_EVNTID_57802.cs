@@ -526,9 +526,7 @@ namespace Alvovio.Diag.Products
 
         internal bool ADTrustedDelegation()
         {
-            bool bResults = false;
-
-            return bResults;
+            return false;
         }
 
         /// <summary>
@@ -569,7 +567,7 @@ namespace Alvovio.Diag.Products
                     }
                     catch (Exception pEx)
                     {
-                        this.Log(new CmdLogEntry(new ObjectName((object)this), SdCmdLogTbl.EntryType.InfoException, pEx.StackTrace));
+                        this.Log(new CmdLogEntry(new ObjectName(this), SdCmdLogTbl.EntryType.InfoException, pEx.StackTrace));
                         bResults = false;
                         ResultsBuilder = string.Empty;
                     }

@@ -713,7 +713,7 @@ namespace Alvovio.Diag.Products.BEDB
                     CurrDBScriptName = id[1].ToString();
 
                     // For each script check if split is needed
-                    if (IsScriptWithDistrResSplitNeeded(CurrDBScriptID) == true)
+                    if (IsScriptWithDistrResSplitNeeded(CurrDBScriptID))
                         mig_SplitAScriptWithDistRes(CurrDBScriptID);
                 }
             }
@@ -887,31 +887,31 @@ namespace Alvovio.Diag.Products.BEDB
                                 else
                                 {
                                     // Each of these calls uses up a counter value even when the
-                                    // value is not used in a name. cntr2 is taken but never placed
+                                    // value is not used in a name. taskDefCounter is taken but never placed
                                     // in a name.
-                                    string cntr1 = mig_getCountForBEName(BENameCountType.NAMETYPE_PolicyCount);
-                                    string cntr2 = mig_getCountForBEName(BENameCountType.NAMETYPE_TaskDefCount);
-                                    string cntr3 = mig_getCountForBEName(BENameCountType.NAMETYPE_JobCount);
+                                    string policyCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_PolicyCount);
+                                    string taskDefCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_TaskDefCount);
+                                    string jobCounter = mig_getCountForBEName(BENameCountType.NAMETYPE_JobCount);
 
                                     //Update Job Name (Policy Name hardcoded to indicate job type)
-                                    newPolicyName = mig_GetBEName(id.sServerName + "." + sJobName, "-Backup " + cntr1, BENameType.NAMEType_Policy).Replace("\\\\", string.Empty);
-                                    newJobName = mig_GetBEName(sJobName, "-Backup Job" + cntr3 + id.sServerName, BENameType.NAMETYPE_JobName);
+                                    newPolicyName = mig_GetBEName(id.sServerName + "." + sJobName, "-Backup " + policyCounter, BENameType.NAMEType_Policy).Replace("\\\\", string.Empty);
+                                    newJobName = mig_GetBEName(sJobName, "-Backup Job" + jobCounter + id.sServerName, BENameType.NAMETYPE_JobName);
 
 
                                     // Need to see if this is a delete or a save
                                     if (sScheduleID != "00000000-0000-0000-0000-000000000000")
                                     {
-                                        Int32 RowCount2 = 0;
+                                        Int32 jobRecordCount = 0;
 
                                         // Counts the records already present for this job. The
                                         // first record gets delete flag 1 and any repeat gets 0,
                                         // so each old job is flagged only once.
                                         foreach (Mig_SplitJobInfoType id2 in mig_SplitJobInfo)
                                         {
-                                            RowCount2 += (id2.sOldJobId == sJobID) ? 1 : 0;
+                                            jobRecordCount += (id2.sOldJobId == sJobID) ? 1 : 0;
                                         }
 
-                                        if (RowCount2 == 0)
+                                        if (jobRecordCount == 0)
                                             mig_SplitJobInfo.Add(new Mig_SplitJobInfoType(sJobID,
                                                                                             sJobName,
                                                                                             newJobName,
@@ -926,14 +926,14 @@ namespace Alvovio.Diag.Products.BEDB
                                     }
                                     else
                                     {
-                                        Int32 RowCount2 = 0;
+                                        Int32 jobRecordCount = 0;
 
                                         foreach (Mig_SplitJobInfoType id2 in mig_SplitJobInfo)
                                         {
-                                            RowCount2 += (id2.sOldJobId == sJobID) ? 1 : 0;
+                                            jobRecordCount += (id2.sOldJobId == sJobID) ? 1 : 0;
                                         }
 
-                                        if (RowCount2 == 0)
+                                        if (jobRecordCount == 0)
                                             mig_SplitJobInfo.Add(new Mig_SplitJobInfoType(sJobID,
                                                                                             sJobName,
                                                                                             newJobName,
@@ -1682,7 +1682,7 @@ namespace Alvovio.Diag.Products.BEDB
                     // if device is not a valid device like openstorage
                     if (deviceID != 0)
                     {
-                        if (deviceType == 5)
+                        if (deviceType == BEDB_Common.DEVICE_TYPE_BACKUP_TO_DISK)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_DeviceFlagsFromDevicebyDevID_FMT, deviceID);
                             iFlags = SqlQueryToInt(tempQuery);
@@ -1710,7 +1710,7 @@ namespace Alvovio.Diag.Products.BEDB
                                 }
                             }
                         }
-                        else if (deviceType == 2)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_DRIVE)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetMediaTypeFromDeviceByDevID_FMT, deviceID);
                             iMType = SqlQueryToInt(tempQuery);
@@ -1720,18 +1720,18 @@ namespace Alvovio.Diag.Products.BEDB
                             else
                                 iStorageType = 2;
                         }
-                        else if (deviceType == 3)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_CHANGER)
                         {
                             //get the count of the device with DeviceType=2 and DeviceParentID=deviceID
                             tempQuery = string.Format(MigQuery.QUERY_CountDevicesbyDeviceType_FMT, 
-                                                        2, deviceID);
+                                                        BEDB_Common.DEVICE_TYPE_DRIVE, deviceID);
                             iDeviceCount = SqlQueryToInt(tempQuery);
 
                             // if the device contains tape device(s)
                             if (iDeviceCount != 0)
                             {
                                 tempQuery = string.Format(MigQuery.QUERY_GetMediaTypeFromDevByTypeDevID_FMT,
-                                                            2, deviceID);
+                                                            BEDB_Common.DEVICE_TYPE_DRIVE, deviceID);
                                 iMType = SqlQueryToInt(tempQuery);
 
                                 if (iMType == 10)
@@ -1740,7 +1740,7 @@ namespace Alvovio.Diag.Products.BEDB
                                     iStorageType = 2;
                             }
                         }
-                        else if (deviceType == 6)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_DEVICE_POOL)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetDriveTypeFromDevByDevID_FMT, deviceID);
                             iDTType = SqlQueryToInt(tempQuery);
@@ -1753,7 +1753,7 @@ namespace Alvovio.Diag.Products.BEDB
                            else if (iDTType == 8)
                                iStorageType = 2;
                         }
-                        else if (deviceType == 1)
+                        else if (deviceType == BEDB_Common.DEVICE_TYPE_MACHINE)
                         {
                             tempQuery = string.Format(MigQuery.QUERY_GetDeviceFlagsFromDevbyDevID_FMT, deviceID);
                             iFlags = SqlQueryToInt(tempQuery);
