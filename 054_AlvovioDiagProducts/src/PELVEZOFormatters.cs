@@ -1,5 +1,5 @@
 /*
- * Module Name: PELVEZO.cs
+ * Module Name: PELVEZOFormatters.cs
  * Module Description: Alvovio Diagnostic Engine plug-in DLL source code, supporting HSD and logging.
  */
 
