@@ -96,17 +96,17 @@ namespace Alvovio.Diag.Tables
                         break;
                 }
             }
-            foreach (SdString.StrVar var2 in list)
+            foreach (SdString.StrVar strVar in list)
             {
                 // All-or-nothing. For "%A%\%B%" with A resolved and B not, the result is an empty
                 // string, not a partly expanded path.
-                if (string.IsNullOrEmpty(var2.Value))
+                if (string.IsNullOrEmpty(strVar.Value))
                 {
                     return string.Empty;
                 }
                 // Replace substitutes every occurrence of the placeholder, so a variable that
                 // appears twice is expanded in both places.
-                str = str.Replace(var2.VarInStr, var2.Value);
+                str = str.Replace(strVar.VarInStr, strVar.Value);
             }
             return str;
         }
@@ -181,9 +181,9 @@ namespace Alvovio.Diag.Tables
             // Text with no placeholder becomes a single entry holding the literal text.
             if (list.Count == 0)
             {
-                List<PathMap> list2 = new List<PathMap>();
-                list2.Add(new PathMap(strValue, null));
-                return list2;
+                List<PathMap> literal = new List<PathMap>();
+                literal.Add(new PathMap(strValue, null));
+                return literal;
             }
             // Only the first placeholder is expanded into many values; any others in the string
             // stay as literal text.
@@ -191,25 +191,25 @@ namespace Alvovio.Diag.Tables
             // The Like "Var.%" pattern selects every product variable under the prefix. For Var
             // "Paths" it matches "Paths.Data" and "Paths.Logs", each of which becomes a PathMap.
             ICollection<SdProdVar> collection = SdProdVar.LookupList(db, new SqlWhere().And<string>(SdProdVarTbl.LookupName, SqlWhere.Operator.Like, var.Var + ".%"));
-            List<PathMap> list3 = new List<PathMap>();
-            foreach (SdProdVar var2 in collection)
+            List<PathMap> maps = new List<PathMap>();
+            foreach (SdProdVar prodVar in collection)
             {
                 string varName = null;
                 // The prefix is checked again, ignoring case, before the suffix is cut off. A row
                 // that fails this check is still added, but with a null name.
-                if ((var2.LookupName ?? "").StartsWith(var.Var + ".", StringComparison.InvariantCultureIgnoreCase))
+                if ((prodVar.LookupName ?? "").StartsWith(var.Var + ".", StringComparison.InvariantCultureIgnoreCase))
                 {
                     // The suffix follows the dot. "Paths.Data" gives "Data", because the cut is at
                     // Length + 1 = 6.
-                    varName = var2.LookupName.Substring(var.Var.Length + 1);
+                    varName = prodVar.LookupName.Substring(var.Var.Length + 1);
                 }
-                string str2 = strValue.Replace(var.VarInStr, var2.Value);
-                if (!string.IsNullOrEmpty(str2))
+                string expanded = strValue.Replace(var.VarInStr, prodVar.Value);
+                if (!string.IsNullOrEmpty(expanded))
                 {
-                    list3.Add(new PathMap(str2, varName));
+                    maps.Add(new PathMap(expanded, varName));
                 }
             }
-            return list3;
+            return maps;
         }
 
         /// <summary>
@@ -253,13 +253,13 @@ namespace Alvovio.Diag.Tables
             List<SdString.StrVar> list = SdString.StrVarList(strValue, delimStart, delimEnd);
             if (list.Count == 0)
             {
-                List<PathMap> list2 = new List<PathMap>();
-                list2.Add(new PathMap(strValue, null));
-                return list2;
+                List<PathMap> literal = new List<PathMap>();
+                literal.Add(new PathMap(strValue, null));
+                return literal;
             }
             SdString.StrVar var = list[0];
             ICollection<FsRegMap> collection = FsRegMap.LookupList(db, new SqlWhere().And<string>(FsRegMapTbl.Name, SqlWhere.Operator.Like, var.Var + ".%"));
-            List<PathMap> list3 = new List<PathMap>();
+            List<PathMap> maps = new List<PathMap>();
             foreach (FsRegMap map in collection)
             {
                 string varName = null;
@@ -273,10 +273,10 @@ namespace Alvovio.Diag.Tables
                 // Maps whose path resolves to empty are skipped rather than failing the whole set.
                 if (!string.IsNullOrEmpty(path))
                 {
-                    list3.Add(new PathMap(strValue.Replace(list[0].VarInStr, path), varName));
+                    maps.Add(new PathMap(strValue.Replace(list[0].VarInStr, path), varName));
                 }
             }
-            return list3;
+            return maps;
         }
     }
 }
