@@ -312,10 +312,10 @@ namespace Alvovio.Diag.Products
 
         public override bool Equals(DebugModel obj)
         {
-            MSMSEDebugModel obj1 = obj as MSMSEDebugModel;
-            return obj1 != null &&
-                MSMSEPerfmonModel.Equals(obj1.MSMSEPerfmonModel) &&
-                MSMSEDebugLoggingModel.Equals(obj1.MSMSEDebugLoggingModel);
+            MSMSEDebugModel other = obj as MSMSEDebugModel;
+            return other != null &&
+                MSMSEPerfmonModel.Equals(other.MSMSEPerfmonModel) &&
+                MSMSEDebugLoggingModel.Equals(other.MSMSEDebugLoggingModel);
         }
 
         public override DebugModel Clone()
