@@ -240,10 +240,10 @@ namespace Alvovio.Diag.Products
 
             // Membership in either group is enough to pass; both are checked so the rule stays
             // symmetric.
-            bool ret1 = CheckCurrentUserGroups(UserGroups, PELVEZOAdminsGroup);
-            bool ret2 = CheckCurrentUserGroups(UserGroups, PELVEZOViewersGroup);
+            bool inAdminsGroup = CheckCurrentUserGroups(UserGroups, PELVEZOAdminsGroup);
+            bool inViewersGroup = CheckCurrentUserGroups(UserGroups, PELVEZOViewersGroup);
 
-            if (ret1 || ret2)
+            if (inAdminsGroup || inViewersGroup)
             {
                 statusStr = "Passed_LT";
             }
