@@ -167,18 +167,18 @@ namespace Alvovio.Diag.Framework.PsDoc
         {
             for (Int32 i = 0; i < row1.Length; i++)
             {
-                var temp1 = row1[i];
-                var temp2 = row2[i];
+                var value1 = row1[i];
+                var value2 = row2[i];
 
-                if (temp1 == null && temp2 == null)
+                if (value1 == null && value2 == null)
                     continue;
 
-                if (temp1 == null || temp2 == null)
+                if (value1 == null || value2 == null)
                     return false;
 
-                var tempType1 = temp1.GetType();
+                var tempType1 = value1.GetType();
 
-                if (!temp1.Equals(temp2))
+                if (!value1.Equals(value2))
                     return false;
             }
 
