@@ -176,8 +176,6 @@ namespace Alvovio.Diag.Framework.PsDoc
                 if (value1 == null || value2 == null)
                     return false;
 
-                var tempType1 = value1.GetType();
-
                 if (!value1.Equals(value2))
                     return false;
             }
