@@ -349,7 +349,7 @@ namespace Alvovio.Diag.Products
             // failures are swallowed, so a missing UI assembly does not stop the scan.
             List<CategoryType> categoryList = new List<CategoryType>(categories);
             bool bBasicCategory = categoryList.Contains(CategoryType.Basic);
-            if (bBasicCategory == true)
+            if (bBasicCategory)
             {
                 switch (dotNet)
                 {
