@@ -172,7 +172,7 @@ namespace Alvovio.Diag.Products
                     case VersionStatus.Unknown:
                         // When ReportUnrecognizedVersions is false, a version missing from the
                         // table is shown as "not latest" instead of "unknown".
-                        if (ReportUnrecognizedVersions == true)
+                        if (ReportUnrecognizedVersions)
                             title = BuildLT("Title_Unknown", LatestVersionStatus.InstalledName);
                         else
                             title = BuildLT("Title_NotLatest", LatestVersionStatus.InstalledName);
