@@ -15,7 +15,7 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public static void DisplayFileColumns(Framework.Sql sql, Framework.Field onField, bool isProtected = false)
         {
-            if (isProtected == false)
+            if (!isProtected)
                 sql.AddFields(FsFileVersion.CompanyName_LTH, FsFileVersion.ProductName_LTH, FsFileVersion.ProductVersion_LTH, FsFileVersion.FileVersion_LTH,
                               FsFileVersion.FileDescription_LTH, FsDirectories.Path_LTH, Filename_LTH);
             else

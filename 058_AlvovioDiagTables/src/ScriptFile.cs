@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Tables
             this.Level = level;
             this.Description = description;
             this.ProgressWeight = weight;
-            if (ToRun == true)
+            if (ToRun)
                 this.Status = SdProdScanTbl.StatusType.ToRun;
         }
 
