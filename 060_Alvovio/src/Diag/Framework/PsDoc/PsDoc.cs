@@ -149,14 +149,14 @@ namespace Alvovio.Diag.Framework.PsDoc
                 foundMatch = false;
                 foreach (object[] row in FixedRows)
                 {
-                    if (AreEqual(item, row) == true)
+                    if (AreEqual(item, row))
                     {
                         foundMatch = true;
                         break;
                     }
                 }
 
-                if (foundMatch != true)
+                if (!foundMatch)
                     itemsToMerge.Add(item);
             }
 
