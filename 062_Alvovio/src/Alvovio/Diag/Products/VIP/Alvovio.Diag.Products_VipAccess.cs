@@ -117,7 +117,7 @@ namespace Alvovio.Diag.Products
                 {
                     _installed_path = regKey.GetStringValue("InstalledPath", "");
 
-                    if (string.IsNullOrEmpty(_installed_path) == false)
+                    if (!string.IsNullOrEmpty(_installed_path))
                     {
                         // Stored paths may be quoted because of spaces, and the quotes must go
                         // before Directory.Exists and Path.Combine.
