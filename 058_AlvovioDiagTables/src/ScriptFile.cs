@@ -95,7 +95,7 @@ namespace Alvovio.Diag.Tables
 
         /// <summary>
         /// Writes the script if no row matches its resource file and name; otherwise only a row
-        /// whose status is 0 or Canceled is set back to ToRun.
+        /// whose status is NotRun or Canceled is set back to ToRun.
         /// </summary>
         public void Enable(Db db, string forProduct, ProdScan.CategoryType forScan)
         {
@@ -116,7 +116,7 @@ namespace Alvovio.Diag.Tables
             }
             else
             {
-                if (file.Status == 0 || file.Status == SdProdScanTbl.StatusType.Canceled)
+                if (file.Status == SdProdScanTbl.StatusType.NotRun || file.Status == SdProdScanTbl.StatusType.Canceled)
                 {
                     file.UpdateStatus(db, SdProdScanTbl.StatusType.ToRun);
                 }
