@@ -124,8 +124,7 @@ namespace Alvovio.Diag.Products
 
             RunAdditionalReports();
 
-            SdCmdTbl.Status runStatus = base.Run();
-            return runStatus;
+            return base.Run();
         }
 
         private void ChkExchange()
