@@ -155,8 +155,7 @@ namespace Alvovio.Diag.Tables
 
         public static List<EPClientManager> LookupAll(Framework.Db db)
         {
-            List<EPClientManager> result = new List<EPClientManager>(LookupList(db));
-            return result;
+            return new List<EPClientManager>(LookupList(db));
         }
 
         /// <summary>

@@ -58,8 +58,7 @@ namespace Alvovio.Diag.Tables
     {
       // Empty entries are dropped, so "1;;2;" gives ["1","2"], and an empty Value gives an empty
       // array.
-      var values = Value.Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
-      return values;
+      return Value.Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
     }
 
     /// <summary>
@@ -72,8 +71,7 @@ namespace Alvovio.Diag.Tables
       // "8080;443" gives 8080. An empty or all-semicolon Value leaves no entries, so values[0]
       // throws; non-numeric text makes int.Parse throw.
       var values = Value.Split(new[] {';'}, System.StringSplitOptions.RemoveEmptyEntries);
-      var result = int.Parse(values[0]);
-      return result;
+      return int.Parse(values[0]);
     }
   }
 
