@@ -26,8 +26,7 @@ namespace Alvovio.Help
             // The DLL is looked up in the execution directory, not on the system search path.
             var path = System.IO.Path.Combine(executionDir, dllName);
 
-            var dbFactory = ObjectFactory.CreateFromFile<IDbFactory>(path, typeName);
-            return dbFactory;
+            return ObjectFactory.CreateFromFile<IDbFactory>(path, typeName);
         }
     }
 }

@@ -262,8 +262,7 @@ namespace Alvovio.Help.DC
     string[] args = base_instance.UnquoteCommandLine( rawcmdline);
     // Built through the runtime type of the instance line so any subclass parsing is kept. This
     // needs a constructor taking a string array.
-    var cmdline = Activator.CreateInstance( base_instance.GetType(), new object[] { args}) as CmdLine;
-    return cmdline;
+    return Activator.CreateInstance( base_instance.GetType(), new object[] { args}) as CmdLine;
     }
 
 
