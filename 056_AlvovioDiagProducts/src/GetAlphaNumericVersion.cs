@@ -53,10 +53,10 @@ namespace Alvovio.Diag.Products
 			Sql selectSFDCVersion = new Sql(Db, "SdProdVersionTbl");
 			selectSFDCVersion.AddField(SdProdVersionTbl.SfdcVersion);
 
-			SqlWhere where2 = new SqlWhere();
-			where2.And(SdProdVersionTbl.ShortName, SqlWhere.Operator.Equals, ProductShortName);
-			where2.And(SdProdVersionTbl.Version, SqlWhere.Operator.Equals, alphaNumericValue);
-			selectSFDCVersion.Where = where2;
+			SqlWhere versionWhere = new SqlWhere();
+			versionWhere.And(SdProdVersionTbl.ShortName, SqlWhere.Operator.Equals, ProductShortName);
+			versionWhere.And(SdProdVersionTbl.Version, SqlWhere.Operator.Equals, alphaNumericValue);
+			selectSFDCVersion.Where = versionWhere;
 			try
 			{
 				version = selectSFDCVersion.ExecuteScalar<string>();
