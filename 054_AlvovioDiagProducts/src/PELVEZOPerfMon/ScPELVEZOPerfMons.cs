@@ -31,7 +31,6 @@ namespace Alvovio.Diag.Products.PELVEZOPerfMon
         [SecurityPermission(SecurityAction.Demand, UnmanagedCode = true)]
         public override Tables.SdCmdTbl.Status Run()
         {
-            ScPELVEZOPerfMon stemp = new ScPELVEZOPerfMon();
             // Each command is collected in turn. Only the last successful command's status is
             // returned, so an earlier failure is overwritten by a later success.
             foreach (ScPELVEZOPerfMon c in Commands)
