@@ -115,7 +115,7 @@ namespace Alvovio.Diag.Products
             const string cid = "AntiSpamUpdateTime";
             const string key = "PELVEZO.SPAM.UpdateDateTime";
 
-            DateTime pvtVal = DateTime.MinValue;
+            DateTime updateTime = DateTime.MinValue;
             try
             {
                 ScriptItem scItem;
@@ -132,9 +132,9 @@ namespace Alvovio.Diag.Products
                         // Takes the UTC clock fields, relabels them as Local time, then converts
                         // to UTC again, which shifts the value by the local offset once more. For
                         // example, at UTC+2, a stored 12:00 local becomes 10:00 and then 08:00.
-                        pvtVal =
+                        updateTime =
                             new DateTime(dtUniv.Year, dtUniv.Month, dtUniv.Day, dtUniv.Hour, dtUniv.Minute, dtUniv.Second, DateTimeKind.Local);
-                        pvtVal = pvtVal.ToUniversalTime();
+                        updateTime = updateTime.ToUniversalTime();
                     }
                 }
             }
@@ -147,19 +147,19 @@ namespace Alvovio.Diag.Products
 
             // MinValue remains when the item, the registry value, or the read is missing. It is
             // still printed and stored (Ticks 0), only flagged as Warning.
-            if (pvtVal.Equals(DateTime.MinValue))
+            if (updateTime.Equals(DateTime.MinValue))
             {
                 testResult = SdRptTbl.StatusType.Warning;
             }
-            AddTest(new RptTestSingleCol(cid, testResult, LtString.Format("SMSMSESPAM_Last_Update_LT", pvtVal.ToString("G"))));
+            AddTest(new RptTestSingleCol(cid, testResult, LtString.Format("SMSMSESPAM_Last_Update_LT", updateTime.ToString("G"))));
 
             // Ticks are stored so other checks can rebuild the exact DateTime from the setting.
-            new Tables.SdProdSetting(key, pvtVal.Ticks.ToString(), ShortName, SdProdSettingTbl.Type.DateTime).Write(Db);
+            new Tables.SdProdSetting(key, updateTime.Ticks.ToString(), ShortName, SdProdSettingTbl.Type.DateTime).Write(Db);
         }
 
         private bool IsAntiSpamEnabled()
         {
-            bool pvtVal = false;
+            bool isEnabled = false;
             const string cid = "AntiSpamEnabled";
             const string key = "PELVEZO.SPAMEnabled";
             Tables.SdProdSettingTbl.State enabledVal = Tables.SdProdSettingTbl.State.Unknown;
@@ -192,7 +192,7 @@ namespace Alvovio.Diag.Products
                             status = SdRptTbl.StatusType.Informational;
                             result = "PELVEZOPremAntiSpamEnabled_LT";
                             enabledVal = Tables.SdProdSettingTbl.State.Enabled;
-                            pvtVal = true;
+                            isEnabled = true;
                         }
                         else
                         {
@@ -207,7 +207,7 @@ namespace Alvovio.Diag.Products
             catch (Exception e)
             {
                 e.ReportToAlvovio();
-                pvtVal = false;
+                isEnabled = false;
                 status = SdRptTbl.StatusType.Neutral;
                 result = "PELVEZOPremAntiSpamUnknown_LT";
             }
@@ -217,7 +217,7 @@ namespace Alvovio.Diag.Products
             new Tables.SdProdSetting(key, enabledVal, ShortName).Write(Db);
 
             AddTest(new RptTestSingleCol(cid, status, result));
-            return pvtVal;
+            return isEnabled;
         }
 
         #endregion
