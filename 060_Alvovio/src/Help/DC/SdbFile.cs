@@ -76,7 +76,7 @@ namespace Alvovio.Help.DC
 
     bool CreateNew()
     {
-      bool isv = false;
+      bool created = false;
       try
       {
         // The debug log and settings are set up only after the copy succeeded, so a failed copy
@@ -91,12 +91,12 @@ namespace Alvovio.Help.DC
           Settings.Title = SdFactory.Return<IUiProperties>().Title;
           Settings.Write(this);
 
-          isv = true;
+          created = true;
         }
       }
-      catch(Exception e) { e.ReportTo( ReportException.To.Alvovio); isv = false; }
+      catch(Exception e) { e.ReportTo( ReportException.To.Alvovio); created = false; }
 
-      return isv;
+      return created;
     }
 
     /// <summary>
@@ -105,7 +105,7 @@ namespace Alvovio.Help.DC
     /// </summary>
     bool Create(string sourceFile, string ext)
     {
-      bool isv = false;
+      bool created = false;
       try {
         var copySdbFile = SdFactory.Create<ICopyDatabase>(TC.Local);
         copySdbFile.Source = sourceFile;
@@ -118,11 +118,11 @@ namespace Alvovio.Help.DC
         // The language cache belongs to the previous file and must not serve lookups against the
         // new copy.
         _langdb_cache.Clear();
-        isv = true;
+        created = true;
       }
-      catch(Exception e){ e.ReportTo( ReportException.To.Alvovio); isv = false; }
+      catch(Exception e){ e.ReportTo( ReportException.To.Alvovio); created = false; }
 
-      return isv;
+      return created;
     }
 
     void ChkForDebugMode()
