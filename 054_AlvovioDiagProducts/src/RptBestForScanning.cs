@@ -333,7 +333,7 @@ namespace Alvovio.Diag.Products
             string resultstring = ConCurrentPassFMT;
             string rptstr = string.Empty;
 
-            int exchnageEWSScanThreads = MSEMaxConcurrentConnections();
+            int exchangeEWSScanThreads = MSEMaxConcurrentConnections();
             int pelvezoScanThreads = GetScanThreadsFromRegistry(
                     @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\%PELVEZO.InPathVersion%\Server\Components\NaveCtrl",
                     "ScannerCount", ExpandBy.InPathVersion, SystemView.Native64);
@@ -344,9 +344,9 @@ namespace Alvovio.Diag.Products
 
             // All three values must be positive. The -1 and -2 sentinels, and zeros, produce
             // TestFail instead of a comparison.
-            if (exchnageEWSScanThreads > 0 && pelvezoScanThreads > 0 && vsapiScanThreads > 0)
+            if (exchangeEWSScanThreads > 0 && pelvezoScanThreads > 0 && vsapiScanThreads > 0)
             {
-                if (exchnageEWSScanThreads < pelvezoScanThreads || exchnageEWSScanThreads < vsapiScanThreads)
+                if (exchangeEWSScanThreads < pelvezoScanThreads || exchangeEWSScanThreads < vsapiScanThreads)
                 {
                     throttlingstatus = StatusType.Fail;
                     resultstring = ConCurrentErrorFMT;
@@ -369,7 +369,7 @@ namespace Alvovio.Diag.Products
             // values on TestFail.
             tmulticol.Rows.Add(this.CreateTestRow
                 (StatusType.Info,
-                 LtString.Format("PELVEZO_ConCurrent_Count_FMT_LT", exchnageEWSScanThreads)));
+                 LtString.Format("PELVEZO_ConCurrent_Count_FMT_LT", exchangeEWSScanThreads)));
             tmulticol.Rows.Add(this.CreateTestRow
                 (StatusType.Info,
                  LtString.Format("PELVEZO_Process_Count_FMT_LT", pelvezoScanThreads)));
