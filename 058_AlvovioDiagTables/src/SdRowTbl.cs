@@ -37,12 +37,12 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public static ICollection<SdRow> LookupList(Db db, ObjectName source)
         {
-            Sql adb = new Sql(db, SdRowTbl.ToString());
-            adb.Where.And(SdRowTbl.Source, SqlWhere.Operator.Equal, source.Name);
+            Sql sql = new Sql(db, SdRowTbl.ToString());
+            sql.Where.And(SdRowTbl.Source, SqlWhere.Operator.Equal, source.Name);
             // Sorted by StatusI descending, so the highest status number comes first.
-            adb.AddOrderBy(SdRowTbl.StatusI, Sql.OrderBy.DESC);
+            sql.AddOrderBy(SdRowTbl.StatusI, Sql.OrderBy.DESC);
 
-            return LookupList(adb);
+            return LookupList(sql);
         }
 
         /// <summary>
@@ -51,9 +51,9 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public static void Delete(Db db, ObjectName source)
         {
-            Sql<SdRowTbl> adb = new Sql<SdRowTbl>(db);
-            adb.Where.And(SdRowTbl.Source, SqlWhere.Operator.Equal, source.ToString());
-            adb.Delete();
+            Sql<SdRowTbl> sql = new Sql<SdRowTbl>(db);
+            sql.Where.And(SdRowTbl.Source, SqlWhere.Operator.Equal, source.ToString());
+            sql.Delete();
         }
     }
 
