@@ -42,9 +42,9 @@ namespace Alvovio.Diag.Products
 		/// <returns></returns>
 		public override Alvovio.Diag.Tables.SdCmdTbl.Status Run()
 		{
-			PsReports srr = new PsReports();
-			srr.Load(this.ShortName);
-			srr.SendProactiveServicePing(ReportType, this.ShortName);
+			PsReports reports = new PsReports();
+			reports.Load(this.ShortName);
+			reports.SendProactiveServicePing(ReportType, this.ShortName);
 			Status = SdRptTbl.StatusType.Info;
 			return SdCmdTbl.Status.Completed;
 		}
