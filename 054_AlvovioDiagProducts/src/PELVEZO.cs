@@ -1,348 +1,626 @@
-/*
- * Module Name: PELVEZO.cs
- * Module Description: Alvovio Diagnostic Engine plug-in DLL source code, supporting HSD and logging.
- */
-
 using System;
-using Alvovio.Diag.Framework;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Alvovio.Diag;
+using Alvovio.Diag.Database;
 using Alvovio.Diag.Os;
 using Alvovio.Diag.Tables;
+using Alvovio.Diag.Ui;
+using Alvovio.Diag.Framework;
+using Alvovio.Diag.Framework.Win;
+using Alvovio.Diag.Database.ProdScan;
+using Alvovio.Diag.Products;
+using Alvovio.Help;
+using Alvovio.Help.DC;
+using static Alvovio.Help.UiProperties;
+
+
 
 namespace Alvovio.Diag.Products
 {
-    /// <summary>
-    /// This class formats PELVEZO data for HSD.
-    /// </summary>
-    public abstract class HSDEngine : DataFormatter
+    public class PELVEZO : LicensedProductWrite, Alvovio.Diag.Database.ISfdcProduct
     {
-    }
+        public string SfdcName { get { return _SfdcName; } }
+        internal const string _SfdcName = "Mail Security for Microsoft Exchange";
+        public string SfdcFamily { get { return "Core"; } }
+        public string SfdcFamilyLTID { get { return "SfdcFamilyCore_LT"; } }
 
-    #region PELVEZOSummaryFormat class
-    /// <summary>
-    /// This class formats PELVEZO data for the summary log.
-    /// </summary>
-    public class PELVEZOSummaryFormat : DataFormatter
-    {
-        #region Run
-        /// <summary>
-        /// Gets PELVEZO informations and populates the log table
-        /// </summary>
-        /// <returns>The success/failure of the operation</returns>
-        public override SdCmdTbl.Status Run()
+        public override Alvovio.Help.ProductBrand Brand { get { return ProductBrand.Selsarex; } }
+
+        public const string ProductName = "PELVEZO_LT";
+        public const string ProductShortName = "PELVEZO";
+        public const string PELVEZOClientDisplayUiExt = "PELVEZOClientDisplayUiExt";
+
+        public override string Name { get { return ProductName; } set { } }
+        public override string ShortName { get { return ProductShortName; } set { } }
+        public override ProductType Type { get { return ProductType.Server; } set { } }
+        public override bool IsDisplayed { get { return true; } set { } }
+
+        public override List<string> ProductFileXml
         {
-            SdCmdTbl.Status retVal = SdCmdTbl.Status.Ok;
+            get { return new List<string>() { "PELVEZO.xml" }; }
+        }
+
+
+        public override System.Reflection.Assembly Assembly
+        {
+            get { return System.Reflection.Assembly.GetExecutingAssembly(); }
+        }
+
+        public override ObjectName Source { get { return new ObjectName(this); } set { } }
+
+        /// <summary>
+        /// MajorReleaseVersion is only set by CollectProductInfo. Until a collection has found a
+        /// version of at least three characters, debug logging is reported as unavailable.
+        /// </summary>
+        public override bool HasDebugLogging { get { return IsInstalled && !String.IsNullOrEmpty(MajorReleaseVersion); } }
+        public override bool HasAdvancedDebugOptions { get { return IsInstalled; } }
+        public override DebugModel CurrentDebugSettings
+        {
+            get
+            {
+                DebugModel DebugSettings;
+                DebugSettings = new MSMSEDebugModel();
+                DebugSettings.ReadFromSystem();
+                return DebugSettings;
+            }
+        }
+
+        public override void DisplayUiExt(UiDotNetType dotNet, IEnumerable<CategoryType> scan_categories)
+        {
+            if (dotNet == UiDotNetType.Shell3Pane)
+            {
+                List<CategoryType> categories = new List<CategoryType>(scan_categories);
+                if (categories.Contains(CategoryType.Basic))
+                {
+                    try
+                    {
+                        ScanUiExt.Load("PELVEZOUi3.dll", "Alvovio.Diag.Products.PELVEZODebugUI3", this, scan_categories);
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+
+        }
+        public override IAdvancedDebugOptionsUi CreateAdvancedDebugOptionsUi()
+        {
+            return CreateUi<IAdvancedDebugOptionsUi>("PELVEZOUi3.dll", "Alvovio.Diag.Products.AdvDebugOptsVM");
+        }
+
+        /// <summary>
+        /// This is static, so its value is shared by every instance and holds the last version
+        /// collected.
+        /// </summary>
+        public static string MajorReleaseVersion { get; private set; }
+
+        protected override ICollection<SdProdVersion> RecognizedVersions { get { return PELVEZORecognizedVersions.Versions; } }
+
+        /// <summary>
+        /// The UI handler is hooked up before detection runs, so it is attached even when the
+        /// product is not found.
+        /// </summary>
+        public override void OnInit()
+        {
+            AppUi.Current.DisplayUiExt += new AppUi.DisplayUiExtEventHandler(PELVEZODebugUiExt);
 
             try
             {
-                foreach (ScriptItem item in ScriptItemList.Values)
+                // The service entry is read through the 32-bit registry view. If the key, the
+                // value or the file is missing, Status keeps its default and Version is not set.
+                using (RegKey subKey = RegKey.Open(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\PELVEZO", SystemView.Explicit_32bit))
                 {
-                    // Names not listed are ignored silently. Items are processed in the
-                    // dictionary's enumeration order, and each handler writes its own product
-                    // variable.
-                    switch (item.Name)
+                    string image_path = subKey.GetStringValue("ImagePath", null);
+                    if (image_path != null)
                     {
-                        case "AutoProtectStatus":
-                            AutoProtectStatus(item);
-                            break;
-                        case "AutoProtectState":
-                            AutoProtectState(item);
-                            break;
-                        case "ServiceStartTime":
-                            ServiceStartTime(item);
-                            break;
-                        case "VDDate" :
-                            VDDate(item);
-                            break;
-                        case "VDRevision" :
-                            VDRevision(item);
-                            break;
-                        case "VDLastUpdate" :
-                            VDLastUpdate(item);
-                            break;
-                        case "VDCount" :
-                            VDCount(item);
-                            break;
-                        case "SPAEnabled" :
-                            SPAEnabled(item);
-                            break;
-                        case "SPALastUpdate" :
-                            SPALastUpdate(item);
-                            break;
+                        image_path = Alvovio.Diag.Framework.WinApi.Path.UnquoteSpaces(image_path);
+                        // Paths of three characters or fewer, such as a bare drive root, are not
+                        // treated as an executable.
+                        if (image_path.Length > 3 && File.Exists(image_path))
+                        {
+                            try
+                            {
+                                // The product is marked Installed only after the file version has
+                                // been read. If that read throws, Version is cleared and the
+                                // product is left not installed.
+                                this.Version = System.Diagnostics.FileVersionInfo.GetVersionInfo(image_path).FileVersion;
+                                this.Status = ProductStatus.Installed;
+                                return;
+                            }
+                            catch { this.Version = null; }
+                        }
                     }
                 }
-                // Reached only if every handler returned. An exception from an unguarded handler
-                // (ServiceStartTime, the VD ones, SPA ones) skips the remaining items and returns
-                // Cmd_Error.
-                retVal = SdCmdTbl.Status.Cmd_Success;
+            }
+            catch { }
+        }
+
+        public override void CollectProduct()
+        {
+            new SdProdVar(ShortName, ShortName, SdProdVarTbl.ValueType.Product, "Alvovio Mail Security for Microsoft Exchange").Write(this.Db);
+            DbVar.Set(this.Db, ShortName, "Alvovio Mail Security for Microsoft Exchange", new ObjectName(this));
+            CollectProductInfo();
+            SetRIDs();
+            if (this.IsInstalled)
+            {
+                WriteServerDir();
+                WriteLicenseDir();
+                WriteCmfDir();
+                WriteDebugLogDir();
+                // The summary document is written only for installed products, after the folder
+                // mappings that it may refer to.
+                new FlowDoc("PELVEZOSummary", SdResource.GetString(System.Reflection.Assembly.GetExecutingAssembly(), "Alvovio.Diag.Products.Scripts.INFO_PELVEZO.xaml"), new ObjectName(), SdProd.ProductShortName.PELVEZO.ToString()).Write(this.Db);
+                SetDebugMode();
+            }
+
+            new BrileRoLink(BrileRoLink.Key.AppName, ProductName, ProductShortName + ".0", (int)Brand).Write(Db);
+            new BrileRoLink(BrileRoLink.Key.ProductName, ProductName, ProductShortName + ".0", (int)Brand).Write(Db);
+            new BrileRoLink(BrileRoLink.Key.HelpFile, ProductName, ProductShortName + ".0", (int)Brand).Write(Db);
+        }
+
+        public override void ReadProduct()
+        {
+            SetRIDs();
+            SetDebugMode();
+        }
+
+        /// <summary>
+        /// Versions below 7.0 are reported as not licensable, even when the product is installed.
+        /// </summary>
+        public override bool IsLicensable
+        {
+            get { return IsInstalled && this.InstalledVersion >= new SdVersion(SdVersion.Type.Retail, "7.0"); }
+        }
+
+        public override Dictionary<String, SdVersion> LicenseFeatures
+        {
+            get
+            {
+                return new Dictionary<String, SdVersion>
+                {
+                    { "SAVFMSE Virus Definitions", new SdVersion(SdVersion.Type.Retail, "7.0") },
+                    { "Brightmail AntiSpam Content", new SdVersion(SdVersion.Type.Retail, "1.0") },
+                };
+            }
+        }
+
+        public override List<MeterCount> GetMeterCounts(List<License> licenses)
+        {
+            List<MeterCount> mcs = new List<MeterCount>();
+
+            // With no license rows at all, a single NotLicensed entry is returned and nothing
+            // below runs, so the later branches can assume at least one license exists.
+            if (licenses.Count == 0)
+            {
+                mcs.Add(new MeterCount("NotLicensed_LT", "", null));
+                return mcs;
+            }
+
+            // Licenses that expired within the last 60 days still count as "recently expired" and
+            // are shown alongside the valid ones. Anything older is ignored. For example, if today
+            // is the 100th day of the year, the cutoff is day 40.
+            DateTime d60DaysAgo = DateTime.Today.AddDays(-60);
+
+            // The virus-definition license only affects the result when there are no Brightmail
+            // licenses, or when every Brightmail license expired more than 60 days ago.
+            bool SAVFMSEValid = licenses.TrueForAny(license => license.Name == "SAVFMSE Virus Definitions" && license.IsActive);
+            bool SAVFMSEExpired = licenses.TrueForAny(license => license.Name == "SAVFMSE Virus Definitions" && !license.IsActive && !license.ExpiredEarlierThan(d60DaysAgo));
+
+            List<License> brightmailLicenses = licenses.FindAll(license => license.Name == "Brightmail AntiSpam Content");
+            long brightmailValidCount = 0;
+            long brightmailExpiredCount = 0;
+            // Seat counts use -1 to mean unlimited. Once a total becomes -1, the ">= 0" guard
+            // stops later licenses from adding to it, so it stays unlimited. For example, seats of
+            // 10, then unlimited, then 5 give -1, not 14.
+            foreach (License brightmailLicense in brightmailLicenses)
+            {
+                // XLPD are 1-year licenses for 10 seats (previously they were EXEC for 30 days)
+                // EVAL are 10-day evaluation license for 10 seats
+                // PARTNER are special evaluation licenses for partners that do not expire
+                if (ClassifyKey(brightmailLicense) == LicenseType.Eval)
+                {
+                    // This writes back into the caller's License object, so an eval key's Count
+                    // stays int.MaxValue after this method returns. The totals are long, so adding
+                    // it does not overflow int.
+                    brightmailLicense.Count = int.MaxValue;
+                }
+
+                if (brightmailLicense.IsActive)
+                {
+                    // A null Count adds nothing, because it is treated as zero seats.
+                    if (brightmailLicense.IsUnlimited) brightmailValidCount = -1;
+                    else if (brightmailValidCount >= 0) brightmailValidCount += (brightmailLicense.Count ?? 0);
+                }
+                else if (!brightmailLicense.ExpiredEarlierThan(d60DaysAgo))
+                {
+                    if (brightmailLicense.IsUnlimited) brightmailExpiredCount = -1;
+                    else if (brightmailExpiredCount >= 0) brightmailExpiredCount += (brightmailLicense.Count ?? 0);
+                }
+            }
+
+            // These lists are built by running the same IsActive and 60-day tests again. They must
+            // stay in step with the totals worked out in the loop above.
+            List<License> validBrightmailLicenses = brightmailLicenses.FindAll(license => license.IsActive);
+            List<License> expiredBrightmailLicenses = brightmailLicenses.FindAll(license => !license.IsActive);
+            List<License> recentlyExpiredBrightmailLicenses = expiredBrightmailLicenses.FindAll(license => !license.ExpiredEarlierThan(d60DaysAgo));
+
+            //from here, write all meter count stuff
+            if (brightmailLicenses.Count == 0)
+            {
+                if (SAVFMSEValid) mcs.Add(new MeterCount("Valid_LT", "", null));
+                else mcs.Add(new MeterCount("Valid_LT", "", "Expired_LT"));
+            }
+            else if (validBrightmailLicenses.TrueForAny(license => license.IsUnlimited))
+            {
+                mcs.Add(new MeterCount("Unlimited_LT", "", null));
+            }
+            else if (validBrightmailLicenses.Count > 0)
+            {
+                // When a recently expired license is unlimited, brightmailExpiredCount is -1. So
+                // the "+ n" suffix is left off, rather than showing "+ -1".
+                if (recentlyExpiredBrightmailLicenses.TrueForAny(license => license.IsUnlimited && !license.IsActive))
+                {
+                    mcs.Add(new MeterCount(ToCountString(brightmailValidCount), brightmailValidCount == 1 ? "User_LT" : "Users_LT", null));
+                }
+                else if (recentlyExpiredBrightmailLicenses.Count > 0)
+                {
+                    // The suffix shows the recently expired seats next to the valid ones. For
+                    // example, 20 valid and 10 recently expired display as "20 Users + 10".
+                    mcs.Add(new MeterCount(ToCountString(brightmailValidCount), brightmailValidCount == 1 ? "User_LT" : "Users_LT", "+ " + brightmailExpiredCount));
+                }
+                else
+                {
+                    mcs.Add(new MeterCount(ToCountString(brightmailValidCount), brightmailValidCount == 1 ? "User_LT" : "Users_LT", null));
+                }
+            }
+            else if (recentlyExpiredBrightmailLicenses.TrueForAny(license => license.IsUnlimited))
+            {
+                mcs.Add(new MeterCount("Unlimited_LT", "", "Expired_LT"));
+            }
+            else if (recentlyExpiredBrightmailLicenses.Count > 0)
+            {
+                mcs.Add(new MeterCount(ToCountString(brightmailExpiredCount), brightmailExpiredCount == 1 ? "User_LT" : "Users_LT", ""));
+            }
+            else if (SAVFMSEValid)
+            {
+                mcs.Add(new MeterCount("Valid_LT", "", null));
+            }
+            else if (SAVFMSEExpired)
+            {
+                mcs.Add(new MeterCount("Valid_LT", "", "Expired_LT"));
+            }
+            else
+            {
+                mcs.Add(new MeterCount("Expired_LT", "", null));
+            }
+            return mcs;
+        }
+
+        private string ToCountString(long count)
+        {
+            // Turns the -1 unlimited sentinel back into the unlimited label, and prints any other
+            // value as a plain number.
+            return count < 0 ? "Unlimited_LT" : count.ToString();
+        }
+
+
+        /// <summary>
+        /// Order matters here. The name suffixes are checked before IsTrial and GracePeriod, so a
+        /// "10 Day License" is Eval even if it is also marked as a trial. "Not For Resale" only
+        /// applies to licenses that pass the trial and grace-period checks.
+        /// </summary>
+        protected override LicenseType ClassifyKey(Alvovio.Diag.Tables.License license)
+        {
+            // XLPD are 1-year licenses for 10 seats (previously they were EXEC for 30 days)
+            // EVAL are 10-day evaluation license for 10 seats
+            // PARTNER are special evaluation licenses for partners that do not expire
+            if (license.LicenseName.EndsWith("1 Year License")) return LicenseType.Xlpd;
+            if (license.LicenseName.EndsWith("10 Day License")) return LicenseType.Eval;
+            if (license.LicenseName.EndsWith("Partner Program Evaluation License")) return LicenseType.Exec;
+            if (license.IsTrial) return LicenseType.Exec;
+            // A grace period of zero or less is classified as Eval.
+            if (license.GracePeriod <= 0) return LicenseType.Eval;
+            if (license.LicenseName.Contains("Not For Resale")) return LicenseType.Xlpd;
+            return LicenseType.Full;
+        }
+
+        void SetDebugMode()
+        {
+            // This only takes effect in debug-wizard mode. It adds the UI handler again and
+            // switches the UI to the wizard.
+            if (App.Current.CmdLine.IsDebugWizardMode())
+            {
+                AppUi.Current.DisplayUiExt += new AppUi.DisplayUiExtEventHandler(PELVEZODebugUiExt);
+                DbVar.Set(Db, PELVEZOClientDisplayUiExt, true, new ObjectName());
+                AppUi.Current.Displayed = AppUi.UiType.Wizard;
+            }
+        }
+
+        private void PELVEZODebugUiExt(UiDotNetType dotNet, UiProductScans uiProductScan)
+        {
+            PELVEZO_DisplayUiExt(dotNet, uiProductScan.Checked, uiProductScan);
+        }
+        public void PELVEZO_DisplayUiExt(UiDotNetType dotNet, IEnumerable<CategoryType> categories, UiProductScans scans)
+        {
+            // Only the Basic category loads the extension, and only for the three-pane shell. Load
+            // failures are swallowed, so a missing UI assembly does not stop the scan.
+            List<CategoryType> categoryList = new List<CategoryType>(categories);
+            bool bBasicCategory = categoryList.Contains(CategoryType.Basic);
+            if (bBasicCategory)
+            {
+                switch (dotNet)
+                {
+                    case UiDotNetType.WizardCategory:
+                        // Nothing in Wizard Category
+                        break;
+                    case UiDotNetType.Shell3Pane:
+                        try
+                        {
+                            ScanUiExt.Load("PELVEZOUi3.dll", "Alvovio.Diag.Products.PELVEZODebugUI3", this, categories);
+                        }
+                        catch (Exception ex)
+                        {
+
+                        }
+
+                        break;
+                }
+
+            }
+        }
+
+        private void CollectProductInfo()
+        {
+            try
+            {
+                Alvovio.Diag.Os.FileInfo.CollectFromPathInRegistry(Db, @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\PELVEZO", @"ImagePath", SystemView.Explicit_32bit);
+
+                if (this.Version != null && this.Version.Length >= 3)
+                {
+                    MajorReleaseVersion = this.Version.Substring(0, 3);
+                }
             }
             catch (Exception e)
             {
-                retVal = SdCmdTbl.Status.Cmd_Error;
-                DebugLog.Current.Write(DebugLog.EntryType.Normal, e.Message);
+            }
+        }
+
+        /// <summary>
+        /// RId is always set. RVersion is set only for a recognised major.minor prefix. Any other
+        /// version keeps its earlier RVersion value.
+        /// </summary>
+        private void SetRIDs()
+        {
+            this.RId = 51980;
+
+            if (null != this.Version)
+            {
+                if (this.Version.StartsWith("7.5")) this.RVersion = 63594; // 7.5
+                else if (this.Version.StartsWith("7.0")) this.RVersion = 61969; // 7.0
+                else if (this.Version.StartsWith("6.5")) this.RVersion = 58662; // 6.5
+                else if (this.Version.StartsWith("6.0")) this.RVersion = 54345; // 6.0
+                else if (this.Version.StartsWith("5.0")) this.RVersion = 51984; // 5.0
+                else if (this.Version.StartsWith("4.6")) this.RVersion = 51983; // 4.6
+                else if (this.Version.StartsWith("4.5")) this.RVersion = 51982; // 4.5
+                else if (this.Version.StartsWith("4.0")) this.RVersion = 51981; // 4.0
             }
 
-            return retVal;
         }
-        #endregion
 
-        #region AutoProtectStatus
-        /// <summary>
-        /// Retrieves the AutoProtectStatus and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the AutoProtectStatus to be retrieved</param>
-        private void AutoProtectStatus(ScriptItem scriptItem)
+        private void WriteServerDir()
         {
+            // Version must be at least three characters long. This method is only called after
+            // installation has been detected, which requires a file version.
+            String mainVersion = this.Version.Substring(0, 3);
+
+            new SdProdVar(ShortName, ShortName + ".InPathVersion", SdProdVarTbl.ValueType.Product, mainVersion).Write(Db);
+            string installdir = "";
             try
             {
-                // The as cast yields null for an item that is not an ScRegValue. Reading Uid then
-                // throws, and the catch records SMSInfoNoData_LT instead of failing Run.
-                StRegValue autoProtectStatus = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid);
-                // BoolValue true maps to the enabled label key; any other value maps to disabled.
-                if (autoProtectStatus.BoolValue)
+                // The value name joins the short name and the major.minor version, for example
+                // "PELVEZO7.5". If the lookup fails, installdir stays empty and an empty path is
+                // still mapped.
+                IDirectoryInfo reg = Alvovio.Diag.Os.DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\InstalledApps", ProductShortName + mainVersion, SystemView.Explicit_64bit);
+                installdir = reg.NativePath;
+            }
+            catch (Exception ex)
+            {
+
+            }
+            MapDir(SystemView.Explicit_64bit, installdir, "PELVEZO.Folder.Install");
+        }
+        private void WriteLicenseDir()
+        {
+            // The license folder is mapped only when a default directory is returned.
+            String licenseDir = Slic.GetDefaultDir();
+            if (licenseDir != null)
+            {
+                MapDir(SystemView.Explicit_64bit, licenseDir, "PELVEZO.Folder.License");
+            }
+        }
+
+
+        private void WriteCmfDir()
+        {
+            string cmfDir = string.Empty;
+            try
+            {
+                // Any failure leaves cmfDir empty, and the empty path is still passed to MapDir.
+                cmfDir = GetCmafDir();
+            }
+            catch (Exception e)
+            {
+            }
+            MapDir(SystemView.Explicit_64bit, cmfDir, "PELVEZO.Folder.Cmaf");
+        }
+
+        private string GetCmafDir()
+        {
+            string szCmafDir = string.Empty;
+
+            try
+            {
+                // The key is built from Version after TrimVersion with 1. Its InstallDir value is
+                // expected to end in a folder named after the Cmaf version.
+                IDirectoryInfo oRegObj = Alvovio.Diag.Os.DirectoryInfo.LookupFromRegistryValue(Db, string.Format(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PELVEZO\{0}\UI", SdVersion.TrimVersion(Version, 1)), @"InstallDir", SystemView.Explicit_64bit);
+                string sCmafDir = oRegObj.NativePath;
+
+                //Obtain Cmaf version number.
+                string sCmafVersion = string.Empty;
+                // The last path segment is taken as the Cmaf version. For example, a path ending
+                // in "\Cmaf\2.1" gives "2.1".
+                sCmafDir.BisectAtLast('\\', out sCmafVersion);
+
+                // Without a version segment the result is an empty string, and the Cmaf registry
+                // key is not written.
+                if (string.IsNullOrEmpty(sCmafVersion))
+                    return szCmafDir;
+
+                string sInstallDirByVersion = GetCmafDirByVersion(sCmafVersion);
+                // The paths are compared without regard to case. When they match, the path
+                // registered under the Cmaf key is used, so its spelling is the one recorded.
+                if (sCmafDir.ToLower() == sInstallDirByVersion.ToLower())
                 {
-                    new SdProdVar("PELVEZO", "AutoProtectStatus", SdProdVarTbl.ValueType.String, "SMSInfoEnabled_LT").Write(Db);
+                    szCmafDir = sInstallDirByVersion;
                 }
                 else
-                {
-                    new SdProdVar("PELVEZO", "AutoProtectStatus", SdProdVarTbl.ValueType.String, "SMSInfoDisabled_LT").Write(Db);
-                }
+                    szCmafDir = sCmafDir;
+
+                // This runs only after a version segment was found. If an earlier step throws, the
+                // prod var is not written.
+                WriteCmafRegToProdVar(sCmafVersion);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                new SdProdVar("PELVEZO", "AutoProtectStatus", SdProdVarTbl.ValueType.String, "SMSInfoNoData_LT").Write(Db);
-            }
-        }
-        #endregion
-
-        #region AutoProtectState
-        /// <summary>
-        /// Retrieves the AutoProtectState and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the AutoProtectState to be retrieved</param>
-        private void AutoProtectState(ScriptItem scriptItem)
-        {
-            try
-            {
-                StRegValue autoProtectState = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid);
-
-                string state;
-                // Enum.GetName returns null for a value APState does not define. The ToLower call
-                // on the next line then throws, and the catch writes SMSInfoNoData_LT.
-                state = Enum.GetName(typeof(APState), (APState)autoProtectState.IntValue);
-
-                // The check ignores case. Only "started" maps to a localisable _LT key; every
-                // other state name is written as the raw enum name.
-                if (state.ToLower() == "started")
-                {
-                    new SdProdVar("PELVEZO", "AutoProtectState", SdProdVarTbl.ValueType.String, "Started_LT").Write(Db);
-                }
-                else
-                {
-                    new SdProdVar("PELVEZO", "AutoProtectState", SdProdVarTbl.ValueType.String, state).Write(Db);
-                }
-            }
-            catch (Exception)
-            {
-                new SdProdVar("PELVEZO", "AutoProtectState", SdProdVarTbl.ValueType.String, "SMSInfoNoData_LT").Write(Db);
-            }
-        }
-        #endregion
-
-        #region ServiceStartTime
-        /// <summary>
-        /// Retrieves the ServiceStartTime and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the ServiceStartTime to be retrieved</param>
-        private void ServiceStartTime(ScriptItem scriptItem)
-        {
-            // There is no try/catch here, so a failed lookup propagates to Run and stops the loop,
-            // unlike the AutoProtect handlers.
-            DateTime serviceStartTime = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).FiletimeValue;
-            // ToString uses the current culture's date format, so the text differs between
-            // machines with different regional settings.
-            new SdProdVar("PELVEZO", "ServiceStartTime", SdProdVarTbl.ValueType.String, serviceStartTime.ToUniversalTime().ToString()).Write(Db);
-        }
-        #endregion
-
-        #region VDDate
-        /// <summary>
-        /// Retrieves the VDDate and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the VDDate to be retrieved</param>
-        private void VDDate(ScriptItem scriptItem)
-        {
-            DateTime vdDate = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).FiletimeValue;
-            // ToShortDateString keeps only the date part of the UTC value, and it follows the
-            // current culture's format.
-            new SdProdVar("PELVEZO", "VDDate", SdProdVarTbl.ValueType.String, vdDate.ToUniversalTime().ToShortDateString()).Write(Db);
-        }
-        #endregion
-
-        #region VDRevision
-        /// <summary>
-        /// Retrieves the VDRevision and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the VDRevision to be retrieved</param>
-        private void VDRevision(ScriptItem scriptItem)
-        {
-            // The integer is written as its decimal string, using the String value type like the
-            // other variables.
-            int vdRevision = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).IntValue;
-            new SdProdVar("PELVEZO", "VDRevision", SdProdVarTbl.ValueType.String, vdRevision.ToString()).Write(Db);
-        }
-        #endregion
-
-        #region VDLastUpdate
-        /// <summary>
-        /// Retrieves the VDLastUpdate and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the VDLastUpdate to be retrieved</param>
-        private void VDLastUpdate(ScriptItem scriptItem)
-        {
-            DateTime vdLastUpdate = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).FiletimeValue;
-            new SdProdVar("PELVEZO", "VDLastUpdate", SdProdVarTbl.ValueType.String, vdLastUpdate.ToUniversalTime().ToString()).Write(Db);
-        }
-        #endregion
-
-        #region VDCount
-        /// <summary>
-        /// Retrieves the VDCount and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the VDCount to be retrieved</param>
-        private void VDCount(ScriptItem scriptItem)
-        {
-            int vdCount = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).IntValue;
-            new SdProdVar("PELVEZO", "VDCount", SdProdVarTbl.ValueType.String, vdCount.ToString()).Write(Db);
-        }
-        #endregion
-
-        #region SPAEnabled
-        /// <summary>
-        /// Retrieves the SPAEnabled and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the SPAEnabled to be retrieved</param>
-        private void SPAEnabled(ScriptItem scriptItem)
-        {
-            // There is no try/catch here, so a failed lookup aborts Run. There is no NoData
-            // fallback as in AutoProtectStatus.
-            bool spaEnabled = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).BoolValue;
-            if (spaEnabled)
-            {
-                new SdProdVar("PELVEZO", "SPAEnabled", SdProdVarTbl.ValueType.String, "SMSInfoEnabled_LT").Write(Db);
-            }
-            else
-            {
-                new SdProdVar("PELVEZO", "SPAEnabled", SdProdVarTbl.ValueType.String, "SMSInfoDisabled_LT").Write(Db);
-            }
-        }
-        #endregion
-
-        #region SPALastUpdate
-        /// <summary>
-        /// Retrieves the SPALastUpdate and populates the log table
-        /// </summary>
-        /// <param name="scriptItem">Contains the SPALastUpdate to be retrieved</param>
-        private void SPALastUpdate(ScriptItem scriptItem)
-        {
-            DateTime spaLastUpdate = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).FiletimeValue;
-            new SdProdVar("PELVEZO", "SPALastUpdate", SdProdVarTbl.ValueType.String, spaLastUpdate.ToUniversalTime().ToString()).Write(Db);
-        }
-        #endregion
-    }
-    #endregion
-
-    #region PELVEZOSharedDir
-    /// <summary>
-    /// This class formats the shared directory information
-    /// </summary>
-    public class PELVEZOSharedDir : DataFormatter
-    {
-        #region Run
-        /// <summary>
-        /// Gets PELVEZO informations and populates the log table
-        /// </summary>
-        /// <returns>The success/failure of the operation</returns>
-        public override SdCmdTbl.Status Run()
-        {
-            // This method never changes retVal, so it always returns Ok. Lookup failures propagate
-            // as exceptions instead.
-            SdCmdTbl.Status retVal = SdCmdTbl.Status.Ok;
-
-            string sharedDir;
-            // If SystemDrive is absent, the empty default makes the path start with a bare
-            // backslash.
-            string systemDrive = OsVarTbl.Get<string>(Db, OsVarTbl.VarType.Environment, "SystemDrive", string.Empty);
-            SdSystem sysInfo = DbVarClass<SdSystem>.Lookup(Db, Alvovio.Diag.Framework.App.Current.ExecutionDir);
-            // This relies on the OS enum being ordered so that every value from WinVista upward is
-            // a later Windows release.
-            if (sysInfo.OsType >= SdOs.OsType.WinVista)
-            {
-                sharedDir = systemDrive + "\\ProgramData\\Alvovio Shared";
-            }
-            else
-            {
-                // Pre-Vista systems always get the x86 Common Files path, whatever the machine's
-                // bitness.
-                sharedDir = systemDrive + "\\Program Files (x86)\\Common Files";
             }
 
-            new SdProdVar("PELVEZO", "SharedDir", SdProdVarTbl.ValueType.String, sharedDir).Write(Db);
-            return retVal;
+            return szCmafDir;
         }
-        #endregion
-    }
-    #endregion
 
-    #region SPAMUpdateDate
-    /// <summary>
-    /// This class formats the SPAM last update time
-    /// </summary>
-    public class SPAMUpdateDate : DataFormatter
-    {
-        #region Run
-        /// <summary>
-        /// Gets SPAM update time and populates the log table
-        /// </summary>
-        /// <returns>The success/failure of the operation</returns>
-        public override SdCmdTbl.Status Run()
+        private string GetCmafDirByVersion(string sVersion)
         {
-            ScriptItem scriptItem;
-            DateTime updateDate = DateTime.MinValue;
-            SdCmdTbl.Status retVal = SdCmdTbl.Status.Ok;
-            string propertyName = "PELVEZO.SPAM.UpdateDateTime";
+            string szCmafInstallDir = string.Empty;
 
             try
             {
-                // A missing item is not an error. The method returns Ok and still writes the
-                // zero-tick setting.
-                if (ScriptItemList.TryGetValue(ForName, out scriptItem))
-                {
-                    DateTime updated = StRegValue.Lookup(Db, (scriptItem as ScRegValue).Uid).FiletimeValue;
-
-                    // The FILETIME value is converted to UTC, its fields are relabelled as local
-                    // time, and line 295 converts to UTC again. The local offset is therefore
-                    // applied twice. With the machine at UTC+2, 12:00 local becomes 10:00 UTC,
-                    // then 10:00 "local", then 08:00 UTC.
-                    DateTime sourceDate = updated.ToUniversalTime();
-                    // Only whole seconds are kept, so milliseconds and sub-second ticks are
-                    // dropped before Ticks is written.
-                    updateDate = new DateTime(sourceDate.Year, sourceDate.Month, sourceDate.Day, sourceDate.Hour, sourceDate.Minute, sourceDate.Second, DateTimeKind.Local);
-                    updateDate = updateDate.ToUniversalTime();
-
-                    retVal = SdCmdTbl.Status.Cmd_Success;
-                }
+                IDirectoryInfo oRegObj = Alvovio.Diag.Os.DirectoryInfo.LookupFromRegistryValue(Db, string.Format(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Cmaf\{0}", sVersion), @"InstallDir", SystemView.Explicit_64bit);
+                szCmafInstallDir = oRegObj.NativePath;
             }
-            catch (Exception)
+            catch
             {
-                retVal = SdCmdTbl.Status.Cmd_Error;
             }
 
-            // Written on every path. When ForName has no script item or the lookup throws,
-            // updateDate is still DateTime.MinValue and the setting is stored as "0" ticks.
-            new SdProdSetting(propertyName, updateDate.Ticks.ToString(), "PELVEZO", SdProdSettingTbl.Type.DateTime).Write(Db);
-            return retVal;
+            return szCmafInstallDir;
         }
-        #endregion
+
+        private void WriteCmafRegToProdVar(string CmafVersion)
+        {
+            new SdProdVar()
+            {
+                ShortNameFK = this.ShortName,
+                LookupName = "PELVEZO.CMaF.RegKey",
+                Value = string.Format(@"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Cmaf\{0}", CmafVersion),
+                ValueType = SdProdVarTbl.ValueType.Path
+            }
+            .Write(this.Db);
+        }
+
+        private void WriteDebugLogDir()
+        {
+            MapDir(SystemView.Explicit_64bit, App.Current.PrivateTempDir, "PELVEZO.Folder.SH_DebugLog");
+        }
+
+        protected override ICollection<SdSecurityAdvisory> SecurityAdvisories
+        {
+            get
+            {
+                return new List<SdSecurityAdvisory> {
+                    new SdSecurityAdvisory (PELVEZO.ProductShortName,"6.5.0", "7.5.1", "ALERT1950", 0, "http://www.alvovio.com/docs/ALERT1950"),
+                    new SdSecurityAdvisory (PELVEZO.ProductShortName,"6.5.0", "7.5.1", "ALERT1898", 0, "http://www.alvovio.com/docs/ALERT1898"),
+                };
+            }
+        }
+
     }
-    #endregion
+
+
+    internal static class PELVEZORecognizedVersions
+    {
+        public static List<SdProdVersion> Versions
+        {
+            get
+            {
+                // A new list is built on every read. Each subclass sets Status in its constructor,
+                // and the Current entries set it again in their initializers.
+                return new List<SdProdVersion>
+			{
+				new PELVEZOProdVersion { VersionString = "7.5.4.109", Status = SdProdVersionTbl.VersionStatus.Current, SfdcVersion = "7.5.4", HasSfdcEntry = true},
+				new PELVEZOProdVersion { VersionString = "7.5.3.100", Status = SdProdVersionTbl.VersionStatus.Supported, SfdcVersion = "7.5.3", HasSfdcEntry = true},
+				new PELVEZOProdVersion { VersionString = "7.5.1.83", Status = SdProdVersionTbl.VersionStatus.Supported, SfdcVersion = "7.5.1", HasSfdcEntry = true},
+				new PELVEZOProdVersion { VersionString = "7.5.0.56", Status = SdProdVersionTbl.VersionStatus.Supported, SfdcVersion = "7.5", HasSfdcEntry = true},
+				new PELVEZOProdVersionSupported { VersionString = "7.0.3.89", SfdcVersion = "7.0.3", HasSfdcEntry = true},
+				new PELVEZOProdVersionSupported { VersionString = "7.0.2.73", SfdcVersion = "7.0.2", HasSfdcEntry = true },
+				new PELVEZOProdVersionSupported { VersionString = "7.0.0.63", SfdcVersion = "7.0", HasSfdcEntry = true },
+				new PELVEZOProdVersionSupported { VersionString = "6.5.7.279", SfdcVersion = "6.5.6", HasSfdcEntry = true },
+				new PELVEZOProdVersionSupported { VersionString = "6.5.6.0", SfdcVersion = "6.5.6", HasSfdcEntry = true},
+				new PELVEZOProdVersionSupported { VersionString = "6.5.5.255", SfdcVersion = "6.5.5", HasSfdcEntry = true },
+				new PELVEZOProdVersionSupported { VersionString = "6.5.1.0", SfdcVersion = "6.5.1", HasSfdcEntry = true },
+				new PELVEZOProdVersionSupported { VersionString = "6.5.0.57", SfdcVersion = "6.5", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.10", SfdcVersion = "6.0.10", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.9", SfdcVersion = "6.0.9", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.8", SfdcVersion = "6.0.8", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.7", SfdcVersion = "6.0.7", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.6", SfdcVersion = "6.0.6", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.5", SfdcVersion = "6.0.5", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.3", SfdcVersion = "6.0.3", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.2", SfdcVersion = "6.0.2", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol { VersionString = "6.0.1", SfdcVersion = "6.0.1", HasSfdcEntry = true},
+				new PELVEZOProdVersionEol {VersionString = "6.0.0", SfdcVersion = "6.0", HasSfdcEntry = true },
+				new PELVEZOProdVersionEol {VersionString = "5.0", SfdcVersion = "5.0", HasSfdcEntry = true },
+				new PELVEZOProdVersionNotSupported { VersionString = "4.6", SfdcVersion = "4.6.x", HasSfdcEntry = true },
+				new PELVEZOProdVersionNotSupported { VersionString = "4.5", SfdcVersion = "4.5.x", HasSfdcEntry = true },
+				new PELVEZOProdVersionNotSupported { VersionString = "4.0", SfdcVersion = "4.0.x", HasSfdcEntry = true },	
+			};
+            }
+        }
+
+        /// <summary>
+        /// Fills in the product names shared by every recognised version entry. The subclasses
+        /// below only add a fixed status.
+        /// </summary>
+        class PELVEZOProdVersion : SdProdVersion
+        {
+            public PELVEZOProdVersion()
+            {
+                this.ShortName = PELVEZO.ProductShortName;
+                this.Name = PELVEZO.ProductName;
+                this.SfdcProduct = PELVEZO._SfdcName;
+            }
+        }
+
+        class PELVEZOProdVersionNotSupported : PELVEZOProdVersion
+        {
+            public PELVEZOProdVersionNotSupported()
+            {
+                this.Status = SdProdVersionTbl.VersionStatus.NotSupported;
+            }
+        }
+        class PELVEZOProdVersionSupported: PELVEZOProdVersion
+        {
+            public PELVEZOProdVersionSupported()
+            {
+                this.Status = SdProdVersionTbl.VersionStatus.Supported;
+            }
+        }
+        class PELVEZOProdVersionEol : PELVEZOProdVersion
+        {
+            public PELVEZOProdVersionEol()
+            {
+                this.Status = SdProdVersionTbl.VersionStatus.Eol;
+            }
+        }
+    }
 }
