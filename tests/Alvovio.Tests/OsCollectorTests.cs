@@ -132,7 +132,7 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
-        /// The network collector (Os.3 WriteUdpRow) stores a UDP row's port from its first two bytes;
+        /// The network collector (Os.Collectors WriteUdpRow) stores a UDP row's port from its first two bytes;
         /// the row's upper two port bytes are unused and may hold anything.
         /// </summary>
         [Fact]
