@@ -1885,12 +1885,12 @@ namespace Alvovio.Diag.Os
         /// <param name="uid">Incoming uid. Tweaked based on collision.</param>
         /// <param name="expectedPath">Expected path of the UID.</param>
         /// <returns>If the UID exists and has the right path after following up to 3 collisions</returns>
-        private bool LookupFileUID2(ref long uid, string expectedPath)
+        private bool LookupFileUID(ref long uid, string expectedPath)
         {
             ++this._count_lookup_file_uid;
             while (true)
             {
-                string path = LookupFileUID2(this._db, uid);
+                string path = LookupFileUID(this._db, uid);
                 if (string.IsNullOrEmpty(path))
                 {
                     return false;
@@ -1909,7 +1909,7 @@ namespace Alvovio.Diag.Os
         }
 
         // NOTE: Has inline paramter validation because not all callers prechecked them.
-        private string LookupFileUID2(Db db, long uid)
+        private string LookupFileUID(Db db, long uid)
         {
             if (db == null)
             {
@@ -2037,7 +2037,7 @@ namespace Alvovio.Diag.Os
                     }
 
                     // Handle UID collisions (calculates a new UID if there is a collision)                
-                    if (!LookupFileUID2(ref uid, path))
+                    if (!LookupFileUID(ref uid, path))
                     {
                         // Collect necessary data to store the file info
                         long parent_uid = this.CollectCanonicalDirectoryInfo(LongPath.GetDirectory_NoPrefix(path));

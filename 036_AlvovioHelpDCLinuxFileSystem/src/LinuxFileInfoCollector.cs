@@ -1365,14 +1365,14 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             return true;
         }
 
-        private bool LookupFileUID2(ref long uid, string expectedPath)
+        private bool LookupFileUID(ref long uid, string expectedPath)
         {
             _count_lookup_file_uid++;
             while (true)
             {
                 // Probing stops at the first uid with no row; a match is only found if it sits in
                 // an unbroken run of occupied uids starting at the hashed value.
-                string path = LookupFileUID2(_db, uid);
+                string path = LookupFileUID(_db, uid);
                 if (string.IsNullOrEmpty(path))
                 {
                     return false;
@@ -1388,7 +1388,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             }
         }
 
-        private string LookupFileUID2(Db db, long uid)
+        private string LookupFileUID(Db db, long uid)
         {
             if (db == null) throw new ArgumentNullException("db");
             // A uid of 0 is never a valid row and is reported as not found.
@@ -1468,11 +1468,11 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 path = UnixPath.GetCanonicalPath(path);
                 new UnixSymbolicLinkInfo(path);
 
-                // The uid is a hash of the canonical path and can collide; LookupFileUID2 walks
+                // The uid is a hash of the canonical path and can collide; LookupFileUID walks
                 // forward from it until it finds a row with this exact path or an empty slot, so
                 // the final uid may differ from SdGuid.Id(path).
                 long uid = SdGuid.Id(path);
-                if (!LookupFileUID2(ref uid, path))
+                if (!LookupFileUID(ref uid, path))
                 {
                     // The parent directory is collected first so the file row can point at its
                     // directory uid.
