@@ -34,10 +34,9 @@ namespace Alvovio.Diag.Products
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
-            // active_time is overwritten with auth_time here, so the comparison below is never
-            // greater than zero and the failure branch is never reached.
-            DateTime auth_time = active_time = (DateTime)rows[0]["DateStamp"];
-            if (DateTime.Compare(active_time, auth_time) > 0)
+            // The failure counts only when it is later than the last connection_active.
+            DateTime auth_time = (DateTime)rows[0]["DateStamp"];
+            if (DateTime.Compare(auth_time, active_time) > 0)
             {
                 // most recent message is from auth_failure
                 ResultCode = Code.Red;
