@@ -78,8 +78,8 @@ namespace Alvovio.Diag.Products
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
-            DateTime auth_time = active_time = (DateTime)rows[0]["DateStamp"];
-            if (DateTime.Compare(active_time, auth_time) > 0)
+            DateTime auth_time = (DateTime)rows[0]["DateStamp"];
+            if (DateTime.Compare(auth_time, active_time) > 0)
             {
                 // most recent message is from auth_failure
                 ResultCode = Code.Red;
@@ -118,8 +118,8 @@ namespace Alvovio.Diag.Products
                 ResultText = LtString.Format("AgentAuthenticatedWith_LT", agent);
                 return;
             }
-            DateTime auth_time = active_time = (DateTime)rows[0]["DateStamp"];
-            if (DateTime.Compare(active_time, auth_time) > 0)
+            DateTime auth_time = (DateTime)rows[0]["DateStamp"];
+            if (DateTime.Compare(auth_time, active_time) > 0)
             {
                 // most recent message is from auth_failure
                 ResultCode = Code.Red;
