@@ -113,10 +113,9 @@ namespace Alvovio.Diag.Products
                             if (linkNodes.Current.GetAttribute("Name", String.Empty).Contains(ClientGroupLink))
                             {
                                 conditionMatch = true;
-                                // The query is run again and its first node is taken, so the
-                                // result is always the first node matched by Node1, not the node
+                                // The matched node alone is selected, so the result is the node
                                 // whose name matched.
-                                linkNodes = nav.Select(Node1);
+                                linkNodes = linkNodes.Current.Select(".");
                                 linkNodes.MoveNext();
                                 resultXML = linkNodes.Current.OuterXml;
                             }
