@@ -267,9 +267,9 @@ namespace Alvovio.Diag.Products
 
                 else if (Version.Equals("6.5.0.386"))
                     RVersion = 64210;
-                else if (Version.Equals("6.0.0.604"))
+                else if (Version.Equals("6.5.0.470"))
                     RVersion = 64897;
-                else if (Version.Equals("6.0.0.604"))
+                else if (Version.Equals("6.6.0.605"))
                     RVersion = 64679;
                 else if (Version.Equals("6.6.0.772"))
                     RVersion = 65165;
