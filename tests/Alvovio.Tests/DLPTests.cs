@@ -155,6 +155,27 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>
+        /// The Enforce agent's connection checks read the agent's connection events: an auth_failure after the last
+        /// connection_active is the latest word, so each check fails with the failure's text.
+        /// </summary>
+        [Fact]
+        public void AnAgentsAuthFailureAfterItsLastConnectionFailsItsConnectionChecks()
+        {
+            var log = new System.Data.DataTable();
+            log.Columns.Add("Category"); log.Columns.Add("Subcategory"); log.Columns.Add("Value");
+            log.Columns.Add("DateStamp", typeof(DateTime));
+            log.Rows.Add("connection_status", "connection_active", "agent7", new DateTime(2020, 5, 1, 10, 0, 0));
+            log.Rows.Add("connection_status", "auth_failure", "agent7 failed to authenticate", new DateTime(2020, 5, 1, 10, 5, 0));
+            foreach (string name in new[] { "AgentAuthenticationLC", "AgentUpdateTimeoutLC", "AgentIncompatibleLC" })
+            {
+                var condition = (SdLogCondition)Activator.CreateInstance(typeof(Detection).Assembly.GetType("Alvovio.Diag.Products." + name), true);
+                condition.Execute(log);
+                Assert.Equal(SdLogCondition.Code.Red, condition.ResultCode);
+                Assert.Equal("agent7 failed to authenticate", condition.ResultText);
+            }
+        }
+
         [Fact]
         public void ADetectionServerVersionGivesTheBuildIdOfItsMajorMinor()
         {

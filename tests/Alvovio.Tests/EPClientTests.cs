@@ -156,6 +156,45 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// A policy node read by the client's group link (GetPolicyNodePerGroupLink, in server control mode from
+        /// serdef.dat) is the node whose name holds the link: the second group's policy, not the first node's.
+        /// </summary>
+        [Fact]
+        public void APolicyNodeReadByTheGroupLinkIsTheLinkedGroupsPolicy()
+        {
+            _Sdb.Settings.Write(_Sdb); // as SdbFile.CreateNew stores a new session's platform
+            new RegisterLinuxTypes().BackgroundRegister(); // as StartupBrileRo registers this OS's collectors
+            string serdef = Path.Combine(_Dir, "serdef.dat");
+            File.WriteAllText(serdef, "<TridentConfig><Profile><GlobalGroups><HPPPolicyZone>"
+                + "<HPPPolicy Name=\"Group A\"><BASHPolicy Enabled=\"0\" /></HPPPolicy>"
+                + "<HPPPolicy Name=\"Group B\"><BASHPolicy Enabled=\"1\" /></HPPPolicy>"
+                + "</HPPPolicyZone></GlobalGroups></Profile></TridentConfig>");
+            // the file collected first, its text then stored under the encoding name that Blob.ParseEncoding reads back
+            string collect = "<fs:ScTextFiles><fs:ScTextFile Name=\"serdef\" Path=\"" + serdef + "\" ExpandBy=\"None\" /></fs:ScTextFiles>";
+            string files = Path.Combine(_Dir, "EPClient_Files.xaml"), script = Path.Combine(_Dir, "EPClient_Policy.xaml");
+            File.WriteAllText(files, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" xmlns:fs=\"clr-namespace:Alvovio.Diag.Os;assembly=FileSystem\">"
+                + "<Script.Collectors>" + collect + "</Script.Collectors></Script>");
+            File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" xmlns:fs=\"clr-namespace:Alvovio.Diag.Os;assembly=FileSystem\" xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EPClient\">"
+                + "<Script.Collectors>" + collect + "</Script.Collectors><Script.DataFormatters><p:GetPolicyNodePerGroupLink VarName=\"HPPPolicy\" "
+                + "Node1=\"/TridentConfig/Profile/GlobalGroups/HPPPolicyZone/HPPPolicy\" PolicyLink=\"HPPPolicyLink\" /></Script.DataFormatters></Script>");
+            TestSession.RunScript(_Sdb, "Missing.dll", files, ProdScan.CategoryType.ForSupport);
+            using (var db = _Sdb.OpenDb())
+            {
+                Sql.ExecuteNonScalar(db, "UPDATE Blobs SET Encoding_LTH = 'ASCII'");
+                DbVar.Set<string>(db, "EPClient.Policy.ClientControlMode", "GPCCM_Server_LT"); // as GetPolicyClientControlMode stores it
+                DbVar.Set<string>(db, "EPClient.Policy.HPPPolicyLink", "Group B");
+            }
+            TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.ForSupport);
+
+            using (var db = _Sdb.OpenDb())
+            {
+                string policy = DbVar.Get<string>(db, "EPClient.Policy.HPPPolicy");
+                Assert.Contains("Group B", policy);
+                Assert.Contains("Enabled=\"1\"", policy);
+            }
+        }
+
+        /// <summary>
         /// The advanced debug options open on the client's model with its default debug (AdvDebugOptsVM: DisableDebug,
         /// EnableDefaultDebug, which set each submodel's values; here the SMC submodel's, as the whole model's Windows
         /// autologger reads TEMP): the SMC switch holds the uint 1 that the panel's CMEnable (ToBool, in the WPF

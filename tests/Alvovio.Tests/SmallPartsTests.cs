@@ -42,6 +42,20 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// A DCS server's version gives the build id of its release: 6.5 MP1 and 6.6 have their own.
+        /// </summary>
+        [Fact]
+        public void ADcsServerVersionGivesTheBuildIdOfItsRelease()
+        {
+            var server = new DCSServer { Version = "6.5.0.470", Status = ProductStatus.Installed };
+            server.ReadProduct();
+            Assert.Equal(64897, server.RVersion);
+            server.Version = "6.6.0.605";
+            server.ReadProduct();
+            Assert.Equal(64679, server.RVersion);
+        }
+
+        /// <summary>
         /// Exchange's best-practice checks read every mailbox database that Get-MailboxDatabase -Status gave (one
         /// node of rows each, as ScExchangeCmd stores them): the unmounted, busy or unsaved one is the second.
         /// </summary>
