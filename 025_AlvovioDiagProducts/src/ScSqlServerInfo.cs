@@ -213,20 +213,23 @@ namespace Alvovio.Diag.Products
                                                         EXEC sp_configure 'max server memory (MB)'
                                                         EXEC sp_configure 'show advanced options', 0
                                                         RECONFIGURE", DbException.Throw.Yes);
-                    // At least three result sets are expected. With fewer, the section is left out
-                    // entirely, without a heading. The first table is printed as properties and
-                    // the next two under the memory heading.
-                    if (propConfig == null || propConfig.Tables.Count < 3)
+                    // Four result sets are expected: the settings, the cluster nodes, and the min
+                    // and max memory settings. With fewer, the section is left out entirely,
+                    // without a heading. The first two tables are printed as properties and the
+                    // last two under the memory heading.
+                    if (propConfig == null || propConfig.Tables.Count < 4)
                     {
                         return;
                     }
                     SqlCollector.AppendToFile("SQL Server Properties Configuration:");
                     SqlCollector.AppendTable(propConfig.Tables[0]);
                     SqlCollector.AppendNewLine();
-                    SqlCollector.AppendToFile("SQL Server Memory Configuration:");
                     SqlCollector.AppendTable(propConfig.Tables[1]);
                     SqlCollector.AppendNewLine();
+                    SqlCollector.AppendToFile("SQL Server Memory Configuration:");
                     SqlCollector.AppendTable(propConfig.Tables[2]);
+                    SqlCollector.AppendNewLine();
+                    SqlCollector.AppendTable(propConfig.Tables[3]);
                     SqlCollector.AppendNewLine();
                     SqlCollector.AppendNewLine();
                 }
