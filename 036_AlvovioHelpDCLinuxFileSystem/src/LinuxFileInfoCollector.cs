@@ -1801,11 +1801,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                     {
                         int offset = 0;
                         int returned_size = 0;
-                        // Each read fills the buffer from index offset, which grows with every
-                        // chunk.
-                        while ((returned_size = reader.Read(buffer, offset, buffer.Length)) > 0)
+                        // Each read fills the buffer from its start; offset counts the bytes read.
+                        while ((returned_size = reader.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            writeStream.Write(buffer, offset, returned_size);
+                            writeStream.Write(buffer, 0, returned_size);
                             offset += returned_size;
                         }
                     }
