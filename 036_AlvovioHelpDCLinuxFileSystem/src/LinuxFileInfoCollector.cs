@@ -1218,6 +1218,8 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 if (fileinfo.Exists)
                 {
                     finfo = new UnixFileInfoSd(path, uid, parent_uid);
+                    finfo.ContentsID = blob_id;
+                    finfo.ContentsPart = part;
 
                     finfoVersion = new UnixFileVersion(uid);
 
