@@ -212,9 +212,8 @@ namespace Alvovio.Diag.Os
             TextFileTransform.Transform? transform_failed;
             Blob data = GetFileData(db, fileId, out transform_failed, format, preferred_transforms);
 
-            // A null result covers both a file with no stored blob and a case where every
-            // transform found failed with no fallback. Null is checked first, so a failed
-            // transform with no data returns null instead of throwing.
+            // A null result is a file with no stored blob. Where every transform found failed,
+            // the contents come back with the failure, which is thrown.
             if (data == null)
                 return null;
 
@@ -229,7 +228,7 @@ namespace Alvovio.Diag.Os
         /// </summary>
         /// <param name="db"></param>
         /// <param name="fileId"></param>
-        /// <param name="transform_failed">Out parameter indicating if one of the <paramref name="preferred_transforms"/> failed.</param>
+        /// <param name="transform_failed">Out parameter indicating if the <paramref name="preferred_transforms"/> found all failed.</param>
         /// <param name="format"></param>
         /// <param name="preferred_transforms">For files collected with a specific transformation, the transformation to apply before getting the content of the file.</param>
         /// <returns></returns>
@@ -251,20 +250,21 @@ namespace Alvovio.Diag.Os
 
                 try
                 {
-                    // Transforms are tried in order. A failed one sets blobId to 0 and is
-                    // remembered, and a later success replaces blobId and stops the loop. If the
-                    // transforms are [A, B], A failed and B has no row, the result is blobId 0
-                    // with A recorded as failed.
+                    // Transforms of the stored contents are tried in order. A failed one (its row
+                    // stores 0 as its blob id) is remembered and the contents kept, and a success
+                    // replaces blobId and stops the loop. If the transforms are [A, B], A failed and
+                    // B has no row, the result is the contents with A recorded as failed.
                     foreach (TextFileTransform.Transform type in preferred_transforms)
                     {
                         TextFileTransform transform = TextFileTransform.Lookup(db, blobId, type);
                         if (transform != null)
                         {
-                            // blobId is replaced even on failure, because a failed transform row
-                            // stores 0 as its blob id.
-                            blobId = transform.TransformedBlobId;
                             if (transform.TransformedBlobId != 0)   // Found a successful preferred transform. We're done.
+                            {
+                                blobId = transform.TransformedBlobId;
+                                transform_failed = null;
                                 break;
+                            }
 
                             transform_failed = transform.Type;      // Hold on to the failed transformation, in case all fails
                         }
