@@ -28,6 +28,7 @@ namespace Alvovio.Tests
         public void Dispose()
         {
             try { Directory.Delete(_Dir, true); } catch (IOException) { }
+            SdFactory.ClearTypes(TranslationContext.Sdb); // the next test registers the file types again
         }
 
         private string MakeFile(string name, string text, FileAccessPermissions mode)
@@ -94,6 +95,69 @@ namespace Alvovio.Tests
             string back = Path.Combine(_Dir, "back");
             Assert.True(files.ExtractFile("Files/etc/a.conf(2)", back));
             Assert.Equal("alpha", File.ReadAllText(back));
+        }
+
+        [Fact]
+        public void AFileUnderProcIsReadWhole()
+        {
+            var sdb = TestSession.Start(_Dir);
+            sdb.Settings.Write(sdb);
+            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            using (var db = sdb.OpenDb())
+            {
+                // a file of the proc branch, which the kernel writes as it is read; its facts first, as ScTextFile does
+                var collector = new LinuxFileInfoCollector(db);
+                long uid = collector.CollectFileInfo("/proc/version", SystemView.Native);
+                Assert.True(collector.CollectFileContents(uid));
+                Assert.Equal(File.ReadAllBytes("/proc/version"), Blob.GetBlob(db, FileUtils.Lookup(db, uid).ContentsID).data);
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void AFileCollectedByPathKeepsItsContents()
+        {
+            var sdb = TestSession.Start(_Dir);
+            sdb.Settings.Write(sdb);
+            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            string path = MakeFile("conf.properties", "port=8443", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            using (var db = sdb.OpenDb())
+            {
+                // a text file not collected before, its contents asked for by path
+                long uid = new LinuxFileInfoCollector(db).CollectFileContents(path, SystemView.Native);
+                Alvovio.Diag.Tables.TextFileTransform.Transform? failed;
+                Assert.Equal(File.ReadAllBytes(path), Alvovio.Diag.Os.TextFileCollector.GetFileData(db, uid, out failed).data);
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void TheFirstTransformThatWorkedIsReadAndAllFailedIsReported()
+        {
+            var sdb = TestSession.Start(_Dir);
+            sdb.Settings.Write(sdb);
+            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            string path = MakeFile("client.dat", "coded", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                long uid = collector.CollectFileInfo(path, SystemView.Native);
+                Assert.True(collector.CollectFileContents(uid));
+                long contents = FileUtils.Lookup(db, uid).ContentsID;
+                // the decryption failed (its row holds no blob); the Unicode copy was made
+                LinuxFileInfoCollector.AddTextFileTransform(db, contents, Alvovio.Diag.Tables.TextFileTransform.Transform.Decrypted, null);
+                LinuxFileInfoCollector.AddTextFileTransform(db, contents, Alvovio.Diag.Tables.TextFileTransform.Transform.PortableUnicode, System.Text.Encoding.Unicode.GetBytes("plain"), Blob.EncodingType.Unicode);
+                Alvovio.Diag.Tables.TextFileTransform.Transform? failed;
+                Assert.Equal(System.Text.Encoding.Unicode.GetBytes("plain"), Alvovio.Diag.Os.TextFileCollector.GetFileData(db, uid, out failed, FormatType.Raw,
+                    Alvovio.Diag.Tables.TextFileTransform.Transform.Decrypted, Alvovio.Diag.Tables.TextFileTransform.Transform.PortableUnicode).data);
+                Assert.Null(failed);
+                Assert.Throws<Alvovio.Diag.Os.TextFileTransformFailedException>(() => Alvovio.Diag.Os.TextFileCollector.GetFile(db, uid, FormatType.Raw,
+                    Alvovio.Diag.Tables.TextFileTransform.Transform.Decrypted));
+            }
+            TestSession.End(sdb, _Dir);
         }
     }
 }
