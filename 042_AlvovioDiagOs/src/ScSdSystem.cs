@@ -403,11 +403,11 @@ namespace Alvovio.Diag.Os
             }
             if (vs.Minor == 2)
             {
-                // If is server always return 2003
+                // SM_SERVERR2 is nonzero only on Server 2003 R2
                 if (OsApi.GetSystemMetrics(89) > 0) // SM_SERVERR2
                 {
-                    osType = OsType.WS2003Standard;
-                    return "2003";
+                    osType = OsType.WS2003R2;
+                    return "2003 R2";
                 }
                 else
                 {
@@ -418,8 +418,8 @@ namespace Alvovio.Diag.Os
                         return "XP Professional";
                     }
 
-                    osType = OsType.WS2003R2;
-                    return "2003 R2";
+                    osType = OsType.WS2003Standard;
+                    return "2003";
                 }
             }
             return string.Empty;
