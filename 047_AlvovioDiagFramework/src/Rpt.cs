@@ -43,8 +43,7 @@ namespace Alvovio.Diag.Framework
             // If can be updated, need to delete. Info, Fix, Context 
             if (_ReporterBase.CanBeUpdated)
             {
-                // DeleteIfPresent uses _Reporter, so this path expects a Reporter rather than a
-                // PsReporter.
+                // DeleteIfPresent removes the earlier SdRpt or SdPsRpt row of this source.
                 DeleteIfPresent();
             } 
 
@@ -190,6 +189,14 @@ namespace Alvovio.Diag.Framework
         /// </summary>
         private void DeleteIfPresent()
         {
+            // A PsReporter's row is in SdPsRptTbl, written under its decorated source.
+            if (_PsReporter != null)
+            {
+                var sql = new Sql<SdPsRptTbl>(_Db);
+                sql.Where.And<string>(SdPsRptTbl.Source, SqlWhere.Operator.EQ, _PsReporter.DecoratedSource.ToString());
+                sql.Delete();
+                return;
+            }
             SdRpt sdRpt = SdRpt.Lookup(_Db, _Reporter.Source);
             if (sdRpt != null)
             {
