@@ -108,5 +108,37 @@ namespace Alvovio.Tests
                 TestSession.End(sdb, dir);
             }
         }
+
+        /// <summary>
+        /// A product scan report that can be updated is written like any other: run twice, it leaves
+        /// the second run's row.
+        /// </summary>
+        [Fact]
+        public void UpdatableProductScanReportIsWritten()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-rpt-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                for (int run = 0; run < 2; run++)
+                    new UpdatablePsReport { Name = "Updatable", RunTitle = "Run " + run }.DirectCmd(new ObjectName("ReportTests"));
+                using (var db = sdb.OpenDb())
+                    Assert.Equal("Run 1", Assert.Single(Sql.ExecuteRows(db, "select Title_LTHD from SdPsRptTbl where ShortNameFK = 'Updatable'").Rows.Cast<System.Data.DataRow>())[0]);
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        private class UpdatablePsReport : PsReporter
+        {
+            public UpdatablePsReport() { CheckForDuplicateCmd = false; }
+            public override string ShortName { get { return "Updatable"; } }
+            public string RunTitle { get; set; }
+            public override string Title { get { return RunTitle; } }
+            protected override bool CanBeUpdated { get { return true; } }
+            protected override PsReport RunReport() { return new PsReport_TextOnly { Title = Title }; }
+        }
     }
 }
