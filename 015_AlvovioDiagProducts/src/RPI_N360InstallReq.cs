@@ -74,11 +74,11 @@ namespace Alvovio.Diag.Products
         {
             AddKb("N360_SysReq_KBTitle_LT", 0, "System requirements", "https://support.example/sp/en/us/home/current/solutions/v68086677_EndUserProfile_en_us");
 
-            SdCmdTbl.Status status = base.Run();
-
-            // Runs after base.Run, so the RAM and CPU thresholds set here are not in place for the
-            // checks base.Run has just made on this first run.
+            // Runs before base.Run, so the RAM and CPU thresholds set here are in place for the
+            // checks base.Run makes.
             OsSpecificCheck();
+
+            SdCmdTbl.Status status = base.Run();
 
             return status;
         }
