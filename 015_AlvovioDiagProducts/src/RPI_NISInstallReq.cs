@@ -61,10 +61,10 @@ namespace Alvovio.Diag.Products {
         public override SdCmdTbl.Status Run() {
             AddKb("NIS_SysReq_KBTitle_LT", 0, "System requirements", "https://support.vendor.example/solutions/v59829706?q=system+requirements");
 
-            // The base checks run before OsSpecificCheck sets the RAM and CPU thresholds, so the
-            // values set there do not take part in that run.
-            var status = base.Run();
+            // OsSpecificCheck sets the RAM and CPU thresholds before the base checks run, so the
+            // base checks read the values set there.
             OsSpecificCheck();
+            var status = base.Run();
             return status;
         }
 
