@@ -531,7 +531,9 @@ namespace Alvovio.Diag.Products
             MapDir(SystemView.both, JobLogsPath, "BE.Folder.JobLogs");
             MapDir(SystemView.both, PDDEPath, "BE.Folder.PDDE");
             MapDir(SystemView.both, DR_AltPath, "BE.Folder.DISRECALT");
-            MapDir(SystemView.both, DR_AltPath, "BE.Folder.DISRECALT");
+            MapDir(SystemView.both, DRDataPath, "BE.Folder.DISRECDATA");
+            MapDir(SystemView.both, DRInstallPath, "BE.Folder.DISRECINST");
+            MapDir(SystemView.both, DRPath, "BE.Folder.DISRECPATH");
         }
 
         private void BE_DisplayUiExt(Help.UiProperties.UiDotNetType dotNet, Ui.UiProductScans uiProductScan)
