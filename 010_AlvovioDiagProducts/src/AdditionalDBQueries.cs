@@ -29,8 +29,8 @@ namespace Alvovio.Diag.Products
         }
 
         /// <summary>
-        /// This starts as Failed. Run returns whatever the steps below leave here, and only
-        /// exception paths change it to Error.
+        /// This starts as Failed. Run returns whatever the steps below leave here: a database
+        /// branch that has run its queries sets Success; the other paths leave Failed or set Error.
         /// </summary>
         SdCmdTbl.Status collectorStatus = SdCmdTbl.Status.Failed;
 
@@ -721,6 +721,7 @@ namespace Alvovio.Diag.Products
                             }
 
                             #endregion
+                            collectorStatus = SdCmdTbl.Status.Success;
                         }
                     }
                     catch (Exception ex)
@@ -1007,6 +1008,7 @@ namespace Alvovio.Diag.Products
                     }
 
                     #endregion
+                    collectorStatus = SdCmdTbl.Status.Success;
                 }
                 catch (Exception ex)
                 {
