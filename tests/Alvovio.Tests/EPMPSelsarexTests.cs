@@ -84,5 +84,44 @@ namespace Alvovio.Tests
             // the user is found and has no collected SID: IE reports the toolbar's settings not present (not Error: not found)
             Assert.Equal(SdRptTbl.StatusType.Ok, report.Status);
         }
+
+        /// <summary>
+        /// The pre-installation system requirements of NIS and N360 judge the memory by the limits of the stored OS, on
+        /// a fresh report: 768 MB on 32-bit Windows 7 is below NIS's 1024 MB and above N360's 512 MB.
+        /// </summary>
+        [Fact]
+        public void PreInstallationRequirementsJudgeTheMemoryByTheStoredOsLimits()
+        {
+            SdFactory.ClearInstance<IUiProperties>(null); // not an earlier test's
+            SdFactory.Register<IUiProperties>(UiProperties.Current); // the run's progress
+            new MinimalApp(); // the products read the stored system from beside the program
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
+            var cachedOs = new[] { typeof(NIS), typeof(N360) }.Select(t => t.GetField("_InstalledOS", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)).ToArray();
+            using (var db = _Sdb.OpenDb())
+            {
+                new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Windows7, Architecture = SdOs.OsArchitecture.x86, Name = "Windows 7", ServicePack = "Service Pack 1" }.Write(db);
+                new Alvovio.Diag.Os.Memory { TotalPhys = 768UL << 20 }.Write(db);
+            }
+            Func<Reporter, SdRptTbl.StatusType> memory = check =>
+            {
+                check.DirectCmd(new ObjectName());
+                var tests = (System.Collections.Generic.List<RptTest>)typeof(Reporter).GetField("RptTestList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(check);
+                return Assert.Single(tests, t => t.Id == "Mem").Status;
+            };
+            try
+            {
+                foreach (var field in cachedOs)
+                    field.SetValue(null, null); // the system of this session, not an earlier one's
+                Assert.Equal(SdRptTbl.StatusType.Error, memory(new RPI_NISInstallReq()));
+                Assert.Equal(SdRptTbl.StatusType.Good, memory(new RPI_N360InstallReq()));
+            }
+            finally
+            {
+                foreach (var field in cachedOs)
+                    field.SetValue(null, null);
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
+                SdFactory.ClearInstance<IUiProperties>(null);
+            }
+        }
     }
 }
