@@ -59,6 +59,7 @@ namespace Alvovio.Diag.Framework {
         /// </summary>
         public static EncodingType ParseEncoding(string s) {
             // Case-sensitive match against the names written by Encoding.ToString() on insert;
+            // a value's other names (ToString may write any of them) parse to that value, and
             // "Binary" and any unknown text both yield Binary.
             switch (s) {
                 case "ASCII":
@@ -72,7 +73,8 @@ namespace Alvovio.Diag.Framework {
                 case "MBCS":
                     return EncodingType.MBCS;
                 default:
-                    return EncodingType.Binary;
+                    EncodingType named;
+                    return Enum.TryParse(s, out named) ? named : EncodingType.Binary;
             }
         }
 
