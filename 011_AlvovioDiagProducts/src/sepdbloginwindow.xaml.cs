@@ -41,7 +41,7 @@ namespace Alvovio.Diag.Products
             // This flag asks for the extra database queries. Cancel closes without setting any
             // SEPMDB values.
             App.Current.VarList.Add("SEPMDB.RunAdditionalDbQueries", true);
-            App.Current.VarList.Add("SEPMDB.Password", new SdSecureString(txtPassword.SecurePassword, false));
+            App.Current.VarList.Add("SEPMDB.DBPassword", new SdSecureString(txtPassword.SecurePassword, false));
             App.Current.VarList.Add("SEPMDB.DBUser", txtUserName.Text);
             App.Current.VarList.Add("SEPMDB.TrustedCrendentials", TrustedConnection);
             Close();
