@@ -178,15 +178,19 @@ namespace Alvovio.Tests
             Assert.Equal(opens - 1, Db.NumberOfMultipleOpens(file));
         }
 
-        /// <summary>Short UTF-16LE text is stored as Unicode; one accented ANSI byte before ASCII is not UTF-8.</summary>
+        /// <summary>
+        /// Short UTF-16LE text is stored as Unicode and read back as its text (under whichever of the
+        /// encoding's names was stored); one accented ANSI byte before ASCII is not UTF-8.
+        /// </summary>
         [Fact]
         public void BlobTextEncodingIsDetected()
         {
             using (var db = _Sdb.OpenDb())
             {
                 Blob.EncodingType encoding;
-                Blob.InsertBlob(db, System.Text.Encoding.Unicode.GetBytes("Service started normally"), out encoding);
+                long id = Blob.InsertBlob(db, System.Text.Encoding.Unicode.GetBytes("Service started normally"), out encoding);
                 Assert.Equal(Blob.EncodingType.Unicode, encoding);
+                Assert.Equal("Service started normally", Blob.GetBlob(db, id).ToString());
                 Blob.InsertBlob(db, new byte[] { 0x63, 0x61, 0x66, 0xE9, 0x20, 0x61, 0x75, 0x20, 0x6C, 0x61, 0x69, 0x74 }, out encoding);
                 Assert.NotEqual(Blob.EncodingType.UTF8, encoding);
             }

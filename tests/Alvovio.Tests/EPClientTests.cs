@@ -169,7 +169,7 @@ namespace Alvovio.Tests
                 + "<HPPPolicy Name=\"Group A\"><BASHPolicy Enabled=\"0\" /></HPPPolicy>"
                 + "<HPPPolicy Name=\"Group B\"><BASHPolicy Enabled=\"1\" /></HPPPolicy>"
                 + "</HPPPolicyZone></GlobalGroups></Profile></TridentConfig>");
-            // the file collected first, its text then stored under the encoding name that Blob.ParseEncoding reads back
+            // the file collected first
             string collect = "<fs:ScTextFiles><fs:ScTextFile Name=\"serdef\" Path=\"" + serdef + "\" ExpandBy=\"None\" /></fs:ScTextFiles>";
             string files = Path.Combine(_Dir, "EPClient_Files.xaml"), script = Path.Combine(_Dir, "EPClient_Policy.xaml");
             File.WriteAllText(files, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" xmlns:fs=\"clr-namespace:Alvovio.Diag.Os;assembly=FileSystem\">"
@@ -180,7 +180,6 @@ namespace Alvovio.Tests
             TestSession.RunScript(_Sdb, "Missing.dll", files, ProdScan.CategoryType.ForSupport);
             using (var db = _Sdb.OpenDb())
             {
-                Sql.ExecuteNonScalar(db, "UPDATE Blobs SET Encoding_LTH = 'ASCII'");
                 DbVar.Set<string>(db, "EPClient.Policy.ClientControlMode", "GPCCM_Server_LT"); // as GetPolicyClientControlMode stores it
                 DbVar.Set<string>(db, "EPClient.Policy.HPPPolicyLink", "Group B");
             }
