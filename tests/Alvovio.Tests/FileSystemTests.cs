@@ -31,6 +31,16 @@ namespace Alvovio.Tests
             SdFactory.ClearTypes(TranslationContext.Sdb); // the next test registers the file types again
         }
 
+        /// <summary>A session with its platform stored and the types RegisterLinuxTypes names for IFileInfo and IDirectoryInfo.</summary>
+        private DbFile StartSession()
+        {
+            var sdb = TestSession.Start(_Dir);
+            sdb.Settings.Write(sdb);
+            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
+            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            return sdb;
+        }
+
         private string MakeFile(string name, string text, FileAccessPermissions mode)
         {
             string path = Path.Combine(_Dir, name);
@@ -42,11 +52,7 @@ namespace Alvovio.Tests
         [Fact]
         public void FileInfoIsReadStoredAndLookedUp()
         {
-            var sdb = TestSession.Start(_Dir);
-            sdb.Settings.Write(sdb);
-            // the types RegisterLinuxTypes names for IFileInfo and IDirectoryInfo
-            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
-            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            var sdb = StartSession();
 
             string tool = MakeFile("tool.sh", "#!/bin/sh\necho hi\n", FileAccessPermissions.UserReadWriteExecute | FileAccessPermissions.GroupRead | FileAccessPermissions.GroupExecute | FileAccessPermissions.OtherRead | FileAccessPermissions.OtherExecute);
             string text = MakeFile("notes.txt", "x", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite | FileAccessPermissions.GroupRead | FileAccessPermissions.OtherRead);
@@ -100,10 +106,7 @@ namespace Alvovio.Tests
         [Fact]
         public void AFileUnderProcIsReadWhole()
         {
-            var sdb = TestSession.Start(_Dir);
-            sdb.Settings.Write(sdb);
-            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
-            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            var sdb = StartSession();
             using (var db = sdb.OpenDb())
             {
                 // a file of the proc branch, which the kernel writes as it is read; its facts first, as ScTextFile does
@@ -118,10 +121,7 @@ namespace Alvovio.Tests
         [Fact]
         public void AFileCollectedByPathKeepsItsContents()
         {
-            var sdb = TestSession.Start(_Dir);
-            sdb.Settings.Write(sdb);
-            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
-            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            var sdb = StartSession();
             string path = MakeFile("conf.properties", "port=8443", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
             using (var db = sdb.OpenDb())
             {
@@ -136,10 +136,7 @@ namespace Alvovio.Tests
         [Fact]
         public void TheFirstTransformThatWorkedIsReadAndAllFailedIsReported()
         {
-            var sdb = TestSession.Start(_Dir);
-            sdb.Settings.Write(sdb);
-            SdFactory.Register<IFileInfo, UnixFileInfoSd>();
-            SdFactory.Register<IDirectoryInfo, UnixDirecoryInfoSd>();
+            var sdb = StartSession();
             string path = MakeFile("client.dat", "coded", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
             using (var db = sdb.OpenDb())
             {
