@@ -33,11 +33,11 @@ namespace Alvovio.Diag.Ui.Net3
         private void Continue_Clicked(object sender, RoutedEventArgs e)
         {
             ViewModel.ContinueButClicked();
-            // Set before Close so the caller reads true and Closed sees the Continue flag.
-            this.DialogResult = true;
-            // Must be set before Close, because Closed runs during Close and would otherwise
-            // cancel.
+            // Must be set before DialogResult, because setting it closes the dialog and Closed runs
+            // then and would otherwise cancel.
             _WasClosedByContinue = true;
+            // Set before Close so the caller reads true.
+            this.DialogResult = true;
             this.Close();
         }
 
