@@ -194,12 +194,13 @@ namespace Alvovio.Diag.Products
                     RunStatus = Tables.SdCmdTbl.Status.NotFound;
                 }
                 // This is reached only when no exception is thrown. On an exception the
-                // transaction is not ended here.
+                // transaction is ended in the catch.
                 Sql.TransactionEnd(Db);
                 return RunStatus;
             }
             catch (Exception e)
             {
+                Sql.TransactionEnd(Db);
                 e.ReportTo(Help.ReportException.To.Log, Db);
             }
             return Tables.SdCmdTbl.Status.Exception;
