@@ -41,6 +41,7 @@ namespace Alvovio.Diag.Os
 		    }
 		    catch (Exception ex)
 		    {
+		        Sql.TransactionEnd(Db);
 		        ex.ReportTo(ReportException.To.Both, Db);
 		        return SdCmdTbl.Status.CompletedButRepliedException;
 		    }
