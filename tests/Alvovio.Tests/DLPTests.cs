@@ -176,6 +176,35 @@ namespace Alvovio.Tests
             }
         }
 
+        /// <summary>
+        /// The agent's status log held open by its writer alone cannot be read: the status collector's run fails, and
+        /// the session keeps that failure as the collector's result.
+        /// </summary>
+        [Fact]
+        public void AnAgentStatusLogThatCannotBeReadLeavesTheCollectorsFailureInTheSession()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-edpa-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                new RegisterLinuxTypes().BackgroundRegister();
+                string log = Path.Combine(dir, "edpa0.log");
+                File.WriteAllText(log, "12/14/2026 10:00:00|1000|INFO|SystemEventLogger|Category:a.Policy,Subcategory:b.Update,Value:c.Applied\n");
+                using (var db = sdb.OpenDb())
+                    new FsRegMap("EDPA.InstallPath", SdFactory.CreateArgs<IFileInfoCollector>(TranslationContext.Database, db).CollectDirectoryInfo(dir, SystemView.WOW), FsRegMapTbl.LinkType.FileInfo, SystemView.WOW, "EDPA").Write(db);
+                using (File.Open(log, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    new ScAgentStatusLogParser().DirectCmd(new ObjectName("DLPTests"));
+                using (var db = sdb.OpenDb())
+                    Assert.Equal((long)SdCmdTbl.Status.Exception, Convert.ToInt64(Sql.ExecuteRows(db,
+                        "select RunStatusI from SdCmdTbl where Source_LTH like '%ScAgentStatusLogParser%'").Rows[0][0]));
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+                SdFactory.ClearTypes(TranslationContext.Sdb);
+            }
+        }
+
         [Fact]
         public void ADetectionServerVersionGivesTheBuildIdOfItsMajorMinor()
         {
