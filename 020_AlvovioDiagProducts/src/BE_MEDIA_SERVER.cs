@@ -173,9 +173,9 @@ namespace Alvovio.Diag.Products
             if (Status == Diag.Database.ProductStatus.installed && Version.CompareTo("13.0") >= 0)
             {
                 // The DIO ping reads values from the collected registry table, so it is sent only
-                // when the key collection fails; after a successful collection no DIO ping is
+                // when the key collection succeeds; after a failed collection no DIO ping is
                 // sent.
-                if (GetBEKeys() != SdCmdTbl.Status.success)
+                if (GetBEKeys() == SdCmdTbl.Status.success)
                 {
                     SendDIO_CEDPing();
                 }
