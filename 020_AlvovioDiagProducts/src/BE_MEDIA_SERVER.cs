@@ -398,10 +398,11 @@ namespace Alvovio.Diag.Products
 
         private void SetDebugMode()
         {
-            // In debug wizard mode the same handler that OnInit attaches is attached again. The
-            // flag is stored in Db and the app is switched to dialog display.
+            // In debug wizard mode the handler that OnInit attaches is attached once, not a second
+            // time. The flag is stored in Db and the app is switched to dialog display.
             if (App.Current.CmdLine.IsDebugWizardMode())
             {
+                Ui.AppUi.Current.DisplayUiExt -= BE_DisplayUiExt;
                 Ui.AppUi.Current.DisplayUiExt += BE_DisplayUiExt;
                 Alvovio.Diag.Framework.DbVar.Set<bool>(Db, BEClientDisplayUiExt, true, new ObjectName());
                 Ui.AppUi.Current.Displayed = Ui.AppUi.UiType.dialog;
