@@ -405,7 +405,7 @@ namespace Alvovio.Diag.Products.BEDB
             // Split All Jobs With OneTimeOption queries
             public const string QUERY_CountOfJobsbyScriptID_FMT = "SELECT count(*) from dbo.jobs where scriptid='{0}'";
             public const string QUERY_JobsByScriptID_FMT = "SELECT JobID, JobName, TaskDefinitionID, ScheduleID, BEJobID from dbo.jobs where scriptid='{0}'";
-            public const string QUERY_GetOldPolicyID_FMT = "SELECT P.PolicyID from dbo.Policy P, dbo.PolicyScriptAssociation PS where PS.ScriptID='{0}' and P.PolicyID=PS.PolicyID and PS.SolutionID={0}";
+            public const string QUERY_GetOldPolicyID_FMT = "SELECT P.PolicyID from dbo.Policy P, dbo.PolicyScriptAssociation PS where PS.ScriptID='{0}' and P.PolicyID=PS.PolicyID and PS.SolutionID='{0}'";
             public const string QUERY_GetOldPolicyName_FMT = "SELECT PolicyName from dbo.Policy where PolicyID='{0}'";
             public const string QUERY_GetOldPolicyIDFromPSA_FMT = "SELECT PolicyID from dbo.PolicyScriptAssociation where scriptid='{0}'";
             public const string QUERY_GetTaskDefPolicyCountByPolID = "SELECT TaskDefinitionID,DefinitionName, ScheduleID from dbo.[TaskDefinition] where PolicyID='{0}'";
