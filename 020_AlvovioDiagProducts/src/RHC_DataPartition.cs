@@ -351,6 +351,8 @@ namespace Alvovio.Diag.Products
                     }
                     if (mm.bPartGUID == true)
                     {
+                        m_bPartIDGUID = true;
+
                         if (mm.bPartName == false)
                         {
                             m_bPartName = true;
