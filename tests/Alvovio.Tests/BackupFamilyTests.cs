@@ -84,5 +84,36 @@ namespace Alvovio.Tests
                 TestSession.End(sdb, dir);
             }
         }
+
+        /// <summary>
+        /// The data partition check of a catalogue whose one partition record matches the registry's GUID alone (another
+        /// name and ID) fails with the reset-name result, not a missing one.
+        /// </summary>
+        [Fact]
+        public void TheDataPartitionCheckOfARecordMatchingOnlyTheGuidGivesTheResetNameResult()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-be-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Server";
+                using (Db db = sdb.OpenDb())
+                {
+                    TestSession.CollectedRegValue(db, key, "DataPartitionID", "0");
+                    TestSession.CollectedRegValue(db, key, "DataPartitionGUID", "01 02 03 04 05 06 07 08 09 0a 0b 0c 0d 0e 0f 10");
+                    new BEDB_DataPartition { PartitionID = 3, PartitionName = "OtherServer", PartitionGUID = "04030201-0605-0807-090A-0B0C0D0E0F10" }.Write(db);
+                }
+                var check = new RHC_DataPartition { Name = "RHC_DataPartition" };
+                check.DirectCmd(new ObjectName("BackupFamilyTests"));
+                var tests = (System.Collections.Generic.List<RptTest>)typeof(Reporter).GetField("RptTestList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(check);
+                var test = (RptTestSingleCol)Assert.Single(tests);
+                Assert.Equal(SdRptTbl.StatusType.Fail, test.Status);
+                Assert.Equal("RHC_DataPartition_RESET_NAME_LT", test.Col1.Id);
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
     }
 }
