@@ -173,9 +173,9 @@ namespace Alvovio.Diag.Products
             if (Status == Diag.Database.ProductStatus.installed && Version.CompareTo("13.0") >= 0)
             {
                 // The DIO ping reads values from the collected registry table, so it is sent only
-                // when the key collection fails; after a successful collection no DIO ping is
+                // when the key collection succeeds; after a failed collection no DIO ping is
                 // sent.
-                if (GetBEKeys() != SdCmdTbl.Status.success)
+                if (GetBEKeys() == SdCmdTbl.Status.success)
                 {
                     SendDIO_CEDPing();
                 }
@@ -398,10 +398,11 @@ namespace Alvovio.Diag.Products
 
         private void SetDebugMode()
         {
-            // In debug wizard mode the same handler that OnInit attaches is attached again. The
-            // flag is stored in Db and the app is switched to dialog display.
+            // In debug wizard mode the handler that OnInit attaches is attached once, not a second
+            // time. The flag is stored in Db and the app is switched to dialog display.
             if (App.Current.CmdLine.IsDebugWizardMode())
             {
+                Ui.AppUi.Current.DisplayUiExt -= BE_DisplayUiExt;
                 Ui.AppUi.Current.DisplayUiExt += BE_DisplayUiExt;
                 Alvovio.Diag.Framework.DbVar.Set<bool>(Db, BEClientDisplayUiExt, true, new ObjectName());
                 Ui.AppUi.Current.Displayed = Ui.AppUi.UiType.dialog;
