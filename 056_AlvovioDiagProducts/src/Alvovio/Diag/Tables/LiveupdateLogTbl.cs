@@ -18,11 +18,7 @@ namespace Alvovio.Diag.Tables
             EndTime_LTH,
             [FieldEnum(FieldType.Number)]
             ErrorCode_LTH,
-            /// <summary>
-            /// ErrorDetails_LTH is declared as a Time1970 field, not as text like its name
-            /// suggests; any change here changes how its values are typed.
-            /// </summary>
-            [FieldEnum(FieldType.Time1970)]
+            [FieldEnum(FieldType.String)]
             ErrorDetails_LTH,
             [FieldEnum(FieldType.Number)]
             AvailableUpdates_LTH,
