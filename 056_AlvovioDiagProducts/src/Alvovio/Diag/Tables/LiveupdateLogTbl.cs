@@ -12,9 +12,9 @@ namespace Alvovio.Diag.Tables
         /// </summary>
         public enum Fields
         {
-            [FieldEnum(FieldType.Time1970)]
+            [FieldEnum(FieldType.String)]
             StartTime_LTH,
-            [FieldEnum(FieldType.Time1970)]
+            [FieldEnum(FieldType.String)]
             EndTime_LTH,
             [FieldEnum(FieldType.Number)]
             ErrorCode_LTH,
