@@ -249,9 +249,8 @@ namespace Alvovio.Diag.Products
                 // exactly six children match. Duplicate matches change the count.
                 foreach (DirectoryEntry child in entry1.Children)
                 {
-                    // Matching is case-sensitive against these literals, so a GUID stored in a
-                    // different case is not counted.
-                    switch (child.Properties["rightsGuid"].Value.ToString())
+                    // The GUID is matched whatever case the directory stores it in.
+                    switch (child.Properties["rightsGuid"].Value.ToString().ToLowerInvariant())
                     {
                         case "ab721a54-1e2f-11d0-9819-00aa0040529b":
                             list.Add("found");
@@ -259,16 +258,16 @@ namespace Alvovio.Diag.Products
                         case "ab721a56-1e2f-11d0-9819-00aa0040529b":
                             list.Add("found");
                             break;
-                        case "D74A8774-22B9-11d3-AA62-00C04F8EEDD8":
+                        case "d74a8774-22b9-11d3-aa62-00c04f8eedd8":
                             list.Add("found");
                             break;
-                        case "D74A875E-22B9-11d3-AA62-00C04F8EEDD8":
+                        case "d74a875e-22b9-11d3-aa62-00c04f8eedd8":
                             list.Add("found");
                             break;
-                        case "D74A8766-22B9-11d3-AA62-00C04F8EEDD8":
+                        case "d74a8766-22b9-11d3-aa62-00c04f8eedd8":
                             list.Add("found");
                             break;
-                        case "D74A8762-22B9-11d3-AA62-00C04F8EEDD8":
+                        case "d74a8762-22b9-11d3-aa62-00c04f8eedd8":
                             list.Add("found");
                             break;
                     }
