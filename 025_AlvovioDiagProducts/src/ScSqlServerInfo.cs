@@ -467,7 +467,7 @@ namespace Alvovio.Diag.Products
                                                 ELSE 0.0 END) as 'percent_change'
                                                 FROM sys.indexes i WITH (NOLOCK)
                                                 LEFT JOIN sys.objects o WITH (NOLOCK) ON o.object_id = i.object_id
-                                                LEFT JOIN sys.sysindexes si WITH (NOLOCK) ON o.object_id = si.id
+                                                LEFT JOIN sys.sysindexes si WITH (NOLOCK) ON o.object_id = si.id AND i.index_id = si.indid
                                                 WHERE o.type='U' AND rowmodctr>0 AND rowmodctr<rowcnt
                                                 AND (case WHEN rowcnt>rowmodctr THEN abs((1-(cast(rowmodctr AS float)/cast(rowcnt AS float)))*100)
                                                 WHEN rowcnt<rowmodctr THEN abs((1-(cast(rowcnt AS float)/cast(rowmodctr AS float)))*100) ELSE 0.0 END) > 5
