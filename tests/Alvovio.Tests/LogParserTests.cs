@@ -49,6 +49,35 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// A session's start and end times and the error text after its return code are stored as the log writes them.
+        /// </summary>
+        [Fact]
+        public void TheLiveUpdateSessionTimesAndErrorDetailsAreStoredAsLogged()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-lu-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(dir, "Alvovio", "LiveUpdate"));
+                File.WriteAllLines(Path.Combine(dir, "Alvovio\\LiveUpdate\\log.liveupdate"), new[] {
+                    "3/1/2020, 10:00:00 GMT -> EVENT - SESSION START EVENT - Session started",
+                    "3/1/2020, 10:05:00 GMT -> EVENT - SESSION END SUCCESSFUL EVENT - return code of 1819, 0042 server busy" });
+                using (Db db = sdb.OpenDb())
+                    new OsVar { Name = "CommonApplicationData", Value = dir }.Write(db);
+
+                TestSession.Scan(sdb, new Syvenor::Alvovio.Diag.Products.Syvenor(), ProdScan.CategoryType.ForSupport);
+
+                using (Db db = sdb.OpenDb())
+                    Assert.Equal(new object[] { "3/1/2020, 10:00:00 GMT", "3/1/2020, 10:05:00 GMT", "0042 server busy" },
+                        Assert.Single(Sql.ExecuteRows(db, "select StartTime_LTH, EndTime_LTH, ErrorDetails_LTH from LiveupdateLogTbl").Rows.Cast<DataRow>()).ItemArray);
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>
         /// MsftOs' HostFile collector parses the hosts file with HostFileParser into HostFileTbl, which every session
         /// holds from the start and its HostFile grid shows: one row an entry.
         /// </summary>
