@@ -158,8 +158,8 @@ namespace Alvovio.Diag.Smr
                     App.Current.ProgressSubItem.Increment(item.NativePath, false);
                     bool isFileSigValid = false;
                     RepType rep = RepType.Unknown;
-                    // Any failure other than cancellation is dropped, and the item is still scored
-                    // from the tests that finished before it, for example only the signature row.
+                    // On any failure other than cancellation the item is left untested: it is not
+                    // scored, and the rows of the tests that finished before it are not returned.
                     try
                     {
                         tempResult.Add(CheckFileSig(item.UID, item.sigStatus, out isFileSigValid));
@@ -198,6 +198,7 @@ namespace Alvovio.Diag.Smr
                     }
                     catch
                     {
+                        continue;
                     }
 
                     // tabulate the LP score for this file
