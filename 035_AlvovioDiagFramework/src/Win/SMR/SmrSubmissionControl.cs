@@ -53,7 +53,7 @@ namespace Alvovio.Diag.Framework.Win.SMR
 		}
 
 		/// <summary>
-		/// Every return code except S_False counts as success, including error codes.
+		/// An error code throws an SmrException (the call's Check); S_False gives false, any other code true.
 		/// </summary>
 		public bool AddSubmissionType(string submission_type)
 		{
