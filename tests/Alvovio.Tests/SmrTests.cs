@@ -1,11 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
+using Alvovio.Diag;
 using Alvovio.Diag.Framework;
 using Alvovio.Diag.Framework.Win.SMR;
 using Alvovio.Diag.Smr;
 using Alvovio.Diag.Tables;
 using Alvovio.Diag.Ui;
+using Alvovio.Help;
+using Alvovio.Help.Globals;
 using Xunit;
 
 namespace Alvovio.Tests
@@ -70,6 +73,30 @@ namespace Alvovio.Tests
             {
                 typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
                 typeof(AppUi).GetProperty(nameof(AppUi.Current)).SetValue(null, null);
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>SmrLpTest on the scan's items: an unsigned file without reputation whose file row is not stored cannot finish its tests, and is left untested, not scored from the rows it got.</summary>
+        [Fact]
+        public void LoadPointFileWhoseTestsFailIsNotScored()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-smr-" + Guid.NewGuid().ToString("N"));
+            var sdb = TestSession.Start(dir);
+            try
+            {
+                SdFactory.Register<IUiProperties>(UiProperties.Current); // the progress's language
+                new MinimalApp();
+                typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
+                var item = new ThreatScan.Item(7L, ProgramType.File) { sigStatus = SigStatusType.NotSigned };
+                var tests = new Alvovio.Diag.Smr.SmrLpTest().Test(new[] { item });
+                Assert.Equal(SmrLpFileTbl.StatusType.NotTested, item.LPStatus);
+                Assert.Empty(tests);
+            }
+            finally
+            {
+                typeof(App).GetProperty(nameof(App.Current)).SetValue(null, null);
+                SdFactory.ClearInstance<IUiProperties>(null);
                 TestSession.End(sdb, dir);
             }
         }
