@@ -129,7 +129,7 @@ namespace Alvovio.Diag.Framework {
                         if (typeof(IDbView).IsAssignableFrom(type))
                             CreateView(Activator.CreateInstance(type) as IDbView);
 				}
-			} catch (Exception ) { /* Added for Code Analysis */ }
+			} catch (Exception ) { _Status = Status.Error; }
 		}
 
         /// <summary>
