@@ -81,10 +81,9 @@ namespace Alvovio.Diag.Framework {
 				RefelectOverDb();
 				if (IsDataAvailable)
 					InsertData();
-				// DbExceptions from commit or ANALYZE are swallowed; _Status is returned as it
-				// stands.
+				// A DbException from commit or ANALYZE sets _Status to Error.
 				try { Sql.TransactionEnd(_Db); Sql.ExecuteNonScalar(_Db, "ANALYZE"); }
-				catch (DbException) { }
+				catch (DbException) { _Status = Status.Error; }
 				if (_Db != null)
 					_Db.Close();
 			return _Status;
