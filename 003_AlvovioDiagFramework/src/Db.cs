@@ -237,7 +237,7 @@ namespace Alvovio.Diag.Framework
                 {
                     string error = "Error File not present: " + FileName;
                     DebugLog.Current.Write("Db.Open", DebugLog.EntryType.Warning, error);
-                    if (throwExceptionIfError) throw new DbException(error);
+                    if (throwExceptionIfError) throw new DbException(error, DbExceptionExtensions.FileNotPresentErrorCode);
                     return;
                 }
 
