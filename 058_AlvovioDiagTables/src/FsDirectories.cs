@@ -146,9 +146,9 @@ namespace Alvovio.Diag.Tables
 		{
 			var sql = new Sql<U>(db);
 
-			// A full join keeps rows from either side that have no match. That covers directory
-			// rows with no referencing row, and references with no directory row.
-			sql.Join(SqlInst.JoinType.Full, UID, joinOnField);
+			// A left join keeps every referencing row; one with no directory row has a null UID.
+			sql.Join(SqlInst.JoinType.Left, UID, joinOnField);
+			sql.Where.And(UID, SqlWhere.Operator.IsNull, "");
 			// Also takes directories whose read recorded an error, even when they match.
 			sql.Where.Or(Error_LTHD, SqlWhere.Operator.NotEqual, 0);
 
