@@ -195,5 +195,49 @@ namespace Alvovio.Tests
                 Assert.NotEqual(Blob.EncodingType.UTF8, encoding);
             }
         }
+
+        /// <summary>A definition assembly that does not load makes no template: New reports an error.</summary>
+        [Fact]
+        public void NewTemplateFromAnUnloadableAssemblyIsAnError()
+        {
+            Assert.Equal(CreateDb.Status.Error, new CreateDb(Path.Combine(_Dir, "NoSuch.dll"), Path.Combine(_Dir, "NoSuch.SdDb")).New());
+        }
+
+        /// <summary>Only a database file that is not there counts as not present, not an SQL error.</summary>
+        [Fact]
+        public void OnlyAMissingFileIsNotPresent()
+        {
+            using (var missing = new Db(new ObjectName()))
+                Assert.True(Assert.Throws<DbException>(() => missing.Open(Path.Combine(_Dir, "NoSuch.SdDb"))).IsFileNotPresent());
+            using (var db = _Sdb.OpenDb())
+                Assert.False(Assert.Throws<DbException>(() => Sql.ExecuteRows(db, "select * from NoSuchTbl")).IsFileNotPresent());
+        }
+
+        /// <summary>
+        /// The missing directory cross references are the references whose directory has no row or
+        /// recorded an error; a directory nothing refers to adds none.
+        /// </summary>
+        [Fact]
+        public void MissingDirXRefsAreUnresolvedOrErroredReferences()
+        {
+            using (var db = _Sdb.OpenDb())
+            {
+                foreach (var dir in new[] { new[] { 1, 0 }, new[] { 4, 13 }, new[] { 6, 13 } })
+                {
+                    var row = new Sql<FsDirectories>(db);
+                    row.AddField(FsDirectories.UID, (long)dir[0]);
+                    row.AddField(FsDirectories.Error_LTHD, dir[1]);
+                    row.Insert();
+                }
+                foreach (var reference in new[] { new { Guid = "resolved", Dir = 1L }, new { Guid = "unresolved", Dir = 9L }, new { Guid = "errored", Dir = 6L } })
+                {
+                    var row = new Sql<SyvenorDefDirTbl>(db);
+                    row.AddField(SyvenorDefDirTbl.Guid, reference.Guid);
+                    row.AddField(SyvenorDefDirTbl.DirUidFK, reference.Dir);
+                    row.Insert();
+                }
+                Assert.Equal(new[] { "errored", "unresolved" }, new SyvenorDefDir().LookupMissingDirXRefList(db).Select(r => r.Guid).OrderBy(g => g, StringComparer.Ordinal).ToArray());
+            }
+        }
     }
 }
