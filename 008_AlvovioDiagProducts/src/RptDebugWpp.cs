@@ -5,7 +5,7 @@ namespace Alvovio.Diag.Products
     using Alvovio.Diag.Framework;
 
     /// <summary>
-    /// Debug status checks that read the "WPPLogCfg" registry value with an expected value of "0".
+    /// Debug status checks that read the "VpDebugLogCfg" registry value with an empty expected value.
     /// </summary>
     class Vpdebug : RptDebugStatus
     {
@@ -17,7 +17,7 @@ namespace Alvovio.Diag.Products
         public Vpdebug(Reporter reporter, String loggingName)
             : base(reporter, loggingName)
         {
-            RegistryConfiguration("WPPLogCfg", "0");
+            RegistryConfiguration("VpDebugLogCfg", String.Empty);
             Boolean debugLogPresent = DebugLogPresent("VpDebugLogInfo");
 
             // The age and free-space checks run only when the log exists. The running-time check
@@ -39,7 +39,7 @@ namespace Alvovio.Diag.Products
     }
 
     /// <summary>
-    /// Same check sequence as Vpdebug, but it reads "VpDebugLogCfg" with an empty expected value.
+    /// Same check sequence as Vpdebug, but it reads "WPPLogCfg" with an expected value of "0".
     /// </summary>
     class Wpp_etl : RptDebugStatus
     {
@@ -51,7 +51,7 @@ namespace Alvovio.Diag.Products
         public Wpp_etl(Reporter reporter, String loggingName)
             : base(reporter, loggingName)
         {
-            RegistryConfiguration("VpDebugLogCfg", String.Empty);
+            RegistryConfiguration("WPPLogCfg", "0");
             Boolean debugLogPresent = DebugLogPresent("VpDebugLogInfo");
 
             if (debugLogPresent)
