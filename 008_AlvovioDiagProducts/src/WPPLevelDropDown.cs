@@ -135,9 +135,9 @@ namespace Alvovio.Diag.Products
             {
                 if (Value_Changed != null)
                 {
-                    // The handler gets the new value first and the old one second, before the
+                    // The handler gets the new level first and the old one second, before the
                     // change is applied.
-                    Value_Changed(value, Value);
+                    Value_Changed((TraceLevel)Convert.ToInt16(value), Value);
                 }
 
                 // Accepts a TraceLevel, an int, or a numeric string; values outside Int16 range
