@@ -320,7 +320,7 @@ namespace Alvovio.Diag.Products
                 else
                 {
                     string test = "| " + "EPConsole_" +  "RHC_ConfigPorts_TestIISPortNoMatch_LT" + "|" + port + "|" + dir.Path  + "|" + serverport + "|";
-                    AddTest(new RptTestSingleCol("IISPortMatch", SdRptTbl.StatusType.Ok, test));
+                    AddTest(new RptTestSingleCol("IISPortMatch", SdRptTbl.StatusType.Error, test));
                 }
 
 
