@@ -134,10 +134,10 @@ namespace Alvovio.Diag.Products
                 System.Data.DataTable data = Sql.ExecuteRows(Db, sql, DbException.Throw.On);
                 if (data != null && data.Rows.Count > 0)
                 {
-                    string app = "";
+                    string app = port.OwningExe;
                     // The extension is cut from the expected exe, e.g. "sem.exe" becomes "sem",
-                    // because process names are stored without it. A name with no dot leaves app
-                    // empty, and then no row can match.
+                    // because process names are stored without it. A name with no dot, such as
+                    // "System", is compared as it is.
                     int exeIndex = port.OwningExe.LastIndexOf('.');
 
                     if (exeIndex != -1)
