@@ -145,9 +145,7 @@ namespace Alvovio.Diag.Products
                             }
                             else
                             {
-                                // This row passes no instance, so its cells no longer line up with
-                                // the four headers.
-                                testResults.AddTestRow(new TestRow(SdRptTbl.StatusType.Warning, prodName, prod.Version, "EPConsole_RPI_SQLServerStatus_NotSupported_LT"));
+                                testResults.AddTestRow(new TestRow(SdRptTbl.StatusType.Warning, prodName, vc.InstanceName, prod.Version, "EPConsole_RPI_SQLServerStatus_NotSupported_LT"));
                             }
                         }
                         else //its expressed, not support for this
