@@ -194,6 +194,18 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// A saved WPP trace level restored as a number (the level's value, as saved state holds it) reaches the
+        /// autologger's option: the verbose level 5 is the level the WPP logging starts with.
+        /// </summary>
+        [Fact]
+        public void ASavedTraceLevelRestoredAsANumberIsTheAutologgersLevel()
+        {
+            var model = new SepAutoLoggingModel();
+            model.LoadValues(new System.Collections.Generic.Dictionary<string, object> { { "Autolog.WPPLogTraceLevel", 5 } });
+            Assert.Equal(Alvovio.Diag.Framework.WinApi.EventTracing.TraceLevel.Verbose, model.RegValue_Enabled.LogTraceLevel);
+        }
+
+        /// <summary>
         /// The advanced debug options open on the client's model with its default debug (AdvDebugOptsVM: DisableDebug,
         /// EnableDefaultDebug, which set each submodel's values; here the SMC submodel's, as the whole model's Windows
         /// autologger reads TEMP): the SMC switch holds the uint 1 that the panel's CMEnable (ToBool, in the WPF

@@ -224,6 +224,68 @@ namespace Alvovio.Tests
         }
 
         /// <summary>
+        /// Runs the console's port check (RHC_ConfigPorts) on a console of the given version whose web server port
+        /// (8014, System's, as EPConsoleConfigPort.SEPM11MR3 lists it) System listens on, after what fill stores;
+        /// gives the report's status.
+        /// </summary>
+        private Alvovio.Diag.Tables.SdRptTbl.StatusType CheckPorts(string version, Action<Db> fill)
+        {
+            _Sdb = TestSession.Start(_Dir);
+            SdFactory.ClearInstance<IUiProperties>(null); // not an earlier test's
+            SdFactory.Register<IUiProperties>(UiProperties.Current);
+            new MinimalApp();
+            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
+            string script = Path.Combine(_Dir, "EPConsole_Config.xaml");
+            File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine"" xmlns:p=""clr-namespace:Alvovio.Diag.Products;assembly=EPConsole"">
+  <Script.Reporters><p:RHC_ConfigPorts /></Script.Reporters></Script>");
+            using (var db = _Sdb.OpenDb())
+            {
+                new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Wi10_64, Architecture = SdOs.OsArchitecture.x64 }.Write(db);
+                new Alvovio.Diag.Tables.SdProd { ShortName = "EPConsole", Name = "EPConsole", Version = version, Status = ProductStatus.Installed }.Write(db);
+                new Alvovio.Diag.Tables.SEPMConfigPort { Product = "SEPM", PortName = "IIS", PortType = "TCP", PortSide = "LocalPort_LT",
+                    PortState = "Listen_LT", OwningExe = "System", Port = 8014, UseType = Alvovio.Diag.Tables.SEPMConfigPortsTbl.UseType.Used }.Write(db);
+                new Alvovio.Diag.Tables.Process { ProcessId = 4, Name = "System" }.Write(db);
+                new Alvovio.Diag.Tables.NetworkRow { Protocol = Alvovio.Diag.Tables.NetworkRowTbl.NetworkProtocol.TCP, TcpState = System.Net.NetworkInformation.TcpState.Listen, LocalPort = 8014, ProcessId = 4 }.Write(db);
+                fill(db);
+            }
+            try { TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck); }
+            finally { SdFactory.ClearInstance<IUiProperties>(null); }
+            using (var db = _Sdb.OpenDb())
+                return TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title.Contains("RHC_ConfigPorts")).Status;
+        }
+
+        /// <summary>
+        /// A console port that System owns (the web server's) is right when System listens on it.
+        /// </summary>
+        [Fact]
+        public void APortThatSystemOwnsIsRightWhenSystemListensOnIt()
+        {
+            Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Ok, CheckPorts("12.1.1000.157", db => { }));
+        }
+
+        /// <summary>
+        /// An 11.x console's web server port is checked against the web site in its Inetpub folder as well: a site
+        /// bound to port 80 while the console is configured for 8014 is an error.
+        /// </summary>
+        [Fact]
+        public void AWebSiteBoundToAnotherPortThanTheConsolesIsAnError()
+        {
+            Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, CheckPorts("11.0.6005.562", db =>
+            {
+                var dir = new Sql<Alvovio.Diag.Tables.FsDirectories>(db);
+                dir.AddField(Alvovio.Diag.Tables.FsDirectories.UID, 5L);
+                dir.AddField(Alvovio.Diag.Tables.FsDirectories.Path_LTH, @"C:\Program Files\SEPM");
+                dir.Insert();
+                new Alvovio.Diag.Tables.FsRegMap("EPConsole.Folder.TargetDir", 5L, Alvovio.Diag.Tables.FsRegMapTbl.LinkType.Dir, SystemView.WOW, "EPConsole").Write(db);
+                var site = new Alvovio.Diag.Tables.IISDir { Path = "/W3SVC/1/ROOT" };
+                site.Write(db);
+                // as the IIS 6 collector stores each value: followed by "; "
+                new Alvovio.Diag.Tables.IISProperty(site.RowId, "Path", Alvovio.Diag.Tables.IISPropertyTbl.ValueType.SZ, @"C:\Program Files\SEPM\Inetpub\; ").Write(db);
+                new Alvovio.Diag.Tables.IISProperty(site.RowId, "ServerBindings", Alvovio.Diag.Tables.IISPropertyTbl.ValueType.SZ, ":80:; ").Write(db);
+            }));
+        }
+
+        /// <summary>
         /// The console's database credential decides what the manager database is: SQL Server, with
         /// Windows authentication when no user name is given.
         /// </summary>
