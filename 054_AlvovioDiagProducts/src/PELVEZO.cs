@@ -329,10 +329,11 @@ namespace Alvovio.Diag.Products
 
         void SetDebugMode()
         {
-            // This only takes effect in debug-wizard mode. It adds the UI handler again and
-            // switches the UI to the wizard.
+            // This only takes effect in debug-wizard mode. It keeps the UI handler that OnInit
+            // attached attached once, not a second time, and switches the UI to the wizard.
             if (App.Current.CmdLine.IsDebugWizardMode())
             {
+                AppUi.Current.DisplayUiExt -= new AppUi.DisplayUiExtEventHandler(PELVEZODebugUiExt);
                 AppUi.Current.DisplayUiExt += new AppUi.DisplayUiExtEventHandler(PELVEZODebugUiExt);
                 DbVar.Set(Db, PELVEZOClientDisplayUiExt, true, new ObjectName());
                 AppUi.Current.Displayed = AppUi.UiType.Wizard;
