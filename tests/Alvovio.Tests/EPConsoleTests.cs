@@ -200,14 +200,7 @@ namespace Alvovio.Tests
         [Fact]
         public void AWindows2000PortCheckCountsTheSocketsOnEachPort()
         {
-            _Sdb = TestSession.Start(_Dir);
-            SdFactory.Register<IUiProperties>(UiProperties.Current);
-            new MinimalApp();
-            typeof(UiProperties).GetProperty(nameof(UiProperties.ExecutionDir)).SetValue(UiProperties.Current, AppDomain.CurrentDomain.BaseDirectory);
-            string script = Path.Combine(_Dir, "EPConsole_Config.xaml");
-            File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine"" xmlns:p=""clr-namespace:Alvovio.Diag.Products;assembly=EPConsole"">
-  <Script.Reporters><p:RHC_ConfigPorts /></Script.Reporters></Script>");
-            using (var db = _Sdb.OpenDb())
+            Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, RunPortCheck(db =>
             {
                 new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Windows2000, Architecture = SdOs.OsArchitecture.x86 }.Write(db);
                 new Alvovio.Diag.Tables.SdProd { ShortName = "EPConsole", Name = "EPConsole", Version = "12.1.1000.157", Status = ProductStatus.Installed }.Write(db);
@@ -215,20 +208,14 @@ namespace Alvovio.Tests
                 foreach (int port in new[] { 8443, 9090 })
                     new Alvovio.Diag.Tables.SEPMConfigPort { Product = "SEPM", PortName = "EPCCP_Console" + port, PortType = "TCP", PortSide = "LocalPort_LT",
                         PortState = "Listen_LT", OwningExe = "SemSvc.exe", Port = port }.Write(db);
-            }
-            try { TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck); }
-            finally { SdFactory.ClearInstance<IUiProperties>(null); }
-            using (var db = _Sdb.OpenDb())
-                Assert.Equal(Alvovio.Diag.Tables.SdRptTbl.StatusType.Error, TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere())
-                    .Single(r => r.Title.Contains("RHC_ConfigPorts")).Status);
+            }));
         }
 
         /// <summary>
-        /// Runs the console's port check (RHC_ConfigPorts) on a console of the given version whose web server port
-        /// (8014, System's, as EPConsoleConfigPort.SEPM11MR3 lists it) System listens on, after what fill stores;
-        /// gives the report's status.
+        /// Runs the console's port check (RHC_ConfigPorts) through a health check script on a session holding what
+        /// store writes; gives the report's status.
         /// </summary>
-        private Alvovio.Diag.Tables.SdRptTbl.StatusType CheckPorts(string version, Action<Db> fill)
+        private Alvovio.Diag.Tables.SdRptTbl.StatusType RunPortCheck(Action<Db> store)
         {
             _Sdb = TestSession.Start(_Dir);
             SdFactory.ClearInstance<IUiProperties>(null); // not an earlier test's
@@ -239,6 +226,20 @@ namespace Alvovio.Tests
             File.WriteAllText(script, @"<Script xmlns=""clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine"" xmlns:p=""clr-namespace:Alvovio.Diag.Products;assembly=EPConsole"">
   <Script.Reporters><p:RHC_ConfigPorts /></Script.Reporters></Script>");
             using (var db = _Sdb.OpenDb())
+                store(db);
+            try { TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck); }
+            finally { SdFactory.ClearInstance<IUiProperties>(null); }
+            using (var db = _Sdb.OpenDb())
+                return TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title.Contains("RHC_ConfigPorts")).Status;
+        }
+
+        /// <summary>
+        /// Runs the console's port check on a console of the given version whose web server port (8014, System's, as
+        /// EPConsoleConfigPort.SEPM11MR3 lists it) System listens on, after what fill stores; gives the report's status.
+        /// </summary>
+        private Alvovio.Diag.Tables.SdRptTbl.StatusType CheckPorts(string version, Action<Db> fill)
+        {
+            return RunPortCheck(db =>
             {
                 new Alvovio.Diag.Os.SdSystem { OsType = SdOs.OsType.Wi10_64, Architecture = SdOs.OsArchitecture.x64 }.Write(db);
                 new Alvovio.Diag.Tables.SdProd { ShortName = "EPConsole", Name = "EPConsole", Version = version, Status = ProductStatus.Installed }.Write(db);
@@ -247,11 +248,7 @@ namespace Alvovio.Tests
                 new Alvovio.Diag.Tables.Process { ProcessId = 4, Name = "System" }.Write(db);
                 new Alvovio.Diag.Tables.NetworkRow { Protocol = Alvovio.Diag.Tables.NetworkRowTbl.NetworkProtocol.TCP, TcpState = System.Net.NetworkInformation.TcpState.Listen, LocalPort = 8014, ProcessId = 4 }.Write(db);
                 fill(db);
-            }
-            try { TestSession.RunScript(_Sdb, "Missing.dll", script, ProdScan.CategoryType.HealthCheck); }
-            finally { SdFactory.ClearInstance<IUiProperties>(null); }
-            using (var db = _Sdb.OpenDb())
-                return TableRow<Alvovio.Diag.Tables.SdRpt, Alvovio.Diag.Tables.SdRptTbl>.LookupList(db, new SqlWhere()).Single(r => r.Title.Contains("RHC_ConfigPorts")).Status;
+            });
         }
 
         /// <summary>
