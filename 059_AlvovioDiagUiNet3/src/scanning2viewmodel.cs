@@ -211,10 +211,15 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 case FinalResultType.NeedsReboot:
                     // The app shuts down only if the reboot was set up, with the threat scan to
-                    // resume afterwards; if not, no scripts run and the dialog stays open.
+                    // resume afterwards; if not, no scripts run and the scan ends as cancelled.
                     if (AppUi.Current.EnableReboot(AppUi.RebootType.ThreatScan, true))
                     {
                         AppUi.Current.Shutdown();
+                    }
+                    else
+                    {
+                        CancelRequested = true;
+                        ScriptEngineDone();
                     }
                     break;
                 case FinalResultType.UserCanceled:
