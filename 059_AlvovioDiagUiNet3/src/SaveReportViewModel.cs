@@ -233,10 +233,6 @@ namespace Alvovio.Diag.Ui.Net3
             if (EnoughDataCollectedForSave() == false)
                 return;
 
-            // This is set before the dialog opens, so it stays true even when the save is
-            // cancelled or fails.
-            IsSaved = true;
-
             // A chosen folder is stored as the new default only when it differs, so the next
             // SetDestFolderAndFile starts there.
             if (DestFolder != DefaultDestFolder)
@@ -265,6 +261,10 @@ namespace Alvovio.Diag.Ui.Net3
             {
                 LtMessageBox.Show("NotifyFileUpload_LT", UiNames.ThisApp);
            }
+
+            // Saved only when the save went through: the Saving window marks the session clean
+            // only after a save that was neither cancelled nor failed.
+            IsSaved = !App.Current.Sdb.IsDirty;
         }
 
         /// <summary>
