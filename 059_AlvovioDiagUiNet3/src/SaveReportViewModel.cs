@@ -288,9 +288,6 @@ namespace Alvovio.Diag.Ui.Net3
                     cust.Issue = cl.Value;
             }
 
-            // Building the customer record also marks the report as saved, even without a file
-            // write.
-            IsSaved = true;
             return cust;
         }
 
@@ -304,6 +301,8 @@ namespace Alvovio.Diag.Ui.Net3
                 return;
 
             new SfdcUploadWindowVM(Path.Combine(DestFolder, File), GetCustInfo()).ShowDialog();
+            // As for Save: the upload page marks the session clean only once the report is written.
+            IsSaved = !App.Current.Sdb.IsDirty;
         }
 
         internal void ButtonBrowseClicked()
