@@ -428,8 +428,11 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
 
                 // The path is reserved in the in-memory set before adding to the archive so later
-                // files in this run see it as taken.
-                _Fs7zMap.Add(pathInZip.ToLowerInvariant());
+                // files in this run see it as taken; a recorded path skips ResolveZipCollision, which
+                // builds the set.
+                _BuildFs7zMap();
+                if (_Fs7zMap != null)
+                    _Fs7zMap.Add(pathInZip.ToLowerInvariant());
 
                 // attempt to add the file to the archive
                 lock (files_zip_lock)
