@@ -567,8 +567,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                                 continue;
                         }
                         
-                        // Unlike the single-file path, the name is added with its original case.
-                        _Fs7zMap.Add(pathInZip);
+                        // As in the single-file path, the set is built and the name added lower-cased.
+                        _BuildFs7zMap();
+                        if (_Fs7zMap != null)
+                            _Fs7zMap.Add(pathInZip.ToLowerInvariant());
 
                         file_uids.Add(keyValue.Key);
                         file_paths.Add(path);
