@@ -1760,7 +1760,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 
             // Linux specific folder whose contents are dynamically generated when read 
             // (thus reading and getting file size messes things up)
-            if (!native_path.Contains("proc"))
+            if (!native_path.StartsWith("/proc/"))
             {
                 //Determine file length and desired portion
                 long flength = fileinfo.Length;
