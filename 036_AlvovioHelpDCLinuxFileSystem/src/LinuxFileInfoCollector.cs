@@ -1539,7 +1539,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         private long CollectDirectoryInfo(string path, bool disable_wow64)
         {
             // always perform the canonical path conversion as some paths are not canonical
-            UnixPath.GetCanonicalPath(path);
+            path = UnixPath.GetCanonicalPath(path);
 
             return CollectCanonicalDirectoryInfo(path);
         }
