@@ -156,5 +156,67 @@ namespace Alvovio.Tests
             }
             TestSession.End(sdb, _Dir);
         }
+
+        [Fact]
+        public void AFileInTheArchiveIsCollectedWholeByAnotherCollector()
+        {
+            var sdb = StartSession();
+            string path = MakeFile("app.log", "started", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            using (var db = sdb.OpenDb())
+            {
+                long uid;
+                Assert.Equal(CollectionResult.Success, new LinuxFileInfoCollector(db).CollectWholeFile(out uid, path, SystemView.Native));
+                // a later script's collector finds the file's archive path recorded
+                Assert.Equal(CollectionResult.Success, new LinuxFileInfoCollector(db).CollectWholeFile(uid));
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void FilesOfOneNameInABatchKeepTheirOwnArchivePaths()
+        {
+            var sdb = StartSession();
+            Directory.CreateDirectory(Path.Combine(_Dir, "one"));
+            Directory.CreateDirectory(Path.Combine(_Dir, "two"));
+            string first = MakeFile("one/App.conf", "one", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            string second = MakeFile("two/App.conf", "two", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                long uid1 = collector.CollectFileInfo(first, SystemView.Native), uid2 = collector.CollectFileInfo(second, SystemView.Native);
+                Assert.Equal(2, collector.CollectWholeFiles(new System.Collections.Generic.Dictionary<long, string> { { uid1, "Files/01" }, { uid2, "Files/01" } }));
+                string back = Path.Combine(_Dir, "back");
+                Assert.True(new ZipArchive(Path.Combine(Alvovio.Help.Globals.BrileRoProperties.Current.PrivateTempDir.Path, "Files.7z")).ExtractFile(FileUtils.Lookup(db, uid1).GetPathInArchive(), back));
+                Assert.Equal("one", File.ReadAllText(back));
+                // a new collector takes the archived file again under its recorded path
+                Assert.Equal(1, new LinuxFileInfoCollector(db).CollectWholeFiles(new System.Collections.Generic.Dictionary<long, string> { { uid2, "Files/01" } }));
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void AFileWithProcInItsPathKeepsItsSizeLimit()
+        {
+            var sdb = StartSession();
+            string path = MakeFile("process.log", "abcdef", FileAccessPermissions.UserRead | FileAccessPermissions.UserWrite);
+            using (var db = sdb.OpenDb())
+            {
+                long uid = new LinuxFileInfoCollector(db).CollectFileContents(path, SystemView.Native, 0, 3);
+                Assert.Equal(System.Text.Encoding.ASCII.GetBytes("abc"), Blob.GetBlob(db, FileUtils.Lookup(db, uid).ContentsID).data);
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void AFolderNamedWithATrailingSlashIsTheSameFolder()
+        {
+            var sdb = StartSession();
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                Assert.Equal(collector.CollectDirectoryInfo(_Dir, SystemView.Native), collector.CollectDirectoryInfo(_Dir + "/", SystemView.Native));
+            }
+            TestSession.End(sdb, _Dir);
+        }
     }
 }
