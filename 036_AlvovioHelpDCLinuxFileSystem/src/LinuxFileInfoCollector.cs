@@ -428,8 +428,11 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
 
                 // The path is reserved in the in-memory set before adding to the archive so later
-                // files in this run see it as taken.
-                _Fs7zMap.Add(pathInZip.ToLowerInvariant());
+                // files in this run see it as taken; a recorded path skips ResolveZipCollision, which
+                // builds the set.
+                _BuildFs7zMap();
+                if (_Fs7zMap != null)
+                    _Fs7zMap.Add(pathInZip.ToLowerInvariant());
 
                 // attempt to add the file to the archive
                 lock (files_zip_lock)
@@ -564,8 +567,10 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                                 continue;
                         }
                         
-                        // Unlike the single-file path, the name is added with its original case.
-                        _Fs7zMap.Add(pathInZip);
+                        // As in the single-file path, the set is built and the name added lower-cased.
+                        _BuildFs7zMap();
+                        if (_Fs7zMap != null)
+                            _Fs7zMap.Add(pathInZip.ToLowerInvariant());
 
                         file_uids.Add(keyValue.Key);
                         file_paths.Add(path);
@@ -1534,7 +1539,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
         private long CollectDirectoryInfo(string path, bool disable_wow64)
         {
             // always perform the canonical path conversion as some paths are not canonical
-            UnixPath.GetCanonicalPath(path);
+            path = UnixPath.GetCanonicalPath(path);
 
             return CollectCanonicalDirectoryInfo(path);
         }
@@ -1755,7 +1760,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
 
             // Linux specific folder whose contents are dynamically generated when read 
             // (thus reading and getting file size messes things up)
-            if (!native_path.Contains("proc"))
+            if (!native_path.StartsWith("/proc/"))
             {
                 //Determine file length and desired portion
                 long flength = fileinfo.Length;
