@@ -219,9 +219,6 @@ namespace Alvovio.Diag.Products
                          if (String.IsNullOrEmpty(value))
                          { value = "Not Set"; }
                          key = "EVGeneral" + index;
-                         // This break leaves the foreach, so the first non-numeric setting ends
-                         // the loop and is not written.
-                         break;
                      }
 
                      // Write the key value here
