@@ -47,9 +47,9 @@ namespace Alvovio.Diag.Products
         }
         public List<TestResult> RunTests()
         {
-            // Any exception escaping a per-server check ends the loop for every remaining server.
-            // The sections gathered so far are still published by the UpdateResultList call after
-            // the catch.
+            // An exception escaping a per-server check puts a Fail line for that server into every
+            // section and the loop goes on with the next server. The sections are published by the
+            // UpdateResultList call after the outer catch.
             try
             {
                 SetSQLServerList();
@@ -77,34 +77,41 @@ namespace Alvovio.Diag.Products
                         continue;
                     }
 
-                    ChkSQLServerConnectivity(SqlServer);
-
-                    int majorVersion = 0;
-                    ChkSqlServerVersion( SqlDb, out majorVersion );
-                    ChkSQLServerCreatorPermission(SqlDb);
-
-                    // Major version is the first dot-separated part of
-                    // SERVERPROPERTY('productversion'), e.g. "10.50.1600.1" gives 10. It stays 0
-                    // when the version query returns no rows, so both permission checks below are
-                    // skipped for that server.
-                    if (majorVersion >= 9)
+                    try
                     {
-                        // This check runs only at major version 9 or above, because the query
-                        // relies on HAS_PERMS_BY_NAME. A server reporting an older major version
-                        // gets no VIEW SERVER STATE entry in the permissions section.
-                        ChkSQLServerVSAPermission(SqlDb);
-                    }
+                        ChkSQLServerConnectivity(SqlServer);
 
-                    // ALTER ANY LOGIN is checked only from major version 10 up. Version 9 servers
-                    // get the VIEW SERVER STATE line but not this one.
-                    if (majorVersion >= 10)
+                        int majorVersion = 0;
+                        ChkSqlServerVersion( SqlDb, out majorVersion );
+                        ChkSQLServerCreatorPermission(SqlDb);
+
+                        // Major version is the first dot-separated part of
+                        // SERVERPROPERTY('productversion'), e.g. "10.50.1600.1" gives 10. It stays 0
+                        // when the version query returns no rows, so both permission checks below are
+                        // skipped for that server.
+                        if (majorVersion >= 9)
+                        {
+                            // This check runs only at major version 9 or above, because the query
+                            // relies on HAS_PERMS_BY_NAME. A server reporting an older major version
+                            // gets no VIEW SERVER STATE entry in the permissions section.
+                            ChkSQLServerVSAPermission(SqlDb);
+                        }
+
+                        // ALTER ANY LOGIN is checked only from major version 10 up. Version 9 servers
+                        // get the VIEW SERVER STATE line but not this one.
+                        if (majorVersion >= 10)
+                        {
+                            ChkSQLServerALTERPermission(SqlDb);
+                        }
+
+                        ChkSQLServerReportingService(SqlServer);
+                        ChkEVCollation(SqlDb);
+                        ChkSQLServerCompatibility(SqlDb);
+                    }
+                    catch( Exception e )
                     {
-                        ChkSQLServerALTERPermission(SqlDb);
+                        AddTestToAll( SdRptTbl.StatusType.Fail, string.Format( "{0}: {1}", SqlServer, e.Message ) );
                     }
-
-                    ChkSQLServerReportingService(SqlServer);
-                    ChkEVCollation(SqlDb);
-                    ChkSQLServerCompatibility(SqlDb);
                 }
 
             }
@@ -237,8 +244,8 @@ namespace Alvovio.Diag.Products
 
             string[] sVersionTokens = sqlVersion.Split( '.' );
             // int.Parse throws on a version string with no numeric first part. That exception
-            // leaves this method and is caught in RunTests, which stops processing the remaining
-            // servers.
+            // leaves this method and is caught in RunTests, which reports a Fail line for this
+            // server and goes on with the next one.
             majorVersion = int.Parse( sVersionTokens[ 0 ] );
             // The minor part is parsed but the result is discarded, so a version string with no
             // dot throws here.
