@@ -174,27 +174,27 @@ namespace Alvovio.Diag.Products
                             ORDER BY tis.SearchID, ts2.Name";
             SqlCollector.AppendTable(query);
 
-            // The result gates the detail tables below. It counts statuses 2, 5 and 6, but the
-            // detail query only lists status 5.
+            // The result gates the detail tables below. It counts statuses 2, 5 and 6, the
+            // statuses the searching, rejecting and accepting tables list.
             Int32 over24search = Sql.ExecuteScalar<int>(SqlDb, @"SELECT COUNT(*) AS 'Number of active searches older than 24 hours'
                                                     FROM tblIntSearches tis WITH (NOLOCK)
                                                     WHERE StatusID IN (2,5,6) AND CONVERT(varchar(10), tis.RunDate,102) < CONVERT(varchar(10), (DATEADD(day, -1, GETDATE())),102)");
 
             if (over24search > 0)
             {
-                // The {0} and {1} placeholders are filled by string.Format with a label and a
-                // troubleshooting text. All three tables use the same filter and differ only in
-                // those two columns.
+                // The {0}, {1} and {2} placeholders are filled by string.Format with a label, a
+                // troubleshooting text and the search status the table lists (2 searching,
+                // 5 rejecting, 6 accepting, as counted above).
                 string query2 = @"SELECT {0} AS 'Rejecting', tc.[Name] AS 'Case Name', tis.[Name] AS 'Search Name', tis.SearchID, tis.RunDate, {1} AS 'Troubleshooting Steps'
                                         FROM tblIntSearches tis WITH (NOLOCK)
                                         JOIN tblCase tc WITH (NOLOCK) ON tc.CaseID = tis.CaseID
-                                        WHERE tis.StatusID = 5
+                                        WHERE tis.StatusID = {2}
                                         AND CONVERT(varchar(10), tis.RunDate, 102) < CONVERT(varchar(10), (DATEADD(day, -1, GETDATE())),102)";
-                string s1 = string.Format(query2, @"Searching over 24hrs", @"Use Public TechNote:  http://www.alvovio.com/docs/TECH53400");
+                string s1 = string.Format(query2, @"Searching over 24hrs", @"Use Public TechNote:  http://www.alvovio.com/docs/TECH53400", 2);
                 SqlCollector.AppendTable(s1);
-                string s2 = string.Format(query2, @"Rejecting over 24hrs", @"Use Internal TechNote TECH68488");
+                string s2 = string.Format(query2, @"Rejecting over 24hrs", @"Use Internal TechNote TECH68488", 5);
                 SqlCollector.AppendTable(s2);
-                string s3 = string.Format(query2, @"Accepting over 24hrs", @"Use Internal TechNote TECH68149");
+                string s3 = string.Format(query2, @"Accepting over 24hrs", @"Use Internal TechNote TECH68149", 6);
                 SqlCollector.AppendTable(s3);
 
                 SqlCollector.AppendNewLine();
