@@ -182,10 +182,10 @@ namespace Alvovio.Diag.Products
 
             if (over24search > 0)
             {
-                // The {0}, {1} and {2} placeholders are filled by string.Format with a label, a
-                // troubleshooting text and the search status the table lists (2 searching,
-                // 5 rejecting, 6 accepting, as counted above).
-                string query2 = @"SELECT {0} AS 'Rejecting', tc.[Name] AS 'Case Name', tis.[Name] AS 'Search Name', tis.SearchID, tis.RunDate, {1} AS 'Troubleshooting Steps'
+                // The {0}, {1} and {2} placeholders are filled by string.Format with a label and a
+                // troubleshooting text, each quoted as a string literal, and the search status the
+                // table lists (2 searching, 5 rejecting, 6 accepting, as counted above).
+                string query2 = @"SELECT '{0}' AS 'Rejecting', tc.[Name] AS 'Case Name', tis.[Name] AS 'Search Name', tis.SearchID, tis.RunDate, '{1}' AS 'Troubleshooting Steps'
                                         FROM tblIntSearches tis WITH (NOLOCK)
                                         JOIN tblCase tc WITH (NOLOCK) ON tc.CaseID = tis.CaseID
                                         WHERE tis.StatusID = {2}
