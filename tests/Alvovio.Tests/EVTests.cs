@@ -160,5 +160,34 @@ namespace Alvovio.Tests
                 Assert.Equal(SdRptTbl.StatusType.Warning, report.Status);
             }
         }
+
+        /// <summary>
+        /// The Domino desktop policy collector over a policy whose extended settings, as the table collector
+        /// copies them, hold a text setting before an on/off option: both are written for the policy viewer.
+        /// </summary>
+        [Fact]
+        public void DominoDesktopPolicyCollectorWritesATextSettingAndTheSettingsAfterIt()
+        {
+            _Sdb = TestSession.Start(_Dir);
+            string script = Path.Combine(_Dir, "EV_Collect.xaml");
+            File.WriteAllText(script, "<Script xmlns=\"clr-namespace:Alvovio.Diag.Framework;assembly=ScriptEngine\" "
+                + "xmlns:p=\"clr-namespace:Alvovio.Diag.Products;assembly=EV\"><Script.Collectors><p:ScDominoDesktopPolicy /></Script.Collectors></Script>");
+            using (var db = _Sdb.OpenDb())
+            {
+                new SdProdVar("EV", "EVArchiveType", SdProdVarTbl.ValueType.Generic, ((int)EVArchiveType.LotusArch).ToString()).Write(db);
+                Sql.ExecuteNonScalar(db, "CREATE TABLE dbo_PolicyEntry (PolicyEntryId TEXT, SiteEntryId TEXT, potype INT, Name TEXT, Description TEXT, IsDefault INT, LastModified TEXT)");
+                Sql.ExecuteNonScalar(db, "CREATE TABLE dbo_SettingType (settingTypeId INT, settingDisplayName TEXT, settingDataType INT)");
+                Sql.ExecuteNonScalar(db, "CREATE TABLE dbo_ExtendedSetting (RootId TEXT, settingTypeId INT, settingValueNumeric INT, settingValueText TEXT)");
+                Sql.ExecuteNonScalar(db, "INSERT INTO dbo_PolicyEntry VALUES ('P1', 'S1', 13, 'Desktop', 'Notes desktop', 0, '2024-01-01')");
+                Sql.ExecuteNonScalar(db, "INSERT INTO dbo_SettingType VALUES (500, 'Archive folder', 1), (400, 'Archive manually', 0)");
+                Sql.ExecuteNonScalar(db, "INSERT INTO dbo_ExtendedSetting VALUES ('P1', 500, NULL, 'Notes archive'), ('P1', 400, 1, NULL)");
+            }
+            TestSession.RunScript(_Sdb, Path.Combine(_Dir, "EV.dll"), script, ProdScan.CategoryType.Basic);
+            using (var db = _Sdb.OpenDb())
+            {
+                Assert.Equal("Notes archive", SdKeyValue.LookupList(db, "EV", "EVGeneral0").Single().Value);
+                Assert.Equal("On", SdKeyValue.LookupList(db, "EV", "DomDeskPolicyOptions0").Single().Value);
+            }
+        }
     }
 }
