@@ -392,13 +392,19 @@ namespace Alvovio.Diag.Os
             }
             catch (InvalidOperationException)
             {
-                if (serviceController.ServiceType != ServiceType.KernelDriver)
+                // A service removed meanwhile throws here too: the catch below does not take what
+                // this handler throws, so it is caught here.
+                try
                 {
-                    bin_path = GetServiceImagePath(serviceController.ServiceName);
-                    // A missing Start value gives -1, which is cast straight to ServiceStartMode
-                    // even though it may not be a named member.
-                    service.ServiceStartMode = (ServiceTbl.ServiceStartMode)GetServiceStartModeFromRegistry(serviceController.ServiceName);
+                    if (serviceController.ServiceType != ServiceType.KernelDriver)
+                    {
+                        bin_path = GetServiceImagePath(serviceController.ServiceName);
+                        // A missing Start value gives -1, which is cast straight to ServiceStartMode
+                        // even though it may not be a named member.
+                        service.ServiceStartMode = (ServiceTbl.ServiceStartMode)GetServiceStartModeFromRegistry(serviceController.ServiceName);
+                    }
                 }
+                catch { }
             }
             catch { }
 
