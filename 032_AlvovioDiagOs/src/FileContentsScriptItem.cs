@@ -26,13 +26,12 @@ namespace Alvovio.Diag.Os
         private DateTime _mindate;
 
         /// <summary>
-        /// Returns the input list unchanged when no filter applies; a size limit alone does not
-        /// trigger filtering, so with executables allowed and no day or count limits, SizeLimit is
-        /// ignored.
+        /// Returns the input list unchanged when no filter applies: executables allowed, no day or
+        /// count limits and no size limit (zero, or the default that no file size exceeds).
         /// </summary>
         protected override List<long> ApplyFilter(Db db, List<long> uids)
         {
-            if (AllowExecutables && LastDays <= 0 && MostRecent <= 0)
+            if (AllowExecutables && LastDays <= 0 && MostRecent <= 0 && (SizeLimit == 0 || SizeLimit >= (ulong)Int64.MaxValue))
             {
                 return uids;
             }
