@@ -85,7 +85,7 @@ namespace Alvovio.Diag.Os
         {
             List<String> lstRowItems = new List<String>();
             String[] splittedString;
-            Regex regStr = new Regex(" +");
+            Regex regStr = new Regex("[ \t]+");
 
             splittedString = regStr.Split(line);
             foreach(String str in splittedString)
