@@ -87,7 +87,7 @@ namespace Alvovio.Diag.Os
             String[] splittedString;
             Regex regStr = new Regex("[ \t]+");
 
-            splittedString = regStr.Split(line);
+            splittedString = regStr.Split(line.Trim());
             foreach(String str in splittedString)
             {
                 // An empty char array makes TrimEnd strip trailing whitespace, including tabs and
