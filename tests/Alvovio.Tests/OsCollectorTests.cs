@@ -275,5 +275,43 @@ namespace Alvovio.Tests
                     Assert.Equal(1, DbVar.Get(db, "AfterDefDelete", 0));
             });
         }
+
+        /// <summary>
+        /// A binary file item that allows executables, with a size limit and no day or count limit, leaves out
+        /// a file larger than its limit.
+        /// </summary>
+        [Fact]
+        public void ABinaryFileOverItsSizeLimitIsLeftOut()
+        {
+            using (new ProductBaseTests.Started())
+            {
+                string file = Path.Combine(Path.GetDirectoryName(UserSdb.Current.Sdb.FileNameInTemp), "large.bin");
+                File.WriteAllText(file, "more than eight bytes");
+                var item = new ScBinaryFile { Path = file, ExpandBy = ExpandBy.None, AllowExecutables = true, SizeLimit = 8 };
+                new ScBinaryFiles { Items = { item } }.DirectCmd(new ObjectName(), "SizeLimit");
+                File.Delete(file);
+                Assert.Empty(item.ItemUIDs);
+            }
+        }
+
+        /// <summary>
+        /// A hosts file line that separates the address from the host name with a tab, or that is indented (the
+        /// sample entries uncommented), gives both columns.
+        /// </summary>
+        [Fact]
+        public void AHostsLineSplitByATabOrIndentedGivesTheHostName()
+        {
+            InSession(() =>
+            {
+                string hosts = Path.Combine(Path.GetDirectoryName(UserSdb.Current.Sdb.FileNameInTemp), "hosts");
+                File.WriteAllLines(hosts, new[] { "10.0.0.1\tserver1", "      10.0.0.2     server2" });
+                using (var db = UserSdb.Current.OpenDb())
+                {
+                    new HostFileParser(db, hosts).Execute();
+                    Assert.Equal(new[] { "10.0.0.1 server1", "10.0.0.2 server2" }, Sql.ExecuteRows(db, "select IPAddress_LTH, HostName_LTH from HostFileTbl")
+                        .Rows.Cast<DataRow>().Select(r => r[0] + " " + r[1]));
+                }
+            });
+        }
     }
 }
