@@ -85,9 +85,9 @@ namespace Alvovio.Diag.Os
         {
             List<String> lstRowItems = new List<String>();
             String[] splittedString;
-            Regex regStr = new Regex(" +");
+            Regex regStr = new Regex("[ \t]+");
 
-            splittedString = regStr.Split(line);
+            splittedString = regStr.Split(line.Trim());
             foreach(String str in splittedString)
             {
                 // An empty char array makes TrimEnd strip trailing whitespace, including tabs and
