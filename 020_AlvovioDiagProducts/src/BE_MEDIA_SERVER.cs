@@ -484,34 +484,70 @@ namespace Alvovio.Diag.Products
             string DRInstallPath = string.Empty;
             string DRPath = string.Empty;
 
-            // Get the path as per the BE version
+            // Get the path as per the BE version. Each lookup has its own try, so a value that is
+            // absent leaves only its own path empty.
+            DirectoryInfo d;
             try
             {
-                // All lookups share one try block, so the first failure leaves that path and every
-                // later one as empty strings; MapDir is still called with whatever was read.
-                DirectoryInfo d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v + "\\Install", "Path", SystemView.both);
+                d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v + "\\Install", "Path", SystemView.both);
                 InstallPath = d.NativePath;
-                // 12.5
+            }
+            catch (Exception) { }
+            // 12.5
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.both);
                 LogsDebugPath = d.NativePath;
-                // 12.0
+            }
+            catch (Exception) { }
+            // 12.0
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.both);
                 DataPath = d.NativePath;
-                // 12.0
+            }
+            catch (Exception) { }
+            // 12.0
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.both);
                 CatDataPath = d.NativePath;
+            }
+            catch (Exception) { }
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.both);
                 JobLogsPath = d.NativePath;
+            }
+            catch (Exception) { }
+            // GetDirectoryName strips the last segment, so these map the parent of the stored
+            // path, for example "C:\A\etc" becomes "C:\A".
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.both);
-                // GetDirectoryName strips the last segment, so these map the parent of the stored
-                // path, for example "C:\A\etc" becomes "C:\A".
                 PDDEPath = System.IO.Path.GetDirectoryName(d.NativePath);
+            }
+            catch (Exception) { }
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Alternate Data Path", SystemView.both);
                 DR_AltPath = System.IO.Path.GetDirectoryName(d.NativePath);
+            }
+            catch (Exception) { }
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Data Path", SystemView.both);
                 DRDataPath = System.IO.Path.GetDirectoryName(d.NativePath);
+            }
+            catch (Exception) { }
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Installed", SystemView.both);
                 DRInstallPath = System.IO.Path.GetDirectoryName(d.NativePath);
+            }
+            catch (Exception) { }
+            try
+            {
                 d = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Disaster Recovery Path", SystemView.both);
                 DRPath = System.IO.Path.GetDirectoryName(d.NativePath);
             }
