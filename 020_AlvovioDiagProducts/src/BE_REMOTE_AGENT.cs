@@ -224,42 +224,47 @@ namespace Alvovio.Diag.Products
             string catalogPath = "";
             string jobLogsPath = "";
             string pddePath = "";
-            // All six lookups share one try. The first failure leaves that path and every later
-            // one as "", and MapDir still runs for each.
+            // Each lookup has its own try, so a value that is absent leaves only its own path "".
             try
             {
-                {
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v_path + @"\Install", "Path", SystemView.Native64On32);
-                    installPath = di.NativePath;
-                }
-                {
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.Native64On32);
-                    debugPath = di.NativePath;
-                }
-                {
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.Native64On32);
-                    dataPath = di.NativePath;
-                }
-                {
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.Native64On32);
-                    catalogPath = di.NativePath;
-                }
-                {
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.Native64On32);
-                    jobLogsPath = di.NativePath;
-                }
-                {
-                    // Can't seem to find a key for BE so getting the PDDE path instead
-                    DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.Native64On32);
-                    // EtcPath points inside the PDDE tree, so its parent directory is what gets
-                    // mapped.
-                    string dd = Path.GetDirectoryName(di.NativePath);
-                    pddePath = dd;
-                }
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\" + v_path + @"\Install", "Path", SystemView.Native64On32);
+                installPath = di.NativePath;
             }
-            catch (Exception)
+            catch (Exception) { }
+            try
             {
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Debug", "Path", SystemView.Native64On32);
+                debugPath = di.NativePath;
             }
+            catch (Exception) { }
+            try
+            {
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Data Path", SystemView.Native64On32);
+                dataPath = di.NativePath;
+            }
+            catch (Exception) { }
+            try
+            {
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Catalog Path", SystemView.Native64On32);
+                catalogPath = di.NativePath;
+            }
+            catch (Exception) { }
+            try
+            {
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\Backup Exec For Windows\Backup Exec\Engine\Misc", "Job Log Path", SystemView.Native64On32);
+                jobLogsPath = di.NativePath;
+            }
+            catch (Exception) { }
+            try
+            {
+                // Can't seem to find a key for BE so getting the PDDE path instead
+                DirectoryInfo di = (Alvovio.Diag.Os.DirectoryInfo)DirectoryInfo.LookupFromRegistryValue(Db, @"HKEY_LOCAL_MACHINE\SOFTWARE\Alvovio\PureDisk\Agent", "EtcPath", SystemView.Native64On32);
+                // EtcPath points inside the PDDE tree, so its parent directory is what gets
+                // mapped.
+                string dd = Path.GetDirectoryName(di.NativePath);
+                pddePath = dd;
+            }
+            catch (Exception) { }
             // The install path is mapped twice: natively under BE_RA and in the 32-bit view under
             // the shared BE names that the reports read.
             MapDir(SystemView.Native, installPath, "BE_RA.Folder.Install");
