@@ -397,7 +397,7 @@ namespace Alvovio.Diag.Products.BEDB
 
             public const string QUERY_ServerNameFromResource_FMT = "SELECT ServerName from dbo.[resource] where ResourceID='{0}'";
 
-            public const string QUERY_FarmID_FMT = "SELECT FarmID from dbo.[SharePointFarmServer] where '\\\\{0}'";
+            public const string QUERY_FarmID_FMT = "SELECT FarmID from dbo.[SharePointFarmServer] where ServerName='\\\\{0}'";
 
             public const string QUERY_MaxSequence_FMT = "SELECT Max({0}) from dbo.[backupScriptEntries] where scriptid='{1}' and ResourceTypeID={2}";
 
