@@ -399,7 +399,7 @@ namespace Alvovio.Diag.Products.BEDB
 
             public const string QUERY_FarmID_FMT = "SELECT FarmID from dbo.[SharePointFarmServer] where ServerName='\\\\{0}'";
 
-            public const string QUERY_MaxSequence_FMT = "SELECT Max({0}) from dbo.[backupScriptEntries] where scriptid='{1}' and ResourceTypeID={2}";
+            public const string QUERY_MaxSequence_FMT = "SELECT Max(Sequence) from dbo.[backupScriptEntries] where scriptid='{0}' and ResourceTypeID={1}";
 
             
             // Split All Jobs With OneTimeOption queries
@@ -1207,9 +1207,8 @@ namespace Alvovio.Diag.Products.BEDB
                                        (tempDistRes.iResourceTypeID == resourceId))
                                     {
                                         // Stores the highest sequence for this script and resource
-                                        // type. The first format argument is the column expression
-                                        // inside Max().
-                                        tempDistRes.iSequence = SqlQueryToInt(string.Format(MigQuery.QUERY_MaxSequence_FMT,mig_ServerScriptInfo.iSequence,
+                                        // type.
+                                        tempDistRes.iSequence = SqlQueryToInt(string.Format(MigQuery.QUERY_MaxSequence_FMT,
                                                                             EscapeSqlString(mig_ServerScriptInfo.sOldScriptId),resourceId));
                                         // This writes the copy back for the same struct reason as
                                         // the server list above.
