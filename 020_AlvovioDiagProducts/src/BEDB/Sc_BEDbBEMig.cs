@@ -1036,7 +1036,7 @@ namespace Alvovio.Diag.Products.BEDB
         /// Records policy task definitions whose share backup method is incremental or
         /// differential, matched against BackupMethods by category. A definition that cannot
         /// convert its method value throws past the inner catch and ends the whole scan. A value
-        /// missing from BackupMethods returns early and skips all remaining rows.
+        /// missing from BackupMethods skips only its own row.
         /// </summary>
         internal void mig_FixRunOnceIncrementalsAndDifferentials()
         {
@@ -1060,7 +1060,7 @@ namespace Alvovio.Diag.Products.BEDB
 
                         if (iBackupMethod < 0)
                         {
-                            return;
+                            continue;
                         }
 
                         // The category comparison ignores case. "EOL" and "EOL " categories never
