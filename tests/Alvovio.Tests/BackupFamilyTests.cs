@@ -115,5 +115,92 @@ namespace Alvovio.Tests
                 TestSession.End(sdb, dir);
             }
         }
+
+        /// <summary>
+        /// A catalogue as the migration check reads it (this machine has no BEDB server): tables made by sql in an SQLite
+        /// database attached as dbo, the schema its queries name, on the connection of a BEDB_Common.
+        /// </summary>
+        static Alvovio.Diag.Products.BEDB.BEDB_Common Catalogue(Db file, params string[] sql)
+        {
+            Sql.ExecuteNonScalar(file, "attach database ':memory:' as dbo");
+            foreach (string statement in sql)
+                Sql.ExecuteNonScalar(file, statement);
+            var bedb = new Alvovio.Diag.Products.BEDB.BEDB_Common();
+            GC.SuppressFinalize(bedb); // the connection is file's, closed with it
+            typeof(CommonDb).GetMethod("CopyFrom", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(bedb, new object[] { file, Db.DbFactory });
+            return bedb;
+        }
+
+        /// <summary>
+        /// The migration check's SharePoint farm entries of a script take the farm's ID from the farm servers (named as
+        /// \\server) and the highest sequence of those entries, though the higher comes first.
+        /// </summary>
+        [Fact]
+        public void AScriptsSharePointFarmEntriesTakeTheFarmsIdAndTheirHighestSequence()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-be-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                using (Db db = sdb.OpenDb())
+                using (Db file = new Db(new ObjectName()) { IsFileCheckedOnOpen = false })
+                {
+                    file.Open(Path.Combine(dir, "BEDB.SdDb"));
+                    var mig = new Alvovio.Diag.Products.BEDB.Sc_BEDbBEMig();
+                    var type = mig.GetType();
+                    const System.Reflection.BindingFlags member = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    type.GetField("_BrileRoDb", member).SetValue(mig, db);
+                    type.GetField("_BEDatabase", member).SetValue(mig, Catalogue(file,
+                        "create table dbo.backupScriptEntries (ScriptID text, ResourceID text, Sequence int, ResourceTypeID int)",
+                        "insert into dbo.backupScriptEntries values ('S1', 'R2', 2, 35), ('S1', 'R1', 1, 35)",
+                        "create table dbo.resource (ResourceID text, ServerID text, ServerName text)",
+                        "insert into dbo.resource values ('R1', 'V1', 'FARM1'), ('R2', 'V1', 'FARM1')",
+                        "create table dbo.SharePointFarmServer (FarmID text, ServerName text)",
+                        @"insert into dbo.SharePointFarmServer values ('F2', '\\FARM1'), ('F1', '\\FARM2')"));
+                    type.GetMethod("InitLists", member).Invoke(mig, null);
+                    type.GetMethod("IsScriptWithDistrResSplitNeeded", member).Invoke(mig, new object[] { "S1" });
+                    object farm = Assert.Single((System.Collections.IList)type.GetField("mig_DistRes", member).GetValue(mig));
+                    Assert.Equal("F2", farm.GetType().GetField("sFarmID", member).GetValue(farm));
+                    Assert.Equal(2, farm.GetType().GetField("iSequence", member).GetValue(farm));
+                }
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
+
+        /// <summary>
+        /// The migration check lists a policy's incremental task as a run-once incremental or differential when a task
+        /// of a method it does not list (a synthetic backup, 11) comes before it.
+        /// </summary>
+        [Fact]
+        public void AnIncrementalTaskAfterASyntheticOneIsListedAsARunOnceIncremental()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "alvovio-be-" + Guid.NewGuid().ToString("N"));
+            DbFile sdb = TestSession.Start(dir);
+            try
+            {
+                using (Db db = sdb.OpenDb())
+                using (Db file = new Db(new ObjectName()) { IsFileCheckedOnOpen = false })
+                {
+                    file.Open(Path.Combine(dir, "BEDB.SdDb"));
+                    new Alvovio.Diag.Products.BEDB.Sc_BEDbBEMig().Run(db, Catalogue(file,
+                        "create table dbo.Policy (PolicyID text)",
+                        "insert into dbo.Policy values ('P1')",
+                        "create table dbo.TaskDefinition (TaskDefinitionID text, PolicyID text, DefinitionName text)",
+                        "insert into dbo.TaskDefinition values ('T1', 'P1', 'Synthetic'), ('T2', 'P1', 'Incremental')",
+                        "create table dbo.BackupJobDefinition (TaskDefinitionID text, JobDefinitionID text, SHAREBACKUPMETHOD int)",
+                        "insert into dbo.BackupJobDefinition values ('T1', 'J1', 11), ('T2', 'J2', 4)",
+                        "create table dbo.Jobs (JobDefinitionID text)"));
+                    var listed = Sql.ExecuteRows(db, "select BE2012Mig_Old_Name from BEDB_BE2012MigTbl where BE2012Mig_Job_TypeInt = 702").Rows.Cast<DataRow>();
+                    Assert.Equal(new[] { "Incremental" }, listed.Select(r => r[0].ToString()));
+                }
+            }
+            finally
+            {
+                TestSession.End(sdb, dir);
+            }
+        }
     }
 }
