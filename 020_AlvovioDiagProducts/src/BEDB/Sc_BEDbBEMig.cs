@@ -397,9 +397,9 @@ namespace Alvovio.Diag.Products.BEDB
 
             public const string QUERY_ServerNameFromResource_FMT = "SELECT ServerName from dbo.[resource] where ResourceID='{0}'";
 
-            public const string QUERY_FarmID_FMT = "SELECT FarmID from dbo.[SharePointFarmServer] where '\\\\{0}'";
+            public const string QUERY_FarmID_FMT = "SELECT FarmID from dbo.[SharePointFarmServer] where ServerName='\\\\{0}'";
 
-            public const string QUERY_MaxSequence_FMT = "SELECT Max({0}) from dbo.[backupScriptEntries] where scriptid='{1}' and ResourceTypeID={2}";
+            public const string QUERY_MaxSequence_FMT = "SELECT Max(Sequence) from dbo.[backupScriptEntries] where scriptid='{0}' and ResourceTypeID={1}";
 
             
             // Split All Jobs With OneTimeOption queries
@@ -1036,7 +1036,7 @@ namespace Alvovio.Diag.Products.BEDB
         /// Records policy task definitions whose share backup method is incremental or
         /// differential, matched against BackupMethods by category. A definition that cannot
         /// convert its method value throws past the inner catch and ends the whole scan. A value
-        /// missing from BackupMethods returns early and skips all remaining rows.
+        /// missing from BackupMethods skips only its own row.
         /// </summary>
         internal void mig_FixRunOnceIncrementalsAndDifferentials()
         {
@@ -1060,7 +1060,7 @@ namespace Alvovio.Diag.Products.BEDB
 
                         if (iBackupMethod < 0)
                         {
-                            return;
+                            continue;
                         }
 
                         // The category comparison ignores case. "EOL" and "EOL " categories never
@@ -1207,9 +1207,8 @@ namespace Alvovio.Diag.Products.BEDB
                                        (tempDistRes.iResourceTypeID == resourceId))
                                     {
                                         // Stores the highest sequence for this script and resource
-                                        // type. The first format argument is the column expression
-                                        // inside Max().
-                                        tempDistRes.iSequence = SqlQueryToInt(string.Format(MigQuery.QUERY_MaxSequence_FMT,mig_ServerScriptInfo.iSequence,
+                                        // type.
+                                        tempDistRes.iSequence = SqlQueryToInt(string.Format(MigQuery.QUERY_MaxSequence_FMT,
                                                                             EscapeSqlString(mig_ServerScriptInfo.sOldScriptId),resourceId));
                                         // This writes the copy back for the same struct reason as
                                         // the server list above.
