@@ -807,8 +807,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
                 return;
             }
-            foreach (string path in Directory.GetDirectories(
-                UnixPath.Combine(basepath, parts[start_at])))
+            foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
             {
                 if (!IsExcluded(path, exclude_subdirs))
                     CollectDirectoriesInfoRecursive(path, parts, start_at + 1, view,
@@ -1014,7 +1013,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             }
             else
             {
-                // Unlike the directory variant, the segment is used as a search pattern so
+                // As in the directory variant, the segment is used as a search pattern so
                 // wildcards in directory names are matched.
                 foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
                 {
