@@ -1604,10 +1604,9 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
                 return;
             }
-            // A non-"**" segment is used as a path component here, not passed as a search pattern,
-            // so it is combined into the base path literally.
-            foreach (string path in Directory.GetDirectories(
-                UnixPath.Combine(basepath, parts[start_at])))
+            // A non-"**" segment is the search pattern that subdirectories of the base path are
+            // matched against.
+            foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
             {
                 if (!IsExcluded(path, exclude_directories))
                     CollectDirectoryStatsRecursive(path, parts, start_at + 1,
