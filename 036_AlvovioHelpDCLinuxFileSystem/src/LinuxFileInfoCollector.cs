@@ -714,7 +714,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 return 0;
 
             // collect uid+pathname for all subdirectories and files in the directory
-            List<string> child_directories = new List<string>();
+            List<string> child_directories = GetSubdirectoryList(directory_path, false);
             string[] file_list = Directory.GetFiles(
                         UnixPath.GetCanonicalPath(directory_path), "*");
             long file_uid;
