@@ -677,9 +677,9 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 return 0;
 
             // collect uid+pathname for all subdirectories and files in the directory
-            List<string> child_directories = new List<string>();
-            // child_directories is never filled, so only files directly in this directory are
-            // collected.
+            List<string> child_directories = GetSubdirectoryList(directory_path, false);
+            // Only files directly in this directory are collected; each subdirectory is stored as
+            // a directory row, without its contents.
             string[] file_list = Directory.GetFiles(
                         UnixPath.GetCanonicalPath(directory_path), "*");
             long file_uid;
