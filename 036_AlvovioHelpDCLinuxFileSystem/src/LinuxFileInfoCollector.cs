@@ -863,14 +863,14 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             {
                 if (!string.IsNullOrEmpty(wildcard_expr))
                 {
-                    // filename keeps the leading '/'; only the part before the last '/' is used as
-                    // the directory.
-                    string filename = wildcard_expr.Substring(wildcard_expr.LastIndexOf('/'));
+                    // The part after the last '/' is the file-name pattern matched in the directory
+                    // before it.
+                    string filename = wildcard_expr.Substring(wildcard_expr.LastIndexOf('/') + 1);
                     string directory = wildcard_expr.Remove(wildcard_expr.LastIndexOf('/'));
 
                     if (Directory.Exists(directory))
                     {
-                        string[] files = Directory.GetFiles(directory, wildcard_expr);
+                        string[] files = Directory.GetFiles(directory, filename);
                         foreach (string file in files)
                         {
                             uids.Add(CollectFileInfo(file, view));
