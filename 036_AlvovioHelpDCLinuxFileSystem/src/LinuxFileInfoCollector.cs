@@ -1020,7 +1020,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                     if (!IsExcluded(path, exclude_directories))
                         CollectFilesInfoRecursive(path, parts, start_at+1, view,
                             exclude_directories, uids,
-                            UnixPath.Combine(relativepath, path),
+                            UnixPath.Combine(relativepath, UnixPath.GetFileName(path)),
                             outRelativePathMap, instancename, file_extensions);
                 }
             }
