@@ -156,5 +156,107 @@ namespace Alvovio.Tests
             }
             TestSession.End(sdb, _Dir);
         }
+
+        /// <summary>A folder below the session's folder with the given files (a name may hold a subfolder).</summary>
+        private string MakeTree(string name, params string[] files)
+        {
+            string root = Path.Combine(_Dir, name);
+            foreach (string file in files)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(root, file)));
+                File.WriteAllText(Path.Combine(root, file), "x");
+            }
+            return root;
+        }
+
+        [Fact]
+        public void DirectoriesMatchingAWildcardSegmentAreCollected()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("dirs", "data/a.txt", "logs/b.txt");
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                var roots = new System.Collections.Generic.List<long>();
+                var uids = collector.CollectDirectoriesInfo(Path.Combine(root, "d*"), SystemView.Native, new System.Collections.Generic.List<string>(), CollectType.Dir, false, roots);
+                Assert.Equal(new[] { collector.CollectDirectoryInfo(Path.Combine(root, "data"), SystemView.Native) }, uids);
+                Assert.Equal(uids, roots);
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void StatsOfDirectoriesMatchingAWildcardSegmentAreCollected()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("stats", "data/a.txt", "data/b.txt");
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                collector.CollectDirectoryStats(Path.Combine(root, "d*"), SystemView.Native, CollectType.Dir, new System.Collections.Generic.List<string>());
+                Assert.Equal(2, Alvovio.Diag.Tables.FsDirectoryStats.Lookup(db, collector.CollectDirectoryInfo(Path.Combine(root, "data"), SystemView.Native), false).FileCount);
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void FilesMatchingAPathExpressionAreCollected()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("files", "a.txt", "b.log");
+            using (var db = sdb.OpenDb())
+            {
+                var uids = new LinuxFileInfoCollector(db).CollectFilesInfo(Path.Combine(root, "*.txt"), SystemView.Native);
+                Assert.Equal(new[] { "a.txt" }, uids.Select(uid => FileUtils.Lookup(db, uid).Name).ToArray());
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void ADirectoryTreeTakesTheFilesOfItsSubdirectories()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("tree", "a.txt", "sub/b.txt", "sub/deeper/c.txt");
+            using (var db = sdb.OpenDb())
+            {
+                var uids = new System.Collections.Generic.List<long>();
+                new LinuxFileInfoCollector(db).CollectDirectoryTree(root, SystemView.Native, uids);
+                Assert.Equal(new[] { "a.txt", "b.txt", "c.txt" }, uids.Select(uid => FileUtils.Lookup(db, uid).Name).OrderBy(n => n, StringComparer.Ordinal).ToArray());
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void AllFilesInDirectoryStoresItsSubdirectories()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("top", "a.txt", "sub/b.txt");
+            using (var db = sdb.OpenDb())
+            {
+                var uids = new System.Collections.Generic.List<long>();
+                new LinuxFileInfoCollector(db).CollectAllFilesInDirectory(root, SystemView.Native, uids);
+                Assert.Equal(new[] { "a.txt" }, uids.Select(uid => FileUtils.Lookup(db, uid).Name).ToArray());
+                Assert.NotNull(DirUtils.LookupByPath(db, Path.Combine(root, "sub"), SystemView.Native));
+            }
+            TestSession.End(sdb, _Dir);
+        }
+
+        [Fact]
+        public void FilesFoundBelowTheBaseMapToTheirRelativeFolder()
+        {
+            var sdb = StartSession();
+            string root = MakeTree("rel", "sub/b.txt");
+            using (var db = sdb.OpenDb())
+            {
+                var collector = new LinuxFileInfoCollector(db);
+                foreach (string expr in new[] { "**/*.txt", "s*/*.txt" })
+                {
+                    var map = new System.Collections.Generic.Dictionary<long, PathMap>();
+                    var uids = collector.CollectFilesInfo(Path.Combine(root, expr), SystemView.Native, new System.Collections.Generic.List<string>(), map, "inst", null);
+                    Assert.Equal("sub", map[uids.Single()].Path);
+                }
+            }
+            TestSession.End(sdb, _Dir);
+        }
     }
 }
