@@ -682,9 +682,9 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 return 0;
 
             // collect uid+pathname for all subdirectories and files in the directory
-            List<string> child_directories = new List<string>();
-            // child_directories is never filled, so only files directly in this directory are
-            // collected.
+            List<string> child_directories = GetSubdirectoryList(directory_path, false);
+            // Only files directly in this directory are collected; each subdirectory is stored as
+            // a directory row, without its contents.
             string[] file_list = Directory.GetFiles(
                         UnixPath.GetCanonicalPath(directory_path), "*");
             long file_uid;
@@ -719,7 +719,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 return 0;
 
             // collect uid+pathname for all subdirectories and files in the directory
-            List<string> child_directories = new List<string>();
+            List<string> child_directories = GetSubdirectoryList(directory_path, false);
             string[] file_list = Directory.GetFiles(
                         UnixPath.GetCanonicalPath(directory_path), "*");
             long file_uid;
@@ -812,8 +812,7 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
                 return;
             }
-            foreach (string path in Directory.GetDirectories(
-                UnixPath.Combine(basepath, parts[start_at])))
+            foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
             {
                 if (!IsExcluded(path, exclude_subdirs))
                     CollectDirectoriesInfoRecursive(path, parts, start_at + 1, view,
@@ -869,14 +868,14 @@ namespace Alvovio.Help.DC.LinuxFileSystem
             {
                 if (!string.IsNullOrEmpty(wildcard_expr))
                 {
-                    // filename keeps the leading '/'; only the part before the last '/' is used as
-                    // the directory.
-                    string filename = wildcard_expr.Substring(wildcard_expr.LastIndexOf('/'));
+                    // The part after the last '/' is the file-name pattern matched in the directory
+                    // before it.
+                    string filename = wildcard_expr.Substring(wildcard_expr.LastIndexOf('/') + 1);
                     string directory = wildcard_expr.Remove(wildcard_expr.LastIndexOf('/'));
 
                     if (Directory.Exists(directory))
                     {
-                        string[] files = Directory.GetFiles(directory, wildcard_expr);
+                        string[] files = Directory.GetFiles(directory, filename);
                         foreach (string file in files)
                         {
                             uids.Add(CollectFileInfo(file, view));
@@ -1013,20 +1012,20 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                     if (!IsExcluded(path, exclude_directories))
                         CollectFilesInfoRecursive(path, parts, start_at, view,
                             exclude_directories, uids,
-                            UnixPath.Combine(relativepath, path),
+                            UnixPath.Combine(relativepath, UnixPath.GetFileName(path)),
                             outRelativePathMap, instancename, file_extensions);
                 }
             }
             else
             {
-                // Unlike the directory variant, the segment is used as a search pattern so
+                // As in the directory variant, the segment is used as a search pattern so
                 // wildcards in directory names are matched.
                 foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
                 {
                     if (!IsExcluded(path, exclude_directories))
                         CollectFilesInfoRecursive(path, parts, start_at+1, view,
                             exclude_directories, uids,
-                            UnixPath.Combine(relativepath, path),
+                            UnixPath.Combine(relativepath, UnixPath.GetFileName(path)),
                             outRelativePathMap, instancename, file_extensions);
                 }
             }
@@ -1610,10 +1609,9 @@ namespace Alvovio.Help.DC.LinuxFileSystem
                 }
                 return;
             }
-            // A non-"**" segment is used as a path component here, not passed as a search pattern,
-            // so it is combined into the base path literally.
-            foreach (string path in Directory.GetDirectories(
-                UnixPath.Combine(basepath, parts[start_at])))
+            // A non-"**" segment is the search pattern that subdirectories of the base path are
+            // matched against.
+            foreach (string path in Directory.GetDirectories(basepath, parts[start_at]))
             {
                 if (!IsExcluded(path, exclude_directories))
                     CollectDirectoryStatsRecursive(path, parts, start_at + 1,
